@@ -1,0 +1,7 @@
+using SollaRix.Server.Commands.Contract;
+
+namespace SollaRix.Server.Commands;
+
+public partial class ErrorCommandResult : ICommandResult
+{
+}

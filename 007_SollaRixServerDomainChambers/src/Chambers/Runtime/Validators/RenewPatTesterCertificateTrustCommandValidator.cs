@@ -1,0 +1,16 @@
+using SollaRix.Server.Commands.Validations;
+using SollaRix.Server.Domain.Controllers.Contract.Connections.Commands;
+using FluentValidation;
+
+namespace SollaRix.Server.Domain.Chambers.Chambers.Runtime.Validators;
+
+/// <summary>
+/// Defines no rules, so every certificate trust renewal command passes this validator.
+/// </summary>
+public class RenewPatTesterCertificateTrustCommandValidator :
+    ContextAbstractValidator<RenewPatTesterCertificateTrustCommand, DynamicValidationContext>
+{
+    public RenewPatTesterCertificateTrustCommandValidator()
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using SollaRix.Server.Commands.Validations;
+using SollaRix.Server.Domain.Controllers.Contract.Commands;
+using FluentValidation;
+
+
+namespace SollaRix.Server.Domain.Controller.Runtime.Validators
+{
+    /// <summary>
+    /// Declares no rules, so every update command passes this validator as it is.
+    /// </summary>
+    public class UpdateControllerCommandValidator : ContextAbstractValidator<UpdateControllerCommand, DynamicValidationContext>
+    {
+        public UpdateControllerCommandValidator()
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using SollaRix.Server.Commands.Validations;
+using SollaRix.Server.Domain.TestCells.Contract.Requests;
+
+namespace SollaRix.Server.Domain.Experiments.Definition.Validators
+{
+    /// <summary>
+    /// Intentionally empty: creating or updating an upper plunger has no extra server-side checks.
+    /// </summary>
+    public class CreateOrUpdateUpperPlungerCommandValidator : ContextAbstractValidator<CreateOrUpdateUpperPlungerCommand, DynamicValidationContext>
+    {
+        public CreateOrUpdateUpperPlungerCommandValidator()
+        {
+        }
+    }
+}

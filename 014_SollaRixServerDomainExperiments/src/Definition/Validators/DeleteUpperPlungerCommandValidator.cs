@@ -1,0 +1,15 @@
+using SollaRix.Server.Commands.Validations;
+using SollaRix.Server.Domain.TestCells.Contract.Requests;
+
+namespace SollaRix.Server.Domain.Experiments.Definition.Validators
+{
+    /// <summary>
+    /// No rules: deleting an upper plunger has no extra server-side checks.
+    /// </summary>
+    public class DeleteUpperPlungerCommandValidator : ContextAbstractValidator<DeleteUpperPlungerCommand, DynamicValidationContext>
+    {
+        public DeleteUpperPlungerCommandValidator()
+        {
+        }
+    }
+}

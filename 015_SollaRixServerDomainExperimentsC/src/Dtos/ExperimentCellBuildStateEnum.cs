@@ -1,0 +1,11 @@
+namespace SollaRix.Server.Domain.Experiments.Contract.Dtos
+{
+    /// <summary>
+    /// Assembled is zero, so an unset value reads as Assembled.
+    /// </summary>
+    public enum ExperimentCellBuildStateEnum
+    {
+        Assembled = 0,
+        Disassembled = 1
+    }
+}

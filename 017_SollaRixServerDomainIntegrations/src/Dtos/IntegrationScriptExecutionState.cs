@@ -1,0 +1,17 @@
+namespace SollaRix.Server.Domain.Integrations.Contract.Dtos
+{
+    /// <summary>
+    /// Queued and Starting come before Running, and Finished, Stopped and Aborted are the end
+    /// states.
+    /// </summary>
+    public enum IntegrationScriptExecutionState
+    {
+        Queued,
+        Starting,
+        Running,
+        Paused,
+        Finished,
+        Stopped,
+        Aborted
+    }
+}

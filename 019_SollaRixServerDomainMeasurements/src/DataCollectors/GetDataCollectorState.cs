@@ -1,0 +1,15 @@
+using SollaRix.Server.Utils.Common.CQRS;
+using SollaRix.Server.Utils.Common.Permissions;
+using SollaRix.Server.Utils.Common.PushNotifications;
+
+namespace SollaRix.Server.Domain.Measurements.Contract.DataCollectors
+{
+    /// <summary>
+    /// Has no properties because there is only one data collector state; the query is a singleton
+    /// that callers can subscribe to for pushed updates.
+    /// </summary>
+    [EntityInformation(Name = "DataCollector")]
+    public class GetDataCollectorState : ISubscribableSingleQuery<DataCollectorState>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace SollaRix.Server.Domain.Systems.Contract.Exports;
+
+public enum ExportTypeEnum
+{
+    /// <summary>
+    /// Members number from 0, so inserting one shifts any stored integer values.
+    /// </summary>
+    Folder,
+    File,
+    Archive
+}

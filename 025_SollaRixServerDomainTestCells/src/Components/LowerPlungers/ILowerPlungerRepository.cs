@@ -1,0 +1,22 @@
+using SollaRix.Server.Domain.TestCells.Components.LowerPlungers.Models;
+using SollaRix.Server.Utils.Server.Database;
+using System;
+using System.Threading.Tasks;
+
+namespace SollaRix.Server.Domain.TestCells.Components.LowerPlungers;
+
+public interface ILowerPlungerRepository : IDefaultRepository<LowerPlunger>
+{
+    /// <summary>
+    /// Returns every lower plunger made of the given material, for example to check usage before
+    /// that material changes.
+    /// </summary>
+    Task<LowerPlunger[]> LoadAllByMaterialAsync(Guid materialId, SharedTransaction transaction);
+
+    /// <summary>
+    /// Paged, filtered listing. The count below must apply the same filter for consistent paging.
+    /// </summary>
+    Task<LowerPlunger[]> LoadAllPagedAsync(string searchFilter, int pageNumber, int pageSize, SharedTransaction transaction);
+
+    Task<long> CountAllAsync(string searchFilter, SharedTransaction transaction);
+}

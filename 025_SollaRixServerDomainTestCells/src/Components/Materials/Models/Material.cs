@@ -1,0 +1,12 @@
+using SollaRix.Server.Utils.Common.Domains;
+
+namespace SollaRix.Server.Domain.TestCells.Components.Materials.Models;
+
+/// <summary>
+/// Equality compares Name, Description and all inherited BaseEntity members.
+/// </summary>
+public record Material : BaseEntity
+{
+    public required string Name { get; init; }
+    public required string Description { get; init; }
+}

@@ -1,0 +1,14 @@
+using SollaRix.Server.Commands.Validations;
+using SollaRix.Server.Domain.TestCells.Contract.Requests;
+
+namespace SollaRix.Server.Domain.TestCells.TestCells.Validators;
+
+/// <summary>
+/// Adds no rules, so every upper plunger delete command passes this validator.
+/// </summary>
+public class DeleteUpperPlungerCommandValidator : ContextAbstractValidator<DeleteUpperPlungerCommand, DynamicValidationContext>
+{
+    public DeleteUpperPlungerCommandValidator()
+    {
+    }
+}

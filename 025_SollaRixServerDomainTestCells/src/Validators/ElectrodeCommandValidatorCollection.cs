@@ -1,0 +1,83 @@
+using Autofac;
+using SollaRix.Server.Commands.Validations;
+using SollaRix.Server.Domain.TestCells.Contract.Requests;
+using SollaRix.Server.Domain.TestCells.TestCells.Validators;
+using FluentValidation.Results;
+
+namespace SollaRix.Server.Domain.TestCells.Validators;
+
+/// <summary>
+/// Dispatches electrode commands to their validators, which are resolved from the container on each
+/// call.
+/// </summary>
+public class ElectrodeCommandValidatorCollection
+{
+    private readonly IComponentContext _container;
+    
+    public ElectrodeCommandValidatorCollection(IComponentContext container)
+    {
+        _container = container;
+    }
+
+    /// <summary>
+    /// Lists the validator types that the overloads below resolve. Keep this list in step with
+    /// them.
+    /// </summary>
+    public static Type[] GetRequiredValidatorTypes()
+    {
+        return [
+			typeof(CreateOrUpdateElectrodeCommandValidator),
+			typeof(DeleteElectrodeCommandValidator),
+		];
+    }
+
+    public async Task<ValidationResult> ValidateAsync(CreateOrUpdateElectrodeCommand command, DynamicValidationContext context, CancellationToken cancellationToken = default)
+    {
+		var validator = _container.Resolve<CreateOrUpdateElectrodeCommandValidator>();
+        if (validator == null)
+        {
+            throw new Exception("Missing validator global::SollaRix.Server.Domain.TestCells.TestCells.Validators.CreateOrUpdateElectrodeCommandValidator");
+        }
+
+        // ConfigureAwait(false) avoids resuming on the caller's synchronization context.
+        return await validator.ValidateAsync(command, context).ConfigureAwait(false);
+    }
+
+	public async Task<ValidationResult> ValidateAsync(DeleteElectrodeCommand command, DynamicValidationContext context, CancellationToken cancellationToken = default)
+    {
+		var validator = _container.Resolve<DeleteElectrodeCommandValidator>();
+        if (validator == null)
+        {
+            throw new Exception("Missing validator global::SollaRix.Server.Domain.TestCells.TestCells.Validators.DeleteElectrodeCommandValidator");
+        }
+
+        return await validator.ValidateAsync(command, context).ConfigureAwait(false);
+    }
+
+	/// <summary>
+	/// Wraps the related entities in a new context and forwards to the context overload.
+	/// </summary>
+	public async Task<ValidationResult> ValidateAsync(CreateOrUpdateElectrodeCommand command, IList<object> entities, CancellationToken cancellationToken = default)
+    {
+        var dynamicValidationContext = new DynamicValidationContext
+        {
+            Entities = entities,
+        };
+        
+        return await ValidateAsync(command, dynamicValidationContext, cancellationToken).ConfigureAwait(false);
+    }
+	
+	/// <summary>
+	/// This follows the same path as create-or-update, so both command kinds are checked against
+	/// the entities the caller supplies.
+	/// </summary>
+	public async Task<ValidationResult> ValidateAsync(DeleteElectrodeCommand command, IList<object> entities, CancellationToken cancellationToken = default)
+    {
+        var dynamicValidationContext = new DynamicValidationContext
+        {
+            Entities = entities,
+        };
+        
+        return await ValidateAsync(command, dynamicValidationContext, cancellationToken).ConfigureAwait(false);
+    }
+}

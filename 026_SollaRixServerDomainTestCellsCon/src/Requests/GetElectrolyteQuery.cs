@@ -1,0 +1,16 @@
+using SollaRix.Server.Domain.TestCells.Contract.Dtos;
+using SollaRix.Server.Utils.Common.CQRS;
+
+namespace SollaRix.Server.Domain.TestCells.Contract.Requests;
+
+[EntityInformation(Name = "Electrolyte")]
+public record GetElectrolyteQuery: ISubscribableSingleQuery<ElectrolyteDto>
+{
+    public Guid ElectrolyteId { get; init; }
+
+    /// <summary>
+    /// Any context matches, so subscribers are notified on every change.
+    /// </summary>
+    public bool IsInterestedIn(IQueryContext context)
+        => true;
+}

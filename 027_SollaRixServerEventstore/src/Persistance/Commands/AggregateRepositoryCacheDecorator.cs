@@ -1,0 +1,117 @@
+using SollaRix.Server.Contract.Infrastructure;
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.Logging;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace SollaRix.Server.Eventstore.Persistance.Commands; 
+
+/// <summary>
+/// Decorator that caches each record's event list by record type and id in front of another
+/// repository, and forwards everything else to it.
+/// </summary>
+public class AggregateRepositoryCacheDecorator : IAggregateRepository {
+    private readonly IMemoryCache _cache;
+    private readonly ILogger<AggregateRepositoryCacheDecorator> _logger;
+    private readonly IAggregateRepository _inner;
+
+    public AggregateRepositoryCacheDecorator(ILogger<AggregateRepositoryCacheDecorator> logger, IAggregateRepository inner, IMemoryCache cache) {
+        _logger = logger;
+        _inner = inner;
+        _cache = cache;
+    }
+
+    public void Dispose() => _inner.Dispose();
+    
+    public Task<IList<IAggregateEvent>> GetEventsAsync<T>(Guid id) where T : AggregateBase 
+        => GetEventsAsync(typeof(T), id);
+
+    /// <summary>
+    /// Reads up to a version number are not cached, so they always go to the inner repository.
+    /// </summary>
+    public Task<IList<IAggregateEvent>> GetEventsAsync<T>(Guid id, long versionNumber) where T : AggregateBase
+        => _inner.GetEventsAsync<T>(id, versionNumber);
+
+    public async Task<IList<IAggregateEvent>> GetEventsAsync(Type type, Guid id) {
+        var key = new AggregateRepositoryCacheKey(type, id);
+        // A hit returns the cached list instance itself, so later appends in PersistAsync show up
+        // in lists already handed out.
+        if (_cache.TryGetValue(key, out IList<IAggregateEvent> events)) {
+            _logger.LogTrace("Returning {Count} Events for Aggregate {Type}", events.Count, type.Name);
+            return events;
+        }
+        
+        events = await _inner.GetEventsAsync(type, id)
+            .ConfigureAwait(false);
+        // Cached for one minute after a miss; the entry then drops and the next read reloads the
+        // full history.
+        _cache.Set(key, events, TimeSpan.FromMinutes(1));
+        return events;
+    }
+
+    public Task<IList<IAggregateEvent>> GetAllEventsAsync<T>(Guid id) where T : AggregateBase
+        => GetAllEventsAsync(typeof(T), id);
+
+    public Task<IList<IAggregateEvent>> GetAllEventsAsync(Type type, Guid id)
+        => _inner.GetAllEventsAsync(type, id);
+
+    public Task<PersistanceResult> PersistAsync<T>(T aggregate) where T : AggregateBase
+        => PersistAsync(aggregate, aggregate.GetType());
+
+    public async Task<PersistanceResult> PersistAsync(AggregateBase aggregate, Type type) {
+        var result = await _inner.PersistAsync(aggregate, type)
+            .ConfigureAwait(false);
+        // A failed persist leaves the cache as it was.
+        if (!result.IsSuccessful) return result;
+        
+        var key = new AggregateRepositoryCacheKey(type, aggregate.Id);
+        // If no entry exists, an empty list is created here, so the cache then holds only the
+        // newly persisted events until it expires, not the full history.
+        var cached = _cache.GetOrCreate(key, entry => {
+            entry.SlidingExpiration = TimeSpan.FromMinutes(5);
+            return new List<IAggregateEvent>();
+        });
+        // Appends in place to the cached list, which is the same object earlier readers received.
+        cached.AddRange(result.PersistedEvents);
+        // Set replaces the entry without the sliding expiration given at creation.
+        _cache.Set(key, cached);
+        return result;
+    }
+
+    public Task<PersistanceResult> DeleteAsync<T>(T response) where T : AggregateBase {
+        // The key uses the static type T, while PersistAsync<T> keys by the runtime type, so a
+        // call through a base type leaves the other entry in place.
+        var key = new AggregateRepositoryCacheKey(typeof(T), response.Id);
+        _cache.Remove(key);
+        return _inner.DeleteAsync(response);
+    }
+
+    public Task<PersistanceResult> CopyAsync<T>(Guid sourceId, Guid destinationId, IDictionary<Type, Func<IAggregateEvent, IAggregateEvent>> converters) where T : AggregateBase 
+        => _inner.CopyAsync<T>(sourceId, destinationId, converters);
+
+    public Task<PersistanceResult> CopyAsync<T>(IList<IAggregateEvent> events, Guid destinationId, IDictionary<Type, Func<IAggregateEvent, IAggregateEvent>> converters) where T : AggregateBase
+        => _inner.CopyAsync<T>(events, destinationId, converters);
+
+    public Task ImportEventsAsync(Guid id, IList<IAggregateEvent> aggregateEvents, Type type)
+        => _inner.ImportEventsAsync(id, aggregateEvents, type);
+
+    public Task<bool> ExistsAsync<T>(Guid id) where T : AggregateBase {
+        var key = new AggregateRepositoryCacheKey(typeof(T), id);
+        // Any cached entry counts as existing, even an empty list.
+        if (_cache.TryGetValue(key, out IList<IAggregateEvent> _)) {
+            return Task.FromResult(true);
+        }
+        return _inner.ExistsAsync<T>(id);
+    }
+    
+    public Task<long> LastVersionNumberAsync<T>(Guid id) where T : AggregateBase
+        => LastVersionNumberAsync(typeof(T), id);
+
+    public Task<long> LastVersionNumberAsync(Type type, Guid id)
+        => _inner.LastVersionNumberAsync(type, id);
+
+    public Task TakeSnapshotAsync<T>(T aggregate) where T : AggregateBase
+        => _inner.TakeSnapshotAsync(aggregate);
+}

@@ -1,0 +1,22 @@
+using SollaRix.Server.Contract.Extentions;
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Contract.Services.ExecutionControl;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Aggregate.Validators.Components;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Commands;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.States;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Jobs.Aggregate;
+using FluentValidation;
+
+namespace SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Aggregate.Validators
+{
+    /// <summary>
+    /// FinishResetChannel carries no fields checked here. This validator adds no rules of its own,
+    /// so any rejection comes from the base class.
+    /// </summary>
+    public class FinishResetChannelValidator : CommandValidator<FinishResetChannel>
+    {
+        public FinishResetChannelValidator()
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using FluentValidation;
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands;
+
+namespace SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Aggregate.Validators
+{
+    /// <summary>
+    /// Has no rules, so any CreateDevice passes unless the base class adds checks.
+    /// </summary>
+    public class CreateDeviceValidator : CommandValidator<CreateDevice>
+    {
+        public CreateDeviceValidator()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.CellBuilds.Aggregate.Validators.CellBuild.Components;
+
+/// <summary>
+/// Command part naming the experiment cell by its Guid.
+/// </summary>
+public interface IExperimentCellId : ICommand
+{
+    Guid ExperimentCellId { get; set; }
+}

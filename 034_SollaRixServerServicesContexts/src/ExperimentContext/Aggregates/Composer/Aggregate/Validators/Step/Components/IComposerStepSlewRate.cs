@@ -1,0 +1,10 @@
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step.Components;
+
+/// <summary>
+/// Command part carrying a slew rate with an optional SI prefix.
+/// </summary>
+public interface IComposerStepSlewRate : ICommand
+{
+	decimal SlewRate { get; set; }
+	SiPrefixEnum? SiPrefix { get; set; }
+}

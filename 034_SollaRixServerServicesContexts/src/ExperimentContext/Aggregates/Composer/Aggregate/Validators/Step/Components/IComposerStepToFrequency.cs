@@ -1,0 +1,10 @@
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step.Components;
+
+/// <summary>
+/// Command part carrying the end frequency with an optional SI prefix.
+/// </summary>
+public interface IComposerStepToFrequency : ICommand
+{
+	decimal ToFrequency { get; set; }
+	SiPrefixEnum? SiPrefix { get; set; }
+}

@@ -1,0 +1,9 @@
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step.Components;
+
+/// <summary>
+/// Command part carrying a step type; nullable so an omitted value is detectable.
+/// </summary>
+public interface IComposerStepType : ICommand
+{
+    ComposerStepTypeEnum? StepType { get; set; }
+}

@@ -1,0 +1,12 @@
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate;
+
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Composer;
+
+/// <summary>
+/// Command with no payload that finishes an import of a composer.
+/// </summary>
+[BelongsToAggregate(typeof(ComposerAggregate))]
+public class ImportComposerFinish : CommandBase
+{
+}

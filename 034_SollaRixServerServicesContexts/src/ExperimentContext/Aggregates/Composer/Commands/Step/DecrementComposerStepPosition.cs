@@ -1,0 +1,14 @@
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step.Components;
+
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Step;
+
+/// <summary>
+/// Command to move a step one place in the step order. It carries only the step's id.
+/// </summary>
+[BelongsToAggregate(typeof(ComposerAggregate))]
+public class DecrementComposerStepPosition : CommandBase, IComposerStepId
+{
+    public Guid ComposerStepId { get; set; }
+}

@@ -1,0 +1,13 @@
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
+
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events;
+
+/// <summary>
+/// Event raised when a composer is created, with its name, script and script type.
+/// </summary>
+public interface IComposerCreated : IAggregateEvent
+{
+	string Name { get; set; }
+	IComposerScript Script { get; set; }
+	ScriptTypeEnum ScriptType { get; set; }
+}

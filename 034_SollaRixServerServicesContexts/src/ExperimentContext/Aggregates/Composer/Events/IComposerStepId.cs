@@ -1,0 +1,6 @@
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events;
+
+public interface IComposerStepId : IAggregateEvent
+{
+    Guid ComposerStepId { get; set; }
+}

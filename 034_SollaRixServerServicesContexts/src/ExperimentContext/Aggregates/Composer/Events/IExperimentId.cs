@@ -1,0 +1,6 @@
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events;
+
+public interface IExperimentId : IAggregateEvent
+{
+    Guid ExperimentId { get; set; }
+}

@@ -1,0 +1,13 @@
+using System;
+using SollaRix.Server.Contract.Infrastructure.Commands;
+
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events
+{
+    /// <summary>
+    /// Event part carrying the limit condition a composer event refers to.
+    /// </summary>
+    public interface ILimitConditionId : IAggregateEvent
+    {
+        Guid LimitConditionId { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using SollaRix.Server.Contract.Extentions;
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Contract.Notification.SignalR;
+using FluentValidation;
+
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.SyncExperimentTestCell
+{
+    /// <summary>
+    /// Requires a device name; NotEmpty rejects null, empty and whitespace-only strings.
+    /// </summary>
+    public class DeviceName<T> : ValidatorBase<T>
+         where T : IDeviceName
+    {
+        public DeviceName() : base()
+        {
+            this.RuleFor(item => item.DeviceName).NotEmpty().BuildWithError();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using SollaRix.Server.Contract.Infrastructure.Commands;
+
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Aggregate.Validators.Components;
+
+public interface IChannelId : ICommand
+{
+    Guid ChannelId { get; set; }
+}

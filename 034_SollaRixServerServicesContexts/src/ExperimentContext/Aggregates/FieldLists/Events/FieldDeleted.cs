@@ -1,0 +1,10 @@
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Events
+{
+    /// <summary>
+    /// Later events for this FieldId refer to a field that no longer exists.
+    /// </summary>
+    public class FieldDeleted : EventBase
+    {
+        public Guid FieldId { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Events;
+
+/// <summary>
+/// Carries no data; only its arrival marks the list as complete.
+/// </summary>
+public class FieldListCompleted : EventBase
+{
+}

@@ -1,0 +1,10 @@
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Events
+{
+    /// <summary>
+    /// Replaces the field list name with the new value.
+    /// </summary>
+    public class FieldListRenamed : EventBase
+    {
+        public string? Name { get; set; }
+    }
+}

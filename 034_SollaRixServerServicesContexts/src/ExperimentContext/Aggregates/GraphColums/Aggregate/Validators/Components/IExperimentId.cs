@@ -1,0 +1,12 @@
+using System;
+using SollaRix.Server.Contract.Infrastructure.Commands;
+
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphColums.Aggregate.Validators.Components;
+
+/// <summary>
+/// Experiment a graph column command targets.
+/// </summary>
+public interface IExperimentId : ICommand
+{
+    Guid ExperimentId { get; set; }
+}

@@ -1,0 +1,10 @@
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs;
+
+/// <summary>
+/// Which axis a graph setting applies to.
+/// </summary>
+public enum AxisEnum
+{
+    XAxis,
+    YAxis
+}

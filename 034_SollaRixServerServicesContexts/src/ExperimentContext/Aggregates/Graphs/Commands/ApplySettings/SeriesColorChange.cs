@@ -1,0 +1,9 @@
+using System;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Enumerations;
+
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands.ApplySettings;
+
+/// <summary>
+/// Equality also checks the runtime type, so this never equals a bare SeriesIdentification.
+/// </summary>
+public record SeriesColorChange(Guid SeriesId, SeriesColor SeriesColor) : SeriesIdentification(SeriesId);

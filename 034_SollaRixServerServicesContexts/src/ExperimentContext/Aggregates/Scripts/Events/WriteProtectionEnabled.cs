@@ -1,0 +1,10 @@
+using SollaRix.Server.Contract.Infrastructure;
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts.Events;
+
+/// <summary>
+/// Recorded when write protection is turned on.
+/// </summary>
+public class WriteProtectionEnabled : EventBase
+{
+
+}

@@ -1,0 +1,10 @@
+using SollaRix.Server.Contract.Infrastructure;
+
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.StreamExports.Events;
+
+/// <summary>
+/// Carries no data; the event type alone marks the deletion.
+/// </summary>
+public class ExportDeleted : EventBase
+{
+}

@@ -1,0 +1,11 @@
+using SollaRix.Server.Contract.Infrastructure.Commands;
+
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.Validators.TestCellInExperiment.Components;
+
+/// <summary>
+/// Decimal keeps the entered weight exact, with no binary rounding before validation.
+/// </summary>
+public interface IElectrode1Weight : ICommand
+{
+    decimal Electrode1Weight { get; set; }
+}

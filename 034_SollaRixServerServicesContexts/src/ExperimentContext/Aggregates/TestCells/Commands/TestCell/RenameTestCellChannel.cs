@@ -1,0 +1,14 @@
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.Validators.TestCell.Components;
+
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Commands.TestCell;
+
+/// <summary>
+/// Renames only the channel label; the channel id is not part of this command.
+/// </summary>
+[BelongsToAggregate(typeof(TestCellAggregate), false)]
+public class RenameTestCellChannel : CommandBase, IChannelName
+{
+    public string ChannelName { get; set; }
+}

@@ -1,0 +1,9 @@
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Events.TestCellInExperiment;
+
+/// <summary>
+/// Payload shape only; it has no command or event base interface.
+/// </summary>
+public interface IElectrode2Weight
+{
+    decimal Electrode2Weight { get; set; }
+}

@@ -1,0 +1,34 @@
+using System;
+using SollaRix.Server.Contract;
+using SollaRix.Server.Contract.Infrastructure.Commands;
+
+namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.AddGraphtoGraphColumn;
+
+/// <summary>
+/// Both graph ids must be set. Guid.Empty is rejected as well as null, so the copy always has a
+/// real source and a real target.
+/// </summary>
+public class AddGraphToGraphColumnValidator : CommandValidator<AddGraphToGraphColumn>
+{
+    public AddGraphToGraphColumnValidator()
+    {
+        // NotNull only matters if the id is nullable. The NotEqual rule below catches a default
+        // Guid.
+        RuleFor(item => item.SourceGraphId)
+               .NotNull()
+               .BuildWithError(this);
+
+        RuleFor(item => item.SourceGraphId)
+               .NotEqual(Guid.Empty)
+               .BuildWithError(this);
+
+
+        RuleFor(item => item.DestinationGraphId)
+               .NotNull()
+               .BuildWithError(this);
+
+        RuleFor(item => item.DestinationGraphId)
+               .NotEqual(Guid.Empty)
+               .BuildWithError(this);
+    }
+}

@@ -1,0 +1,22 @@
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Contract.Infrastructure.Queries;
+using SollaRix.Server.Services.Contexts.MaterialContext.Aggregates.MaterialTypes.Commands;
+using SollaRix.Server.Services.Contexts.MaterialContext.Queries.MaterialTypes;
+
+using System.Runtime.InteropServices;
+
+namespace SollaRix.Server.Services.Contexts.MaterialContext.Aggregates.MaterialTypes.Aggregate.Validators
+{
+    [ComVisible(false)]
+    public class CreateMaterialTypeValidator : CommandValidator<CreateMaterialType>
+    {
+        public CreateMaterialTypeValidator(IReadModelReader<MaterialType> repository)
+        {
+            // Reuses the rules shared with change; create-only rules go in the region below.
+            Include(new MaterialTypeValidator<CreateMaterialType>(repository));
+        }
+  
+        #region additional rules
+        #endregion
+    }
+}

@@ -1,0 +1,22 @@
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Contract.Infrastructure.Queries;
+using SollaRix.Server.Services.Contexts.MaterialContext.Aggregates.UpperPlungers.Commands;
+using SollaRix.Server.Services.Contexts.MaterialContext.Queries.UpperPlungers;
+using FluentValidation;
+using System.Runtime.InteropServices;
+
+namespace SollaRix.Server.Services.Contexts.MaterialContext.Aggregates.UpperPlungers.Aggregate.Validators
+{
+    [ComVisible(false)]
+    public class CreateUpperPlungerValidator : CommandValidator<CreateUpperPlunger>
+    {
+        /// <summary>
+        /// Uses the same shared rule set as changes, built from the given read model reader and
+        /// repository.
+        /// </summary>
+        public CreateUpperPlungerValidator(IReadModelReader<UpperPlunger> upperPlungerReader, IAggregateRepository repository)
+        {
+            Include(new UpperPlungerValidator<CreateUpperPlunger>(upperPlungerReader, repository));
+        }
+    }
+}

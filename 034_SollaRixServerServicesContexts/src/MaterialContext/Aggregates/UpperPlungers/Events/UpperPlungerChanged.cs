@@ -1,0 +1,16 @@
+using System;
+
+using SollaRix.Server.Contract.Infrastructure;
+
+namespace SollaRix.Server.Services.Contexts.MaterialContext.Aggregates.UpperPlungers.Events;
+
+/// <summary>
+/// Records new values for an existing upper plunger, including its material type.
+/// </summary>
+public class UpperPlungerChanged : EventBase
+{
+    public string Matchcode { get; set; }
+    public string Description { get; set; }
+    public Guid MaterialTypeId { get; set; }
+    public string Base64Picture { get; set; }
+}

@@ -1,0 +1,59 @@
+using System.Data;
+
+namespace SollaRix.Server.Utils.Server.Database;
+
+public class SharedTransaction : ISharedTransaction
+{
+    private bool _committedOrRolledBack;
+
+    /// <summary>
+    /// Read transactions use Serializable and writes use ReadCommitted. The instance owns the
+    /// connection and disposes it on commit or dispose.
+    /// </summary>
+    public SharedTransaction(IDbConnection connection, bool readTransaction = false)
+    {
+        Connection = connection;
+        if (readTransaction)
+        {
+            Transaction = Connection.BeginTransaction(IsolationLevel.Serializable);
+        }
+        else
+        {
+            Transaction = Connection.BeginTransaction(IsolationLevel.ReadCommitted);
+        }
+    }
+
+    private IDbTransaction Transaction { get; }
+
+    public IDbConnection Connection { get; }
+
+    public bool CommittedOrRolledBack => _committedOrRolledBack;
+
+    public void Commit()
+    {
+        // If Commit throws, the flag stays false, so Dispose still rolls back.
+        Transaction.Commit();
+        _committedOrRolledBack = true;
+        Connection.Dispose();
+    }
+
+    public void Dispose()
+    {
+        if (!CommittedOrRolledBack)
+        {
+            try
+            {
+                Transaction.Rollback();
+                _committedOrRolledBack = true;
+            }
+            catch (ObjectDisposedException)
+            {
+                // Ignore rollback if the transaction is already closed.
+            }
+
+            // Still runs when the rollback hit an already disposed transaction.
+            Transaction.Dispose();
+            Connection.Dispose();
+        }
+    }
+}

@@ -1,0 +1,30 @@
+namespace SollaRix.Server.Utils.Server.StreamControl;
+
+/// <summary>
+/// Interface for a controlled stream
+/// </summary>
+public interface IControlledStream
+{
+    /// <summary>
+    /// Stream state
+    /// </summary>
+    public ControlledStreamState State { get; }
+
+    /// <summary>
+    /// Disposes all resources held by a stream
+    /// </summary>
+    public Task DisposeAsync();
+}
+
+/// <summary>
+/// Backpressure and StorageFull are distinct from Disconnected: the stream stays connected but
+/// cannot accept data.
+/// </summary>
+public enum ControlledStreamState
+{
+    Initializing,
+    Connected,
+    Disconnected,
+    Backpressure,
+    StorageFull
+}

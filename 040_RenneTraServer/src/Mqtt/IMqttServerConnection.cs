@@ -1,0 +1,24 @@
+namespace RenneTra.Server.Mqtt;
+
+using MQTTnet;
+using MQTTnet.Server;
+using Internal;
+
+/// <summary>
+/// Abstracts the MQTT server so handlers can be registered before StartAsync begins accepting
+/// clients.
+/// </summary>
+public interface IMqttServerConnection : IDisposable
+{
+    void RegisterTopicSubscribed(Func<ClientSubscribedTopicEvent, Task> handler);
+
+    void RegisterClientDisconnected(Func<ClientDisconnected, Task> handler);
+
+    void RegisterMessageReceived(Func<ApplicationMessageEvent, Task> handler);
+
+    Task StartAsync(CancellationToken token);
+
+    string ClientId { get; }
+
+    Task PublishAsync(MessageToSend messageToSend);
+}

@@ -1,0 +1,15 @@
+using NorraVio.Hardware.HardwareCommunications;
+using NorraVio.Hardware.Parsing;
+using NorraVio.Core.Signaling;
+
+namespace NorraVio.Board.Messages;
+
+/// <summary>
+/// Holds only timestamp, counter and channel; the type itself signals the reset.
+/// </summary>
+public class ResettedMessage : IBoardMessage
+{
+    public string Time { get; set; }
+    public string MsgCount { get; set; }
+    public ChannelTag ChannelTag { get; set; }
+}

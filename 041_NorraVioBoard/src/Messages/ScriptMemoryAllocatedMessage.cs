@@ -1,0 +1,15 @@
+using NorraVio.Core.Signaling;
+using NorraVio.Hardware.HardwareCommunications;
+using NorraVio.Hardware.Parsing;
+
+namespace NorraVio.Board.Messages;
+
+/// <summary>
+/// Only the type marks the allocation; besides the common fields it carries nothing.
+/// </summary>
+public class ScriptMemoryAllocatedMessage : IBoardMessage
+{
+    public string Time { get; set; }
+    public string MsgCount { get; set; }
+    public ChannelTag ChannelTag { get; set; }
+}

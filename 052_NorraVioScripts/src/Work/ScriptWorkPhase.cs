@@ -1,0 +1,13 @@
+namespace NorraVio.Scripts.Work;
+
+/// <summary>
+/// Work phases of a script run, in declared order.
+/// </summary>
+public enum ScriptWorkPhase
+{
+    Reset,
+
+    TemperatureControl,
+
+    Script
+}

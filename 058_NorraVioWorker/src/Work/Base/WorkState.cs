@@ -1,0 +1,14 @@
+namespace NorraVio.Worker.Work.Base;
+
+/// <summary>
+/// Internal lifecycle state of a script task.
+/// </summary>
+public enum WorkState
+{
+    Created,
+    Queued,
+    Started,
+    Stopped,
+    Finished,
+    Aborted
+}

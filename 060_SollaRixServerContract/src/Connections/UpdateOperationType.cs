@@ -1,0 +1,12 @@
+namespace SollaRix.Server.Contract.Connections
+{
+    /// <summary>
+    /// Steps of a firmware update, reported through IChannelConnection.FirmwareUpdateOperation.
+    /// </summary>
+    public enum UpdateOperationType
+    {
+        Init,
+        Erase,
+        Write,
+    }
+}

@@ -1,0 +1,33 @@
+using System.Runtime.Serialization;
+
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels;
+
+/// <summary>
+/// Flag values double each step so several electrode switches can be combined; the On and Off bits
+/// for an electrode are separate.
+/// </summary>
+[JsonConverter(typeof(StringEnumConverter))]
+[Flags]
+public enum ElectrodeModeEnum
+{
+	/// <summary>
+	/// The EnumMember names match the member names, so the wire text follows the names.
+	/// </summary>
+	[EnumMember(Value = "Off")]
+	Off = 0,
+	[EnumMember(Value = "CounterElectrodeOn")]
+	CounterElectrodeOn = 1,
+	[EnumMember(Value = "WorkingElectrodeOn")]
+	WorkingElectrodeOn = 2,
+	[EnumMember(Value = "ReferenceElectrodeOn")]
+	ReferenceElectrodeOn = 4,
+	[EnumMember(Value = "CounterElectrodeOff")]
+	CounterElectrodeOff = 8,
+	[EnumMember(Value = "WorkingElectrodeOff")]
+	WorkingElectrodeOff = 16,
+	[EnumMember(Value = "ReferenceElectrodeOff")]
+	ReferenceElectrodeOff = 32,
+}

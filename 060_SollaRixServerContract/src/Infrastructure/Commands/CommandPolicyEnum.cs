@@ -1,0 +1,19 @@
+namespace SollaRix.Server.Contract.Infrastructure.Commands;
+
+/// <summary>
+/// Names the retry or handling policy chosen for a command failure.
+/// </summary>
+public enum CommandPolicyEnum
+{
+	Concurrency,
+	HttpTransport,
+	TooEarlyChannelData,
+	TooEarlyMeasurementData,
+	DirectoryNotFound,
+	TooEarlyMaterialTypeData,
+	TooEarlyDefaultScript,
+	TooEarlyReadModelData,
+	TooEarlyComposerCompleteData,
+	RetryControllerMessage,
+	ProjectionManager
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace SollaRix.Server.Contract.Infrastructure.Queries.Queries;
+
+/// <summary>
+/// Query carrying only a correlation identifier.
+/// </summary>
+public class GetNoSingleQuery: IQuery
+{
+    public Guid CorrelationId { get; init; }
+}

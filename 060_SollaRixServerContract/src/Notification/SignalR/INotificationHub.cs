@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace SollaRix.Server.Contract.Notification.SignalR;
+
+public interface INotificationHub
+{
+   /// <summary>
+   /// Takes a plain ISignalRMessage.
+   /// </summary>
+   Task NotifyAsync(ISignalRMessage message);
+}

@@ -1,0 +1,13 @@
+using NorraVio.Device;
+using NorraVio.Device.Messages.Messages;
+using NorraVio.Server.Messages.Messages;
+
+namespace NorraVio.Status;
+
+/// <summary>
+/// Registered without a lifetime, so each consumer resolves its own status service.
+/// </summary>
+public interface IStatusService
+{
+    Task<CompleteControllerDto> GetStatusAsync();
+}
