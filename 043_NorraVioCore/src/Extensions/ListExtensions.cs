@@ -15,4 +15,14 @@ public static class ListExtensions
 		// {1, 2, 3} gives "1, 2, 3"; an empty source gives no text.
 		return source.JoinBy(", ");
 	}
+
+	public static string JoinBy(this IEnumerable<string> source, string separator)
+	{
+		return string.Join(separator, source);
+	}
+
+	public static string JoinByComma(this IEnumerable<string> source)
+	{
+		return source.JoinBy(", ");
+	}
 }

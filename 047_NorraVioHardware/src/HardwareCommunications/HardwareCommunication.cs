@@ -124,14 +124,14 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
 
                 // DTR is pulsed high then low with 200 ms pauses and both buffers purged, with
                 // flow control off during the pulse and RTS/CTS restored afterwards.
-                _fluentFtdi.SetFlowControl(Ftdi.Ftdi.FT_FLOW_NONE, 0, 0)
+                _fluentFtdi.SetFlowControl(Ftdi.Ftdi.FT_FLOW_CONTROL.FT_FLOW_NONE, 0, 0)
                     .SetDtr(true)
                     .SetRts(true)
-                    .Purge(Ftdi.Ftdi.FT_PURGE_RX | Ftdi.Ftdi.FT_PURGE_TX)
+                    .Purge(Ftdi.Ftdi.FT_PURGE.FT_PURGE_RX | Ftdi.Ftdi.FT_PURGE.FT_PURGE_TX)
                     .Sleep(200)
                     .SetDtr(false)
                     .Sleep(200)
-                    .SetFlowControl(Ftdi.Ftdi.FT_FLOW_RTS_CTS, Ftdi.Ftdi.XON, Ftdi.Ftdi.XOFF);
+                    .SetFlowControl(Ftdi.Ftdi.FT_FLOW_CONTROL.FT_FLOW_RTS_CTS, Ftdi.Ftdi.FT_FLOW_CONTROL.XON, Ftdi.Ftdi.FT_FLOW_CONTROL.XOFF);
 
                 await InitializeAsync().ConfigureAwait(false);
                 return;
@@ -220,12 +220,12 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
             _logger.LogDebug("Open with Loc-Id {LocId} started", _input.ChannelTag.LocationId);
 
             _fluentFtdi.OpenByLocationId(_input.ChannelTag.LocationId)
-                .SetFlowControl(Ftdi.Ftdi.FT_FLOW_RTS_CTS, Ftdi.Ftdi.XON, Ftdi.Ftdi.XOFF)
+                .SetFlowControl(Ftdi.Ftdi.FT_FLOW_CONTROL.FT_FLOW_RTS_CTS, Ftdi.Ftdi.FT_FLOW_CONTROL.XON, Ftdi.Ftdi.FT_FLOW_CONTROL.XOFF)
                 .SetRts(true)
                 .SetTimeouts(5000, 1000)
-                .SetBaudRate(Ftdi.Ftdi.FT_BAUD_6000000)
-                .SetDataCharacteristics(Ftdi.Ftdi.FT_DATA_BITS_8,
-                    0, Ftdi.Ftdi.FT_PARITY_NONE)
+                .SetBaudRate(Ftdi.Ftdi.FT_BAUD_RATE.FT_BAUD_6000000)
+                .SetDataCharacteristics(Ftdi.Ftdi.FT_DATA_BITS.FT_BITS_8,
+                    0, Ftdi.Ftdi.FT_PARITY.FT_PARITY_NONE)
                 .InTransferSize(4096)
                 .SetLatency(16);
         }
@@ -457,7 +457,7 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
             // Writes in chunks of at most 10000 bytes, resuming at the count the driver reports as
             // written.
             var toWrite = txBytes.AsSpan((int)offset, Math.Min((int)bytesRemaining, 10000)).ToArray();
-            fluent.Write(toWrite, ref lastBytesWritten);
+            fluent.Write(toWrite, out lastBytesWritten);
             bytesTransferred += lastBytesWritten;
             offset = bytesTransferred;
             bytesRemaining = bytesToWrite - bytesTransferred;

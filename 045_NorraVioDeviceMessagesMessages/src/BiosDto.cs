@@ -1,0 +1,3 @@
+namespace NorraVio.Device.Messages.Messages;
+
+public record BiosDto(string Name, string Version);
