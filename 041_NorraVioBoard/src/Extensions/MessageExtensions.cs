@@ -19,6 +19,11 @@ public static class MessageExtensions
         return message.EepromContent.Replace("'", "\"").Deserialize<EepromContent>();
     }
 
+    public static bool IsCellInserted(this CellInfoMessage message)
+    {
+        return message.CellInserted == 1;
+    }
+
     public static string? GetCellTag(this CellInfoMessage message)
     {
         return message.ToEepromContent()?.Id;

@@ -1,7 +1,4 @@
-using NorraVio.Board.Parsing;
 using NorraVio.Hardware.HardwareCommunications;
-using NorraVio.Hardware.Models;
-using NorraVio.Core.Signaling;
 
 namespace NorraVio.Board.Messages
 {

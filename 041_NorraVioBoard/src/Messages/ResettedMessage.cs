@@ -1,6 +1,4 @@
 using NorraVio.Hardware.HardwareCommunications;
-using NorraVio.Hardware.Parsing;
-using NorraVio.Core.Signaling;
 
 namespace NorraVio.Board.Messages;
 

@@ -1,6 +1,4 @@
-using NorraVio.Core.Signaling;
 using NorraVio.Hardware.HardwareCommunications;
-using NorraVio.Hardware.Parsing;
 
 namespace NorraVio.Board.Messages
 {
