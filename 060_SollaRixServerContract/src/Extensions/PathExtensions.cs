@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using SollaRix.Server.Contract.Infrastructure.Export.ExportLocal;
 
 namespace SollaRix.Server.Contract.Extensions
 {

@@ -15,5 +15,12 @@ public enum CommandPolicyEnum
 	TooEarlyReadModelData,
 	TooEarlyComposerCompleteData,
 	RetryControllerMessage,
-	ProjectionManager
+	ProjectionManager,
+	// Policies looked up by the event-sourced parts (read models, subscriptions, controller HTTP).
+	RetryTransient,
+	RetryPolicy,
+	ReadModelPolicy,
+	MediumPolicy,
+	Resiliency,
+	SECONDARY
 }

@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Logging;
 using SollaRix.Server.Contract.Infrastructure.Streams.Events;
 
 namespace SollaRix.Server.Contract.Infrastructure.Streams;

@@ -8,6 +8,14 @@ namespace SollaRix.Server.Contract.Infrastructure.Subscriptions
         Live,
         Stopping,
         Stopped,
+        /// <summary>Registered and waiting for its restore round (see StartReadmodels).</summary>
+        Wait,
+        /// <summary>The subscription is being set up.</summary>
+        Subscribing,
+        /// <summary>The event store ended the subscription (e.g. on shutdown).</summary>
+        TerminationSignalReceived,
+        /// <summary>The subscription was dropped for good and will not be restarted.</summary>
+        Dead,
         /// <summary>
         /// Error is pinned to 99 so that states added later do not shift its value.
         /// </summary>

@@ -1,3 +1,6 @@
+using MediatR;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Contract.Notification.Internal.Readmodel;
 

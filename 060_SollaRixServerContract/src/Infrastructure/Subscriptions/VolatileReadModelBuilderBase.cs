@@ -1,3 +1,6 @@
+using MediatR;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
 namespace SollaRix.Server.Contract.Infrastructure.Subscriptions;
 
 /// <summary>

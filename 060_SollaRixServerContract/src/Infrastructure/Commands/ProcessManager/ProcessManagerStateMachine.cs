@@ -1,5 +1,3 @@
-using Appccelerate.StateMachine;
-using Appccelerate.StateMachine.Machine;
 
 namespace SollaRix.Server.Contract.Infrastructure.Commands.ProcessManager;
 

@@ -9,5 +9,10 @@ public enum ProcessManagerVersionNumberResolver
 	/// Chooses whether the version comes from the command or is looked up in the event store.
 	/// </summary>
 	CommandVersionNumber,
-	QuerVersionNumberFromEventStore
+	QuerVersionNumberFromEventStore,
+	/// <summary>
+	/// Same as CommandVersionNumber: the handler runs with the command's own version and the
+	/// aggregate's concurrency check decides.
+	/// </summary>
+	ExecuteHandlerWithConcurrencyCheck = CommandVersionNumber
 }

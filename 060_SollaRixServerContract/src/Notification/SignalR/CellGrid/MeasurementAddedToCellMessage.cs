@@ -1,4 +1,3 @@
-using SollaRix.Server.Contract.Notification.SignalR.Base;
 
 namespace SollaRix.Server.Contract.Notification.SignalR.CellGrid;
 

@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract.Logging;
-using SollaRix.Server.Contract.Utils.Converter;
 using MessagePack;
 
 namespace SollaRix.Server.Contract.Notification.SignalR.Device;

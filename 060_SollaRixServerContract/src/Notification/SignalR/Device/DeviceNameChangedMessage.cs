@@ -1,4 +1,3 @@
-using SollaRix.Server.Contract.Utils.Converter;
 using MessagePack;
 
 namespace SollaRix.Server.Contract.Notification.SignalR.Device;

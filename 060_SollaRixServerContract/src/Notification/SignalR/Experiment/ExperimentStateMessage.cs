@@ -1,4 +1,3 @@
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Saga.Events;
 
 namespace SollaRix.Server.Contract.Notification.SignalR.Experiment
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
-using SollaRix.Server.Contract.Infrastructure.Queries.Responses;
 using MediatR;
 
 namespace SollaRix.Server.Contract.Contexts.DeviceContext.Queries.DeviceResponses

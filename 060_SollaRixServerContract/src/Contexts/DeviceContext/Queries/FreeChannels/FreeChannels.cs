@@ -1,7 +1,6 @@
 using System;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
-using SollaRix.Server.Contract.Infrastructure.Queries.Responses;
 using MediatR;
 
 namespace SollaRix.Server.Contract.Contexts.DeviceContext.Queries.FreeChannels

@@ -37,25 +37,4 @@ namespace SollaRix.Server.Contract.Contexts.DeviceContext.Saga.ChannelInfos
         public ChannelTestState TestState { get; set; }
         public ChannelInfoType Type { get; set; }
     }
-
-    /// <summary>
-    /// Members take their numbers from their order, so inserting or reordering one changes the
-    /// numeric value of the others.
-    /// </summary>
-    public enum ChannelTestState
-    {
-        Unknown,
-        Running,
-        Stopping,
-        Aborting,
-        None,
-        Fresh
-    }
-
-    public enum ChannelInfoType
-    {
-        Experiment,
-        PackagedExperiment,
-        Device,
-    }
 }

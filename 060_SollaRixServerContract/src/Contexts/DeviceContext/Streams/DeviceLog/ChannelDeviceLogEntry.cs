@@ -6,14 +6,9 @@ using MessagePack;
 namespace SollaRix.Server.Contract.Contexts.DeviceContext.Streams.DeviceLog
 {
     /// <summary>
-    /// The union numbers are written into serialized data. Renumbering them or swapping their types
-    /// breaks reading of entries already stored.
+    /// One log line of a device or, when ChannelId is set, of one of its channels.
     /// </summary>
     [MessagePackObject]
-    [Union(0, typeof(ScriptResultMessage))]
-    [Union(1, typeof(DeviceLogMessage))]
-    [Union(2, typeof(ChannelDeviceLogEntry))]
-    [Union(3, typeof(ScriptStateMessage))]
     public class ChannelDeviceLogEntry : StreamBase
     {
         [Key(1)]
