@@ -1,0 +1,37 @@
+using System.Text.Json.Serialization;
+
+namespace SollaRix.Server.Domain.Common.Contract.Charts;
+
+/// <summary>
+/// Source of a series axis: a database field or a formula over fields.
+/// </summary>
+[JsonPolymorphic(TypeDiscriminatorPropertyName = "_t")]
+[JsonDerivedType(typeof(ChartSeriesDatabaseFieldDto), "database")]
+[JsonDerivedType(typeof(ChartSeriesFormulaFieldDto), "formula")]
+public interface IChartSeriesFieldDto
+{
+    string Unit { get; }
+}
+
+public record ChartSeriesDatabaseFieldDto : IChartSeriesFieldDto
+{
+    public string Name { get; set; } = string.Empty;
+
+    public string Unit { get; set; } = string.Empty;
+}
+
+public record ChartSeriesFormulaFieldDto : IChartSeriesFieldDto
+{
+    public string Formula { get; set; } = string.Empty;
+
+    public string Unit { get; set; } = string.Empty;
+}
+
+public record ChartSeriesLabelDto
+{
+    public required string Field { get; set; }
+
+    public required string Unit { get; set; }
+
+    public required string Format { get; set; }
+}
