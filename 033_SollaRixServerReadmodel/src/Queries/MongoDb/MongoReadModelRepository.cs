@@ -74,6 +74,18 @@ public class MongoReadModelRepository<TReadmodel> : IReadModelReader<TReadmodel>
         return _dataCollection.AsQueryable();
     }
     
+    /// <summary>
+    /// Keeps the items whose enum property has any of the given flags set.
+    /// </summary>
+    public IQueryable<TItem> HasFlags<TItem, TProperty, TEnum>(IQueryable<TItem> items,
+        Expression<Func<TItem, TProperty>> itemPropertyExpression, params TEnum[] enumValues) where TEnum : Enum
+    {
+        var mask = enumValues.Aggregate(0L, (flags, value) => flags | Convert.ToInt64(value));
+        var property = Expression.Convert(itemPropertyExpression.Body, typeof(long));
+        var anyFlagSet = Expression.NotEqual(Expression.And(property, Expression.Constant(mask)), Expression.Constant(0L));
+        return items.Where(Expression.Lambda<Func<TItem, bool>>(anyFlagSet, itemPropertyExpression.Parameters));
+    }
+
     #endregion
 
     #region Public - IReadModelWriter

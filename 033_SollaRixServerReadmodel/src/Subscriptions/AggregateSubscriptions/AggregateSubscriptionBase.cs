@@ -12,6 +12,7 @@ using SollaRix.Server.Contract.Logging.Diagram;
 using SollaRix.Server.Contract.Notification.Internal.Readmodel;
 using SollaRix.Server.Readmodel.Subscriptions.Impersonations;
 using MediatR;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 
 namespace SollaRix.Server.Readmodel.Subscriptions.AggregateSubscriptions
 {

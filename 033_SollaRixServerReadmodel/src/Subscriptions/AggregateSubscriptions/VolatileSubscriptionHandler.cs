@@ -8,6 +8,7 @@ using EventStore.ClientAPI.SystemData;
 using MediatR;
 using Microsoft.Extensions.Logging;
 using Polly.Registry;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 
 namespace SollaRix.Server.Readmodel.Subscriptions.AggregateSubscriptions
 {

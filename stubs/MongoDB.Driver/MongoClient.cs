@@ -1,0 +1,154 @@
+// Stand-in for the MongoDB driver and server (no server can be had): clients reach an in-memory
+// server per address, whose databases hold collections of BSON documents for the life of the process.
+using System.Collections.Concurrent;
+using MongoDB.Bson;
+using MongoDB.Bson.Serialization;
+
+namespace MongoDB.Driver
+{
+    public interface IMongoClient
+    {
+        IMongoDatabase GetDatabase(string name);
+        IClientSessionHandle StartSession();
+    }
+
+    public interface IClientSessionHandle : IDisposable
+    {
+        IMongoClient Client { get; }
+    }
+
+    public interface IMongoDatabase
+    {
+        string Name { get; }
+        IMongoCollection<TDocument> GetCollection<TDocument>(string name);
+        Task DropCollectionAsync(string name, CancellationToken cancellationToken = default);
+        TResult RunCommand<TResult>(BsonDocument command, CancellationToken cancellationToken = default);
+    }
+
+    public class MongoClientSettings
+    {
+        public string Server { get; set; } = "localhost:27017";
+        public int MaxConnectionPoolSize { get; set; } = 100;
+
+        /// <summary>Takes the server address from "mongodb://[user:password@]host[:port]".</summary>
+        public static MongoClientSettings FromConnectionString(string connectionString)
+        {
+            var uri = new Uri(connectionString);
+            if (uri.Scheme != "mongodb") throw new MongoConfigurationException($"The connection string '{connectionString}' is not valid.");
+            return new MongoClientSettings { Server = $"{uri.Host}:{(uri.Port > 0 ? uri.Port : 27017)}" };
+        }
+    }
+
+    public class MongoClient : IMongoClient
+    {
+        private static readonly ConcurrentDictionary<string, InMemoryServer> Servers = new();
+        private readonly InMemoryServer _server;
+
+        public MongoClient() : this(new MongoClientSettings())
+        {
+        }
+
+        public MongoClient(string connectionString) : this(MongoClientSettings.FromConnectionString(connectionString))
+        {
+        }
+
+        public MongoClient(MongoClientSettings settings)
+        {
+            Settings = settings;
+            _server = Servers.GetOrAdd(settings.Server.ToLowerInvariant(), _ => new InMemoryServer());
+        }
+
+        public MongoClientSettings Settings { get; }
+
+        public IMongoDatabase GetDatabase(string name) => _server.Databases.GetOrAdd(name, _ => new InMemoryDatabase(name, _server));
+
+        public IClientSessionHandle StartSession() => new ClientSession(this);
+
+        private sealed class ClientSession : IClientSessionHandle
+        {
+            public ClientSession(IMongoClient client) => Client = client;
+            public IMongoClient Client { get; }
+
+            public void Dispose()
+            {
+            }
+        }
+    }
+
+    internal sealed class InMemoryServer
+    {
+        public ConcurrentDictionary<string, InMemoryDatabase> Databases { get; } = new();
+        public ConcurrentDictionary<string, BsonDocument> Users { get; } = new();
+    }
+
+    internal sealed class InMemoryDatabase : IMongoDatabase
+    {
+        private readonly InMemoryServer _server;
+        private readonly ConcurrentDictionary<string, DocumentStore> _collections = new();
+
+        public InMemoryDatabase(string name, InMemoryServer server)
+        {
+            Name = name;
+            _server = server;
+        }
+
+        public string Name { get; }
+
+        public IMongoCollection<TDocument> GetCollection<TDocument>(string name) =>
+            new MongoCollection<TDocument>(this, name);
+
+        /// <summary>A collection springs into being with its first use, as on a server.</summary>
+        internal DocumentStore Store(string name) => _collections.GetOrAdd(name, n => new DocumentStore($"{Name}.{n}"));
+
+        public Task DropCollectionAsync(string name, CancellationToken cancellationToken = default)
+        {
+            _collections.TryRemove(name, out _);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Of the server's commands, user creation is the one the callers run.</summary>
+        public TResult RunCommand<TResult>(BsonDocument command, CancellationToken cancellationToken = default)
+        {
+            var name = command.ElementCount > 0 ? command.GetElement(0).Name : "";
+            if (name != "createUser")
+                throw new MongoCommandException($"Command {name} failed: no such command: '{name}'.", command);
+
+            var user = command["createUser"].AsString;
+            if (!_server.Users.TryAdd($"{user}@{Name}", command))
+                throw new MongoCommandException($"Command createUser failed: User \"{user}@{Name}\" already exists.", command);
+            return BsonSerializer.Deserialize<TResult>(new BsonDocument("ok", 1));
+        }
+    }
+
+    public class MongoException : Exception
+    {
+        public MongoException(string message) : base(message)
+        {
+        }
+    }
+
+    public class MongoConfigurationException : MongoException
+    {
+        public MongoConfigurationException(string message) : base(message)
+        {
+        }
+    }
+
+    public class MongoCommandException : MongoException
+    {
+        public MongoCommandException(string message, BsonDocument command) : base(message)
+        {
+            Command = command;
+        }
+
+        public BsonDocument Command { get; }
+    }
+
+    /// <summary>A write refused by the server, such as a duplicate key in a unique index.</summary>
+    public class MongoWriteException : MongoException
+    {
+        public MongoWriteException(string message) : base(message)
+        {
+        }
+    }
+}
