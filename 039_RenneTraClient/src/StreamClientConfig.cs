@@ -13,5 +13,9 @@ namespace RenneTra.Client
         public Guid ClientId { get; set; }
         public string User { get; set; } = string.Empty;
         public string Password { get; set; } = string.Empty;
+        /// <summary>
+        /// Wait after a failed connection attempt before the next one.
+        /// </summary>
+        public TimeSpan ReconnectDelay { get; set; } = TimeSpan.FromSeconds(20);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using MQTTnet.Server;
 
@@ -10,7 +11,13 @@ namespace RenneTra.Server
     /// </summary>
     public static class MqttExtensions
     {
-        public static IMqttServer UseTopicSubscribedHandler(this IMqttServer server, Func<MqttServerClientSubscribedTopicEventArgs, Task> handler)
+        private static readonly ConditionalWeakTable<MqttServer, Func<ClientSubscribedTopicEventArgs, Task>>
+            SubscribedHandlers = new();
+
+        private static readonly ConditionalWeakTable<MqttServer, Func<ClientUnsubscribedTopicEventArgs, Task>>
+            UnsubscribedHandlers = new();
+
+        public static MqttServer UseTopicSubscribedHandler(this MqttServer server, Func<ClientSubscribedTopicEventArgs, Task> handler)
         {
             if (server is null)
                 throw new ArgumentNullException(nameof(server));
@@ -19,65 +26,86 @@ namespace RenneTra.Server
             // public overloads do the same.
             _ = handler ?? throw new ArgumentException(null, nameof(handler));
 
-            return UseTopicSubscribedHandler(server, new MqttServerClientSubscribedTopicHandlerDelegate(handler));
+            return SetTopicSubscribedHandler(server, handler);
         }
 
         /// <summary>
         /// Registers the action as the topic-subscribed handler, which is the same slot the
         /// overload above sets.
         /// </summary>
-        public static IMqttServer UseClientConnectedHandler(this IMqttServer server, Action<MqttServerClientSubscribedTopicEventArgs> handler)
+        public static MqttServer UseClientConnectedHandler(this MqttServer server, Action<ClientSubscribedTopicEventArgs> handler)
         {
             if (server is null)
                 throw new ArgumentNullException(nameof(server));
 
             _ = handler ?? throw new ArgumentException(null, nameof(handler));
 
-            return UseTopicSubscribedHandler(server, new MqttServerClientSubscribedTopicHandlerDelegate(handler));
+            return SetTopicSubscribedHandler(server, args =>
+            {
+                handler(args);
+                return Task.CompletedTask;
+            });
         }
 
-        private static IMqttServer UseTopicSubscribedHandler(this IMqttServer server, IMqttServerClientSubscribedTopicHandler handler)
+        private static MqttServer SetTopicSubscribedHandler(MqttServer server, Func<ClientSubscribedTopicEventArgs, Task> handler)
         {
-            if (server is null)
+            // This replaces any handler set earlier through these helpers, so only the last
+            // registration is ever called.
+            lock (SubscribedHandlers)
             {
-                throw new ArgumentNullException(nameof(server));
+                if (SubscribedHandlers.TryGetValue(server, out var previous))
+                {
+                    server.ClientSubscribedTopicAsync -= previous;
+                    SubscribedHandlers.Remove(server);
+                }
+
+                server.ClientSubscribedTopicAsync += handler;
+                SubscribedHandlers.Add(server, handler);
             }
 
-            // This replaces any handler set earlier, so only the last registration is ever called.
-            server.ClientSubscribedTopicHandler = handler;
             return server;
         }
 
-        public static IMqttServer UseTopicUnsubscribedHandler(this IMqttServer server, Func<MqttServerClientUnsubscribedTopicEventArgs, Task> handler)
+        public static MqttServer UseTopicUnsubscribedHandler(this MqttServer server, Func<ClientUnsubscribedTopicEventArgs, Task> handler)
         {
             if (server is null)
                 throw new ArgumentNullException(nameof(server));
 
             return handler is null ? throw new ArgumentException(
-                null, nameof(handler)) : UseTopicUnSubscribedHandler(server, (IMqttServerClientUnsubscribedTopicHandler)new MqttServerClientUnsubscribedTopicHandlerDelegate(handler));
+                null, nameof(handler)) : SetTopicUnsubscribedHandler(server, handler);
         }
 
-        public static IMqttServer UseTopicUnsubscribedHandler(this IMqttServer server, Action<MqttServerClientUnsubscribedTopicEventArgs> handler)
+        public static MqttServer UseTopicUnsubscribedHandler(this MqttServer server, Action<ClientUnsubscribedTopicEventArgs> handler)
         {
             if (server is null)
                 throw new ArgumentNullException(nameof(server));
 
             return handler is null ? throw new ArgumentException(
-                null, nameof(handler)) : UseTopicUnSubscribedHandler(server, (IMqttServerClientUnsubscribedTopicHandler)new MqttServerClientUnsubscribedTopicHandlerDelegate(handler));
+                null, nameof(handler)) : SetTopicUnsubscribedHandler(server, args =>
+            {
+                handler(args);
+                return Task.CompletedTask;
+            });
         }
 
         /// <summary>
-        /// Same as the subscribed case: the assignment replaces the previous unsubscribe handler
-        /// and returns the server.
+        /// Same as the subscribed case: the previous unsubscribe handler is replaced and the server
+        /// returned.
         /// </summary>
-        private static IMqttServer UseTopicUnSubscribedHandler(this IMqttServer server, IMqttServerClientUnsubscribedTopicHandler handler)
+        private static MqttServer SetTopicUnsubscribedHandler(MqttServer server, Func<ClientUnsubscribedTopicEventArgs, Task> handler)
         {
-            if (server is null)
+            lock (UnsubscribedHandlers)
             {
-                throw new ArgumentNullException(nameof(server));
+                if (UnsubscribedHandlers.TryGetValue(server, out var previous))
+                {
+                    server.ClientUnsubscribedTopicAsync -= previous;
+                    UnsubscribedHandlers.Remove(server);
+                }
+
+                server.ClientUnsubscribedTopicAsync += handler;
+                UnsubscribedHandlers.Add(server, handler);
             }
 
-            server.ClientUnsubscribedTopicHandler = handler;
             return server;
         }
     }

@@ -91,6 +91,9 @@ namespace RenneTra.Server
             }
 
             _logger.LogInformation("MQTT-Service started");
+
+            // Starts ExecuteAsync, the memory heartbeat, which runs until the host stops.
+            await base.StartAsync(cancellationToken).ConfigureAwait(false);
         }
 
         private async Task HandleClientSubscribedAsync(ClientSubscribedTopicEvent arg)
@@ -267,6 +270,10 @@ namespace RenneTra.Server
                     await Task.Delay(
                         TimeSpan.FromMinutes(1),
                         stoppingToken).ConfigureAwait(false);
+                }
+                catch (OperationCanceledException) when (stoppingToken.IsCancellationRequested)
+                {
+                    // The host is stopping.
                 }
                 catch (Exception ex)
                 {

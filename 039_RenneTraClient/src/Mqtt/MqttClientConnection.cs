@@ -3,14 +3,12 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using System.Buffers;
 using MQTTnet;
-using MQTTnet.Client.Connecting;
-using MQTTnet.Client.Disconnecting;
-using MQTTnet.Client.Options;
-using MQTTnet.Client.Receiving;
 using MQTTnet.Exceptions;
 using MQTTnet.Extensions.ManagedClient;
 using MQTTnet.Formatter;
+using MQTTnet.Packets;
 using MQTTnet.Protocol;
 
 namespace RenneTra.Client.Mqtt;
@@ -39,7 +37,7 @@ public class MqttClientConnection : IMqttClientConnection
     {
         _logger = logger;
 
-        _client = new MqttFactory().CreateManagedMqttClient();
+        _client = new MqttClientFactory().CreateManagedMqttClient();
 
         // Connected and disconnected events are merged into one state stream. The seeded "not
         // connected" item gives DistinctUntilChanged a starting value, so a disconnect before any
@@ -107,19 +105,20 @@ public class MqttClientConnection : IMqttClientConnection
 
         var options = new MqttClientOptionsBuilder()
             .WithProtocolVersion(MqttProtocolVersion.V500)
-            .WithCommunicationTimeout(TimeSpan.FromSeconds(10))
+            .WithTimeout(TimeSpan.FromSeconds(10))
             .WithClientId(clientId)
             .WithCredentials(_config.User, _config.Password)
             .WithTcpServer(_config.ServerUri.Host, _config.ServerUri.Port)
             .WithCleanSession(true);
 
         // While offline, at most 100 messages are queued; any beyond that are dropped, not the
-        // oldest ones.
+        // oldest ones. After a failed connection attempt the client waits ReconnectDelay (20 s
+        // unless configured) before the next one.
         var managedClientOptions = new ManagedMqttClientOptionsBuilder()
-            .WithAutoReconnectDelay(TimeSpan.FromSeconds(20))
+            .WithAutoReconnectDelay(_config.ReconnectDelay)
             .WithClientOptions(options)
             .WithMaxPendingMessages(100)
-            .WithPendingMessagesOverflowStrategy(MQTTnet.Server.MqttPendingMessagesOverflowStrategy.DropNewMessage)
+            .WithPendingMessagesOverflowStrategy(MqttPendingMessagesOverflowStrategy.DropNewMessage)
             .Build();
 
         await _client.StartAsync(managedClientOptions).ConfigureAwait(false);
@@ -161,7 +160,7 @@ public class MqttClientConnection : IMqttClientConnection
 
         // The awaited task completes once the managed client has accepted the message; delivery to
         // the broker happens later.
-        await Task.Run(async () => await _client.PublishAsync(message).ConfigureAwait(false))
+        await Task.Run(async () => await _client.EnqueueAsync(message).ConfigureAwait(false))
             .ConfigureAwait(false);
     }
 
@@ -174,11 +173,15 @@ public class MqttClientConnection : IMqttClientConnection
         return Observable.Create<MqttClientConnectedEventArgs>(
                     observer =>
                     {
-                        _client.UseConnectedHandler(delegate(MqttClientConnectedEventArgs i) { observer.OnNext(i); });
-                        // Disposing the subscription clears the handler. The client keeps only one
-                        // connected handler, so only one subscriber can be attached at a time;
-                        // Publish().RefCount() shares it among observers.
-                        return Disposable.Create(_client, item => item.UseConnectedHandler((Action<MqttClientConnectedEventArgs>)null));
+                        Func<MqttClientConnectedEventArgs, Task> handler = i =>
+                        {
+                            observer.OnNext(i);
+                            return Task.CompletedTask;
+                        };
+                        _client.ConnectedAsync += handler;
+                        // Disposing the subscription removes the handler; Publish().RefCount()
+                        // shares one handler among all observers.
+                        return Disposable.Create(_client, item => item.ConnectedAsync -= handler);
                     })
                 .Do(item =>
                 {
@@ -205,11 +208,13 @@ public class MqttClientConnection : IMqttClientConnection
         return Observable.Create<MqttClientDisconnectedEventArgs>(
                     observer =>
                     {
-                        _client.UseDisconnectedHandler(delegate(MqttClientDisconnectedEventArgs i)
+                        Func<MqttClientDisconnectedEventArgs, Task> handler = i =>
                         {
                             observer.OnNext(i);
-                        });
-                        return Disposable.Create(_client, item => item.UseDisconnectedHandler((Action<MqttClientDisconnectedEventArgs>)null));
+                            return Task.CompletedTask;
+                        };
+                        _client.DisconnectedAsync += handler;
+                        return Disposable.Create(_client, item => item.DisconnectedAsync -= handler);
                     }
                 )
                 .Do(item =>
@@ -249,8 +254,7 @@ public class MqttClientConnection : IMqttClientConnection
         return Observable.Create<MqttApplicationMessageReceivedEventArgs>(
                     observer =>
                     {
-                        _client.UseApplicationMessageReceivedHandler(delegate(
-                            MqttApplicationMessageReceivedEventArgs args)
+                        Func<MqttApplicationMessageReceivedEventArgs, Task> handler = args =>
                         {
                             // Exceptions thrown by subscribers are logged here instead of
                             // propagating into the client's receive loop.
@@ -261,15 +265,19 @@ public class MqttClientConnection : IMqttClientConnection
                             }
                             catch (Exception e)
                             {
-                                _logger.LogError(e, "{Uri}-> Error processing Message. Message:{@Message}",
-                                    _config.ServerUri, args);
+                                _logger.LogError(e, "{Uri}-> Error processing Message. Topic:{Topic}",
+                                    _config.ServerUri, args.ApplicationMessage?.Topic);
                             }
-                        });
-                        return Disposable.Create(_client, item => { item.ApplicationMessageReceivedHandler = null; });
+
+                            return Task.CompletedTask;
+                        };
+                        _client.ApplicationMessageReceivedAsync += handler;
+                        return Disposable.Create(_client, item => item.ApplicationMessageReceivedAsync -= handler);
                     }
-                )   
+                )
                 .Where(item => item.ApplicationMessage.Topic == _filter.Topic)
-                .Select(item => item.ApplicationMessage.Payload);
+                // The payload is copied out, since the receive buffer is reused after the handler.
+                .Select(item => item.ApplicationMessage.Payload.ToArray());
     }
 
     /// <summary>

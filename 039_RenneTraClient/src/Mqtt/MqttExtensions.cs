@@ -1,6 +1,6 @@
-using MQTTnet.Client.Connecting;
 using MQTTnet.Extensions.ManagedClient;
 using System;
+using System.Threading.Tasks;
 
 namespace RenneTra.Client.Mqtt
 {
@@ -10,32 +10,52 @@ namespace RenneTra.Client.Mqtt
     public static class MqttExtensions
     {
         /// <summary>
-        /// Sets the connection failed handler.
+        /// Sets the connection failed handler: it is called after each failed connection attempt,
+        /// with the exception that ended it. A later call replaces the handler set before, and a
+        /// null handler clears it.
         /// </summary>
-        public static IManagedMqttClient UseConnectionFailedHandler(this IManagedMqttClient client, Action<MqttClientConnectedEventArgs> handler)
+        public static IManagedMqttClient UseConnectionFailedHandler(this IManagedMqttClient client, Action<ConnectingFailedEventArgs>? handler)
         {
-            // The delegate overload forwards to the interface overload. When the handler is null,
-            // the explicit cast selects the interface overload, which clears the handler.
             if (client == null) throw new ArgumentNullException(nameof(client));
 
             if (handler == null)
             {
-                return UseConnectionFailedHandler(client, (IConnectingFailedHandler)null);
+                return UseConnectionFailedHandler(client, (Func<ConnectingFailedEventArgs, Task>?)null);
             }
 
-            // handler is an Action here, so this call resolves back to this same method, not to
-            // the interface overload.
-            return UseConnectionFailedHandler(client, handler);
+            return UseConnectionFailedHandler(client, args =>
+            {
+                handler(args);
+                return Task.CompletedTask;
+            });
         }
 
-        static IManagedMqttClient UseConnectionFailedHandler(this IManagedMqttClient client, IConnectingFailedHandler handler)
+        /// <summary>
+        /// Asynchronous form of <see cref="UseConnectionFailedHandler(IManagedMqttClient, Action{ConnectingFailedEventArgs})"/>.
+        /// </summary>
+        public static IManagedMqttClient UseConnectionFailedHandler(this IManagedMqttClient client, Func<ConnectingFailedEventArgs, Task>? handler)
         {
             if (client == null) throw new ArgumentNullException(nameof(client));
 
-            // Replaces any existing handler; the client keeps only one.
-            client.ConnectingFailedHandler = handler;
+            // Replaces any existing handler set through this method; the client keeps only one.
+            lock (Handlers)
+            {
+                if (Handlers.TryGetValue(client, out var previous))
+                {
+                    client.ConnectingFailedAsync -= previous;
+                    Handlers.Remove(client);
+                }
+
+                if (handler != null)
+                {
+                    client.ConnectingFailedAsync += handler;
+                    Handlers.Add(client, handler);
+                }
+            }
 
             return client;
         }
+
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<IManagedMqttClient, Func<ConnectingFailedEventArgs, Task>> Handlers = new();
     }
 }

@@ -1,10 +1,18 @@
 namespace RenneTra.Server.Mqtt
 {
-    using MQTTnet;
+    using System.Buffers;
+    using MQTTnet.Protocol;
+    using MQTTnet.Server;
+
+    /// <summary>
+    /// A message a client published to the broker, as the server's handlers see it. Its verdict
+    /// (MessageHandledSuccessful / MessageHandledUnSuccessful) becomes the reason code of the
+    /// broker's acknowledgement.
+    /// </summary>
 
     public class ApplicationMessageEvent
     {
-        private readonly MqttApplicationMessageReceivedEventArgs
+        private readonly InterceptingPublishEventArgs
             _message;
 
         public string ClientId { get; set; } = string.Empty;
@@ -20,13 +28,13 @@ namespace RenneTra.Server.Mqtt
         }
 
         public ApplicationMessageEvent(
-            MqttApplicationMessageReceivedEventArgs message)
+            InterceptingPublishEventArgs message)
         {
             _message = message;
             this.ClientId = _message.ClientId;
             this.Topic = _message.ApplicationMessage.Topic;
-            this.ContentType = _message.ApplicationMessage.ContentType;
-            this.Payload = _message.ApplicationMessage.Payload;
+            this.ContentType = _message.ApplicationMessage.ContentType ?? string.Empty;
+            this.Payload = _message.ApplicationMessage.Payload.ToArray();
 
         }
 
@@ -37,8 +45,7 @@ namespace RenneTra.Server.Mqtt
                 return;
             }
 
-            _message.IsHandled = true;
-            _message.ReasonCode = MqttApplicationMessageReceivedReasonCode.Success;
+            _message.Response.ReasonCode = MqttPubAckReasonCode.Success;
         }
 
         public void MessageHandledUnSuccessful()
@@ -48,8 +55,7 @@ namespace RenneTra.Server.Mqtt
                 return;
             }
 
-            _message.IsHandled = true;
-            _message.ReasonCode = MqttApplicationMessageReceivedReasonCode.ImplementationSpecificError;
+            _message.Response.ReasonCode = MqttPubAckReasonCode.ImplementationSpecificError;
         }
     }
 }

@@ -1,9 +1,5 @@
 namespace RenneTra.Server.Mqtt;
 
-using MQTTnet;
-using MQTTnet.Server;
-using Internal;
-
 /// <summary>
 /// Abstracts the MQTT server so handlers can be registered before StartAsync begins accepting
 /// clients.

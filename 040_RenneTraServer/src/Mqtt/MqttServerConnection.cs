@@ -1,5 +1,7 @@
 namespace RenneTra.Server.Mqtt
 {
+    using System.Buffers;
+    using System.Net;
     using System.Text;
     using global::MQTTnet;
     using global::MQTTnet.Protocol;
@@ -11,7 +13,7 @@ namespace RenneTra.Server.Mqtt
     {
         private readonly ILogger<MqttServerConnection> _logger;
 
-        private readonly IMqttServer _server;
+        private readonly MqttServer _server;
 
         private readonly MqttServiceSettings _config;
 
@@ -22,9 +24,27 @@ namespace RenneTra.Server.Mqtt
             MqttServiceSettings config)
         {
             _logger = logger;
-
-            _server = new MqttFactory().CreateMqttServer();
             _config = config;
+
+            // MQTTnet 5 takes the options when the server is made, and the checks that the options
+            // builder used to carry are event handlers now; both are set up here, before any
+            // handler is registered and before StartAsync.
+            _server = new MqttServerFactory().CreateMqttServer(this.CreateMqttServerOptions());
+            _server.ValidatingConnectionAsync += this.ValidateConnectionAsync;
+            _server.InterceptingSubscriptionAsync += context =>
+            {
+                // Accept subscription
+                context.ProcessSubscription = true;
+                this.LogMessage(context, true);
+                return Task.CompletedTask;
+            };
+            _server.InterceptingPublishAsync += context =>
+            {
+                // Accept application message publishing
+                context.ProcessPublish = true;
+                this.LogMessage(context);
+                return Task.CompletedTask;
+            };
         }
 
         public string ClientId => _clientId;
@@ -48,7 +68,7 @@ namespace RenneTra.Server.Mqtt
         public void RegisterClientDisconnected(
             Func<ClientDisconnected, Task> handler)
         {
-            _server.UseClientDisconnectedHandler(
+            _server.ClientDisconnectedAsync +=
                 args =>
                 {
                     var result = new ClientDisconnected
@@ -57,98 +77,97 @@ namespace RenneTra.Server.Mqtt
                     };
 
                     return handler.Invoke(result);
-                });
+                };
         }
 
         public void RegisterMessageReceived(
             Func<ApplicationMessageEvent, Task> handler)
         {
-            _server.UseApplicationMessageReceivedHandler(
+            // The broker sees every message a client publishes in its publish interceptor; the
+            // handler's verdict becomes the acknowledgement's reason code.
+            _server.InterceptingPublishAsync +=
                 args =>
                 {
                     var result = new ApplicationMessageEvent(args);
 
                     return handler.Invoke(result);
-                });
+                };
         }
 
-        private IMqttServerOptions CreateMqttServerOptions()
+        private MqttServerOptions CreateMqttServerOptions()
         {
-            var builder = new MqttServerOptionsBuilder();
-            return builder
-                .WithClientId(this.ClientId)
-
+            var builder = new MqttServerOptionsBuilder()
+                .WithDefaultEndpoint()
                 .WithDefaultEndpointPort(_config.Port)
-                .WithoutEncryptedEndpoint()
+                .WithoutEncryptedEndpoint();
 
-                .WithConnectionValidator(
-                    context =>
-                    {
-                        var user = _config.Users.FirstOrDefault(
-                            u => u.UserName == context.Username);
+            if (_config.BoundAddress is not null)
+            {
+                builder = builder.WithDefaultEndpointBoundIPAddress(_config.BoundAddress);
+            }
 
-                        if (user == null)
-                        {
-                            // Login failed, ReasonCode 0x86(134) Bad Username Or Password
-                            context.ReasonCode = MqttConnectReasonCode.BadUsernameOrPassword;
-                            this.LogMessage(context);
+            if (_config.BoundIPv6Address is not null)
+            {
+                builder = builder.WithDefaultEndpointBoundIPV6Address(_config.BoundIPv6Address);
+            }
 
-                            return;
-                        }
-
-                        if (context.Username != user.UserName)
-                        {
-                            // Username is invalid
-                            context.ReasonCode = MqttConnectReasonCode.BadUsernameOrPassword;
-                            this.LogMessage(context);
-
-                            return;
-                        }
-
-                        if (context.Password != user.Password)
-                        {
-                            // Password is invalid
-                            context.ReasonCode = MqttConnectReasonCode.BadUsernameOrPassword;
-                            this.LogMessage(context);
-                            return;
-                        }
-
-                        // If all is valid, reason code = Success(0)
-                        context.ReasonCode = MqttConnectReasonCode.Success;
-                        this.LogMessage(context);
-                    })
-
-                .WithSubscriptionInterceptor(
-                    context =>
-                    {
-                        // Accept subscription
-                        context.AcceptSubscription = true;
-                        this.LogMessage(context, true);
-                    })
-
-                .WithApplicationMessageInterceptor(
-                    context =>
-                    {
-                        // Accept application message publishing
-                        context.AcceptPublish = true;
-                        this.LogMessage(context);
-                    })
-
-                .Build();
+            return builder.Build();
         }
 
-        private void LogMessage(MqttApplicationMessageInterceptorContext context)
+        private Task ValidateConnectionAsync(ValidatingConnectionEventArgs context)
         {
+            var user = _config.Users.FirstOrDefault(
+                u => u.UserName == context.UserName);
+
+            if (user == null)
+            {
+                // Login failed, ReasonCode 0x86(134) Bad Username Or Password
+                context.ReasonCode = MqttConnectReasonCode.BadUserNameOrPassword;
+                this.LogMessage(context);
+
+                return Task.CompletedTask;
+            }
+
+            if (context.UserName != user.UserName)
+            {
+                // Username is invalid
+                context.ReasonCode = MqttConnectReasonCode.BadUserNameOrPassword;
+                this.LogMessage(context);
+
+                return Task.CompletedTask;
+            }
+
+            if (context.Password != user.Password)
+            {
+                // Password is invalid
+                context.ReasonCode = MqttConnectReasonCode.BadUserNameOrPassword;
+                this.LogMessage(context);
+                return Task.CompletedTask;
+            }
+
+            // If all is valid, reason code = Success(0)
+            context.ReasonCode = MqttConnectReasonCode.Success;
+            this.LogMessage(context);
+            return Task.CompletedTask;
+        }
+
+        private void LogMessage(InterceptingPublishEventArgs context)
+        {
+            if (!_logger.IsEnabled(LogLevel.Trace))
+            {
+                return;
+            }
+
             _logger.LogTrace(
                 "Message: ClientId = {ClientId}, Topic = {Topic}, Payload = {Payload}, QoS = {Qos}, Retain-Flag = {RetainFlag}",
                 context.ClientId,
                 context.ApplicationMessage?.Topic,
-                context.ApplicationMessage?.Payload == null ? null : Encoding.UTF8.GetString(context.ApplicationMessage.Payload),
+                context.ApplicationMessage == null ? null : Encoding.UTF8.GetString(context.ApplicationMessage.Payload.ToArray()),
                 context.ApplicationMessage?.QualityOfServiceLevel,
                 context.ApplicationMessage?.Retain);
         }
 
-        private void LogMessage(MqttSubscriptionInterceptorContext context, bool successful)
+        private void LogMessage(InterceptingSubscriptionEventArgs context, bool successful)
         {
             if (successful)
             {
@@ -166,39 +185,64 @@ namespace RenneTra.Server.Mqtt
             }
         }
 
-        private void LogMessage(MqttConnectionValidatorContext context)
+        private void LogMessage(ValidatingConnectionEventArgs context)
         {
             _logger.LogInformation(
-                "New connection: ClientId = {ClientId}, Endpoint = {Endpoint}, Username = {UserName}, CleanSession = {CleanSession}",
+                "New connection: ClientId = {ClientId}, Endpoint = {Endpoint}, Username = {UserName}, CleanSession = {CleanSession}, Result = {ReasonCode}",
                 context.ClientId,
-                context.Endpoint,
-                context.Username,
-                context.CleanSession);
+                context.RemoteEndPoint,
+                context.UserName,
+                context.CleanSession,
+                context.ReasonCode);
         }
 
         public async Task StartAsync(CancellationToken token)
         {
-            var options = this.CreateMqttServerOptions();
-            await _server.StartAsync(options)
+            await _server.StartAsync()
                          .ConfigureAwait(false);
         }
 
         public async Task PublishAsync(MessageToSend messageToSend)
         {
-            var message = new MqttApplicationMessageBuilder()
+            var builder = new MqttApplicationMessageBuilder()
                           .WithPayload(messageToSend.Payload)
-                          .WithContentType(messageToSend.ContentType)
-                          .WithResponseTopic(messageToSend.ResponseTopic)
                           .WithTopic(messageToSend.Topic)
-                          .WithExactlyOnceQoS()
-                          .Build();
+                          .WithQualityOfServiceLevel(MqttQualityOfServiceLevel.ExactlyOnce);
 
-            await _server.PublishAsync(message)
+            if (!string.IsNullOrEmpty(messageToSend.ContentType))
+            {
+                builder = builder.WithContentType(messageToSend.ContentType);
+            }
+
+            if (!string.IsNullOrEmpty(messageToSend.ResponseTopic))
+            {
+                builder = builder.WithResponseTopic(messageToSend.ResponseTopic);
+            }
+
+            // Sent in the server's own name, so its message handler can tell these apart.
+            var message = new InjectedMqttApplicationMessage(builder.Build())
+            {
+                SenderClientId = this.ClientId
+            };
+
+            await _server.InjectApplicationMessage(message)
                          .ConfigureAwait(false);
         }
 
         public void Dispose()
         {
+            try
+            {
+                if (_server.IsStarted)
+                {
+                    _server.StopAsync().GetAwaiter().GetResult();
+                }
+            }
+            catch (Exception e)
+            {
+                _logger.LogWarning(e, "Error stopping MQTT-Server");
+            }
+
             _server.Dispose();
         }
     }
