@@ -48,10 +48,10 @@ public class Home : ComponentBase
 			__builder.OpenElement(8, "h3");
 			__builder.AddAttribute(9, "class", "home__h3");
 			__builder.AddContent(10, "PAT-Tester");
-			// The heading gets at most one suffix: "-i-16" for EEZ, "-x" for SafeTest, and none
+			// The heading gets at most one suffix: "-i-16" for I16, "-x" for X8, and none
 			// for any other tester type.
-			__builder.AddContent(11, Controller.TesterType == TesterTypeDto.EEZ ? "-i-16" : "");
-			__builder.AddContent(12, Controller.TesterType == TesterTypeDto.SafeTest ? "-x" : "");
+			__builder.AddContent(11, Controller.TesterType == TesterTypeDto.I16 ? "-i-16" : "");
+			__builder.AddContent(12, Controller.TesterType == TesterTypeDto.X8 ? "-x" : "");
 			__builder.CloseElement();
 			__builder.OpenElement(13, "div");
 			__builder.AddAttribute(14, "class", "home__container-server-controller");

@@ -3,6 +3,7 @@ using System.Linq;
 using NorraVio.Device.Messages.Messages;
 using NorraVio.WebUi.Extensions;
 using NorraVio.WebUi.Shared;
+using SollaRix.Server.Utils.Common.Extensions;
 using Havit.Blazor.Components.Web.Bootstrap;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -32,7 +32,7 @@ public partial class CertificateUploadDialog: HxDialogBase<bool>
         byte[] keyBytes = await _keyFile!.OpenReadStream(MaxFileSize).ToByteArrayAsync().ConfigureAwait(false);
 
         // Password is null, so the key file must be unencrypted, as the dialog label asks.
-        bool uploaded = await Api.ErrorHandledPostToActorAsync(ServerMessageTarget.Server, new UploadHttpsCertificate { KeyFileBytes = keyBytes, CertFileBytes = certBytes, Password = null }, "upload certificate to PAT-Tester").ConfigureAwait(false);
+        bool uploaded = await Api.ErrorHandledPostToActorAsync(ServerMessageTarget.Maintenance, new UploadHttpsCertificate { KeyFileBytes = keyBytes, CertFileBytes = certBytes, Password = null }, "upload certificate to PAT-Tester").ConfigureAwait(false);
 
         // On a failed upload the dialog stays open, so the user can retry or cancel.
         if (uploaded)

@@ -34,7 +34,7 @@ public partial class Certificates : ComponentBase
     protected override async Task OnInitializedAsync()
     {
         await base.OnInitializedAsync().ConfigureAwait(false);
-        CertificateConfiguration? config = await Api.GetFromActorAsync<CertificateConfiguration>(ServerMessageTarget.Server, new GetHttpsCertificateConfiguration()).ConfigureAwait(false);
+        CertificateConfiguration? config = await Api.GetFromActorAsync<CertificateConfiguration>(ServerMessageTarget.Maintenance, new GetHttpsCertificateConfiguration()).ConfigureAwait(false);
         _configuration = config;
     }
 
