@@ -5,8 +5,13 @@ namespace NorraVio.Device.Messages.Messages;
 /// <summary>
 /// An outgoing notification that the values of channel utilization have changed. 
 /// </summary>
-public sealed record ChannelUtilizationChangedDto : IDto
+public sealed record ControllerChannelUtilizationChangedDto : IDto
 {
+    /// <summary>
+    /// Gets or sets the channel the values belong to.
+    /// </summary>
+    public Guid ChannelId { get; set; }
+
     /// <summary>
     /// Gets or sets the sum of number of bytes received over a time window.
     /// </summary>
