@@ -21,9 +21,9 @@ public class Initializable<T> : IInitializable<T>
 
     public bool IsInitialized { get; }
 
-    public static Initializable<T> Initialized(T value) => new(true, value);
+    public static IInitializable<T> Initialized(T value) => new Initializable<T>(true, value);
 
-    public static Initializable<T> UnInitialized() => new(false, default!);
+    public static IInitializable<T> UnInitialized() => new Initializable<T>(false, default!);
 
     public T ExtractOrThrow() =>
         IsInitialized ? _value : throw new InvalidOperationException("The value is not initialized.");
