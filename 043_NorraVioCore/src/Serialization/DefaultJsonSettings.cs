@@ -1,16 +1,12 @@
 using System.Text.Json;
-using System.Text.Json.Serialization;
 
 namespace NorraVio.Core.Serialization;
 
 /// <summary>
-/// The JSON options the daemon uses for its own payloads: web naming, case-insensitive reading and
-/// enums as text.
+/// The JSON options the daemon uses for its own payloads: camel case names, read without regard
+/// to case, numbers also from strings; enums travel as their numbers.
 /// </summary>
 public static class DefaultJsonSettings
 {
-    public static JsonSerializerOptions JsonOptions { get; } = new(JsonSerializerDefaults.Web)
-    {
-        Converters = { new JsonStringEnumConverter() },
-    };
+    public static JsonSerializerOptions JsonOptions { get; } = new(JsonSerializerDefaults.Web);
 }
