@@ -31,6 +31,8 @@ namespace SollaRix.Server.Utils.Common.CQRS
 
     public static class ListQueryExtensions
     {
+        public static ListResult<T> ToListResult<T>(this T[] items) => items;
+
         public static ListResultItem<T> ToListResultItem<T>(this T item)
         {
             return new ListResultItem<T>()

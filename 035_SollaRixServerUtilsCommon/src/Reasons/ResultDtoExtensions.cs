@@ -72,7 +72,7 @@ public static class ResultDtoExtensions
             reason.Messages.Select(reasonMessagesDto => new ReasonMessage(
                     reasonMessagesDto.Type ?? string.Empty,
                     reasonMessagesDto.Message ?? string.Empty,
-                    errorType: ValidationErrorEnumeration.Error)
+                    Severity: ValidationErrorEnumeration.Error)
                 {
                     Context = reasonMessagesDto.Context,
                     ContextType = reasonMessagesDto.ContextType,

@@ -11,7 +11,6 @@ namespace SollaRix.Server.Utils.Server.Actors
     using SollaRix.Server.Utils.Common.Actors;
     using SollaRix.Server.Utils.Common.Json;
     using SollaRix.Server.Utils.Common.Metrics;
-    using SollaRix.Server.Utils.Common.System;
     using SollaRix.Server.Utils.Server.Actors.Monitoring;
     using SollaRix.Server.Utils.Server.Actors.Scheduling;
 

@@ -75,7 +75,7 @@ public static class ValidationExtensions
     /// <summary>
     /// Warnings and infos are ignored; only Error severity counts.
     /// </summary>
-    public static bool HasErrorSeverity(this ValidationResult result)
+    public static bool HasErrorSeverity(this FluentValidation.Results.ValidationResult result)
     {
         return result.Errors.Any(i => i.Severity == Severity.Error);
     }

@@ -1,0 +1,18 @@
+namespace SollaRix.Server.Utils.Common.Extensions;
+
+public static class EnumerableExtensions
+{
+    public static void ForEachDo<T>(this IEnumerable<T> source, Action<T> action)
+    {
+        foreach (var item in source)
+            action(item);
+    }
+
+    /// <summary>
+    /// The sequence with the item added at its end, unless the item is null.
+    /// </summary>
+    public static IEnumerable<T> AppendIfNotNull<T>(this IEnumerable<T> source, T? item)
+    {
+        return item is null ? source : source.Append(item);
+    }
+}
