@@ -166,10 +166,10 @@ public static class Extentions
         rule.WithSeverity(Severity.Error);
         rule.Configure(validationRule =>
         {
-            var names = validationRule.Components.Select(item => item.GetType().Name);
+            var names = validationRule.Components.Select(item => item.Validator.GetType().Name);
             var error = string.Join("_", names);
-            // The code is the property name followed by the type names of the components added so
-            // far, joined by "_". A property Name with components of types A and B gives
+            // The code is the property name followed by the type names of the validators of the
+            // components added so far, joined by "_". A property Name with components of types A and B gives
             // "Name_A_B". Only the current (last added) component gets this code, so call this
             // after the validators.
             validationRule.Current.ErrorCode = (validationRule.PropertyName ?? "Null") + "_" + error;
@@ -189,7 +189,7 @@ public static class Extentions
         rule.WithSeverity(Severity.Warning);
         rule.Configure(validationRule =>
         {
-            var names = validationRule.Components.Select(item => item.GetType().Name);
+            var names = validationRule.Components.Select(item => item.Validator.GetType().Name);
             var error = string.Join("_", names);
             validationRule.Current.ErrorCode = (validationRule.PropertyName ?? "Null") + "_" + error;
         });
@@ -207,7 +207,7 @@ public static class Extentions
         rule.WithSeverity(Severity.Info);
         rule.Configure(validationRule =>
         {
-            var names = validationRule.Components.Select(item => item.GetType().Name);
+            var names = validationRule.Components.Select(item => item.Validator.GetType().Name);
             var error = string.Join("_", names);
             validationRule.Current.ErrorCode = (validationRule.PropertyName ?? "Null") + "_" + error;
         });
