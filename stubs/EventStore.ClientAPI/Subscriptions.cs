@@ -14,7 +14,7 @@ namespace EventStore.ClientAPI
     /// <summary>Delivery shared by both kinds: a queue of events, one handler call at a time.</summary>
     internal sealed class Delivery
     {
-        private readonly Channel<ResolvedEvent> _queue = Channel.CreateUnbounded<ResolvedEvent>(new UnboundedChannelOptions { SingleReader = true });
+        private readonly Channel<ResolvedEvent> _queue = Channel.CreateUnbounded<ResolvedEvent>();
         private int _dropped;
 
         public Delivery(EventStoreServer server, string stream, bool resolveLinkTos, int maxQueueSize, ISubscriptionDrop owner)

@@ -1,12 +1,10 @@
 using EventStore.ClientAPI;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Impersonation;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using Microsoft.Extensions.Logging;
 using Polly;
 using Polly.Registry;
 using SollaRix.Server.Contract.Infrastructure;
-using SollaRix.Server.Contract.Infrastructure.Exceptions;
 using SollaRix.Server.Contract.Logging;
 using SollaRix.Server.Contract.Logging.Diagram;
 using SollaRix.Server.Contract.Notification.Internal.Readmodel;

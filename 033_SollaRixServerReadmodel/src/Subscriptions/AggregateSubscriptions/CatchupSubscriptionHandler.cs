@@ -1,12 +1,10 @@
 using EventStore.ClientAPI;
 using EventStore.ClientAPI.SystemData;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Impersonation;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using Microsoft.Extensions.Logging;
 using Polly.Registry;
 using SollaRix.Server.Contract.Extensions;
-using SollaRix.Server.Contract.Logging.Node;
 using SollaRix.Server.Readmodel.Subscriptions.Impersonations;
 using MediatR;
 using ILogger = Microsoft.Extensions.Logging.ILogger;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Reactive.Subjects;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Data;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using EventStore.ClientAPI;
 using MediatR;

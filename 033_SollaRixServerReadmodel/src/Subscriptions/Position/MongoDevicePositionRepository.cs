@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using SollaRix.Server.Contract.Infrastructure;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using Microsoft.Extensions.Logging;
 using MongoDB.Driver;
