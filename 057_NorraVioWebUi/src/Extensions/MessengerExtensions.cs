@@ -1,5 +1,6 @@
 using Havit.Blazor.Components.Web;
 using Havit.Blazor.Components.Web.Bootstrap;
+using NorraVio.Core.Results;
 using NorraVio.WebUi.Models;
 
 namespace NorraVio.WebUi.Extensions;
@@ -21,4 +22,15 @@ public static class MessengerExtensions
             },
             AutohideDelay = message.Type == MessageType.Error ? null : 5000
         });
+
+    /// <summary>
+    /// Shows why a result failed; a result without an error shows nothing.
+    /// </summary>
+    public static void AddMessage<T>(this IHxMessengerService messenger, Result<T> result)
+    {
+        if (result.HasError)
+        {
+            messenger.AddError(result.ErrorReason!.ToString());
+        }
+    }
 }
