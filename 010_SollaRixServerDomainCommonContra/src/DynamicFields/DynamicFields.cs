@@ -130,10 +130,3 @@ public enum SchematicTestCellSetup
     Normal = OneTwo,
     E21 = TwoOne,
 }
-
-public enum TestCellPatCellType
-{
-    Standard,
-    Liftoff,
-    Other,
-}

@@ -7,8 +7,8 @@ using Commands;
 using Commands.Contract;
 using Utils.Common.CQRS;
 using Extensions;
-using TestCells.Contract.Requests;
-using TestCells.Contract.Dtos;
+using SollaRix.Server.Domain.TestCells.Contract.Requests;
+using SollaRix.Server.Domain.TestCells.Contract.Dtos;
 using Utils.Server.Extensions;
 
 /// <summary>

@@ -1,17 +1,14 @@
 using Autofac;
 using SollaRix.Server.Commands;
 using SollaRix.Server.Commands.Contract;
-using SollaRix.Server.Domain.TestCells.Components.ElectrodeTypes;
 using SollaRix.Server.Domain.TestCells.Components.Electrodes;
 using SollaRix.Server.Domain.TestCells.Components.Electrodes.Extensions;
 using SollaRix.Server.Domain.TestCells.Components.Electrodes.Models;
 using SollaRix.Server.Domain.TestCells.Components.Materials.Extensions;
 using SollaRix.Server.Domain.TestCells.Contract.Dtos;
 using SollaRix.Server.Domain.TestCells.Contract.Requests;
-using SollaRix.Server.Domain.TestCells.Contract.Results;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Reasons;
-using SollaRix.Server.Utils.Common.Result;
 using SollaRix.Server.Utils.Server;
 using SollaRix.Server.Utils.Server.Database;
 using SollaRix.Server.Utils.Server.Extensions;

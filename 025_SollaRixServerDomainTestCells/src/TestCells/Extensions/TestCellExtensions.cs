@@ -60,7 +60,7 @@ public static class TestCellExtensions
 
         // Each hardware kind has its own variant table. An unknown kind returns no capabilities
         // and type 0, which differs from an unknown variant of a known kind.
-        return testCell.PatButton.CellType switch
+        return (PatCellTypeEnum)testCell.PatButton.CellType switch
         {
             PatCellTypeEnum.Pat => AddPatCellCapabilities(variant),
             PatCellTypeEnum.Press => AddPatCellPressCapabilities(variant),

@@ -1,0 +1,18 @@
+using SollaRix.Server.Utils.Common.Domains;
+
+namespace SollaRix.Server.Domain.TestCells.Components.UpperPlungers.Models;
+
+public record UpperPlunger : BaseEntity
+{
+    public string Name { get; init; } = string.Empty;
+
+    public string? PartNumber { get; init; }
+
+    public string? Description { get; init; }
+
+    public Guid? ComponentImageId { get; init; }
+
+    public Guid? MaterialId { get; init; }
+
+    public bool IsPreAssembled { get; init; }
+}
