@@ -8,7 +8,6 @@ using SollaRix.Server.Contract.Infrastructure;
 using SollaRix.Server.Contract.Logging;
 using SollaRix.Server.Contract.Logging.Diagram;
 using SollaRix.Server.Contract.Notification.Internal.Readmodel;
-using SollaRix.Server.Readmodel.Subscriptions.Impersonations;
 using MediatR;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 

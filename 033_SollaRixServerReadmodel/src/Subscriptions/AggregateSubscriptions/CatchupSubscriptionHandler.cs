@@ -5,7 +5,6 @@ using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using Microsoft.Extensions.Logging;
 using Polly.Registry;
 using SollaRix.Server.Contract.Extensions;
-using SollaRix.Server.Readmodel.Subscriptions.Impersonations;
 using MediatR;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 
