@@ -1,7 +1,6 @@
 namespace RenneTra.Server.Mqtt
 {
     using System.Buffers;
-    using System.Net;
     using System.Text;
     using global::MQTTnet;
     using global::MQTTnet.Protocol;
