@@ -80,4 +80,53 @@ public static class StringExtensions
     public static string EncodeStringToBase64(this string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
 
     public static string[] ToStringArray<T>(this IEnumerable<T>? source) => source?.Select(i => i?.ToString() ?? string.Empty).ToArray() ?? [];
+
+    /// <summary>
+    /// The version the text names, or null when it is empty or no version.
+    /// </summary>
+    public static Version? ToVersionOrNull(this string? text) => Version.TryParse(text, out var version) ? version : null;
+
+    /// <summary>
+    /// The part after the last point, e.g. "Series[0].Name" gives "Name"; null when there is no point.
+    /// </summary>
+    public static string? ExtractLastPartByPoint(this string? text)
+    {
+        var index = text?.LastIndexOf('.') ?? -1;
+        return index < 0 ? null : text![(index + 1)..];
+    }
+
+    /// <summary>
+    /// Text longer than maxLength is cut at its first space when that comes within maxLength,
+    /// otherwise at maxLength.
+    /// </summary>
+    public static string LimitLengthOrSubstringToFirstSpace(this string text, int maxLength)
+    {
+        if (text.Length <= maxLength)
+            return text;
+        var space = text.IndexOf(' ');
+        return space > 0 && space <= maxLength ? text[..space] : text[..maxLength];
+    }
+
+    /// <summary>
+    /// True when every word of the search text occurs in one of the fields, ignoring case; an empty
+    /// search matches everything.
+    /// </summary>
+    public static bool SimpleSearch(this string?[] fields, string? searchText)
+    {
+        if (string.IsNullOrWhiteSpace(searchText))
+            return true;
+        return searchText.Split(' ', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+            .All(term => fields.Any(field => field?.Contains(term, StringComparison.OrdinalIgnoreCase) == true));
+    }
+
+    /// <summary>
+    /// Search match: true when the filter occurs in the text, ignoring case; an empty filter
+    /// matches any text, a null text matches nothing.
+    /// </summary>
+    public static bool Like(this string? text, string? filter)
+    {
+        if (string.IsNullOrWhiteSpace(filter))
+            return true;
+        return text?.Contains(filter.Trim(), StringComparison.OrdinalIgnoreCase) == true;
+    }
 }
