@@ -1,0 +1,64 @@
+using System.Collections.Concurrent;
+using System.Reactive;
+using SollaRix.Server.Contract.Infrastructure.Streams.Events;
+using SollaRix.Server.Eventstore.Persistance.Commands;
+using SollaRix.Server.Readmodel.Subscriptions.StreamSubscriptions;
+
+namespace SollaRix.Server.Tests.Store;
+
+public class StoreTestStreamValue : StreamBase
+{
+    public int Value { get; set; }
+}
+
+public class StreamRepositoryTests
+{
+    private static StoreTestStreamValue Value(Guid streamId, int value) =>
+        new() { StreamId = streamId, EventId = Guid.NewGuid(), Created = DateTimeOffset.Now, Value = value };
+
+    [Fact]
+    public async Task Stream_records_are_kept_in_order_limited_and_deleted()
+    {
+        using var kit = new StoreTestKit();
+        var repository = new StreamRepository(await kit.ConnectAsync(), StoreTestKit.Log<StreamRepository>());
+        var id = Guid.NewGuid();
+        Assert.Null(await repository.GetFirstRecordAsync<StoreTestStreamValue>(id));
+
+        foreach (var value in new[] { 1, 2, 3 })
+            Assert.True((await repository.PersistAsync(Value(id, value))).IsSuccessful);
+
+        Assert.True(await repository.ExistsAsync(id));
+        Assert.Equal(1, (await repository.GetFirstRecordAsync<StoreTestStreamValue>(id))!.Value);
+
+        // With at most two records kept, the first one is gone.
+        await repository.SetLimitAsync(id, 2);
+        Assert.Null(await repository.GetFirstRecordAsync<StoreTestStreamValue>(id));
+        Assert.True(await repository.ExistsAsync(id));
+
+        await repository.DeleteAsync(id);
+        Assert.False(await repository.ExistsAsync(id));
+    }
+
+    [Fact]
+    public async Task A_live_stream_subscription_hands_each_new_record_to_its_observer()
+    {
+        using var kit = new StoreTestKit();
+        var connection = await kit.ConnectAsync();
+        var repository = new StreamRepository(connection, StoreTestKit.Log<StreamRepository>());
+        var id = Guid.NewGuid();
+        await repository.PersistAsync(Value(id, 1));
+        var received = new ConcurrentQueue<int>();
+        var completed = false;
+        var subscription = new StreamVolatileSubscription(StoreTestKit.Log<StreamVolatileSubscription>(), connection, kit.TypeResolver);
+
+        await subscription.StartAsync(Observer.Create<IStreamEvent>(@event => received.Enqueue(((StoreTestStreamValue)@event).Value), () => completed = true), id, "test");
+        await repository.PersistAsync(Value(id, 2));
+        await repository.PersistAsync(Value(id, 3));
+        await StoreTestKit.WaitUntilAsync(() => received.Count == 2);
+        subscription.Stop();
+
+        Assert.Equal(new[] { 2, 3 }, received);
+        Assert.True(completed);
+        Assert.Equal(2, subscription.NumberOfEventsProcessed);
+    }
+}
