@@ -16,6 +16,7 @@ using Polly.Registry;
 using SollaRix.Server.Contract.Infrastructure;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Queries;
+using SollaRix.Server.Contract.Infrastructure.Queries.Stream.Chunk.Values;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using SollaRix.Server.Readmodel.Subscriptions.AggregateSubscriptions;
 
@@ -89,12 +90,17 @@ public sealed class StoreTestKit : IDisposable
             if (_bsonReady) return;
             BsonSerializer.TryRegisterSerializer(typeof(Guid), new GuidSerializer(BsonType.String));
             BsonSerializer.TryRegisterSerializer(typeof(TimeSpan), new TimeSpanSerializer(BsonType.Int64));
+            // MongoDB.Bson 2.19 and later serialize values of interface or object type only for allowed types.
+            BsonSerializer.TryRegisterSerializer(typeof(object),
+                new ObjectSerializer(type => ObjectSerializer.DefaultAllowedTypes(type) || type.FullName!.StartsWith("SollaRix")));
             if (!BsonClassMap.IsClassMapRegistered(typeof(ResponseBase)))
                 BsonClassMap.RegisterClassMap<ResponseBase>(map =>
                 {
                     map.AutoMap();
                     map.MapIdProperty(item => item.ResponseId);
                 });
+            if (!BsonClassMap.IsClassMapRegistered(typeof(DoubleSeriesDataValue)))
+                BsonClassMap.RegisterClassMap<DoubleSeriesDataValue>(map => map.AutoMap());
             _bsonReady = true;
         }
     }
