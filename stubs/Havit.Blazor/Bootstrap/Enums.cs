@@ -17,6 +17,30 @@ public enum ModalSize { Regular, Small, Large, ExtraLarge }
 
 public enum ModalFullscreen { Disabled, Always, SmallDown, MediumDown, LargeDown, ExtraLargeDown, ExtraExtraLargeDown, MdDown = MediumDown }
 
+public enum InputMode { Text, Decimal, Numeric }
+
+public enum ValidationMessageMode { Regular, None }
+
+public enum TooltipPlacement { Auto, Top, Bottom, Left, Right }
+
+public enum DropdownDirection { Down, Up, Start, End }
+
+public enum DropdownMenuAlignment { Start, End }
+
+/// <summary>Which clicks close an open dropdown: True any, Inside those on the menu, Outside those beside it, False none.</summary>
+public enum DropdownAutoClose { True, False, Inside, Outside }
+
+public enum TabPanelRenderMode { AllTabs, ActiveTabOnly }
+
+public enum SpinnerType { Border, Grow }
+
+public enum SpinnerSize { Regular, Small }
+
+public enum SearchBoxSearchIconPlacement { Start, End, Input, Right = End }
+
+/// <summary>What the search box's text becomes once an item is picked: cleared, or (InputComponent) kept.</summary>
+public enum SearchBoxItemSelectionBehavior { SelectAndClearTextQuery, SelectAndClearInput, InputComponent }
+
 internal static class BootstrapCss
 {
 	/// <summary>"primary" for ThemeColor.Primary; null for None or no colour.</summary>
@@ -25,5 +49,5 @@ internal static class BootstrapCss
 	/// <summary>"sm" or "lg"; null for the regular size.</summary>
 	public static string Name(this InputSize? size) => size switch { InputSize.Small => "sm", InputSize.Large => "lg", _ => null };
 
-	public static string Combine(params string[] classes) => string.Join(" ", classes.Where(c => !string.IsNullOrWhiteSpace(c)));
+	public static string Combine(params string[] classes) => CssClassHelper.Combine(classes);
 }

@@ -1,6 +1,8 @@
-// Stand-in for Havit.Blazor: what the form inputs share: label, input group, enabled state and two-way binding of Value.
+// Stand-in for Havit.Blazor: what the form inputs share: label, input group, enabled state, two-way binding of Value
+// and, inside an EditForm, the field's change notice and validation messages.
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 
 namespace Havit.Blazor.Components.Web.Bootstrap;
@@ -19,7 +21,12 @@ public abstract class HxInputBase<TValue> : ComponentBase
 	[Parameter] public RenderFragment InputGroupStartTemplate { get; set; }
 	[Parameter] public string InputGroupEndText { get; set; }
 	[Parameter] public RenderFragment InputGroupEndTemplate { get; set; }
+	[Parameter] public ValidationMessageMode? ValidationMessageMode { get; set; }
 	[Parameter(CaptureUnmatchedValues = true)] public Dictionary<string, object> AdditionalAttributes { get; set; }
+
+	[CascadingParameter] protected EditContext EditContext { get; set; }
+
+	private FieldIdentifier? Field => EditContext != null && ValueExpression != null ? FieldIdentifier.Create(ValueExpression) : null;
 
 	/// <summary>Renders the input element itself, inside the label and input group.</summary>
 	protected abstract void BuildInput(RenderTreeBuilder builder);
@@ -28,6 +35,10 @@ public abstract class HxInputBase<TValue> : ComponentBase
 	{
 		Value = value;
 		await ValueChanged.InvokeAsync(value);
+		if (Field is { } field)
+		{
+			EditContext.NotifyFieldChanged(field);
+		}
 	}
 
 	/// <summary>The class of the input element: <paramref name="baseClass"/>, its size and InputCssClass.</summary>
@@ -61,6 +72,16 @@ public abstract class HxInputBase<TValue> : ComponentBase
 			builder.CloseElement();
 		}
 		builder.CloseRegion();
+		if (Field is { } field && ValidationMessageMode != Bootstrap.ValidationMessageMode.None)
+		{
+			foreach (string message in EditContext.GetValidationMessages(field))
+			{
+				builder.OpenElement(6, "div");
+				builder.AddAttribute(7, "class", "invalid-feedback d-block");
+				builder.AddContent(8, message);
+				builder.CloseElement();
+			}
+		}
 		builder.CloseElement();
 	}
 

@@ -13,7 +13,14 @@ public class HxMultiSelect<TValue, TItem> : HxInputBase<List<TValue>>
 	/// <summary>Shown while nothing is checked.</summary>
 	[Parameter] public string EmptyText { get; set; }
 
+	/// <summary>Orders the items by their text.</summary>
+	[Parameter] public bool AutoSort { get; set; }
+
+	/// <summary>Shows a text box in the open menu that narrows the items to those containing its text.</summary>
+	[Parameter] public bool AllowFiltering { get; set; }
+
 	private bool _open;
+	private string _filter = "";
 
 	private string TextOf(TItem item) => TextSelector != null ? TextSelector(item) : item?.ToString();
 
@@ -23,7 +30,7 @@ public class HxMultiSelect<TValue, TItem> : HxInputBase<List<TValue>>
 
 	protected override void BuildInput(RenderTreeBuilder builder)
 	{
-		var items = Data?.ToList() ?? new List<TItem>();
+		var items = (AutoSort ? Data?.OrderBy(TextOf, StringComparer.CurrentCulture) : Data)?.ToList() ?? new List<TItem>();
 		var checkedTexts = items.Where(IsChecked).Select(TextOf).ToList();
 		builder.OpenElement(0, "div");
 		builder.AddAttribute(1, "class", "dropdown");
@@ -43,7 +50,17 @@ public class HxMultiSelect<TValue, TItem> : HxInputBase<List<TValue>>
 			builder.CloseElement();
 			builder.OpenElement(8, "ul");
 			builder.AddAttribute(9, "class", "dropdown-menu show");
-			foreach (var item in items)
+			if (AllowFiltering)
+			{
+				builder.OpenElement(22, "li");
+				builder.OpenElement(23, "input");
+				builder.AddAttribute(24, "class", "form-control form-control-sm");
+				builder.AddAttribute(25, "value", _filter);
+				builder.AddAttribute(26, "oninput", EventCallback.Factory.CreateBinder(this, value => _filter = value ?? "", _filter));
+				builder.CloseElement();
+				builder.CloseElement();
+			}
+			foreach (var item in items.Where(item => TextOf(item)?.Contains(_filter, StringComparison.CurrentCultureIgnoreCase) != false))
 			{
 				builder.OpenElement(10, "li");
 				builder.OpenElement(11, "label");

@@ -14,6 +14,9 @@ public class HxSelect<TValue, TItem> : HxInputBase<TValue>
 	[Parameter] public bool? Nullable { get; set; }
 	[Parameter] public string NullText { get; set; }
 
+	/// <summary>Text of the empty choice when NullText is not set.</summary>
+	[Parameter] public string Placeholder { get; set; }
+
 	/// <summary>Shown while Data is null.</summary>
 	[Parameter] public string NullDataText { get; set; }
 
@@ -52,7 +55,7 @@ public class HxSelect<TValue, TItem> : HxInputBase<TValue>
 		{
 			builder.OpenElement(9, "option");
 			builder.AddAttribute(10, "value", "");
-			builder.AddContent(11, NullText);
+			builder.AddContent(11, NullText ?? Placeholder);
 			builder.CloseElement();
 		}
 		for (int i = 0; i < _items.Count; i++)
