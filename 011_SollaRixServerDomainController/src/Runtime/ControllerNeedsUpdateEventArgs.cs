@@ -1,3 +1,4 @@
+using SollaRix.Server.Domain.Controller.Contract;
 using SollaRix.Server.Domain.Controller.AdditionalControllerEvents;
 
 namespace SollaRix.Server.Domain.Controller.Runtime;

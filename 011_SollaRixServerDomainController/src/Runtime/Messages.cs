@@ -3,6 +3,7 @@ using System.Net.Http;
 namespace SollaRix.Server.Domain.Controller.Runtime;
 
 using AdditionalControllerEvents;
+using SollaRix.Server.Domain.Controller.Contract;
 using System;
 
 public record AssignedTemperatureController

@@ -15,6 +15,7 @@ using SollaRix.Server.Commands.Contract;
 using SollaRix.Server.Domain.Common.Contract.ScriptExecutions;
 using SollaRix.Server.Domain.Controller;
 using SollaRix.Server.Domain.Controller.AdditionalControllerEvents;
+using SollaRix.Server.Domain.Controller.Contract;
 using SollaRix.Server.Domain.Controller.Runtime.CrossDomain;
 using SollaRix.Server.Domain.Controller.Runtime.Connection;
 using SollaRix.Server.Domain.Controller.Runtime.States.Controller;

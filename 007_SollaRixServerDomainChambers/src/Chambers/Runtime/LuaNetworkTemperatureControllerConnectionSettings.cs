@@ -1,0 +1,9 @@
+namespace SollaRix.Server.Domain.Chambers.Chambers.Runtime;
+
+/// <summary>
+/// Connection settings handed to a temperature control script as <c>settings.settings</c>.
+/// </summary>
+public class LuaNetworkTemperatureControllerConnectionSettings
+{
+    public required string ConnectionString { get; init; }
+}
