@@ -12,7 +12,7 @@ public interface IExperimentRepository : IDefaultRepository<Experiment>
 
     Task<Experiment[]> LoadAllPagedAsync(string searchFilter, int pageNumber, int pageSize, SharedTransaction transaction);
 
-    Task<long> CountByStateAsync(ExperimentState[] states, string searchFilter, SharedTransaction transaction);
+    Task<long> CountByStateAsync(ExperimentState[] states, string searchTerm, SharedTransaction transaction);
 
     Task<long> CountAllOpenAsync(string searchFilter, int pageNumber, int pageSize, SharedTransaction transaction);
 

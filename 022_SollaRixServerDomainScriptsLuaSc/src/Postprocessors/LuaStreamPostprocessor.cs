@@ -1,3 +1,4 @@
+using System.Globalization;
 using SollaRix.Server.Utils.Common.Extensions;
 using Microsoft.Extensions.Logging;
 using NLua;
