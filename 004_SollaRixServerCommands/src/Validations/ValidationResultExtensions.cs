@@ -1,5 +1,6 @@
 using SollaRix.Server.Commands.Contract;
 using SollaRix.Server.Utils.Common.Reasons;
+using SollaRix.Server.Utils.Server.Extensions;
 using SollaRix.Server.Utils.Server.Validation;
 using FluentValidation.Results;
 
@@ -32,8 +33,9 @@ public static class ValidationResultExtensions
 
 	public static ICommandResult ToCommandResult(this ValidationResult validationResult)
 	{
-		// A valid result may still carry warning messages, so they are kept.
-		if (validationResult.IsValid)
+		// A result without errors may still carry warning messages, so they are kept. FluentValidation
+		// counts warnings against IsValid too, so the severity decides here.
+		if (!validationResult.HasErrorSeverity())
 		{
 			return new CommandResult
 			{

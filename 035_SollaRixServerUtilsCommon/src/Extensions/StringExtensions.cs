@@ -129,4 +129,10 @@ public static class StringExtensions
             return true;
         return text?.Contains(filter.Trim(), StringComparison.OrdinalIgnoreCase) == true;
     }
+
+    /// <summary>
+    /// "CellTag" gives "cellTag", the JSON name of a property; empty text stays empty.
+    /// </summary>
+    public static string ToLowerFirstLetter(this string text)
+        => string.IsNullOrEmpty(text) ? text : char.ToLowerInvariant(text[0]) + text[1..];
 }

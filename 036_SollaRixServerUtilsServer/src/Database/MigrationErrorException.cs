@@ -4,6 +4,12 @@ namespace SollaRix.Server.Utils.Server.Database;
 
 public class MigrationErrorException : Exception
 {
+    public MigrationErrorException(string migrationName, Reason errorReason) : base($"Migration {migrationName} failed: {errorReason}")
+    {
+        MigrationName = migrationName;
+        ErrorReason = errorReason;
+    }
+
     public string MigrationName { get; }
 
     public Reason ErrorReason { get; }

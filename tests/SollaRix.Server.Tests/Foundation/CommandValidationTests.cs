@@ -60,6 +60,10 @@ public class CommandValidationTests
 
         var warned = await validator.ValidateAsync(new SystemCommand { Name = "x" }, DynamicValidationContext.FromEntities(new Owner("x")));
         var warnedResult = warned.ToCommandResult();
+        // FluentValidation counts the warning against IsValid; the result is still a success, which
+        // the command executor commits like any other.
+        Assert.False(warned.IsValid);
+        Assert.IsType<CommandResult>(warnedResult);
         Assert.False(warnedResult.HasError);
         Assert.True(warnedResult.HasWarning);
         // A valid result with an id becomes an entity result that keeps the warning.
