@@ -36,6 +36,30 @@ namespace MongoDB.Driver
         public Expression<Func<TDocument, bool>> Expression { get; }
 
         internal override bool Matches(TDocument document) => _predicate.Value(document);
+
+        /// <summary>For "document.Member == value" on the member stored as _id: that value in BSON, else null.</summary>
+        internal BsonValue? IdValue(IBsonSerializer serializer)
+        {
+            if (Expression.Body is not BinaryExpression { NodeType: ExpressionType.Equal } equal) return null;
+            var parameter = Expression.Parameters[0];
+            var (member, value) = Members.IsMemberOf(equal.Left, parameter) ? (equal.Left, equal.Right) : (equal.Right, equal.Left);
+            if (!Members.IsMemberOf(member, parameter) || Members.Uses(value, parameter)) return null;
+            var name = ((MemberExpression)Members.Unconvert(member)).Member.Name;
+            if (serializer is not IBsonDocumentSerializer document || !document.TryGetMemberSerializationInfo(name, out var info) || info.ElementName != "_id")
+                return null;
+
+            var wrapper = new BsonDocument();
+            using (var writer = new MongoDB.Bson.IO.BsonDocumentWriter(wrapper))
+            {
+                writer.WriteStartDocument();
+                writer.WriteName("_id");
+                info.Serializer.Serialize(BsonSerializationContext.CreateRoot(writer),
+                    System.Linq.Expressions.Expression.Lambda(Members.Unconvert(value)).Compile().DynamicInvoke());
+                writer.WriteEndDocument();
+            }
+
+            return wrapper["_id"];
+        }
     }
 
     public sealed class FilterDefinitionBuilder<TDocument>
@@ -224,6 +248,35 @@ namespace MongoDB.Driver
     /// <summary>Reads and writes the member a field expression names, and renders its element path.</summary>
     internal static class Members
     {
+        public static Expression Unconvert(Expression expression)
+        {
+            while (expression is UnaryExpression { NodeType: ExpressionType.Convert or ExpressionType.ConvertChecked } convert) expression = convert.Operand;
+            return expression;
+        }
+
+        public static bool IsMemberOf(Expression expression, ParameterExpression parameter) =>
+            Unconvert(expression) is MemberExpression { Expression: { } owner } && Unconvert(owner) == parameter;
+
+        public static bool Uses(Expression expression, ParameterExpression parameter)
+        {
+            var finder = new ParameterFinder(parameter);
+            finder.Visit(expression);
+            return finder.Found;
+        }
+
+        private sealed class ParameterFinder : System.Linq.Expressions.ExpressionVisitor
+        {
+            private readonly ParameterExpression _parameter;
+            public ParameterFinder(ParameterExpression parameter) => _parameter = parameter;
+            public bool Found { get; private set; }
+
+            protected override Expression VisitParameter(ParameterExpression node)
+            {
+                Found |= node == _parameter;
+                return node;
+            }
+        }
+
         private static IReadOnlyList<MemberInfo> Chain(LambdaExpression field)
         {
             var chain = new List<MemberInfo>();

@@ -132,11 +132,16 @@ namespace MongoDB.Driver
             }
         }
 
+        /// <summary>
+        /// A filter on the id compares the stored _id values, as the server's _id index does; any
+        /// other filter runs over the documents read back.
+        /// </summary>
         private static int IndexOf(DocumentStore store, FilterDefinition<TDocument> filter, int start = 0)
         {
+            var id = (filter as ExpressionFilterDefinition<TDocument>)?.IdValue(BsonSerializer.LookupSerializer<TDocument>());
             for (var i = start; i < store.Documents.Count; i++)
             {
-                if (filter.Matches(Deserialize(store.Documents[i]))) return i;
+                if (id != null ? store.Documents[i]["_id"].Equals(id) : filter.Matches(Deserialize(store.Documents[i]))) return i;
             }
 
             return -1;
