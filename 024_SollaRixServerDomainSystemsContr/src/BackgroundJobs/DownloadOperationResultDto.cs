@@ -1,5 +1,3 @@
-using SollaRix.Server.Commands.Contract.Response;
-using SollaRix.Server.Domain.Exports.Contract.Exports.Dto;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Reasons.Dtos;
 using System.Text.Json.Serialization;
@@ -9,7 +7,7 @@ namespace SollaRix.Server.Domain.Systems.Contract.BackgroundJobs;
 public class DownloadOperationResultDto : IOperationResultDto
 {
     /// <summary>
-    /// Order -2 puts Reason first, ahead of Downloadfile at -1; other properties default to 0 and
+    /// Order -2 puts Reason first, ahead of FileName at -1; other properties default to 0 and
     /// follow.
     /// </summary>
     [JsonPropertyOrder(-2)]
@@ -21,5 +19,9 @@ public class DownloadOperationResultDto : IOperationResultDto
     public IReadOnlyList<OperationDetailDto> Details { get; set; } = new List<OperationDetailDto>();
 
     [JsonPropertyOrder(-1)]
-    public ExportFileDto Downloadfile { get; set; } = new();
+    public string FileName { get; set; } = string.Empty;
+
+    public string FilePath { get; set; } = string.Empty;
+
+    public long FileSize { get; set; }
 }

@@ -1,4 +1,3 @@
-using SollaRix.Server.Commands.Contract.Response;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Reasons.Dtos;
 using System.Text.Json.Serialization;

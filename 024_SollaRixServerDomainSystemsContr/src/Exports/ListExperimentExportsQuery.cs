@@ -14,6 +14,11 @@ public record ListExperimentExportsQuery : IListQuery<ExperimentExportDto>
     public int PageSize { get; set; } = 10;
     public string Filter { get; init; }= string.Empty;
     
+    /// <summary>
+    /// Exports are only ever notified as list changes, so no single query stands behind an item.
+    /// </summary>
+    public IQuery CreateSingleQuery(Guid id) => throw new NotSupportedException("Exports have no single query");
+
     public Guid GetIdForModel(ExperimentExportDto model)
     {
         return model.Id;

@@ -46,7 +46,7 @@ public static class TestCellMappingExtensions
         // DTO member.
         return state switch
         {
-            CellBuildStateEnum.NotAssembled => CellBuildStateEnumDto.NotAssembled,
+            CellBuildStateEnum.Disassembled => CellBuildStateEnumDto.Disassembled,
             CellBuildStateEnum.Assembled => CellBuildStateEnumDto.Assembled,
             _ => throw new ArgumentOutOfRangeException(nameof(state), state, null)
         };

@@ -3,7 +3,7 @@ using SollaRix.Server.Commands.Validations;
 using SollaRix.Server.Commands;
 using SollaRix.Server.Contract.Notifications;
 using SollaRix.Server.Utils.Common.CQRS;
-using SollaRix.Server.Utils.Common.Extensions.StringExtensions;
+using static SollaRix.Server.Utils.Common.Extensions.StringExtensions;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Server.Database;
 using SollaRix.Server.Domain.Common.Contract.TestCells;
@@ -248,7 +248,7 @@ public class TestCellService : ITestCellService
         
         // This is a hard delete, and it runs after the unassign so that no assignment refers to a
         // removed cell.
-        await _testCellRepository.DeleteManyAsync(request.TestCellIds, transaction, softDelete: false).ConfigureAwait(false);
+        await _testCellRepository.DeleteManyAsync(request.TestCellIds, transaction, false).ConfigureAwait(false);
         context.Notifications.AddListChange(GlobalNotificationNames.TestCell, nameof(DeleteTestCellCommand));
         return CommandResult.Ok();
     }

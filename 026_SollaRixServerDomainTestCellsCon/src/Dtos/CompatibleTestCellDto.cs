@@ -10,7 +10,7 @@ public record CompatibleTestCellDto : IServerDto
 
     public string CellTag { get; init; } = string.Empty;
 
-    public ChannelReferenceDto? Assignment { get; init; }
+    public ChannelReferenceDto? Assignment { get; set; }
 
     public bool HasPatButton { get; init; }
 

@@ -137,7 +137,7 @@ public class CreateOrUpdateLowerPlungerCommand : BaseCommand
 
     public Guid? MaterialId { get; set; }
 
-    public double ControlHeight { get; set; }
+    public int? ControlHeight { get; set; }
 }
 
 [EntityInformation(Name = "LowerPlunger")]

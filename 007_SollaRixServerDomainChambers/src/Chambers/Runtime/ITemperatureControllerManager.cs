@@ -31,7 +31,7 @@ public interface ITemperatureControllerManager :
 
     string GetTemperatureControllerName(Guid temperatureControllerId);
 
-    (TemperatureControllerDto, TemperatureControlScriptDto)? GetTemperatureControlScript(Guid temperatureControllerId);
+    (TemperatureControllerDto chamber, TemperatureControlScriptDto script)? GetTemperatureControlScript(Guid temperatureControllerId);
 
     Task EnsureTemperatureControllerDeletedAsync(Guid controllerId, Guid? chamberId, ICommandContext context);
 

@@ -67,7 +67,7 @@ namespace SollaRix.Server.Domain.Chambers.Chambers.Runtime
                 {
                     TemperatureControllerType: TemperatureControllerType.TempController1
                 }
-                ? _schedulerFactory()
+                ? (BasicSharedScheduler)_schedulerFactory()
                 : _sharedSchedulerFactory();
             
             var runtimeController = new RuntimeTemperatureController(_notificationServiceFactory(), _temperatureControllerToMeasurementServiceFactory(), script, temperatureController, _channelControllerServiceFactory())

@@ -4,8 +4,6 @@ using SollaRix.Server.BackgroundOperations;
 using SollaRix.Server.Commands;
 using SollaRix.Server.Commands.Contract;
 using SollaRix.Server.Commands.Validations;
-using SollaRix.Server.Contract.Notifications.Notifications;
-using SollaRix.Server.Domain.Chambers.Chambers.Runtime.Lua;
 using SollaRix.Server.Domain.Chambers.ChamberControlScripts;
 using SollaRix.Server.Domain.Chambers.Contract.TemperatureControllerScripts;
 using SollaRix.Server.Domain.Chambers.Contract.TemperatureControllerScripts.Requests;
@@ -146,7 +144,7 @@ public class TemperatureControllerManager(
         var controller = _temperatureControllers.FirstOrDefault(i => i.TemperatureController.Id == request.TemperatureControllerId)?.ToDto(activeRequest);
         return Task.FromResult(controller == null
             ? SingleResult<RuntimeTemperatureControllerDto>.Empty
-            : controller.ToSingleResult().WithConnected(nameof(ScriptExecution), activeRequest.Select(i => i.ScriptExecutionId)));
+            : controller.ToSingleResult().WithConnected("ScriptExecution", activeRequest.Select(i => i.ScriptExecutionId)));
     }
 
     // Validation runs against the repository before the model is built, and validation errors

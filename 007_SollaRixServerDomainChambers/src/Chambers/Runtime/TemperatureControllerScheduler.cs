@@ -11,6 +11,11 @@ namespace SollaRix.Server.Domain.Chambers.Chambers.Runtime;
 public class TemperatureControllerScheduler : BasicSharedScheduler
 {
     private readonly ILogger<TemperatureControllerScheduler> _logger;
+
+    public TemperatureControllerScheduler(ILogger<TemperatureControllerScheduler> logger) : base(logger)
+    {
+        _logger = logger;
+    }
     private bool _isStopped;
     private CancellationTokenSource _cancellationTokenSource = null!;
 

@@ -100,21 +100,3 @@ public record TemperatureControllerDebugSetTemperatureCommand : ISubscribableSin
 
     public bool IsInterestedIn(IQueryContext context) => false;
 }
-
-public record TemperatureControllerTestTemperatureGetResultDto : IServerDto
-{
-    public DateTimeOffset Time { get; init; }
-
-    public double CurrentTemperature { get; init; }
-
-    public string[] Logs { get; init; } = [];
-}
-
-public record TemperatureControllerTestTemperatureSetResultDto : IServerDto
-{
-    public DateTimeOffset Time { get; init; }
-
-    public bool Success { get; init; }
-
-    public string[] Logs { get; init; } = [];
-}

@@ -18,7 +18,7 @@ public class CreateOrUpdateTemperatureControllerCommand : BaseCommand
 
     public ITemperatureControllerConnectionDto Connection { get; set; } = null!;
 
-    public ITemperatureControlScriptReferenceDto? TemperatureControlScript { get; set; }
+    public TemperatureControlScriptReferenceDto? TemperatureControlScript { get; set; }
 }
 
 [EntityInformation(Name = TemperatureControllerEntities.TemperatureController)]

@@ -1,5 +1,4 @@
 using SollaRix.Server.Commands.Validations;
-using SollaRix.Server.Domain.Chambers.Chambers.Logic.Definitions.Intefaces;
 using SollaRix.Server.Domain.Chambers.Contract.TemperatureControllers.Requests;
 using SollaRix.Server.Utils.Server.Database;
 using SollaRix.Server.Utils.Server.Validation;

@@ -16,5 +16,5 @@ public record LowerPlunger : BaseEntity
 
     public bool IsPreAssembled { get; init; }
 
-    public double ControlHeight { get; init; }
+    public int? ControlHeight { get; init; }
 }

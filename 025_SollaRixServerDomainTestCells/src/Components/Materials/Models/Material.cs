@@ -7,6 +7,6 @@ namespace SollaRix.Server.Domain.TestCells.Components.Materials.Models;
 /// </summary>
 public record Material : BaseEntity
 {
-    public required string Name { get; init; }
-    public required string Description { get; init; }
+    public string Name { get; init; } = string.Empty;
+    public string Description { get; init; } = string.Empty;
 }

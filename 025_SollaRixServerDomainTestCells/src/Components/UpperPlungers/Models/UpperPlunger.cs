@@ -4,15 +4,15 @@ namespace SollaRix.Server.Domain.TestCells.Components.UpperPlungers.Models;
 
 public record UpperPlunger : BaseEntity
 {
-    public string Name { get; init; } = string.Empty;
+    public string Name { get; set; } = string.Empty;
 
-    public string? PartNumber { get; init; }
+    public string? PartNumber { get; set; }
 
-    public string? Description { get; init; }
+    public string? Description { get; set; }
 
-    public Guid? ComponentImageId { get; init; }
+    public Guid? ComponentImageId { get; set; }
 
-    public Guid? MaterialId { get; init; }
+    public Guid? MaterialId { get; set; }
 
-    public bool IsPreAssembled { get; init; }
+    public bool IsPreAssembled { get; set; }
 }
