@@ -7,7 +7,6 @@ using SollaRix.Server.Utils.Common.Reasons;
 using SollaRix.Server.Utils.Common.Reasons.Dtos;
 using BoardConnectionStatesDto = NorraVio.Device.Messages.Controllers.BoardConnectionStatesDto;
 using WorkDto = NorraVio.Device.Messages.Controllers.WorkDto;
-using SeverityEnum = SollaRix.Server.Utils.Common.Reasons.SeverityEnum;
 
 namespace SollaRix.Server.Domain.Controller.Configuration;
 

@@ -1,17 +1,10 @@
 using SollaRix.Server.Commands;
 using SollaRix.Server.Domain.Common.Contract.Controllers;
 using SollaRix.Server.Domain.Common.Contract.TestCells;
-using SollaRix.Server.Domain.Controller.Commands.Connections;
 using SollaRix.Server.Domain.Controller.Runtime;
 using SollaRix.Server.Domain.Controllers.Contract;
 using SollaRix.Server.Domain.Controllers.Contract.Connections.Commands;
-using SollaRix.Server.Domain.Controllers.Contract.ControllerCommands;
-using SollaRix.Server.Domain.Controllers.Contract.Events;
-using SollaRix.Server.Domain.Controllers.Network;
-using SollaRix.Server.Domain.TestCells.Contract.Connections.Queries;
-using SollaRix.Server.Domain.TestCells.Contract.Pads.Queries;
 using SollaRix.Server.Utils.Server.Extensions;
-using NorraVio.Controller.Messages.Controllers.Connections;
 using NorraVio.Device.Messages;
 using NorraVio.Device.Messages.Controllers;
 

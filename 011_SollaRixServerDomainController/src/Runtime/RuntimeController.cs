@@ -6,7 +6,6 @@ using System.Threading.Channels;
 using System.Threading.Tasks;
 using NorraVio.Device.Messages.Controllers;
 using NorraVio.Device.Messages.Controllers.Commands;
-using NorraVio.Device.Messages.Maintenance.Commands;
 using NorraVio.Device.Messages.Other;
 using NorraVio.Device.Messages.Requests;
 using NorraVio.Device.Messages.Scripts.Commands;

@@ -1,4 +1,3 @@
-using NorraVio.Controller.Messages;
 
 namespace SollaRix.Server.Domain.Controller.Runtime;
 

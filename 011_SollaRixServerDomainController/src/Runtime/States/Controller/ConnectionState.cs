@@ -1,4 +1,3 @@
-using NorraVio.Controller.Messages;
 using SollaRix.Server.Domain.TestCells.Contract;
 using System.Text.Json.Serialization;
 using SollaRix.Server.Utils.Common.Reasons;

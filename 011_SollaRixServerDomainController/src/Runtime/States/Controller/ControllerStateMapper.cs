@@ -1,4 +1,3 @@
-using SollaRix.Server.Contract.NorraVioApi;
 using SollaRix.Server.Contract.Notifications;
 using SollaRix.Server.Domain.Controller.Configuration;
 using SollaRix.Server.Domain.Controllers.Contract.Dtos.Patches;
@@ -6,7 +5,6 @@ using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Common.Logging;
 using SollaRix.Server.Utils.Common.Mapping;
 using NorraVio.Device.Messages.Controllers;
-using NorraVio.Device.Messages.Notifications;
 using Flurl.Http;
 
 namespace SollaRix.Server.Domain.Controller.Runtime.States.Controller
