@@ -184,6 +184,14 @@ public static class Extentions
         rule.BuildWithError();
     }
 
+    /// <summary>
+    /// An error with the given code, e.g. BuildWithError("channelNameLength").
+    /// </summary>
+    public static void BuildWithError<T, TProperty>(this IRuleBuilderOptions<T, TProperty> rule, string errorCode)
+    {
+        rule.WithSeverity(Severity.Error).WithErrorCode(errorCode);
+    }
+
     public static void BuildWithWarning<T, TProperty>(this IRuleBuilderOptions<T, TProperty> rule)
     {
         rule.WithSeverity(Severity.Warning);

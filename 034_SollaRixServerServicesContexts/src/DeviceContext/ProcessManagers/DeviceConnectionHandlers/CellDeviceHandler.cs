@@ -81,8 +81,8 @@ public class CellDeviceHandler : IHandleDeviceEvent {
     }
 
     private async Task<DispatchResult> HandleAsync(IDeviceEvent @event, HeaderPayloadMessage<CellInfoGeneratedPayload> data) {
-        // Cell memory is read only from channel boards. Standard channels are dropped here.
-        if (data.ChannelType == ChannelType.Standard) {
+        // Cell memory is read only from channel boards; other channels are dropped here.
+        if (data.ChannelType != Contract.Connections.ChannelType.ChannelBoard) {
             _logger.LogDebug(
                 "Channel {Channel} -> Channel is not a Channelboard. Discarding Event. Event: {@Event}",
                 data.ChannelId,

@@ -56,8 +56,8 @@ namespace SollaRix.Server.Services.Contexts.DeviceContext.ProcessManagers.Device
         {
             return type switch
             {
-                ControllerType.TypeI16 => TesterType.I16,
-                ControllerType.TypeX => TesterType.X,
+                ControllerType.I16 => TesterType.I16,
+                ControllerType.X => TesterType.X,
                 _ => TesterType.Unknown
             };
         }

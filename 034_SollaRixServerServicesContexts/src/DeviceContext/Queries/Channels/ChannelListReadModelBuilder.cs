@@ -5,6 +5,7 @@ using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using MediatR;
 using Microsoft.Extensions.Logging;
+using SollaRix.Server.Contract.Connections.Query.Statistics.Collector.Messages;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Queries.Channels;
 

@@ -9,6 +9,7 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.DeviceSettings.
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Aggregate;
 using MediatR;
 using Microsoft.Extensions.Logging;
+using ChannelCreated = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events.ChannelCreated;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Queries.ChannelsDeviceNames;
 

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events;
+using ChannelCreated = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.ChannelCreated;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Queries.DeviceConnections
 {

@@ -25,9 +25,9 @@ public static class DeviceInfoHelpers
             HddUsage = controller.State.HddUsage,
             IsConnected = controller.IsStarted,
             State = controller.State.ConnectionState.ToDescriptionString(),
-            IsUpdating = controller.State.ConnectionState == ControllerConnectionState.FirmwareUpdateConnectionState,
+            IsUpdating = controller.State.ConnectionState == ControllerConnectionState.Updating,
             IsFirmwareUpdateRunning = controller.State.Connections.Any(item =>
-                item.State == UsbConnectionState.FirmwareUpdating)
+                item.State == UsbConnectionState.InstallFirmware)
         };
     }
 }

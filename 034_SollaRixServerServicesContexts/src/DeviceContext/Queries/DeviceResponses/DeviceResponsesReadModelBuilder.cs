@@ -13,6 +13,8 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.DeviceSettings.
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Aggregate;
 using MediatR;
 using Microsoft.Extensions.Logging;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
+using ChannelCreated = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events.ChannelCreated;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Queries.DeviceResponses;
 

@@ -8,6 +8,7 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Aggrega
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events;
 using MediatR;
 using Microsoft.Extensions.Logging;
+using ChannelCreated = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.ChannelCreated;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Queries.FreeChannels
 {

@@ -11,6 +11,7 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.DeviceSettings.Aggregate;
 using MediatR;
 using Microsoft.Extensions.Logging;
+using ChannelCreated = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.ChannelCreated;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Queries.FreeDevices
 {

@@ -16,6 +16,8 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentE
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Events;
 using MediatR;
 using Microsoft.Extensions.Logging;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
+using ChannelCreated = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events.ChannelCreated;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Sagas.ChannelInfos;
 

@@ -9,6 +9,7 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Aggrega
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events;
 using MediatR;
 using Microsoft.Extensions.Logging;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Sagas.DeviceChannelLogExecutions;
 
@@ -51,9 +52,7 @@ public class DeviceChannelLogExecutionProcessor : IDisposable
         _positionPrimaryKey = new StreamPositionPrimaryKey(typeof(DeviceChannelLogExecutionProcessor),
             _execution.ResponseId, _execution.ResponseId);
 
-        // The task is discarded, so the constructor does not wait for the index to exist and does
-        // not see its failures.
-        _ = _writer.CreateIndex(new IndexOptions<DeviceChannelLogDto>("1",
+        _writer.CreateIndex(new IndexOptions<DeviceChannelLogDto>("1",
         [
             new IndexField<DeviceChannelLogDto>
             {
@@ -99,7 +98,7 @@ public class DeviceChannelLogExecutionProcessor : IDisposable
             {
                 // Notifications and server logging happen per entry before anything is stored. If
                 // one of them throws, the rest of the batch is not stored.
-                _ = await _notification
+                await _notification
                     .NotifyAsync(new DeviceChannelLogDtoMessage
                     {
                         ResponseId = log.ResponseId, VersionNumber = log.VersionNumber, DeviceId = log.DeviceId,
@@ -118,23 +117,18 @@ public class DeviceChannelLogExecutionProcessor : IDisposable
 
     private void PushToLogfile(DeviceChannelLogDto log)
     {
-        // Channel severities are mapped onto logger levels. Verbose and Information both log at
-        // Information, and UltraVerbose logs at Trace.
+        // Channel severities are mapped onto logger levels; Fatal logs at Critical.
         switch (log.Severity)
         {
-            case Contract.Logging.LogSeverity.Verbose:
-                _logger.LogInformation("CHANNELDEVICELOG:{@Log}", log);
-                break;
-
-            case Contract.Logging.LogSeverity.UltraVerbose:
+            case Contract.Logging.LogSeverity.Trace:
                 _logger.LogTrace("CHANNELDEVICELOG:{@Log}", log);
                 break;
 
-            case Contract.Logging.LogSeverity.Diagnostic:
+            case Contract.Logging.LogSeverity.Debug:
                 _logger.LogDebug("CHANNELDEVICELOG:{@Log}", log);
                 break;
 
-            case Contract.Logging.LogSeverity.Information:
+            case Contract.Logging.LogSeverity.Info:
                 _logger.LogInformation("CHANNELDEVICELOG:{@Log}", log);
                 break;
 
@@ -146,7 +140,7 @@ public class DeviceChannelLogExecutionProcessor : IDisposable
                 _logger.LogError("CHANNELDEVICELOG:{@Log}", log);
                 break;
 
-            case Contract.Logging.LogSeverity.Critical:
+            case Contract.Logging.LogSeverity.Fatal:
                 _logger.LogCritical("CHANNELDEVICELOG:{@Log}", log);
                 break;
 

@@ -25,9 +25,9 @@ namespace SollaRix.Server.Services.Contexts.DeviceContext.Sagas.StartDevices
 		public List<StartDeviceChannel> Channels { get; set; } = new List<StartDeviceChannel>();
 
 		/// <summary>
-		/// Both conditions are needed: a device marked to start but with type None is never
+		/// Both conditions are needed: a device marked to start but with type Unknown is never
 		/// startable.
 		/// </summary>
-		public bool IsStartable => ShouldBeStarted && Type != TesterType.None;
+		public bool IsStartable => ShouldBeStarted && Type != TesterType.Unknown;
 	}
 }

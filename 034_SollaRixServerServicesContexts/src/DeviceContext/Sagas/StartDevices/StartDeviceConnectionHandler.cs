@@ -32,7 +32,7 @@ namespace SollaRix.Server.Services.Contexts.DeviceContext.Sagas.StartDevices
 		{
 			// Types lists only this message type, so the cast holds as long as the dispatcher
 			// honours Types.
-			if (((HeaderPayloadMessage<ResettedPayload>)@event).ChannelType != ChannelType.Controller)
+			if (((HeaderPayloadMessage<ResettedPayload>)@event).ChannelType != Contract.Connections.ChannelType.MainBoard)
 			{
 				return DispatchResult.Default;
 			}

@@ -101,7 +101,7 @@ public class StartDeviceSaga : SagaBase
     }
 
     /// <summary>
-    /// Restarts only when live, only a registered connection whose state is Lost, and only if the
+    /// Restarts only when live, only a registered connection whose state is Disconnected, and only if the
     /// record is startable. A connection in any other state is left alone.
     /// </summary>
     private async Task StartIfNecessaryAsync(ICommunicationObject @event, StartDevice startDevice)
@@ -110,7 +110,7 @@ public class StartDeviceSaga : SagaBase
         if(deviceConnection != null
            && IsLive
            && startDevice.IsStartable
-           && deviceConnection.State.ConnectionState == ControllerConnectionState.Lost)
+           && deviceConnection.State.ConnectionState == ControllerConnectionState.Disconnected)
         {
             // connection lost, try to restart
             await ((IStartStopAble)deviceConnection).StartAsync(CancellationToken.None).ConfigureAwait(false);

@@ -1,4 +1,3 @@
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;

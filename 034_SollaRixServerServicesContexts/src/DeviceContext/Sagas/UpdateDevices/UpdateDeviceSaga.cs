@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using SollaRix.Server.Contract.Connections;
-using SollaRix.Server.Contract.Contexts.DeviceContext.Aggregates.Devices.Aggregate;
 using SollaRix.Server.Contract.Contexts.DeviceContext.Saga.DeviceUpdate;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Queries;
@@ -15,6 +14,7 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events;
 using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.UpdateDevices.Commands;
 using MediatR;
 using Microsoft.Extensions.Logging;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Sagas.UpdateDevices;
 

@@ -57,7 +57,7 @@ namespace SollaRix.Server.Services.Contexts.DeviceContext.Streams.DeviceLog
             {
                 Created = channelLog.Created,
                 Severity = channelLog.Severity,
-                Source = LogSource.ServerChannel,
+                Source = LogSource.Server,
                 ChannelId = channelLog.ChannelId,
                 CorrelationId = Guid.NewGuid(),
                 DeviceId = channelLog.DeviceId,
@@ -78,7 +78,7 @@ namespace SollaRix.Server.Services.Contexts.DeviceContext.Streams.DeviceLog
             {
                 Created = deviceLog.Created,
                 Severity = deviceLog.Severity,
-                Source = LogSource.ServerChannel,
+                Source = LogSource.Server,
                 ChannelId = Guid.Empty,
                 CorrelationId = Guid.NewGuid(),
                 DeviceId = deviceLog.DeviceId,
@@ -93,7 +93,7 @@ namespace SollaRix.Server.Services.Contexts.DeviceContext.Streams.DeviceLog
                 case LogSeverity.Trace:
                     _logger.LogTrace("{DeviceId} -> New LogEntry: {@Log}", deviceLog.DeviceId, deviceLog.Message);
                     break;
-                case LogSeverity.Information:
+                case LogSeverity.Info:
                     _logger.LogInformation("{DeviceId} -> New LogEntry: {@Log}", deviceLog.DeviceId, deviceLog.Message);
                     break;
                 case LogSeverity.Warning:

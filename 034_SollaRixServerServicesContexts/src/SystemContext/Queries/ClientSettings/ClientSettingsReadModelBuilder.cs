@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
-using SollaRix.Server.Contract.Infrastructure.Subscriptions.CatchupSubscription;
 using SollaRix.Server.Services.Contexts.SystemContext.Aggregates.ClientSettings.Aggregate;
 using SollaRix.Server.Services.Contexts.SystemContext.Aggregates.ClientSettings.Events;
 using MediatR;

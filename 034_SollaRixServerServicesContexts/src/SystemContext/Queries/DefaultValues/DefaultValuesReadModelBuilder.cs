@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
-using SollaRix.Server.Contract.Infrastructure.Subscriptions.CatchupSubscription;
 using SollaRix.Server.Services.Contexts.SystemContext.Aggregates.DefaultValues.Aggregate;
 using SollaRix.Server.Services.Contexts.SystemContext.Aggregates.DefaultValues.Events;
 using MediatR;

@@ -81,7 +81,7 @@ public class FactoryReset : IFactoryReset
                 throw new FileNotFoundException("File not found: " + pathToPowerShellScript);
             }
             // The task is discarded on purpose so the caller does not block while the reset runs.
-            _ = _scriptRunner.RunCommandOnTargetSystemAsync(pathToPowerShellScript, LogFilePath).DoNotWait(_logger);
+            _scriptRunner.RunCommandOnTargetSystemAsync(pathToPowerShellScript, LogFilePath).DoNotWait(_logger);
             
             return;
         }
@@ -93,6 +93,6 @@ public class FactoryReset : IFactoryReset
         {
             throw new FileNotFoundException("File not found: " + pathToScript);
         }
-        _ = _scriptRunner.RunCommandOnTargetSystemAsync(pathToScript, LogFilePath, command.RootPassword).DoNotWait(_logger);
+        _scriptRunner.RunCommandOnTargetSystemAsync(pathToScript, LogFilePath, command.RootPassword).DoNotWait(_logger);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using SollaRix.Server.Contract.Contexts.SystemContext.Services.ServerRestart;
 using SollaRix.Server.Contract.Extensions;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Services.Contexts.SystemContext.Handlers.ServerRestart;

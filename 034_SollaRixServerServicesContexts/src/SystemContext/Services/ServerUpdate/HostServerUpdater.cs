@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Security.Authentication;
 using System.Threading.Tasks;
-using SollaRix.Server.Contract.Contexts.SystemContext.Services.ServerUpdate;
 using SollaRix.Server.Contract.Extensions;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Contract.Infrastructure.Tools;

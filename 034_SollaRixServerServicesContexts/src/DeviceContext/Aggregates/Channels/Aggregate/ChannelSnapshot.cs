@@ -1,4 +1,3 @@
-using SollaRix.Server.Contract.Domain.Events;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Aggregate

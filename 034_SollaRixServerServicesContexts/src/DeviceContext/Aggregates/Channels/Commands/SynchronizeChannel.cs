@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Services.Contexts.CellContext.Aggregates.CellTypes.Aggregate;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Aggregate;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Aggregate.Validators.Components;
 

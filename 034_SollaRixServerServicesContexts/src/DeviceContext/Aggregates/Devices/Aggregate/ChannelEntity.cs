@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SollaRix.Server.Services.Contexts.ChannelContext.Aggregates.Channels;
-using SollaRix.Server.Services.Contexts.DeviceContext.ValueObjects;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Aggregate;
 

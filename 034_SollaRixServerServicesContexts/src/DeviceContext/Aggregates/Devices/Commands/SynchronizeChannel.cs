@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Messages;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Aggregate;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Aggregate.Validators.Components;
 using System;

@@ -1,6 +1,5 @@
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.MaterialContext.Aggregates.InsulationSleeves.Aggregate;
-using SollaRix.Server.Services.Contexts.Auth.Queries.UserAccounts;
 
 namespace SollaRix.Server.Services.Contexts.MaterialContext.Aggregates.InsulationSleeves.Commands;
 

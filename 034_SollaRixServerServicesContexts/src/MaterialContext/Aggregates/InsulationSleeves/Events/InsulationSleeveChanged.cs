@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract.Infrastructure;
-using SollaRix.Server.Contract.Infrastructure.Events;
 
 namespace SollaRix.Server.Services.Contexts.MaterialContext.Aggregates.InsulationSleeves.Events;
 

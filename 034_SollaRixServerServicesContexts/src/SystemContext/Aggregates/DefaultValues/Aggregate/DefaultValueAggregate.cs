@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Commands.Exceptions;
 using SollaRix.Server.Services.Contexts.SystemContext.Aggregates.DefaultValues.Commands;
 using SollaRix.Server.Services.Contexts.SystemContext.Aggregates.DefaultValues.Events;
 using FluentValidation;

@@ -1,11 +1,9 @@
 using SollaRix.Server.Services.Contexts.SystemContext.Aggregates.Imports.Commands;
 using SollaRix.Server.Services.Contexts.SystemContext.Aggregates.Imports.Events;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Commands.Exceptions;
 using Microsoft.Extensions.Logging;
 using Polly.Wrap;
 using Polly;
-using SollaRix.Server.Contract.Thirdparty.Polly;
 using FluentValidation.Results;
 
 namespace SollaRix.Server.Services.Contexts.SystemContext.Aggregates.Imports.Aggregate;
@@ -62,9 +60,9 @@ public class ImportAggregate : AggregateBase
     {
         if (_isProcessing)
         {
-            AddValidationFailure(new ValidationFailure(nameof(ProcessingStarted), "Import is currently processing")
+            AddValidationFailure(new ValidationFailure("ProcessingStarted", "Import is currently processing")
             {
-                ErrorCode = $"{nameof(ProcessingStarted)}-1"
+                ErrorCode = $"{"ProcessingStarted"}-1"
             });
         }
 
@@ -72,9 +70,9 @@ public class ImportAggregate : AggregateBase
         // version is rejected too.
         if (_lastProcessedVersion is not null && new Version(command.Version) <= _lastProcessedVersion)
         {
-            AddValidationFailure(new ValidationFailure(nameof(AlreadyImported), $"Version {command.Version} is already imported")
+            AddValidationFailure(new ValidationFailure("AlreadyImported", $"Version {command.Version} is already imported")
             {
-                ErrorCode = $"{nameof(AlreadyImported)}-1"
+                ErrorCode = $"{"AlreadyImported"}-1"
             });
         }
 
@@ -97,10 +95,10 @@ public class ImportAggregate : AggregateBase
         if (!_isProcessing)
         {
             AddValidationFailure(new ValidationFailure(
-                nameof(ProcessingNotStarted),
+                "ProcessingNotStarted",
                 $"Import is currently not processing")
             {
-                ErrorCode = $"{nameof(ProcessingNotStarted)}-1"
+                ErrorCode = $"{"ProcessingNotStarted"}-1"
             });
         }
 
@@ -109,10 +107,10 @@ public class ImportAggregate : AggregateBase
         if (_currentProcessingVersion is not null && new Version(command.Version) != _currentProcessingVersion)
         {
             AddValidationFailure(new ValidationFailure(
-                nameof(VersionMismatch),
+                "VersionMismatch",
                 $"Version {command.Version} is not eqal to {_currentProcessingVersion}")
                 {
-                    ErrorCode = $"{nameof(VersionMismatch)}-1"
+                    ErrorCode = $"{"VersionMismatch"}-1"
                 });
         }
 
@@ -134,20 +132,20 @@ public class ImportAggregate : AggregateBase
         if (!_isProcessing)
         {
             AddValidationFailure(new ValidationFailure(
-                nameof(ProcessingNotStarted),
+                "ProcessingNotStarted",
                 $"Import is currently not processing")
             {
-                ErrorCode = $"{nameof(ProcessingNotStarted)}-1"
+                ErrorCode = $"{"ProcessingNotStarted"}-1"
             });
         }
 
         if (_currentProcessingVersion is not null && new Version(command.Version) != _currentProcessingVersion)
         {
             AddValidationFailure(new ValidationFailure(
-                nameof(VersionMismatch),
+                "VersionMismatch",
                 $"Version {command.Version} is not equal to {_currentProcessingVersion}")
                 {
-                    ErrorCode = $"{nameof(VersionMismatch)}-1"
+                    ErrorCode = $"{"VersionMismatch"}-1"
                 });
         }
 

@@ -1,10 +1,7 @@
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Services.ExecutionControl;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Aggregate.Validators.Components;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Commands;
-using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.States;
-using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Jobs.Aggregate;
 using FluentValidation;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Aggregate.Validators

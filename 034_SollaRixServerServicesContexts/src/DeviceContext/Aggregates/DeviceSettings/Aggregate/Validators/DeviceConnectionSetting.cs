@@ -1,6 +1,6 @@
 using SollaRix.Server.Contract.Connections;
 using SollaRix.Server.Contract.Contexts.DeviceContext.Queries.DeviceResponses;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.DeviceSettings.Commands;

@@ -3,6 +3,7 @@ using SollaRix.Server.Services.Contexts.MaterialContext.Aggregates.Electrodes.Co
 using SollaRix.Server.Services.Contexts.MaterialContext.Queries.Electrodes;
 
 using Electrode = SollaRix.Server.Services.Contexts.MaterialContext.Queries.Electrodes.Electrode;
+using FluentValidation;
 
 namespace SollaRix.Server.Services.Contexts.MaterialContext.Aggregates.Electrodes.Aggreagte.Validators;
 

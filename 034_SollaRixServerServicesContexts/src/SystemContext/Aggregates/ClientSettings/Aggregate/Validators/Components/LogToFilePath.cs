@@ -1,6 +1,7 @@
 using SollaRix.Server.Contract;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using System.Linq.Expressions;
+using FluentValidation;
 
 namespace SollaRix.Server.Services.Contexts.SystemContext.Aggregates.ClientSettings.Aggregate.Validators.Components;
 
