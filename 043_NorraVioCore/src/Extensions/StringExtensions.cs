@@ -59,4 +59,14 @@ public static class StringExtensions
             yield return part.ToString();
         }
     }
+
+    public static bool IsNullOrWhiteSpace(this string? text) => string.IsNullOrWhiteSpace(text);
+
+    /// <summary>
+    /// True when the text holds every one of the parts, in any order and ignoring case.
+    /// </summary>
+    public static bool ContainsAllStrings(this string? text, string[] parts)
+    {
+        return parts.All(part => text?.Contains(part, StringComparison.OrdinalIgnoreCase) == true);
+    }
 }
