@@ -62,6 +62,14 @@ namespace SollaRix.Server.Utils.Common.CQRS
             return result;
         }
 
+        /// <summary>
+        /// A null id adds nothing and does not create an empty entry for the entity.
+        /// </summary>
+        public static ListResultItem<T> WithConnected<T>(this ListResultItem<T> result, string entity, Guid? id)
+        {
+            return id.HasValue ? result.WithConnected(entity, id.Value) : result;
+        }
+
         /// <inheritdoc cref="WithConnected{T}(ListResultItem{T}, string, Guid)"/>
         public static ListResultItem<T> WithConnected<T>(this ListResultItem<T> result, string entity, IEnumerable<Guid> ids)
         {

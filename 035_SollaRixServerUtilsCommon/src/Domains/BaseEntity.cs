@@ -7,7 +7,7 @@ public record BaseEntity
     /// <summary>
     /// Both members are skipped by System.Text.Json; Id cannot change after initialization.
     /// </summary>
-    [JsonIgnore] public Guid Id { get; init; }
+    [JsonIgnore] public Guid Id { get; set; }
 
     [JsonIgnore] public int Version { get; set; }
 }
