@@ -301,7 +301,7 @@ public static class CertificateHelper
             var fileInfo = new UnixFileInfo(filePath);
             // Mono.Unix equivalent of chmod 600
             fileInfo.FileAccessPermissions =
-                FileAccessPermissions.UserReadWrite; // Same as OpenPermissions.S_IRUSR | OpenPermissions.S_IWUSR
+                FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite; // Same as OpenPermissions.S_IRUSR | OpenPermissions.S_IWUSR
         }
         catch (Exception ex)
         {

@@ -334,6 +334,6 @@ public class CertificatesService
         // error.
         var fileInfo = new Mono.Unix.UnixFileInfo(filePath);
         // Mono.Unix equivalent of chmod 600
-        fileInfo.FileAccessPermissions = Mono.Unix.FileAccessPermissions.UserReadWrite;
+        fileInfo.FileAccessPermissions = Mono.Unix.FileAccessPermissions.UserRead | Mono.Unix.FileAccessPermissions.UserWrite;
     }
 }

@@ -57,12 +57,12 @@ namespace SollaRix.Server.Domain.Systems.Databases
                     {
                         var operation = await _backgroundJobScheduler.CreateAndQueueScriptTaskAsyncAsOperationAsync(
                             new ScriptOverSshBackgroundJobInput(
-                                description: "Vacuum Database",
-                                scriptPath: LinuxFullVacuumScriptPath,
-                                arguments: [],
-                                queued: true,
+                                "Vacuum Database",
+                                LinuxFullVacuumScriptPath,
+                                [],
+                                true,
                                 CreateSshConfig(parameter.RootPassword),
-                                jobGroup: "vacuum"))
+                                "vacuum"))
                             .ConfigureAwait(false);
                         return AcceptedCommandResult.Accept(operation);
                     }
@@ -70,11 +70,11 @@ namespace SollaRix.Server.Domain.Systems.Databases
                     {
                         var operation = await _backgroundJobScheduler.CreateAndQueueScriptTaskAsyncAsOperationAsync(
                             new ScriptOnWindowsHostBackgroundJobInput(
-                                description: "Vacuum Database",
-                                scriptPath: WindowsFullVacuumScriptPath,
-                                arguments: ["-CheckService=1"],
-                                queued: true,
-                                jobGroup: "vacuum"))
+                                "Vacuum Database",
+                                WindowsFullVacuumScriptPath,
+                                ["-CheckService=1"],
+                                true,
+                                "vacuum"))
                             .ConfigureAwait(false);
                         return AcceptedCommandResult.Accept(operation);
                     }

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace SollaRix.Server.Domain.Systems.Exports
 {
-    public class ArchiveOperation : BackgroundOperation
+    public class ArchiveOperation : MaintenanceTasks.BackgroundOperation
     {
         private string m_name;
         private string m_relativePathToBeZipped;

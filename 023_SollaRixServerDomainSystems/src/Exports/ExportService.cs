@@ -6,7 +6,6 @@ using SollaRix.Server.Domain.Systems.Contract.Exports;
 using SollaRix.Server.Domain.Systems.MaintenanceTasks;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Guids;
-using SollaRix.Server.Utils.Common.IO;
 using SollaRix.Server.Utils.Server.Extensions;
 using System.IO;
 using System.IO.Compression;
@@ -114,7 +113,7 @@ namespace SollaRix.Server.Domain.Systems.Exports
 
             var stream = new FileStream(ressolvedPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             var fileName = Path.GetFileName(query.Path);
-            return Task.FromResult(new SingleResult<FileQueryResult>(new FileQueryResult(stream, fileName, "application/octet-stream")));
+            return Task.FromResult<SingleResult<FileQueryResult>>(new FileQueryResult(stream, fileName, "application/octet-stream"));
         }
 
         public Task<SingleResult<FileQueryResult>> HandleAsync(QueryContext<DownloadExperimentZip> context)
@@ -130,7 +129,7 @@ namespace SollaRix.Server.Domain.Systems.Exports
 
             var stream = new FileStream(tempFilePath, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
             var fileName = query.DesiredZipName;
-            return Task.FromResult(new SingleResult<FileQueryResult>(new FileQueryResult(stream, fileName, "application/octet-stream")));
+            return Task.FromResult<SingleResult<FileQueryResult>>(new FileQueryResult(stream, fileName, "application/octet-stream"));
         }
 
         public Task<ICommandResult> HandleAsync(CommandContext<ZipExperimentForDownload> context)
@@ -181,7 +180,7 @@ namespace SollaRix.Server.Domain.Systems.Exports
                     var size = fileInfo.Length;
 
                     context.Logger.LogInfo($"Zip archive created successfully: {zipName} ({size} bytes)");
-                    return Task.FromResult(BackgroundOperationResult.Download(zipName, tempFileName, size));
+                    return Task.FromResult<BackgroundOperationResult>(BackgroundOperationResult.Download(zipName, tempFileName, size));
                 }
             }
             catch (Exception e)

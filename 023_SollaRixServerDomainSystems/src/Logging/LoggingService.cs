@@ -6,7 +6,6 @@ using System.IO.Compression;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Server.SSHScriptRunner;
 using Serilog.Events;
-using SollaRix.Server.Utils.Server.StreamExtensions;
 
 namespace SollaRix.Server.Domain.Systems.Logging;
 

@@ -51,7 +51,7 @@ public static class OperationResultExtensions
       return new OperationLogEntryDto
       (
          entry.Timestamp, 
-         entry.Severity,
+         (Contract.BackgroundJobs.OperationLogSeverity)entry.Severity,
          entry.Message
       );
    }

@@ -33,16 +33,16 @@ public sealed class ScriptOverSshBackgroundOperation: IBackgroundOperation
                 "Sending and starting script: " + _input.ScriptPath + " " + _input.Arguments.JoinBy(groupSeparator: " "));
 
             var sshRunnerResult = await sshRunner.RunScriptOnHostAsync(
-                scriptPath: _input.ScriptPath.ConvertRelativePathToAbsolutePathForLocalFile(), runnerFolderName: "evvaro",
-                logName: _input.LogName, continueAfterShutdown: _input.ContinueAfterApplicationShutdown,
+                scriptPath: _input.ScriptPath.ConvertRelativePathToAbsolutePathForLocalFile(), applicationName: "evvaro",
+                logFileName: _input.LogName, nohup: _input.ContinueAfterApplicationShutdown,
                 arguments: _input.Arguments).ConfigureAwait(false);
-            if (sshRunnerResult.ExitCode == 0)
+            if (sshRunnerResult.ExitStatus == 0)
             {
                 context.Logger.LogInfo(message: "Finished successfully");
             }
             else
             {
-                context.Logger.LogError($"Finished with {sshRunnerResult.ExitCode}: {sshRunnerResult.Output}");
+                context.Logger.LogError($"Finished with {sshRunnerResult.ExitStatus}: {sshRunnerResult.Output}");
             }
 
             return BackgroundOperationResult.Success();

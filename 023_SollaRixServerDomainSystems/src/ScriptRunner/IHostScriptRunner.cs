@@ -11,10 +11,10 @@ public interface IHostScriptRunner : IScriptRunner
     /// <summary>
     /// Waits for the process to finish; log file and callback are optional.
     /// </summary>
-    Task<RunCommandResult> RunFileOnWindowsSystemWithHangupAsync(string file, string[] arguments, string winLogFilePath = null, Action<string> log = null);
+    Task<RunCommandResult> RunFileOnWindowsSystemWithHangupAsync(string scriptPath, string[]? arguments = null, string? logFile = null, Action<string>? log = null);
 
     /// <summary>
     /// Does not wait for the process to end; output goes to the given log file.
     /// </summary>
-    Task<RunCommandResult> RunFileOnWindowsSystemWithoutHangupAsync(string file, string[] arguments, LogFile winLogFileName, Action<string> log);
+    Task<RunCommandResult> RunFileOnWindowsSystemWithoutHangupAsync(string scriptPath, string[] arguments, LogFile logFile, Action<string> log);
 }

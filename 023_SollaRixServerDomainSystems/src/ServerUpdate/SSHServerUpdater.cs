@@ -223,7 +223,7 @@ public class SSHServerUpdater : ISSHServerUpdater
         await sshRunner.RunCommandOnHostAsync($"chmod u+x {updateScriptPath}").ConfigureAwait(false);
         await sshRunner.UploadFileAsync(command.Filename, updateFilePath).ConfigureAwait(false);
         // The package path is shell-quoted because it comes from the uploaded file name.
-        sshRunner.RunCommandOnHostAsync($"{updateScriptPath} {QuoteForShell(updateFilePath)}", runElevated: true).DoNotWait(_logger, "run manual update script");
+        sshRunner.RunCommandOnHostAsync($"{updateScriptPath} {QuoteForShell(updateFilePath)}", noHup: true).DoNotWait(_logger, "run manual update script");
       }
     }
     catch (Exception e)

@@ -5,7 +5,6 @@ using Hardware.Info;
 using SollaRix.Server.Commands;
 using SollaRix.Server.Domain.Systems.Contract.Statistics;
 using SollaRix.Server.Domain.Systems.Exports;
-using SollaRix.Server.Utils.Common.Command;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Server.Versions;
@@ -101,7 +100,7 @@ public class StatisticsManager :
     var tableSizes = _statisticsRepository.GetTableSizes();
     // The array is replaced, not filled in place, so a snapshot already holding the previous array
     // keeps it unchanged.
-    _tableSizes = tableSizes.Select(static a => new TableSizeDto(a.Table, a.TotalBytes)).ToArray();
+    _tableSizes = tableSizes.Select(static a => new TableSizeDto(a.tablename, a.bytes)).ToArray();
   }
 
   public void RefreshAll()

@@ -15,6 +15,8 @@ public class EntityOperationResultDto : IOperationResultDto
     [JsonPropertyOrder(-1)]
     public ReasonDto Reason { get; set; } = new();
 
+    public Guid EntityId { get; set; }
+
     /// <summary>
     /// Defaults to an empty list, so consumers need no null check.
     /// </summary>

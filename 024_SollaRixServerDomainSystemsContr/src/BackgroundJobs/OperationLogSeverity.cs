@@ -8,5 +8,7 @@ public enum OperationLogSeverity
     Debug = 2,
     Info = 3,
     Warning = 4,
-    Error = 5
+    Error = 5,
+    Trace = Debug,
+    Information = Info,
 }

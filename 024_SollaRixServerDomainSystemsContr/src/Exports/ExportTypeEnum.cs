@@ -7,5 +7,8 @@ public enum ExportTypeEnum
     /// </summary>
     Folder,
     File,
-    Archive
+    Archive,
+    Unknown = Folder,
+    Raw = File,
+    Zip = Archive,
 }
