@@ -1,5 +1,6 @@
 using SollaRix.Server.Domain.Measurements.Contract.DataCollectors;
 using SollaRix.Server.Domain.Measurements.DataCollectors.Messages;
+using SollaRix.Server.Utils.Common.Metrics;
 
 namespace SollaRix.Server.Domain.Measurements.DataCollectors;
 
@@ -16,6 +17,11 @@ public interface IScriptDataCollector
     DataCollectorPublicState[] GetLastProgressPatches();
 
     bool IsAnyInitializing();
+
+    /// <summary>
+    /// The rate of the data taken in; "Data" counts the lines.
+    /// </summary>
+    MetricsCollector DataMetrics { get; }
 
     public record ReexportScriptExecutionExportsMessage(Guid[] ScriptExecutionIds) : IScriptExecutionDataCollectorMessage;
 
