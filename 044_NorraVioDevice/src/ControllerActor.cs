@@ -28,6 +28,9 @@ using NorraVio.Worker.Extensions;
 using NorraVio.Worker.Messages;
 using NorraVio.Worker.Work.Base;
 using Microsoft.Extensions.Logging;
+using WorkState = NorraVio.Device.State.WorkState;
+using LogLevel = Microsoft.Extensions.Logging.LogLevel;
+using NorraVio.Hardware.HardwareCommunications;
 
 namespace NorraVio.Device;
 
@@ -124,7 +127,7 @@ public class ControllerActor : Actor
 
   // The X8 display is refreshed every time an operational X8 board reports state, even when
   // nothing changed, so that a freshly reconnected board shows hostname and IP.
-  if (channel.State == BoardConnectionStates.Operational && channel.Board.Type == BoardTypeEnum.X8Board)
+  if (channel.State == BoardConnectionStates.Connected && channel.Board.Type == BoardTypeEnum.X8Board)
   {
    SetDisplay();
   }
@@ -153,7 +156,7 @@ public class ControllerActor : Actor
   }
 
   // The tester type is fixed by the first board ever detected. Later boards never change it.
-  if (State.TesterType == TesterType.Unset)
+  if (State.TesterType == TesterType.NotIdentified)
   {
    if (message.ChannelTag.IsXController())
    {
@@ -218,6 +221,9 @@ public class ControllerActor : Actor
  }
 
  private record SendChannelUtilizationChanged;
+ private record TellDeviceUtilizationAndStats;
+ private record CreateSimulatedChannels(int StartWithIndex, int Count);
+ private record CreateSimulatedChambers(SimulatedTemperatureController[] TemperatureControllers);
 
  [ActorHandler]
  private async Task HandleAsync(SendChannelUtilizationChanged c)
@@ -416,7 +422,7 @@ public class ControllerActor : Actor
  private void SetDisplay()
  {
   foreach (var worker in this.State.Channels.Where(i => i.Value.Board?.Type == BoardTypeEnum.X8Board)
-   .Where(i => i.Value.State == BoardConnectionStates.Operational)
+   .Where(i => i.Value.State == BoardConnectionStates.Connected)
    .Select(i => _boardCollection.GetWorkerBoard(i.Value.ChannelTag.Id)).ToArray())
   {
    // The hostname prefix works as follows. "*" means at least one coupled server is connected. "?"
@@ -476,7 +482,7 @@ public class ControllerActor : Actor
   var id = executionCommand.ScriptExecutionId;
   var channel = GetChannelById(id);
   if (channel == null) throw new Exception($"Script {executionCommand.ScriptExecutionId} not found on any channel");
-  if (channel.Value.Item2.State != WorkStateStatus.Running)
+  if (channel.Value.Item2.State != WorkStateStatus.Started)
   {
    throw new Exception($"Script {executionCommand.ScriptExecutionId} is not in a state to receive lua commands");
   }
@@ -621,7 +627,7 @@ public class ControllerActor : Actor
  [ActorHandler]
  private async Task HandleAsync(TellDeviceUtilizationAndStats c)
  {
-  // Only chambers that have no connection of their own (Unset and Simulated types) get periodic
+  // Only chambers that have no connection of their own (I16Chamber and Simulated types) get periodic
   // temperature pushes here. TempController1 pushes on each TemperatureControllerUpdatedMessage
   // instead.
   if (!this.State.TemperatureControllers.Any())
@@ -629,7 +635,7 @@ public class ControllerActor : Actor
    return;
   }
   foreach (var chamber in this.State.TemperatureControllers.Values
-             .Where(item=>item.Type is TemperatureControllerType.Unset or TemperatureControllerType.Simulated))
+             .Where(item=>item.Type is TemperatureControllerType.I16Chamber or TemperatureControllerType.Simulated))
   {
    await SendAsync(new TemperatureControllerChangedDto
    {
@@ -917,7 +923,7 @@ public class ControllerActor : Actor
     TemperatureControllerName = chamber.TemperatureControllerName,
     Temperature = 33.333,
     SetPointTemperature = 10,
-    AssignmentMode = chamber.FixedChannelNames is {Length: >0} ? TemperatureControllerAssignmentMode.Fixed : TemperatureControllerAssignmentMode.Manual, 
+    AssignmentMode = chamber.FixedChannelNames is {Length: >0} ? TemperatureControllerAssignmentMode.Automatic : TemperatureControllerAssignmentMode.Manual, 
     Type = TemperatureControllerType.Simulated,
     IsFixedToFunc = _ => chamber.FixedChannelNames?.Contains(_.Name) == true
    };
@@ -1031,7 +1037,7 @@ public class ControllerActor : Actor
   // Unset chambers are driven through the board whose id equals the chamber id, and
   // TempController1 through the controller collection. For other types, only the stored set point
   // changes.
-  if (chamber.Type == TemperatureControllerType.Unset)
+  if (chamber.Type == TemperatureControllerType.I16Chamber)
   {
    //workers are still tagged as "tempControllerId" probably change to channelId
    GetWorkerBoard(message.TemperatureControllerId).ExecuteCommandSequence(SerialCommandSequence.CreateSetTemperature(message.SetPointTemperature));
@@ -1289,13 +1295,13 @@ public class ControllerActor : Actor
   {
    case WorkStateStatus.Queued:
     throw new NotSupportedException("Use WorkStatusQueued");
-   case WorkStateStatus.Running:
-   case WorkStateStatus.Completed:
+   case WorkStateStatus.Started:
+   case WorkStateStatus.Finished:
     // Single throws if the execution id is missing, or appears more than once on this channel.
     var workState = channelState.Work.Single(i => i.ScriptExecutionId == message.ScriptExecutionId);
     workState.State = message.Status;
     RequestSendState();
-    if (workState.State == WorkStateStatus.Completed)
+    if (workState.State == WorkStateStatus.Finished)
     {
      channelState.Work.Remove(workState);
     }
@@ -1323,7 +1329,7 @@ public class ControllerActor : Actor
   foreach (var board in boards)
   {
    // Each board is searched because a stop command carries only an execution id, not a channel.
-   await board.FindWorkAndStopAsync<ScriptTask>(w => w.Configuration.ScriptExecutionId == command.ScriptExecutionId).ConfigureAwait(false);
+   await board.FindWorkAndStopAsync<ScriptTask>(w => w.Configuration.ScriptExecutionId == command.ScriptExecutionId, false).ConfigureAwait(false);
       
   }
  }
@@ -1352,7 +1358,7 @@ public class ControllerActor : Actor
   }
   
   // A script can be updated while it is queued or running. Any other state throws.
-  if (channel.Value.Item2.State is WorkStateStatus.Running or WorkStateStatus.Queued)
+  if (channel.Value.Item2.State is WorkStateStatus.Started or WorkStateStatus.Queued)
   {
    await GetWorkerBoard(channel.Value.Item1).FindWorkAndExecuteAsync<ScriptTask>(
     w => w.Configuration.ScriptExecutionId == command.ScriptExecutionId,

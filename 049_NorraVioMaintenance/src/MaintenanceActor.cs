@@ -25,7 +25,7 @@ public class MaintenanceActor(
         // The script runs under nohup in the background with output appended to a log, so the
         // shell returns at once and the short 100 ms timeout covers only the launch, not the
         // shutdown itself.
-        await _executorFactory().ExecuteAsync("nohup /usr/bin/norravio/shutdown.sh  &>> /tmp/nohup.log &", timeoutMs: 100)
+        await _executorFactory().ExecuteAsync("nohup /usr/bin/norravio/shutdown.sh  &>> /tmp/nohup.log &", 100)
             .ConfigureAwait(false);
     }
 
@@ -35,7 +35,7 @@ public class MaintenanceActor(
         // Same detached launch as shutdown; the reset script outlives this process, which it may
         // stop.
         await _executorFactory().ExecuteAsync("nohup /usr/bin/norravio/factoryReset.sh  &>> /tmp/nohup.log &",
-            timeoutMs: 100).ConfigureAwait(false);
+            100).ConfigureAwait(false);
     }
 
     [ActorHandler]
@@ -44,7 +44,7 @@ public class MaintenanceActor(
         // Detached so the script can stop and restart this very process without being killed with
         // it.
         await _executorFactory()
-            .ExecuteAsync("nohup /usr/bin/norravio/restart-software.sh &>> /tmp/nohup.log &", timeoutMs: 100)
+            .ExecuteAsync("nohup /usr/bin/norravio/restart-software.sh &>> /tmp/nohup.log &", 100)
             .ConfigureAwait(false);
     }
 

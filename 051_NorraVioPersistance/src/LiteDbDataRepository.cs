@@ -454,7 +454,7 @@ public class LiteDbDataRepository : IDataRepository
 
     public void CancelRunningScripts(DateTimeOffset now)
     {
-        // Every run without an end time is marked cancelled; intended for runs left open when work
+        // Every run without an end time is marked aborted; intended for runs left open when work
         // stopped.
         var toUpdate = _script.Query().Where(i => i.EndedOn == null).ToArray();
         if (toUpdate == null)
@@ -465,7 +465,7 @@ public class LiteDbDataRepository : IDataRepository
         foreach (var script in toUpdate)
         {
             script.EndedOn = now;
-            script.ScriptExecutionEndType = ScriptExecutionEndType.Cancelled;
+            script.ScriptExecutionEndType = ScriptExecutionEndType.Aborted;
             _script.Update(script);
         }
     }

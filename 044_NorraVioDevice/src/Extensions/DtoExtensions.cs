@@ -216,15 +216,16 @@ public static class DtoExtensions
     /// </summary>
     public static BoardConnectionStatesDto ToDto(this BoardConnectionStates state) => state switch
     {
-        BoardConnectionStates.NotConnected => BoardConnectionStatesDto.NotConnected,
-        BoardConnectionStates.CommunicationError => BoardConnectionStatesDto.CommunicationError,
-        BoardConnectionStates.Running => BoardConnectionStatesDto.Running,
-        BoardConnectionStates.Restarting => BoardConnectionStatesDto.Restarting,
-        BoardConnectionStates.WaitingForFirmware => BoardConnectionStatesDto.WaitingForFirmware,
-        BoardConnectionStates.Programming => BoardConnectionStatesDto.Programming,
-        BoardConnectionStates.ResetInProgress => BoardConnectionStatesDto.ResetInProgress,
-        BoardConnectionStates.FailedToStart => BoardConnectionStatesDto.FailedToStart,
-        BoardConnectionStates.Stopping => BoardConnectionStatesDto.Stopping,
+        BoardConnectionStates.UninitializedHardware => BoardConnectionStatesDto.UninitializedHardware,
+        BoardConnectionStates.CheckFirmware => BoardConnectionStatesDto.CheckFirmware,
+        BoardConnectionStates.Connecting => BoardConnectionStatesDto.Connecting,
+        BoardConnectionStates.Initializing => BoardConnectionStatesDto.Initializing,
+        BoardConnectionStates.Connected => BoardConnectionStatesDto.Connected,
+        BoardConnectionStates.Disconnecting => BoardConnectionStatesDto.Disconnecting,
+        BoardConnectionStates.Disconnected => BoardConnectionStatesDto.Disconnected,
+        BoardConnectionStates.Error => BoardConnectionStatesDto.Error,
+        BoardConnectionStates.NotFound => BoardConnectionStatesDto.NotFound,
+        BoardConnectionStates.Detected => BoardConnectionStatesDto.Detected,
         _ => throw new ArgumentOutOfRangeException(nameof(state), state, null)
     };
 

@@ -27,7 +27,7 @@ public class EmbeddedComputerState
     public string[] IPs { get; set; } = Array.Empty<string>();
 
 
-    public NorraVio.Board.Messages.Version? MidevioSoftwareVersion { get; set; }
+    public System.Version? MidevioSoftwareVersion { get; set; }
 
     public StatisticsDto? Statistics { get; set; }
 

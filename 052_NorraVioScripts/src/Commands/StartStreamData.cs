@@ -2,7 +2,6 @@ using NorraVio.Core.Actors;
 using NorraVio.Core.Message;
 using NorraVio.Scripts.Dtos;
 using NorraVio.Scripts.Messages;
-using NorraVio.Scripts.Utils;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 

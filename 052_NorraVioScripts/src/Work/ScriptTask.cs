@@ -5,14 +5,12 @@ using NorraVio.Core.Extensions;
 using NorraVio.Core.Message;
 using NorraVio.Core.Reasons;
 using NorraVio.Core.Settings;
-using NorraVio.Core.Utilities;
 using NorraVio.Hardware.Commands;
 using NorraVio.Scripts.Messages;
 using NorraVio.Scripts.State;
 using NorraVio.Server.Messages;
 using NorraVio.Worker.Messages;
 using NorraVio.Worker.Work.Base;
-using NorraVio.Worker.Work.State;
 using Microsoft.Extensions.Logging;
 
 namespace NorraVio.Scripts.Work;

@@ -5,6 +5,8 @@ namespace NorraVio.Scripts.Work;
 /// </summary>
 public enum ScriptWorkPhase
 {
+    Init,
+
     Reset,
 
     TemperatureControl,

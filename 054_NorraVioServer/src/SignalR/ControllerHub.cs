@@ -8,8 +8,9 @@ using NorraVio.Core.Observers;
 using NorraVio.Core.Serialization;
 using NorraVio.Hardware.Extensions;
 using NorraVio.Scripts.Commands;
-using NorraVio.Scripts.ScriptActor;
 using NorraVio.Scripts.Subscriptions;
+using static NorraVio.Scripts.ScriptActor;
+using TypeFinder = NorraVio.Core.Actors.TypeFinder;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.Logging;
 

@@ -1,6 +1,4 @@
 using NorraVio.Core.Message;
-using NorraVio.Core.Message.Attributes;
-using NorraVio.Worker.Models;
 
 namespace NorraVio.Worker.Messages;
 

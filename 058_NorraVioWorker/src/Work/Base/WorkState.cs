@@ -8,6 +8,7 @@ public enum WorkState
     Created,
     Queued,
     Started,
+    InProgress,
     Stopped,
     Finished,
     Aborted
