@@ -1,0 +1,157 @@
+using Autofac;
+using SollaRix.Server.Contract.Connections.Query.DeviceInterface.DriverMessages;
+using SollaRix.Server.Contract.Contexts.DeviceContext.Queries.ChannelsDeviceNames;
+using SollaRix.Server.Contract.Contexts.DeviceContext.Queries.RegisteredDevices;
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Services.Contexts.DeviceContext;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Aggregate;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Commands;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Aggregate;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands;
+using SollaRix.Server.Services.Contexts.DeviceContext.ProcessManagers.DeviceConnectionHandlers;
+using SollaRix.Server.Services.Contexts.DeviceContext.Queries.ChannelsDeviceNames;
+using SollaRix.Server.Services.Contexts.DeviceContext.Queries.RegisteredDevices;
+using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.SyncDeviceToChannel;
+using ChannelEvents = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events;
+using DeviceRenamed = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.DeviceRenamed;
+using RenameDevice = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands.RenameDevice;
+using SynchronizeChannel = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands.SynchronizeChannel;
+
+namespace SollaRix.Server.Tests.Contexts;
+
+public class DeviceContextTests
+{
+    private static Task<ContextTestKit> StartAsync() => ContextTestKit.StartAsync(builder =>
+    {
+        builder.RegisterType<RegisteredDeviceChannelsReadModelBuilder>();
+        builder.RegisterType<ChannelDeviceNameReadModelBuilder>();
+        builder.RegisterType<SyncDeviceToChannelSaga>();
+        builder.RegisterType<SyncChannelToDeviceHandler>();
+    });
+
+    private static async Task<Guid> CreateDeviceAsync(ContextTestKit kit, string name)
+    {
+        var create = ContextTestKit.Command<CreateDevice>(Guid.NewGuid());
+        create.DeviceName = name;
+        create.Type = TesterType.I16;
+        create.ControllerTargetVersion = new Version(2, 1);
+        var result = await kit.SendAsync(create);
+        Assert.True(result.IsSuccessful, string.Join(",", result.ValidationResults));
+        return create.AggregateId;
+    }
+
+    private static SynchronizeChannels Sync(Guid deviceId, params Guid[] channelIds)
+    {
+        var command = ContextTestKit.Command<SynchronizeChannels>(deviceId);
+        command.IgnoreConcurrency = true;
+        command.ChannelsToSynchronize = channelIds.Select((id, index) => new SynchronizeChannel
+        {
+            AggregateId = deviceId, ChannelId = id, ChannelNumber = index + 1, Name = $"Channel {index + 1}",
+            ChannelType = ChannelType.ChannelBoard
+        }).ToList();
+        return command;
+    }
+
+    private static async Task<IList<string>> DeviceEventsAsync(ContextTestKit kit, Guid deviceId) =>
+        (await kit.Container.Resolve<IAggregateRepository>().GetAllEventsAsync<DeviceAggregate>(deviceId))
+        .Select(item => item.GetType().Name).ToList();
+
+    [Fact]
+    public async Task A_channel_a_tester_reports_reaches_the_registered_channels_of_its_device()
+    {
+        await using var kit = await StartAsync();
+        await kit.StartBuilderAsync<RegisteredDeviceChannelsReadModelBuilder>();
+        var deviceId = await CreateDeviceAsync(kit, "Tester 1");
+        var channelId = Guid.NewGuid();
+
+        // The tester's message goes through the device event handler and the dynamic handler.
+        await kit.Container.Resolve<SyncChannelToDeviceHandler>().HandleAsync(new AddChannel
+        {
+            DeviceId = deviceId, ChannelId = channelId, ChannelNumber = 1, Name = "Front left",
+            ChannelType = SollaRix.Server.Contract.Connections.ChannelType.ChannelBoard
+        });
+
+        var device = await kit.WaitForAsync<RegisteredDevice>(item => item.Channels.Any());
+        Assert.Equal("Tester 1", device.DeviceName);
+        Assert.Equal(channelId, Assert.Single(device.Channels).ChannelId);
+        Assert.Equal("Front left", device.Channels[0].ChannelName);
+    }
+
+    [Fact]
+    public async Task A_channel_list_adds_new_channels_and_sets_missing_ones_unavailable_until_they_come_back()
+    {
+        await using var kit = await StartAsync();
+        await kit.StartBuilderAsync<RegisteredDeviceChannelsReadModelBuilder>();
+        var deviceId = await CreateDeviceAsync(kit, "Tester 2");
+        Guid first = Guid.NewGuid(), second = Guid.NewGuid();
+
+        Assert.True((await kit.SendAsync(Sync(deviceId, first, second))).IsSuccessful);
+        await kit.WaitForAsync<RegisteredDevice>(item => item.Channels.Count == 2);
+        Assert.True((await kit.SendAsync(Sync(deviceId, second))).IsSuccessful);
+        await kit.WaitForAsync<RegisteredDevice>(item => item.Channels.Count == 1 && item.Channels[0].ChannelId == second);
+        Assert.True((await kit.SendAsync(Sync(deviceId, first, second))).IsSuccessful);
+        await kit.WaitForAsync<RegisteredDevice>(item => item.Channels.Count == 2);
+
+        Assert.Equal(new[]
+        {
+            "DeviceCreated", "ControllerVersionDetected",
+            "ChannelCreated", "ChannelCreated", "ChannelsSynced",
+            "DeviceChannelUnavailable", "ChannelsSynced",
+            "DeviceChannelAvailable", "ChannelsSynced"
+        }, await DeviceEventsAsync(kit, deviceId));
+    }
+
+    [Fact]
+    public async Task Renaming_a_device_renames_it_on_each_of_its_channels()
+    {
+        await using var kit = await StartAsync();
+        await kit.StartBuilderAsync<SyncDeviceToChannelSaga>();
+        await kit.StartBuilderAsync<ChannelDeviceNameReadModelBuilder>();
+        var deviceId = await CreateDeviceAsync(kit, "Old name");
+        var channelId = Guid.NewGuid();
+        await kit.SendAsync(Sync(deviceId, channelId));
+        await kit.WaitForAsync<ChannelDeviceName>(item => item.ResponseId == channelId && item.DeviceName == "Old name");
+
+        var rename = ContextTestKit.Command<RenameDevice>(deviceId);
+        rename.DeviceName = "New name";
+        rename.IgnoreConcurrency = true;
+        Assert.True((await kit.SendAsync(rename)).IsSuccessful);
+
+        var renamed = (await kit.Container.Resolve<IAggregateRepository>().GetAllEventsAsync<DeviceAggregate>(deviceId))
+            .OfType<DeviceRenamed>().Single();
+        Assert.Equal(new[] { channelId }, renamed.ChannelIds);
+        var until = DateTime.UtcNow.AddSeconds(15);
+        while (!(await kit.Container.Resolve<IAggregateRepository>().GetAllEventsAsync<ChannelAggregate>(channelId))
+                   .OfType<ChannelEvents.DeviceRenamed>().Any(item => item.DeviceName == "New name"))
+        {
+            Assert.True(DateTime.UtcNow < until, "The channel was not renamed in time.");
+            await Task.Delay(20);
+        }
+    }
+
+    [Fact]
+    public async Task A_renamed_channel_reaches_the_channel_names_and_a_name_over_50_characters_is_refused()
+    {
+        await using var kit = await StartAsync();
+        await kit.StartBuilderAsync<ChannelDeviceNameReadModelBuilder>();
+        var create = ContextTestKit.Command<CreateChannel>(Guid.NewGuid());
+        create.DeviceId = Guid.NewGuid();
+        create.DeviceName = "Tester 3";
+        create.ChannelName = "Channel 1";
+        create.ChannelType = ChannelType.ChannelBoard;
+        var created = await kit.SendAsync(create);
+        Assert.True(created.IsSuccessful, string.Join(",", created.ValidationResults));
+
+        var rename = ContextTestKit.Command<RenameChannel>(create.AggregateId, created.VersionNumber);
+        rename.ChannelName = "Reference cell";
+        Assert.True((await kit.SendAsync(rename)).IsSuccessful);
+        var tooLong = ContextTestKit.Command<RenameChannel>(create.AggregateId, created.VersionNumber + 1);
+        tooLong.ChannelName = new string('x', 51);
+        var refused = await kit.SendAsync(tooLong);
+
+        var channel = await kit.WaitForAsync<ChannelDeviceName>(item => item.ChannelName == "Reference cell");
+        Assert.Equal("Tester 3", channel.DeviceName);
+        Assert.False(refused.IsSuccessful);
+        Assert.Contains(refused.ValidationResults, item => item.ErrorCode == "channelNameLength");
+    }
+}
