@@ -1,4 +1,5 @@
 using Autofac;
+using Microsoft.Extensions.Logging.Abstractions;
 using SollaRix.Server.Contract.Connections.Query.DeviceInterface.DriverMessages;
 using SollaRix.Server.Contract.Contexts.DeviceContext.Queries.ChannelsDeviceNames;
 using SollaRix.Server.Contract.Contexts.DeviceContext.Queries.RegisteredDevices;
@@ -13,6 +14,7 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Queries.ChannelsDeviceName
 using SollaRix.Server.Services.Contexts.DeviceContext.Queries.RegisteredDevices;
 using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.SyncDeviceToChannel;
 using ChannelEvents = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events;
+using DeviceInfoChanged = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.DeviceInfoChanged;
 using DeviceRenamed = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.DeviceRenamed;
 using RenameDevice = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands.RenameDevice;
 using SynchronizeChannel = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands.SynchronizeChannel;
@@ -153,5 +155,32 @@ public class DeviceContextTests
         Assert.Equal("Tester 3", channel.DeviceName);
         Assert.False(refused.IsSuccessful);
         Assert.Contains(refused.ValidationResults, item => item.ErrorCode == "channelNameLength");
+    }
+
+    [Fact]
+    public void A_device_records_its_reported_versions_once_and_needs_an_update_below_its_target_version()
+    {
+        var deviceId = Guid.NewGuid();
+        var create = ContextTestKit.Command<CreateDevice>(deviceId);
+        create.DeviceName = "Tester 4";
+        create.ControllerTargetVersion = new Version(2, 1);
+        create.IsValidated = true;
+        var history = new DeviceAggregate(create, NullLogger.Instance).Events.ToList();
+        ChangeDeviceInfo Report() => new()
+        {
+            AggregateId = deviceId, VersionNumber = 1, IsValidated = true, OsVersion = "Debian 12",
+            IpAddress = "192.0.2.10", Hostname = "tester4", ControllerCurrentVersion = new Version(2, 0)
+        };
+
+        var first = new DeviceAggregate(history, NullLogger.Instance);
+        first.Process(Report());
+        var changed = Assert.IsType<DeviceInfoChanged>(Assert.Single(first.Events));
+        var again = new DeviceAggregate(history.Concat(first.Events), NullLogger.Instance);
+        again.Process(Report());
+
+        Assert.True(changed.UpdateRequired);
+        Assert.Equal(new Version(2, 1), changed.ControllerTargetVersion);
+        Assert.Empty(again.Events);
+        Assert.True(again.ForceSuccessful);
     }
 }
