@@ -6,7 +6,8 @@ namespace SollaRix.Server.Services.Contexts.SystemContext.Services.ScriptRunners
 /// <summary>
 /// Runs commands and scripts on the server's own machine: through bash on Linux, through
 /// PowerShell on Windows. Commands given a root password run through "sudo -S" with the password
-/// on standard input. Output goes to the log file when one is given.
+/// on standard input (directly when the server is root already). Output goes to the log file when
+/// one is given.
 /// </summary>
 public class HostScriptRunner : IHostScriptRunner
 {
@@ -27,7 +28,10 @@ public class HostScriptRunner : IHostScriptRunner
     public Task<RunCommandResult> RunCommandOnTargetSystemAsync(string bashCommand, string logFilePath,
         string rootPassword, bool appendLog = true)
     {
-        return RunAsync("sudo", new[] { "-S", "-p", "", "bash", "-c", bashCommand }, rootPassword, logFilePath, appendLog);
+        // A server that already runs as root needs no sudo (and may have none installed).
+        return Environment.UserName == "root"
+            ? RunAsync("bash", new[] { "-c", bashCommand }, null, logFilePath, appendLog)
+            : RunAsync("sudo", new[] { "-S", "-p", "", "bash", "-c", bashCommand }, rootPassword, logFilePath, appendLog);
     }
 
     public Task<RunCommandResult> RunLocalScriptOnTargetSystemAsync(string localScriptPath, string scriptArguments,
