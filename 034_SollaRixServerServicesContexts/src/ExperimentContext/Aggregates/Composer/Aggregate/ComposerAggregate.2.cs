@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Graph;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Bases;
@@ -11,7 +10,6 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Co
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Step;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events.Step;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.CustomScript.Aggregate;
 using FluentValidation.Results;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate

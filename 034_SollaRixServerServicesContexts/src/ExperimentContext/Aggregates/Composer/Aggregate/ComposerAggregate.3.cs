@@ -6,7 +6,6 @@ using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Bases;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Step;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Snapshots;
 using FluentValidation;
 using FluentValidation.Results;
 

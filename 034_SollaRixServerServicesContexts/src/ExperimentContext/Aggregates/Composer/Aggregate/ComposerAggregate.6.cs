@@ -10,7 +10,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
     using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step.Components;
     using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events.Composer;
     using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events.Step;
-    using SollaRix.Server.Services.Contexts.MeasurementContext.Aggregates.Measurements.Aggregate;
     using FluentValidation.Results;
 
     public partial class ComposerAggregate : AggregateBase {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer.Interfaces.SecondTab;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Script;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps;
@@ -10,7 +9,6 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Ag
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step.Components;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Step;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events.Step;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Interfaces;
 using FluentValidation;
 using FluentValidation.Results;
 

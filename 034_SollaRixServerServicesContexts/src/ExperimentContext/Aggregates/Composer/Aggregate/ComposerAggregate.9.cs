@@ -2,23 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Reactive;
 using System.Reactive.Linq;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Angle;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Events;
-using SollaRix.Server.Contract.Infrastructure.Outbox;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Angle.Validators;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Script;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Bases;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Electrodes;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Factories;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Step;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events.Composer;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Queries.Step;
-using SollaRix.Server.Services.Seedwork.UnitOfWork;
-using Utils.Extensions;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate;
 

@@ -1,16 +1,10 @@
 using System;
 using System.Collections.ObjectModel;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Electrode;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Services.Step;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Events;
-using SollaRix.Server.Contract.Seedwork;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Script;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Bases;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events.Script;
-using SollaRix.Server.Services.Seedwork.UnitOfWork;
 using MediatR;
 using Microsoft.Extensions.Logging;
 

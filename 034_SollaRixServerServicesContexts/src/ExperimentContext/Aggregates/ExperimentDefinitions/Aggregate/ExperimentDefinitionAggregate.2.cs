@@ -1,4 +1,3 @@
-using SollaRix.Server.Contract.ExperimentContext.Queries;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellGroup;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellsAssembly;
@@ -15,7 +14,6 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentD
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Experiment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.SyncExperimentTestCell;
-using SollaRix.Server.Services.Infrastructure.SnapShot.Snapshot;
 using Microsoft.Extensions.Logging;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate

@@ -1,18 +1,13 @@
-using SollaRix.Server.Contract.Domain;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellGroup;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Experiment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellsComposition;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Electrode.Weight;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.TestCell;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellGroup;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellsComposition;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Electrode.Weight;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Experiment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.SyncExperimentTestCell;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.TestCell;
 using FluentValidation.Results;
 using Microsoft.Extensions.Logging;
 using System;
@@ -23,10 +18,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 {
     public partial class ExperimentDefinitionAggregate : AggregateBase
     {
-        private ExperimentDefinitionSnapshot _snapShot;
-
-        private Guid _defaultGraphColumnTemplateId;
-
         public ExperimentDefinitionAggregate(CreateExperiment command, ILogger logger) : this(logger)
         {
             AddCommandValidations(command);

@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 using System.Reactive.Linq;
-using SollaRix.Server.Contract.Configuration;
-using SollaRix.Server.Contract.Entities.FrontEnd;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Notification.SignalR;
-using SollaRix.Server.Infrastructure;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellsAssembly;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellsComposition;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Composer;
@@ -19,12 +16,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 {
     public partial class ExperimentDefinitionAggregate : AggregateBase
     {
-        /// <summary>
-        /// Snapshot of the current aggregate state. The Process methods read it to validate
-        /// commands and to work out positions and ids for the events they raise.
-        /// </summary>
-        private ExperimentDefinitionSnapshot _snapShot;
-
         private void Process(ChangeCellsCompositionElectrode2 command)
         {
             // Validation and event mapping for material changes are shared in ProcessMaterial.

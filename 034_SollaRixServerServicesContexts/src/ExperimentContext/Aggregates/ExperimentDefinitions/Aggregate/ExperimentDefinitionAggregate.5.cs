@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SollaRix.Server.Contract;
-using SollaRix.Server.Contract.Common.Experiment;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Notification.SignalR;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.SyncExperimentTestCell;
@@ -18,8 +17,6 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentD
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellGroup;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Experiment;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components;
-using SollaRix.Server.Services.Infrastructure.Commands;
 using FluentValidation;
 using FluentValidation.Results;
 using Microsoft.Extensions.Logging;
@@ -28,8 +25,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
 public partial class ExperimentDefinitionAggregate : AggregateBase
 {
-    private readonly ILogger _logger;
-    private ExperimentDefinitionSnapshot _snapShot;
     
     /// <summary>
     /// This is recorded without any validation; the command's values pass straight into the event.

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using SollaRix.Server.Contract.Infrastructure;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Shared.Entities.Cells;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.CellGroups;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.CellsAssembly;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.Cells;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellGroup;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellsAssembly;
@@ -28,12 +26,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 {
     public partial class ExperimentDefinitionAggregate : AggregateBase
     {
-        /// <summary>
-        /// Holds the state rebuilt from events. Every Hydrate handler writes to it, and every check
-        /// reads from it.
-        /// </summary>
-        private ExperimentDefinitionSnapshot _snapShot;
-
         private void Hydrate(ComposerCompletedChanged @event)
         {
             // Single throws unless exactly one group and one assigned composer match, so replay

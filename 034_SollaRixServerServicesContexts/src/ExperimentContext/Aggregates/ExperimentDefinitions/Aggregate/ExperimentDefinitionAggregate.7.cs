@@ -19,8 +19,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
 public partial class ExperimentDefinitionAggregate : AggregateBase
 {
-    private ExperimentDefinitionSnapshot _snapShot = null!;
-
     /// <summary>
     /// Looks the cell up among available cells by TestCellId. If it is not found, a not-exists
     /// error is added instead. A reusable cell blocks the change, and its tag is then read from

@@ -7,8 +7,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
 public partial class ExperimentDefinitionAggregate : AggregateBase
 {
-    private ExperimentDefinitionSnapshot _snapShot = default!;
-
     #region Domain specific
 
     private ICommunicationObject AddTestCellToCellGroup<T>(T command, Guid testCellId, Guid experimentCellId,

@@ -1,15 +1,16 @@
 using System.Collections.Generic;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Results;
 using Microsoft.Extensions.Logging;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Response;
-using SollaRix.Server.Services.Infrastructure.States;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate;
 
 public partial class ExperimentDefinitionAggregate : AggregateBase
 {
     private readonly ILogger _logger;
+    /// <summary>
+    /// Holds the state rebuilt from events. Every Hydrate handler writes to it, and every check
+    /// reads from it, to validate commands and to work out positions and ids for the events.
+    /// </summary>
     private ExperimentDefinitionSnapshot _snapShot;
 
     /// <summary>

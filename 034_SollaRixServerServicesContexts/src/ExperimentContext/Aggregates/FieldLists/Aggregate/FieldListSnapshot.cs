@@ -1,6 +1,5 @@
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.FieldList;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.SeriesDefinitions.Aggregate.Models;
 using System;
 using System.Collections.Generic;
 

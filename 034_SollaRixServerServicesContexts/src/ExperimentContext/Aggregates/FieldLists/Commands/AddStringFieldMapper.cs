@@ -1,5 +1,6 @@
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Aggregate.Validators.Components;
+using SollaRix.Server.Contract.Infrastructure.Commands;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Commands;
 

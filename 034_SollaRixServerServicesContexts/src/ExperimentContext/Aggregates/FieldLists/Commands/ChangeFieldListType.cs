@@ -1,6 +1,7 @@
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.FieldList;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Aggregate.Validators.Components;
+using SollaRix.Server.Contract.Infrastructure.Commands;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Commands;
 

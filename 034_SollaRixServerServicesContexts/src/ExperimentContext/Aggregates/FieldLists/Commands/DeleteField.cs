@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.FieldList;
-using SollaRix.Server.Contract.Contexts.VirtualInstrumentContext.Aggregate.Role;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Aggregate.Validators.Components;

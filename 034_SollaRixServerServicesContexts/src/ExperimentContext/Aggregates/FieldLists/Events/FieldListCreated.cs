@@ -1,4 +1,5 @@
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.FieldList;
+using SollaRix.Server.Contract.Infrastructure;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Events
 {

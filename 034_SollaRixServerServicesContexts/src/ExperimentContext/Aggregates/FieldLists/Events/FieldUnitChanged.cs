@@ -1,3 +1,4 @@
+using SollaRix.Server.Contract.Infrastructure;
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Events
 {
     /// <summary>

@@ -2,7 +2,6 @@
 
 using System;
 using System.Collections.Generic;
-using SollaRix.Server.Contract.Connections.Query.TestCellInterface;
 using SollaRix.Server.Contract.Connections.Query.TestCellInterface.Capabilities;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.CellBuilds;
 using SollaRix.Server.Contract.Infrastructure.Commands;

@@ -1,6 +1,5 @@
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
 using SollaRix.Server.Contract.Infrastructure;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands;
 using System;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events.Step

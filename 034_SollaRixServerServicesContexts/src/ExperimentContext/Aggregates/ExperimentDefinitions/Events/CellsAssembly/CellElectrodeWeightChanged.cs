@@ -1,4 +1,3 @@
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.ValueObject;
 using SollaRix.Server.Contract.Infrastructure;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 

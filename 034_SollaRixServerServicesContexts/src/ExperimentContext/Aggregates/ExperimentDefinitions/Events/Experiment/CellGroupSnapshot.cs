@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Experiments.ExperimentDefinitions;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Experiment
 {

@@ -2,7 +2,6 @@ using SollaRix.Server.Contract.Infrastructure;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Experiment
 {
-    using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Execution.ValueObject;
 
     /// <summary>
     /// Raised when an experiment starts; it carries the experiment name, reference id, creation

@@ -1,5 +1,4 @@
 using System;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentDefinitions;
 using SollaRix.Server.Contract.Infrastructure;
 using SollaRix.Server.Contract.Notification.SignalR.TestCells;
 

@@ -3,11 +3,6 @@ using SollaRix.Server.Contract.Localization;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.StringIntegerMappings.Aggregate.Validators;
 
-public interface IFieldName
-{
-    string FieldName { get; }
-}
-
 /// <summary>
 /// Requires a field name of 1 to 50 characters; a null name also fails the empty and length rules,
 /// so it reports several errors.

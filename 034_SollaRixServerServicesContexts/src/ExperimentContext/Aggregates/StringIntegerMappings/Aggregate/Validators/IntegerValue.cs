@@ -3,11 +3,6 @@ using SollaRix.Server.Contract.Localization;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.StringIntegerMappings.Aggregate.Validators;
 
-public interface IIntegerValue
-{
-    int IntegerValue { get; }
-}
-
 /// <summary>
 /// Only values of 1 or more are accepted; 0 and negative numbers are rejected.
 /// </summary>

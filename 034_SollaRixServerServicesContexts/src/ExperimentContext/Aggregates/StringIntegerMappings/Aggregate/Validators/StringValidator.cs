@@ -3,11 +3,6 @@ using SollaRix.Server.Contract.Localization;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.StringIntegerMappings.Aggregate.Validators;
 
-public interface IStringValue
-{
-    string StringValue { get; }
-}
-
 /// <summary>
 /// Only null is rejected; an empty string is still a valid text value.
 /// </summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Logger;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Electrodes;
 using Microsoft.Extensions.Logging;
 using ComposerStepModeEnum = SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer.ComposerStepModeEnum;

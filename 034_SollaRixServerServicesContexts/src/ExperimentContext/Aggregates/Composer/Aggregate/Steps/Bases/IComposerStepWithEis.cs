@@ -1,3 +1,4 @@
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Bases;
 
 /// <summary>

@@ -1,5 +1,6 @@
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Electrodes;
 using Microsoft.Extensions.Logging;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
 
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Bases;

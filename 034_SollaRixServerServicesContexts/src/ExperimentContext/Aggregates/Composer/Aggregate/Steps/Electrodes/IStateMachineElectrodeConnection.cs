@@ -1,4 +1,6 @@
+using Appccelerate.StateMachine.Persistence;
 using Microsoft.Extensions.Logging;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Electrodes;
 

@@ -1,7 +1,6 @@
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Utils;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Composer;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Composer;

@@ -1,6 +1,5 @@
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Queries;
-using SollaRix.Server.Contract.Infrastructure.Queries.ReadModel;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Composer.Components;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Composer;
 

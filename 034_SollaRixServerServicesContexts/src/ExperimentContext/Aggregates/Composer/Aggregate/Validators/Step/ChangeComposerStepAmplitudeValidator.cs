@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Angle.Validators;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step.Components;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Step;
 

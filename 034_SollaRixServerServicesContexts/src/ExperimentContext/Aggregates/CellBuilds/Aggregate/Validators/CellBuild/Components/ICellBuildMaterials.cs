@@ -1,4 +1,5 @@
 using ICellBuildCellsMaterial = SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.CellBuilds.ICellBuildCellsMaterial;
+using SollaRix.Server.Contract.Infrastructure.Commands;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.CellBuilds.Aggregate.Validators.CellBuild.Components;
 

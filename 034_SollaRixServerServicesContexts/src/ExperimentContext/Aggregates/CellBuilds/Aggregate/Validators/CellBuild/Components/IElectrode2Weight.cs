@@ -1,3 +1,4 @@
+using SollaRix.Server.Contract.Infrastructure.Commands;
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.CellBuilds.Aggregate.Validators.CellBuild.Components;
 
 /// <summary>

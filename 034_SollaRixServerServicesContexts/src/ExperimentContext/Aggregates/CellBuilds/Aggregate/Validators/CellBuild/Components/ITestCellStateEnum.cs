@@ -1,4 +1,5 @@
 using TestCellStateEnum = SollaRix.Server.Contract.Notification.SignalR.TestCells.TestCellStateEnum;
+using SollaRix.Server.Contract.Infrastructure.Commands;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.CellBuilds.Aggregate.Validators.CellBuild.Components;
 

@@ -1,4 +1,3 @@
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregates.Aggregate;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using FluentValidation;
 

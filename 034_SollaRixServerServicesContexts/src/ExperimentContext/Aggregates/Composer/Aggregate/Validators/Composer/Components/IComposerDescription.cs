@@ -1,3 +1,4 @@
+using SollaRix.Server.Contract.Infrastructure.Commands;
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Composer.Components;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Linq.Expressions;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using FluentValidation;
 

@@ -1,5 +1,6 @@
 using CurrentRangeEnum=SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer.CurrentRangeEnum;
 using SiPrefixEnum=SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer.SiPrefixEnum;
+using SollaRix.Server.Contract.Infrastructure.Commands;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step.Components;
 

@@ -1,3 +1,5 @@
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
+using SollaRix.Server.Contract.Infrastructure.Commands;
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step.Components;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellGroups;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using FluentValidation;
 

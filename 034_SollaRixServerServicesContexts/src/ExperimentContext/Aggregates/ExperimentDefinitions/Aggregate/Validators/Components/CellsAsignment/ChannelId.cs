@@ -1,10 +1,8 @@
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.CellsAsignment;
 
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Enveironment.ExperimentContext.Aggregates.ExperimentDefinitions.Requests;
 using FluentValidation;
-using SollaRix.Server.Contract.Enveironment;
 
 /// <summary>
 /// A channel identifier must be set.

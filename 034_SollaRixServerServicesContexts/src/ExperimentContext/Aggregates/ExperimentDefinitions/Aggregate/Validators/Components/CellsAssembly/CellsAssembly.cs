@@ -1,10 +1,7 @@
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.CellsAssembly;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Enveironment.ExperimentContext.Aggregates.ExperimentDefinitions.Requests;
 using FluentValidation;
-using SollaRix.Server.Contract.Enveironment;
-using SollaRix.Server.Contract.Enveironment.ExperimentContext.Aggregates.ExperimentDefinitions;
 
 /// <summary>
 /// Only presence is checked here. The content of the transitions value is not validated.

@@ -1,11 +1,8 @@
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.Composer;
 
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Enveironment.ExperimentContext.Aggregates.ExperimentDefinitions.Requests;
 using FluentValidation;
-using SollaRix.Server.Contract.Enveironment;
-using SollaRix.Server.Contract.Enveironment.ExperimentContext.Aggregates.ExperimentDefinitions;
 
 /// <summary>
 /// Requires a set composer identifier: not null and not Guid.Empty.

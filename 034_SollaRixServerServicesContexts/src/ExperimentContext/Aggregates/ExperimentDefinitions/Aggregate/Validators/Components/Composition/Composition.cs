@@ -1,9 +1,7 @@
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.Composition;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using FluentValidation;
-using SollaRix.Server.Contract.Enveironment;
-using SollaRix.Server.Contract.Enveironment.ExperimentContext.Aggregates.ExperimentDefinitions;
 
 /// <summary>
 /// Checks that a composition names a material and carries a name. Each rule is declared separately,
