@@ -50,10 +50,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             {
                 case SiPrefixEnum.Kilo:
                     return 3 ;
-                case SiPrefixEnum.SiUnit:
-                    return 0;
-                // None gives the same factor as SiUnit, so a value without a prefix is taken to
-                // already be in the base unit.
+                // None is the base unit itself, so a value without a prefix is taken as it is.
                 case SiPrefixEnum.None:
                     return 0;
                 case SiPrefixEnum.Milli:

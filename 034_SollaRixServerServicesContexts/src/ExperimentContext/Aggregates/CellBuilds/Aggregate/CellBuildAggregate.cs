@@ -121,8 +121,8 @@ public class CellBuildAggregate: AggregateBase
     private void Process(DisassembleCellBuild command)
     {
         var evt = ToEvent<CellBuildDisassembled>(command);
-        // Disassembly always records the Modulation state, whatever state the build had before.
-        evt.TestCellStateEnum = SollaRix.Server.Contract.Notification.SignalR.TestCells.TestCellStateEnum.Modulation;
+        // Disassembly always records the Disassembled state, whatever state the build had before.
+        evt.TestCellStateEnum = SollaRix.Server.Contract.Notification.SignalR.TestCells.TestCellStateEnum.Disassembled;
         AddEvent(evt);
     }
 

@@ -83,11 +83,11 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             safetyLimitsChanged.LimitI = command.LimitI;
             // If no prefix is given, defaults are used: nano for the current limit, and milli for
             // both voltage limits.
-            safetyLimitsChanged.SiPrefixLimitI = command.SiPrefixLimitI ?? SiPrefixEnum.NANO;
+            safetyLimitsChanged.SiPrefixLimitI = command.SiPrefixLimitI ?? SiPrefixEnum.Nano;
             safetyLimitsChanged.MaxLimitV12 = command.MaxLimitV12;
-            safetyLimitsChanged.SiPrefixMaxLimitV12 = command.SiPrefixMaxLimitV12 ?? SiPrefixEnum.MILLI;
+            safetyLimitsChanged.SiPrefixMaxLimitV12 = command.SiPrefixMaxLimitV12 ?? SiPrefixEnum.Milli;
             safetyLimitsChanged.MinLimitV12 = command.MinLimitV12;
-            safetyLimitsChanged.SiPrefixMinLimitV12 = command.SiPrefixMinLimitV12 ?? SiPrefixEnum.MILLI;
+            safetyLimitsChanged.SiPrefixMinLimitV12 = command.SiPrefixMinLimitV12 ?? SiPrefixEnum.Milli;
 
             AddEvent(safetyLimitsChanged);
             

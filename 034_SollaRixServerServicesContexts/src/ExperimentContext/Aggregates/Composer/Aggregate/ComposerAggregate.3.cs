@@ -50,11 +50,11 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                         case ElectrodeTypeEnum.ElectrodeR:
                             changed = stepWithElectrodes.SetElectrodeRTo(mode);
                             break;
-                        case ElectrodeTypeEnum.NoElectrode:
-                            // NoElectrode is only accepted together with Disconnected, and then it
+                        case ElectrodeTypeEnum.Undefined:
+                            // Undefined is only accepted together with Off, and then it
                             // resets the whole connection. With any other mode, changed stays
                             // false and the pair is rejected below.
-                            if (mode == ElectrodeModeEnum.Disconnected)
+                            if (mode == ElectrodeModeEnum.Off)
                             {
                                 changed = stepWithElectrodes.Reset(Logger);
                             }
@@ -139,7 +139,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
 
             // A missing prefix means the value is already in base units. The event stores the same
             // default.
-            var siValuePrefix = command.SiPrefix ?? SiPrefixEnum.NoPrefix;
+            var siValuePrefix = command.SiPrefix ?? SiPrefixEnum.None;
 
             if (step != null)
             {
@@ -147,7 +147,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                 {
                     switch (((IComposerStepWithElectrodes)step).Mode)
                     {
-                        case ComposerStepModeEnum.Potentiostatically:
+                        case ComposerStepModeEnum.Potentiostat:
                             // The value is converted to volts before it is compared. For example,
                             // 7500 with the Milli prefix gives 7.5 V, which passes the hard limit
                             // and adds the specification warning.
@@ -264,7 +264,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             var evt           = ToEvent<Events.Step.ComposerStepValueChanged>(command);
             evt.ComposerStepId = command.ComposerStepId;
             evt.Value          = command.Value;
-            evt.SiPrefix       = command.SiPrefix ?? SiPrefixEnum.NoPrefix;
+            evt.SiPrefix       = command.SiPrefix ?? SiPrefixEnum.None;
             AddEvent(evt);
             CheckStepComplete(evt, command.ComposerStepId);
         }

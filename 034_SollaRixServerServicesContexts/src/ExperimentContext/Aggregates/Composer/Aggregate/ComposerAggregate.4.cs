@@ -134,7 +134,7 @@ public partial class ComposerAggregate : AggregateBase
         var step = _snapShot.Steps.SingleOrDefault(item => item.ComposerStepId == command.ComposerStepId);
 
         if (step is not null && step is IComposerStepWithEis stepEis)
-            if (stepEis.StepType == ComposerStepTypeEnum.PotentialImpedanceSpectroscopyStep)
+            if (stepEis.StepType == ComposerStepTypeEnum.PotentiostaticElectricalImpedanceSpectroscopy)
             {
                 // Limits are expressed in mV, so 7000 means 7 V. Errors block the change. Warnings
                 // fall outside specification but still let the event be recorded when nothing else
@@ -156,7 +156,7 @@ public partial class ComposerAggregate : AggregateBase
                     AddValidationFailure(new ValidationFailure("Amplitude", "Value above 5 V is out of specification in PEIS") { ErrorCode = "ComposerAggregate_25", Severity = Severity.Warning });
             }
             else
-            if (stepEis.StepType == ComposerStepTypeEnum.GalvanostaticEisStep)
+            if (stepEis.StepType == ComposerStepTypeEnum.GalvanostaticElectricalImpedanceSpectroscopy)
             {
                 // Limits are expressed in mA. The error bounds are 0 to 120 and the warning bounds
                 // are 0.0001 to 100. A value of 110 mA therefore only warns.

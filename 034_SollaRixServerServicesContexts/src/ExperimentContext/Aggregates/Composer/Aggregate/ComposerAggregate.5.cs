@@ -27,7 +27,7 @@ public partial class ComposerAggregate : AggregateBase
                 FieldListId = item.FieldListId,
                 Name = item.Name,
                 VersionNumber = item.VersionNumber,
-                FieldListType = item.FieldListType is Events.Composer.FieldListType.Both ? Script.DefaultfieldListType.Both : Script.DefaultfieldListType.Single,
+                FieldListType = item.FieldListType is DefaultComposerFieldListType.Input ? DefaultfieldListType.Input : DefaultfieldListType.Output,
                 Fields = item.Fields.Select(field => new DefaultField
                 {
                     Name = field.Name,

@@ -34,23 +34,23 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             // during replay.
             SetupStateMachine(step);
             switch (@event.ElectrodeType) {
-                case ElectrodeTypeEnum.E1:
+                case ElectrodeTypeEnum.Electrode1:
                     step.SetElectrode1To(@event.ElectrodeMode);
                     break;
-                case ElectrodeTypeEnum.E2:
+                case ElectrodeTypeEnum.Electrode2:
                     step.SetElectrode2To(@event.ElectrodeMode);
                     break;
-                case ElectrodeTypeEnum.ER:
+                case ElectrodeTypeEnum.ElectrodeR:
                     step.SetElectrodeRTo(@event.ElectrodeMode);
                     break;
-                // A reset is applied only when paired with the off mode; any other mode with reset
+                // A reset (Undefined) is applied only when paired with the Off mode; any other mode with it
                 // leaves the electrodes unchanged.
-                case ElectrodeTypeEnum.reset:
-                    if (@event.ElectrodeMode == ElectrodeModeEnum.off) {
+                case ElectrodeTypeEnum.Undefined:
+                    if (@event.ElectrodeMode == ElectrodeModeEnum.Off) {
                         step.Reset(Logger);
                     }
                     break;
-                case ElectrodeTypeEnum.none:
+                case ElectrodeTypeEnum.All:
                     break;
                 default:
                     // Unknown electrode types stop the replay instead of being skipped silently.

@@ -187,7 +187,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                 lastEvent = CreateDefaultLimitEvent(command, lastEvent);
             }
 
-            lastEvent = CreateBandWidthEvent(command, BandwidthEnum._500, lastEvent);
+            lastEvent = CreateBandWidthEvent(command, BandwidthEnum.Medium, lastEvent);
             lastEvent = CreateDefaultRecodingEvent(command, 1, 0.01m, lastEvent);
             lastEvent = CreateDefaultValueEvents(command, lastEvent);
             lastEvent = CreateDefaultElectrodeEvent(command, lastEvent, step);
@@ -202,7 +202,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                 lastEvent = CreateDefaultLimitEvent(command, lastEvent);
             }
 
-            lastEvent = CreateBandWidthEvent(command, BandwidthEnum._500, lastEvent);
+            lastEvent = CreateBandWidthEvent(command, BandwidthEnum.Medium, lastEvent);
             lastEvent = CreateDefaultRecodingEvent(command, 1, 0.01m, lastEvent);
             lastEvent = CreateDefaultValueEvents(command, lastEvent);
             // Value type defaults are emitted only for kinds whose value is voltage based;
@@ -227,7 +227,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                 lastEvent = CreateDefaultLimitEvent(command, lastEvent);
             }
 
-            lastEvent = CreateBandWidthEvent(command, BandwidthEnum._500, lastEvent);
+            lastEvent = CreateBandWidthEvent(command, BandwidthEnum.Medium, lastEvent);
             lastEvent = CreateDefaultRecodingEvent(command, 1, 0.01m, lastEvent);
             lastEvent = CreateDefaultValueEvents(command, lastEvent);
             lastEvent = CreateDefaultValueTypeEvents(command, lastEvent);
@@ -243,7 +243,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                 lastEvent = CreateDefaultLimitEvent(command, lastEvent);
             }
 
-            lastEvent = CreateBandWidthEvent(command, BandwidthEnum._500, lastEvent);
+            lastEvent = CreateBandWidthEvent(command, BandwidthEnum.Medium, lastEvent);
             // The impedance settings are added before recording here, unlike the non-impedance
             // kinds, which go straight from bandwidth to recording.
             lastEvent = CreateDefaultEisEvents(command, lastEvent);
@@ -264,7 +264,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                 lastEvent = CreateDefaultLimitEvent(command, lastEvent);
             }
 
-            lastEvent = CreateBandWidthEvent(command, BandwidthEnum._500, lastEvent);
+            lastEvent = CreateBandWidthEvent(command, BandwidthEnum.Medium, lastEvent);
             // Keep this sequence identical to the PEIS one so both impedance kinds start from the
             // same defaults.
             lastEvent = CreateDefaultEisEvents(command, lastEvent);

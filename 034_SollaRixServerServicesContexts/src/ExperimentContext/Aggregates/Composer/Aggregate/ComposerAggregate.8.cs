@@ -34,7 +34,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             // Geis gets a 1 milli amplitude and every other step type gets 10 milli. Each event is
             // built from the previous one and AddEvent returns the new last event, so the chain
             // order is the record order.
-            if (command.StepType == ComposerStepTypeEnum.Geis)
+            if (command.StepType == ComposerStepTypeEnum.GalvanostaticElectricalImpedanceSpectroscopy)
             {
                 ComposerStepAmplitudeChanged amplitude = this.ToEvent<ComposerStepAmplitudeChanged>(lastEvent);
                 amplitude.ComposerStepId = command.ComposerStepId;
@@ -101,7 +101,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
 
             ComposerStepCurrentRangeChanged currentRange = this.ToEvent<ComposerStepCurrentRangeChanged>(lastEvent);
             currentRange.ComposerStepId = command.ComposerStepId;
-            currentRange.Range = CurrentRangeEnum.Auto;
+            currentRange.Range = CurrentRangeEnum.AutoRange;
             lastEvent = this.AddEvent(currentRange);
 
             return lastEvent;
@@ -121,22 +121,22 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             switch (command.StepType)
             {
                 // Voltage-driven steps default to a constant voltage value type.
-                case ComposerStepTypeEnum ste when ste is ComposerStepTypeEnum.Cv or ComposerStepTypeEnum.Midevio or ComposerStepTypeEnum.Peis:
+                case ComposerStepTypeEnum ste when ste is ComposerStepTypeEnum.ConstantVoltage or ComposerStepTypeEnum.VoltageScan or ComposerStepTypeEnum.PotentiostaticElectricalImpedanceSpectroscopy:
                     {
                         ComposerStepVoltageValueTypeChanged voltageValueType = this.ToEvent<ComposerStepVoltageValueTypeChanged>(lastEvent);
                         voltageValueType.ComposerStepId = command.ComposerStepId;
-                        voltageValueType.VoltageValueType = VoltageValueTypeEnum.Constant;
+                        voltageValueType.VoltageValueType = VoltageValueTypeEnum.Absolute;
                         lastEvent = this.AddEvent(voltageValueType);
                         break;
                     }
 
                 // Geis is the only current-driven step given a value type here, and it defaults to
                 // a constant current.
-                case ComposerStepTypeEnum.Geis:
+                case ComposerStepTypeEnum.GalvanostaticElectricalImpedanceSpectroscopy:
                 {
                     ComposerStepCurrentValueTypeChanged currentValueType = this.ToEvent<ComposerStepCurrentValueTypeChanged>(lastEvent);
                     currentValueType.ComposerStepId = command.ComposerStepId;
-                    currentValueType.CurrentValueType = CurrentValueTypeEnum.Constant;
+                    currentValueType.CurrentValueType = CurrentValueTypeEnum.Absolute;
                     lastEvent = this.AddEvent(currentValueType);
                     break;
                 }
@@ -163,16 +163,16 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                 // default limit of both paired types.
                 switch (stepType)
                 {
-                    case ComposerStepTypeEnum.Peis:
-                    case ComposerStepTypeEnum.Geis:
+                    case ComposerStepTypeEnum.PotentiostaticElectricalImpedanceSpectroscopy:
+                    case ComposerStepTypeEnum.GalvanostaticElectricalImpedanceSpectroscopy:
                         fieldId = Guid.Parse("3954b2ce-6e9b-4143-a225-aa94fc3f5870");
                         break;
-                    case ComposerStepTypeEnum.Cv:
-                    case ComposerStepTypeEnum.Ca:
+                    case ComposerStepTypeEnum.ConstantVoltage:
+                    case ComposerStepTypeEnum.OpenCircuitVoltage:
                         fieldId = Guid.Parse("2f942866-85b6-44cf-9afe-6288b66c318c");
                         break;
-                    case ComposerStepTypeEnum.Cc:
-                    case ComposerStepTypeEnum.Midevio:
+                    case ComposerStepTypeEnum.ConstantCurrent:
+                    case ComposerStepTypeEnum.VoltageScan:
                         fieldId = Guid.Parse("07aea8e1-a913-4a90-a729-0a7dab0d808b");
                         break;
                 }
@@ -204,7 +204,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             limitCreated.LimitId = Guid.NewGuid();
             // The default limit is a Stop comparison against 0 with no loops, switching to the
             // next step, with no explicit next step id.
-            limitCreated.Operator = CompareEnum.Stop;
+            limitCreated.Operator = CompareEnum.BiggerThan;
             limitCreated.SiPrefix = SiPrefixEnum.None;
             limitCreated.NextStepId = Guid.Empty;
             limitCreated.SwitchNext = true;
@@ -228,20 +228,20 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             // snapshot of the current connection state.
             ComposerStepElectrodeModeSet electrodeModeSet = this.ToEvent<ComposerStepElectrodeModeSet>(lastEvent);
             electrodeModeSet.ComposerStepId = command.ComposerStepId;
-            electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.R, ElectrodeModeEnum.None, composerStepWithElectrodes.Connection, electrodeModeSet);
+            electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Off, composerStepWithElectrodes.Connection, electrodeModeSet);
             lastEvent = this.AddEvent(electrodeModeSet);
 
             // Cc and Geis only connect the working electrode and disconnect the counter electrode.
             // All other types then also ground the counter electrode, which adds a third event.
-            if (command.StepType == ComposerStepTypeEnum.Cc || command.StepType == ComposerStepTypeEnum.Geis)
+            if (command.StepType == ComposerStepTypeEnum.ConstantCurrent || command.StepType == ComposerStepTypeEnum.GalvanostaticElectricalImpedanceSpectroscopy)
             {
                 electrodeModeSet = this.ToEvent<ComposerStepElectrodeModeSet>(lastEvent);
                 electrodeModeSet.ComposerStepId = command.ComposerStepId;
                 // The connection state is changed before SetElectrodeMode copies it into the
                 // event, so each event records the electrode states after its own change. Swapping
                 // these two lines would record the state before the change.
-                composerStepWithElectrodes.SetElectrode1To(ElectrodeModeEnum.Connect);
-                electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.Working, ElectrodeModeEnum.Connect, composerStepWithElectrodes.Connection, electrodeModeSet);
+                composerStepWithElectrodes.SetElectrode1To(ElectrodeModeEnum.WorkingElectrodeOn);
+                electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOn, composerStepWithElectrodes.Connection, electrodeModeSet);
                 lastEvent = this.AddEvent(electrodeModeSet);
 
                 electrodeModeSet = this.ToEvent<ComposerStepElectrodeModeSet>(lastEvent);
@@ -249,16 +249,16 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                 // This call goes through the Connection rather than the step itself, as the other
                 // branch does. The event still snapshots composerStepWithElectrodes.Connection
                 // afterwards.
-                composerStepWithElectrodes.Connection.SetElectrode2To(ElectrodeModeEnum.Disconnect);
-                electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.Counter, ElectrodeModeEnum.Disconnect, composerStepWithElectrodes.Connection, electrodeModeSet);
+                composerStepWithElectrodes.Connection.SetElectrode2To(ElectrodeModeEnum.CounterElectrodeOn);
+                electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOn, composerStepWithElectrodes.Connection, electrodeModeSet);
                 lastEvent = this.AddEvent(electrodeModeSet);
             }
             else
             {
                 electrodeModeSet = this.ToEvent<ComposerStepElectrodeModeSet>(lastEvent);
                 electrodeModeSet.ComposerStepId = command.ComposerStepId;
-                composerStepWithElectrodes.SetElectrode1To(ElectrodeModeEnum.Connect);
-                electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.Working, ElectrodeModeEnum.Connect, composerStepWithElectrodes.Connection, electrodeModeSet);
+                composerStepWithElectrodes.SetElectrode1To(ElectrodeModeEnum.WorkingElectrodeOn);
+                electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOn, composerStepWithElectrodes.Connection, electrodeModeSet);
                 lastEvent = this.AddEvent(electrodeModeSet);
 
                 electrodeModeSet = this.ToEvent<ComposerStepElectrodeModeSet>(lastEvent);
@@ -266,14 +266,14 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                 // The counter electrode passes through Disconnect before Ground, giving two events
                 // in that order. The connection state therefore moves through each mode in turn
                 // rather than jumping straight to Ground.
-                composerStepWithElectrodes.SetElectrode2To(ElectrodeModeEnum.Disconnect);
-                electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.Counter, ElectrodeModeEnum.Disconnect, composerStepWithElectrodes.Connection, electrodeModeSet);
+                composerStepWithElectrodes.SetElectrode2To(ElectrodeModeEnum.ReferenceElectrodeOn);
+                electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOn, composerStepWithElectrodes.Connection, electrodeModeSet);
                 lastEvent = this.AddEvent(electrodeModeSet);
 
                 electrodeModeSet = this.ToEvent<ComposerStepElectrodeModeSet>(lastEvent);
                 electrodeModeSet.ComposerStepId = command.ComposerStepId;
-                composerStepWithElectrodes.SetElectrode2To(ElectrodeModeEnum.Ground);
-                electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.Counter, ElectrodeModeEnum.Ground, composerStepWithElectrodes.Connection, electrodeModeSet);
+                composerStepWithElectrodes.SetElectrode2To(ElectrodeModeEnum.CounterElectrodeOn);
+                electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOn, composerStepWithElectrodes.Connection, electrodeModeSet);
                 lastEvent = this.AddEvent(electrodeModeSet);
             }
 
@@ -340,13 +340,13 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             // ArgumentOutOfRangeException, so a new step type needs an arm here.
             IComposerStep step = type switch
             {
-                ComposerStepTypeEnum.Cc => new ComposerStepConstantCurrent(this.IndexResolver, this.Logger) { ComposerStepId = id },
+                ComposerStepTypeEnum.ConstantCurrent => new ComposerStepConstantCurrent(this.IndexResolver, this.Logger) { ComposerStepId = id },
                 ComposerStepTypeEnum.Off => new ComposerStepOff { ComposerStepId = id },
-                ComposerStepTypeEnum.Cv => new ComposerStepConstantVoltage(this.IndexResolver, this.Logger) { ComposerStepId = id },
-                ComposerStepTypeEnum.Ca => new ComposerStepOpenCircuitVoltage(this.IndexResolver) { ComposerStepId = id },
-                ComposerStepTypeEnum.Midevio => new ComposerStepVoltageScan(this.IndexResolver, this.Logger) { ComposerStepId = id },
-                ComposerStepTypeEnum.Peis => new ComposerStepPeis(this.IndexResolver, this.Logger) { ComposerStepId = id },
-                ComposerStepTypeEnum.Geis => new ComposerStepGeis(this.IndexResolver, this.Logger) { ComposerStepId = id },
+                ComposerStepTypeEnum.ConstantVoltage => new ComposerStepConstantVoltage(this.IndexResolver, this.Logger) { ComposerStepId = id },
+                ComposerStepTypeEnum.OpenCircuitVoltage => new ComposerStepOpenCircuitVoltage(this.IndexResolver) { ComposerStepId = id },
+                ComposerStepTypeEnum.VoltageScan => new ComposerStepVoltageScan(this.IndexResolver, this.Logger) { ComposerStepId = id },
+                ComposerStepTypeEnum.PotentiostaticElectricalImpedanceSpectroscopy => new ComposerStepPeis(this.IndexResolver, this.Logger) { ComposerStepId = id },
+                ComposerStepTypeEnum.GalvanostaticElectricalImpedanceSpectroscopy => new ComposerStepGeis(this.IndexResolver, this.Logger) { ComposerStepId = id },
                 _ => throw new ArgumentOutOfRangeException(nameof(type), type, null)
             };
 

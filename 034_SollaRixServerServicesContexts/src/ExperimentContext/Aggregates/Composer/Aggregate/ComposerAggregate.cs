@@ -127,7 +127,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
 
         /// <summary>
         /// Builds a custom-script composer. Although the event is named DefaultComposerCreated, it
-        /// records ScriptTypeEnum.Custom together with a CustomComposerScript.
+        /// records ScriptTypeEnum.CustomScript together with a CustomComposerScript.
         /// </summary>
         public ComposerAggregate(CreateDefaultComposer command, ILogger logger) : this(logger)
         {
@@ -145,7 +145,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                 IsExperimentComposer = command.IsExperimentComposer,
                 CellGroupId = command.CellGroupId,
                 ExperimentId = command.ExperimentId,
-                ScriptType = ScriptTypeEnum.Custom,
+                ScriptType = ScriptTypeEnum.CustomScript,
                 Script = new CustomComposerScript
                 {
                     Name = command.Script.Name,
@@ -191,7 +191,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                 IsExperimentComposer = command.IsExperimentComposer,
                 CellGroupId = command.CellGroupId,
                 ExperimentId = command.ExperimentId,
-                ScriptType = ScriptTypeEnum.Default,
+                ScriptType = ScriptTypeEnum.Composer,
                 Script = new DefaultComposerScript
                 {
                     Name = command.Script.Name,
@@ -205,10 +205,9 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                         Name = item.Name,
                         VersionNumber = item.VersionNumber,
                         FieldListId = item.FieldListId,
-                        FieldListType = item.FieldListType == Contract.Contexts.ExperimentContext.Aggregate.Composer
-                            .FieldListTypeEnum.Custom
-                            ? Events.Composer.DefaultComposerFieldListType.Custom
-                            : Events.Composer.DefaultComposerFieldListType.Multiple,
+                        FieldListType = item.FieldListType == AttachDefaultComposerFieldListType.Input
+                            ? DefaultComposerFieldListType.Input
+                            : DefaultComposerFieldListType.Output,
                         Fields = item.Fields.Select(field => new DefaultComposerField
                         {
                             Name = field.Name,

@@ -50,7 +50,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             var cellGroup = _snapShot.CellGroups.Single(item => item.Id == command.CellGroupId);
 
             var cellsCompositionTemplateChangedEvent =
-                command.ToEvent<CellsCompositionTemplateChanged>();
+                ToEvent<CellsCompositionTemplateChanged>(command);
 
             // Only parts flagged as set are copied into the template. Unset parts keep the event's
             // default values, so a partial composition becomes a partial template.
@@ -154,7 +154,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             if (IsValid == false)
                 return;
 
-            var composerAddedEvent = command.ToEvent<ExperimentComposerAdded>();
+            var composerAddedEvent = ToEvent<ExperimentComposerAdded>(command);
             composerAddedEvent.ComposerId = command.ComposerId;
             composerAddedEvent.CellGroupId = command.CellGroupId;
             composerAddedEvent.ComposerName = command.ComposerName;
@@ -211,7 +211,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
                 return;
 
             //change first
-            var executionOrderChangedEvent = command.ToEvent<ExecutionOrderChanged>();
+            var executionOrderChangedEvent = ToEvent<ExecutionOrderChanged>(command);
             executionOrderChangedEvent.CellGroupId = command.CellGroupId;
             executionOrderChangedEvent.ComposerId = command.ComposerId;
             executionOrderChangedEvent.PositionInList = currentIndex - 1;
@@ -219,7 +219,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
             //change other
             var otherExecutionOrderChangedEvent =
-                executionOrderChangedEvent.ToEvent<ExecutionOrderChanged>();
+                ToEvent<ExecutionOrderChanged>(executionOrderChangedEvent);
             otherExecutionOrderChangedEvent.CellGroupId = command.CellGroupId;
             otherExecutionOrderChangedEvent.ComposerId = idToReplace;
             otherExecutionOrderChangedEvent.PositionInList = currentIndex;
@@ -262,7 +262,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
                 return;
 
             //change first
-            var executionOrderChangedEvent = command.ToEvent<ExecutionOrderChanged>();
+            var executionOrderChangedEvent = ToEvent<ExecutionOrderChanged>(command);
             executionOrderChangedEvent.CellGroupId = command.CellGroupId;
             executionOrderChangedEvent.ComposerId = command.ComposerId;
             executionOrderChangedEvent.PositionInList = currentIndex + 1;
@@ -270,7 +270,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
             //change other
             var otherExecutionOrderChangedEvent =
-                executionOrderChangedEvent.ToEvent<ExecutionOrderChanged>();
+                ToEvent<ExecutionOrderChanged>(executionOrderChangedEvent);
             otherExecutionOrderChangedEvent.CellGroupId = command.CellGroupId;
             otherExecutionOrderChangedEvent.ComposerId = idToReplace;
             otherExecutionOrderChangedEvent.PositionInList = currentIndex;
@@ -289,7 +289,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             if (IsValid == false)
                 return;
 
-            var composerCompletedChangedEvent = command.ToEvent<ComposerCompletedChanged>();
+            var composerCompletedChangedEvent = ToEvent<ComposerCompletedChanged>(command);
             composerCompletedChangedEvent.IsComposerComplete = command.IsComposerComplete;
             composerCompletedChangedEvent.CellGroupId = command.CellGroupId;
             composerCompletedChangedEvent.ComposerId = command.ComposerId;
@@ -324,7 +324,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
                 return;
             }
 
-            var progressPossibleChangedEvent = command.ToEvent<ProgressPossibleChanged>();
+            var progressPossibleChangedEvent = ToEvent<ProgressPossibleChanged>(command);
             progressPossibleChangedEvent.IsProgressPossible = command.IsProgressPossible;
             progressPossibleChangedEvent.CellGroupId = command.CellGroupId;
             progressPossibleChangedEvent.ComposerId = command.ComposerId;
@@ -354,7 +354,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
                 // This changes the snapshot item in place, so later reads in this call see the new
                 // position.
                 affectedItem.PositionInList--;
-                var executionOrderChangedEvent = combine.ToEvent<ExecutionOrderChanged>();
+                var executionOrderChangedEvent = ToEvent<ExecutionOrderChanged>(combine);
                 executionOrderChangedEvent.CellGroupId = command.CellGroupId;
                 executionOrderChangedEvent.ComposerId = affectedItem.ComposerId;
                 executionOrderChangedEvent.PositionInList = affectedItem.PositionInList;
@@ -364,7 +364,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             }
 
             // The removal event comes after all position changes in the chain.
-            var composerRemovedEvent = combine.ToEvent<ExperimentComposerRemoved>();
+            var composerRemovedEvent = ToEvent<ExperimentComposerRemoved>(combine);
             composerRemovedEvent.CellGroupId = command.CellGroupId;
             composerRemovedEvent.ComposerId = command.ComposerId;
             AddEvent(composerRemovedEvent);
@@ -380,7 +380,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             if (IsValid == false)
                 return;
 
-            var composerAddedEvent = command.ToEvent<ExperimentComposerRenamed>();
+            var composerAddedEvent = ToEvent<ExperimentComposerRenamed>(command);
             composerAddedEvent.CellGroupId = command.CellGroupId;
             composerAddedEvent.ComposerId = command.ComposerId;
             composerAddedEvent.ComposerName = command.Name;
@@ -400,12 +400,12 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
             // The transition check runs before the IsValid check, so a rejected transition also
             // blocks the event.
-            CheckTransition(command.TestCellId, AcceptableTestCellTransitionsEnum.CellModified);
+            CheckTransition(command.TestCellId, AcceptableTestCellTransitionsEnum.ChangeElectrodeWeight);
 
             if (IsValid == false)
                 return;
 
-            var cellElectrodeWeightChangedEvent = command.ToEvent<CellElectrodeWeightChanged>();
+            var cellElectrodeWeightChangedEvent = ToEvent<CellElectrodeWeightChanged>(command);
             cellElectrodeWeightChangedEvent.ExperimentCellId = command.ExperimentCellId;
             cellElectrodeWeightChangedEvent.TestCellId = command.TestCellId;
             cellElectrodeWeightChangedEvent.Electrode = command.Electrode;
@@ -429,7 +429,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
                 return;
             }
 
-            var cellAssignmentChangedEvent = command.ToEvent<ExperimentTestCellStateChanged>();
+            var cellAssignmentChangedEvent = ToEvent<ExperimentTestCellStateChanged>(command);
             cellAssignmentChangedEvent.TestCellId = command.TestCellId;
             // The cell group is taken from the snapshot, not from the command.
             cellAssignmentChangedEvent.CellGroupId = item.CellGroupId;
@@ -442,7 +442,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
         private void Process(ExperimentChangeTestCellTag command)
         {
             // No validation is done here. The tag event is always recorded.
-            var cellAssignmentChangedEvent = command.ToEvent<ExperimentTestCellTagChanged>();
+            var cellAssignmentChangedEvent = ToEvent<ExperimentTestCellTagChanged>(command);
             cellAssignmentChangedEvent.CellTag = command.CellTag;
             cellAssignmentChangedEvent.TestCellId = command.TestCellId;
             AddEvent(cellAssignmentChangedEvent);
@@ -467,7 +467,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
                 combined = RemoveAssemblyItem(combined, testCell);
             }
 
-            var testCellDeleted = combined.ToEvent<ExperimentTestCellDeleted>();
+            var testCellDeleted = ToEvent<ExperimentTestCellDeleted>(combined);
             testCellDeleted.TestCellId = command.TestCellId;
             combined = AddEvent(testCellDeleted);
 
@@ -494,7 +494,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
             combined = RemoveAssemblyItem(combined, testCell);
 
-            var testCellDisassembled = combined.ToEvent<ExperimentTestCellDisassembled>();
+            var testCellDisassembled = ToEvent<ExperimentTestCellDisassembled>(combined);
             testCellDisassembled.TestCellId = command.TestCellId;
             testCellDisassembled.CellGroupId = command.CellGroupId;
             combined = AddEvent(testCellDisassembled);
@@ -517,7 +517,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
         {
             // No validation is done here. The start event records the device and channel exactly
             // as given.
-            var cellAssignmentChangedEvent = command.ToEvent<ExperimentTestCellStarted>();
+            var cellAssignmentChangedEvent = ToEvent<ExperimentTestCellStarted>(command);
             cellAssignmentChangedEvent.TestCellId = command.TestCellId;
             cellAssignmentChangedEvent.DeviceId = command.DeviceId;
             cellAssignmentChangedEvent.DeviceName = command.DeviceName;
@@ -529,7 +529,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
         private void Process(ExperimentRenameTestCellChannel command)
         {
             // No validation is done here. The rename is always recorded.
-            var cellChannelRenamedEvent = command.ToEvent<ExperimentTestCellChannelRenamed>();
+            var cellChannelRenamedEvent = ToEvent<ExperimentTestCellChannelRenamed>(command);
             cellChannelRenamedEvent.TestCellId = command.TestCellId;
             cellChannelRenamedEvent.ChannelName = command.ChannelName;
             AddEvent(cellChannelRenamedEvent);
@@ -538,7 +538,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
         private void Process(ExperimentRemoveTestCell command)
         {
             // No validation is done here. The inserted state comes straight from the command.
-            var cellRemovedEvent = command.ToEvent<ExperimentTestCellRemoved>();
+            var cellRemovedEvent = ToEvent<ExperimentTestCellRemoved>(command);
             cellRemovedEvent.TestCellId = command.TestCellId;
             cellRemovedEvent.InsertedStateEnum = command.InsertedStateEnum;
             AddEvent(cellRemovedEvent);

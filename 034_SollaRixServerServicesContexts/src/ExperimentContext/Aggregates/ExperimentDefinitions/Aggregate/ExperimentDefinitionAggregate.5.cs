@@ -106,7 +106,7 @@ public partial class ExperimentDefinitionAggregate : AggregateBase
         }
 
         var testCell = _snapShot.TestCells.Single(item => item.ExperimentCellId == command.ExperimentCellId);
-        CheckTransition(testCell.TestCellId, AcceptableTestCellTransitionsEnum.AssigningCell);
+        CheckTransition(testCell.TestCellId, AcceptableTestCellTransitionsEnum.Assign);
         
         // All failures are collected before this return, so the caller gets every error at once
         // and no event is written for a rejected assignment.
@@ -152,7 +152,7 @@ public partial class ExperimentDefinitionAggregate : AggregateBase
         
         // This uses Single, so it expects exactly one test cell per experiment cell.
         var testCell = _snapShot.TestCells.Single(item => item.ExperimentCellId == command.ExperimentCellId);
-        CheckTransition(testCell.TestCellId, AcceptableTestCellTransitionsEnum.UnassigningCell);
+        CheckTransition(testCell.TestCellId, AcceptableTestCellTransitionsEnum.RemoveAssignment);
         
         if (!IsValid)
         {
@@ -191,11 +191,11 @@ public partial class ExperimentDefinitionAggregate : AggregateBase
     private void Process(StartExperiment command)
     {
         AddErrorIfExperimentIsStarted();
-        // Every test cell must accept the Initializing transition; one refused cell blocks the
+        // Every test cell must accept the Run transition; one refused cell blocks the
         // start.
         foreach (var testCell in _snapShot.TestCells)
         {
-            CheckTransition(testCell.TestCellId, AcceptableTestCellTransitionsEnum.Initializing);
+            CheckTransition(testCell.TestCellId, AcceptableTestCellTransitionsEnum.Run);
         }
 
         // This flag only follows the last ExperimentStateChanged event. Before any such event it

@@ -4,6 +4,7 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Events;
 using FluentValidation.Results;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.FieldList;
+using SollaRix.Server.Contract.Notification.Graph;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Aggregate;
 
@@ -77,8 +78,8 @@ public class FieldListAggregate : AggregateBase
         var @event = ToEvent<FieldListCreated>(command);
 
         @event.Name = command.Name;
-        // A list type that is not given defaults to an axis field list.
-        @event.FieldListType = command.FieldListType ?? FieldListTypeEnum.AxisFieldList;
+        // A list type that is not given defaults to an output field list.
+        @event.FieldListType = command.FieldListType ?? FieldListTypeEnum.Output;
         @event.IsComposerRelated = command.IsComposerRelated;
         @event.CanPublishLiveVoltageCurrentData = command.CanPublishLiveVoltageCurrentData;
         @event.CanPublishLiveConnectionMatrixData = command.CanPublishLiveConnectionMatrixData;
@@ -96,7 +97,7 @@ public class FieldListAggregate : AggregateBase
     private void Process(ChangeFieldListType command)
     {
         var @event = ToEvent<FieldListTypeChanged>(command);
-        @event.FieldListType = command.FieldListType ?? FieldListTypeEnum.AxisFieldList;
+        @event.FieldListType = command.FieldListType ?? FieldListTypeEnum.Output;
 
         AddEvent(@event);
     }
@@ -175,8 +176,8 @@ public class FieldListAggregate : AggregateBase
         @event.FieldId = command.FieldId;
         @event.Name = command.Name;
         @event.Unit = command.Unit;
-        // A value type that is not given defaults to double.
-        @event.FieldType = command.FieldType??FieldTypeEnum.DoubleType;
+        // A value type that is not given defaults to decimal.
+        @event.FieldType = command.FieldType ?? FieldType.Decimal;
         AddEvent(@event);
     }
     private void Process(ChangeFieldValueType command)
@@ -194,7 +195,7 @@ public class FieldListAggregate : AggregateBase
         var @event = ToEvent<FieldValueTypeChanged>(command);
 
         @event.FieldId = command.FieldId;
-        @event.Type = command.FieldType??FieldTypeEnum.DoubleType;
+        @event.Type = command.FieldType ?? FieldType.Decimal;
         AddEvent(@event);
     }
 

@@ -68,7 +68,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
 
             if (!IsValid) { return; }
 
-            var @event = command.ToEvent<ScriptCreated>();
+            var @event = ToEvent<ScriptCreated>(command);
             @event.Name = command.Name;
             @event.Description = command.Description;
             @event.ScriptType = command.ScriptType;
@@ -84,7 +84,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
 
         private void Process(RenameScript command)
         {
-            var @event = command.ToEvent<ScriptRenamed>();
+            var @event = ToEvent<ScriptRenamed>(command);
             @event.Name = command.Name;
 
             AddEvent(@event);
@@ -116,7 +116,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
             // the composer flag.
             if (!IsValid) { return; }
 
-            var @event = command.ToEvent<ScriptBodyChanged>();
+            var @event = ToEvent<ScriptBodyChanged>(command);
 
             @event.Body = command.Body;
             @event.Hash = command.Hash;
@@ -134,14 +134,14 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
 
         private void Process(ChangeCustomScriptFinish command)
         {
-            var @event = command.ToEvent<ChangeCustomScriptFinished>();
+            var @event = ToEvent<ChangeCustomScriptFinished>(command);
 
             AddEvent(@event);
         }
 
         private void Process(ChangeScriptDescription command)
         {
-            var @event = command.ToEvent<ScriptDescriptionChanged>();
+            var @event = ToEvent<ScriptDescriptionChanged>(command);
             @event.Description = command.Description;
 
             AddEvent(@event);
@@ -161,7 +161,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
 
             if (!IsValid) return;
 
-            var @event = command.ToEvent<FieldListAdded>();
+            var @event = ToEvent<FieldListAdded>(command);
             @event.FileListId = command.FileListId;
 
             AddEvent(@event);
@@ -180,7 +180,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
 
             if (!IsValid) { return; }
 
-            var @event = command.ToEvent<FieldListRemoved>();
+            var @event = ToEvent<FieldListRemoved>(command);
             @event.FileListId = command.FileListId;
 
             AddEvent(@event);
@@ -196,7 +196,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
 
             if (!IsValid) { return; }
 
-            var @event = command.ToEvent<ScriptDeleted>();
+            var @event = ToEvent<ScriptDeleted>(command);
 
             AddEvent(@event);
         }
@@ -215,7 +215,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
 
             if (!IsValid) { return; }
 
-            var @event = command.ToEvent<WriteProtectionDisabled>();
+            var @event = ToEvent<WriteProtectionDisabled>(command);
 
             AddEvent(@event);
         }
@@ -230,7 +230,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
 
             if (!IsValid) { return; }
 
-            var @event = command.ToEvent<WriteProtectionEnabled>();
+            var @event = ToEvent<WriteProtectionEnabled>(command);
 
             AddEvent(@event);
         }
@@ -249,7 +249,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
 
             if (!IsValid) { return; }
 
-            var @event = command.ToEvent<IsDefaultScriptForComposer>();
+            var @event = ToEvent<IsDefaultScriptForComposer>(command);
             @event.Body = _snapshot.Body;
             @event.Hash = _snapshot.Hash;
 
@@ -261,7 +261,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
         /// </summary>
         private void Process(RemoveGraphColumn command)
         {
-            var @event = command.ToEvent<GraphColumnRemoved>();
+            var @event = ToEvent<GraphColumnRemoved>(command);
             @event.GraphColumnId = command.GraphColumnId;
 
             AddEvent(@event);
@@ -269,14 +269,14 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
 
         private void Process(ScriptCopyAsyncFinish command)
         {
-            var @event = command.ToEvent<ScriptCopyAsyncFinished>();
+            var @event = ToEvent<ScriptCopyAsyncFinished>(command);
 
             AddEvent(@event);
         }
 
         private void Process(DuplicateScriptFinish command)
         {
-            var @event = command.ToEvent<DuplicateScriptFinished>();
+            var @event = ToEvent<DuplicateScriptFinished>(command);
 
             AddEvent(@event);
         }
@@ -292,13 +292,13 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
             // add event follows.
             if (_snapshot.GraphColumnId != default && _snapshot.GraphColumnId != command.GraphColumnId)
             {
-                var removeEvent = command.ToEvent<GraphColumnRemoved>();
+                var removeEvent = ToEvent<GraphColumnRemoved>(command);
                 removeEvent.GraphColumnId = command.GraphColumnId;
 
                 AddEvent(removeEvent);
             }
 
-            var @event = command.ToEvent<GraphColumnAdded>();
+            var @event = ToEvent<GraphColumnAdded>(command);
 
             @event.GraphColumnId = command.GraphColumnId;
 

@@ -62,9 +62,9 @@ public class ComposerStepConstantCurrent
         }
     }
 
-    public override ComposerStepModeEnum Mode => ComposerStepModeEnum.CurrentStep;
+    public override ComposerStepModeEnum Mode => ComposerStepModeEnum.Galvanostat;
 
-    public override ComposerStepTypeEnum StepType => ComposerStepTypeEnum.Cc;
+    public override ComposerStepTypeEnum StepType => ComposerStepTypeEnum.ConstantCurrent;
 
     [Newtonsoft.Json.JsonIgnore] public override string ScriptChargeDischarge { get; protected set; }
 
@@ -128,13 +128,13 @@ public class ComposerStepConstantCurrent
             _valueTypeExtention = string.Empty;
             switch (_currentValueType)
             {
-                case CurrentValueTypeEnum.CurrentA:
-                case CurrentValueTypeEnum.CurrentAPerGramm:
+                case CurrentValueTypeEnum.Absolute:
+                case CurrentValueTypeEnum.Relative:
                     break;
-                case CurrentValueTypeEnum.CurrentDensityA:
+                case CurrentValueTypeEnum.RelativeElectrode1:
                     _valueTypeExtention = " / m1";
                     break;
-                case CurrentValueTypeEnum.CurrentspecificA:
+                case CurrentValueTypeEnum.RelativeElectrode2:
                     _valueTypeExtention = " / m2";
                     break;
                 default:
@@ -163,10 +163,10 @@ public class ComposerStepConstantCurrent
     {
         switch (CurrentValueType)
         {
-            case CurrentValueTypeEnum.CurrentA:
-            case CurrentValueTypeEnum.CurrentAPerGramm:
-            case CurrentValueTypeEnum.CurrentDensityA:
-            case CurrentValueTypeEnum.CurrentspecificA:
+            case CurrentValueTypeEnum.Absolute:
+            case CurrentValueTypeEnum.Relative:
+            case CurrentValueTypeEnum.RelativeElectrode1:
+            case CurrentValueTypeEnum.RelativeElectrode2:
                 if (Value < 0)
                 {
                     ScriptChargeDischarge = "d";

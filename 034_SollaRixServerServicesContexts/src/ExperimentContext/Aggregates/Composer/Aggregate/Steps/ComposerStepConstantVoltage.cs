@@ -21,9 +21,9 @@ public class ComposerStepConstantVoltage
     {
     }
 
-    public override ComposerStepModeEnum Mode => ComposerStepModeEnum.VoltageStep;
+    public override ComposerStepModeEnum Mode => ComposerStepModeEnum.Potentiostat;
 
-    public override ComposerStepTypeEnum StepType => ComposerStepTypeEnum.Cv;
+    public override ComposerStepTypeEnum StepType => ComposerStepTypeEnum.ConstantVoltage;
 
     [Newtonsoft.Json.JsonIgnore] public override string ScriptChargeDischarge { get; protected set; }
 
@@ -99,11 +99,10 @@ public class ComposerStepConstantVoltage
     {
         switch (VoltageValueType)
         {
-            case VoltageValueTypeEnum.Vs:
-            case VoltageValueTypeEnum.Vvspercent:
+            case VoltageValueTypeEnum.Absolute:
                 ScriptChargeDischarge = string.Empty;
                 break;
-            case VoltageValueTypeEnum.Vvsv:
+            case VoltageValueTypeEnum.Relative:
                 if (Value < 0)
                 {
                     ScriptChargeDischarge = "d";

@@ -22,9 +22,9 @@ public class ComposerStepGeis
     {
     }
 
-    public override ComposerStepModeEnum Mode => ComposerStepModeEnum.CurrentStep;
+    public override ComposerStepModeEnum Mode => ComposerStepModeEnum.Galvanostat;
 
-    public override ComposerStepTypeEnum StepType => ComposerStepTypeEnum.Geis;
+    public override ComposerStepTypeEnum StepType => ComposerStepTypeEnum.GalvanostaticElectricalImpedanceSpectroscopy;
 
     [Newtonsoft.Json.JsonIgnore] public override string ScriptChargeDischarge { get; protected set; }
 
@@ -104,13 +104,13 @@ public class ComposerStepGeis
             _valueTypeExtention = string.Empty;
             switch (_currentValueType)
             {
-                case CurrentValueTypeEnum.CurrentA:
-                case CurrentValueTypeEnum.CurrentAPerGramm:
+                case CurrentValueTypeEnum.Absolute:
+                case CurrentValueTypeEnum.Relative:
                     break;
-                case CurrentValueTypeEnum.CurrentDensityA:
+                case CurrentValueTypeEnum.RelativeElectrode1:
                     _valueTypeExtention = " / m1";
                     break;
-                case CurrentValueTypeEnum.CurrentspecificA:
+                case CurrentValueTypeEnum.RelativeElectrode2:
                     _valueTypeExtention = " / m2";
                     break;
                 default:
@@ -138,10 +138,10 @@ public class ComposerStepGeis
     {
         switch (CurrentValueType)
         {
-            case CurrentValueTypeEnum.CurrentA:
-            case CurrentValueTypeEnum.CurrentAPerGramm:
-            case CurrentValueTypeEnum.CurrentDensityA:
-            case CurrentValueTypeEnum.CurrentspecificA:
+            case CurrentValueTypeEnum.Absolute:
+            case CurrentValueTypeEnum.Relative:
+            case CurrentValueTypeEnum.RelativeElectrode1:
+            case CurrentValueTypeEnum.RelativeElectrode2:
                 if (Value < 0)
                 {
                     ScriptChargeDischarge = "d";

@@ -15,9 +15,9 @@ public class ComposerStepOpenCircuitVoltage
     {
     }
 
-    public override ComposerStepModeEnum Mode => ComposerStepModeEnum.VoltageStep;
+    public override ComposerStepModeEnum Mode => ComposerStepModeEnum.Potentiostat;
 
-    public override ComposerStepTypeEnum StepType => ComposerStepTypeEnum.Ocv;
+    public override ComposerStepTypeEnum StepType => ComposerStepTypeEnum.OpenCircuitVoltage;
 
     [Newtonsoft.Json.JsonIgnore]
     public override string ScriptContent

@@ -21,9 +21,9 @@ public class ComposerStepPeis
     {
     }
 
-    public override ComposerStepModeEnum Mode => ComposerStepModeEnum.VoltageStep;
+    public override ComposerStepModeEnum Mode => ComposerStepModeEnum.Potentiostat;
 
-    public override ComposerStepTypeEnum StepType => ComposerStepTypeEnum.Peis;
+    public override ComposerStepTypeEnum StepType => ComposerStepTypeEnum.PotentiostaticElectricalImpedanceSpectroscopy;
 
     [Newtonsoft.Json.JsonIgnore] public override string ScriptChargeDischarge { get; protected set; }
 
@@ -113,11 +113,10 @@ public class ComposerStepPeis
     {
         switch (VoltageValueType)
         {
-            case VoltageValueTypeEnum.Vs:
-            case VoltageValueTypeEnum.Vvspercent:
+            case VoltageValueTypeEnum.Absolute:
                 ScriptChargeDischarge = string.Empty;
                 break;
-            case VoltageValueTypeEnum.Vvsv:
+            case VoltageValueTypeEnum.Relative:
                 if (Value < 0)
                 {
                     ScriptChargeDischarge = "d";

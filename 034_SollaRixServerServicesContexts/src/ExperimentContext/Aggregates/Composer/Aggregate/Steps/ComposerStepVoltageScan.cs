@@ -58,9 +58,9 @@ public class ComposerStepVoltageScan
         }
     }
 
-    public override ComposerStepModeEnum Mode => ComposerStepModeEnum.VoltageStep;
+    public override ComposerStepModeEnum Mode => ComposerStepModeEnum.Potentiostat;
 
-    public override ComposerStepTypeEnum StepType => ComposerStepTypeEnum.Vs;
+    public override ComposerStepTypeEnum StepType => ComposerStepTypeEnum.VoltageScan;
 
     [Newtonsoft.Json.JsonIgnore] public override string ScriptChargeDischarge { get; protected set; }
 

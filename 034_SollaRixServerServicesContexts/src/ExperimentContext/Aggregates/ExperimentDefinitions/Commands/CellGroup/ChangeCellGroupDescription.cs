@@ -10,11 +10,10 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentD
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellGroup
 {
 	/// <summary>
-	/// Command that replaces a cell group's description. It has a CellGroupId property, but it only
-	/// declares ICellGroupDescription.
+	/// Command that replaces a cell group's description, naming the group by CellGroupId.
 	/// </summary>
 	[BelongsToAggregate(typeof(ExperimentDefinitionAggregate))]
-	public class ChangeCellGroupDescription : CommandBase, ICellGroupDescription
+	public class ChangeCellGroupDescription : CommandBase, ICellGroupDescription, ICellGroupId
 	{
 		#region Implementation of ICellGroupDescription
 

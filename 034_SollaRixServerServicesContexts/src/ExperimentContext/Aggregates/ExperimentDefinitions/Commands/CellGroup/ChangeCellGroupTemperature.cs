@@ -14,7 +14,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 	/// is declared here outside ICellGroupTemperature.
 	/// </summary>
 	[BelongsToAggregate(typeof(ExperimentDefinitionAggregate))]
-	public class ChangeCellGroupTemperature : CommandBase, ICellGroupTemperature
+	public class ChangeCellGroupTemperature : CommandBase, ICellGroupTemperature, ICellGroupId
 	{
 		#region Implementation of ICellGroupId
 

@@ -13,7 +13,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 	/// Renames a cell group. CellGroupId sits outside the ICellGroupName region.
 	/// </summary>
 	[BelongsToAggregate(typeof(ExperimentDefinitionAggregate))]
-	public class RenameCellGroup : CommandBase, ICellGroupName
+	public class RenameCellGroup : CommandBase, ICellGroupName, ICellGroupId
 	{
 		#region Implementation of ICellGroupName
 

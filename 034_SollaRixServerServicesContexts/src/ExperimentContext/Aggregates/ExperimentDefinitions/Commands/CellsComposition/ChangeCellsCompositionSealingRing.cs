@@ -3,6 +3,7 @@
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.Composition;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.CellGroups;
 
 #endregion
 
@@ -14,7 +15,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 	/// material is named by both its id and a display name, and the two travel together.
 	/// </summary>
 	[BelongsToAggregate(typeof(ExperimentDefinitionAggregate))]
-	public class ChangeCellsCompositionSealingRing : CommandBase, ICellsComposition
+	public class ChangeCellsCompositionSealingRing : CommandBase, ICellsComposition, ICellGroupId
 	{
 		#region Implementation of ICellsComposition
 

@@ -3,6 +3,7 @@
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.Composition;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.CellGroups;
 
 #endregion
 
@@ -14,7 +15,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 	/// the same three fields as the other single-part composition commands.
 	/// </summary>
 	[BelongsToAggregate(typeof(ExperimentDefinitionAggregate))]
-	public class ChangeCellsCompositionUpperPlunger : CommandBase, ICellsComposition
+	public class ChangeCellsCompositionUpperPlunger : CommandBase, ICellsComposition, ICellGroupId
 	{
 		#region Implementation of ICellsComposition
 

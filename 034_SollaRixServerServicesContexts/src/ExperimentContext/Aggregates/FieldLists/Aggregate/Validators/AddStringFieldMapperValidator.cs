@@ -12,8 +12,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLi
 	{
 		public AddStringFieldMapperValidator()
 		{
-			// Pulls in the base command rules before the mapping-specific ones.
-			Include( new CommandValidator<AddStringFieldMapper>() );
 
 			RuleFor( item => item.StringValue )
 				.NotEmpty()

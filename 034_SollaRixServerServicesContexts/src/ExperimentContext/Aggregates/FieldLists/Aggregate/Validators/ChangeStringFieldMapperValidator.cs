@@ -13,7 +13,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLi
 	{
 		public ChangeStringFieldMapperValidator()
 		{
-			Include( new CommandValidator<ChangeStringFieldMapper>() );
 
 			RuleFor( item => item.StringValue )
 				.NotEmpty()

@@ -66,13 +66,13 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
         
             switch (Mode)
             {
-                case ComposerStepModeEnum.Galvanostatic:
+                case ComposerStepModeEnum.Galvanostat:
                 {
                     var connection = new GalvanoStaticStateMachine(logger);
                         Connection = connection;
                         break;
                     }
-                case ComposerStepModeEnum.Potentiostatic:
+                case ComposerStepModeEnum.Potentiostat:
                     {
                         var connection = new PotentioStaticStateMachine(logger);
                         Connection = connection;

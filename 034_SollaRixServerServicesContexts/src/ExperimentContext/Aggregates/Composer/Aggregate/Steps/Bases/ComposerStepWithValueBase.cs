@@ -77,19 +77,19 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
         {
             switch (_range)
             {
-                case CurrentRangeEnum.Auto:
+                case CurrentRangeEnum.AutoRange:
                     ScriptRange = "auto";
                     break;
-                case CurrentRangeEnum.Range5:
+                case CurrentRangeEnum.MicroAmpere100:
                     ScriptRange = "0.1mA";
                     break;
-                case CurrentRangeEnum.Range4:
+                case CurrentRangeEnum.MilliAmpere1:
                     ScriptRange = "1mA";
                     break;
-                case CurrentRangeEnum.Range3:
+                case CurrentRangeEnum.MilliAmpere10:
                     ScriptRange = "10mA";
                     break;
-                case CurrentRangeEnum.Range2:
+                case CurrentRangeEnum.MilliAmpere100:
                     ScriptRange = "100mA";
                     break;
                 default:

@@ -217,7 +217,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
         {
             switch (compare)
             {
-                case CompareEnum.GreaterThan:
+                case CompareEnum.BiggerThan:
                     return ">";
                 case CompareEnum.LessThan:
                     return "<";

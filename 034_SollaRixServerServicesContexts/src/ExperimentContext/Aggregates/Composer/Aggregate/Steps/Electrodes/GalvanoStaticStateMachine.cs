@@ -79,231 +79,231 @@ public class GalvanoStaticStateMachine : IStateMachineElectrodeConnection
         // order. A cathode or anode event moves an electrode into a role. The matching charge or
         // Unipolar event on the same electrode takes it back to NotSet.
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.cathode)).Goto(
-                new ElectrodeState(ElectrodeModeEnum.cathode, ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOn)).Goto(
+                new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToFalse)
-            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.charge,
-                ElectrodeModeEnum.anode, ElectrodeModeEnum.NotSet));
+            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off));
 
         // Each transition must call one of the SetToComplete... methods and
         // SetAcceptableTransitions. Otherwise IsComplete and the AcceptableTransitions...
         // properties keep the values of the previous state.
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.cathode, ElectrodeModeEnum.NotSet
-                , ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.charge))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.NotSet, 
-                ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off
+                , ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, 
+                ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToFalse)
             .Execute(() => SetAcceptableTransitions(
-                ElectrodeModeEnum.anode | ElectrodeModeEnum.cathode, ElectrodeModeEnum.anode,
-                ElectrodeModeEnum.cathode));
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.anode))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.anode,
-                ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToFalse)
-            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.cathode, 
-                ElectrodeModeEnum.Unipolar,ElectrodeModeEnum.cathode));
+            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.WorkingElectrodeOn, 
+                ElectrodeModeEnum.CounterElectrodeOff,ElectrodeModeEnum.WorkingElectrodeOn));
         
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.anode,
-                ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Unipolar))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToFalse)
-            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.anode | ElectrodeModeEnum.cathode, 
-                ElectrodeModeEnum.anode,ElectrodeModeEnum.cathode));
+            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn, 
+                ElectrodeModeEnum.CounterElectrodeOn,ElectrodeModeEnum.WorkingElectrodeOn));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.anode))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.anode, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToFalse)
-            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.Unipolar, 
-                ElectrodeModeEnum.NotSet,ElectrodeModeEnum.cathode));
+            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.CounterElectrodeOff, 
+                ElectrodeModeEnum.Off,ElectrodeModeEnum.WorkingElectrodeOn));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.anode, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.Unipolar))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToFalse)
-            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.anode | ElectrodeModeEnum.cathode, 
-                ElectrodeModeEnum.anode,ElectrodeModeEnum.cathode));
+            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn, 
+                ElectrodeModeEnum.CounterElectrodeOn,ElectrodeModeEnum.WorkingElectrodeOn));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.cathode))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.cathode))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(SetToCompleteToFalse)
-            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.anode, 
-                ElectrodeModeEnum.anode,ElectrodeModeEnum.charge));
+            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.CounterElectrodeOn, 
+                ElectrodeModeEnum.CounterElectrodeOn,ElectrodeModeEnum.WorkingElectrodeOff));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.cathode))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.charge))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToFalse)
-            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.anode | ElectrodeModeEnum.cathode, 
-                ElectrodeModeEnum.anode,ElectrodeModeEnum.cathode));
+            .Execute(() => SetAcceptableTransitions(ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn, 
+                ElectrodeModeEnum.CounterElectrodeOn,ElectrodeModeEnum.WorkingElectrodeOn));
 
         // The machine is complete in exactly three states: (cathode, anode, NotSet), (anode,
         // NotSet, cathode) and (NotSet, anode, cathode). Only transitions into these call
         // SetToCompleteToTrue.
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.cathode, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.anode))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.cathode, ElectrodeModeEnum.anode,
-                ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToTrue)
             .Execute(() => SetAcceptableTransitions(
-                ElectrodeModeEnum.charge, ElectrodeModeEnum.Unipolar,
-                ElectrodeModeEnum.NotSet));
+                ElectrodeModeEnum.WorkingElectrodeOff, ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.cathode,ElectrodeModeEnum.anode,
-                ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Unipolar))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.cathode, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn,ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToFalse)
             .Execute(() => SetAcceptableTransitions(
-                ElectrodeModeEnum.charge, ElectrodeModeEnum.anode,
-                ElectrodeModeEnum.NotSet));
+                ElectrodeModeEnum.WorkingElectrodeOff, ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.Off));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.anode,
-                ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.cathode))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.cathode,ElectrodeModeEnum.anode,
-                ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn,ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToTrue)
             .Execute(() => SetAcceptableTransitions(
-                ElectrodeModeEnum.charge, ElectrodeModeEnum.Unipolar,
-                ElectrodeModeEnum.NotSet));
+                ElectrodeModeEnum.WorkingElectrodeOff, ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.cathode, ElectrodeModeEnum.anode,
-                ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.charge))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.anode,
-                ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToFalse)
             .Execute(() =>
-                SetAcceptableTransitions(ElectrodeModeEnum.cathode, ElectrodeModeEnum.Unipolar,
-                    ElectrodeModeEnum.cathode));
+                SetAcceptableTransitions(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOff,
+                    ElectrodeModeEnum.WorkingElectrodeOn));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.anode, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.cathode))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.anode, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.cathode))
+            .In(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(SetToCompleteToTrue)
             .Execute(() =>
-                SetAcceptableTransitions(ElectrodeModeEnum.Unipolar, ElectrodeModeEnum.NotSet,
-                    ElectrodeModeEnum.charge));
+                SetAcceptableTransitions(ElectrodeModeEnum.CounterElectrodeOff, ElectrodeModeEnum.Off,
+                    ElectrodeModeEnum.WorkingElectrodeOff));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.anode, ElectrodeModeEnum.NotSet, 
-                ElectrodeModeEnum.cathode))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.charge))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.anode, ElectrodeModeEnum.NotSet, 
-                ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, 
+                ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, 
+                ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToFalse)
             .Execute(() => SetAcceptableTransitions(
-                ElectrodeModeEnum.Unipolar, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.cathode));
+                ElectrodeModeEnum.CounterElectrodeOff, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet, 
-                ElectrodeModeEnum.cathode))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.anode))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.anode, ElectrodeModeEnum.NotSet, 
-                ElectrodeModeEnum.cathode))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, 
+                ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, 
+                ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(SetToCompleteToTrue)
             .Execute(() => SetAcceptableTransitions(
-                ElectrodeModeEnum.Unipolar, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.charge));
+                ElectrodeModeEnum.CounterElectrodeOff, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.anode, ElectrodeModeEnum.NotSet,
-                ElectrodeModeEnum.cathode))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.Unipolar))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet, 
-                ElectrodeModeEnum.cathode))
+            .In(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, 
+                ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(SetToCompleteToFalse)
             .Execute(() => SetAcceptableTransitions(
-                ElectrodeModeEnum.anode, ElectrodeModeEnum.anode, ElectrodeModeEnum.charge));
+                ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOff));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.anode, 
-                ElectrodeModeEnum.NotSet))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.cathode))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.anode, 
-                ElectrodeModeEnum.cathode))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, 
+                ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, 
+                ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(SetToCompleteToTrue)
             .Execute(() => SetAcceptableTransitions(
-                ElectrodeModeEnum.NotSet, ElectrodeModeEnum.Unipolar,
-                ElectrodeModeEnum.charge));
+                ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.anode, 
-                 ElectrodeModeEnum.cathode))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.charge))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.anode, 
-                ElectrodeModeEnum.NotSet))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, 
+                 ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, 
+                ElectrodeModeEnum.Off))
             .Execute(SetToCompleteToFalse)
             .Execute(() => SetAcceptableTransitions(
-                ElectrodeModeEnum.cathode, ElectrodeModeEnum.Unipolar,
-                ElectrodeModeEnum.cathode));
+                ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet, 
-                 ElectrodeModeEnum.cathode))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.anode))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.anode, 
-                ElectrodeModeEnum.cathode))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, 
+                 ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, 
+                ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(SetToCompleteToTrue)
             .Execute(() => SetAcceptableTransitions(
-                ElectrodeModeEnum.NotSet, ElectrodeModeEnum.Unipolar,
-                ElectrodeModeEnum.charge));
+                ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         lStateConfiguration
-            .In(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.anode, 
-                 ElectrodeModeEnum.cathode))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Unipolar))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet, 
-                ElectrodeModeEnum.cathode))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, 
+                 ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, 
+                ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(SetToCompleteToFalse)
             .Execute(() => SetAcceptableTransitions(
-                ElectrodeModeEnum.anode, ElectrodeModeEnum.anode,
-                ElectrodeModeEnum.charge));
+                ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
 
         // The initial state is entered without a transition, so its acceptable roles are set here
         // by hand. They must stay equal to the values every transition back to (NotSet, NotSet,
         // NotSet) sets.
-        SetAcceptableTransitions(ElectrodeModeEnum.anode | ElectrodeModeEnum.cathode, ElectrodeModeEnum.anode, 
-            ElectrodeModeEnum.cathode);
+        SetAcceptableTransitions(ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn, 
+            ElectrodeModeEnum.WorkingElectrodeOn);
 
         // Must be the state whose acceptable roles were set just above.
-        lStateConfiguration.WithInitialState(new ElectrodeState(ElectrodeModeEnum.NotSet,
-            ElectrodeModeEnum.NotSet, ElectrodeModeEnum.NotSet));
+        lStateConfiguration.WithInitialState(new ElectrodeState(ElectrodeModeEnum.Off,
+            ElectrodeModeEnum.Off, ElectrodeModeEnum.Off));
 
         _stateMachine = lStateConfiguration.Build().CreatePassiveStateMachine();
 
@@ -378,7 +378,7 @@ public class GalvanoStaticStateMachine : IStateMachineElectrodeConnection
             // NotSet is skipped on purpose, so a mode of NotSet alone fires nothing and the
             // Set...To methods return whatever the previous fire left in
             // _lastTransitionSuccessful.
-            if (electrodeMode.HasFlag(element) && element!=ElectrodeModeEnum.NotSet)
+            if (electrodeMode.HasFlag(element) && element!=ElectrodeModeEnum.Off)
             {
                 _stateMachine.Fire(new ElectrodeTransition(electrodeTypeEnum, element));
             }
@@ -393,21 +393,21 @@ public class GalvanoStaticStateMachine : IStateMachineElectrodeConnection
     private string ResolveScriptString(ElectrodeModeEnum electrode1, ElectrodeModeEnum electrode2,
         ElectrodeModeEnum electrodeR)
     {
-        if(electrode1.HasFlag(ElectrodeModeEnum.cathode) && electrode2.HasFlag(ElectrodeModeEnum.anode))
+        if(electrode1.HasFlag(ElectrodeModeEnum.WorkingElectrodeOn) && electrode2.HasFlag(ElectrodeModeEnum.CounterElectrodeOn))
             return "1vs2";
 
-        if (electrode1.HasFlag(ElectrodeModeEnum.cathode) && electrode2.HasFlag(ElectrodeModeEnum.anode) && 
-            electrodeR.HasFlag(ElectrodeModeEnum.Bipolar))
+        if (electrode1.HasFlag(ElectrodeModeEnum.WorkingElectrodeOn) && electrode2.HasFlag(ElectrodeModeEnum.CounterElectrodeOn) && 
+            electrodeR.HasFlag(ElectrodeModeEnum.ReferenceElectrodeOn))
             return "1vsR";
 
-        if (electrode1.HasFlag(ElectrodeModeEnum.anode) && electrode2.HasFlag(ElectrodeModeEnum.cathode) &&
-            electrodeR.HasFlag(ElectrodeModeEnum.Bipolar))
+        if (electrode1.HasFlag(ElectrodeModeEnum.CounterElectrodeOn) && electrode2.HasFlag(ElectrodeModeEnum.WorkingElectrodeOn) &&
+            electrodeR.HasFlag(ElectrodeModeEnum.ReferenceElectrodeOn))
             return "2vsR";
 
-        if (electrode1.HasFlag(ElectrodeModeEnum.anode) && electrodeR.HasFlag(ElectrodeModeEnum.cathode))
+        if (electrode1.HasFlag(ElectrodeModeEnum.CounterElectrodeOn) && electrodeR.HasFlag(ElectrodeModeEnum.WorkingElectrodeOn))
             return "Rvs1";
 
-        if (electrode2.HasFlag(ElectrodeModeEnum.anode) && electrodeR.HasFlag(ElectrodeModeEnum.cathode))
+        if (electrode2.HasFlag(ElectrodeModeEnum.CounterElectrodeOn) && electrodeR.HasFlag(ElectrodeModeEnum.WorkingElectrodeOn))
             return "Rvs2";
 
         return string.Empty;

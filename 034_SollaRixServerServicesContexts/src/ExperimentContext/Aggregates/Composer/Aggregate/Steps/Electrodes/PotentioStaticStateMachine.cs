@@ -50,32 +50,32 @@ public class PotentioStaticStateMachine : IStateMachineElectrodeConnection
     /// <summary>
     ///     Electrode 1 mode
     /// </summary>
-    public ElectrodeModeEnum Electrode1 { get; set; } = ElectrodeModeEnum.None;
+    public ElectrodeModeEnum Electrode1 { get; set; } = ElectrodeModeEnum.Off;
 
     /// <summary>
     ///     Electrode 2 mode
     /// </summary>
-    public ElectrodeModeEnum Electrode2 { get; set; } = ElectrodeModeEnum.None;
+    public ElectrodeModeEnum Electrode2 { get; set; } = ElectrodeModeEnum.Off;
 
     /// <summary>
     ///     Electrode R mode
     /// </summary>
-    public ElectrodeModeEnum ElectrodeR { get; set; } = ElectrodeModeEnum.None;
+    public ElectrodeModeEnum ElectrodeR { get; set; } = ElectrodeModeEnum.Off;
 
     /// <summary>
     ///     Acceptable transitions of electrode 1
     /// </summary>
-    public ElectrodeModeEnum AcceptableTransitionsElectrode1 { get; private set; } = ElectrodeModeEnum.None;
+    public ElectrodeModeEnum AcceptableTransitionsElectrode1 { get; private set; } = ElectrodeModeEnum.Off;
 
     /// <summary>
     ///     Acceptable transitions of electrode 2
     /// </summary>
-    public ElectrodeModeEnum AcceptableTransitionsElectrode2 { get; private set; } = ElectrodeModeEnum.None;
+    public ElectrodeModeEnum AcceptableTransitionsElectrode2 { get; private set; } = ElectrodeModeEnum.Off;
 
     /// <summary>
     ///     Acceptable transitions of electrode R
     /// </summary>
-    public ElectrodeModeEnum AcceptableTransitionsElectrodeR { get; private set; } = ElectrodeModeEnum.None;
+    public ElectrodeModeEnum AcceptableTransitionsElectrodeR { get; private set; } = ElectrodeModeEnum.Off;
 
 
     /// <inheritdoc />
@@ -158,711 +158,711 @@ public class PotentioStaticStateMachine : IStateMachineElectrodeConnection
         // values. These sets are written out by hand: adding or removing an entry means updating
         // the sets passed by every entry that leads into its source state.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         // This is the Reverse entry of the one above. It returns to the empty state and passes the
         // same sets that every return to the empty state uses.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         // Working on electrode 1 fits 1vs2 and 1vsR. Electrode 2 is therefore offered
         // PotentialSensor or Counter, and R only Counter.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         // R as Counter fits only 1vsR and 2vsR, so electrodes 1 and 2 are each offered
         // PotentialSensor or Working.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         // Working on electrode 2 fits only 2vsR, so electrode 1 is offered PotentialSensor and R
         // is offered Counter.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Working, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor,
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Working, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         // PotentialSensor on electrode 2 fits 1vs2, 1vsR and Rvs2. That is why electrode 2 may
         // still add Counter and R may take Working or Counter.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         // PotentialSensor on electrode 1 fits 2vsR and Rvs1. Electrode 1 may add Counter,
         // electrode 2 may take Working, and R may take Working or Counter.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         // Counter on electrode 1 fits only Rvs1, which leaves electrode 2 unused. Electrode 2 is
         // therefore offered nothing (None) until this Counter is removed.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         // R as Working fits Rvs1 and Rvs2, where the other two roles share one electrode. Either
         // electrode may therefore take PotentialSensor or Counter.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         // PotentialSensor joins an existing Counter on electrode 2 and gives the combined flag
         // value. The Counter-after-PotentialSensor entry further down reaches the same state with
         // the roles added the other way round.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         // Removing one role from a shared electrode keeps the other role. PotentialSensor|Counter
         // minus PotentialSensor leaves Counter.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         // With Working on electrode 1 and Counter on electrode 2, only 1vs2 can follow, so R is
         // offered nothing.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.PotentialSensor,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.PotentialSensor,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor,
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Working, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor,
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Working, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor,
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Working, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Working, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor,
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         // Counter joins PotentialSensor on electrode 1. Only Rvs1 fits now, so electrode 2 is
         // closed and R is offered Working.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         // With R as Working and Counter on electrode 2, only Rvs2 can follow, so electrode 1 is
         // offered nothing.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         // Only five entries call SetToCompleteToTrue, one per complete layout. They are (Working,
         // PotentialSensor|Counter, None) for 1vs2, (Working, PotentialSensor, Counter) for 1vsR,
@@ -871,320 +871,320 @@ public class PotentioStaticStateMachine : IStateMachineElectrodeConnection
         // by its three role assignments in any order. From a complete layout only Reverse events
         // are accepted, so moving between layouts always passes through an incomplete state.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off));
 
         // This leaves a complete layout. IsComplete is cleared, and the acceptable sets fall back
         // to those of the state reached.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         // Completes 1vs2 by adding Counter to electrode 2 last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         // Completes 1vsR by adding PotentialSensor to electrode 2 last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.PotentialSensor,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         // Completes 1vs2 by adding PotentialSensor to electrode 2 last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off));
 
         // Completes 1vsR by adding Counter to R last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         // Completes 2vsR by adding Working to electrode 2 last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         // Completes 2vsR by adding PotentialSensor to electrode 1 last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor,
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOn,
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         // Completes 2vsR by adding Counter to R last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.Counter));
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOn));
 
         // Completes Rvs1 by adding Working to R last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
         // Completes Rvs1 by adding Counter to electrode 1 last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         // Completes Rvs1 by adding PotentialSensor to electrode 1 last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Counter, ElectrodeModeEnum.None, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         // Completes Rvs2 by adding Counter to electrode 2 last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.Counter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReverseCounter))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.CounterElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.Counter | ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         // Completes 1vsR by adding Working to electrode 1 last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.ReverseWorking,
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.WorkingElectrodeOff,
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.Working, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Counter))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor, ElectrodeModeEnum.Counter))
+            .In(new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode1, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn, ElectrodeModeEnum.CounterElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReversePotentialSensor,
-                ElectrodeModeEnum.ReverseCounter));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOff,
+                ElectrodeModeEnum.CounterElectrodeOff));
 
         // Completes Rvs2 by adding PotentialSensor to electrode 2 last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.PotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReversePotentialSensor))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.Counter, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         // Completes Rvs2 by adding Working to R last.
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Working))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.Working))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOn))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
             .Execute(() => SetToCompleteToTrue())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.None,
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.ReverseWorking));
+                ElectrodeModeEnum.Off,
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOff));
 
         builder
-            .In(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.Working))
-            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.ReverseWorking))
-            .Goto(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Counter, ElectrodeModeEnum.None))
+            .In(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.WorkingElectrodeOn))
+            .On(new ElectrodeTransition(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.WorkingElectrodeOff))
+            .Goto(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn, ElectrodeModeEnum.Off))
             .Execute(() => SetToCompleteToFalse())
             .Execute(() => SetAcceptableTrasitions(
-                ElectrodeModeEnum.Working,
-                ElectrodeModeEnum.ReversePotentialSensor | ElectrodeModeEnum.ReverseCounter,
-                ElectrodeModeEnum.Working));
+                ElectrodeModeEnum.WorkingElectrodeOn,
+                ElectrodeModeEnum.ReferenceElectrodeOff | ElectrodeModeEnum.CounterElectrodeOff,
+                ElectrodeModeEnum.WorkingElectrodeOn));
 
 
         // Transition actions keep the three sets in step after this point. This call seeds them
@@ -1192,14 +1192,14 @@ public class PotentioStaticStateMachine : IStateMachineElectrodeConnection
         // the empty state passes. It runs on every InitStateMachine call, LoadState included, and
         // transition actions only run on a transition.
         SetAcceptableTrasitions(
-            ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-            ElectrodeModeEnum.PotentialSensor | ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter,
-            ElectrodeModeEnum.Working | ElectrodeModeEnum.Counter);
+            ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+            ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn,
+            ElectrodeModeEnum.WorkingElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn);
 
 
         // This must be a state the table defines. A machine built without a loader starts with all
         // three electrodes unassigned.
-        builder.WithInitialState(new ElectrodeState(ElectrodeModeEnum.None, ElectrodeModeEnum.None, ElectrodeModeEnum.None));
+        builder.WithInitialState(new ElectrodeState(ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off));
 
         // Each call builds a new machine and replaces the field, so LoadState discards the
         // previous machine along with its current state.
@@ -1308,7 +1308,7 @@ public class PotentioStaticStateMachine : IStateMachineElectrodeConnection
             // None is skipped because no entry in the table is keyed on a None mode, so firing it
             // could only be declined and logged as a warning. A request of None alone fires
             // nothing and leaves _lastTransitionSuccessful as the previous call left it.
-            if (electrodeMode.HasFlag(flag) && flag != ElectrodeModeEnum.None)
+            if (electrodeMode.HasFlag(flag) && flag != ElectrodeModeEnum.Off)
             {
                 _stateMachine.Fire(new ElectrodeTransition(electrodeTypeEnum, flag));
             }
@@ -1325,23 +1325,23 @@ public class PotentioStaticStateMachine : IStateMachineElectrodeConnection
     {
         // Electrode 2 must hold both PotentialSensor and Counter. (Working, PotentialSensor,
         // Counter) misses this and falls through to the next test.
-        if (electrode1.HasFlag(ElectrodeModeEnum.Working) && electrode2.HasFlag(ElectrodeModeEnum.Counter) && electrode2.HasFlag(ElectrodeModeEnum.PotentialSensor))
+        if (electrode1.HasFlag(ElectrodeModeEnum.WorkingElectrodeOn) && electrode2.HasFlag(ElectrodeModeEnum.CounterElectrodeOn) && electrode2.HasFlag(ElectrodeModeEnum.ReferenceElectrodeOn))
         {
             return "1vs2";
         }
-        if (electrode1.HasFlag(ElectrodeModeEnum.Working) && electrode2.HasFlag(ElectrodeModeEnum.PotentialSensor) && electrodeR.HasFlag(ElectrodeModeEnum.Counter))
+        if (electrode1.HasFlag(ElectrodeModeEnum.WorkingElectrodeOn) && electrode2.HasFlag(ElectrodeModeEnum.ReferenceElectrodeOn) && electrodeR.HasFlag(ElectrodeModeEnum.CounterElectrodeOn))
         {
             return "1vsR";
         }
-        if (electrode1.HasFlag(ElectrodeModeEnum.PotentialSensor) && electrode2.HasFlag(ElectrodeModeEnum.Working) && electrodeR.HasFlag(ElectrodeModeEnum.Counter))
+        if (electrode1.HasFlag(ElectrodeModeEnum.ReferenceElectrodeOn) && electrode2.HasFlag(ElectrodeModeEnum.WorkingElectrodeOn) && electrodeR.HasFlag(ElectrodeModeEnum.CounterElectrodeOn))
         {
             return "2vsR";
         }
-        if (electrode1.HasFlag(ElectrodeModeEnum.PotentialSensor) && electrode1.HasFlag(ElectrodeModeEnum.Counter) && electrodeR.HasFlag(ElectrodeModeEnum.Working))
+        if (electrode1.HasFlag(ElectrodeModeEnum.ReferenceElectrodeOn) && electrode1.HasFlag(ElectrodeModeEnum.CounterElectrodeOn) && electrodeR.HasFlag(ElectrodeModeEnum.WorkingElectrodeOn))
         {
             return "Rvs1";
         }
-        if (electrode2.HasFlag(ElectrodeModeEnum.PotentialSensor) && electrode2.HasFlag(ElectrodeModeEnum.Counter) && electrodeR.HasFlag(ElectrodeModeEnum.Working))
+        if (electrode2.HasFlag(ElectrodeModeEnum.ReferenceElectrodeOn) && electrode2.HasFlag(ElectrodeModeEnum.CounterElectrodeOn) && electrodeR.HasFlag(ElectrodeModeEnum.WorkingElectrodeOn))
         {
             return "Rvs2";
         }

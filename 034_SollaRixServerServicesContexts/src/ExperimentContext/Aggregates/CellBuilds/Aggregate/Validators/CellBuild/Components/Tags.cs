@@ -1,3 +1,4 @@
+using FluentValidation;
 using SollaRix.Server.Contract;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 

@@ -1,3 +1,4 @@
+using FluentValidation;
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.CellBuilds.Aggregate.Validators.CellBuild.Components
 {
   using Contract;

@@ -1,3 +1,4 @@
+using FluentValidation;
 using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 

@@ -16,6 +16,6 @@ public class ComposerStepCurrentValueType<T> : ValidatorBase<T> where T : ICompo
         // CurrentValueTypeEnum
         this.RuleFor(item => item.CurrentValueType)
             .NotNull()
-            .BuildWithError(this);
+            .BuildWithError();
     }
 }

@@ -16,12 +16,12 @@ public class ComposerStepDifferentialCapacity<T> : ValidatorBase<T> where T : IC
         // SiPrefixEnum
         this.RuleFor(item => item.SiPrefix)
             .NotNull()
-            .BuildWithError(this);
+            .BuildWithError();
 
         // DifferentialCapacity
         this.RuleFor(item => SiPrefixExtentions.CalculateToBaseSiUnit(item.SiPrefix.Value, item.DifferentialCapacity))
             .InclusiveBetween(-8m, 8m)
             .WithMessage((_) => $"Value must be between {-8} and {8}")
-            .BuildWithError(this);
+            .BuildWithError();
     }
 }

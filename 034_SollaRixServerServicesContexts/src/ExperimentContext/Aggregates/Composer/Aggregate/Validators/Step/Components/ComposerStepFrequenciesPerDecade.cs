@@ -17,13 +17,13 @@ public class ComposerStepFrequenciesPerDecade<T> : ValidatorBase<T> where T : IC
         this.RuleFor(item => item.FrequenciesPerDecade)
             .InclusiveBetween(0, 10000)
             .WithMessage((_) => $"Value must be between {0} and {10000}.")
-            .BuildWithError(this);
+            .BuildWithError();
 
         // A value of 0 or 101 to 10000 passes the hard limit but still raises this
         // out-of-specification warning.
         this.RuleFor(item => item.FrequenciesPerDecade)
             .InclusiveBetween(1, 100)
             .WithMessage((_) => $"Value not between {1} and {100} is out of specification.")
-            .BuildWithWarning(this);
+            .BuildWithWarning();
     }
 }

@@ -17,17 +17,17 @@ public class ComposerStepFromFrequency<T> : ValidatorBase<T> where T : IComposer
         this.RuleFor(item => item.FromFrequency)
             .GreaterThanOrEqualTo(0.00001m)
             .WithMessage(item => $"'{nameof(item.FromFrequency)}' must be greater or equal than 0.00001 Hz")
-            .BuildWithError(this);
+            .BuildWithError();
 
         // FromFrequency
         this.RuleFor(item => item.FromFrequency)
             .LessThanOrEqualTo(100000)
             .WithMessage(item => $"'{nameof(item.FromFrequency)}' must be less or equal than 100000 Hz")
-            .BuildWithError(this);
+            .BuildWithError();
 
         // SiPrefixEnum
         this.RuleFor(item => item.SiPrefix)
             .NotNull()
-            .BuildWithError(this);
+            .BuildWithError();
     }
 }

@@ -18,7 +18,7 @@ public class ComposerStepOrderMagnitude<T> : ValidatorBase<T> where T : ICompose
                 0,
                 1000)
             .WithMessage((_) => $"Value must be between {0} and {1000}.")
-            .BuildWithError(this);
+            .BuildWithError();
 
         // Both NotEqual checks apply, so a warning is raised when the value is exactly 2 or 10;
         // every other in-range value passes.
@@ -26,6 +26,6 @@ public class ComposerStepOrderMagnitude<T> : ValidatorBase<T> where T : ICompose
             .NotEqual(2)
             .NotEqual(10)
             .WithMessage((_) => $"Value not equal to {2} or {10} is out of specification.")
-            .BuildWithWarning(this);
+            .BuildWithWarning();
     }
 }
