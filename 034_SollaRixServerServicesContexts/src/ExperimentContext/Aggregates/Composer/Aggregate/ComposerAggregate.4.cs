@@ -1,33 +1,13 @@
 using System;
 using System.Linq;
 
-using SollaRix.Library.EventSourcing.Stream;
-using SollaRix.Library.EventSourcing.Stream.Aggregations.Conditions;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Channel.Utility;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer.Utility;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.CorrectionData.Utility;
-using SollaRix.Server.Contract.Exceptions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Settings;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Activity.Commands.Activity;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Bases;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.SubWorkflow.Step;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validation;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Step;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events.Step;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.InformationProvider;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Request.Queries.StepPart;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Validation;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Proxy.Metadata;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Services.Composer;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Services.Composer.Queries;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Services.Data.Queries;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Services.Project;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Services.Project.Queries;
-using SollaRix.Server.Services.Utilities;
 using FluentValidation;
 using FluentValidation.Results;
 using Newtonsoft.Json;
@@ -154,7 +134,7 @@ public partial class ComposerAggregate : AggregateBase
         var step = _snapShot.Steps.SingleOrDefault(item => item.ComposerStepId == command.ComposerStepId);
 
         if (step is not null && step is IComposerStepWithEis stepEis)
-            if (stepEis.StepType == ComposerStepTypeEnum.PotentialImpedanceSpectroscopyStep)
+            if (stepEis.StepType == ComposerStepTypeEnum.PotentiostaticElectricalImpedanceSpectroscopy)
             {
                 // Limits are expressed in mV, so 7000 means 7 V. Errors block the change. Warnings
                 // fall outside specification but still let the event be recorded when nothing else
@@ -176,7 +156,7 @@ public partial class ComposerAggregate : AggregateBase
                     AddValidationFailure(new ValidationFailure("Amplitude", "Value above 5 V is out of specification in PEIS") { ErrorCode = "ComposerAggregate_25", Severity = Severity.Warning });
             }
             else
-            if (stepEis.StepType == ComposerStepTypeEnum.GalvanostaticEisStep)
+            if (stepEis.StepType == ComposerStepTypeEnum.GalvanostaticElectricalImpedanceSpectroscopy)
             {
                 // Limits are expressed in mA. The error bounds are 0 to 120 and the warning bounds
                 // are 0.0001 to 100. A value of 110 mA therefore only warns.

@@ -1,4 +1,4 @@
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Commands;
 using FluentValidation;
@@ -12,8 +12,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLi
 	{
 		public AddStringFieldMapperValidator()
 		{
-			// Pulls in the base command rules before the mapping-specific ones.
-			Include( new CommandValidator<AddStringFieldMapper>() );
 
 			RuleFor( item => item.StringValue )
 				.NotEmpty()

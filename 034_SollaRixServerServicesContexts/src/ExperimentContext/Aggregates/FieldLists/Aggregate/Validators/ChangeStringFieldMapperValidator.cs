@@ -1,4 +1,4 @@
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Commands;
 using FluentValidation;
@@ -13,7 +13,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLi
 	{
 		public ChangeStringFieldMapperValidator()
 		{
-			Include( new CommandValidator<ChangeStringFieldMapper>() );
 
 			RuleFor( item => item.StringValue )
 				.NotEmpty()

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Logger;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Electrodes;
 using Microsoft.Extensions.Logging;
 using ComposerStepModeEnum = SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer.ComposerStepModeEnum;
@@ -67,13 +66,13 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
         
             switch (Mode)
             {
-                case ComposerStepModeEnum.Galvanostatic:
+                case ComposerStepModeEnum.Galvanostat:
                 {
                     var connection = new GalvanoStaticStateMachine(logger);
                         Connection = connection;
                         break;
                     }
-                case ComposerStepModeEnum.Potentiostatic:
+                case ComposerStepModeEnum.Potentiostat:
                     {
                         var connection = new PotentioStaticStateMachine(logger);
                         Connection = connection;
