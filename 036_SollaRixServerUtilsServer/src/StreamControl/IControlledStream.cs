@@ -26,5 +26,21 @@ public enum ControlledStreamState
     Connected,
     Disconnected,
     Backpressure,
-    StorageFull
+    StorageFull,
+
+    // The states the stream subscriptions and the data collector report: the life of a stream
+    // from requested to stored or deleted, and why a running stream paused.
+    Null,
+    New,
+    Requested,
+    Initiated,
+    NotRunning,
+    Written,
+    Stored,
+    NoRead,
+    Stopped,
+    Deleted,
+    ConnectionLost,
+    SkipToNewBufferReception,
+    SkipToStoreFullProtection
 }
