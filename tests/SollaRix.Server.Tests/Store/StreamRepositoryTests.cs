@@ -1,5 +1,8 @@
 using System.Collections.Concurrent;
 using System.Reactive;
+using System.Threading.Channels;
+using SollaRix.Server.Contract.Infrastructure.Streams;
+using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using SollaRix.Server.Contract.Infrastructure.Streams.Events;
 using SollaRix.Server.Eventstore.Persistance.Commands;
 using SollaRix.Server.Readmodel.Subscriptions.StreamSubscriptions;
@@ -60,5 +63,50 @@ public class StreamRepositoryTests
         Assert.Equal(new[] { 2, 3 }, received);
         Assert.True(completed);
         Assert.Equal(2, subscription.NumberOfEventsProcessed);
+    }
+
+    private sealed class StreamChannel : IExperimentStreamChannelProvider
+    {
+        private readonly Channel<ExperimentStreamChannelInfo> _channel = Channel.CreateUnbounded<ExperimentStreamChannelInfo>();
+        public ChannelWriter<ExperimentStreamChannelInfo> GetWriter() => _channel.Writer;
+    }
+
+    [Fact]
+    public async Task A_stream_catch_up_goes_on_after_the_saved_position_and_then_live()
+    {
+        using var kit = new StoreTestKit();
+        var connection = await kit.ConnectAsync();
+        var repository = new StreamRepository(connection, StoreTestKit.Log<StreamRepository>());
+        var id = Guid.NewGuid();
+        foreach (var value in new[] { 1, 2, 3 }) await repository.PersistAsync(Value(id, value));
+        var received = new ConcurrentQueue<int>();
+        long? saved = null;
+        var live = false;
+        var subscription = new StreamCatchupSubscription(StoreTestKit.Log<StreamCatchupSubscription>(), connection, kit.TypeResolver, new StreamChannel());
+        await subscription.RegisterAsync(items =>
+            {
+                foreach (var item in items) received.Enqueue(((StoreTestStreamValue)item.StreamEvent).Value);
+                return Task.CompletedTask;
+            },
+            position =>
+            {
+                saved = position.Position;
+                return Task.CompletedTask;
+            },
+            isLiveCallback: () =>
+            {
+                live = true;
+                return Task.CompletedTask;
+            });
+
+        // Position 0 is the first record, handled before the restart.
+        await subscription.StartAsync(new PositionSavePoint { Id = "export", Position = 0 }, id, "export", TimeSpan.FromMilliseconds(50));
+        await StoreTestKit.WaitUntilAsync(() => live);
+        await repository.PersistAsync(Value(id, 4));
+        await StoreTestKit.WaitUntilAsync(() => received.Count == 3);
+        subscription.Stop();
+
+        Assert.Equal(new[] { 2, 3, 4 }, received);
+        await StoreTestKit.WaitUntilAsync(() => saved == 3);
     }
 }
