@@ -40,7 +40,7 @@ namespace SollaRix.Server.Domain.Systems.Exports
 
                 ZipFile.CreateFromDirectory(m_basePath + "/" + m_relativePathToBeZipped, tempArchive, CompressionLevel.Fastest, true);
 
-                var archiveFileName = m_basePath.FindAvailableFileName(zipFileName);
+                var archiveFileName = PathExtensions.FindAvailableFileName(m_basePath, zipFileName);
                 File.Move(tempArchive, archiveFileName);
 
                 Directory.Delete(m_basePath + "/" + m_relativePathToBeZipped, true);
