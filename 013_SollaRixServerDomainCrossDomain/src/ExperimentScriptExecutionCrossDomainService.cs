@@ -28,6 +28,7 @@ using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Common.Results;
 using SollaRix.Server.Utils.Server.Database;
+using ExperimentScriptExecution = SollaRix.Server.Domain.Experiments.Execution.ExecutionControl.ExperimentScriptExecution;
 using DataViewType = SollaRix.Server.Domain.Measurements.DataViews.Models.DataViewType;
 using ScriptExecutionComposition = SollaRix.Server.Domain.Measurements.Models.ScriptExecutionComposition;
 using ScriptExecutionExperimentReference = SollaRix.Server.Domain.Measurements.Models.ScriptExecutionExperimentReference;

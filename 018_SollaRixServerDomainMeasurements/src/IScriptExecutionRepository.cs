@@ -1,7 +1,6 @@
 using SollaRix.Server.Commands.Attributes;
 using SollaRix.Server.Domain.Common.Contract.ScriptExecutions;
 using SollaRix.Server.Domain.Measurements.Models;
-using SollaRix.Server.Utils.Common.Attributes;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Server.Database;
 

@@ -1,16 +1,13 @@
 using SollaRix.Server.Commands;
 using SollaRix.Server.Contract.Notifications;
-using SollaRix.Server.Contract.Queue.Dtos;
 using SollaRix.Server.Domain.Common.Contract.ScriptExecutions;
 using SollaRix.Server.Domain.Common.Contract.Scripts;
 using SollaRix.Server.Domain.Measurements.Contract;
-using SollaRix.Server.Domain.Measurements.Contract.Controlling;
 using SollaRix.Server.Domain.Measurements.Contract.DataCollectors;
 using SollaRix.Server.Domain.Measurements.Contract.Outputs;
 using SollaRix.Server.Domain.Measurements.Contract.ScriptExecutions;
 using SollaRix.Server.Domain.Measurements.DataCollectors;
 using SollaRix.Server.Domain.Measurements.Executables;
-using SollaRix.Server.Domain.Measurements.Executables.Exporters;
 using SollaRix.Server.Utils.Common.Results;
 using SollaRix.Server.Utils.Server.Database;
 using Microsoft.Extensions.Logging;

@@ -7,7 +7,6 @@ using SollaRix.Server.Domain.Measurements.Exports;
 using SollaRix.Server.Domain.Measurements.Models;
 using SollaRix.Server.Domain.Measurements.Streams;
 using SollaRix.Server.Utils.Common.Extensions;
-using SollaRix.Server.Utils.Common.Monitoring;
 using SollaRix.Server.Utils.Server.Actors;
 using SollaRix.Server.Utils.Server.Database;
 using SollaRix.Server.Utils.Server.StreamControl;

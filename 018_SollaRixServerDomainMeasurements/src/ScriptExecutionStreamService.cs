@@ -7,7 +7,6 @@ using SollaRix.Server.Domain.Measurements.Models;
 using SollaRix.Server.Domain.Measurements.Requests;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Extensions;
-using SollaRix.Server.Utils.Common.Objects;
 using SollaRix.Server.Utils.Server.Database;
 
 namespace SollaRix.Server.Domain.Measurements;

@@ -18,6 +18,7 @@ using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Server.Database;
 using FluentValidation.Results;
+using ExperimentScriptExecution = SollaRix.Server.Domain.Experiments.Execution.ExecutionControl.ExperimentScriptExecution;
 
 namespace SollaRix.Server.Domain.Experiments.Definition
 {

@@ -1,5 +1,4 @@
 using SollaRix.Server.Utils.Common.CQRS;
-using SollaRix.Server.Utils.Common.CQRS.PublishSubscribe;
 
 namespace SollaRix.Server.Domain.Experiments.Contract.Requests;
 

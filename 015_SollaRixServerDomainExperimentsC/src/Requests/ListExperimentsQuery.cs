@@ -1,7 +1,6 @@
 using SollaRix.Server.Domain.Experiments.Contract.Dtos;
 using SollaRix.Server.Domain.Measurements.Contract.DataCollectors;
 using SollaRix.Server.Utils.Common.CQRS;
-using SollaRix.Server.Utils.Common.CQRS.PublishSubscribe;
 
 namespace SollaRix.Server.Domain.Experiments.Contract.Requests;
 

@@ -1,6 +1,5 @@
 using SollaRix.Server.Domain.Experiments.Contract.Dtos;
 using SollaRix.Server.Utils.Common.CQRS;
-using SollaRix.Server.Utils.Common.CQRS.PublishSubscribe;
 
 namespace SollaRix.Server.Domain.Experiments.Contract.Requests;
 

@@ -28,6 +28,7 @@ using SollaRix.Server.Utils.Common.Results;
 using SollaRix.Server.Utils.Server.Database;
 using SollaRix.Server.Domain.Measurements.DataCollectors.Messages;
 using SollaRix.Server.Domain.Common.Contract.ScriptExecutions;
+using ExperimentScriptExecution = SollaRix.Server.Domain.Experiments.Execution.ExecutionControl.ExperimentScriptExecution;
 
 namespace SollaRix.Server.Domain.Integrations.Integration;
 

@@ -10,7 +10,6 @@ using SollaRix.Server.Contract.Notifications;
 using SollaRix.Server.Domain.Common.Contract.ScriptExecutions;
 using SollaRix.Server.Domain.Measurements.Contract.DataCollectors;
 using SollaRix.Server.Domain.Measurements.Contract.DataCollectors.Monitoring;
-using SollaRix.Server.Domain.Measurements.Contract.DataCollectors.Monitoring.Readouts;
 using SollaRix.Server.Domain.Measurements.Cross;
 using SollaRix.Server.Domain.Measurements.DataCollectors.Dtos;
 using SollaRix.Server.Domain.Measurements.DataCollectors.Messages;

@@ -10,16 +10,11 @@ using SollaRix.Server.Domain.Measurements.DataCollectors.Messages;
 using SollaRix.Server.Domain.Measurements.Exports;
 using SollaRix.Server.Domain.Measurements.Models;
 using SollaRix.Server.Domain.Measurements.Requests;
-using SollaRix.Server.Domain.Measurements.Scripts.LuaScripts;
 using SollaRix.Server.Domain.Measurements.ScriptExecutions;
-using SollaRix.Server.Domain.Measurements.ScriptExecutions.DisplayResultConverters;
 using SollaRix.Server.Domain.Measurements.Streams;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Server.Actors;
-using SollaRix.Server.Utils.Server.Aggregations;
-using SollaRix.Server.Utils.Server.Eventing;
 using SollaRix.Server.Utils.Server.StreamControl;
-using SollaRix.Server.Utils.Server.TaskExtensions;
 using NorraVio.Device.Messages.Scripts;
 using NorraVio.Device.Messages.Scripts.Commands;
 

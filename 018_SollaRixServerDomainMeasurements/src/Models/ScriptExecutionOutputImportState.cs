@@ -1,4 +1,3 @@
-using SollaRix.Server.Utils.Common.Attributes;
 
 namespace SollaRix.Server.Domain.Measurements.Models;
 

@@ -1,9 +1,6 @@
 using SollaRix.Server.Commands.Validations;
 using SollaRix.Server.Utils.Server.Validation;
 using SollaRix.Server.Commands;
-using SollaRix.Server.Contract.Notifications.Entities;
-using SollaRix.Server.Contract.Notifications.Templates;
-using SollaRix.Server.Domain.Common.Contract.Userroles;
 using SollaRix.Server.Domain.Measurements.Contract.Outputs;
 using SollaRix.Server.Utils.Common;
 using SollaRix.Server.Utils.Server;

@@ -1,4 +1,3 @@
-using SollaRix.Server.Domain.Common.Contract.Validation;
 using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Models;
 

@@ -1,6 +1,4 @@
 using SollaRix.Server.Utils.Common.CQRS;
-using SollaRix.Server.Utils.Common.Permissions;
-using SollaRix.Server.Utils.Common.PushNotifications;
 
 namespace SollaRix.Server.Domain.Measurements.Contract.DataCollectors
 {

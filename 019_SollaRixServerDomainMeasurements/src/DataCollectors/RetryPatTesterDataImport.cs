@@ -2,7 +2,6 @@ using SollaRix.Server.Commands;
 using SollaRix.Server.Commands.Contract;
 using SollaRix.Server.Utils.Common.Actors;
 using SollaRix.Server.Utils.Common.CQRS;
-using SollaRix.Server.Utils.Common.Permissions;
 using System;
 
 namespace SollaRix.Server.Domain.Measurements.Contract.DataCollectors

@@ -5,6 +5,7 @@ using SollaRix.Server.Domain.Experiments.Contract.Dtos;
 using SollaRix.Server.Domain.Experiments.Definition.Cross;
 using SollaRix.Server.Domain.Experiments.Definition.Models;
 using SollaRix.Server.Domain.Experiments.Execution.ExecutionControl;
+using ExperimentScriptExecution = SollaRix.Server.Domain.Experiments.Execution.ExecutionControl.ExperimentScriptExecution;
 
 namespace SollaRix.Server.Domain.Experiments.Definition.Extensions;
 

@@ -7,7 +7,6 @@ using SollaRix.Server.Contract.Notifications;
 using SollaRix.Server.Domain.Experiments.Contract.Requests;
 using SollaRix.Server.Domain.Experiments.Definition.Models;
 using SollaRix.Server.Domain.Experiments.Execution.ExecutionControl;
-using SollaRix.Server.Utils.Common.Validation.Resources;
 using SollaRix.Server.Utils.Server.Database;
 using SollaRix.Server.Utils.Server.Validation;
 using FluentValidation;

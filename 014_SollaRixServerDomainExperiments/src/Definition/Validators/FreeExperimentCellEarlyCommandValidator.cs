@@ -1,5 +1,4 @@
 using SollaRix.Server.Commands.Validations;
-using SollaRix.Server.Domain.Experiments.Contract.Enums;
 using SollaRix.Server.Domain.Experiments.Contract.Requests;
 using SollaRix.Server.Domain.Experiments.Definition.Cross;
 using SollaRix.Server.Domain.Experiments.Definition.Models;

@@ -1,6 +1,5 @@
 using SollaRix.Server.Commands.Validations;
 using SollaRix.Server.Domain.Common.Contract.Scripts;
-using SollaRix.Server.Domain.Experiments.Contract.Enums;
 using SollaRix.Server.Domain.Experiments.Contract.Requests;
 using SollaRix.Server.Domain.Experiments.Definition.Cross;
 using SollaRix.Server.Domain.Experiments.Execution.ExecutionControl;

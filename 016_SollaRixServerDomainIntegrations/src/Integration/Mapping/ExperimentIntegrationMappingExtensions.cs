@@ -5,6 +5,7 @@ using SollaRix.Server.Domain.Experiments.Definition.Models;
 using SollaRix.Server.Domain.Experiments.Execution.ExecutionControl;
 using SollaRix.Server.Domain.Integrations.Contract.Dtos;
 using SollaRix.Server.Domain.Integrations.Contract.References;
+using ExperimentScriptExecution = SollaRix.Server.Domain.Experiments.Execution.ExecutionControl.ExperimentScriptExecution;
 
 namespace SollaRix.Server.Domain.Integrations.Integration.Mapping;
 

@@ -1,4 +1,3 @@
-using SollaRix.Server.Domain.Measurements.MeasurementScripts.Models;
 
 namespace SollaRix.Server.Domain.Measurements.DataCollectors.Dtos;
 

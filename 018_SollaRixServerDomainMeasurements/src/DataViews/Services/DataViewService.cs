@@ -13,7 +13,6 @@ using SollaRix.Server.Domain.Measurements.Contract.Templates;
 using SollaRix.Server.Domain.Measurements.DataViews.Models;
 using SollaRix.Server.Domain.Measurements.Extensions;
 using SollaRix.Server.Domain.Measurements.Models;
-using SollaRix.Server.Domain.Measurements.Services.ScriptExecutions;
 using SollaRix.Server.Domain.Measurements.Templates;
 using SollaRix.Server.Domain.Measurements.Templates.Models;
 using SollaRix.Server.Domain.Measurements.Validators;

@@ -1,4 +1,3 @@
-using SollaRix.Server.Domain.Common.Dto;
 
 namespace SollaRix.Server.Domain.Measurements.Contract.DataCollectors.Monitoring;
 
