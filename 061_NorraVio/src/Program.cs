@@ -14,7 +14,6 @@ using NorraVio.Hosting;
 using NorraVio.Maintenance;
 using NorraVio.Maintenance.Certificates.Settings.Certificates;
 using NorraVio.ContainerModules;
-using NorraVio.Register;
 using NorraVio.Scripts;
 using NorraVio.Server.SignalR;
 using NorraVio.Settings;
@@ -32,6 +31,8 @@ using Microsoft.Extensions.Logging;
 using Microsoft.OpenApi.Models;
 
 using Serilog;
+using System.CommandLine;
+using SollaRix.Server.Utils.Common.Extensions;
 using Serilog.Core;
 using Serilog.Events;
 

@@ -102,7 +102,7 @@ namespace NorraVio
                 item.CustomSchemaIds(type => type.FullName);
             });
 
-            services.AddHostedService<HardwareMonitor>();
+            services.AddHostedService<Utilization.HardwareMonitor>();
             services.AddHealthChecks().AddTypeActivatedCheck<UptimeCheck>("UptimeCheck", failureStatus: HealthStatus.Unhealthy, tags: new[] { "uptime" }, args: Program.StartTime);
         }
 

@@ -175,3 +175,5 @@ public record StartScriptRequest(
 public record StartScriptRequestStartTemperature(double StartTemperature, double WaitInMinutes);
 
 public sealed record SetChamberTemperatureMessageBody(double Temperature, double? MaximumSlope);
+
+public sealed record ExecuteLuaMessageBody(Guid[] ChannelIds, string Script);

@@ -5,7 +5,6 @@ using NorraVio.Device;
 using NorraVio.Device.Commands;
 using NorraVio.Device.Messages;
 using NorraVio.Device.Messages.Requests;
-using NorraVio.Device.Messages.Responses;
 using NorraVio.HardwareMonitor.Bash;
 using NorraVio.Maintenance;
 using NorraVio.Maintenance.Messages.Commands;
@@ -42,7 +41,7 @@ namespace NorraVio.Controller
         [HttpGet]
         public async Task<IActionResult> GetDevice()
         {
-            var device = await _controllerState.AskAsync<GetDeviceState, Messages.CompleteControllerDto>(new GetDeviceState(), TimeSpan.FromSeconds(30)).ConfigureAwait(false);
+            var device = await _controllerState.AskAsync<GetDeviceState, NorraVio.Device.Messages.Messages.CompleteControllerDto>(new GetDeviceState(), TimeSpan.FromSeconds(30)).ConfigureAwait(false);
             return Json(device, DefaultJsonSettings.JsonOptions);
         }
 

@@ -3,6 +3,7 @@ using NorraVio.Server.Messages;
 using NorraVio.Tools.Logs;
 using Microsoft.AspNetCore.Mvc;
 using Serilog.Events;
+using LogLevel = NorraVio.Server.Messages.LogLevel;
 using System.Text.RegularExpressions;
 
 namespace NorraVio.Controller;

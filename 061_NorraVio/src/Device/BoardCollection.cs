@@ -168,9 +168,7 @@ public class BoardCollection : IBoardCollection, IAsyncDisposable
 
     private async Task StartInternalAsync(ChannelTag id)
     {
-        // connect to serial port
         var worker = _boards[id];
-        await worker.SetupAsync().ConfigureAwait(false);
 
         // subscribe before connecting
         worker.Messages.Subscribe(i =>
@@ -181,18 +179,7 @@ public class BoardCollection : IBoardCollection, IAsyncDisposable
             _logger.LogError(e, "Failed listening to board");
         });
 
-        switch (await worker.RequestConnectAsync().ConfigureAwait(false))
-        {
-            case BoardConnectionStates.Connected:
-                _upstream.OnNext(new BoardAddedToCollection(id));
-                await worker.StartAsync().ConfigureAwait(false);
-                return;
-
-            // Any state other than Connected throws, which stops the start chain for this
-            // DeviceNumber.
-            case var other:
-                _logger.LogError("Failed starting connection to serial port, result was {Result}", other);
-                throw new InvalidOperationException($"Failed starting connection to serial port, result was {other}");
-        }
+        // The board connection opens the serial port and reports its states itself.
+        await worker.StartAsync().ConfigureAwait(false);
     }
 }

@@ -78,7 +78,7 @@ namespace NorraVio.Device
                 {
                     Hostname = _nameAddress.Name,
                     IpAddresses = ips,
-                    MidevioDaemonVersion = _versionNumberRepository.GetVersionNumber()
+                    MidevioDaemonVersion = _versionNumberRepository.GetVersionNumber().ToSystemVersion()
                 };
 
                 _logger.LogTrace("Adding device information to stream. DeviceInfoChanged : {@DeviceInfo}", deviceInfo);

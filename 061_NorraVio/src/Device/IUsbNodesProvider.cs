@@ -1,7 +1,5 @@
 using NorraVio.Board.FirmwareDetect;
 using NorraVio.Ftdi.Ftdi;
-using NorraVio.Ftdi.Models.DeviceInfo;
-using NorraVio.Ftdi.Services;
 using System;
 using System.Collections.Generic;
 

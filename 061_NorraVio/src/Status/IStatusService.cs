@@ -1,6 +1,5 @@
 using NorraVio.Device;
 using NorraVio.Device.Messages.Messages;
-using NorraVio.Server.Messages.Messages;
 
 namespace NorraVio.Status;
 

@@ -1,10 +1,10 @@
 using NorraVio.Board.Messages;
-using Version = NorraVio.Board.Messages.Version;
+using Version = NorraVio.Infrastructure.Messages.Version;
 
 namespace NorraVio.Tools;
 
 /// <summary>
-/// Version here is the board-messages type through the alias, not System.Version.
+/// Version here is the daemon's own record through the alias, not System.Version.
 /// </summary>
 public interface IVersionNumberRepository
 {

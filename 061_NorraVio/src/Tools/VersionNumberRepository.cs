@@ -3,7 +3,7 @@ using NorraVio.Board.Messages;
 using NorraVio.Core.Serialization;
 using NorraVio.Settings;
 using Microsoft.Extensions.Options;
-using Version = NorraVio.Board.Messages.Version;
+using Version = NorraVio.Infrastructure.Messages.Version;
 
 namespace NorraVio.Tools;
 

@@ -69,8 +69,8 @@ public class HardwareMonitor : BackgroundService
                     {
                         CpuUtilisation = cpuUsage,
                         CpuTemperature = Math.Round(cpuTemp, 2),
-                        HddUtilisation = Math.Round(diskUsage.AvailableInMb / diskUsage.TotalInMb, 2),
-                        RamUtilisation = Math.Round(ram.AvailableInMb / ram.TotalInMb, 2),
+                        HddUtilisation = Math.Round(diskUsage.used / diskUsage.total, 2),
+                        RamUtilisation = Math.Round(ram.Used / ram.Total, 2),
                         Statistics = _statistics
                     }
                 ).ConfigureAwait(false);

@@ -222,7 +222,7 @@ namespace NorraVio.Controller.Collections
                                          new Wrapper<ServerDto[]>(connectedServers).Serialize());
                     UpdateCustomProperty(rootDevice.CustomProperties, ControllerName, _nameAddress.Name);
 
-                    if(_logger.IsEnabled(LogLevel.Information))
+                    if(_logger.IsEnabled(Microsoft.Extensions.Logging.LogLevel.Information))
                         _logger.LogInformation("Updating root device with new server connection. Server: {ServerUri}. Presentation-Url: {PresentationUrl}",
                                                connectedServers.Select(i => i.Hostname).JoinByComma(),
                                                rootDevice.PresentationUrl);
@@ -364,7 +364,7 @@ namespace NorraVio.Controller.Collections
                 if (_lastTesterType != controller.TesterType)
                 {
                     _lastTesterType = controller.TesterType;
-                    UpdateTesterTypeAsync(_lastTesterType).DoNotWait(_logger, "update ssdp tester type");
+                    UpdateTesterTypeAsync(_lastTesterType.Value).DoNotWait(_logger, "update ssdp tester type");
                 }
                 
                 

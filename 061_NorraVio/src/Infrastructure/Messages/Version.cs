@@ -46,6 +46,8 @@ namespace NorraVio.Infrastructure.Messages
             init => _revision = value;
         }
 
+        public System.Version ToSystemVersion() => new(Major, Minor, Build, Revision);
+
         public override string ToString()
         {
             return $"{Major}.{Minor}.{Build}.{Revision}";

@@ -1,4 +1,3 @@
-using NorraVio.Board.Messages.Decoders;
 using NorraVio.HardwareMonitor.Bash;
 using Microsoft.Extensions.Logging;
 using System.Threading.Channels;

@@ -3,7 +3,6 @@ using NorraVio.Board.Decoders;
 using NorraVio.Board.Enums;
 using NorraVio.Board.FirmwareDetect;
 using NorraVio.Board.FirmwareUpdate;
-using NorraVio.Board.Messages.From.Processor;
 using NorraVio.Hardware.HardwareCommunications;
 using NorraVio.Settings;
 using NorraVio.Worker;
