@@ -1,4 +1,3 @@
-using SollaRix.Server.Commands.Contract.Response;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Reasons.Dtos;
 using System.Text.Json.Serialization;
@@ -15,6 +14,8 @@ public class EntityOperationResultDto : IOperationResultDto
     /// </summary>
     [JsonPropertyOrder(-1)]
     public ReasonDto Reason { get; set; } = new();
+
+    public Guid EntityId { get; set; }
 
     /// <summary>
     /// Defaults to an empty list, so consumers need no null check.

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Graph;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Bases;
@@ -11,7 +10,6 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Co
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Step;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Events.Step;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.CustomScript.Aggregate;
 using FluentValidation.Results;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate
@@ -85,11 +83,11 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             safetyLimitsChanged.LimitI = command.LimitI;
             // If no prefix is given, defaults are used: nano for the current limit, and milli for
             // both voltage limits.
-            safetyLimitsChanged.SiPrefixLimitI = command.SiPrefixLimitI ?? SiPrefixEnum.NANO;
+            safetyLimitsChanged.SiPrefixLimitI = command.SiPrefixLimitI ?? SiPrefixEnum.Nano;
             safetyLimitsChanged.MaxLimitV12 = command.MaxLimitV12;
-            safetyLimitsChanged.SiPrefixMaxLimitV12 = command.SiPrefixMaxLimitV12 ?? SiPrefixEnum.MILLI;
+            safetyLimitsChanged.SiPrefixMaxLimitV12 = command.SiPrefixMaxLimitV12 ?? SiPrefixEnum.Milli;
             safetyLimitsChanged.MinLimitV12 = command.MinLimitV12;
-            safetyLimitsChanged.SiPrefixMinLimitV12 = command.SiPrefixMinLimitV12 ?? SiPrefixEnum.MILLI;
+            safetyLimitsChanged.SiPrefixMinLimitV12 = command.SiPrefixMinLimitV12 ?? SiPrefixEnum.Milli;
 
             AddEvent(safetyLimitsChanged);
             

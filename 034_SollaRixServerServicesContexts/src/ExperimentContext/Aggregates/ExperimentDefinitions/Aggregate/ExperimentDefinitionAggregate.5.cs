@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SollaRix.Server.Contract;
-using SollaRix.Server.Contract.Common.Experiment;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Notification.SignalR;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.SyncExperimentTestCell;
@@ -18,8 +17,6 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentD
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellGroup;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Experiment;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components;
-using SollaRix.Server.Services.Infrastructure.Commands;
 using FluentValidation;
 using FluentValidation.Results;
 using Microsoft.Extensions.Logging;
@@ -28,8 +25,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
 public partial class ExperimentDefinitionAggregate : AggregateBase
 {
-    private readonly ILogger _logger;
-    private ExperimentDefinitionSnapshot _snapShot;
     
     /// <summary>
     /// This is recorded without any validation; the command's values pass straight into the event.
@@ -111,7 +106,7 @@ public partial class ExperimentDefinitionAggregate : AggregateBase
         }
 
         var testCell = _snapShot.TestCells.Single(item => item.ExperimentCellId == command.ExperimentCellId);
-        CheckTransition(testCell.TestCellId, AcceptableTestCellTransitionsEnum.AssigningCell);
+        CheckTransition(testCell.TestCellId, AcceptableTestCellTransitionsEnum.Assign);
         
         // All failures are collected before this return, so the caller gets every error at once
         // and no event is written for a rejected assignment.
@@ -157,7 +152,7 @@ public partial class ExperimentDefinitionAggregate : AggregateBase
         
         // This uses Single, so it expects exactly one test cell per experiment cell.
         var testCell = _snapShot.TestCells.Single(item => item.ExperimentCellId == command.ExperimentCellId);
-        CheckTransition(testCell.TestCellId, AcceptableTestCellTransitionsEnum.UnassigningCell);
+        CheckTransition(testCell.TestCellId, AcceptableTestCellTransitionsEnum.RemoveAssignment);
         
         if (!IsValid)
         {
@@ -196,11 +191,11 @@ public partial class ExperimentDefinitionAggregate : AggregateBase
     private void Process(StartExperiment command)
     {
         AddErrorIfExperimentIsStarted();
-        // Every test cell must accept the Initializing transition; one refused cell blocks the
+        // Every test cell must accept the Run transition; one refused cell blocks the
         // start.
         foreach (var testCell in _snapShot.TestCells)
         {
-            CheckTransition(testCell.TestCellId, AcceptableTestCellTransitionsEnum.Initializing);
+            CheckTransition(testCell.TestCellId, AcceptableTestCellTransitionsEnum.Run);
         }
 
         // This flag only follows the last ExperimentStateChanged event. Before any such event it

@@ -1,12 +1,8 @@
+using FluentValidation;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Localization;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.StringIntegerMappings.Aggregate.Validators;
-
-public interface IIntegerValue
-{
-    int IntegerValue { get; }
-}
 
 /// <summary>
 /// Only values of 1 or more are accepted; 0 and negative numbers are rejected.
