@@ -7,7 +7,8 @@ namespace SollaRix.Server.Handlers;
 /// <summary>
 /// Answers a command that arrives again (same type, aggregate, version and correlation, e.g. a
 /// resent request) with the result of the first one for a minute, instead of processing it twice.
-/// Only successful results are kept, and commands without a correlation id always pass.
+/// Only successful results are kept. Commands without a correlation id, and commands that skip the
+/// concurrency check (their version names no state of the aggregate), always pass.
 /// </summary>
 public class CommandHandlerCacheDecorator<T> : IHandleCommand<T> where T : ICommand
 {
@@ -22,7 +23,8 @@ public class CommandHandlerCacheDecorator<T> : IHandleCommand<T> where T : IComm
 
     public async Task<CommandResult> HandleAsync(T command)
     {
-        if (command.CorrelationId == Guid.Empty) return await _inner.HandleAsync(command).ConfigureAwait(false);
+        if (command.CorrelationId == Guid.Empty || command.IgnoreConcurrency)
+            return await _inner.HandleAsync(command).ConfigureAwait(false);
 
         var key = command.ToCacheKey();
         if (_cache.TryGetValue(key, out CommandResult? cached) && cached != null) return cached;
