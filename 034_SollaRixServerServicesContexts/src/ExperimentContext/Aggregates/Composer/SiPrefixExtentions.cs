@@ -50,7 +50,10 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             {
                 case SiPrefixEnum.Kilo:
                     return 3 ;
-                // None is the base unit itself, so a value without a prefix is taken as it is.
+                case SiPrefixEnum.Undefined:
+                    return 0;
+                // None gives the same factor as Undefined, so a value without a prefix is taken to
+                // already be in the base unit.
                 case SiPrefixEnum.None:
                     return 0;
                 case SiPrefixEnum.Milli:
