@@ -3,6 +3,7 @@ using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Bases;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Limit;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Composer;
@@ -85,6 +86,27 @@ public class ComposerCommandTests
         // The galvanostatic step starts connected 1vs2 (working on 1, counter on 2).
         Assert.Equal(ElectrodeModeEnum.WorkingElectrodeOn, stored.Connection.Electrode1);
         Assert.Equal(ElectrodeModeEnum.CounterElectrodeOn, stored.Connection.Electrode2);
+    }
+
+    [Theory]
+    [InlineData(ComposerStepTypeEnum.ConstantVoltage, typeof(ComposerStepConstantVoltage))]
+    [InlineData(ComposerStepTypeEnum.OpenCircuitVoltage, typeof(ComposerStepOpenCircuitVoltage))]
+    [InlineData(ComposerStepTypeEnum.VoltageScan, typeof(ComposerStepVoltageScan))]
+    [InlineData(ComposerStepTypeEnum.PotentiostaticElectricalImpedanceSpectroscopy, typeof(ComposerStepPeis))]
+    [InlineData(ComposerStepTypeEnum.GalvanostaticElectricalImpedanceSpectroscopy, typeof(ComposerStepGeis))]
+    public async Task AddStep_OfEachKind_GetsItsDefaultsAndReplays(ComposerStepTypeEnum type, Type stepClass)
+    {
+        await using var kit = await ExperimentTestKit.StartAsync();
+        var (id, version) = await CreateComposerAsync(kit);
+
+        var result = await kit.SendAsync(new CreateComposerStep { AggregateId = id, VersionNumber = version, ComposerStepId = Guid.NewGuid(), StepType = type, CreateDefaultLimit = false },
+            new CreateComposerStepValidator());
+
+        Assert.True(result.IsSuccessful, string.Join("; ", result.ValidationResults));
+        var step = Assert.Single(((ComposerSnapshot)(await kit.LoadAsync<ComposerAggregate>(id)).Snapshot).Steps);
+        Assert.IsType(stepClass, step);
+        if (step is IComposerStepWithElectrodes withElectrodes)
+            Assert.Equal("1vs2", withElectrodes.Connection.ScriptConnectionType);
     }
 
     [Fact]

@@ -199,7 +199,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                             }
 
                             break;
-                        // Every mode other than Potentiostatically is checked as a current in
+                        // Every mode other than Potentiostat is checked as a current in
                         // milliamperes. For example, 0.11 in base units (amperes) gives 110 mA,
                         // which is inside ±120 mA but outside the ±100 mA specification.
                         default:

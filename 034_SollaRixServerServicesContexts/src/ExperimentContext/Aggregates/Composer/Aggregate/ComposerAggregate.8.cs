@@ -231,8 +231,9 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.ElectrodeR, ElectrodeModeEnum.Off, composerStepWithElectrodes.Connection, electrodeModeSet);
             lastEvent = this.AddEvent(electrodeModeSet);
 
-            // Cc and Geis only connect the working electrode and disconnect the counter electrode.
-            // All other types then also ground the counter electrode, which adds a third event.
+            // Galvanostatic steps (constant current, GEIS) put the working electrode on 1 and the
+            // counter electrode on 2 (1vs2). Potentiostatic steps add the reference electrode on 2
+            // before the counter electrode, which adds a third event.
             if (command.StepType == ComposerStepTypeEnum.ConstantCurrent || command.StepType == ComposerStepTypeEnum.GalvanostaticElectricalImpedanceSpectroscopy)
             {
                 electrodeModeSet = this.ToEvent<ComposerStepElectrodeModeSet>(lastEvent);
@@ -263,9 +264,8 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
 
                 electrodeModeSet = this.ToEvent<ComposerStepElectrodeModeSet>(lastEvent);
                 electrodeModeSet.ComposerStepId = command.ComposerStepId;
-                // The counter electrode passes through Disconnect before Ground, giving two events
-                // in that order. The connection state therefore moves through each mode in turn
-                // rather than jumping straight to Ground.
+                // Electrode 2 takes the reference role before the counter role, giving two events
+                // in that order, each holding the connection state after its own change.
                 composerStepWithElectrodes.SetElectrode2To(ElectrodeModeEnum.ReferenceElectrodeOn);
                 electrodeModeSet = SetElectrodeMode(ElectrodeTypeEnum.Electrode2, ElectrodeModeEnum.ReferenceElectrodeOn, composerStepWithElectrodes.Connection, electrodeModeSet);
                 lastEvent = this.AddEvent(electrodeModeSet);

@@ -92,8 +92,8 @@ public class ComposerStepConstantVoltage
     }
 
     /// <summary>
-    /// Only a voltage given as Vvsv carries a direction from its sign; Vs and Vvspercent never
-    /// write one.
+    /// Only a relative voltage carries a direction from its sign; an absolute one never writes
+    /// one.
     /// </summary>
     protected override void SetScriptChargeDischarge()
     {

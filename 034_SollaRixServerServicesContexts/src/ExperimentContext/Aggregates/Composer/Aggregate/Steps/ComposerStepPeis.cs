@@ -68,7 +68,7 @@ public class ComposerStepPeis
 			eis_apply_drift_correction = 1,"
                                 ;
 
-            // Written only when a direction exists; Vs and Vvspercent never give one.
+            // Written only when a direction exists; an absolute voltage never gives one.
             if (ScriptChargeDischargeSet)
             {
                 scriptContent += "\n" +
@@ -107,7 +107,7 @@ public class ComposerStepPeis
     }
 
     /// <summary>
-    /// Only Vvsv derives direction from the sign: negative "d", positive "c", zero none.
+    /// Only a relative voltage derives direction from the sign: negative "d", positive "c", zero none.
     /// </summary>
     protected override void SetScriptChargeDischarge()
     {

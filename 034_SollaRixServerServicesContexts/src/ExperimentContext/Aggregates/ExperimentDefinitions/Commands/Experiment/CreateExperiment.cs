@@ -8,7 +8,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 /// The only command in this set exposed as an endpoint; it creates an experiment with name,
 /// description and reference id.
 /// </summary>
-[BelongsToAggregate(typeof(ExperimentDefinitionAggregate), exposeAsEndpoint: true)]
+[BelongsToAggregate(typeof(ExperimentDefinitionAggregate), true, exposeAsEndpoint: true)]
 public class CreateExperiment : CommandBase,
                                 IExperimentName,
                                 IExperimentDescription,

@@ -26,8 +26,7 @@ public class ComposerName<T> : ValidatorBase<T>
                                                      && !model.IsExperimentComposer
                                                      && model.ResponseId != item.AggregateId))
             .WithName(nameof(IComposerName.Name))
-            .WithErrorCode($"{Name}_3")
             .WithMessage("Script with that name already exists")
-            .BuildWithError();
+            .BuildWithError($"{Name}_3");
     }
 }

@@ -22,8 +22,7 @@ public class ExperimentName<T> : ValidatorBase<T>
         RuleFor(item => item)
             .Must(item => !reader.Get().Any(model => model.Name == item.Name && model.ResponseId != item.AggregateId))
             .WithName(nameof(IExperimentName.Name))
-            .WithErrorCode($"{Name}_3")
             .WithMessage("Specified Name already exists.")
-            .BuildWithError();
+            .BuildWithError($"{Name}_3");
     }
 }

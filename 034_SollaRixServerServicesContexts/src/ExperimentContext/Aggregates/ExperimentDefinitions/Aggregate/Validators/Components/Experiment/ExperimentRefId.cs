@@ -20,8 +20,7 @@ public class ExperimentRefId<T> : ValidatorBase<T>
             .Must(item => string.IsNullOrEmpty(item.RefId)
                           || !reader.Get().Any(model => model.RefId == item.RefId && model.ResponseId != item.AggregateId))
             .WithName(nameof(IExperimentRefId.RefId))
-            .WithErrorCode($"{Name}_2")
             .WithMessage("Specified RefId already exists.")
-            .BuildWithError();
+            .BuildWithError($"{Name}_2");
     }
 }

@@ -1,0 +1,124 @@
+using Microsoft.Extensions.Logging.Abstractions;
+using System.Linq.Expressions;
+using SollaRix.Server.Contract.Connections.Query.TestCellInterface.Capabilities;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellsGroups;
+using CellGroup = SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellsGroups.CellGroup;
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Contract.Infrastructure.Queries;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.CellGroups;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.CellGroups;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Experiment;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellGroup;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Experiment;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellGroup;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellsAssembly;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Experiment;
+using ExperimentModel = SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.Experiments.Experiment;
+
+namespace SollaRix.Server.Tests.Experiment.Definitions;
+
+public class ExperimentDefinitionCommandTests
+{
+    private sealed record CoinCell(string Size) : ITestCellGroupAwareCapability;
+
+    /// <summary>A read model collection as the validators query it.</summary>
+    private sealed class Reader<T> : IReadModelReader<T> where T : IResponse
+    {
+        public List<T> Items { get; } = new();
+        public string CollectionName { get; set; } = typeof(T).Name;
+        public IQueryable<T> Get() => Items.AsQueryable();
+        public IQueryable<TItem> HasFlags<TItem, TProperty, TEnum>(IQueryable<TItem> items, Expression<Func<TItem, TProperty>> itemPropertyExpression, params TEnum[] enumValues) where TEnum : Enum => throw new NotSupportedException();
+    }
+
+    private static CellsCompositionItem Part(string name) => new() { MaterialId = Guid.NewGuid(), Name = name };
+
+    private static TestCellPropertyEntity Cell(Guid id, string tag, string size) =>
+        new() { TestCellId = id, TestCellTag = tag, Capabilities = new List<ITestCellCapability> { new CoinCell(size) } };
+
+    private static async Task<(Guid Id, long Version)> CreateExperimentAsync(ExperimentTestKit kit, Reader<ExperimentModel> experiments)
+    {
+        var create = new CreateExperiment { AggregateId = Guid.NewGuid(), CorrelationId = Guid.NewGuid(), Name = "Aging 12", RefId = "R-12" };
+        var result = await kit.SendAsync(create, new CreateExperimentValidator(experiments, kit.Repository));
+        Assert.True(result.IsSuccessful, string.Join("; ", result.ValidationResults));
+        return (create.AggregateId, result.VersionNumber);
+    }
+
+    [Fact]
+    public async Task CreateExperimentAddCellGroupAndAddCells_StoresTheEventsAndRebuildsTheGroup()
+    {
+        await using var kit = await ExperimentTestKit.StartAsync();
+        var (id, version) = await CreateExperimentAsync(kit, new Reader<ExperimentModel>());
+
+        var groupId = Guid.NewGuid();
+        var cells = new[] { Guid.NewGuid(), Guid.NewGuid() };
+        var createGroup = new CreateCellGroupInternal
+        {
+            AggregateId = id, VersionNumber = version, CellGroupId = groupId, Name = "Group A", NumberOfCells = 2, NominalTemperature = 25,
+            Electrode1 = Part("NMC"), Electrode2 = Part("Li"), Electrolyte = Part("LP30"), ElectrolyteVolume = 0.1m, InsulationSleeve = Part("PP"),
+            SealingRing = Part("PE"), LowerPlunger = Part("Steel"), UpperPlunger = Part("Steel"),
+            NewTestCells = cells, ReusableTestCells = new List<IdHash>(),
+            TestCellsPropertiesList = { Cell(cells[0], "C-1", "2032"), Cell(cells[1], "C-2", "2032") }
+        };
+        var group = await kit.SendAsync(createGroup, new CreateCellGroupInternalValidator());
+        Assert.True(group.IsSuccessful, string.Join("; ", group.ValidationResults));
+
+        var third = Guid.NewGuid();
+        var groups = new Reader<CellGroup>();
+        groups.Items.Add(new CellGroup(groupId, group.VersionNumber, id, "Group A", "", new CellsGroupTemperature(), 2, default, new CellGroupCellCounter(),
+            new List<ITestCellCapability> { new CoinCell("2032") }));
+        var addCells = new ChangeCellGroupNumberOfCellsInternal
+        {
+            AggregateId = id, VersionNumber = group.VersionNumber, CellGroupId = groupId, NumberOfCells = 1, NewTestCells = { third },
+            TestCellsPropertiesList = { Cell(third, "C-3", "2032") }
+        };
+        var added = await kit.SendAsync(addCells, new ChangeNumberOfCellsInternalValidator(groups));
+        Assert.True(added.IsSuccessful, string.Join("; ", added.ValidationResults));
+
+        var events = await kit.Repository.GetEventsAsync<ExperimentDefinitionAggregate>(id);
+        Assert.Equal("Aging 12", Assert.IsType<ExperimentCreated>(events[0]).Name);
+        Assert.Single(events.OfType<CellGroupCreated>(), item => item.CellGroupId == groupId);
+        Assert.Equal(3, events.OfType<CellAdded>().Count());
+
+        var snapshot = (ExperimentDefinitionSnapshot)(await kit.LoadAsync<ExperimentDefinitionAggregate>(id)).Snapshot;
+        var stored = Assert.Single(snapshot.CellGroups);
+        Assert.Equal("Group A", stored.CellGroupName);
+        Assert.Equal(3, stored.NumberOfCells);
+        Assert.Equal(new[] { "C-1", "C-2", "C-3" }, snapshot.TestCells.Select(item => item.CellTag).OrderBy(item => item));
+    }
+
+    [Fact]
+    public async Task AddCells_WhoseCapabilitiesDifferFromTheGroup_AreRefused()
+    {
+        await using var kit = await ExperimentTestKit.StartAsync();
+        var (id, version) = await CreateExperimentAsync(kit, new Reader<ExperimentModel>());
+        var groups = new Reader<CellGroup>();
+        var groupId = Guid.NewGuid();
+        groups.Items.Add(new CellGroup(groupId, 0, id, "Group A", "", new CellsGroupTemperature(), 2, default, new CellGroupCellCounter(),
+            new List<ITestCellCapability> { new CoinCell("2032") }));
+        var cell = Guid.NewGuid();
+
+        var result = await kit.SendAsync(new ChangeCellGroupNumberOfCellsInternal
+        {
+            AggregateId = id, VersionNumber = version, CellGroupId = groupId, NumberOfCells = 1, NewTestCells = { cell },
+            TestCellsPropertiesList = { Cell(cell, "C-9", "1220") }
+        }, new ChangeNumberOfCellsInternalValidator(groups));
+
+        Assert.False(result.IsSuccessful);
+        Assert.Contains(result.ValidationResults, item => item.ErrorCode == "CheckCapabilitiesChangeNumberOfCells-3");
+    }
+
+    [Fact]
+    public async Task CreateExperiment_WithANameThatExists_IsRefused()
+    {
+        await using var kit = await ExperimentTestKit.StartAsync();
+        var experiments = new Reader<ExperimentModel>();
+        experiments.Items.Add(new ExperimentModel(Guid.NewGuid(), 0, "Aging 12", "", "", DateTimeOffset.Now));
+
+        var result = await kit.SendAsync(new CreateExperiment { AggregateId = Guid.NewGuid(), Name = "Aging 12" },
+            new CreateExperimentValidator(experiments, kit.Repository));
+
+        Assert.False(result.IsSuccessful);
+        Assert.Contains(result.ValidationResults, item => item.ErrorCode == "ExperimentName_3");
+    }
+}
