@@ -1,10 +1,10 @@
+using FluentValidation;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentCellGrid.Events;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExperimentCellGrids;
-using SollaRix.Server.Contract.Infrastructure.Validations;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentCellGrid.Commands;
 using FluentValidation.Results;
 
@@ -78,7 +78,7 @@ public class ExperimentCellGridAggregate
         {
             // Reported with Info severity, yet it still fails the IsValid check below and stops
             // the event.
-            this.AddValidationFailure(new ValidationFailure(nameof(ExperimentCellGridAggregate.AggregateId),
+            this.AddValidationFailure(new ValidationFailure(nameof(ICommand.AggregateId),
                 "No change in CellGridSettings detected.")
             { ErrorCode = "ExperimentCellGridAggregate_1", Severity = Severity.Info });
         }

@@ -125,7 +125,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
             // Moves the cell from None to Prepared and puts the lowest-positioned NotStarted
             // script into PrepareForStart.
-            if (!ExecuteCommand(CellExecutionCommandEnum.Start))
+            if (!ExecuteCommand(CellExecutionCommandEnum.StartScript))
                 Logger.LogError("Could not Start Cell. Cell:{@Cell}", _snapShot.AggregateId);
         }
 
@@ -263,7 +263,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             command.ChannelId = _snapShot.ChannelId;
             command.DeviceId = _snapShot.DeviceId;
 
-            PerformAbort(command, CellExecutionStateChangedReason.UserRequested);
+            PerformAbort(command, CellExecutionStateChangedReason.User);
         }
 
         private void Process(AbortChannelExecutionCellRemoval command)
@@ -273,7 +273,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
         private void Process(AbortChannelExecutionExistingData command)
         {
-            PerformAbort(command, CellExecutionStateChangedReason.ExistingData);
+            PerformAbort(command, CellExecutionStateChangedReason.Error);
         }
 
         private void Process(AbortChannelExecutionChannelRemoval command)
@@ -387,11 +387,11 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
                 };
                 // The stop command is built already marked as validated and with IgnoreConcurrency
                 // set. Its version therefore follows the aggregate's current version.
-                PerformAbort(stopCommand, CellExecutionStateChangedReason.UserRequested);
+                PerformAbort(stopCommand, CellExecutionStateChangedReason.User);
             }
             //  Force cell state to none because otherwise the cell stays sometimes running. Dunno where
             //  the bag is but this should prevent this case..
-            SetCellState(CellExecutionStateEnum.None);
+            SetCellState(CellExecutionStateEnum.Idle);
             // IgnoreConcurrency is set because the stop above may already have advanced the
             // version within the same command.
             var e = ToEvent<ExperimentExecutionChannelDeleted>(command);
@@ -549,15 +549,15 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
                                      PositionInList = script.PositionInList,
                                      Measurements = new List<MeasurementEntity>(),
                                      Percentage = 0,
-                                     CurrentStatus = ScriptExecutionStatusEnum.NotStarted,
-                                     LastStatus = ScriptExecutionStatusEnum.NotStarted
+                                     CurrentStatus = ScriptExecutionStatusEnum.Waiting,
+                                     LastStatus = ScriptExecutionStatusEnum.Waiting
 
                                  })
                                 .ToList();
             _snapShot.CellTag = @event.CellTag;
             _snapShot.ChannelId = @event.ChannelId;
             _snapShot.DeviceId = @event.DeviceId;
-            _snapShot.CurrentState = CellExecutionStateEnum.None;
+            _snapShot.CurrentState = CellExecutionStateEnum.Idle;
             _snapShot.CellGroupId = @event.CellGroupId;
             _snapShot.ExperimentExecutionId = @event.ExperimentExecutionId;
             _snapShot.ExperimentName = @event.ExperimentName;
@@ -589,7 +589,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
             Logger.LogTrace("Trying to Change State on Cell. CurrentState : {CurrentState}. ScriptsToRunAvailable : {ScriptsToRunAvailable}", _snapShot.CurrentState, scriptsToRunAvailable);
 
-            if ((_snapShot.CurrentState == CellExecutionStateEnum.None) && (!scriptsToRunAvailable))
+            if ((_snapShot.CurrentState == CellExecutionStateEnum.Idle) && (!scriptsToRunAvailable))
             {
                 AddValidationFailure(new FluentValidation.Results.ValidationFailure("No more Scripts to Execute", "No more Scripts to Execute") { ErrorCode = "NoMoreScripts-1" });
             }
@@ -600,7 +600,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             if (command.IgnoreConcurrency)
                 command.VersionNumber = VersionNumber;
 
-            if (!ExecuteCommand(command.Command ?? CellExecutionCommandEnum.HandleError))
+            if (!ExecuteCommand(command.Command ?? CellExecutionCommandEnum.ErrorOccured))
             {
                 AddValidationFailure(new FluentValidation.Results.ValidationFailure("Invalid State", "An not perform 'Next' on Current State") { ErrorCode = "InvalidState-1" });
             }
@@ -617,7 +617,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             {
                 switch (command)
                 {
-                    case CellExecutionCommandEnum.Start:
+                    case CellExecutionCommandEnum.StartScript:
                         TryStartScript();
                         break;
 
@@ -633,15 +633,15 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
                         TryAbortScript();
                         break;
 
-                    case CellExecutionCommandEnum.HandleError:
+                    case CellExecutionCommandEnum.ErrorOccured:
                         TryHandleError();
                         break;
 
-                    case CellExecutionCommandEnum.HandleResetByChannel:
+                    case CellExecutionCommandEnum.ResetByChannel:
                         TryHandleResetByChannel();
                         break;
 
-                    case CellExecutionCommandEnum.HandleStartedByChannel:
+                    case CellExecutionCommandEnum.ScriptStartedByChannel:
                         TryHandleStartedByChannel();
                         break;
 
@@ -663,10 +663,10 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
         /// </summary>
         private void TryStartScript()
         {
-            if (_snapShot.CurrentState == CellExecutionStateEnum.None)
+            if (_snapShot.CurrentState == CellExecutionStateEnum.Idle)
             {
                 SetNextScriptToPrepareForStart();
-                SetCellState(CellExecutionStateEnum.Prepared);
+                SetCellState(CellExecutionStateEnum.StartingWithReset);
             }
             else
                 throw new ArgumentOutOfRangeException();
@@ -678,10 +678,10 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
         /// </summary>
         private void TryHandleStartedByChannel()
         {
-            if (_snapShot.CurrentState == CellExecutionStateEnum.Starting)
+            if (_snapShot.CurrentState == CellExecutionStateEnum.StartingWithScript)
             {
                 SetScriptState(_snapShot.GetCurrentScript(), ScriptExecutionStatusEnum.Started);
-                SetCellState(CellExecutionStateEnum.Started);
+                SetCellState(CellExecutionStateEnum.ScriptRunning);
             }
             else
                 throw new ArgumentOutOfRangeException();
@@ -701,20 +701,20 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
             switch (_snapShot.CurrentState)
             {
-                case CellExecutionStateEnum.Prepared:
+                case CellExecutionStateEnum.StartingWithReset:
                     SetScriptState(_snapShot.GetCurrentScript(), ScriptExecutionStatusEnum.Started);
 
-                    SetCellState(CellExecutionStateEnum.Starting);
+                    SetCellState(CellExecutionStateEnum.StartingWithScript);
                     break;
 
                 case CellExecutionStateEnum.Stopping:
                     SetScriptState(_snapShot.GetCurrentScript(), ScriptExecutionStatusEnum.Stopped);
-                    SetCellState(CellExecutionStateEnum.None);
+                    SetCellState(CellExecutionStateEnum.Idle);
                     break;
 
                 case CellExecutionStateEnum.Aborting:
                     SetScriptState(_snapShot.GetCurrentScript(), ScriptExecutionStatusEnum.Aborted);
-                    SetCellState(CellExecutionStateEnum.None);
+                    SetCellState(CellExecutionStateEnum.Idle);
                     break;
 
                 default:
@@ -731,16 +731,16 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             switch (_snapShot.CurrentState)
             {
                 case CellExecutionStateEnum.Aborting:
-                case CellExecutionStateEnum.Stopped:
-                    SetCellState(CellExecutionStateEnum.None);
+                case CellExecutionStateEnum.UnrecoverableError:
+                    SetCellState(CellExecutionStateEnum.Idle);
                     break;
 
-                case CellExecutionStateEnum.None:
-                case CellExecutionStateEnum.Prepared:
-                case CellExecutionStateEnum.Starting:
-                case CellExecutionStateEnum.Finished:
+                case CellExecutionStateEnum.Idle:
+                case CellExecutionStateEnum.StartingWithReset:
+                case CellExecutionStateEnum.StartingWithScript:
+                case CellExecutionStateEnum.Finishing:
                 case CellExecutionStateEnum.Stopping:
-                case CellExecutionStateEnum.Started:
+                case CellExecutionStateEnum.ScriptRunning:
                     TryAbortScript();
                     break;
 
@@ -762,9 +762,9 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             }
 
             SetCellState(CellExecutionStateEnum.Aborting);
-            SetCellState(CellExecutionStateEnum.None);
+            SetCellState(CellExecutionStateEnum.Idle);
 
-            foreach (var script in _snapShot.Scripts.Where(i => i.CurrentStatus != ScriptExecutionStatusEnum.Aborted && i.CurrentStatus != ScriptExecutionStatusEnum.Finished && i.CurrentStatus != ScriptExecutionStatusEnum.Stopped))
+            foreach (var script in _snapShot.Scripts.Where(i => i.CurrentStatus != ScriptExecutionStatusEnum.Aborted && i.CurrentStatus != ScriptExecutionStatusEnum.Ended && i.CurrentStatus != ScriptExecutionStatusEnum.Stopped))
             {
                 Logger.LogInformation("Aborting script:  {ComposerId}, status: {CurrentStatus}", script.ComposerId, script.CurrentStatus);
 
@@ -773,7 +773,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
                     _snapShot.CurrentScriptId = script.ComposerId;
                     SetScriptState(script, ScriptExecutionStatusEnum.Aborted);
                     SetCellState(CellExecutionStateEnum.Aborting);
-                    SetCellState(CellExecutionStateEnum.None);
+                    SetCellState(CellExecutionStateEnum.Idle);
                 }
             }
 
@@ -786,17 +786,17 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
         /// </summary>
         private void TryFinishScript()
         {
-            if (_snapShot.CurrentState == CellExecutionStateEnum.Started)
+            if (_snapShot.CurrentState == CellExecutionStateEnum.ScriptRunning)
             {
                 var currentScript = _snapShot.GetCurrentScript();
                 if (currentScript != null)
                 {
                     Logger.LogDebug("Setting Script to Finished");
-                    SetScriptState(currentScript, ScriptExecutionStatusEnum.Finished);
+                    SetScriptState(currentScript, ScriptExecutionStatusEnum.Ended);
 
-                    SetCellState(CellExecutionStateEnum.Finished);
+                    SetCellState(CellExecutionStateEnum.Finishing);
 
-                    SetCellState(CellExecutionStateEnum.None);
+                    SetCellState(CellExecutionStateEnum.Idle);
 
                     if (HasAnotherScriptToRun())
                     {
@@ -829,14 +829,14 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             }
             SetCellState(CellExecutionStateEnum.Stopping);
 
-            SetCellState(CellExecutionStateEnum.None);
+            SetCellState(CellExecutionStateEnum.Idle);
 
             foreach (var script in _snapShot.Scripts.Where(i => !i.CurrentStatus.IsCompletedInAnyWay()))
             {
                 _snapShot.CurrentScriptId = script.ComposerId;
                 SetScriptState(script, ScriptExecutionStatusEnum.Stopped);
                 SetCellState(CellExecutionStateEnum.Stopping);
-                SetCellState(CellExecutionStateEnum.None);
+                SetCellState(CellExecutionStateEnum.Idle);
             }
         }
 
@@ -846,7 +846,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
         /// </summary>
         public bool HasAnotherScriptToRun()
         {
-            return _snapShot.Scripts.OrderBy(item => item.PositionInList).FirstOrDefault(item => item.CurrentStatus == ScriptExecutionStatusEnum.NotStarted) != null;
+            return _snapShot.Scripts.OrderBy(item => item.PositionInList).FirstOrDefault(item => item.CurrentStatus == ScriptExecutionStatusEnum.Waiting) != null;
         }
 
         public void SetNextScriptToPrepareForStart()
@@ -855,7 +855,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
             // Picks the lowest PositionInList among NotStarted scripts; for example, with
             // positions 3 and 1 waiting, position 1 goes first.
-            var script = _snapShot.Scripts.OrderBy(item => item.PositionInList).FirstOrDefault(item => item.CurrentStatus == ScriptExecutionStatusEnum.NotStarted);
+            var script = _snapShot.Scripts.OrderBy(item => item.PositionInList).FirstOrDefault(item => item.CurrentStatus == ScriptExecutionStatusEnum.Waiting);
 
             if (script == null)
             {
@@ -869,7 +869,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
         public bool ScriptsToRunAvailable()
         {
-            return _snapShot.Scripts.Any(item => (item.CurrentStatus == ScriptExecutionStatusEnum.NotStarted) || (item.CurrentStatus == ScriptExecutionStatusEnum.PrepareForStart));
+            return _snapShot.Scripts.Any(item => (item.CurrentStatus == ScriptExecutionStatusEnum.Waiting) || (item.CurrentStatus == ScriptExecutionStatusEnum.PrepareForStart));
         }
 
         public bool AllScriptsAbortedOrEnded()
@@ -916,20 +916,20 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             CellExecutionCommandEnum cellExecutionCommand;
             switch (reason)
             {
-                case CellExecutionStateChangedReason.UserRequested:
+                case CellExecutionStateChangedReason.User:
                     cellExecutionCommand = CellExecutionCommandEnum.Stop;
                     break;
 
-                case CellExecutionStateChangedReason.ExistingData:
+                case CellExecutionStateChangedReason.Error:
                 case CellExecutionStateChangedReason.ChannelRemoval:
                     cellExecutionCommand = CellExecutionCommandEnum.Abort;
                     break;
 
                 case CellExecutionStateChangedReason.CellRemoval:
-                    cellExecutionCommand = CellExecutionCommandEnum.HandleError;
+                    cellExecutionCommand = CellExecutionCommandEnum.ErrorOccured;
                     break;
 
-                case CellExecutionStateChangedReason.Unknown:
+                case CellExecutionStateChangedReason.Normal:
                     cellExecutionCommand = CellExecutionCommandEnum.Stop;
                     break;
 
@@ -1089,22 +1089,22 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             // NotStarted.
             switch (_snapShot.CurrentState)
             {
-                case CellExecutionStateEnum.Prepared:
-                case CellExecutionStateEnum.Starting:
+                case CellExecutionStateEnum.StartingWithReset:
+                case CellExecutionStateEnum.StartingWithScript:
                     ev.SimpleState = Aggregates.ExperimentExecutions.Aggregate.ExperimentExecutionSimpleState.Starting;
                     break;
-                case CellExecutionStateEnum.Finished:
+                case CellExecutionStateEnum.Finishing:
                 case CellExecutionStateEnum.Stopping:
                 case CellExecutionStateEnum.Aborting:
                     ev.SimpleState = Aggregates.ExperimentExecutions.Aggregate.ExperimentExecutionSimpleState.Stopping;
                     break;
-                case CellExecutionStateEnum.Started:
+                case CellExecutionStateEnum.ScriptRunning:
                     ev.SimpleState = Aggregates.ExperimentExecutions.Aggregate.ExperimentExecutionSimpleState.Started;
                     break;
-                case CellExecutionStateEnum.Stopped:
+                case CellExecutionStateEnum.UnrecoverableError:
                     ev.SimpleState = Aggregates.ExperimentExecutions.Aggregate.ExperimentExecutionSimpleState.Stopped;
                     break;
-                case CellExecutionStateEnum.None:
+                case CellExecutionStateEnum.Idle:
                     if (_snapShot.Scripts.Any() && !HasAnotherScriptToRun())
                     {
                         ev.SimpleState = Aggregates.ExperimentExecutions.Aggregate.ExperimentExecutionSimpleState.Stopped;

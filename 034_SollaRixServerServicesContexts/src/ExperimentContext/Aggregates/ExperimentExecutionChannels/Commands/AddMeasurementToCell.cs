@@ -1,4 +1,3 @@
-using SollaRix.Server.Contract.Contexts.GlobalContext.Aggregates;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Experiments;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Aggregate;

@@ -10,7 +10,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 /// IUpdateCustomScriptExperimentExecution.
 /// </summary>
 [BelongsToAggregate(typeof(ExperimentExecutionAggregate), isCreateCommand: false)]
-public class UpdateCustomScriptExperimentExecution : CommandBase, IUpdateCustomScriptExperimentExecution
+public class UpdateCustomScriptExperimentExecution : CommandBase, IUpdateCustomScriptExperimentExecution, ICellGroupId, IComposerId
 {
     public Guid CellGroupId { get; set; }
 

@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract.Infrastructure;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Aggregate.Models;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Events
 {

@@ -15,9 +15,9 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphCo
 
         public PlotTypeEnum PlotType { get; set; }
 
-        public AxisTemplateEntity XAxis { get; set; } = new AxisTemplateEntity { FieldType = FieldTypeEnum.Double, Name = string.Empty, Unit = string.Empty };
+        public AxisTemplateEntity XAxis { get; set; } = new AxisTemplateEntity { FieldType = FieldTypeEnum.Decimal, Name = string.Empty, Unit = string.Empty };
 
-        public AxisTemplateEntity YAxis { get; set; } = new AxisTemplateEntity { FieldType = FieldTypeEnum.Double, Name = string.Empty, Unit = string.Empty };
+        public AxisTemplateEntity YAxis { get; set; } = new AxisTemplateEntity { FieldType = FieldTypeEnum.Decimal, Name = string.Empty, Unit = string.Empty };
 
         public List<AxisTemplateEntity> YAxisAttributeTemplates { get; set; } = new List<AxisTemplateEntity>();
     }

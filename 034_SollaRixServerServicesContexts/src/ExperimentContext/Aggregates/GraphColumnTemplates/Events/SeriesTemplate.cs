@@ -18,9 +18,9 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphCo
         /// Both axes default to an empty-named Double axis, so hydration can read XAxis and YAxis
         /// without a null check.
         /// </summary>
-        public AxisTemplate XAxis { get; set; } = new AxisTemplate {FieldType = FieldTypeEnum.Double, Name = string.Empty, Unit = string.Empty };
+        public AxisTemplate XAxis { get; set; } = new AxisTemplate {FieldType = FieldTypeEnum.Decimal, Name = string.Empty, Unit = string.Empty };
 
-        public AxisTemplate YAxis { get; set; } = new AxisTemplate { FieldType = FieldTypeEnum.Double, Name = string.Empty, Unit = string.Empty };
+        public AxisTemplate YAxis { get; set; } = new AxisTemplate { FieldType = FieldTypeEnum.Decimal, Name = string.Empty, Unit = string.Empty };
 
         public List<AxisTemplate> YAxisAttributeTemplates { get; set; } = new List<AxisTemplate>();
     }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphColums.Aggregate.Validators;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphColums.Aggregate.Validators.Components;
@@ -60,7 +60,7 @@ public class GraphColumnAggregate : AggregateBase
             return;
         }
 
-        var @event = command.ToEvent<GraphColumnCreated>();
+        var @event = ToEvent<GraphColumnCreated>(command);
         @event.Name = command.Name;
         @event.IsDefaultGraphColumn = command.IsDefaultGraphColumn;
         AddEvent(@event);
@@ -93,7 +93,7 @@ public class GraphColumnAggregate : AggregateBase
         // exception.
         if(index == 0) 
         {
-            AddValidationFailure("GraphId", id: "GraphColumn-3", "Minimum Position reached");
+            AddValidationFailure(new FluentValidation.Results.ValidationFailure("GraphId", "Minimum Position reached") { ErrorCode = "GraphColumn-3" });
         }
         else 
         {
@@ -105,7 +105,7 @@ public class GraphColumnAggregate : AggregateBase
             return;
         }
 
-        var @event = command.ToEvent<GraphPositionInListChanged>();
+        var @event = ToEvent<GraphPositionInListChanged>(command);
         @event.ExperimentId = command.ExperimentId;
         @event.GraphId = command.GraphId;
         @event.PositionInList = index - 1;
@@ -114,7 +114,7 @@ public class GraphColumnAggregate : AggregateBase
         // The neighbour's event is derived from the first event and is added after it, so replay
         // moves the chart first. Example: the chart at 2 goes to 1, then the old chart at 1 goes
         // to 2.
-        var @eventNearbyElement = @event.ToEvent<GraphPositionInListChanged>();
+        var @eventNearbyElement = ToEvent<GraphPositionInListChanged>(@event);
         @eventNearbyElement.ExperimentId = command.ExperimentId;
         @eventNearbyElement.GraphId = graphIdNearby;
         @eventNearbyElement.PositionInList = index;
@@ -142,7 +142,7 @@ public class GraphColumnAggregate : AggregateBase
         var maxIndex = _snapshot.GraphEntities.Count - 1;
         if(index == maxIndex) 
         {
-            AddValidationFailure("GraphId", id: "ComposerId-2", "Maximum Position reached");
+            AddValidationFailure(new FluentValidation.Results.ValidationFailure("GraphId", "Maximum Position reached") { ErrorCode = "ComposerId-2" });
         }
         else 
         {
@@ -155,13 +155,13 @@ public class GraphColumnAggregate : AggregateBase
         }
 
 
-        var @event = command.ToEvent<GraphPositionInListChanged>();
+        var @event = ToEvent<GraphPositionInListChanged>(command);
         @event.ExperimentId = command.ExperimentId;
         @event.GraphId = command.GraphId;
         @event.PositionInList = index + 1;
         AddEvent(@event);
 
-        var @eventNearbyElement = @event.ToEvent<GraphPositionInListChanged>();
+        var @eventNearbyElement = ToEvent<GraphPositionInListChanged>(@event);
         @eventNearbyElement.ExperimentId = command.ExperimentId;
         @eventNearbyElement.GraphId = graphIdNearby;
         @eventNearbyElement.PositionInList = index;
@@ -170,7 +170,7 @@ public class GraphColumnAggregate : AggregateBase
 
     private void Process(DeleteGraphColumn command)
     {
-        var @event = command.ToEvent<GraphColumnDeleted>();
+        var @event = ToEvent<GraphColumnDeleted>(command);
         AddEvent(@event);
     }
 
@@ -178,7 +178,7 @@ public class GraphColumnAggregate : AggregateBase
     {
         if (_snapshot.GraphEntities.Any(item => item.GraphId == command.GraphId))
         {
-            AddValidationFailure("GraphId", id: nameof(GraphColumnAggregate) + "_1", "GraphId already exists");
+            AddValidationFailure(new FluentValidation.Results.ValidationFailure("GraphId", "GraphId already exists") { ErrorCode = nameof(GraphColumnAggregate) + "_1" });
         }
 
         if (!IsValid)
@@ -186,7 +186,7 @@ public class GraphColumnAggregate : AggregateBase
             return;
         }
 
-        var @event = command.ToEvent<GraphAdded>();
+        var @event = ToEvent<GraphAdded>(command);
         @event.ExperimentId = command.ExperimentId;
         @event.GraphId = command.GraphId;
         @event.Name = command.Name;
@@ -213,7 +213,7 @@ public class GraphColumnAggregate : AggregateBase
        // indices still count the removed chart.
        var graphListToUpdatePosition = _snapshot.GraphEntities.Where(graph => _snapshot.GraphEntities.IndexOf(graphToRemove) < _snapshot.GraphEntities.IndexOf(graph)).ToList();
 
-        var @event = command.ToEvent<GraphRemoved>();
+        var @event = ToEvent<GraphRemoved>(command);
         @event.GraphId = command.GraphId;
         AddEvent(@event);
 
@@ -224,7 +224,7 @@ public class GraphColumnAggregate : AggregateBase
         // position 2. Each event is derived from the previous one, in list order.
         foreach(var graphElement in graphListToUpdatePosition) 
         {
-            var eventPositionChange = lastCommunicationObject.ToEvent<GraphPositionInListChanged>();
+            var eventPositionChange = ToEvent<GraphPositionInListChanged>(lastCommunicationObject);
             eventPositionChange.GraphId = graphElement.GraphId;
             eventPositionChange.PositionInList = _snapshot.GraphEntities.IndexOf(graphElement);
             AddEvent(eventPositionChange);
@@ -235,7 +235,7 @@ public class GraphColumnAggregate : AggregateBase
 
     private void Process(DuplicateGraphColumnFinish command)
     {
-        var @event = command.ToEvent<DuplicateGraphColumnFinished>();
+        var @event = ToEvent<DuplicateGraphColumnFinished>(command);
         AddEvent(@event);
     }
 
@@ -281,7 +281,7 @@ public class GraphColumnAggregate : AggregateBase
     {
         if (_snapshot.GraphEntities.All(item => item.GraphId != command.GraphId))
         {
-            AddValidationFailure("GraphId", id: nameof(GraphColumnAggregate) + "_5", "Id does not exist");
+            AddValidationFailure(new FluentValidation.Results.ValidationFailure("GraphId", "Id does not exist") { ErrorCode = nameof(GraphColumnAggregate) + "_5" });
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Exceptions;
 using SollaRix.Server.Contract.Notification.Graph;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphColums.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands;

@@ -1,3 +1,5 @@
+using SollaRix.Server.Services.Contexts.SystemContext.Queries.DefaultValues;
+
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Aggregate;
 
 public class GraphOptions

@@ -1,6 +1,5 @@
 using System;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.StreamExportDefinitions;
-using SollaRix.Server.Contract.Enumerations;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.StreamExports.Aggregate;
 

@@ -1,14 +1,10 @@
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Exceptions;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.StateMachine;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Capabilities;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Commands.TestCell;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Commands.TestCellInExperiment;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Entities;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Events.TestCell;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Events.TestCellInExperiment;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Snapshots;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.ValueObjects;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using System.Linq;
@@ -619,9 +615,9 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCel
 
         private void Process(AssignTestCell command)
         {
-            // A cell that is already in Setup needs no transition or event. ForceSuccessful marks
+            // A cell that is already Assigned needs no transition or event. ForceSuccessful marks
             // the command as succeeded even though nothing is added.
-            if (_snapshot.TestCellStateMachine.State == TestCellStateEnum.Setup)
+            if (_snapshot.TestCellStateMachine.State == TestCellStateEnum.Assigned)
             {
                 ForceSuccessful = true;
 

@@ -5,7 +5,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Measuremen
 /// <summary>
 /// Stores a measurement header as it arrives, with no check on its stream id.
 /// </summary>
-public class MeasurementHeaderHandler : IHandleStream<Contract.Infrastructure.Streams.MeasurementHeader>
+public class MeasurementHeaderHandler : IHandleStream<MeasurementHeader>
 {
     private readonly IStreamRepository _repository;
 
@@ -14,7 +14,7 @@ public class MeasurementHeaderHandler : IHandleStream<Contract.Infrastructure.St
         _repository = repository;
     }
 
-    public async Task<StreamResult> HandleAsync(Contract.Infrastructure.Streams.MeasurementHeader data)
+    public async Task<StreamResult> HandleAsync(MeasurementHeader data)
     {
         var result = await _repository.PersistAsync(data).ConfigureAwait(false);
         // The repository's success flag is passed straight back to the caller.

@@ -1,5 +1,6 @@
+using FluentValidation;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExperimentCellGrids;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentCellGrid.Commands;
 

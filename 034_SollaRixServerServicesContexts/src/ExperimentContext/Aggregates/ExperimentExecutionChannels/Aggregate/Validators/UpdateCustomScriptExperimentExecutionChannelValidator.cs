@@ -1,15 +1,8 @@
 using FluentValidation;
 using MediatR;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels.Calculation;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels.Calculation.DataReduction;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.DataReductionTemplates;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Services;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Aggregate.Validators.Components;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Commands;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Services;
-using SollaRix.Server.Services.ExternalApplications;
 
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Experiments.ExperimentDefinitions;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Aggregate.Validators
 {

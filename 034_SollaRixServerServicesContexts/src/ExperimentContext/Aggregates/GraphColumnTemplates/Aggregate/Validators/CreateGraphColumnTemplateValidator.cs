@@ -1,3 +1,6 @@
+using static SollaRix.Server.Contract.Extentions;
+using FluentValidation;
+using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphColumnTemplates.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphColumnTemplates.Events;
 

@@ -1,4 +1,3 @@
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Enumerations;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands.ApplySettings;
 

@@ -1,5 +1,4 @@
 using System;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Enumerations;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands.ApplySettings;
 

@@ -7,7 +7,7 @@ using SollaRix.Server.Contract.Notification.SignalR;
 using SollaRix.Server.Contract.Notification.SignalR.TestCells;
 using Microsoft.Extensions.Logging;
 using static SollaRix.Server.Contract.Notification.SignalR.TestCells.TestCellStateEnum;
-using static SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.StateMachine.TestCellTransitionEnum;
+using static SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.TestCellTransitionEnum;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.StateMachine;
 
@@ -18,7 +18,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCel
 public class TestCellStateMachine : ITestCellStateMachine
 {
     /// <summary>
-    /// The machine is built and started here, so a new instance always begins in UA.
+    /// The machine is built and started here, so a new instance always begins in Unknown.
     /// </summary>
     public TestCellStateMachine(ILogger logger = null)
     {
@@ -41,12 +41,12 @@ public class TestCellStateMachine : ITestCellStateMachine
 
 
     /// <summary>
-    /// Returns true only when the fired transition completed; Unknown is rejected without reaching
+    /// Returns true only when the fired transition completed; NoTransition is rejected without reaching
     /// the machine.
     /// </summary>
     public bool SetTransition(TestCellTransitionEnum transition)
     {
-        if (transition == TestCellTransitionEnum.Unknown) return false;
+        if (transition == TestCellTransitionEnum.NoTransition) return false;
 
         _stateMachine.Fire(new TestCellStateTransition(transition));
         // Set synchronously by the transition event handlers, since a passive machine runs the
@@ -78,87 +78,87 @@ public class TestCellStateMachine : ITestCellStateMachine
     {
         var builder = new StateMachineDefinitionBuilder<TestCellState, TestCellStateTransition>();
 
-        // N is the root; deep history lets re-entry restore the last nested substate, including U
-        // or SE inside S.
-        builder.DefineHierarchyOn(new TestCellState(N))
+        // Inserting is the root; deep history lets re-entry restore the last nested substate, including Assembled
+        // or AssembledAndReusable inside Assembling.
+        builder.DefineHierarchyOn(new TestCellState(Inserting))
             .WithHistoryType(HistoryType.Deep)
-            .WithInitialSubState(new TestCellState(UA))
-            .WithSubState(new TestCellState(A))
-            .WithSubState(new TestCellState(S))
-            .WithSubState(new TestCellState(R))
-            .WithSubState(new TestCellState(P));
+            .WithInitialSubState(new TestCellState(Unknown))
+            .WithSubState(new TestCellState(Disassembled))
+            .WithSubState(new TestCellState(Assembling))
+            .WithSubState(new TestCellState(Assigned))
+            .WithSubState(new TestCellState(Running));
 
-        // S groups U and SE so that Assign, defined once on S, applies to both.
-        builder.DefineHierarchyOn(new TestCellState(S))
+        // Assembling groups Assembled and AssembledAndReusable so that Assign, defined once on Assembling, applies to both.
+        builder.DefineHierarchyOn(new TestCellState(Assembling))
             .WithHistoryType(HistoryType.Deep)
-            .WithInitialSubState(new TestCellState(U))
-            .WithSubState(new TestCellState(SE));
+            .WithInitialSubState(new TestCellState(Assembled))
+            .WithSubState(new TestCellState(AssembledAndReusable));
 
         // Insert is handled on the root with no target, so it is accepted in every state without
         // changing it.
-        builder.In(new TestCellState(N))
+        builder.In(new TestCellState(Inserting))
             .On(new TestCellStateTransition(Insert));
 
-        builder.In(new TestCellState(S))
+        builder.In(new TestCellState(Assembling))
             .On(new TestCellStateTransition(Assign))
-            .Goto(new TestCellState(R));
+            .Goto(new TestCellState(Assigned));
 
-        builder.In(new TestCellState(UA))
+        builder.In(new TestCellState(Unknown))
             .On(new TestCellStateTransition(Assemble))
-            .Goto(new TestCellState(U))
+            .Goto(new TestCellState(Assembled))
             .On(new TestCellStateTransition(Disassemble))
-            .Goto(new TestCellState(A))
+            .Goto(new TestCellState(Disassembled))
             .On(new TestCellStateTransition(Assign))
-            .Goto(new TestCellState(R));
+            .Goto(new TestCellState(Assigned));
 
         // Transitions with no Goto are internal: they count as completed but leave the state as it
         // is.
-        builder.In(new TestCellState(A))
+        builder.In(new TestCellState(Disassembled))
             .On(new TestCellStateTransition(Assemble))
-            .Goto(new TestCellState(U))
+            .Goto(new TestCellState(Assembled))
             .On(new TestCellStateTransition(ChangeTestCellTag))
             .On(new TestCellStateTransition(ChangeTestCellType))
             .On(new TestCellStateTransition(AddTestCellToCellGroup))
             .On(new TestCellStateTransition(AddTestCellAsAvailable))
             .On(new TestCellStateTransition(RemoveTestCellAsAvailable));
 
-        builder.In(new TestCellState(U))
+        builder.In(new TestCellState(Assembled))
             .On(new TestCellStateTransition(Disassemble))
-            .Goto(new TestCellState(A))
+            .Goto(new TestCellState(Disassembled))
             .On(new TestCellStateTransition(RemoveTestCellFromCellGroup))
             .On(new TestCellStateTransition(ChangeElectrodeWeight));
 
-        builder.In(new TestCellState(SE))
+        builder.In(new TestCellState(AssembledAndReusable))
             .On(new TestCellStateTransition(Disassemble))
-            .Goto(new TestCellState(A))
+            .Goto(new TestCellState(Disassembled))
             .On(new TestCellStateTransition(RemoveTestCellFromCellGroup))
             .On(new TestCellStateTransition(AddTestCellToCellGroup))
             .On(new TestCellStateTransition(AddTestCellAsAvailable))
             .On(new TestCellStateTransition(RemoveTestCellAsAvailable));
 
-        builder.In(new TestCellState(R))
+        builder.In(new TestCellState(Assigned))
             .On(new TestCellStateTransition(Assemble))
-            .Goto(new TestCellState(S))
+            .Goto(new TestCellState(Assembling))
             .On(new TestCellStateTransition(Run))
-            .Goto(new TestCellState(P))
+            .Goto(new TestCellState(Running))
             .On(new TestCellStateTransition(Disassemble))
-            .Goto(new TestCellState(A))
+            .Goto(new TestCellState(Disassembled))
             .On(new TestCellStateTransition(ChangeElectrodeWeight));
 
-        builder.In(new TestCellState(P))
+        builder.In(new TestCellState(Running))
             .On(new TestCellStateTransition(StopCell))
-            .Goto(new TestCellState(SE));
+            .Goto(new TestCellState(AssembledAndReusable));
 
         // Seeds the flags and state history before a loader may overwrite them, so an unloaded
-        // machine reports UA.
-        SetAcceptableTransitions(UA);
+        // machine reports Unknown.
+        SetAcceptableTransitions(Unknown);
 
-        State = UA;
-        PreviousState = UA;
-        PrePreviousState = UA;
+        State = Unknown;
+        PreviousState = Unknown;
+        PrePreviousState = Unknown;
 
         // Must be declared before Build, otherwise the machine has no start state.
-        builder.WithInitialState(new TestCellState(UA));
+        builder.WithInitialState(new TestCellState(Unknown));
         _stateMachine = builder.Build().CreatePassiveStateMachine("TestCellStateMachine");
         _stateMachine.TransitionDeclined += OnTransitionDeclined;
         _stateMachine.TransitionExceptionThrown += OnTransitionExceptionThrown;
@@ -172,7 +172,7 @@ public class TestCellStateMachine : ITestCellStateMachine
             var initState = ((StateMachineLoader<TestCellState, TestCellStateTransition>)loader).InitializableState;
             _logger?.LogTrace("{This}: loaded state: {@State}", nameof(TestCellStateMachine), initState.CurrentState);
             State = initState.CurrentState;
-            // PreviousState and PrePreviousState stay at UA after a load, because only the current
+            // PreviousState and PrePreviousState stay at Unknown after a load, because only the current
             // state is restored.
             SetAcceptableTransitions(State);
         }
@@ -222,55 +222,55 @@ public class TestCellStateMachine : ITestCellStateMachine
 
 
     /// <summary>
-    /// Maps each leaf state to its allowed action flags; for example, P allows only
-    /// TestCellInformation and StopRunning.
+    /// Maps each leaf state to its allowed action flags; for example, Running allows only
+    /// Insert and StopCell.
     /// </summary>
     private void SetAcceptableTransitions(TestCellStateEnum state)
     {
         switch (state)
         {
-            case A:
-                AcceptableTransition = AcceptableTestCellTransitionsEnum.ToAssemble |
-                                       AcceptableTestCellTransitionsEnum.TestCellInformation |
-                                       AcceptableTestCellTransitionsEnum.TestCellTag |
-                                       AcceptableTestCellTransitionsEnum.TestCellType |
-                                       AcceptableTestCellTransitionsEnum.AssignToGroup |
-                                       AcceptableTestCellTransitionsEnum.ToAvailable |
-                                       AcceptableTestCellTransitionsEnum.RemoveFromAvailable;
+            case Disassembled:
+                AcceptableTransition = AcceptableTestCellTransitionsEnum.Assemble |
+                                       AcceptableTestCellTransitionsEnum.Insert |
+                                       AcceptableTestCellTransitionsEnum.ChangeTestCellTag |
+                                       AcceptableTestCellTransitionsEnum.ChangeTestCellType |
+                                       AcceptableTestCellTransitionsEnum.AddTestCellToCellGroup |
+                                       AcceptableTestCellTransitionsEnum.AddTestCellAsAvailable |
+                                       AcceptableTestCellTransitionsEnum.RemoveTestCellAsAvailable;
                 break;
-            case U:
-                AcceptableTransition = AcceptableTestCellTransitionsEnum.ToDisassemble |
+            case Assembled:
+                AcceptableTransition = AcceptableTestCellTransitionsEnum.Disassemble |
                                        AcceptableTestCellTransitionsEnum.Assign |
-                                       AcceptableTestCellTransitionsEnum.ElectrodeWeight |
-                                       AcceptableTestCellTransitionsEnum.RemoveFromGroup;
+                                       AcceptableTestCellTransitionsEnum.ChangeElectrodeWeight |
+                                       AcceptableTestCellTransitionsEnum.RemoveTestCellFromCellGroup;
                 break;
-            case SE:
-                AcceptableTransition = AcceptableTestCellTransitionsEnum.ToDisassemble |
+            case AssembledAndReusable:
+                AcceptableTransition = AcceptableTestCellTransitionsEnum.Disassemble |
                                        AcceptableTestCellTransitionsEnum.Assign |
-                                       AcceptableTestCellTransitionsEnum.AssignToGroup |
-                                       AcceptableTestCellTransitionsEnum.RemoveFromGroup |
-                                       AcceptableTestCellTransitionsEnum.ToAvailable |
-                                       AcceptableTestCellTransitionsEnum.RemoveFromAvailable;
+                                       AcceptableTestCellTransitionsEnum.AddTestCellToCellGroup |
+                                       AcceptableTestCellTransitionsEnum.RemoveTestCellFromCellGroup |
+                                       AcceptableTestCellTransitionsEnum.AddTestCellAsAvailable |
+                                       AcceptableTestCellTransitionsEnum.RemoveTestCellAsAvailable;
                 break;
-            case R:
-                AcceptableTransition = AcceptableTestCellTransitionsEnum.ToDisassemble |
-                                       AcceptableTestCellTransitionsEnum.ToAssemble |
-                                       AcceptableTestCellTransitionsEnum.GoingToRun |
-                                       AcceptableTestCellTransitionsEnum.ElectrodeWeight |
-                                       AcceptableTestCellTransitionsEnum.TestCellConfigurations;
+            case Assigned:
+                AcceptableTransition = AcceptableTestCellTransitionsEnum.Disassemble |
+                                       AcceptableTestCellTransitionsEnum.Assemble |
+                                       AcceptableTestCellTransitionsEnum.Run |
+                                       AcceptableTestCellTransitionsEnum.ChangeElectrodeWeight |
+                                       AcceptableTestCellTransitionsEnum.RemoveAssignment;
                 break;
-            case P:
-                AcceptableTransition = AcceptableTestCellTransitionsEnum.TestCellInformation |
-                                       AcceptableTestCellTransitionsEnum.StopRunning;
+            case Running:
+                AcceptableTransition = AcceptableTestCellTransitionsEnum.Insert |
+                                       AcceptableTestCellTransitionsEnum.StopCell;
                 break;
-            case UA:
-                AcceptableTransition = AcceptableTestCellTransitionsEnum.ToDisassemble |
-                                       AcceptableTestCellTransitionsEnum.ToAssemble |
+            case Unknown:
+                AcceptableTransition = AcceptableTestCellTransitionsEnum.Disassemble |
+                                       AcceptableTestCellTransitionsEnum.Assemble |
                                        AcceptableTestCellTransitionsEnum.Assign;
                 break;
-            // N is a container and never becomes the current state, so reaching it is treated as
+            // Inserting is a container and never becomes the current state, so reaching it is treated as
             // out of range.
-            case N:
+            case Inserting:
             default:
                 throw new ArgumentOutOfRangeException(nameof(state), state, null);
         }

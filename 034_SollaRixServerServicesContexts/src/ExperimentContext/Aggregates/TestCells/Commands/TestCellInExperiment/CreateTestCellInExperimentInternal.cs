@@ -2,6 +2,7 @@ using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.TestCells;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.Validators.TestCellInExperiment.Components;
+using IEepromContent = SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.Validators.TestCell.Components.IEepromContent;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Commands.TestCellInExperiment;
 
@@ -23,7 +24,7 @@ public class CreateTestCellInExperimentInternal :
 	/// <summary>
 	/// Init only, unlike the other settable fields here.
 	/// </summary>
-	public string EepromContent { get; init; }
+	public string EepromContent { get; set; }
 
     public ICellsMaterial Electrode1Material { get; set; }
     public ICellsMaterial Electrode2Material { get; set; }

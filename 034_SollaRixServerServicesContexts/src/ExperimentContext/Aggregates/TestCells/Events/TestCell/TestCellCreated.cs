@@ -3,7 +3,6 @@ using SollaRix.Server.Contract.Connections.Query.TestCellInterface.Capabilities;
 using SollaRix.Server.Contract.Infrastructure;
 using SollaRix.Server.Contract.Notification.SignalR.TestCells;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.StateMachine;
-using CellType = SollaRix.Server.Contract.Contexts.DeviceContext.Aggregates.Devices.TestCells.CellType;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Events.TestCell
 {

@@ -1,6 +1,6 @@
 using FluentValidation;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Aggregate.Validators.Components

@@ -1,8 +1,6 @@
 using FluentValidation;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Webservice.Marshaller;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Aggregate.Validators.Components
 {

@@ -1,4 +1,5 @@
-using SollaRix.Server.Contract.Extentions;
+using FluentValidation;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands;
 

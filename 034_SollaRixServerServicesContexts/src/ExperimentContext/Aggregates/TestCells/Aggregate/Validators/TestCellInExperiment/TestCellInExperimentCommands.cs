@@ -4,7 +4,6 @@ using SollaRix.Server.Contract;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using System;
 using FluentValidation;
-using SollaRix.Server.Services.Contexts.ExperimentContext.ValueObjects;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.Validators.TestCellInExperiment
 {

@@ -1,5 +1,6 @@
+using FluentValidation;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.TestCells;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.Validators.TestCellInExperiment.Components
@@ -19,7 +20,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCel
 
             // Length 1 to 50 characters; a 51-character tag fails here.
             RuleFor(item => item.CellTag)
-                .Length(minimum: 1, maximum: 50)
+                .Length(min: 1, max: 50)
                 .BuildWithError();
         }
     }

@@ -1,5 +1,6 @@
+using FluentValidation;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.TestCells;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.Validators.TestCellInExperiment.Components

@@ -1,5 +1,6 @@
+using FluentValidation;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.TestCells;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.Validators.TestCellInExperiment.Components
@@ -25,7 +26,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCel
                 // rule.
                 RuleFor(item => item.Material.Name)
                     .NotNull()
-                    .Length(minimum: 1, maximum: 50)
+                    .Length(min: 1, max: 50)
                     .BuildWithError();
             });
         }

@@ -1,6 +1,6 @@
 using System.Linq.Expressions;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.TestCells;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using FluentValidation;
 
@@ -56,7 +56,7 @@ public class TestCellMaterials<T> : ValidatorBase<T> where T : ITestCellMaterial
             // characters fails, 50 passes.
             RuleFor(item => item.ElectrolyteMaterial.Name)
                 .NotNull()
-                .Length(minimum: 1, maximum: 50)
+                .Length(min: 1, max: 50)
                 .BuildWithError();
         });
 
@@ -68,7 +68,7 @@ public class TestCellMaterials<T> : ValidatorBase<T> where T : ITestCellMaterial
 
             RuleFor(item => item.InsulationSleeveMaterial.Name)
                 .NotNull()
-                .Length(minimum: 1, maximum: 50)
+                .Length(min: 1, max: 50)
                 .BuildWithError();
         });
 
@@ -80,7 +80,7 @@ public class TestCellMaterials<T> : ValidatorBase<T> where T : ITestCellMaterial
 
             RuleFor(item => item.LowerPlungerMaterial.Name)
                 .NotNull()
-                .Length(minimum: 1, maximum: 50)
+                .Length(min: 1, max: 50)
                 .BuildWithError();
         });
 
@@ -92,7 +92,7 @@ public class TestCellMaterials<T> : ValidatorBase<T> where T : ITestCellMaterial
 
             RuleFor(item => item.SealingRingMaterial.Name)
                 .NotNull()
-                .Length(minimum: 1, maximum: 50)
+                .Length(min: 1, max: 50)
                 .BuildWithError();
         });
 
@@ -104,7 +104,7 @@ public class TestCellMaterials<T> : ValidatorBase<T> where T : ITestCellMaterial
 
             RuleFor(item => item.Electrode1Material.Name)
                 .NotNull()
-                .Length(minimum: 1, maximum: 50)
+                .Length(min: 1, max: 50)
                 .BuildWithError();
         });
 
@@ -116,7 +116,7 @@ public class TestCellMaterials<T> : ValidatorBase<T> where T : ITestCellMaterial
 
             RuleFor(item => item.UpperPlungerMaterial.Name)
                 .NotNull()
-                .Length(minimum: 1, maximum: 50)
+                .Length(min: 1, max: 50)
                 .BuildWithError();
         });
 
@@ -128,7 +128,7 @@ public class TestCellMaterials<T> : ValidatorBase<T> where T : ITestCellMaterial
 
             RuleFor(item => item.Electrode2Material.Name)
                 .NotNull()
-                .Length(minimum: 1, maximum: 50)
+                .Length(min: 1, max: 50)
                 .BuildWithError();
         });
     }
