@@ -4,7 +4,6 @@ using SollaRix.Server.Commands.Contract;
 using SollaRix.Server.Domain.Common.Contract.DynamicFields;
 using SollaRix.Server.Domain.Controller.Dashboard.CrossDomain;
 using SollaRix.Server.Domain.Controller.Runtime.CrossDomain;
-using SollaRix.Server.Domain.Scripts.TestCells;
 using SollaRix.Server.Domain.TestCells.TestCells;
 using SollaRix.Server.Domain.TestCells.TestCells.Extensions;
 using SollaRix.Server.Domain.TestCells.TestCells.Models;

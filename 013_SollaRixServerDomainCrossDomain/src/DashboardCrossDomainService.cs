@@ -54,7 +54,7 @@ public class DashboardCrossDomainService : IDashboardCrossDomainService
 	{
 		// This count comes from the stored experiment state, while RunningExperimentCount is
 		// derived from the executions below, so the two figures can differ.
-		var experimentCount = await _experimentRepository.CountByStateAsync(new[] { Domain.Experiments.Definition.Models.ExperimentState.Running }, "", transaction).ConfigureAwait(false);
+		var experimentCount = await _experimentRepository.CountByStateAsync(new[] { Domain.Experiments.Definition.Models.ExperimentState.Open }, "", transaction).ConfigureAwait(false);
 		var scriptCount = await _scriptRepository.CountAllFromMasterDataAsync(null, transaction).ConfigureAwait(false);
 		var testCellCount = await _testCellRepository.CountAllTestCellsAsync(null, transaction).ConfigureAwait(false);
 

@@ -84,7 +84,7 @@ public class ExperimentTestCellCrossDomainService : IExperimentTestCellCrossDoma
 
         var notification =
             await _testCellService.DisassembleAsync(
-                experimentTestCell.Id, testCellIdsForExperiments, rollback: true, transaction).ConfigureAwait(false);
+                experimentTestCell.Id, testCellIdsForExperiments, skipValidation: true, transaction).ConfigureAwait(false);
         // The notification goes out before the transaction commits; a later rollback does not
         // withdraw it.
         await _notificationService.NotifyAsync(new List<NotificationObject?> { notification }).ConfigureAwait(false);

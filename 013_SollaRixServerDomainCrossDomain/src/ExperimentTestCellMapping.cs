@@ -31,15 +31,15 @@ public static class ExperimentTestCellMapping
 
 
     /// <summary>
-    /// Only NotReleased and Released are mapped; any other value throws NotSupportedException.
+    /// Maps the build state by name; any other value throws NotSupportedException.
     /// </summary>
     public static ExperimentCellBuildStateEnum ToExperimentDto(
         this CellBuildStateEnumDto state)
     {
         return state switch
         {
-            CellBuildStateEnumDto.NotReleased => ExperimentCellBuildStateEnum.NotReleased,
-            CellBuildStateEnumDto.Released => ExperimentCellBuildStateEnum.Released,
+            CellBuildStateEnumDto.Assembled => ExperimentCellBuildStateEnum.Assembled,
+            CellBuildStateEnumDto.Disassembled => ExperimentCellBuildStateEnum.Disassembled,
 
             _ => throw new NotSupportedException()
         };

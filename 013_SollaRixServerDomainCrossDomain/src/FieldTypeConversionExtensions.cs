@@ -1,6 +1,5 @@
 using SollaRix.Server.Domain.Controller.Runtime.CrossDomain;
 using SollaRix.Server.Domain.Measurements.DataCollectors.Dtos;
-using SollaRix.Server.Domain.Measurements.DataCollectors.Model;
 using SollaRix.Server.Domain.Measurements.Models;
 
 namespace SollaRix.Server.Domain.CrossDomain;

@@ -37,7 +37,7 @@ public class ScriptExperimentCrossDomainService : IScriptExperimentCrossDomainSe
         Domain.Experiments.Definition.Models.Experiment? ex = await _experimentRepository.LoadAsync(experimentId, transaction).ConfigureAwait(false);
 
         // The flag is true only while the experiment is still in the Created state.
-        return ex == null ? null : new Scripts.Scripts.CrossDomain.ScriptExperiment(ex.Id, ex.Name, ex.State == Domain.Experiments.Definition.Models.ExperimentState.Created);
+        return ex == null ? null : new Scripts.Scripts.CrossDomain.ScriptExperiment(ex.Id, ex.Name, ex.State == Domain.Experiments.Definition.Models.ExperimentState.Open);
     }
 
     /// <summary>

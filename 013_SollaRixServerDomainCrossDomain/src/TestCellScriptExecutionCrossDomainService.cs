@@ -145,9 +145,11 @@ public class TestCellScriptExecutionCrossDomainService : ITestCellScriptExecutio
     }
 
     /// <inheritdoc />
-    public async Task<(Guid testCellId, Guid scriptExecutionId)[]> ListActiveExecutionIdsForTestCellAsync(Guid[] testCellIds, SharedTransaction transaction)
+    public async Task<(Guid executionId, Guid testCellId)[]> ListActiveExecutionIdsForTestCellAsync(Guid[] testCellIds, SharedTransaction transaction)
     {
-        // No empty-input shortcut; returns one tuple per running execution, so a cell can appear
+        // The interface names the elements (executionId, testCellId), but callers read them as
+        // (test cell, execution), the order returned here. No empty-input shortcut; returns one
+        // tuple per running execution, so a cell can appear
         // more than once.
         var scriptExecutions = await _scriptExecutionRepository.LoadAllRunningByTestCellsIdsAsync(testCellIds, transaction).ConfigureAwait(false);
         return scriptExecutions.Select(e => (e.TestCell.TestCellId, e.Id)).ToArray();

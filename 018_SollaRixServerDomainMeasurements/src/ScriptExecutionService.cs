@@ -118,8 +118,8 @@ public class ScriptExecutionService(
     }
 
     public async Task<(
-        List<ScriptExecution> newScriptExecutions,
-        IList<NotificationObject?> notifications
+        List<ScriptExecution> ScriptExecutions,
+        IList<NotificationObject?> Notifications
     )> CreateScriptExecutionsAsync(
         ExecutableScript[] executables,
         SharedTransaction transaction

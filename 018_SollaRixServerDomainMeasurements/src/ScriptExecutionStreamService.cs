@@ -54,14 +54,14 @@ public class ScriptExecutionStreamService : IScriptExecutionStreamService,
            .Select(i => i.ToLogLevelString())
            .ToArray();
 
-        // The sort is ascending only when a TimeStamp sort entry has Up set. A missing entry gives
+        // The sort is ascending only when a LineNumber sort entry has Up set. A missing entry gives
         // the descending default.
         var lines = await _scriptExecutionOutputRepository.GetRecentLogLinesDescAsync(request.ScriptExecutionId!.Value,
                                                                                       "log.txt",
                                                                                       request.Page!,
                                                                                       request.SearchString,
                                                                                       severityFilter,
-                                                                                      request.SortBy?.FirstOrDefault(i => i.Field == ListRecentOutputLogItemsQuerySortFields.TimeStamp)?.Up ?? false,
+                                                                                      request.SortBy?.FirstOrDefault(i => i.Field == ListRecentOutputLogItemsQuerySortFields.LineNumber)?.Up ?? false,
                                                                                       transaction)
                          .ConfigureAwait(false);
 
@@ -102,7 +102,7 @@ public class ScriptExecutionStreamService : IScriptExecutionStreamService,
         int skip = ((request.Page?.PageIndex ?? 0) * (request.Page?.PageSize ?? 10));
         int take = request.Page?.PageSize ?? 10;
 
-        var descSort = request.SortBy?.FirstOrDefault(i => i.Field == ListRecentOutputItemsQuerySortFields.TimeStamp);
+        var descSort = request.SortBy?.FirstOrDefault(i => i.Field == ListRecentOutputItemsQuerySortFields.LineNumber);
         if (descSort?.Up == false)
         {
             skip = (int)((count?.LineNumber ?? 0) - take + 1 - (request.Page?.PageIndex ?? 0) * take);

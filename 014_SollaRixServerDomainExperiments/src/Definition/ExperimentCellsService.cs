@@ -5,7 +5,6 @@ using Commands.Contract;
 using Commands.Validations;
 using Utils.Server.Database;
 using Domain.Common.Contract.DynamicFields;
-using Domain.Chambers.Contract.Services;
 using Domain.Experiments.Contract.Dtos;
 using Domain.Experiments.Contract.Requests;
 using Domain.Experiments.Definition.Cross;
@@ -265,7 +264,7 @@ public class ExperimentCellsService : IExperimentCellsService,
     }
 
     private async Task CreateBuildForNewTestCellInGroupAsync(CellGroup group, SharedTransaction transaction,
-        ExperimentTestCell testCell, IList<NotificationObject?> notifications)
+        ExperimentTestCell testCell, IList<NotificationObject> notifications)
     {
         //find any already existing test cell in this cell group, that has assembled cell build
         var existingTestCellIdsInExperiment = group.Cells.Select(c => c.TestCellId).ToArray();
@@ -289,7 +288,7 @@ public class ExperimentCellsService : IExperimentCellsService,
     }
 
     private async Task DisassembleAllExistingCellGroupAndUpdateExperimentAsync(ExperimentTestCell newTestCell,
-        Experiment experiment, CellGroup group, IList<NotificationObject?> notifications,
+        Experiment experiment, CellGroup group, IList<NotificationObject> notifications,
         SharedTransaction transaction)
     {
         var testCellIds = group.Cells.Select(c => c.TestCellId).ToArray();
@@ -313,7 +312,7 @@ public class ExperimentCellsService : IExperimentCellsService,
         Experiment experiment,
         CellGroup group,
         IDynamicField[] groupFields,
-        IList<NotificationObject?> notifications,
+        IList<NotificationObject> notifications,
         SharedTransaction transaction)
     {
         if (await WasTestCellBuildAlreadyInUseAsync(existingCell, experiment.Id, group.Id, transaction)

@@ -400,6 +400,8 @@ namespace SollaRix.Server.Domain.Experiments.Definition
             {
                 Id = request.ExperimentId.OrNewIfIsNullOrEmpty(),
                 CreatedOn = DateTimeOffset.Now,
+                Name = request.Name.Trim(),
+                Description = request.Description ?? string.Empty,
                 Groups = request.FirstGroup == null
                     ? []
                     : [

@@ -6,6 +6,9 @@ namespace SollaRix.Server.Domain.Experiments.Contract.Dtos
     public enum ExperimentCellBuildStateEnum
     {
         Assembled = 0,
-        Disassembled = 1
+        Disassembled = 1,
+        None = 2,
+        Empty = 3,
+        Broken = 4
     }
 }

@@ -1,4 +1,5 @@
 using SollaRix.Server.Commands.Contract;
+using SollaRix.Server.Domain.Common.Contract.TestCells;
 using SollaRix.Server.Domain.Integrations.Contract.Dtos;
 using SollaRix.Server.Domain.Integrations.Contract.Import;
 using SollaRix.Server.Domain.Integrations.Contract.References;
@@ -288,4 +289,13 @@ public class DeleteTestCellIntegrationCommand : BaseCommand
 public class DeleteExportFoldersIntegrationCommand : BaseCommand
 {
     public string[] FolderPaths { get; set; } = [];
+}
+
+[EntityInformation(Name = IntegrationConstants.TestCellName)]
+[ApiVersion(ApiConstants.IntegrationV1)]
+public class CreateOrUpdateTestCellIntegrationCommand : BaseCommand
+{
+    public required Ref Ref { get; set; }
+    public string CellTag { get; set; } = string.Empty;
+    public TestCellMainType MainType { get; set; }
 }

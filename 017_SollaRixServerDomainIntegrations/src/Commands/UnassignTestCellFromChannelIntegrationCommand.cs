@@ -2,9 +2,7 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using SollaRix.Server.Commands.Contract;
 using SollaRix.Server.Domain.Integrations.Contract.Commands;
-using SollaRix.Server.Domain.Integrations.Contract.Results;
 using SollaRix.Server.Domain.Integrations.Contract.References;
-using SollaRix.Server.Domain.Common.Contract;
 using SollaRix.Server.Utils.Common.Integration;
 using SollaRix.Server.Utils.Common.CQRS;
 
@@ -49,6 +47,6 @@ public class UnassignTestCellFromChannelIntegrationCommand : BaseCommand
                 Use ControllerRef to identify the controller and ChannelRef to identify the channel.
                 """;
 
-        return new ApiDocumentationResult(request, documentation);
+        return new ApiDocumentationResult(request, documentation, "default");
     }
 }

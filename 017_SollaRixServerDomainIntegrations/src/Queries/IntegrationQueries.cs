@@ -169,3 +169,10 @@ public record GetIntegrationApiDocumentationIntegrationQuery : ISingleQuery<stri
 {
     public string? BaseUrl { get; set; }
 }
+
+[EntityInformation(Name = IntegrationConstants.TestCellName)]
+[ApiVersion(ApiConstants.IntegrationV1)]
+public record GetTestCellIntegrationQuery : ISingleQuery<IntegrationTestCellDto>
+{
+    public required Ref Ref { get; set; }
+}

@@ -17,7 +17,7 @@ public record ScriptDataCollectorForScriptExecutionState
 
   public required ScriptExecution ScriptExecution { get; set; }
 
-  public MetricsCollector Metrics { get; } = [];
+  public MetricsCollector Metrics { get; } = new();
 
   public string StateDescription { get; set; } = string.Empty;
 

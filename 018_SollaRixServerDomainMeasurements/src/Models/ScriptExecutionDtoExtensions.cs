@@ -38,7 +38,7 @@ public static class ScriptExecutionDtoExtensions
     {
         // Takes the patch of the first collector whose live patch names this execution. If none
         // does, partial is null and every live field falls back to the cached statistics.
-        var partial = currentState.FirstOrDefault(i => i.Patch?.ScriptExecutionId == execution.Id)?.Patch;
+        var partial = currentState.FirstOrDefault(i => i.Patch?.ScriptExecutionId == execution.Id).Patch;
         return new ScriptExecutionDto
         {
             Id = execution.Id,
@@ -119,7 +119,7 @@ public static class ScriptExecutionDtoExtensions
 	public static Common.Contract.Controllers.TesterTypeDto ToDto2(
 		this Common.Contract.Controllers.TesterType testerType)
 	{
-		return testerType;
+		return (Common.Contract.Controllers.TesterTypeDto)testerType;
 	}
 
 	public static SmallScriptExecutionTestCellReferenceDto ToSmallDto(
@@ -182,7 +182,7 @@ public static class ScriptExecutionDtoExtensions
 	public static Common.Contract.Scripts.ScriptTypeDto ToDto(
 		this Common.Contract.Scripts.ScriptType scriptType)
 	{
-		return scriptType;
+		return (Common.Contract.Scripts.ScriptTypeDto)scriptType;
 	}
 
 	public static ScriptExecutionCompositionDto ToDto(this ScriptExecutionComposition composition)

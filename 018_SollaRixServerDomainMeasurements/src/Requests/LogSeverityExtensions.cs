@@ -23,7 +23,7 @@ public static class LogSeverityExtensions
 		{
 			"ERROR" => LogSeverity.Error,
 			"WARNING" => LogSeverity.Warning,
-			"INFO" => LogSeverity.Information,
+			"INFO" => LogSeverity.Info,
 			_ => LogSeverity.Debug,
 		};
 	}
@@ -42,7 +42,7 @@ public static class LogSeverityExtensions
 		return severity switch
 		{
 			LogSeverity.Debug => "DEBUG",
-			LogSeverity.Information => "INFO",
+			LogSeverity.Info => "INFO",
 			LogSeverity.Warning => "WARNING",
 			LogSeverity.Error => "ERROR",
 			_ => throw new ArgumentOutOfRangeException(nameof(severity), severity, null),

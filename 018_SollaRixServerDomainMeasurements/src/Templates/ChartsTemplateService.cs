@@ -1,5 +1,6 @@
 using SollaRix.Server.Commands;
 using SollaRix.Server.Commands.Contract;
+using SollaRix.Server.Commands.Validations;
 using SollaRix.Server.Domain.Measurements.Contract.Templates;
 using SollaRix.Server.Domain.Measurements.Contract.Templates.Requests;
 using SollaRix.Server.Domain.Measurements.DataViews;

@@ -1,3 +1,4 @@
+using System.Globalization;
 using SollaRix.Server.Utils.Common.Extensions;
 
 namespace SollaRix.Server.Domain.Scripts.LuaScripts.Simulators;

@@ -18,7 +18,7 @@ public interface IExperimentTestCellCrossDomainService
     /// Returns the composition id together with notifications whose items may be null, so callers
     /// must skip null entries before sending.
     /// </summary>
-    public Task<(int CompositionId, IList<NotificationObject?> Notifications)> AddOrUpdateCellBuildAsync(ExperimentTestCell experimentTestCell, IDynamicField[] fields, SharedTransaction transaction);
+    public Task<(int assemblyId, IList<NotificationObject?> notifications)> AddOrUpdateCellBuildAsync(ExperimentTestCell experimentTestCell, IDynamicField[] fields, SharedTransaction transaction);
     public Task DisassembleAsync(ExperimentTestCell testCell, SharedTransaction transaction);
     /// <summary>
     /// Executions are scoped to one build number of the cell, not to the cell as a whole.

@@ -16,6 +16,12 @@ namespace SollaRix.Server.Domain.Experiments.Definition.Extensions;
 /// </summary>
 public static class ExperimentExtensions
 {
+    /// <summary>
+    /// The cell the others of a group are compared with: the first one, as the first cell of a
+    /// group sets the reference.
+    /// </summary>
+    public static ExperimentTestCell GetLeadingCell(this ExperimentTestCell[] cells) => cells.First();
+
     public static ExperimentDto ToDto(
         this Experiment experiment,
         IScript[] scripts,

@@ -72,7 +72,7 @@ public class CreateOrUpdateExperimentCellGroupCommandValidator : ContextAbstract
 	private Task BeUniqueNameAsync(string name, ValidationContext<CreateOrUpdateExperimentCellGroupCommand> context, CancellationToken cancellationToken)
 	{
 		CreateOrUpdateExperimentCellGroupCommand command = context.GetAncestorWithValueType<CreateOrUpdateExperimentCellGroupCommand>() ?? throw new ArgumentNullException(nameof(CreateOrUpdateExperimentCellGroupCommand) + " expected");
-		CellGroup[] experimentGroups = context.GetFromContextData<Experiment>().Groups;
+		List<CellGroup> experimentGroups = context.GetFromContextData<Experiment>().Groups;
 		// The group being edited is excluded by id, so keeping its own name passes. The comparison
 		// is exact, without trimming or case folding.
 		if (experimentGroups.Where(i => i.Id != command.ExperimentCellGroupId).Any(item => item.Name == command.CellGroupName))

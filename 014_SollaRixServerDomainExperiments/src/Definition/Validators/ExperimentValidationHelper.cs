@@ -95,7 +95,7 @@ public static class ExperimentValidationHelper
             .GetActiveExecutions()
             .FirstOrDefault(i => i.Info.TestCellId == testCellId && i.Patch?.State.IsFinished() != true);
 
-        if (otherExperimentWithActiveTestcell is not null)
+        if (otherExperimentWithActiveTestcell != default)
         {
             // Only the first matching execution is checked, so a cell active in this same
             // experiment is never reported, even if another experiment also holds it.

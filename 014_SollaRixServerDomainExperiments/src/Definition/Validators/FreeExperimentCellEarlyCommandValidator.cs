@@ -1,4 +1,5 @@
 using SollaRix.Server.Commands.Validations;
+using SollaRix.Server.Domain.Experiments.Contract.Dtos;
 using SollaRix.Server.Domain.Experiments.Contract.Requests;
 using SollaRix.Server.Domain.Experiments.Definition.Cross;
 using SollaRix.Server.Domain.Experiments.Definition.Models;
@@ -104,7 +105,7 @@ namespace SollaRix.Server.Domain.Experiments.Definition.Validators
 
             // A missing build counts as not assembled, so a cell with no build fails here.
             if (cellBuilds.FirstOrDefault() is { } result
-                && result.CellBuild?.State != ExperimentCellBuildState.Assembled)
+                && result.CellBuild?.State != ExperimentCellBuildStateEnum.Assembled)
             {
                 context.AddFailure(context.PropertyPath, $"The test cell {result.Tag} must be assembled to free early");
             }

@@ -50,7 +50,7 @@ public class ExecuteLuaOnScriptCommandValidator : ContextAbstractValidator<Execu
             .ConfigureAwait(false);
 
         // Verify There are paused or runnings scripts
-        if (executions.All(i => i.ScriptExecutionState != ScriptExecutionState.running && i.ScriptExecutionState != ScriptExecutionState.paused))
+        if (executions.All(i => i.ScriptExecutionState != ScriptExecutionState.Running && i.ScriptExecutionState != ScriptExecutionState.Paused))
         {
             // All() is true for an empty sequence, so an experiment with no executions at all also
             // fails here. Example: states {completed, paused} pass, while {} or {completed} fail.

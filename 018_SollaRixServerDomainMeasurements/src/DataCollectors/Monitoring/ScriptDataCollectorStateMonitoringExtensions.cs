@@ -3,7 +3,7 @@ using SollaRix.Server.Utils.Common.Metrics;
 using SollaRix.Server.Utils.Server.StreamControl;
 using System.Collections.Generic;
 using System.Linq;
-using State = SollaRix.Server.Domain.Measurements.Contract.DataCollectors.Monitoring.ScriptDataCollectorForScriptExecutionMonitoringState;
+using MonitoringState = SollaRix.Server.Domain.Measurements.Contract.DataCollectors.Monitoring.ScriptDataCollectorForScriptExecutionMonitoringState;
 using OutputState = SollaRix.Server.Domain.Measurements.Contract.DataCollectors.Monitoring.ScriptDataCollectorForScriptExecutionOutputMonitoringState;
 
 
@@ -15,7 +15,7 @@ public static class ScriptDataCollectorStateMonitoringExtensions
     /// Builds a read-only snapshot of one collector for operators; the collector state itself is
     /// never changed.
     /// </summary>
-    public static State ToMonitoring(this ScriptDataCollectorForScriptExecutionState state, MetricsCollector metrics)
+    public static MonitoringState ToMonitoring(this ScriptDataCollectorForScriptExecutionState state, MetricsCollector metrics)
     {
         var src = state.ScriptExecution.TestCell;
         // The snapshot carries a copy of the test cell with -1 in the second position and an empty
@@ -28,7 +28,7 @@ public static class ScriptDataCollectorStateMonitoringExtensions
             new ScriptExecutionComposition([])
         );
 
-        var monState = new State
+        var monState = new MonitoringState
         {
             RunningExport = state.RunningExport.ToMonitoring(),
             DeletionRequested = state.DeletionRequested,

@@ -10,7 +10,7 @@ public record ScriptExecutionDataCollectorState(ScriptExecution Execution)
   /// File names are matched with the default case-sensitive string comparison.
   /// </summary>
   public Dictionary<string, ScriptExecutionDataCollectorOutputState> Files { get; } = new();
-  public MetricsCollector Metrics { get; } = [];
+  public MetricsCollector Metrics { get; } = new();
   public string StateDescription { get; set; } = string.Empty;
 
   /// <summary>

@@ -11,4 +11,9 @@ public enum ControlledStreamStateMonitoringState
     Disconnected,
     Backpressure,
     StorageFull,
+    Null,
+    New,
+    Written,
+    NoRead,
+    Deleted,
 }

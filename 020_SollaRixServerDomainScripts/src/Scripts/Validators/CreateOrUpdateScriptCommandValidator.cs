@@ -5,8 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Commands.Validations;
-using Commands.Validations.Extensions;
-using SollaRix.Server.Commands.Contract.Validations;
 using FluentValidation;
 using Server.Domain.Common;
 using Server.Domain.Common.Contract.ComposerContents.Models;
@@ -63,8 +61,8 @@ public class CreateOrUpdateScriptCommandValidator : ExtendedValidator
                 // Stop cascade: the runtime check runs only when the syntax check added no
                 // failure, so code that does not parse is never run.
                 scriptContent.RuleFor(x => (LuaScriptContent)x)
-                  .NotNull()
                   .Cascade(CascadeMode.Stop)
+                  .NotNull()
                   .CustomAsync((luaScriptContent, context, ct) => ScriptValidationHelper.CheckSyntaxAsync(luaScriptContent.Code, context, ct))
                   .CustomAsync((luaScriptContent, context, ct) => ScriptValidationHelper.CheckRuntimeAsync(luaScriptContent.Code, context, ct));
             });
@@ -115,8 +113,7 @@ public class CreateOrUpdateScriptCommandValidator : ExtendedValidator
   private async Task BeUniqueNameAsync(string name, ValidationContext<CreateOrUpdateScriptCommand> context, CancellationToken cancellationToken)
   {
     var command = context.GetAncestorWithValueType<CreateOrUpdateScriptCommand>() ?? throw new ArgumentNullException("CreateOrUpdateScriptCommand expected");
-    // Built-in scripts are allowed here; for master data targets the separate built-in check
-    // applies instead.
-    await ScriptValidationHelper.BeUniqueNameHelperAsync(context, command.ScriptId, command.Name, command.ScriptTarget, allowBuiltIn: true).ConfigureAwait(false);
+    // The edited script's own name is no clash, so saving it under its name passes.
+    await ScriptValidationHelper.BeUniqueNameHelperAsync(context, command.ScriptId, command.Name, command.ScriptTarget, ignoreSelf: true).ConfigureAwait(false);
   }
 }

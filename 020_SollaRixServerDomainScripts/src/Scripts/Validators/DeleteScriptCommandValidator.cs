@@ -1,7 +1,6 @@
 namespace SollaRix.Server.Domain.Scripts.Scripts.Validators;
 
 using Commands.Validations;
-using SollaRix.Server.Commands.Contract.Validations;
 using Server.Domain.Scripts.Contract.Requests;
 
 using ExtendedValidator = Commands.Validations.ContextAbstractValidator<

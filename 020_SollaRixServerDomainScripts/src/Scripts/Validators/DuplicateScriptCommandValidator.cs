@@ -41,7 +41,7 @@ public class DuplicateScriptCommandValidator : ContextAbstractValidator<Duplicat
         /// Composer content may be duplicated as Lua or Composer, Lua content only as Lua; any
         /// other content type always fails.
         /// </summary>
-        private async Task TypeMayNotChangeAsync(ScriptTypeDto type, ValidationContext<DuplicateScriptCommand> context, CancellationToken cancellationToken)
+        private async Task TypeMayNotChangeAsync(ScriptTypeDto? type, ValidationContext<DuplicateScriptCommand> context, CancellationToken cancellationToken)
         {
             // The command is taken from the validation context rather than the property value,
             // since the rule needs the script id alongside the type.
