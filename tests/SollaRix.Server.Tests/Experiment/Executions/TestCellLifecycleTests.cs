@@ -61,14 +61,16 @@ public class TestCellLifecycleTests
         var cellId = await CreateCellAsync(kit, "CELL-1");
         Assert.Equal(TestCellStateEnum.Disassembled, await LastStateAsync(kit, cellId));
 
-        var added = await kit.SendAsync(IntoGroup(cellId, "CELL-1"));
+        var group = IntoGroup(cellId, "CELL-1");
+        var added = await kit.SendAsync(group);
         Assert.True(added.IsSuccessful, string.Join(",", added.ValidationResults));
         Assert.Equal(TestCellStateEnum.Assembled, await LastStateAsync(kit, cellId));
 
-        var assigned = await SendAsync<AssignTestCell>(kit, cellId, command =>
+        var assigned = await kit.SendAsync(new AssignTestCell
         {
-            command.DeviceId = Guid.NewGuid();
-            command.ChannelId = Guid.NewGuid();
+            AggregateId = cellId, CorrelationId = Guid.NewGuid(), IgnoreConcurrency = true,
+            ExperimentId = group.ExperimentId, CellGroupId = group.CellGroupId, ExperimentCellId = group.ExperimentCellId,
+            DeviceId = Guid.NewGuid(), ChannelId = Guid.NewGuid()
         });
         Assert.True(assigned.IsSuccessful, string.Join(",", assigned.ValidationResults));
         Assert.Equal(TestCellStateEnum.Assigned, await LastStateAsync(kit, cellId));

@@ -126,7 +126,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCel
                 return;
 
             // A new cell gets its own machine. Its first transition is Disassemble, starting from
-            // the Disassembled fallback used in LoadStateMachine.
+            // the Unknown fallback used in LoadStateMachine.
             var stateMachine = new TestCellStateMachine(logger);
             //After creation we can only go to disassemble state.
             var stateMachineBeforeChange = SetStateMachineTransition(TestCellTransitionEnum.Disassemble, stateMachine);
@@ -763,7 +763,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCel
         /// <summary>
         /// The transition is applied again on replay, and the machine is then saved back into
         /// InitState and HistoryStates. LoadStateMachine reads those two fields, so leaving them
-        /// out would reset the cell to Disassembled on every later command.
+        /// out would reset the cell to Unknown on every later command.
         /// </summary>
         private void Hydrate(TestCellStateChanged @event)
         {
@@ -1077,7 +1077,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCel
         }
 
         /// <summary>
-        /// A fresh aggregate has no saved states yet, so it starts from Disassembled with an empty
+        /// A fresh aggregate has no saved states yet, so it starts from Unknown with an empty
         /// history. This fallback is what lets the creating constructor run its Disassemble
         /// transition on a brand-new machine.
         /// </summary>
@@ -1086,7 +1086,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCel
             stateMachine.SetLogger(Logger);
             stateMachine.LoadState(new StateMachineLoader<TestCellState, TestCellStateTransition>
             {
-                InitializableState = _snapshot.InitState ?? new TestCellState(TestCellStateEnum.Disassembled),
+                InitializableState = _snapshot.InitState ?? new TestCellState(TestCellStateEnum.Unknown),
                 HistoryStates = _snapshot.HistoryStates ?? new List<KeyValuePair<TestCellState, TestCellState>>()
             });
         }
