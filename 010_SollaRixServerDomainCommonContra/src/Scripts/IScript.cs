@@ -80,7 +80,7 @@ public enum ScriptTypeDto
     ESSF3 = ElcConf,
 }
 
-public static class ScriptContractExtensions
+public static class ScriptExtensions
 {
     public static ScriptType ToType(this IScriptContent content) => content switch
     {

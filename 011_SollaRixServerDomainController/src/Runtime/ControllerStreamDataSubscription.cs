@@ -143,7 +143,7 @@ public record ControllerStreamDataSubscription : IScheduledProcessing, IControll
         {
           FileName = _request.FileName,
           ScriptExecutionId = _request.ScriptExecutionId,
-          Event = NorraVio.Device.Messages.Scripts.Commands.StreamDataResultEvent.Connected
+          Event = NorraVio.Device.Messages.Scripts.Commands.StreamDataResultEvent.ContinueConnection
         }).ConfigureAwait(false);
       }
       catch (Exception ex)
@@ -194,7 +194,7 @@ public record ControllerStreamDataSubscription : IScheduledProcessing, IControll
     {
       FileName = _request.FileName,
       ScriptExecutionId = _request.ScriptExecutionId,
-      Event = NorraVio.Device.Messages.Scripts.Commands.StreamDataResultEvent.LostConnection
+      Event = NorraVio.Device.Messages.Scripts.Commands.StreamDataResultEvent.StoppedOrLostConnection
     }).ConfigureAwait(false);
   }
 
@@ -204,7 +204,7 @@ public record ControllerStreamDataSubscription : IScheduledProcessing, IControll
     {
       FileName = _request.FileName,
       ScriptExecutionId = _request.ScriptExecutionId,
-      Event = NorraVio.Device.Messages.Scripts.Commands.StreamDataResultEvent.LostConnection
+      Event = NorraVio.Device.Messages.Scripts.Commands.StreamDataResultEvent.StoppedOrLostConnection
     }).ConfigureAwait(false);
   }
 

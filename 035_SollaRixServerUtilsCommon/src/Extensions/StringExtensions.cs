@@ -135,4 +135,10 @@ public static class StringExtensions
     /// </summary>
     public static string ToLowerFirstLetter(this string text)
         => string.IsNullOrEmpty(text) ? text : char.ToLowerInvariant(text[0]) + text[1..];
+
+    /// <summary>
+    /// The text cut to at most maxLength characters.
+    /// </summary>
+    public static string SubstringToMax(this string text, int maxLength)
+        => text.Length <= maxLength ? text : text[..maxLength];
 }
