@@ -13,5 +13,6 @@ public enum BoardConnectionStates
     Disconnecting,
     Disconnected,
     Error,
-    NotFound
+    NotFound,
+    Detected
 }

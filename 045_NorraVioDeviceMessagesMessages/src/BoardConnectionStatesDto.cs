@@ -14,4 +14,5 @@ public enum BoardConnectionStatesDto {
     Disconnected,
     Error,
     NotFound,
+    Detected,
 }

@@ -156,6 +156,8 @@ namespace NorraVio
             .UseConfiguration(Configuration)
             .ConfigureServices(services => { services.AddAutofac(); })
             .UseSetting(WebHostDefaults.DetailedErrorsKey, "true")
+            // Serves the 057 UI from the build output in every environment (a published build has it in wwwroot)
+            .UseStaticWebAssets()
             .UseKestrel(k => {
                 var section = Configuration.GetSection("Certificate");
                 var certificateOptions = section.Get<CertificateOptions>();

@@ -14,5 +14,8 @@ public enum BoardTypeEnum
 {
     NoHardware,
     Mainboard,
-    ChannelBoard
+    ChannelBoard,
+    TempController,
+    X8Board,
+    Simulated
 }

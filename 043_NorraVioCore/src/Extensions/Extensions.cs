@@ -14,4 +14,14 @@ public static class Extensions
         // disposes it at once.
         compositeDisposable.Add(itemToDispose);
     }
+
+    /// <summary>
+    /// Unix time in seconds with the milliseconds as decimals, e.g. 1700000000.123.
+    /// </summary>
+    public static decimal ToUnixTimeSecondsWithMilliseconds(this DateTimeOffset dateTime) => dateTime.ToUnixTimeMilliseconds() / 1000.0m;
+
+    /// <summary>
+    /// Temperatures closer than a thousandth of a degree count as the same.
+    /// </summary>
+    public static bool IsSameTemperature(this double temp1, double temp2) => Math.Abs(temp1 - temp2) < 0.001;
 }

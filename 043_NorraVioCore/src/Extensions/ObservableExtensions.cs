@@ -1,3 +1,4 @@
+using System.Reactive;
 using System.Reactive.Linq;
 using NorraVio.Core.Results;
 
@@ -22,5 +23,14 @@ public static class ObservableExtensions
                 return Result.Fail<TResult>(e, "Failed " + description);
             }
         })).Concat();
+    }
+
+    public static IObservable<Result<Unit>> SelectTryAsync<T>(this IObservable<T> source, Func<T, Task> action, string description = "SelectTryAsync")
+    {
+        return source.SelectTryAsync(async item =>
+        {
+            await action(item).ConfigureAwait(false);
+            return Unit.Default;
+        }, description);
     }
 }

@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace NorraVio.Core.Extensions;
 
 public static class StringExtensions
@@ -69,4 +71,11 @@ public static class StringExtensions
     {
         return parts.All(part => text?.Contains(part, StringComparison.OrdinalIgnoreCase) == true);
     }
+
+    /// <summary>
+    /// Reads an invariant-culture number ("12.5"); text that is no number gives null.
+    /// </summary>
+    public static double? ToDouble(this string? input) => double.TryParse(input, CultureInfo.InvariantCulture, out var i) ? i : null;
+
+    public static double ToDoubleWithDefault(this string input, double defaultValue = 0) => double.TryParse(input, CultureInfo.InvariantCulture, out var i) ? i : defaultValue;
 }

@@ -23,4 +23,12 @@ public static class TaskExtensions
     {
         task.AsTask().DoNotWait(logger, description);
     }
+
+    /// <summary>
+    /// Lets the task run on without waiting for it; a failure is handed to onError.
+    /// </summary>
+    public static void DoNotWait(this Task task, Action<Exception> onError)
+    {
+        task.ContinueWith(t => onError(t.Exception!.GetBaseException()), TaskContinuationOptions.OnlyOnFaulted);
+    }
 }

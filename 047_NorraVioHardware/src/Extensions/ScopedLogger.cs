@@ -49,3 +49,11 @@ public class ScopedLogger<T> : ILogger<T>
         return _log.BeginScope(_scope);
     }
 }
+
+public static class ScopedLoggerExtensions
+{
+    /// <summary>
+    /// Wraps the logger so each entry carries the given "Scope" value.
+    /// </summary>
+    public static ILogger<T> ForScoped<T>(this ILogger<T> logger, string scope) => new ScopedLogger<T>(logger, new Dictionary<string, object> { { "Scope", scope } });
+}

@@ -13,6 +13,7 @@ using NorraVio.Worker.Work.Base;
 using LiteDB;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Microsoft.Extensions.Logging;
 
 namespace NorraVio.Controller;
@@ -161,7 +162,7 @@ public class ChannelController : Microsoft.AspNetCore.Mvc.Controller
 }
 
 public record StartScriptRequest(
-    ScriptExecutionId ScriptExecutionId,
+    [ModelBinder(typeof(ScriptExecutionIdBinder))] ScriptExecutionId ScriptExecutionId,
     Guid ExperimentId,
     string ExperimentName,
     Guid CellGroupId,
@@ -176,4 +177,21 @@ public record StartScriptRequestStartTemperature(double StartTemperature, double
 
 public sealed record SetChamberTemperatureMessageBody(double Temperature, double? MaximumSlope);
 
-public sealed record ExecuteLuaMessageBody(Guid[] ChannelIds, string Script);
+/// <summary>
+/// Binds ScriptExecutionId.Id and ScriptExecutionId.Attempt of a form; model binding sets no
+/// properties of a struct.
+/// </summary>
+public sealed class ScriptExecutionIdBinder : IModelBinder
+{
+    public Task BindModelAsync(ModelBindingContext bindingContext)
+    {
+        var id = bindingContext.ValueProvider.GetValue(bindingContext.ModelName + ".Id").FirstValue;
+        var attempt = bindingContext.ValueProvider.GetValue(bindingContext.ModelName + ".Attempt").FirstValue;
+        if (Guid.TryParse(id, out var guid))
+        {
+            bindingContext.Result = ModelBindingResult.Success(new ScriptExecutionId(guid, int.TryParse(attempt, out var a) ? a : 0));
+        }
+
+        return Task.CompletedTask;
+    }
+}

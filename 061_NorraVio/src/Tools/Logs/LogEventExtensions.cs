@@ -13,7 +13,8 @@ public static class LogEventExtensions
         var dto = new LogEventDto
         {
             Timestamp = logEvent.Timestamp.DateTime,
-            Level = logEvent.Level,
+            // Serilog and Microsoft levels share their numbers (Verbose/Trace 0 ... Fatal/Critical 5).
+            Level = (Microsoft.Extensions.Logging.LogLevel)(int)logEvent.Level,
             Message = logEvent.RenderMessage()
         };
 

@@ -1,0 +1,130 @@
+using System.Net;
+using System.Text;
+using System.Text.Json;
+using Microsoft.AspNetCore.SignalR.Client;
+using NorraVio.Core.Message;
+
+namespace NorraVio.Tests.Daemon;
+
+[Collection(DaemonCollection.Name)]
+public class DaemonJobsTests(DaemonHost daemon)
+{
+    private async Task<JsonElement> GetJsonAsync(string path)
+    {
+        var text = await daemon.Client.GetStringAsync(path);
+        return JsonDocument.Parse(text).RootElement;
+    }
+
+    private async Task<JsonElement> DeviceAsync() => await GetJsonAsync("api/device");
+
+    private async Task<string> ChannelIdAsync(int index) =>
+        (await DeviceAsync()).GetProperty("channels")[index].GetProperty("id").GetString()!;
+
+    private async Task StartScriptAsync(string channelId, Guid executionId)
+    {
+        using var form = new MultipartFormDataContent
+        {
+            { new ByteArrayContent(Encoding.UTF8.GetBytes("print('hello')")), "file", "script.lua" },
+            { new StringContent(Guid.NewGuid().ToString()), "ScriptId" },
+            { new StringContent(executionId.ToString()), "ScriptExecutionId.Id" },
+            { new StringContent("1"), "ScriptExecutionId.Attempt" },
+            { new StringContent(Guid.NewGuid().ToString()), "ExperimentId" },
+            { new StringContent(Guid.NewGuid().ToString()), "CellGroupId" },
+        };
+        var response = await daemon.Client.PostAsync($"api/connections/{channelId}/startscript", form);
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+    }
+
+    [Fact]
+    public async Task Device_shows_the_simulated_channels_and_chamber()
+    {
+        var device = await DeviceAsync();
+
+        Assert.Equal(8, device.GetProperty("channels").GetArrayLength());
+        Assert.Equal("Simulated chamber", device.GetProperty("temperatureControllers")[0].GetProperty("temperatureControllerName").GetString());
+    }
+
+    [Fact]
+    public async Task A_started_script_produces_data_that_can_be_listed_and_downloaded()
+    {
+        var executionId = Guid.NewGuid();
+        await StartScriptAsync(await ChannelIdAsync(0), executionId);
+
+        var lines = await DaemonHost.EventuallyAsync(async () =>
+        {
+            var scripts = await GetJsonAsync("api/data");
+            return scripts.EnumerateArray()
+                .Where(s => s.GetProperty("scriptExecutionId").GetGuid() == executionId)
+                .SelectMany(s => s.GetProperty("exports").EnumerateArray())
+                .Where(e => e.GetProperty("name").GetString() == "Generated.txt")
+                .Select(e => e.GetProperty("lastLineNumber").GetInt64())
+                .DefaultIfEmpty(-1).Max();
+        }, n => n >= 5);
+        Assert.True(lines >= 5);
+
+        var file = await GetJsonAsync($"api/data/download/{executionId}/1/Generated.txt");
+        Assert.True(file.GetProperty("values").GetArrayLength() > 0);
+    }
+
+    [Fact]
+    public async Task Reset_ends_the_work_of_the_channel()
+    {
+        var channelId = await ChannelIdAsync(1);
+        await StartScriptAsync(channelId, Guid.NewGuid());
+        async Task<int> WorkAsync() => (await DeviceAsync()).GetProperty("channels").EnumerateArray()
+            .Single(c => c.GetProperty("id").GetString() == channelId).GetProperty("work").GetArrayLength();
+        Assert.Equal(1, await DaemonHost.EventuallyAsync(WorkAsync, n => n == 1));
+
+        var response = await daemon.Client.PostAsync($"api/connections/{channelId}/reset", null);
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.Equal(0, await DaemonHost.EventuallyAsync(WorkAsync, n => n == 0));
+    }
+
+    [Fact]
+    public async Task Change_temperature_sets_the_set_point_of_the_chamber()
+    {
+        var chamberId = (await DeviceAsync()).GetProperty("temperatureControllers")[0].GetProperty("temperatureControllerId").GetString();
+
+        var response = await daemon.Client.PostAsync($"api/connections/{chamberId}/changetemperature",
+            new StringContent("{\"temperature\":42.5,\"maximumSlope\":1}", Encoding.UTF8, "application/json"));
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        var setPoint = await DaemonHost.EventuallyAsync(async () =>
+            (await DeviceAsync()).GetProperty("temperatureControllers")[0].GetProperty("setPointTemperature").GetDouble(), t => t == 42.5);
+        Assert.Equal(42.5, setPoint);
+    }
+
+    [Fact]
+    public async Task Health_status_ssdp_swagger_and_log_level_answer()
+    {
+        Assert.Contains("Healthy", await daemon.Client.GetStringAsync("health"));
+        Assert.True((await GetJsonAsync("api/status/device")).TryGetProperty("channels", out _));
+        Assert.Contains("urn:schemas-upnp-org:device-1-0",
+            await DaemonHost.EventuallyAsync(() => daemon.Client.GetStringAsync("api/ssdp"), x => x.Length > 0));
+        Assert.Contains("/api/connections/{channelId}/startscript", await daemon.Client.GetStringAsync("swagger/v1/swagger.json"));
+
+        await daemon.Client.PostAsync("api/logging/setloglevel", new StringContent("1", Encoding.UTF8, "application/json"));
+        Assert.Equal("1", await daemon.Client.GetStringAsync("api/logging/getloglevel"));
+    }
+
+    [Fact]
+    public async Task A_server_couples_connects_asks_and_receives_pushes_over_the_hub()
+    {
+        var pushes = new List<string>();
+        await using var hub = new HubConnectionBuilder().WithUrl(daemon.Address + "/controller").Build();
+        hub.On<long, string, JsonElement>("HandleMessageAsync", (_, type, _) => { lock (pushes) pushes.Add(type); });
+        await hub.StartAsync();
+
+        var pairing = await hub.InvokeAsync<ApiResult<DevicePairing>>("Couple", "test-server");
+        var connected = await hub.InvokeAsync<ApiResult>("Connect", "test-host", pairing.Value!.Key, "tester");
+        var refused = await hub.InvokeAsync<ApiResult>("Connect", "test-host", "wrong key", "tester");
+        var state = await hub.InvokeAsync<ApiResult<JsonElement>>("Ask", ServerMessageTarget.Controller, "GetDeviceState", new { });
+
+        Assert.False(connected.HasErrors);
+        Assert.True(refused.HasErrors);
+        Assert.Equal(8, state.Value.GetProperty("channels").GetArrayLength());
+        var pushed = await DaemonHost.EventuallyAsync(() => Task.FromResult(pushes.ToArray()), p => p.Contains("CompleteControllerDto"));
+        Assert.Contains("CompleteControllerDto", pushed);
+    }
+}

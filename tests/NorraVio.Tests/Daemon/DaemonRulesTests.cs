@@ -1,0 +1,76 @@
+using LiteDB;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Logging.Abstractions;
+using System.CommandLine;
+using NorraVio.Board.Messages;
+using NorraVio.Core.Message;
+using NorraVio.Persistance;
+using NorraVio.Persistance.Models;
+using NorraVio.Scripts.Work;
+
+namespace NorraVio.Tests.Daemon;
+
+public class DaemonRulesTests
+{
+    [Fact]
+    public void Certificate_generate_writes_ca_and_server_certificate_and_refuses_a_lone_ca_override()
+    {
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+        {
+            ["Certificate:Cert:CertFile"] = Path.Combine(dir, "server.crt"),
+            ["Certificate:Cert:KeyFile"] = Path.Combine(dir, "server.key"),
+            ["Certificate:Generation:CommonNamePrefix"] = "Test",
+            ["Certificate:Generation:Ca:CommonName"] = "Test CA",
+            ["Certificate:Generation:Ca:Cert:CertFile"] = Path.Combine(dir, "ca.crt"),
+            ["Certificate:Generation:Ca:Cert:KeyFile"] = Path.Combine(dir, "ca.key"),
+        }).Build();
+        var cli = new Cli(configuration, NullLogger<Cli>.Instance);
+
+        Assert.Equal(0, cli.Create().Invoke(["certificate", "generate"]));
+        var written = File.ReadAllBytes(Path.Combine(dir, "server.crt"));
+        Assert.True(File.Exists(Path.Combine(dir, "ca.key")));
+
+        Assert.NotEqual(0, cli.Create().Invoke(["certificate", "generate", "--override-ca"]));
+        Assert.Equal(written, File.ReadAllBytes(Path.Combine(dir, "server.crt")));
+    }
+
+    [Fact]
+    public void Rate_limiter_starts_full_refuses_when_empty_and_refills_with_time()
+    {
+        var limiter = new SmoothRateLimiter(3, TimeSpan.FromSeconds(1));
+
+        Assert.True(limiter.TryConsume() && limiter.TryConsume() && limiter.TryConsume());
+        Assert.False(limiter.TryConsume());
+        Thread.Sleep(500);
+        Assert.True(limiter.TryConsume());
+    }
+
+    [Fact]
+    public void Data_of_a_deleted_run_is_gone_and_cleaning_drops_lines_without_a_header()
+    {
+        using var db = new LiteDatabase(new MemoryStream());
+        var repository = new LiteDbDataRepository(db, NullLogger<LiteDbDataRepository>.Instance);
+        var kept = new ScriptExecutionId(Guid.NewGuid(), 1);
+        var deleted = new ScriptExecutionId(Guid.NewGuid(), 1);
+        var fields = new List<HeaderFieldType> { new() { Name = "t", Unit = "s", FieldType = "double" } };
+        ScriptWorkConfiguration Configuration(ScriptExecutionId id) =>
+            new("", id, Guid.Empty, "", Guid.Empty, "", Guid.Empty, "", null, null, null);
+        var keptHeader = repository.AddHeader(Configuration(kept), "data.txt", fields);
+        var deletedHeader = repository.AddHeader(Configuration(deleted), "data.txt", fields);
+        var orphan = new ScriptExecutionOutput { ScriptExecutionId = kept, FileName = "orphan.txt", FieldTypes = fields, PositiveHashForIndex = 7 };
+        for (var line = 0; line < 3; line++)
+        {
+            repository.AddData(keptHeader, new Dictionary<string, string> { ["t"] = $"{line}" }, line);
+            repository.AddData(deletedHeader, new Dictionary<string, string> { ["t"] = $"{line}" }, line);
+            repository.AddData(orphan, new Dictionary<string, string> { ["t"] = $"{line}" }, line);
+        }
+
+        repository.DeleteScriptWithData(deleted);
+        repository.FreeDiskSpace();
+
+        Assert.Null(repository.GetFile(deleted, "data.txt"));
+        Assert.Equal(["0", "1", "2"], repository.GetFile(kept, "data.txt")!.Values.Select(v => v["t"]));
+        Assert.Empty(repository.GetFileValues(orphan, 0, 3));
+    }
+}
