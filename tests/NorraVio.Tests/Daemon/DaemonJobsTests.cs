@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.SignalR.Client;
@@ -126,5 +127,67 @@ public class DaemonJobsTests(DaemonHost daemon)
         Assert.Equal(8, state.Value.GetProperty("channels").GetArrayLength());
         var pushed = await DaemonHost.EventuallyAsync(() => Task.FromResult(pushes.ToArray()), p => p.Contains("CompleteControllerDto"));
         Assert.Contains("CompleteControllerDto", pushed);
+    }
+
+    [Fact]
+    public async Task Reset_all_ends_the_work_of_every_channel()
+    {
+        var channelId = await ChannelIdAsync(2);
+        await StartScriptAsync(channelId, Guid.NewGuid());
+        async Task<int> WorkAsync() => (await DeviceAsync()).GetProperty("channels").EnumerateArray()
+            .Sum(c => c.GetProperty("work").GetArrayLength());
+        Assert.True(await DaemonHost.EventuallyAsync(WorkAsync, n => n > 0) > 0);
+
+        var response = await daemon.Client.PostAsync("api/device/resetAll", null);
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.Equal(0, await DaemonHost.EventuallyAsync(WorkAsync, n => n == 0));
+    }
+
+    [Fact]
+    public async Task Assign_chamber_links_the_channel_to_the_chamber()
+    {
+        var device = await DeviceAsync();
+        var channelId = device.GetProperty("channels")[3].GetProperty("id").GetString();
+        var chamberId = device.GetProperty("temperatureControllers")[0].GetProperty("temperatureControllerId").GetString();
+
+        var response = await daemon.Client.PostAsync($"api/connections/{channelId}/assignchamber", new StringContent(
+            $"{{\"channelId\":\"{channelId}\",\"temperatureControllerId\":\"{chamberId}\",\"temperatureControllerName\":\"Simulated chamber\"}}",
+            Encoding.UTF8, "application/json"));
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        var assigned = await DaemonHost.EventuallyAsync(async () =>
+            (await DeviceAsync()).GetProperty("channels")[3].GetProperty("temperatureController"), c => c.ValueKind == JsonValueKind.Object);
+        Assert.Equal(chamberId, assigned.GetProperty("temperatureControllerId").GetString());
+    }
+
+    [Fact]
+    public async Task Internal_actor_generates_a_certificate_and_reports_it_and_clean_and_shrink_starts()
+    {
+        var generated = await daemon.Client.PostAsync("api/internal/actor/message/Maintenance?type=GenerateHttpsCertificate",
+            JsonContent.Create("{\"commonNamePrefix\":\"DaemonTest\"}"));
+        Assert.Equal(HttpStatusCode.OK, generated.StatusCode);
+
+        var answer = await GetJsonAsync("api/internal/actor/message/Maintenance?type=GetHttpsCertificateConfiguration&request=%7B%7D");
+        Assert.Contains("CN=DaemonTest", answer.GetProperty("file").GetProperty("subject").GetString());
+
+        var response = await daemon.Client.PostAsync("api/data/clean-and-shrink", null);
+        Assert.Equal("Started shrinking database", await response.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task Decouple_all_drops_the_coupled_servers()
+    {
+        await using var hub = new HubConnectionBuilder().WithUrl(daemon.Address + "/controller").Build();
+        await hub.StartAsync();
+        var pairing = await hub.InvokeAsync<ApiResult<DevicePairing>>("Couple", "decoupled-server");
+        await hub.StopAsync();
+
+        var response = await daemon.Client.PostAsync("api/device/decoupleAll", null);
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        await using var again = new HubConnectionBuilder().WithUrl(daemon.Address + "/controller").Build();
+        await again.StartAsync();
+        Assert.True((await again.InvokeAsync<ApiResult>("Connect", "test-host", pairing.Value!.Key, "tester")).HasErrors);
     }
 }

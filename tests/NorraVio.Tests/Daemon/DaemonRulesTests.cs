@@ -2,6 +2,11 @@ using LiteDB;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging.Abstractions;
 using System.CommandLine;
+using System.Globalization;
+using NorraVio.Core.Extensions;
+using NorraVio.Scripts;
+using NorraVio.Scripts.Messages;
+using NorraVio.Scripts.State;
 using NorraVio.Board.Messages;
 using NorraVio.Core.Message;
 using NorraVio.Persistance;
@@ -72,5 +77,28 @@ public class DaemonRulesTests
         Assert.Null(repository.GetFile(deleted, "data.txt"));
         Assert.Equal(["0", "1", "2"], repository.GetFile(kept, "data.txt")!.Values.Select(v => v["t"]));
         Assert.Empty(repository.GetFileValues(orphan, 0, 3));
+    }
+
+    [Fact]
+    public void Export_time_follows_t_from_its_first_row_and_starts_anew_when_t_goes_back()
+    {
+        var id = new ScriptExecutionId(Guid.NewGuid(), 1);
+        var header = new ScriptExecutionOutput
+        {
+            ScriptExecutionId = id, FileName = "data.txt",
+            FieldTypes = [new() { Name = "t", Unit = "s", FieldType = "double" }, new() { Name = "u", Unit = "V", FieldType = "double" }]
+        };
+        var export = new ExportState("data.txt", header);
+        var state = new ScriptExecutionState { Id = id };
+        var processor = new ExportProcessor();
+        decimal Unix(ScriptFileData row) => decimal.Parse(processor.ToTargetData(export, row, state)["t_unix"], CultureInfo.InvariantCulture);
+        var first = new ScriptFileData(id, "data.txt", ["0", "1.5"], true);
+        var later = new ScriptFileData(id, "data.txt", ["10", "1.6"], true);
+        var reset = new ScriptFileData(id, "data.txt", ["5", "1.7"], true);
+
+        Assert.Equal(first.CreatedOn.ToUnixTimeSecondsWithMilliseconds(), Unix(first));
+        Assert.Equal(first.CreatedOn.AddSeconds(10).ToUnixTimeSecondsWithMilliseconds(), Unix(later));
+        Assert.Equal(reset.CreatedOn.ToUnixTimeSecondsWithMilliseconds(), Unix(reset));
+        Assert.Equal("1.7", processor.ToTargetData(export, reset, state)["u"]);
     }
 }
