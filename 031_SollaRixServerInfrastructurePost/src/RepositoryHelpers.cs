@@ -271,7 +271,7 @@ public static class RepositoryHelpers
 		return rows.ToArray();
 	}
 
-	public static void CreateTableIfNotExists(SharedTransaction transaction, string tableName)
+	public static void CreateTableIfNotExists(this SharedTransaction transaction, string tableName)
 	{
 		var sql = $"""
 		           
@@ -286,7 +286,7 @@ public static class RepositoryHelpers
 		transaction.Connection.Execute(sql);
 	}
 
-	public static Task<int> CreateTableIfNotExistsAsync(SharedTransaction transaction, string tableName)
+	public static Task<int> CreateTableIfNotExistsAsync(this SharedTransaction transaction, string tableName)
 	{
 		var sql = $"""
 		           
@@ -301,12 +301,12 @@ public static class RepositoryHelpers
 		return transaction.Connection.ExecuteAsync(sql);
 	}
 
-	public static int SimpleSql(SharedTransaction transaction, string sql)
+	public static int SimpleSql(this SharedTransaction transaction, string sql)
 	{
 		return transaction.Connection.Execute(sql);
 	}
 
-	public static Task<int> SimpleSqlAsync(SharedTransaction transaction, string sql)
+	public static Task<int> SimpleSqlAsync(this SharedTransaction transaction, string sql)
 	{
 		return transaction.Connection.ExecuteAsync(sql);
 	}

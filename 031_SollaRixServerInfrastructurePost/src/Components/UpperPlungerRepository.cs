@@ -1,4 +1,3 @@
-using SollaRix.Server.Domain.TestCells.Components.Common;
 using SollaRix.Server.Domain.TestCells.Components.UpperPlungers;
 using SollaRix.Server.Domain.TestCells.Components.UpperPlungers.Models;
 using SollaRix.Server.Infrastructure.Postgresql.Migrations;

@@ -1,7 +1,6 @@
 using Dapper;
 using SollaRix.Server.Domain.Measurements.DataViews;
 using SollaRix.Server.Domain.Measurements.DataViews.Models;
-using SollaRix.Server.Infrastructure.Postgresql.Common.Contracts;
 using SollaRix.Server.Infrastructure.Postgresql.Migrations;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Server.Database;

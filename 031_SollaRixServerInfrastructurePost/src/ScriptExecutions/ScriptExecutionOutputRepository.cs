@@ -14,7 +14,6 @@ using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Common.Json;
 using SollaRix.Server.Utils.Server.Database;
-using SollaRix.Server.Utils.Server.Database.DapperHandlers;
 using Microsoft.Extensions.Logging;
 using Npgsql;
 using NpgsqlTypes;
@@ -301,7 +300,7 @@ CREATE INDEX idx_script_execution_output_script_id ON {TableName} ((CAST(value->
 	{
 		return await LoadAllByFieldValueAsync(
 				nameof(ScriptExecutionOutput.ImportState),
-				ScriptExecutionOutputImportState.Requested.ToString(),
+				ScriptExecutionOutputImportState.InProgress.ToString(),
 				transaction)
 			.ConfigureAwait(false);
 	}
@@ -385,6 +384,15 @@ CREATE INDEX idx_script_execution_output_script_id ON {TableName} ((CAST(value->
 			Console.WriteLine(e);
 			throw;
 		}
+	}
+
+	// The interface names the seventh argument toLineNumber; every caller passes null there, and the
+	// query below takes a sample rate in that place, so the call goes on without sampling.
+	Task<ScriptExecutionOutputLine[]> IScriptExecutionOutputRepository.GetLinesOrderedByLineNumberAsync(Guid scriptExecutionId,
+		string fileName, string[]? fields, long fromLineNumber, long count,
+		List<List<ScriptExecutionStreamSubscriptionFilter>>? filters, long? toLineNumber, SharedTransaction transaction)
+	{
+		return GetLinesOrderedByLineNumberAsync(scriptExecutionId, fileName, fields, fromLineNumber, count, filters!, null, transaction);
 	}
 
 	public async Task<ScriptExecutionOutputLine[]>

@@ -254,7 +254,7 @@ ON script_executions ((value->'experiment'->>'experimentName'));";
         return await RepositoryHelpers.LoadEntitiesWithCustomQueryAsync<ScriptExecution>(
 			$@"SELECT id, version, value
 						  FROM {this.TableName}
-						  WHERE CAST(value->'{nameof(ScriptExecution.Experiment).ToLowerFirstLetter()}'->>'{nameof(ScriptExecutionExperiment.ExperimentId).ToLowerFirstLetter()}' as uuid) = ANY(@ids)",
+						  WHERE CAST(value->'{nameof(ScriptExecution.Experiment).ToLowerFirstLetter()}'->>'{nameof(ScriptExecutionExperimentReference.ExperimentId).ToLowerFirstLetter()}' as uuid) = ANY(@ids)",
 			new { ids = experimentIds }, transaction).ConfigureAwait(false);
 	}
 
@@ -266,7 +266,7 @@ ON script_executions ((value->'experiment'->>'experimentName'));";
         return await RepositoryHelpers.LoadEntitiesWithCustomQueryAsync<ScriptExecution>(
 			$@"SELECT id, version, value
 						  FROM {this.TableName}
-						  WHERE CAST(value->'{nameof(ScriptExecution.Channel).ToLowerFirstLetter()}'->>'{nameof(ScriptExecutionChannel.ControllerId).ToLowerFirstLetter()}' as uuid) = @id
+						  WHERE CAST(value->'{nameof(ScriptExecution.Channel).ToLowerFirstLetter()}'->>'{nameof(ScriptExecutionChannelReference.ControllerId).ToLowerFirstLetter()}' as uuid) = @id
 						     AND value->>'{nameof(ScriptExecution.State).ToLowerFirstLetter()}' = ANY(@states)",
 			new {
 				id = controllerId,
@@ -283,7 +283,7 @@ ON script_executions ((value->'experiment'->>'experimentName'));";
         return await RepositoryHelpers.LoadEntitiesWithCustomQueryAsync<ScriptExecution>(
 			$@"SELECT id, version, value
 						  FROM {this.TableName}
-						  WHERE NOT(CAST(value->'{nameof(ScriptExecution.Channel).ToLowerFirstLetter()}'->>'{nameof(ScriptExecutionChannel.ControllerId).ToLowerFirstLetter()}' as uuid) = ANY(@ids))
+						  WHERE NOT(CAST(value->'{nameof(ScriptExecution.Channel).ToLowerFirstLetter()}'->>'{nameof(ScriptExecutionChannelReference.ControllerId).ToLowerFirstLetter()}' as uuid) = ANY(@ids))
 						     AND value->>'{nameof(ScriptExecution.State).ToLowerFirstLetter()}' = ANY(@states)",
 			new
 			{
@@ -311,7 +311,7 @@ ON script_executions ((value->'experiment'->>'experimentName'));";
         return await RepositoryHelpers.LoadEntitiesWithCustomQueryAsync<ScriptExecution>(
 			$@"SELECT id, version, value
 						  FROM {this.TableName}
-						  WHERE CAST(value->'{nameof(ScriptExecution.TestCell).ToLowerFirstLetter()}'->>'{nameof(ScriptExecutionExperimentCellTestCell.TestCellId).ToLowerFirstLetter()}' as uuid) = ANY(@ids)
+						  WHERE CAST(value->'{nameof(ScriptExecution.TestCell).ToLowerFirstLetter()}'->>'{nameof(ScriptExecutionTestCell.TestCellId).ToLowerFirstLetter()}' as uuid) = ANY(@ids)
 						     AND value->>'{nameof(ScriptExecution.State).ToLowerFirstLetter()}' = ANY(@states)",
 			new
 			{
@@ -360,7 +360,7 @@ ON script_executions ((value->'experiment'->>'experimentName'));";
 		return await RepositoryHelpers.LoadEntitiesWithCustomQueryAsync<ScriptExecution>(
 			$@"SELECT id, version, value
         FROM {this.TableName}
-        WHERE CAST(value->'{nameof(ScriptExecution.TestCell).ToLowerFirstLetter()}'->>'{nameof(ScriptExecutionExperimentCellTestCell.TestCellId).ToLowerFirstLetter()}' as uuid) = @testCellId
+        WHERE CAST(value->'{nameof(ScriptExecution.TestCell).ToLowerFirstLetter()}'->>'{nameof(ScriptExecutionTestCell.TestCellId).ToLowerFirstLetter()}' as uuid) = @testCellId
         ORDER BY CAST(value->>'{nameof(ScriptExecution.CreatedOn).ToLowerFirstLetter()}' as timestamp) desc",
 			new
 			{
@@ -383,7 +383,7 @@ ON script_executions ((value->'experiment'->>'experimentName'));";
 			JOIN LATERAL (
 			  SELECT id, version, value
 			  FROM {TableName}
-			  WHERE (value->'{nameof(ScriptExecution.TestCell).ToLowerFirstLetter()}'->>'{nameof(ScriptExecutionExperimentCellTestCell.TestCellId).ToLowerFirstLetter()}')::uuid = i.test_cell_id
+			  WHERE (value->'{nameof(ScriptExecution.TestCell).ToLowerFirstLetter()}'->>'{nameof(ScriptExecutionTestCell.TestCellId).ToLowerFirstLetter()}')::uuid = i.test_cell_id
 			  ORDER BY (value->>'{nameof(ScriptExecution.CreatedOn).ToLowerFirstLetter()}') COLLATE ""C"" DESC
 			  LIMIT 1
 			) se ON true;", new {
@@ -414,8 +414,8 @@ ON script_executions ((value->'experiment'->>'experimentName'));";
 					) AS rn
 				FROM public.script_execution_test_cells tc
 				JOIN build_pairs bp
-				ON (tc.value->>'{nameof(ScriptExecutionExperimentCellTestCell.TestCellId).ToLowerFirstLetter()}')::uuid = bp.test_cell_id
-				AND (tc.value->>'{nameof(ScriptExecutionExperimentCellTestCell.CellBuildNumber).ToLowerFirstLetter()}')::int = bp.cell_build_number
+				ON (tc.value->>'{nameof(ScriptExecutionTestCell.TestCellId).ToLowerFirstLetter()}')::uuid = bp.test_cell_id
+				AND (tc.value->>'{nameof(ScriptExecutionTestCell.CellBuildNumber).ToLowerFirstLetter()}')::int = bp.cell_build_number
 				JOIN public.script_executions se ON tc.id = se.id
 			)
 SELECT id, version, value
@@ -444,8 +444,8 @@ SELECT id, version, value
         SELECT se.id, se.version, se.value
         FROM {TestCellsTableName} tc
         JOIN build_pairs bp ON
-          (tc.value->>'{nameof(ScriptExecutionExperimentCellTestCell.TestCellId).ToLowerFirstLetter()}')::uuid = bp.test_cell_id AND
-          (tc.value->>'{nameof(ScriptExecutionExperimentCellTestCell.CellBuildNumber).ToLowerFirstLetter()}')::int = bp.cell_build_number
+          (tc.value->>'{nameof(ScriptExecutionTestCell.TestCellId).ToLowerFirstLetter()}')::uuid = bp.test_cell_id AND
+          (tc.value->>'{nameof(ScriptExecutionTestCell.CellBuildNumber).ToLowerFirstLetter()}')::int = bp.cell_build_number
 		JOIN {this.TableName} se ON tc.id = se.id
 		ORDER BY (se.value->>'{nameof(ScriptExecution.CreatedOn).ToLowerFirstLetter()}') COLLATE ""C"" DESC;
 		", new {

@@ -30,7 +30,7 @@ public class StatisticsRepository : IStatisticsRepository
         return DatabaseMaintenanceHelper.DatabaseVersion;
     }
 
-    public (string name, ulong size)[] GetTableSizes()
+    public (string tablename, ulong bytes)[] GetTableSizes()
     {
         using var t = this._transactionFactory.CreateNoTransaction();
         return DatabaseMaintenanceHelper.GetTableSizes(t);
