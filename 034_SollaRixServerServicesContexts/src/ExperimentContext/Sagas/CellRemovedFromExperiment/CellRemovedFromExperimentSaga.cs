@@ -48,9 +48,9 @@ public class CellRemovedFromExperimentSaga :
         if (RestoreRunning)
             return;
 
-        // Only an execution in WaitingForDecoupling on this device and channel is aborted; any
+        // Only an execution in ScriptRunning on this device and channel is aborted; any
         // other state is left alone.
-        var execution = _experimentCache.Get(@event.DeviceId, @event.AggregateId, CellExecutionStateEnum.WaitingForDecoupling);
+        var execution = _experimentCache.Get(@event.DeviceId, @event.AggregateId, CellExecutionStateEnum.ScriptRunning);
 
         if (execution == null)
             return;

@@ -4,7 +4,7 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ChangeCustomScri
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ChangeCustomScripts
 {
-    public class ChangeCustomScriptCommand : CommandBase, IChangeCustomScript
+    public class ChangeCustomScriptCommand : CommandBase, IChangeCustomScript, IScriptId
     {
         /// <summary>
         /// Body and hash are init-only, and default! only hides nullable warnings. Omitting either

@@ -177,7 +177,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ChangeCustom
                 CellGroupId = item.CellGroupId,
                 IsExperimentComposer = item.ExperimentId != default,
                 IsProgressPossible = true,
-                ScriptType = ScriptTypeEnum.Custom,
+                ScriptType = ScriptTypeEnum.CustomScript,
                 ScriptConfiguration = null,
                 CustomScriptBody = item.CustomScriptBody,
             }).ConfigureAwait(false);

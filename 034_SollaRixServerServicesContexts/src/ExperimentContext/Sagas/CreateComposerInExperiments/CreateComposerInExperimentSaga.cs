@@ -1,8 +1,6 @@
 using SollaRix.Server.Contract;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Script;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Logging;
-using SollaRix.Server.Contract.Infrastructure.Project;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
@@ -232,7 +230,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateCompos
                         VersionNumber = item.VersionNumber,
                         FieldListType = item.ScriptFieldListType == ScriptFieldListType.Input
                             ? AttachDefaultComposerFieldListType.Input
-                            : AttachDefaultComposerFieldListType.Calculated,
+                            : AttachDefaultComposerFieldListType.Output,
                         FieldListId = item.ResponseId,
                         Fields = item.Fields.Select(field => new AttachDefaultComposerField
                         {
@@ -295,7 +293,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateCompos
                         CorrelationId = command.CorrelationId,
                         DuplicateGraphColumnId = duplicateGraphColumnId,
                         DuplicateScriptId = duplicateScriptId,
-                        DuplicateScriptType = ScriptTypeEnum.ComposerScript,
+                        DuplicateScriptType = ScriptTypeEnum.Composer,
                         AggregateId = defaultScript.ResponseId,
                         ComposerId = command.ComposerId,
                         IgnoreConcurrency = true,
@@ -442,7 +440,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateCompos
                     AggregateId = createStandardComposer.AggregateId,
                     CorrelationId = entity.ResponseId,
                     IsValidated = true,
-                    StepType = ComposerStepTypeEnum.Default,
+                    StepType = ComposerStepTypeEnum.OpenCircuitVoltage,
                     ComposerStepId = Guid.NewGuid(),
                 };
 

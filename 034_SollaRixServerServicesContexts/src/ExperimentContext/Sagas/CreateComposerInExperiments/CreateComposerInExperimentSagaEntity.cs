@@ -2,7 +2,6 @@ using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Script;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Composer;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Dtos;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateComposerInExperiments
 {

@@ -2,7 +2,6 @@ using MediatR;
 using Microsoft.Extensions.Logging;
 using SollaRix.Server.Contract;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Notifications;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
@@ -14,7 +13,6 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Events;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts.Events;
-using SollaRix.Server.Contract.Infrastructure.Event;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Script;
 using SollaRix.Server.Contract.Notification.Graph;
@@ -166,16 +164,16 @@ public class CreateComposerSaga : SagaBase,
             var duplicateGraphColumnId = Guid.NewGuid();
 
             // Copies the field lists of the default script. Any list type other than
-            // StandardFieldList becomes ResponseFieldList. A field type outside the four mapped
+            // Input becomes Output. A field type outside the four mapped
             // ones throws and aborts the command.
             var fieldLists = defaultScript.FieldLists.Select(item => new AttachDefaultComposerFieldList
                 {
                     Name = item.Name,
                     VersionNumber = item.VersionNumber,
                     FieldListType = item.ScriptFieldListType ==
-                                    ScriptFieldListType.StandardFieldList
-                        ? AttachDefaultComposerFieldListType.StandardFieldList
-                        : AttachDefaultComposerFieldListType.ResponseFieldList,
+                                    ScriptFieldListType.Input
+                        ? AttachDefaultComposerFieldListType.Input
+                        : AttachDefaultComposerFieldListType.Output,
                     FieldListId = item.ResponseId,
                     Fields = item.Fields.Select(field => new AttachDefaultComposerField
                         {
@@ -241,7 +239,7 @@ public class CreateComposerSaga : SagaBase,
                 CorrelationId = command.CorrelationId,
                 DuplicateGraphColumnId = duplicateGraphColumnId,
                 DuplicateScriptId = duplicateScriptId,
-                DuplicateScriptType = ScriptTypeEnum.Composer,
+                DuplicateScriptType = Contract.Contexts.ExperimentContext.Aggregate.Script.ScriptTypeEnum.Composer,
                 AggregateId = defaultScript.ResponseId,
                 ComposerId = command.AggregateId,
                 IgnoreConcurrency = true
@@ -269,7 +267,7 @@ public class CreateComposerSaga : SagaBase,
                     AggregateId = createCommand.AggregateId,
                     CorrelationId = createCommand.CorrelationId,
                     IsValidated = true,
-                    StepType = ComposerStepTypeEnum.Delay,
+                    StepType = ComposerStepTypeEnum.OpenCircuitVoltage,
                     ComposerStepId = Guid.NewGuid()
                 };
                 aggregate.Process(createComposerStep);

@@ -2,7 +2,6 @@ using SollaRix.Server.Contract;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Script;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Events;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
@@ -171,8 +170,8 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.DuplicateCom
               DuplicateGraphColumnId = duplicateGraphColumnId,
               DuplicateScriptType = scriptType switch
               {
-                ComposerScriptTypeEnum.Live => ScriptScriptTypeEnum.Live,
-                ComposerScriptTypeEnum.Dry => ScriptScriptTypeEnum.Dry,
+                ComposerScriptTypeEnum.Composer => ScriptScriptTypeEnum.Composer,
+                ComposerScriptTypeEnum.CustomScript => ScriptScriptTypeEnum.CustomScript,
                 _ => throw new ArgumentOutOfRangeException()
               },
               CorrelationId = command.CorrelationId,

@@ -1,19 +1,14 @@
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellGrids;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExperimentCellGrids;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.ValueObjects;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Queries;
-using SollaRix.Server.Contract.Infrastructure.StateMachines;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using SollaRix.Server.Contract.Notification.SignalR;
 using SollaRix.Server.Contract.Notification.SignalR.CellGrid;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentCampaigns.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Events;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Events;
-using SollaRix.Server.Services.Contexts.ExperimentContext.DomainServices.Interfaces;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Repositories.Graphs;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentCellGrids;
 

@@ -1,14 +1,8 @@
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutions;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Commands.ExperimentExecution;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellGrids;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExperimentCellGrids;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExperimentExecutions;
-using SollaRix.Server.Contract.Contexts.SystemContext.Aggregates.Imports;
 using SollaRix.Server.Contract.Extensions;
-using SollaRix.Server.Contract.Helpers;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Events;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using SollaRix.Server.Contract.Notification.SignalR.CellGrid;
@@ -120,12 +114,12 @@ public partial class ExperimentCellGridSaga : SagaBase
         // false, for example when the cell has not started yet.
         cell.IsStopped = @event.SimpleState == ExperimentExecutionSimpleState.Stopped;
         
-        // A paused cell still counts as started. Every state not listed counts as not started.
+        // A starting or running cell counts as started. Every state not listed counts as not started.
         cell.IsStarted = @event.State switch
         {
-            CellExecutionStateEnum.Started => true,
-            CellExecutionStateEnum.InUse => true,
-            CellExecutionStateEnum.Paused => true,
+            CellExecutionStateEnum.StartingWithReset => true,
+            CellExecutionStateEnum.StartingWithScript => true,
+            CellExecutionStateEnum.ScriptRunning => true,
             _ => false
         };
 

@@ -7,6 +7,7 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.DeviceSettings.
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Experiment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Events;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentCellGrids.ReadModels;
+using ChannelCreated = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events.ChannelCreated;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentCellGrids;
 

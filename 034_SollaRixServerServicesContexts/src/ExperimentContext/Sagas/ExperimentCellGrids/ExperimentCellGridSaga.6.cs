@@ -8,11 +8,6 @@ using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Domain.Specifications.CellGrids;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentCellGrids.Commands;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentCellGrids.Events;
-using SollaRix.Server.Services.Infrastructure.Subscriptions.Commands;
-using SollaRix.Server.Services.Infrastructure.Subscriptions.Events;
 using Graph = SollaRix.Server.Contract.Notification.Graph;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentCellGrids {

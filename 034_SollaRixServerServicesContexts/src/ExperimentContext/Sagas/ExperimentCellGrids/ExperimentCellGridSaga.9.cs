@@ -1,13 +1,6 @@
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregates.CellGrids.Events;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregates.Cells.Events;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregates.ExperimentCellGrids.Events;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregates.Graphs.Events;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregates.Property.Events;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellGrids;
-using SollaRix.Server.Contract.Infrastructure.Abstraction.Serialization;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
-using SollaRix.Server.Contract.Infrastructure.Subscriptions.Metadata;
-using SollaRix.Server.Contract.Providers;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

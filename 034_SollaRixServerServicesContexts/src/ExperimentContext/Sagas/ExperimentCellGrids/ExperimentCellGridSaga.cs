@@ -13,7 +13,6 @@ using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExperimentCell
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellGrids;
 
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Messaging;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
@@ -49,6 +48,8 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentCellGr
 using SollaRix.Server.Services.Contexts.DeviceContext.Queries;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries;
 using SollaRix.Server.Contract.Notification.Graph;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
+using ChannelCreated = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events.ChannelCreated;
 
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentCellGrids

@@ -87,16 +87,16 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
             {
                 case "Init":
                     {
-                        return await HandleCellEventAsync(scriptExecutionChanged, CellExecutionStateEnum.InitialResetCompleted, CellExecutionCommandEnum.CompleteScriptInit)
+                        return await HandleCellEventAsync(scriptExecutionChanged, CellExecutionStateEnum.StartingWithScript, CellExecutionCommandEnum.ScriptStartedByChannel)
                             .ConfigureAwait(false);
                     }
                 //In case the script is launched by the Labscript-Server directly leave out the state "ScriptInit"
                 case "Running":
                     {
-                        // The cell is looked up as already CellRunning, so "Running" only
+                        // The cell is looked up as already ScriptRunning, so "Running" only
                         // completes script init for a cell that has reached that state.
                         var cell = _cache.GetCell(scriptExecutionChanged.DeviceId,
-                        scriptExecutionChanged.ChannelId, CellExecutionStateEnum.CellRunning);
+                        scriptExecutionChanged.ChannelId, CellExecutionStateEnum.ScriptRunning);
 
                         if (cell == null)
                         {
@@ -118,9 +118,9 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
                     }
                 case "Finished":
                     {
-                        // "Finished" only has an effect on a cell in CellRunning; for any other
+                        // "Finished" only has an effect on a cell in ScriptRunning; for any other
                         // cell it is logged and dropped.
-                        return await HandleCellEventAsync(scriptExecutionChanged, CellExecutionStateEnum.CellRunning, CellExecutionCommandEnum.CompleteExperimentCommand)
+                        return await HandleCellEventAsync(scriptExecutionChanged, CellExecutionStateEnum.ScriptRunning, CellExecutionCommandEnum.Finish)
                             .ConfigureAwait(false);
                     }
                 default:
@@ -168,7 +168,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
         private async Task HandleScriptProgressAsync(HeaderPayloadMessage<ScriptProgressGeneratedPayload> progressComplete)
         {
             var cell = _cache.GetCell(progressComplete.DeviceId,
-                progressComplete.ChannelId, CellExecutionStateEnum.CellRunning);
+                progressComplete.ChannelId, CellExecutionStateEnum.ScriptRunning);
 
             if (cell != null)
             {
@@ -194,16 +194,16 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
             }
             else
             {
-                // Progress for a channel with no CellRunning cell is discarded, not queued.
+                // Progress for a channel with no ScriptRunning cell is discarded, not queued.
                 _logger.LogWarning("No Started Experiment Found. ScriptProgressGeneratedPayload is lost");
             }
         }
 
         private async Task<DispatchResult> HandleInitCompleteAsync(HeaderPayloadMessage<InitCompletePayload> initComplete)
         {
-            // Reset-complete messages are only acted on for Arduino channels; all others are
+            // Reset-complete messages are only acted on for channel boards; all others are
             // ignored.
-            if (initComplete.ChannelType != ChannelType.Arduino)
+            if (initComplete.ChannelType != ChannelType.ChannelBoard)
             {
                 return DispatchResult.Default;
             }
@@ -221,17 +221,17 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
                     // state aborts that cell.
                     switch (cell.State)
                     {
-                        case CellExecutionStateEnum.InitialResetRunning:
-                        case CellExecutionStateEnum.ResetRequested:
-                        case CellExecutionStateEnum.ResetRunning:
-                            await SendAsync(cell, CellExecutionCommandEnum.CompleteInitialResetCommand, initComplete).ConfigureAwait(false);
+                        case CellExecutionStateEnum.StartingWithReset:
+                        case CellExecutionStateEnum.Stopping:
+                        case CellExecutionStateEnum.Aborting:
+                            await SendAsync(cell, CellExecutionCommandEnum.ResetByChannel, initComplete).ConfigureAwait(false);
                             _logger.LogInformation("{DeviceId} : Reset finished.. ", $"{initComplete.DeviceId}-> {initComplete.ChannelId}");
                             // continue moves to the next cell, so the log and return below run
                             // only for a null entry, which ends the loop early.
                             continue;
                         default:
                             _logger.LogWarning("{DeviceId}-{ChannelId}-> Cell is in state {CellState}. A reset was not expected. Aborting", initComplete.DeviceId, initComplete.ChannelId, cell.State);
-                            await SendAsync(cell, CellExecutionCommandEnum.AbortCommand, initComplete).ConfigureAwait(false);
+                            await SendAsync(cell, CellExecutionCommandEnum.Abort, initComplete).ConfigureAwait(false);
                             continue;
                     }
                 }

@@ -12,39 +12,39 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
     {
         /// <summary>
         /// Single throws unless exactly one cell on this device and channel has a script in
-        /// Launching or Launched state.
+        /// PrepareForStart or Started state.
         /// </summary>
         public static Cell GetLaunchedCellFromExecution(this ExperimentExecution execution, Guid deviceId, Guid channelId) =>
             execution.CellGroups.SelectMany(item => item.Cells).Single(item =>
                         item.DeviceId == deviceId &&
                         item.ChannelId == channelId &&
-                        item.Scripts.Any(cell => cell.State == ScriptExecutionStatusEnum.Launching || cell.State == ScriptExecutionStatusEnum.Launched));
+                        item.Scripts.Any(cell => cell.State == ScriptExecutionStatusEnum.PrepareForStart || cell.State == ScriptExecutionStatusEnum.Started));
         /// <summary>
-        /// Throws unless exactly one cell on the device and channel is in CellRunning.
+        /// Throws unless exactly one cell on the device and channel is in ScriptRunning.
         /// </summary>
         public static Cell GetRunningCellFromExecution(this ExperimentExecution execution, Guid deviceId, Guid channelId) =>
             execution.CellGroups.SelectMany(item => item.Cells).Single(item =>
                 item.DeviceId == deviceId &&
                 item.ChannelId == channelId &&
-                item.State == CellExecutionStateEnum.CellRunning);
+                item.State == CellExecutionStateEnum.ScriptRunning);
 
         public static Script GetLaunchedScriptFromCell(this Cell cell)
         {
-            return cell.Scripts.Single(item => item.State == ScriptExecutionStatusEnum.Launched || item.State == ScriptExecutionStatusEnum.Launching);
+            return cell.Scripts.Single(item => item.State == ScriptExecutionStatusEnum.Started || item.State == ScriptExecutionStatusEnum.PrepareForStart);
         }
 
         public static Measurement? GetRunningMeasurementFromCell(this Cell cell, string fileName)
         {
-            // Only Launched scripts are searched, and names are compared without regard to case.
+            // Only Started scripts are searched, and names are compared without regard to case.
             // Returns null when nothing matches and throws on duplicates. A null fileName or
             // FileName throws.
-            return cell.Scripts.Where(item => item.State == ScriptExecutionStatusEnum.Launched).SelectMany(item => item.Measurements).SingleOrDefault(item => item.FileName.ToLowerInvariant() == fileName.ToLowerInvariant());
+            return cell.Scripts.Where(item => item.State == ScriptExecutionStatusEnum.Started).SelectMany(item => item.Measurements).SingleOrDefault(item => item.FileName.ToLowerInvariant() == fileName.ToLowerInvariant());
         }
         public static Measurement GetLaunchedMeasurementFromCell(this Cell cell, string fileName)
         {
-            // Launching scripts are searched too. Unlike the method above, this one throws when no
+            // PrepareForStart scripts are searched too. Unlike the method above, this one throws when no
             // measurement matches.
-            return cell.Scripts.Where(item => item.State == ScriptExecutionStatusEnum.Launched || item.State == ScriptExecutionStatusEnum.Launching).SelectMany(item => item.Measurements).Single(item => item.FileName.ToLowerInvariant() == fileName.ToLowerInvariant());
+            return cell.Scripts.Where(item => item.State == ScriptExecutionStatusEnum.Started || item.State == ScriptExecutionStatusEnum.PrepareForStart).SelectMany(item => item.Measurements).Single(item => item.FileName.ToLowerInvariant() == fileName.ToLowerInvariant());
         }
     }
 }

@@ -21,7 +21,6 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Ev
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Events;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Factories;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Events;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Aggregate;
@@ -31,6 +30,7 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Logs;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Measurements.MeasurementHeader;
 using MediatR;
 using Microsoft.Extensions.Logging;
+using CellExecutionCommandEnum = SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels.CellExecutionCommandEnum;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentExecutions
 {
@@ -133,7 +133,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
                         DeviceId = cell.DeviceId,
                         ChannelName = cell.ChannelName,
                         DeviceName = cell.DeviceName,
-                        State = CellExecutionStateEnum.Undefined,
+                        State = CellExecutionStateEnum.Idle,
                         CellTag = cell.CellTag,
                         Electrode1Weight = cell.Electrode1Weight,
                         Electrode2Weight = cell.Electrode2Weight,
@@ -143,7 +143,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
                             ComposerId = scriptCreated.ComposerId,
                             ScriptId = scriptCreated.ScriptId,
                             PositionInList = scriptCreated.PositionInList,
-                            State = ScriptExecutionStatusEnum.Undefined,
+                            State = ScriptExecutionStatusEnum.Waiting,
                             ComposerName = scriptCreated.ComposerName,
                             ScriptType = scriptCreated.ScriptType switch
                             {
@@ -395,11 +395,11 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
             var channelWasPaused = false;
             switch (@event.State)
             {
-                case CellExecutionStateEnum.Resetting:
+                case CellExecutionStateEnum.StartingWithReset:
                     channelWasPaused = await OnCellStateChangeInitialResetRequestAsync(@event, @event.DeviceId, @event.ChannelId, @event.AggregateId).ConfigureAwait(false);
                     break;
 
-                case CellExecutionStateEnum.Running:
+                case CellExecutionStateEnum.StartingWithScript:
                     channelWasPaused = await OnCellStateChangeScriptRunRequestAsync(
                         @event,
                         @event.DeviceId,
@@ -410,17 +410,17 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
                         cell).ConfigureAwait(false);
                     break;
 
-                // Aborted and Error both ask the channel aggregate for a reset, ignoring
+                // Aborting and UnrecoverableError both ask the channel aggregate for a reset, ignoring
                 // concurrency. A failed result is logged and not retried.
-                case CellExecutionStateEnum.Aborted:
-                case CellExecutionStateEnum.Error:
+                case CellExecutionStateEnum.Aborting:
+                case CellExecutionStateEnum.UnrecoverableError:
                     await OnCellStateChangeErrorResetRequestAsync(@event, @event.DeviceId, @event.ChannelId, @event.AggregateId).ConfigureAwait(false);
                     break;
 
-                case CellExecutionStateEnum.Undefined:
-                case CellExecutionStateEnum.Stopped:
+                case CellExecutionStateEnum.ScriptRunning:
+                case CellExecutionStateEnum.Stopping:
                 case CellExecutionStateEnum.Idle:
-                case CellExecutionStateEnum.Completed:
+                case CellExecutionStateEnum.Finishing:
                     break;
 
                 // Any state added to the enum without a case here makes the handler throw.
@@ -448,13 +448,13 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
         {
             switch (@event.State)
             {
-                case CellExecutionStateEnum.Resetting:
+                case CellExecutionStateEnum.StartingWithReset:
                     await StartChannelLogAsync(@event).ConfigureAwait(false);
                     break;
 
-                case CellExecutionStateEnum.Stopped:
-                case CellExecutionStateEnum.Aborted:
-                case CellExecutionStateEnum.Error:
+                case CellExecutionStateEnum.Stopping:
+                case CellExecutionStateEnum.Aborting:
+                case CellExecutionStateEnum.UnrecoverableError:
                     await FinishChannelLogAsync(@event).ConfigureAwait(false);
                     break;
             }
@@ -579,7 +579,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
                     experimentCellId,
                     deviceId,
                     channelId,
-                    CellExecutionCommandEnum.Error)
+                    CellExecutionCommandEnum.ErrorOccured)
                 .ConfigureAwait(false);
 
             return false;
@@ -626,7 +626,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
                         experimentCellId,
                         deviceId,
                         channelId,
-                        CellExecutionCommandEnum.Error,
+                        CellExecutionCommandEnum.ErrorOccured,
                         pauseChannel: true)
                     .ConfigureAwait(false);
             }
@@ -717,7 +717,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
                 var body = @event.Body;
                 var composerScriptType = @event.ScriptType switch
                 {
-                    Contract.Contexts.ExperimentContext.Aggregate.Script.ScriptTypeEnum.Script => Contract.Contexts.ExperimentContext.Aggregate.Composer.ScriptTypeEnum.Composer,
+                    Contract.Contexts.ExperimentContext.Aggregate.Script.ScriptTypeEnum.Composer => Contract.Contexts.ExperimentContext.Aggregate.Composer.ScriptTypeEnum.Composer,
                     Contract.Contexts.ExperimentContext.Aggregate.Script.ScriptTypeEnum.CustomScript => Contract.Contexts.ExperimentContext.Aggregate.Composer.ScriptTypeEnum.CustomScript,
                     _ => throw new ArgumentOutOfRangeException(@event.ScriptType.ToString())
                 };
@@ -860,7 +860,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
 
             if (deviceConnection != null)
             {
-                var resetResult = await deviceConnection.ResetChannelAsync(channelId).ConfigureAwait(false);
+                var resetResult = await deviceConnection.ResetChannelAsync(channelId, CancellationToken.None).ConfigureAwait(false);
 
                 if (!resetResult)
                 {
@@ -928,7 +928,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
             var deviceConnection = _controllerCollection.GetConnection(cell.DeviceId);
             if (deviceConnection != null)
             {
-                return await deviceConnection.UpdateCustomScriptOnChannelAsync(cell.ChannelId, customScriptToSend).ConfigureAwait(false);
+                return await deviceConnection.UpdateCustomScriptOnChannelAsync(cell.ChannelId, customScriptToSend, CancellationToken.None).ConfigureAwait(false);
             }
 
             Logger.LogError("Could not get Device with Id {DeviceId} from Controller-Collection", cell.DeviceId);
@@ -993,7 +993,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
             var deviceConnection = _controllerCollection.GetConnection(cell.DeviceId);
             if (deviceConnection != null)
             {
-                return await deviceConnection.StartScriptOnChannelAsync(cell.ChannelId, scriptStringToSend).ConfigureAwait(false);
+                return await deviceConnection.StartScriptOnChannelAsync(cell.ChannelId, scriptStringToSend, CancellationToken.None).ConfigureAwait(false);
             }
 
             Logger.LogError("Could not get Device with Id {DeviceId} from Controller-Collection", cell.DeviceId);
@@ -1007,10 +1007,10 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
         {
             return fieldType switch
             {
-                FieldType.Int => MeasurementValueType.Int,
-                FieldType.Double => MeasurementValueType.Double,
-                FieldType.Boolean => MeasurementValueType.Boolean,
-                FieldType.String => MeasurementValueType.String,
+                FieldType.Integer => MeasurementValueType.Integer,
+                FieldType.Decimal => MeasurementValueType.Decimal,
+                FieldType.Timespan => MeasurementValueType.Timespan,
+                FieldType.Text => MeasurementValueType.Text,
                 _ => throw new ArgumentOutOfRangeException(nameof(fieldType), fieldType, null)
             };
         }

@@ -32,7 +32,7 @@ public interface IExperimentExecutionCache
     /// <summary>
     /// Finds a cell by hardware position, with state and completion as filters.
     /// </summary>
-    Cell GetCell(Guid deviceId, Guid channelId, CellExecutionStateEnum state, bool isComplete);
+    Cell GetCell(Guid deviceId, Guid channelId, CellExecutionStateEnum state, bool isComplete = false);
     /// <summary>
     /// A channel can map to several cells, so this overload returns a list.
     /// </summary>

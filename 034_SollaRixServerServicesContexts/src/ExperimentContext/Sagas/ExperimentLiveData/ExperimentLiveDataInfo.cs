@@ -1,4 +1,3 @@
-using SollaRix.Server.Contract.Infrastructure.Channels;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentLiveData

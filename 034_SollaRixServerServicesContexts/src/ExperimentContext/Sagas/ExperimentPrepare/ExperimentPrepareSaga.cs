@@ -168,13 +168,13 @@ public class ExperimentPrepareSaga : SagaBase
     private async Task HandleAsync(ScriptInitCompleted @event)
     {
         // This message is sent once init completes and is not stored in the read model.
-        // StartingState is Finished while the displayed text reads "Running".
+        // StartingState and the displayed text both read Running.
         await _notification.NotifyAsync(new ScriptStartingStateMessage
         {
             ExperimentCellId = @event.AggregateId,
             ComposerId = @event.ComposerId,
             Text = "Running",
-            StartingState = ScriptStartingEnum.Finished
+            StartingState = ScriptStartingEnum.Running
         }).ConfigureAwait(false);
     }
 

@@ -123,7 +123,7 @@ public class ExperimentScriptProgressSaga : SagaBase, ILiveDataRegistry
                     // Each script starts at zero percent in the Initial state, with a new response
                     // id and version zero.
                     var scriptProgress = new ExperimentScriptProgress(Guid.NewGuid(), 0, @event.AggregateId, cell.ExperimentCellId,
-                        createdScript.ComposerId, createdScript.ScriptId, ScriptState.Initial);
+                        createdScript.ComposerId, createdScript.ScriptId, ScriptState.Waiting);
 
                     // The entry is stored before its publisher exists, so a failure to register
                     // still leaves a persisted entry.

@@ -20,7 +20,7 @@ public class ScriptProgressPublisher : IPublisher<ScriptProgressLiveData>
     /// </summary>
     private readonly BehaviorSubject<ScriptProgressLiveData> _progressSubject = new(new ScriptProgressLiveData
     {
-        State = ScriptState.Initial,
+        State = ScriptState.Waiting,
         Value = 0
     });
 

@@ -101,7 +101,7 @@ public sealed class ImportComposerSaga : SagaBase, IHandleCommand<ImportComposer
 
             // Critical validation errors already on the command stop the import before the file is
             // decoded.
-            if (command.ValidationResult.Any(item => item.Severity == ValidationErrorEnumeration.Critical))
+            if (command.ValidationResult.Any(item => item.Severity == ValidationErrorEnumeration.Error))
             {
                 return command.ToUnsuccessfulCommandResult(_logger);
             }
@@ -137,7 +137,7 @@ public sealed class ImportComposerSaga : SagaBase, IHandleCommand<ImportComposer
                     command.ValidationResult = command.ValidationResult.Append(new ValidationResult
                     {
                         ErrorCode = "ImportComposerSaga_1",
-                        Severity = ValidationErrorEnumeration.Critical,
+                        Severity = ValidationErrorEnumeration.Error,
                         PropertyName = "DefaultScript",
                         ErrorMessage = "No Default Script found."
                     });
@@ -197,7 +197,7 @@ public sealed class ImportComposerSaga : SagaBase, IHandleCommand<ImportComposer
                 _logger.LogError(exception, "Cannot import Composer");
                 result.ValidationResults.Add(new ValidationResult
                 {
-                    Severity = ValidationErrorEnumeration.Critical,
+                    Severity = ValidationErrorEnumeration.Error,
                     ErrorCode = "ImportComposer-01",
                     ErrorMessage = exception.Message,
                     PropertyName = "File"
@@ -224,7 +224,7 @@ public sealed class ImportComposerSaga : SagaBase, IHandleCommand<ImportComposer
         var definitionList = await _importAggregate.DeserializeAsync(entity.ExportString).ConfigureAwait(false);
         // Template-based composers get the current default script body instead of the one in the
         // file.
-        if (entity.ScriptType == ScriptTypeEnum.TemplateScript)
+        if (entity.ScriptType == ScriptTypeEnum.Composer)
         {
             var composerCreated = definitionList.Definitions.SelectMany(item => item.Events).OfType<IComposerCreated>().Single();
             composerCreated.Script.Body = entity.DefaultScriptBody;

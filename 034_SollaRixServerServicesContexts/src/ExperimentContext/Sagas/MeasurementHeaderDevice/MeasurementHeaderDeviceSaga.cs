@@ -1,7 +1,5 @@
-using SollaRix.Server.Contract.Constants.Experiments;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.FieldList;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Integration.Measurements;
 using SollaRix.Server.Contract.Extensions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Experiments;
@@ -20,7 +18,6 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Events;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.StringIntegerMappings.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.StringIntegerMappings.Events;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Integration.Measurements;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentExecutions;
 using MediatR;
 using Microsoft.Extensions.Logging;
@@ -30,6 +27,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.MeasurementHeaderDevice
 {
@@ -174,7 +172,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.MeasurementH
                     MeasurementId = @event.MeasurementId,
                     ComposerId = @event.ComposerId,
                     ExperimentCellId = @event.AggregateId,
-                    StartingState = ScriptStartingEnum.ProcessingData,
+                    StartingState = ScriptStartingEnum.Preparing,
                     Text = $"Processing {@event.File}"
                 }).ConfigureAwait(false);
             }
@@ -501,7 +499,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.MeasurementH
             createFieldListCommand.CanPublishLiveConnectionMatrixData =
                 ExperimentCustomScriptHelper.CanPublishConnectionMatrixData(measurementFieldList.MeasurementFields);
             createFieldListCommand.Name = fileName;
-            createFieldListCommand.FieldListType = FieldListTypeEnum.ExperimentOutput;
+            createFieldListCommand.FieldListType = FieldListTypeEnum.Output;
             createFieldListCommand.Fields = fields;
             createFieldListCommand.IgnoreConcurrency = true;
             
@@ -588,7 +586,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.MeasurementH
                 if (_experimentCache.FieldListCache.TryGetValue(item, out var fieldList))
                 {
                     // Only ExperimentOutput lists are candidates for reuse.
-                    if(fieldList.FielListType != FieldListTypeEnum.ExperimentOutput)
+                    if(fieldList.FielListType != FieldListTypeEnum.Output)
                         continue;
                     fieldLists.Add(new MeasurementFieldList
                     {

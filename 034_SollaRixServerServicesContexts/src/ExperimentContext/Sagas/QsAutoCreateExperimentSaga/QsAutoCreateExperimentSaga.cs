@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExperimentNames;
-using SollaRix.Server.Contract.Core.Channels.Events;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Import;
 using SollaRix.Server.Contract.Infrastructure.Queries;

@@ -13,7 +13,6 @@ using SollaRix.Server.Contract.Infrastructure.Queries.Stream.Chunk;
 using SollaRix.Server.Contract.Infrastructure.Streams;
 using SollaRix.Server.Contract.Infrastructure.Streams.Events;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Domain;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.SeriesExecution.SeriesCatchupWrapper;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Measurements.MeasurementHeader;
 using Microsoft.Extensions.Logging;

@@ -272,7 +272,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.SeriesExecut
             // Only a time field named exactly "t" becomes the point-in-time field of its field
             // list. SeriesCreated and SeriesDefinitionCompleted look it up with Single, so each
             // field list needs exactly one such record.
-            if (@event.FieldType != FieldType.Time) return;
+            if (@event.FieldType != FieldType.Timespan) return;
 
             if (@event.Name == "t")
             {
@@ -285,7 +285,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.SeriesExecut
         private async Task HandleAsync(FieldListCreated @event)
         {
             // Same rule as FieldCreated, applied to every field created together with the list.
-            foreach (var f in @event.Fields.Where(f => f.FieldType == FieldType.Time))
+            foreach (var f in @event.Fields.Where(f => f.FieldType == FieldType.Timespan))
             {
                 if (f.Name == "t")
                 {

@@ -128,19 +128,19 @@ public class ExportExecutionSaga : SagaBase
         if (!exportExecution.IsLogfile)
         {
             if (exportExecution.Destination.Scheme == Uri.UriSchemeFile &&
-                exportExecution.ExportSerialisation == ExportSerialisationEnum.StreamCSV)
+                exportExecution.ExportSerialisation == ExportSerialisationEnum.Csv)
             {
                 writer = new ExportExecutionTextFileProcessor(_streamRepositoryFactory(), _textFileLoggerFactory(),
                     exportExecution, _measurementSubscriptionFactory, ExportFinishedCallbackAsync);
             }
             else if (exportExecution.Destination.Scheme == Uri.UriSchemeHttp &&
-                     exportExecution.ExportSerialisation == ExportSerialisationEnum.StreamCommaJson)
+                     exportExecution.ExportSerialisation == ExportSerialisationEnum.Json)
             {
                 writer = new ExportExecutionHttpJsonProcessor(_policyRegistry, _httpLoggerFactory(), exportExecution,
                     _measurementSubscriptionFactory, _measurementPositionFactory(), ExportFinishedCallbackAsync);
             }
             else if (exportExecution.Destination.Scheme == Uri.UriSchemeHttps &&
-                     exportExecution.ExportSerialisation == ExportSerialisationEnum.StreamCommaJson)
+                     exportExecution.ExportSerialisation == ExportSerialisationEnum.Json)
             {
                 writer = new ExportExecutionHttpJsonProcessor(_policyRegistry, _httpLoggerFactory(), exportExecution,
                     _measurementSubscriptionFactory, _measurementPositionFactory(), ExportFinishedCallbackAsync);

@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExportExecutions;
 using SollaRix.Server.Contract.Extensions;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Queries.Queries;

@@ -29,7 +29,7 @@ public class GetFilteredStreamLog : IHandlePagedQuery<GetFilteredStreamLogQuery,
     /// </summary>
     private static Expression<Func<MeasurementLogDataEntry, bool>> Predicate(GetFilteredStreamLogQuery query)
     {
-        var wantInfo = query.Severity != null && query.Severity.Contains(ControllerLogDataSeverity.Info);
+        var wantInfo = query.Severity != null && query.Severity.Contains(ControllerLogDataSeverity.Information);
         var wantWarning = query.Severity != null && query.Severity.Contains(ControllerLogDataSeverity.Warning);
         var wantError = query.Severity != null && query.Severity.Contains(ControllerLogDataSeverity.Error);
 
@@ -44,7 +44,7 @@ public class GetFilteredStreamLog : IHandlePagedQuery<GetFilteredStreamLogQuery,
             else
                 predicate = item =>
                     item.Message.Contains(query.Filter) && (
-                    (wantInfo == true && item.Severity == ControllerLogDataSeverity.Info) ||
+                    (wantInfo == true && item.Severity == ControllerLogDataSeverity.Information) ||
                     (wantWarning == true && item.Severity == ControllerLogDataSeverity.Warning) ||
                     (wantError == true && item.Severity == ControllerLogDataSeverity.Error));
 
@@ -55,7 +55,7 @@ public class GetFilteredStreamLog : IHandlePagedQuery<GetFilteredStreamLogQuery,
             predicate = item => true;
         else
             predicate = item =>
-                wantInfo == true && item.Severity == ControllerLogDataSeverity.Info ||
+                wantInfo == true && item.Severity == ControllerLogDataSeverity.Information ||
                 wantWarning == true && item.Severity == ControllerLogDataSeverity.Warning ||
                 wantError == true && item.Severity == ControllerLogDataSeverity.Error;
 

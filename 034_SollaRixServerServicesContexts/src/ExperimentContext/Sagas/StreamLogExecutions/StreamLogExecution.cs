@@ -1,3 +1,4 @@
+using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.StreamLogExecutions;

@@ -85,7 +85,7 @@ public class StreamLogExecutionWriter
     {
         return severity switch
                {
-                   "INFO" => ControllerLogDataSeverity.Info,
+                   "INFO" => ControllerLogDataSeverity.Information,
                    "WARNING" => ControllerLogDataSeverity.Warning,
                    _ => ControllerLogDataSeverity.Error
                };

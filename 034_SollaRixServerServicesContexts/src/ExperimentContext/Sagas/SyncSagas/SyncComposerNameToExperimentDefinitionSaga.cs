@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Logging;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;

@@ -32,6 +32,9 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.A
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Commands.TestCellInExperiment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Commands.TestCell;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.SyncExperimentTestCell;
+using ChannelCreated = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events.ChannelCreated;
+using DeviceRenamed = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.DeviceRenamed;
+using ITestCellMaterial = SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.Validators.TestCellInExperiment.Components.ITestCellMaterial;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.TestCells;
 
@@ -877,7 +880,7 @@ public class TestCellSaga : SagaBase
                 return Task.CompletedTask;
             }
 
-            if (@event.State != CellExecutionStateEnum.Disconnected && @event.State != CellExecutionStateEnum.Error)
+            if (@event.State != CellExecutionStateEnum.Aborting && @event.State != CellExecutionStateEnum.UnrecoverableError)
             {
                 return Task.CompletedTask;
             }

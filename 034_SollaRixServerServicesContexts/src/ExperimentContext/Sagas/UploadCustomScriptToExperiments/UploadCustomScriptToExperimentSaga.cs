@@ -226,7 +226,7 @@ public class UploadCustomScriptToExperimentSaga : SagaBase, IHandleCommand<Uploa
                 CorrelationId = command.CorrelationId,
                 DuplicateGraphColumnId = duplicateGraphColumnId,
                 DuplicateScriptId = duplicateScriptId,
-                DuplicateScriptType = SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Script.ScriptTypeEnum.Duplipulate,
+                DuplicateScriptType = SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Script.ScriptTypeEnum.CustomScript,
                 ComposerId = command.ComposerId,
                 IgnoreConcurrency = true
             }).ConfigureAwait(false);

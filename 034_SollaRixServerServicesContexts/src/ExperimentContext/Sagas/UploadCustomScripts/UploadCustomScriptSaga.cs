@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Script;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Settings;
@@ -122,7 +122,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.UploadCustom
 
                 // Errors already attached to the command stop it before anything is read or
                 // written.
-                if (command.ValidationResult.Any(item => item.Severity == ValidationErrorEnumeration.ValidationError))
+                if (command.ValidationResult.Any(item => item.Severity == ValidationErrorEnumeration.Error))
                     return command.ToUnsuccessfulCommandResult(_logger);
 
                 // The command's AggregateId becomes the new composer's id, so it must not be
@@ -132,7 +132,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.UploadCustom
                     command.ValidationResult = command.ValidationResult.Append(new ValidationResult
                     {
                         ErrorCode = "UploadCustomScriptSaga_1",
-                        Severity = ValidationErrorEnumeration.ValidationError,
+                        Severity = ValidationErrorEnumeration.Error,
                         ErrorMessage = $"Composer with Id {command.AggregateId} already exists"
                     });
 
@@ -149,7 +149,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.UploadCustom
                     command.ValidationResult = command.ValidationResult.Append(new ValidationResult
                     {
                         ErrorCode = "UploadCustomScriptSaga_2",
-                        Severity = ValidationErrorEnumeration.ValidationError,
+                        Severity = ValidationErrorEnumeration.Error,
                         PropertyName = "DefaultScript",
                         ErrorMessage = "No Default Script found."
                     });
@@ -206,7 +206,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.UploadCustom
 
                     DuplicateGraphColumnId = duplicateGraphColumnId,
                     DuplicateScriptId = duplicateScriptId,
-                    DuplicateScriptType = ScriptTypeEnum.CopyFromScript,
+                    DuplicateScriptType = ScriptTypeEnum.CustomScript,
 
                     ComposerId = command.AggregateId
                 }).ConfigureAwait(false);

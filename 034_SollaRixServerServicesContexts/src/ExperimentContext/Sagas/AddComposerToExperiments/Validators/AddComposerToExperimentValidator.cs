@@ -1,7 +1,4 @@
-using SollaRix.Server.Contract.Contexts.CellTrendContext.Aggregates.CellTrend.Data;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Graph.Data;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Scene.Data;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate;

@@ -1,3 +1,4 @@
+using FluentValidation;
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.DuplicateScripts.Validators
 {
     using SollaRix.Server.Contract.Infrastructure.Commands;

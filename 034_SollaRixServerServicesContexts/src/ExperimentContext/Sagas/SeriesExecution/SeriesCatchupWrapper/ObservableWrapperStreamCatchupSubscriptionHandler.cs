@@ -18,7 +18,7 @@ public class ObservableWrapperStreamCatchupSubscriptionHandler : IObservable<ICa
     private readonly TimeSpan _timeSpanToBuffer;
     private bool _isLive;
 
-    public ObservableWrapperStreamCatchupSubscriptionHandler(IStreamCatchupSubscriptionHandler handler, PositionSavePoint fromPoint, Guid streamId, string name, TimeSpan timeSpanToBuffer)
+    public ObservableWrapperStreamCatchupSubscriptionHandler(IStreamCatchupSubscriptionHandler handler, PositionSavePoint fromPoint, Guid streamId, string name, TimeSpan timeSpanToBuffer = default)
     {
         _handler = handler;
         _fromPoint = fromPoint;
