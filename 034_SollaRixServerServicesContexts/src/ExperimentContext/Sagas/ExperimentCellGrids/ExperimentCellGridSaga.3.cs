@@ -22,9 +22,8 @@ public partial class ExperimentCellGridSaga : SagaBase {
         // event twice adds no second series.
         var updated = from cellGrid in document.CellGrids
                       from column in cellGrid.GridGraphColumns
-                      from graph in column.ScriptGraphs
-                      where graph.GridGraphId == @event.GraphId
-                          && column.MeasurementGroupId == @event.Series.MeasurementGroupId
+                      from graph in column.GridGraphs
+                      where graph.GridGraphId == @event.AggregateId
                           && !graph.GridSeries.Any(series => series.GridSeriesId == @event.SeriesId)
                       select new { cellGrid, column, graph };
         foreach (var item in updated) {
@@ -63,10 +62,10 @@ public partial class ExperimentCellGridSaga : SagaBase {
         var experimentCellIds = GetExperimentCellIds(document, @event.GraphColumnId, @event.AggregateId, @event.SeriesId);
         var updated = from cellGrid in GetCellGrids(document, experimentCellIds)
                       from column in cellGrid.GridGraphColumns
-                      from graph in column.ScriptGraphs
+                      from graph in column.GridGraphs
                       from series in graph.GridSeries
-                      where graph.GridGraphId == @event.GraphId
-                          && column.MeasurementGroupId == @event.MeasurementGroupId
+                      where graph.GridGraphId == @event.AggregateId
+                          && column.GridGraphColumnId == @event.GraphColumnId
                           && series.GridSeriesId == @event.SeriesId
                       select new { cellGrid, column, graph, series };
         foreach (var item in updated) {
@@ -89,10 +88,10 @@ public partial class ExperimentCellGridSaga : SagaBase {
         var experimentCellIds = GetExperimentCellIds(document, @event.GraphColumnId, @event.AggregateId, @event.SeriesId);
         var updated = from cellGrid in GetCellGrids(document, experimentCellIds)
                       from column in cellGrid.GridGraphColumns
-                      from graph in column.ScriptGraphs
+                      from graph in column.GridGraphs
                       from series in graph.GridSeries
-                      where graph.GridGraphId == @event.GraphId
-                          && column.MeasurementGroupId == @event.MeasurementGroupId
+                      where graph.GridGraphId == @event.AggregateId
+                          && column.GridGraphColumnId == @event.GraphColumnId
                           && series.GridSeriesId == @event.SeriesId
                       select new { cellGrid, column, graph, series };
         foreach (var item in updated) {
@@ -129,13 +128,13 @@ public partial class ExperimentCellGridSaga : SagaBase {
         var document = GetDocument(@event.ExperimentExecutionId);
         // Single throws if the document has no cell grid for the cell, or has more than one, so a
         // measurement for an unknown cell fails here rather than being dropped.
-        var cellGrid = document.CellGrids.Single(cellGrid => cellGrid.ExperimentCellId == @event.ExperimentCellId);
+        var cellGrid = document.CellGrids.Single(cellGrid => cellGrid.ExperimentCellId == @event.AggregateId);
 
         if (@event.IsLogfile) {
             // The logfile path also uses Single, so the cell must have exactly one column for the
-            // measurement group; a later logfile measurement overwrites the earlier
+            // composer; a later logfile measurement overwrites the earlier
             // LogMeasurementId.
-            cellGrid.GridGraphColumns.Single(column => column.MeasurementGroupId == @event.MeasurementGroupId)
+            cellGrid.GridGraphColumns.Single(column => column.ComposerId == @event.ComposerId)
                 .LogMeasurementId = @event.MeasurementId;
 
             await _writer.UpsertAsync(document).ConfigureAwait(false);
@@ -148,7 +147,7 @@ public partial class ExperimentCellGridSaga : SagaBase {
         }
         else {
             cellGrid.ScriptId = @event.ScriptId;
-            foreach (var column in cellGrid.GridGraphColumns.Where(column => column.MeasurementGroupId == @event.MeasurementGroupId)) {
+            foreach (var column in cellGrid.GridGraphColumns.Where(column => column.ComposerId == @event.ComposerId)) {
                 // The ContainsKey check makes a replayed event a no-op instead of a duplicate-key
                 // exception from Add.
                 if (!column.StartedMeasurements.ContainsKey(@event.MeasurementId)) {

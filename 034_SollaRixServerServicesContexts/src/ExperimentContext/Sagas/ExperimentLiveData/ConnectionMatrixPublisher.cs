@@ -28,7 +28,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentLi
         /// Seeded with an all-inactive state with step and cycle numbers 0, so a subscriber gets a
         /// value before any record arrives.
         /// </summary>
-        private readonly BehaviorSubject<ConnectionMatrixLiveData> _subject = new(new ConnectionMatrixLiveData(ComposerStepModeEnum.NotActive, ComposerStepTypeEnum.NotActive, ElectrodeModeEnum.NotActive, ElectrodeModeEnum.NotActive, ElectrodeModeEnum.NotActive, 0, 0));
+        private readonly BehaviorSubject<ConnectionMatrixLiveData> _subject = new(new ConnectionMatrixLiveData(ComposerStepModeEnum.Off, ComposerStepTypeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, 0, 0));
 
         public ConnectionMatrixPublisher(IReadModelReader<FieldList> fieldListReader)
         {
@@ -53,7 +53,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentLi
             // Throttle passes on a record only after one second with no newer record, so while
             // records keep arriving faster than that, nothing is emitted until they pause or the
             // source completes.
-            _ = recordObservable
+            recordObservable
                 .Throttle(TimeSpan.FromSeconds(1))
                 .Select(item => new
                 {
@@ -107,8 +107,8 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentLi
                     () =>
                     {
                         // On completion a final inactive state is pushed before completing, so
-                        // subscribers always see the wiring end as NotActive.
-                        _subject.OnNext(new ConnectionMatrixLiveData(ComposerStepModeEnum.NotActive, ComposerStepTypeEnum.NotActive, ElectrodeModeEnum.NotActive, ElectrodeModeEnum.NotActive, ElectrodeModeEnum.NotActive, 0, 0));
+                        // subscribers always see the wiring end as Off.
+                        _subject.OnNext(new ConnectionMatrixLiveData(ComposerStepModeEnum.Off, ComposerStepTypeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, ElectrodeModeEnum.Off, 0, 0));
                         _subject.OnCompleted();
                     })
                 .DisposeWith(_disposable);
@@ -186,25 +186,25 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentLi
             stepType = stepType?.Trim();
             return stepMode switch
             {
-                ComposerStepModeEnum.Galvanic => mode switch
+                ComposerStepModeEnum.Galvanostat => mode switch
                 {
-                    "1vs2" => ElectrodeModeEnum.Electrode2,
-                    "Rvs1" => ElectrodeModeEnum.Electrode1,
-                    "Rvs2" => ElectrodeModeEnum.NotActive,
-                    _ => ElectrodeModeEnum.NotActive
+                    "1vs2" => ElectrodeModeEnum.WorkingElectrodeOn,
+                    "Rvs1" => ElectrodeModeEnum.CounterElectrodeOn,
+                    "Rvs2" => ElectrodeModeEnum.Off,
+                    _ => ElectrodeModeEnum.Off
                 },
-                ComposerStepModeEnum.Potentiostatic => stepType == "OCV"
-                                    ? ElectrodeModeEnum.NotActive
+                ComposerStepModeEnum.Potentiostat => stepType == "OCV"
+                                    ? ElectrodeModeEnum.Off
                                     : mode switch
                                     {
-                                        "1vs2" => ElectrodeModeEnum.Electrode2,
-                                        "1vsR" => ElectrodeModeEnum.Electrode2,
-                                        "2vsR" => ElectrodeModeEnum.Electrode1,
-                                        "Rvs1" => ElectrodeModeEnum.ElectrodeR,
-                                        "Rvs2" => ElectrodeModeEnum.NotActive,
-                                        _ => ElectrodeModeEnum.NotActive,
+                                        "1vs2" => ElectrodeModeEnum.WorkingElectrodeOn,
+                                        "1vsR" => ElectrodeModeEnum.WorkingElectrodeOn,
+                                        "2vsR" => ElectrodeModeEnum.CounterElectrodeOn,
+                                        "Rvs1" => ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOn,
+                                        "Rvs2" => ElectrodeModeEnum.Off,
+                                        _ => ElectrodeModeEnum.Off,
                                     },
-                _ => ElectrodeModeEnum.NotActive,
+                _ => ElectrodeModeEnum.Off,
             };
         }
 
@@ -214,25 +214,25 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentLi
             stepType = stepType?.Trim();
             return stepMode switch
             {
-                ComposerStepModeEnum.Galvanic => mode switch
+                ComposerStepModeEnum.Galvanostat => mode switch
                 {
-                    "1vs2" => ElectrodeModeEnum.Electrode1,
-                    "Rvs1" => ElectrodeModeEnum.NotActive,
-                    "Rvs2" => ElectrodeModeEnum.Electrode1,
-                    _ => ElectrodeModeEnum.NotActive
+                    "1vs2" => ElectrodeModeEnum.CounterElectrodeOn,
+                    "Rvs1" => ElectrodeModeEnum.Off,
+                    "Rvs2" => ElectrodeModeEnum.CounterElectrodeOn,
+                    _ => ElectrodeModeEnum.Off
                 },
-                ComposerStepModeEnum.Potentiostatic => stepType == "OCV"
-                                    ? ElectrodeModeEnum.NotActive
+                ComposerStepModeEnum.Potentiostat => stepType == "OCV"
+                                    ? ElectrodeModeEnum.Off
                                     : mode switch
                                     {
-                                        "1vs2" => ElectrodeModeEnum.ElectrodeR,
-                                        "1vsR" => ElectrodeModeEnum.Electrode1,
-                                        "2vsR" => ElectrodeModeEnum.Electrode2,
-                                        "Rvs1" => ElectrodeModeEnum.NotActive,
-                                        "Rvs2" => ElectrodeModeEnum.ElectrodeR,
-                                        _ => ElectrodeModeEnum.NotActive,
+                                        "1vs2" => ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOn,
+                                        "1vsR" => ElectrodeModeEnum.CounterElectrodeOn,
+                                        "2vsR" => ElectrodeModeEnum.WorkingElectrodeOn,
+                                        "Rvs1" => ElectrodeModeEnum.Off,
+                                        "Rvs2" => ElectrodeModeEnum.CounterElectrodeOn | ElectrodeModeEnum.ReferenceElectrodeOn,
+                                        _ => ElectrodeModeEnum.Off,
                                     },
-                _ => ElectrodeModeEnum.NotActive,
+                _ => ElectrodeModeEnum.Off,
             };
         }
 
@@ -242,25 +242,25 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentLi
             stepType = stepType?.Trim();
             return stepMode switch
             {
-                ComposerStepModeEnum.Galvanic => mode switch
+                ComposerStepModeEnum.Galvanostat => mode switch
                 {
-                    "1vs2" => ElectrodeModeEnum.NotActive,
-                    "Rvs1" => ElectrodeModeEnum.Electrode2,
-                    "Rvs2" => ElectrodeModeEnum.Electrode2,
-                    _ => ElectrodeModeEnum.NotActive
+                    "1vs2" => ElectrodeModeEnum.Off,
+                    "Rvs1" => ElectrodeModeEnum.WorkingElectrodeOn,
+                    "Rvs2" => ElectrodeModeEnum.WorkingElectrodeOn,
+                    _ => ElectrodeModeEnum.Off
                 },
-                ComposerStepModeEnum.Potentiostatic => stepType == "OCV"
-                                    ? ElectrodeModeEnum.NotActive
+                ComposerStepModeEnum.Potentiostat => stepType == "OCV"
+                                    ? ElectrodeModeEnum.Off
                                     : mode switch
                                     {
-                                        "1vs2" => ElectrodeModeEnum.NotActive,
-                                        "1vsR" => ElectrodeModeEnum.Electrode2Sensing,
-                                        "2vsR" => ElectrodeModeEnum.Electrode2Sensing,
-                                        "Rvs1" => ElectrodeModeEnum.Electrode2,
-                                        "Rvs2" => ElectrodeModeEnum.Electrode2,
-                                        _ => ElectrodeModeEnum.NotActive,
+                                        "1vs2" => ElectrodeModeEnum.Off,
+                                        "1vsR" => ElectrodeModeEnum.ReferenceElectrodeOn,
+                                        "2vsR" => ElectrodeModeEnum.ReferenceElectrodeOn,
+                                        "Rvs1" => ElectrodeModeEnum.WorkingElectrodeOn,
+                                        "Rvs2" => ElectrodeModeEnum.WorkingElectrodeOn,
+                                        _ => ElectrodeModeEnum.Off,
                                     },
-                _ => ElectrodeModeEnum.NotActive,
+                _ => ElectrodeModeEnum.Off,
             };
         }
 
@@ -275,16 +275,16 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentLi
 
             return stepMode switch
             {
-                "g" => ComposerStepModeEnum.Galvanic,
-                "p" => ComposerStepModeEnum.Potentiostatic,
-                "-" => stepType == "OCV" ? ComposerStepModeEnum.Potentiostatic : ComposerStepModeEnum.NotActive,
-                _ => ComposerStepModeEnum.NotActive
+                "g" => ComposerStepModeEnum.Galvanostat,
+                "p" => ComposerStepModeEnum.Potentiostat,
+                "-" => stepType == "OCV" ? ComposerStepModeEnum.Potentiostat : ComposerStepModeEnum.Off,
+                _ => ComposerStepModeEnum.Off
             };
         }
 
         /// <summary>
         /// Step types are matched case-sensitively after trimming; anything unlisted becomes
-        /// NotActive.
+        /// Off.
         /// </summary>
         private ComposerStepTypeEnum ToStep(string stepType)
         {
@@ -292,13 +292,13 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentLi
 
             return stepType switch
             {
-                "OCV" => ComposerStepTypeEnum.OCV,
-                "CC" => ComposerStepTypeEnum.CC,
-                "CV" => ComposerStepTypeEnum.CV,
-                "VS" => ComposerStepTypeEnum.VS,
-                "PEIS" => ComposerStepTypeEnum.PEIS,
-                "GEIS" => ComposerStepTypeEnum.GEIS,
-                _ => ComposerStepTypeEnum.NotActive,
+                "OCV" => ComposerStepTypeEnum.OpenCircuitVoltage,
+                "CC" => ComposerStepTypeEnum.ConstantCurrent,
+                "CV" => ComposerStepTypeEnum.ConstantVoltage,
+                "VS" => ComposerStepTypeEnum.VoltageScan,
+                "PEIS" => ComposerStepTypeEnum.PotentiostaticElectricalImpedanceSpectroscopy,
+                "GEIS" => ComposerStepTypeEnum.GalvanostaticElectricalImpedanceSpectroscopy,
+                _ => ComposerStepTypeEnum.Off,
             };
         }
     }

@@ -51,7 +51,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.AddComposerT
                 rules.RuleFor(item => item.ComposerId)
                 .Must(composerId => scriptComposerReader.Get().SingleOrDefault(item => item.ResponseId == composerId) is not null)
                 .WithMessage("ScriptComposer does not exist.")
-                .WithName(nameof(ScriptComposer))
+                .WithName("ScriptComposer")
                 .WithErrorCode(Name + "_1")
                 .BuildWithError();
 
@@ -105,7 +105,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.AddComposerT
                         && model.CellGroupId == item.CellGroupId
                         && model.IsExperimentComposer) is null;
                 })
-                .WithName(nameof(ComposerBase.Name))
+                .WithName("Name")
                 .WithErrorCode(Name + "_3")
                 .WithSeverity(Severity.Error);
             })
