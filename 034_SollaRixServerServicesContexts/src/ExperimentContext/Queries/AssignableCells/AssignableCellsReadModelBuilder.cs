@@ -4,8 +4,6 @@ using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using SollaRix.Server.Contract.Notification.SignalR;
 using SollaRix.Server.Contract.Notification.SignalR.CellsAssignment;
-using SollaRix.Server.Contract.Notification.SignalR.ExperimentExecution;
-using SollaRix.Server.Contract.Notification.SignalR.NotificationLog.DeviceNotification;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.DeviceSettings.Events;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events;
@@ -16,6 +14,7 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentD
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Events;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Aggregate;
 using MediatR;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;

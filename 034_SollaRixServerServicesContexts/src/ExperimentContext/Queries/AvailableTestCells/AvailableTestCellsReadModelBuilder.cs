@@ -4,7 +4,6 @@ using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Events.TestCell;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Events.TestCellInExperiment;
-using SollaRix.Server.Services.Shared.Infrastructure.Notifications;
 using MediatR;
 using Microsoft.Extensions.Logging;
 

@@ -1,7 +1,5 @@
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregates.CellBuilds.Commands;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellBuilds;
 using SollaRix.Server.Contract.Infrastructure.Commands;
-using SollaRix.Server.Contract.Infrastructure.Exceptions;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
@@ -10,6 +8,7 @@ using SollaRix.Server.Contract.Notification.SignalR.TestCells;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.CellBuilds.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.CellBuilds.Events.CellBuild;
 using MediatR;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 using Microsoft.Extensions.Logging;
 
 // ReSharper disable once CheckNamespace

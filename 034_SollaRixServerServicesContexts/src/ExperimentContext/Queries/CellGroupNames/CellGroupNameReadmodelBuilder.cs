@@ -26,7 +26,7 @@ public class CellGroupNameReadmodelBuilder : CatchupReadModelBuilderBase
     {
         _reader = reader;
         _writer = writer;
-        Register(position, new ProjectionSettings(typeof(ExperimentDefinitions.Aggregate.ExperimentDefinitionAggregate), typeof(CellGroupNameReadmodelBuilder)));
+        Register(position, new ProjectionSettings(typeof(Aggregates.ExperimentDefinitions.Aggregate.ExperimentDefinitionAggregate), typeof(CellGroupNameReadmodelBuilder)));
         subscription.RegisterEventHandler<ExperimentCreated>(HandleAsync);
         subscription.RegisterEventHandler<ExperimentDeleted>(HandleAsync);
         subscription.RegisterEventHandler<CellGroupCreated>(HandleAsync);

@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 using SollaRix.Server.Contract.Connections.Query.TestCellInterface.Capabilities;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Events.ExperimentTestCell;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellsAssembly;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Queries;
@@ -12,6 +11,7 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentD
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellsAssembly;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellsAssignment;
 using MediatR;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 using Microsoft.Extensions.Logging;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.CellsAssembly;
@@ -42,7 +42,7 @@ public class CellsAssemblyReadModelBuilder : CatchupReadModelBuilderBase
         _channelDeviceNameReader = channelDeviceNameReader;
         _writer = writer;
         _context = context;
-        Register(position, new ProjectionSettings(typeof(ExperimentDefinitions.Aggregate.ExperimentDefinitionAggregate), typeof(CellsAssemblyReadModelBuilder)));
+        Register(position, new ProjectionSettings(typeof(Aggregates.ExperimentDefinitions.Aggregate.ExperimentDefinitionAggregate), typeof(CellsAssemblyReadModelBuilder)));
 
         // When an event on this stream is not handled here, the version numbers of the
         // experiment's rows are still advanced, so they keep matching the aggregate.
@@ -74,8 +74,8 @@ public class CellsAssemblyReadModelBuilder : CatchupReadModelBuilderBase
     {
         var ea = _reader.Get().Single(item => item.ResponseId == @event.ExperimentCellId);
         ea.VersionNumber = @event.VersionNumber;
-        // Every electrode other than Electrode.One is written to the second weight.
-        if (@event.Electrode == Electrode.One)
+        // Every electrode other than Electrode1 is written to the second weight.
+        if (@event.Electrode == Aggregates.ExperimentDefinitions.ElectrodeTypeEnum.Electrode1)
         {
             ea.Electrode1Weight = @event.Weight;
         }

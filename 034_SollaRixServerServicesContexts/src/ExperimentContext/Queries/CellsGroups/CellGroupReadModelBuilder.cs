@@ -1,4 +1,6 @@
 using MediatR;
+using CellGroupCreated = SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellGroup.CellGroupCreated;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 
 using Microsoft.Extensions.Logging;
 
@@ -50,7 +52,7 @@ public class CellGroupReadModelBuilder : CatchupReadModelBuilderBase
             {
                 typeof(ExperimentDefinitionAggregate), typeof(ExperimentExecutionAggregate),
             },
-            defaultStreamType: typeof(CellGroupReadModelBuilder));
+            readModelType: typeof(CellGroupReadModelBuilder));
 
         Register(position, settings);
 
@@ -297,20 +299,20 @@ public class CellGroupReadModelBuilder : CatchupReadModelBuilderBase
             return;
         }
 
-        // Starting is reported as Started. Any other execution state leaves StateEnum as it was,
+        // Starting is reported as Running. Any other execution state leaves StateEnum as it was,
         // but the record is still written and a notice is still sent.
         switch (@event.State)
         {
             case ExperimentExecutionSimpleState.Started:
             case ExperimentExecutionSimpleState.Starting:
             {
-                cellGroup.StateEnum = CellGroupStateEnum.Started;
+                cellGroup.StateEnum = CellGroupStateEnum.Running;
             }
             break;
 
             case ExperimentExecutionSimpleState.Stopped:
             {
-                cellGroup.StateEnum = CellGroupStateEnum.Stopped;
+                cellGroup.StateEnum = CellGroupStateEnum.Finished;
             }
             break;
         }
@@ -559,7 +561,7 @@ public class CellGroupReadModelBuilder : CatchupReadModelBuilderBase
                                           ControlTemperature = false
                                       },
                                       0,
-                                      CellGroupStateEnum.Created,
+                                      CellGroupStateEnum.InDefinition,
                                       new CellGroupCellCounter
                                       { 
                                           NumberOfCellsInAssignment = 0,
@@ -593,7 +595,7 @@ public class CellGroupReadModelBuilder : CatchupReadModelBuilderBase
 
     /// <summary>
     /// The five flags are copied before IsDefinitionComplete is read, so the check sees this
-    /// event's values. A group that was Defined goes back to Created once the check is false.
+    /// event's values. A group that was ReadyToStart goes back to InDefinition once the check is false.
     /// </summary>
     private void GetCellGroupStateEnum(CellGroup cellGroup, CellGroupStateChanged @event)
     {
@@ -605,11 +607,11 @@ public class CellGroupReadModelBuilder : CatchupReadModelBuilderBase
 
         if (cellGroup.IsDefinitionComplete)
         {
-            cellGroup.StateEnum = CellGroupStateEnum.Defined;
+            cellGroup.StateEnum = CellGroupStateEnum.ReadyToStart;
         }
         else
         {
-            cellGroup.StateEnum = CellGroupStateEnum.Created;
+            cellGroup.StateEnum = CellGroupStateEnum.InDefinition;
         }
     }
 }

@@ -103,7 +103,7 @@ public class ComposerScriptReadModelBuilder : CatchupReadModelBuilderBase
         string scriptConfiguration, ushort[] customScriptBody, long versionNumber, bool configured = true)
     {
         var composerScript = _reader.Get().Single(item => item.ResponseId == aggregateId);
-        var script = scriptType == ScriptTypeEnum.Custom
+        var script = scriptType == ScriptTypeEnum.CustomScript
             ? customScriptBody.UnCompressScript()
             : composerScript.Script.UnCompressScript().ReplaceStepConfigurationSection(scriptConfiguration);
 

@@ -13,6 +13,8 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentD
 using MediatR;
 using Microsoft.Extensions.Logging;
 using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
+using ComposerStepTypeEnum = SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer.ComposerStepTypeEnum;
+using ElectrodeModeEnum = SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer.ElectrodeModeEnum;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers
 {
@@ -634,7 +636,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers
 				ElectrodeR = ElectrodeModeEnum.Transition,
 
 				Value = 0,
-				SiPrefix = SiPrefixEnum.NoPrefix,
+				SiPrefix = SiPrefixEnum.None,
 				IsStepCompleted = @event.IsStepComplete
 			};
 

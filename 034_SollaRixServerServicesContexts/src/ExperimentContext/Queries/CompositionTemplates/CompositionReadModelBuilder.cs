@@ -51,7 +51,7 @@ public class CompositionReadModelBuilder : CatchupReadModelBuilderBase
 
 		// Each part is given a fixed material id with the name "N/D", and the electrolyte volume
 		// is set to 0.1.
-		var template = new CompositionTemplate(Guid.NewGuid())
+		var template = new CompositionTemplate(Guid.NewGuid(), 0)
 					   {
 						   Electrode1 = new CompositionItem
 										{
@@ -100,7 +100,7 @@ public class CompositionReadModelBuilder : CatchupReadModelBuilderBase
 	{
 		// Assumes at most one template is stored; a second one makes SingleOrDefault throw. If
 		// none exists, a fresh one is made.
-		var model = _reader.Get().SingleOrDefault() ?? new CompositionTemplate(Guid.NewGuid());
+		var model = _reader.Get().SingleOrDefault() ?? new CompositionTemplate(Guid.NewGuid(), 0);
 
 		// Each part is copied from the event, and a part missing from the event clears that part
 		// on the model rather than keeping the old value.

@@ -178,7 +178,7 @@ public sealed class ExperimentCellReadModelBuilder : CatchupReadModelBuilderBase
         // updated and the notification is still sent.
         if (@event.SimpleState == ExperimentExecutionSimpleState.Stopped)
         {
-            cell.RunningState = CellRunningStateEnum.Stopped;
+            cell.RunningState = CellRunningStateEnum.Finished;
         }
         else if (@event.SimpleState == ExperimentExecutionSimpleState.Stopping)
         {
@@ -217,7 +217,7 @@ public sealed class ExperimentCellReadModelBuilder : CatchupReadModelBuilderBase
         return state switch
         {
             SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels.CellRunningStateEnum.Started => SignalRCellRunningStateEnum.Started,
-            SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels.CellRunningStateEnum.Stopped => SignalRCellRunningStateEnum.Stopped,
+            SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels.CellRunningStateEnum.Finished => SignalRCellRunningStateEnum.Finished,
             SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels.CellRunningStateEnum.Stopping => SignalRCellRunningStateEnum.Stopping,
             SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels.CellRunningStateEnum.Starting => SignalRCellRunningStateEnum.Starting,
             _ => SignalRCellRunningStateEnum.Starting

@@ -12,6 +12,7 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentD
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Events;
 using MediatR;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 using Microsoft.Extensions.Logging;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.ExperimentComposers
@@ -176,7 +177,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Experiment
 
 			// Only Running adds the tag; any other state removes it. A repeated Running event adds
 			// the tag twice, and Remove drops only one copy.
-			if (@event.State == CellExecutionStateEnum.Running)
+			if (@event.State == CellExecutionStateEnum.ScriptRunning)
 				runningCells.Add(@event.CellTag);
 			else
 				runningCells.Remove(@event.CellTag);

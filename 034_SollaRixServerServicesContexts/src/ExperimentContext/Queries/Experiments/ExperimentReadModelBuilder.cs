@@ -13,9 +13,10 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentD
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Events;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Aggregate;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.ChannelEnvironment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Events;
 using MediatR;
+using CellGroupCreated = SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellGroup.CellGroupCreated;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 using Microsoft.Extensions.Logging;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Experiments;
@@ -263,7 +264,7 @@ public class ExperimentReadModelBuilder : CatchupReadModelBuilderBase
 
         if (@event.State == ExperimentExecutionSimpleState.Stopped)
         {
-            exp.State = ExperimentState.Stopped;
+            exp.State = ExperimentState.Finished;
             await _context.NotifyAsync(new ExperimentStateMessage
             {
                 ExperimentId = @event.AggregateId,
@@ -323,11 +324,11 @@ public class ExperimentReadModelBuilder : CatchupReadModelBuilderBase
         // earlier.
         if (@event.IsExperimentDefinitionReadyForStart)
         {
-            exp.State = ExperimentState.ReadyForStart;
+            exp.State = ExperimentState.DefinitionComplete;
         }
         else
         {
-            exp.State = ExperimentState.NotReadyForStart;
+            exp.State = ExperimentState.InDefinition;
         }
 
         await _writer.UpsertAsync(exp).ConfigureAwait(false);

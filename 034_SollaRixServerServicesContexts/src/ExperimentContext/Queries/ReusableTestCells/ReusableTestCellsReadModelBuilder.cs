@@ -84,7 +84,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.ReusableTe
                 @event.UpperPlungerMaterial,
                 @event.Capabilities,
                 System.DateTimeOffset.MinValue,
-                TestCellStateEnum.Occupied,
+                TestCellStateEnum.Running,
                 InsertedStateEnum.Removed,
                 @event.ExperimentId,
                 @event.CellGroupId,

@@ -56,7 +56,7 @@ public class ScriptFieldListReadModelBuilder : CatchupReadModelBuilderBase
             @event.Name,
             @event.FieldListType == FieldListTypeEnum.Input
                 ? ScriptFieldListType.Input
-                : ScriptFieldListType.Result);
+                : ScriptFieldListType.Output);
 
         foreach (var field in @event.Fields)
         {
@@ -79,7 +79,7 @@ public class ScriptFieldListReadModelBuilder : CatchupReadModelBuilderBase
         // As on creation, every type other than Input maps to Result.
         var fieldListType = @event.FieldListType == FieldListTypeEnum.Input
                 ? ScriptFieldListType.Input
-                : ScriptFieldListType.Result;
+                : ScriptFieldListType.Output;
 
         // Single throws if no stored list has this aggregate id, or if more than one does, so a
         // type change for a list whose creation was never projected fails instead of creating one.
@@ -175,10 +175,10 @@ public class ScriptFieldListReadModelBuilder : CatchupReadModelBuilderBase
     {
         return fieldType switch
         {
-            SollaRix.Server.Contract.Notification.Graph.FieldType.String => ScriptFieldType.String,
-            SollaRix.Server.Contract.Notification.Graph.FieldType.Int => ScriptFieldType.Int,
-            SollaRix.Server.Contract.Notification.Graph.FieldType.Double => ScriptFieldType.Double,
-            SollaRix.Server.Contract.Notification.Graph.FieldType.DateTime => ScriptFieldType.DateTime,
+            SollaRix.Server.Contract.Notification.Graph.FieldType.Text => ScriptFieldType.Text,
+            SollaRix.Server.Contract.Notification.Graph.FieldType.Integer => ScriptFieldType.Integer,
+            SollaRix.Server.Contract.Notification.Graph.FieldType.Decimal => ScriptFieldType.Decimal,
+            SollaRix.Server.Contract.Notification.Graph.FieldType.Timespan => ScriptFieldType.Timespan,
             _ => throw new ArgumentOutOfRangeException(nameof(fieldType), fieldType, null)
         };
     }

@@ -8,14 +8,12 @@ using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using SollaRix.Server.Contract.Notification.SignalR;
 using SollaRix.Server.Contract.Notification.SignalR.Composer;
-using SollaRix.Server.Contract.Notification.SignalR.TestCell;
-using SollaRix.Server.Contract.Notification.SignalR.UIlogEntries;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.FieldLists.Events;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts.Events;
-using SollaRix.Server.Services.Infrastructure;
 using MediatR;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 using Microsoft.Extensions.Logging;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Scripts;

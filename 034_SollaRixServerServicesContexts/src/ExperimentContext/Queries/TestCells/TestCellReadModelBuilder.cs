@@ -8,6 +8,7 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.A
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Events.TestCell;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Events.TestCellInExperiment;
 using MediatR;
+using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 using Microsoft.Extensions.Logging;
 using TestCellStateEnum = SollaRix.Server.Contract.Notification.SignalR.TestCells.TestCellStateEnum;
 using System.Linq;
@@ -106,7 +107,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.TestCells
         {
             // The initial record has no experiment, group or slot: ids are Guid.Empty, names are
             // empty strings, weights and volume are zero and materials are null. The cell starts
-            // Disconnected with all transitions allowed, and HasPatButton comes from the event.
+            // Removed with all transitions allowed, and HasPatButton comes from the event.
             // The record is written before clients are notified, so a client that reacts to the
             // message can already read it.
             await _testCellWriter.UpsertAsync(new TestCell(
@@ -133,14 +134,14 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.TestCells
                 Guid.Empty,
                 0,
                 false,
-                AcceptableTestCellTransitionsEnum.All,
+                AcceptableTestCellTransitionsEnum.Unknown,
                 Guid.Empty,
                 Guid.Empty,
                 Guid.Empty,
                 string.Empty,
                 @event.HasPatButton,
                 string.Empty,
-                string.Empty, InsertedStateEnum.Disconnected,
+                string.Empty, InsertedStateEnum.Removed,
                 Guid.Empty,
                 Guid.Empty)).ConfigureAwait(false);
             
@@ -180,7 +181,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.TestCells
                 @event.ExperimentCellId,
                 0,
                 false,
-                AcceptableTestCellTransitionsEnum.All,
+                AcceptableTestCellTransitionsEnum.Unknown,
                 Guid.Empty,
                 Guid.Empty,
                 Guid.Empty,
@@ -188,7 +189,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.TestCells
                 false,
                 string.Empty,
                 string.Empty,
-                InsertedStateEnum.Disconnected,
+                InsertedStateEnum.Removed,
                 Guid.Empty,
                 Guid.Empty)).ConfigureAwait(false);
         }
@@ -271,7 +272,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.TestCells
 
             testCell.VersionNumber = @event.VersionNumber;
             // Removal from a slot clears the channel and device ids and names. InsertedStateEnum
-            // is taken from the event rather than fixed to Disconnected.
+            // is taken from the event rather than fixed to Removed.
             testCell.ChannelId = Guid.Empty;
             testCell.DeviceId = Guid.Empty;
             testCell.ChannelName = string.Empty;
@@ -492,7 +493,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.TestCells
             testCell.DeviceId = @event.DeviceId;
             testCell.DeviceName = @event.DeviceName;
             testCell.ChannelName = @event.ChannelName;
-            testCell.InsertedStateEnum = InsertedStateEnum.Connected;
+            testCell.InsertedStateEnum = InsertedStateEnum.Inserted;
             return _testCellWriter.UpsertAsync(testCell);
         }
 
@@ -510,7 +511,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.TestCells
             testCell.DeviceId = Guid.Empty;
             testCell.DeviceName = string.Empty;
             testCell.ChannelName = string.Empty;
-            testCell.InsertedStateEnum = InsertedStateEnum.Disconnected;
+            testCell.InsertedStateEnum = InsertedStateEnum.Removed;
             return _testCellWriter.UpsertAsync(testCell);
         }
 

@@ -6,7 +6,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 /// <summary>
 /// Composition event tying a material to the cell group it belongs to.
 /// </summary>
-public interface ICellsComposition : IEvent
+public interface ICellsComposition : ICellGroupId
 {
     Guid MaterialId { get; set; }
     string Name { get; set; }
