@@ -11,6 +11,8 @@ public enum TesterType
     NorraVioCryo2CL,
     Simulation,
     Other,
+    I16,
+    X8,
     Unknown = Uninitialized,
 }
 
@@ -22,6 +24,8 @@ public enum TesterTypeDto
     ElCryo2CL,
     Simulation,
     Other,
+    I16,
+    X8,
     Unknown = Uninitialized,
     Sim = Simulation,
 }

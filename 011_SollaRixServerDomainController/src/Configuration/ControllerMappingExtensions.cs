@@ -116,7 +116,7 @@ public static class ControllerMappingExtensions
     {
         return severity switch
         {
-            NorraVio.Device.Messages.Controllers.SeverityEnumDto.Information => ChannelSeverityEnumDto.Information,
+            NorraVio.Device.Messages.Controllers.SeverityEnumDto.Info => ChannelSeverityEnumDto.Info,
             NorraVio.Device.Messages.Controllers.SeverityEnumDto.Warning => ChannelSeverityEnumDto.Warning,
             NorraVio.Device.Messages.Controllers.SeverityEnumDto.Error => ChannelSeverityEnumDto.Error,
             _ => throw new ArgumentOutOfRangeException()
@@ -172,15 +172,15 @@ public static class ControllerMappingExtensions
     {
         return state switch
         {
+            BoardConnectionStatesDto.UninitializedHardware => BoardConnectionStateDto.UninitializedHardware,
+            BoardConnectionStatesDto.CheckFirmware => BoardConnectionStateDto.CheckFirmware,
+            BoardConnectionStatesDto.Connecting => BoardConnectionStateDto.Connecting,
+            BoardConnectionStatesDto.Initializing => BoardConnectionStateDto.Initializing,
             BoardConnectionStatesDto.Connected => BoardConnectionStateDto.Connected,
-            BoardConnectionStatesDto.Opening => BoardConnectionStateDto.Opening,
-            BoardConnectionStatesDto.ConnectionLost => BoardConnectionStateDto.ConnectionLost,
-            BoardConnectionStatesDto.ManuallyClosed => BoardConnectionStateDto.ManuallyClosed,
-            BoardConnectionStatesDto.NotOpened => BoardConnectionStateDto.NotOpened,
-            BoardConnectionStatesDto.Closed => BoardConnectionStateDto.Closed,
+            BoardConnectionStatesDto.Disconnecting => BoardConnectionStateDto.Disconnecting,
+            BoardConnectionStatesDto.Disconnected => BoardConnectionStateDto.Disconnected,
+            BoardConnectionStatesDto.Error => BoardConnectionStateDto.Error,
             BoardConnectionStatesDto.NotFound => BoardConnectionStateDto.NotFound,
-            BoardConnectionStatesDto.Released => BoardConnectionStateDto.Released,
-            BoardConnectionStatesDto.Unknown => BoardConnectionStateDto.Unknown,
             _ => throw new ArgumentOutOfRangeException(nameof(BoardConnectionStatesDto), state, null)
         };
     }

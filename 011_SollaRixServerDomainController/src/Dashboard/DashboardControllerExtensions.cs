@@ -79,7 +79,7 @@ public static class DashboardControllerExtensions
         {
             return null;
         }
-        return new DashBoardChannelErrorStateDto(Severity:errorState.SeverityEnum.ToDto(), Message:errorState.Message);
+        return new DashBoardChannelErrorStateDto(SeverityEnum:errorState.SeverityEnum.ToDto(), Message:errorState.Message);
     }
     public static DashBoardChannelSeverityEnumDto ToDto(this SeverityEnumDto severity)
     {

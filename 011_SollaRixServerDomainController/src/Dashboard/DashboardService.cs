@@ -198,7 +198,7 @@ public class DashboardService
             ChannelCount = _controllers
                 .Select(r => r.State)
                 .SelectMany(s => s.Channels ?? Array.Empty<NorraVio.Device.Messages.Controllers.ChannelDto>())
-                .Count(ch => ch.Board?.IsChannelBoard() == true),
+                .Count(ch => ch.Board?.ToDto().IsChannelBoard() == true),
             CpuUsagePercent = dashboardStats.CpuUsagePercent,
             DiskUsagePercent = dashboardStats.DiskUsagePercent,
             RamUsagePercent = dashboardStats.RamUsagePercent,

@@ -7,6 +7,7 @@ using SollaRix.Server.Domain.Controllers.Contract.Connections.Commands;
 using SollaRix.Server.Utils.Server.Extensions;
 using NorraVio.Device.Messages;
 using NorraVio.Device.Messages.Controllers;
+using TesterType = SollaRix.Server.Domain.Common.Contract.Controllers.TesterType;
 
 namespace SollaRix.Server.Domain.Controller.Other;
 
@@ -20,14 +21,11 @@ public static class ControllerDtoExtensions
     {
         // Controller kind, id and name come from the runtime controller, so every channel of one
         // controller carries the same values.
-        return new ChannelReferenceDto { ControllerType = runtimeController.State.TesterType.ToDto(), ControllerId = runtimeController.ControllerSettings.Id, ControllerName = runtimeController.ControllerSettings.Name, ChannelId = stateChannel.Id, ChannelName = stateChannel.Name }
-        .Apply(a =>
-        {
+        return new ChannelReferenceDto { ControllerType = runtimeController.State.TesterType.ToDto(), ControllerId = runtimeController.ControllerSettings.Id, ControllerName = runtimeController.ControllerSettings.Name, ChannelId = stateChannel.Id, ChannelName = stateChannel.Name,
             // A channel without a board gets empty board fields, never null.
-            a.ChannelBoardId = stateChannel.Board?.Id ?? string.Empty;
-            a.ChannelBoardSerialNumber = stateChannel.Board?.SerialNumber ?? string.Empty;
-        })
-        .Apply(a => a.TemperatureController = stateChannel.TemperatureController?.ToReferenceDto());
+            ChannelBoardId = stateChannel.Board?.Id ?? string.Empty,
+            ChannelBoardSerialNumber = stateChannel.Board?.SerialNumber ?? string.Empty,
+            TemperatureController = stateChannel.TemperatureController?.ToReferenceDto()! };
     }
 
     public static UnassignedChannelWithCellResultDto ToUnassignedChannelDto(this ChannelDto stateChannel, RuntimeController runtimeController)
@@ -54,6 +52,20 @@ public static class ControllerDtoExtensions
             TesterType.Uninitialized => TesterTypeDto.Uninitialized,
             TesterType.NorraVioCryo2CL => TesterTypeDto.ElCryo2CL,
             var _ => throw new NotSupportedException($"Tester type {type} cant be parsed to dto")
+        };
+    }
+
+    /// <summary>
+    /// The tester kind a NorraVio controller reports, as the user interface shows it.
+    /// </summary>
+    public static TesterTypeDto ToDto(this NorraVio.Device.Messages.Controllers.TesterType type)
+    {
+        return type switch
+        {
+            NorraVio.Device.Messages.Controllers.TesterType.I16 => TesterTypeDto.I16,
+            NorraVio.Device.Messages.Controllers.TesterType.X8 => TesterTypeDto.X8,
+            NorraVio.Device.Messages.Controllers.TesterType.Simulator => TesterTypeDto.Simulation,
+            var _ => TesterTypeDto.Uninitialized
         };
     }
 }

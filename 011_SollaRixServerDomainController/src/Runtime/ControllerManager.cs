@@ -268,7 +268,7 @@ namespace SollaRix.Server.Domain.Controller.Runtime
                 NumberOfChannelsTotal = state?.Channels?.Count(i => i.Board?.Type == "ChannelBoard") ?? 0,
                 IsTemperatureControlled = state?.TemperatureControllers?.Length > 0,
                 UpdatePossible = updatePossible,
-				RenewTrustNecessary = connection?.DisconnectionReasons.Contains(ControllerDisconnectionReasonsDto.CertificateChanged) == true,
+				RenewTrustNecessary = connection?.DisconnectionReasons.Contains(ControllerDisconnectionReasonsDto.UntrustedCertificate) == true,
             };
         }
 
@@ -454,7 +454,7 @@ namespace SollaRix.Server.Domain.Controller.Runtime
                 DiscoveredTester? tester = null;
 				try
 				{
-					tester = await _controllerDiscovery.CheckByNetworkAddressAsync(networkAddress).ConfigureAwait(false);
+					tester = await _controllerDiscovery.CheckByNetworkAddressAsync([networkAddress]).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{

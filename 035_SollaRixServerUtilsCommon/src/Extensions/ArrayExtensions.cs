@@ -25,4 +25,10 @@ public static class ArrayExtensions
         // not found.
         return Array.FindIndex(array, x => ReferenceEquals(x, item));
     }
+
+    /// <summary>
+    /// The item at index, or defaultValue when the array is shorter.
+    /// </summary>
+    public static T GetByIndexOrDefault<T>(this T[] array, int index, T defaultValue)
+        => index >= 0 && index < array.Length ? array[index] : defaultValue;
 }

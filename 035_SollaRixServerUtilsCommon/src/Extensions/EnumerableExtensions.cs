@@ -15,4 +15,14 @@ public static class EnumerableExtensions
     {
         return item is null ? source : source.Append(item);
     }
+
+    /// <summary>
+    /// Removes the items that match and returns them.
+    /// </summary>
+    public static List<T> RemoveWhere<T>(this List<T> list, Predicate<T> predicate)
+    {
+        var removed = list.FindAll(predicate);
+        list.RemoveAll(predicate);
+        return removed;
+    }
 }

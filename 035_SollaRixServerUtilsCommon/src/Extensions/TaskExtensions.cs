@@ -13,4 +13,10 @@ public static class TaskExtensions
         task.ContinueWith(t => logger.LogError(t.Exception, "Unhandled exception while {Description}", description),
             CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.Default);
     }
+
+    /// <summary>
+    /// Lets a long running loop run on without awaiting it; a failure is logged like DoNotWait.
+    /// </summary>
+    public static void DoNotWaitForLongRunning(this Task task, ILogger logger, string description)
+        => task.DoNotWait(logger, description);
 }

@@ -9,9 +9,9 @@ public record IsTesterNetworkAddressAvailableResultForNetworkAddress
     /// <summary>
     /// Required yet nullable, so callers must set it but may pass null instead of true or false.
     /// </summary>
-    public required Boolean? IsDecoupled { get; set; }
-    public required Boolean? IsUpToDate { get; set; }
-    public required Boolean? IsSecure { get; set; }
+    public Boolean? IsDecoupled { get; set; }
+    public Boolean? IsUpToDate { get; set; }
+    public Boolean? IsSecure { get; set; }
 
     /// <summary>
     /// Not required and never initialized, so these stay null unless set.

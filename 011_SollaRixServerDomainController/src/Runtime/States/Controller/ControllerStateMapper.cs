@@ -6,6 +6,8 @@ using SollaRix.Server.Utils.Common.Logging;
 using SollaRix.Server.Utils.Common.Mapping;
 using NorraVio.Device.Messages.Controllers;
 using Flurl.Http;
+using SollaRix.Server.Domain.Controllers.Contract.Dtos;
+using Models = SollaRix.Server.Domain;
 
 namespace SollaRix.Server.Domain.Controller.Runtime.States.Controller
 {

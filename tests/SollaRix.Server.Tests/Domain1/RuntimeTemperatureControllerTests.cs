@@ -1,0 +1,82 @@
+using Microsoft.Extensions.Logging.Abstractions;
+using SollaRix.Server.Commands;
+using SollaRix.Server.Contract.Notifications;
+using SollaRix.Server.Domain.Chambers.Chambers.Runtime;
+using SollaRix.Server.Domain.Chambers.Chambers.Runtime.Scripts;
+using SollaRix.Server.Domain.Chambers.Models;
+using SollaRix.Server.Utils.Common.CQRS;
+
+namespace SollaRix.Server.Tests.Domain1;
+
+public class RuntimeTemperatureControllerTests
+{
+    private const string ChamberLua = """
+        local current = 21.5
+        function GetTemperature() return current end
+        function SetTemperature(t, slope) current = t return true end
+        """;
+
+    private sealed class Silent : INotificationService
+    {
+        public ValueTask NotifyOnUpdateAsync(string entityType, Guid entityId, string reason) => ValueTask.CompletedTask;
+        public ValueTask NotifyOnPatchUpdateAsync(string entityType, Guid entityId, IPatch patch, string reason) => ValueTask.CompletedTask;
+        public ValueTask NotifyOnListChangeAsync(string entityType, string reason, IQueryContext context = null!) => ValueTask.CompletedTask;
+        public void RegisterSubscription(NotificationSubscription subscription) { }
+        public void RemoveSubscription(NotificationSubscription subscription) { }
+        public ValueTask NotifyAsync(IList<NotificationObject?> notifications) => ValueTask.CompletedTask;
+        public ValueTask NotifyNotNullableAsync(IList<NotificationObject> contextNotifications) => ValueTask.CompletedTask;
+    }
+
+    /// <summary>The measurement side asks for one set point; the controller side records what the scripts were sent.</summary>
+    private sealed class Requests : ITemperatureControllerToMeasurementCrossDomainService, ITemperatureControllerToControllerCrossDomainService
+    {
+        public RequestedTemperatureByScriptOrUser? Next;
+        public List<(double? SetPoint, double Current)> SentToScripts { get; } = new();
+
+        public RequestedTemperatureByScriptOrUser? GetNextSetPoint(Guid temperatureControllerId, TemperatureControllerSetPoint currentSetpoint) => Next;
+        public QueuedTemperatureRequest[] GetNextSetPoints(Guid[] temperatureControllerId) => [];
+        public Task SendTemperatureToScriptsAsync(Guid temperatureControllerId, double? setPointTemperature, double currentTemperature, double? slope)
+        {
+            SentToScripts.Add((setPointTemperature, currentTemperature));
+            return Task.CompletedTask;
+        }
+
+        public Task SetTemperatureAsync(Guid controllerId, Guid temperatureControllerId, double temperature, double? slope, ICommandContext parentContext) => throw new NotSupportedException();
+        public double GetTemperature(Guid controllerId, Guid temperatureControllerId) => throw new NotSupportedException();
+        public bool IsConnected(Guid controllerId) => throw new NotSupportedException();
+    }
+
+    [Fact]
+    public async Task A_cycle_reads_the_chamber_and_applies_the_requested_set_point_and_one_out_of_limits_is_denied()
+    {
+        var script = new TemperatureControlScript
+        {
+            Name = "Chamber", Description = "", Lua = ChamberLua,
+            Settings = new TemperatureControllerScriptSettings { MinTemperature = -70, MaxTemperature = 180 },
+        };
+        var model = new TemperatureController
+        {
+            Id = Guid.NewGuid(), Name = "C1", Description = "",
+            TemperatureControlScript = new TemperatureControlScriptReference { TemperatureControlScriptId = Guid.NewGuid(), TemperatureControlScriptName = "Chamber" },
+            Connection = new NetworkTemperatureControllerConnection { ConnectionString = "127.0.0.1:5000" },
+        };
+        var requests = new Requests { Next = new RequestedTemperatureByScriptOrUser(40, 2, DateTimeOffset.Now) };
+        using var scheduler = new BasicSharedScheduler(NullLogger.Instance);
+        using var lua = new TemperatureControllerLuaScriptRuntime(ChamberLua);
+        var runtime = new RuntimeTemperatureController(new Silent(), requests, script, model, requests) { Scheduler = scheduler, ScriptRuntime = lua };
+
+        await runtime.ProcessAsync();
+        Assert.Equal((null, 21.5), requests.SentToScripts.Single());
+        Assert.Equal(40, runtime.SetPoint!.Temperature);
+        Assert.Null(runtime.ErrorReason);
+        Assert.Equal(40, (await runtime.GetTemperatureAsync()).CurrentTemperature);
+
+        // Within the interval nothing is read again.
+        await runtime.ProcessAsync();
+        Assert.Single(requests.SentToScripts);
+
+        await Assert.ThrowsAsync<TemperatureControllerException>(async () =>
+            await runtime.SetTemperatureSetPointAsync(new RequestedTemperatureByScriptOrUser(200, null, DateTimeOffset.Now)));
+        Assert.Equal(40, runtime.SetPoint.Temperature);
+    }
+}
