@@ -190,4 +190,22 @@ public class DaemonJobsTests(DaemonHost daemon)
         await again.StartAsync();
         Assert.True((await again.InvokeAsync<ApiResult>("Connect", "test-host", pairing.Value!.Key, "tester")).HasErrors);
     }
+
+    [Fact]
+    public async Task A_connected_server_streams_the_data_of_a_run()
+    {
+        await using var hub = new HubConnectionBuilder().WithUrl(daemon.Address + "/controller").Build();
+        await hub.StartAsync();
+        var pairing = await hub.InvokeAsync<ApiResult<DevicePairing>>("Couple", "streaming-server");
+        await hub.InvokeAsync<ApiResult>("Connect", "test-host", pairing.Value!.Key, "tester");
+        var executionId = Guid.NewGuid();
+        await StartScriptAsync(await ChannelIdAsync(4), executionId);
+
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+        var stream = await hub.StreamAsChannelAsync<JsonElement>("SubscribeToStream",
+            new { scriptExecutionId = new { id = executionId, attempt = 1 }, fileName = "Generated.txt", position = 0L }, timeout.Token);
+        var item = await stream.ReadAsync(timeout.Token);
+
+        Assert.Equal("Generated.txt", item.GetProperty("fileName").GetString());
+    }
 }
