@@ -43,7 +43,7 @@ public static class FieldTypeConversionExtensions
 
 
     /// <summary>
-    /// A null end type stays null. Cancelled, Failed and Success map one to one; any other value
+    /// A null end type stays null. Finished, Stopped and Aborted map one to one; any other value
     /// throws ArgumentOutOfRangeException.
     /// </summary>
     public static MeasurementScriptExecutionEndTypeDto? ToMeasurementDto(
@@ -52,11 +52,11 @@ public static class FieldTypeConversionExtensions
         return from switch
         {
             null => null,
-            NorraVio.Device.Messages.Scripts.ScriptExecutionEndTypeDto.Cancelled =>
-                MeasurementScriptExecutionEndTypeDto.Cancelled,
-            NorraVio.Device.Messages.Scripts.ScriptExecutionEndTypeDto.Failed => MeasurementScriptExecutionEndTypeDto.Failed,
-            NorraVio.Device.Messages.Scripts.ScriptExecutionEndTypeDto.Success =>
-                MeasurementScriptExecutionEndTypeDto.Success,
+            NorraVio.Device.Messages.Scripts.ScriptExecutionEndTypeDto.Finished =>
+                MeasurementScriptExecutionEndTypeDto.Finished,
+            NorraVio.Device.Messages.Scripts.ScriptExecutionEndTypeDto.Stopped => MeasurementScriptExecutionEndTypeDto.Stopped,
+            NorraVio.Device.Messages.Scripts.ScriptExecutionEndTypeDto.Aborted =>
+                MeasurementScriptExecutionEndTypeDto.Aborted,
             _ => throw new ArgumentOutOfRangeException(nameof(from), from,
                 "script execution end type could not be converted"),
         };
