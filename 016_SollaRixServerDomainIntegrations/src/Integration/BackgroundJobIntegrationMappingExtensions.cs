@@ -70,8 +70,8 @@ namespace SollaRix.Server.Domain.Integrations.Integration
                 Timestamp = entry.Timestamp,
                 Severity = entry.Severity switch
                 {
-                    OperationLogSeverity.Trace => IntegrationBackgroundJobLogSeverity.Trace,
-                    OperationLogSeverity.Information => IntegrationBackgroundJobLogSeverity.Information,
+                    OperationLogSeverity.Trace => IntegrationBackgroundJobLogSeverity.Debug,
+                    OperationLogSeverity.Information => IntegrationBackgroundJobLogSeverity.Info,
                     OperationLogSeverity.Warning => IntegrationBackgroundJobLogSeverity.Warning,
                     OperationLogSeverity.Error => IntegrationBackgroundJobLogSeverity.Error,
                     _ => throw new System.ArgumentOutOfRangeException(nameof(entry.Severity), entry.Severity, null)
