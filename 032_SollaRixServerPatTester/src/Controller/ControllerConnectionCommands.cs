@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract.Connections;
-using RenneTra.Shared.Message;
 
 namespace SollaRix.Server.PatTester.Controller;
 

@@ -2,7 +2,6 @@ using System.Collections.Immutable;
 using System.Threading.Channels;
 using SollaRix.Server.Contract.Connections;
 using SollaRix.Server.Contract.Connections.Query;
-using RenneTra.Shared.Message;
 
 
 namespace SollaRix.Server.PatTester.Controller;

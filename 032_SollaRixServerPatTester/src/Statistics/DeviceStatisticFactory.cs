@@ -1,3 +1,4 @@
+using SollaRix.Server.Contract.Connections.Query.Statistics.Collector.Messages;
 using System;
 using SollaRix.Server.Contract;
 using SollaRix.Server.Contract.Notification.SignalR;

@@ -1,4 +1,3 @@
-using SollaRix.server.Contract.helper.Test.Run;
 using SollaRix.Server.Contract.Connections.Query.Statistics.Collector.Messages;
 using SollaRix.Server.Contract.Notification.SignalR.Device;
 

@@ -24,4 +24,18 @@ public static class Extensions
             }
         };
     }
+
+    /// <summary>
+    /// The logger level of a device log severity; None logs nothing, Fatal is Critical.
+    /// </summary>
+    public static Microsoft.Extensions.Logging.LogLevel ToLogLevel(this SollaRix.Server.Contract.Logging.LogSeverity severity) => severity switch
+    {
+        SollaRix.Server.Contract.Logging.LogSeverity.Trace => Microsoft.Extensions.Logging.LogLevel.Trace,
+        SollaRix.Server.Contract.Logging.LogSeverity.Debug => Microsoft.Extensions.Logging.LogLevel.Debug,
+        SollaRix.Server.Contract.Logging.LogSeverity.Info => Microsoft.Extensions.Logging.LogLevel.Information,
+        SollaRix.Server.Contract.Logging.LogSeverity.Warning => Microsoft.Extensions.Logging.LogLevel.Warning,
+        SollaRix.Server.Contract.Logging.LogSeverity.Error => Microsoft.Extensions.Logging.LogLevel.Error,
+        SollaRix.Server.Contract.Logging.LogSeverity.Fatal => Microsoft.Extensions.Logging.LogLevel.Critical,
+        _ => Microsoft.Extensions.Logging.LogLevel.None
+    };
 }

@@ -2,10 +2,7 @@ using System.Reflection.Metadata.Ecma335;
 using System.Collections.Concurrent;
 using SollaRix.Server.Contract.Connections.Query;
 using SollaRix.Server.Contract.Connections.Query.Statistics.Collector.Messages;
-using SollaRix.Server.Contract.Helper;
 using SollaRix.Server.Contract.Notification.SignalR.Device;
-using SollaRix.Server.Contract.Notification.SignalR.Device.Status;
-using SollaRix.Server.Contract.Notification.SignalR.Device.Status.Version;
 
 namespace SollaRix.Server.PatTester.Controller.RenneTra;
 

@@ -8,6 +8,7 @@ using SollaRix.Server.PatTester.Tools;
 using Microsoft.Extensions.Logging;
 using Renci.SshNet;
 using Renci.SshNet.Common;
+using SollaRix.Server.Utils.Server.Extensions;
 
 namespace SollaRix.Server.PatTester.Controller.SSH;
 

@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract.Connections;
-using SollaRix.Server.Contract.Device.Interfaces;
 using SollaRix.Server.PatTester.Tools;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;

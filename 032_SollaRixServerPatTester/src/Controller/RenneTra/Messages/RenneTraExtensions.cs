@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract.Connections.Query.DeviceInterface.ControllerMessages;
-using SollaRix.Server.Device.RenneTra.Api.Messages;
 using SollaRix.Server.PatTester.Controller.RenneTra;
 
 namespace SollaRix.Server.PatTester.Controller.RenneTra.Messages;
