@@ -23,6 +23,7 @@ using System.Reactive.Subjects;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using DevicePairing = NorraVio.Core.Message.DevicePairing;
 using ChannelReader = System.Threading.Channels.ChannelReader<NorraVio.Device.Messages.Scripts.Commands.StreamDataResultItem>;
 
 namespace SollaRix.Server.PatTester.Controller.Connections;
@@ -459,6 +460,49 @@ public partial class SignalRControllerConnection : IControllerConnection, IAsync
 			}
 		}
 
+
+		/// <summary>
+		/// Run every 15 s by StartAsync: while no connection is up, connects to the controller's
+		/// first address and registers this server with the coupling key. A refused key closes the
+		/// connection as decoupled; a failed start is reported as ConnectionFailedEvent.
+		/// </summary>
+		private async Task TryReconnectAsync(string serverHostName)
+		{
+			if (_connection is { State: not HubConnectionState.Disconnected } || _controllerSettings?.Coupling is null)
+			{
+				return;
+			}
+
+			if (_connection is not null)
+			{
+				await _connection.DisposeAsync().ConfigureAwait(false);
+			}
+
+			var connection = CreateConnection();
+			_connection = connection;
+			try
+			{
+				await connection.StartAsync().ConfigureAwait(false);
+			}
+			catch (Exception e)
+			{
+				_connection = null;
+				await connection.DisposeAsync().ConfigureAwait(false);
+				await SendUpstreamAsync(Result.Ok(new ControllerEventArgs(new ConnectionFailedEvent(e)))).ConfigureAwait(false);
+				return;
+			}
+
+			var response = await ConnectAsync(serverHostName, _controllerSettings.Coupling.Key, _controllerSettings.Name).ConfigureAwait(false);
+			if (response.HasErrors)
+			{
+				_pendingCloseReason = PendingCloseReason.Decoupled;
+				await connection.StopAsync().ConfigureAwait(false);
+				return;
+			}
+
+			await StartControllerKeepAliveAsync(connection).ConfigureAwait(false);
+			await SendUpstreamAsync(Result.Ok(new ControllerEventArgs(new ConnectedEvent { StartId = Guid.NewGuid() }))).ConfigureAwait(false);
+		}
 
 		private readonly Func<ILogger<ControllerStreamDataSubscription>> _loggerFactoryForSubscription;
 		/// <summary>

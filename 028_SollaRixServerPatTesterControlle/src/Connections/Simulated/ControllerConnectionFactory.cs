@@ -1,12 +1,10 @@
-using SollaRix.Server.Controller.Connections.Real;
+using SollaRix.Server.PatTester.Controller.Connections;
 using SollaRix.Server.Domain.Controller.Discovery;
 using SollaRix.Server.Domain.Controller.Runtime;
 using SollaRix.Server.Domain.Controller.Runtime.Connection;
 using SollaRix.Server.Domain.Controller.Settings;
 using SollaRix.Server.Domain.Controller.Versions;
-using SollaRix.Server.Domain.Scripts.LuaScripts.Firmware;
 using SollaRix.Server.Domain.Scripts.LuaScripts.Simulators;
-using NorraVio.Device.Messages.Common;
 using NorraVio.Device.Messages.Controllers;
 using NorraVio.Device.Messages.Controllers.Commands;
 using NorraVio.Device.Messages.Other;

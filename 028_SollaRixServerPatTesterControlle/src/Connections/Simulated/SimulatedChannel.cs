@@ -1,4 +1,3 @@
-using SollaRix.Server.Domain.Scripts.LuaScripts.Firmware;
 using SollaRix.Server.Domain.Scripts.LuaScripts.Simulators;
 using NorraVio.Device.Messages.Controllers;
 using NorraVio.Device.Messages.Other;

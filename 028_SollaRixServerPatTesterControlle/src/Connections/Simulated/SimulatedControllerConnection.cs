@@ -1,4 +1,3 @@
-using SollaRix.Server.Controller.Resources;
 using SollaRix.Server.Domain.Controller.AdditionalControllerEvents;
 using SollaRix.Server.Domain.Controller.Runtime;
 using SollaRix.Server.Domain.Controller.Runtime.Connection;
@@ -12,8 +11,8 @@ using NorraVio.Device.Messages.Controllers.Commands;
 using NorraVio.Device.Messages.Other;
 using NorraVio.Device.Messages.Scripts;
 using NorraVio.Device.Messages.Scripts.Commands;
+using CompleteControllerDto = NorraVio.Device.Messages.Messages.CompleteControllerDto;
 using Microsoft.Extensions.Logging;
-using Channel = SollaRix.Server.Domain.Controller.Runtime.States.Controller.Channel;
 
 
 namespace SollaRix.Server.PatTester.Controller.Connections.Simulated;
