@@ -161,11 +161,11 @@ public class RuntimeController : IAsyncDisposable
                 await _controllerTemperatureControllerCrossDomainService.EnsureBuiltinTemperatureControllerExistAndConnectedAsync(ControllerSettings!.Id, ControllerSettings.Name, result.AddedTemperatureController, context).ConfigureAwait(false);
             }
 
-            // Only controllers in BuiltIn assignment mode are deleted on removal. Controllers
+            // Only built-in controllers (Automatic assignment mode) are deleted on removal. Controllers
             // assigned in other modes are kept on the server.
-            if (result.RemovedTemperatureController.Any(i => i.AssignmentMode == TemperatureControllerAssignmentModeDto.BuiltIn))
+            if (result.RemovedTemperatureController.Any(i => i.AssignmentMode == TemperatureControllerAssignmentModeDto.Automatic))
             {
-                await _controllerTemperatureControllerCrossDomainService.EnsureTemperatureControllerDeletedAsync(ControllerSettings!.Id, result.RemovedTemperatureController.Where(c => c.AssignmentMode == TemperatureControllerAssignmentModeDto.BuiltIn)
+                await _controllerTemperatureControllerCrossDomainService.EnsureTemperatureControllerDeletedAsync(ControllerSettings!.Id, result.RemovedTemperatureController.Where(c => c.AssignmentMode == TemperatureControllerAssignmentModeDto.Automatic)
                     .Select(static i => i.TemperatureControllerId).ToArray(), context).ConfigureAwait(false);
             }
 

@@ -141,4 +141,9 @@ public static class StringExtensions
     /// </summary>
     public static string SubstringToMax(this string text, int maxLength)
         => text.Length <= maxLength ? text : text[..maxLength];
+
+    /// <summary>
+    /// The Lua line with the block comment that tells the controller not to log it.
+    /// </summary>
+    public static string PrependNoLogComment(this string command) => $"--[[nolog]] {command}";
 }

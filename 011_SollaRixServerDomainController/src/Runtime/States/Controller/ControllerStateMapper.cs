@@ -6,8 +6,8 @@ using SollaRix.Server.Utils.Common.Logging;
 using SollaRix.Server.Utils.Common.Mapping;
 using NorraVio.Device.Messages.Controllers;
 using Flurl.Http;
-using SollaRix.Server.Domain.Controllers.Contract.Dtos;
-using Models = SollaRix.Server.Domain;
+using ChannelUtilizationDto = SollaRix.Server.Domain.Controllers.Contract.Dtos.ChannelUtilizationDto;
+using SollaRix.Server.Domain.Controllers.Contract;
 
 namespace SollaRix.Server.Domain.Controller.Runtime.States.Controller
 {
@@ -69,7 +69,7 @@ namespace SollaRix.Server.Domain.Controller.Runtime.States.Controller
 
                 // Sent after the state mapping so clients that reload see the new snapshot.
                 await notificationService.NotifyOnUpdateAsync(
-                    nameof(Models.Controller),
+                    ControllerConstants.ControllerEntityType,
                     controllerId,
                     nameof(CompleteControllerDto)).ConfigureAwait(false);
 
@@ -80,7 +80,7 @@ namespace SollaRix.Server.Domain.Controller.Runtime.States.Controller
                     foreach (var c in state.Channels)
                     {
                         await notificationService.NotifyOnUpdateAsync(
-                        nameof(Models.Domain.MultiMeter),
+                        ControllerConstants.MultimeterEntityType,
                         c.Id,
                         nameof(CompleteControllerDto)).ConfigureAwait(false);
                     }
@@ -96,7 +96,7 @@ namespace SollaRix.Server.Domain.Controller.Runtime.States.Controller
                 {
 
                     await notificationService.NotifyOnPatchUpdateAsync(
-                    nameof(Models.Controller),
+                    ControllerConstants.ControllerEntityType,
                     controllerId,
                     new MultimeterPatchDto()
                     {
@@ -106,7 +106,7 @@ namespace SollaRix.Server.Domain.Controller.Runtime.States.Controller
                     },
                     nameof(MultiMeterChangedDto)).ConfigureAwait(false);
                     await notificationService.NotifyOnUpdateAsync(
-                        nameof(Models.Domain.MultiMeter),
+                        ControllerConstants.MultimeterEntityType,
                         channel.Id,
                         nameof(MultiMeterChangedDto)).ConfigureAwait(false);
                 }
@@ -116,7 +116,7 @@ namespace SollaRix.Server.Domain.Controller.Runtime.States.Controller
                 MapUtil(state, util);
 
                 await notificationService.NotifyOnPatchUpdateAsync(
-                   nameof(Models.Controller),
+                   ControllerConstants.ControllerEntityType,
                    controllerId,
                    new ControllerUtilizationPatchDto()
                    {
@@ -138,7 +138,7 @@ namespace SollaRix.Server.Domain.Controller.Runtime.States.Controller
                     tempState.Temperature = temp.Temperature;
 
                     await notificationService.NotifyOnPatchUpdateAsync(
-                         nameof(Models.Controller),
+                         ControllerConstants.ControllerEntityType,
                          controllerId,
                          new TemperaturePatchDto()
                          {
@@ -160,7 +160,7 @@ namespace SollaRix.Server.Domain.Controller.Runtime.States.Controller
                 if (channel != null)
                 {
                     await notificationService.NotifyOnPatchUpdateAsync(
-                        nameof(Models.Controller),
+                        ControllerConstants.ControllerEntityType,
                         controllerId,
                         new ControllerChannelUtilizationPatchDto()
                         {
