@@ -11,11 +11,20 @@ using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Services.Contexts.DeviceContext;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Commands;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands;
+using SollaRix.Server.Contract.Infrastructure.Streams;
+using SollaRix.Server.Contract.Infrastructure.Streams.Events;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Commands;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Events;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Commands;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Logs;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentExecutions;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.SyncSagas;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.TestCells;
 using SollaRix.Server.Tests.Contexts;
+using SollaRix.Server.Tests.Store;
 using ChannelType = SollaRix.Server.Contract.Connections.ChannelType;
+using CreateScript = SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Commands.CreateScript;
 using RenameDevice = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands.RenameDevice;
 
 namespace SollaRix.Server.Tests.Experiment.Sagas;
@@ -88,6 +97,72 @@ public class ExperimentSagaTests
             CellExecutionCommandEnum.Finish, CellExecutionCommandEnum.Abort
         }, commands.Commands.Select(item => item.Command));
         Assert.All(commands.Commands, item => Assert.Equal(cell.ExperimentCellId, item.AggregateId));
+    }
+
+    [Fact]
+    public async Task A_started_cell_whose_channel_cannot_be_reset_is_aborted_and_its_channel_log_closed()
+    {
+        var logs = new RecordingStream();
+        await using var kit = await ContextTestKit.StartAsync(builder =>
+        {
+            builder.RegisterInstance(new SagaSettings());
+            builder.RegisterType<ExperimentExecutionCache>().As<IExperimentExecutionCache>().SingleInstance();
+            builder.RegisterType<NoControllers>().As<IControllerCollection>();
+            builder.RegisterInstance(logs).AsImplementedInterfaces();
+            builder.RegisterType<ExperimentExecutionSaga>();
+            builder.RegisterType<SyncExperimentExecutionToChannels>();
+        });
+        await kit.StartBuilderAsync<ExperimentExecutionSaga>();
+        await kit.StartBuilderAsync<SyncExperimentExecutionToChannels>();
+        Guid executionId = Guid.NewGuid(), groupId = Guid.NewGuid(), cellId = Guid.NewGuid(), deviceId = Guid.NewGuid(), channelId = Guid.NewGuid();
+        var script = new CreateScript { ScriptId = Guid.NewGuid(), ComposerId = Guid.NewGuid(), ComposerName = "Charge" };
+
+        var create = ContextTestKit.Command<CreateExperimentExecution>(executionId);
+        create.ExperimentName = "E1";
+        create.CellGroups = new List<CreateCellGroup>
+        {
+            new()
+            {
+                CellGroupId = groupId, CellGroupName = "G1",
+                Cells = new List<CreateCell> { new() { ExperimentCellId = cellId, DeviceId = deviceId, ChannelId = channelId, CellTag = "C1", Scripts = new List<CreateScript> { script } } }
+            }
+        };
+        Assert.True((await kit.SendAsync(create)).IsSuccessful);
+        // The run starts its channel; no controller answers the reset, so the saga reports an error and the cell aborts.
+        var repository = kit.Container.Resolve<IAggregateRepository>();
+        var until = DateTime.UtcNow.AddSeconds(15);
+        List<CellExecutionStateEnum> states;
+        do
+        {
+            Assert.True(DateTime.UtcNow < until, "The cell did not abort in time.");
+            await Task.Delay(20);
+            states = (await repository.GetAllEventsAsync<ExperimentExecutionChannelAggregate>(cellId)).OfType<StateChangedCellExecution>().Select(item => item.State).ToList();
+        } while (states.Count < 3);
+
+        Assert.Equal(new[] { CellExecutionStateEnum.StartingWithReset, CellExecutionStateEnum.Aborting, CellExecutionStateEnum.Idle }, states);
+        await StoreTestKit.WaitUntilAsync(() => logs.Received.Count == 2);
+        Assert.IsType<StreamExperimentStarted>(logs.Received[0]);
+        Assert.IsType<StreamExperimentFinished>(logs.Received[1]);
+    }
+
+    /// <summary>The channel log streams, as the saga hands them on.</summary>
+    private sealed class RecordingStream : IHandleStream<StreamExperimentStarted>, IHandleStream<StreamExperimentFinished>,
+        IHandleStream<StreamScriptLogEntry>, IHandleStream<SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Measurements.MeasurementHeader.MeasurementHeader>,
+        IHandleStream<MeasurementFooter>
+    {
+        public List<StreamBase> Received { get; } = new();
+
+        private Task<StreamResult> Record(StreamBase data)
+        {
+            lock (Received) Received.Add(data);
+            return Task.FromResult(new StreamResult());
+        }
+
+        public Task<StreamResult> HandleAsync(StreamExperimentStarted data) => Record(data);
+        public Task<StreamResult> HandleAsync(StreamExperimentFinished data) => Record(data);
+        public Task<StreamResult> HandleAsync(StreamScriptLogEntry data) => Record(data);
+        public Task<StreamResult> HandleAsync(SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Measurements.MeasurementHeader.MeasurementHeader data) => Record(data);
+        public Task<StreamResult> HandleAsync(MeasurementFooter data) => Record(data);
     }
 
     private sealed class RecordingHandler<T> : IHandleCommand<T> where T : ICommand
