@@ -25,15 +25,11 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphColumn
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphColums.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands.ApplySettings;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.ExperimentDefinitions;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.ExperimentExecutions;
 using SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.LinkGraphToGraphColumn;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.GraphColumnTemplates;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.GraphColums;
 using MediatR;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellGrids;
 using SollaRix.Server.Contract.Extensions;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.CellGrids;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.FieldLists;
 using FieldType = SollaRix.Server.Contract.Notification.Graph.FieldType;
 
