@@ -18,6 +18,7 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentE
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Events;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Logs;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateComposersSaga;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentExecutions;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.SyncSagas;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.TestCells;
@@ -143,6 +144,22 @@ public class ExperimentSagaTests
         await StoreTestKit.WaitUntilAsync(() => logs.Received.Count == 2);
         Assert.IsType<StreamExperimentStarted>(logs.Received[0]);
         Assert.IsType<StreamExperimentFinished>(logs.Received[1]);
+    }
+
+    [Fact]
+    public async Task A_composer_is_refused_while_no_default_script_exists_to_copy()
+    {
+        await using var kit = await ContextTestKit.StartAsync(builder =>
+        {
+            builder.RegisterInstance(new SagaSettings());
+            builder.RegisterType<CreateComposerSaga>();
+        });
+        var saga = await kit.StartBuilderAsync<CreateComposerSaga>();
+
+        var result = await saga.HandleAsync(new CreateComposer { AggregateId = Guid.NewGuid(), CorrelationId = Guid.NewGuid(), Name = "Charge", DelayCount = 1 });
+
+        Assert.False(result.IsSuccessful);
+        Assert.Contains(result.ValidationResults, item => item.ErrorCode == "CreateComposerSaga_2");
     }
 
     /// <summary>The channel log streams, as the saga hands them on.</summary>

@@ -123,7 +123,7 @@ public class CreateComposerSaga : SagaBase,
     /// <summary>
     /// Creates the composer in a fixed order: validate, reject a duplicate id, copy the default
     /// script, store the saga entity, duplicate the script, then save the composer and the optional
-    /// delay step.
+    /// open circuit voltage step.
     /// </summary>
     public async Task<CommandResult> HandleAsync(CreateComposer command)
     {
@@ -257,7 +257,7 @@ public class CreateComposerSaga : SagaBase,
             var aggregate = new ComposerAggregate(createCommand, _logger);
             await aggregate.SaveAsync(_repository).ConfigureAwait(false);
 
-            // The optional first step is always a Delay step with a fresh id, and it is marked as
+            // The optional first step is always an open circuit voltage step with a fresh id, and it is marked as
             // already validated.
             if (command.CreateDefaultStep)
             {
