@@ -418,28 +418,21 @@ public class ChannelInfoReadModelBuilder : SagaBase
     }
     
     /// <summary>
-    /// Maps the detailed cell state to the coarse channel state. Every active phase, from Waiting
-    /// through WaitWorkingMode, counts as Testing. An enum value added later throws instead of
-    /// falling back to a default, so the mapping must be extended along with the enum.
+    /// Maps the detailed cell state to the coarse channel state. Every active phase, from the
+    /// starts through stopping and aborting, counts as Testing. An enum value added later throws
+    /// instead of falling back to a default, so the mapping must be extended along with the enum.
     /// </summary>
     private static ChannelTestState ToChannelTestStateEnum(CellExecutionStateEnum state)
         => state switch
         {
-            CellExecutionStateEnum.Stopped => ChannelTestState
-                                              .NotTesting,
-            CellExecutionStateEnum.Waiting => ChannelTestState
-                                              .Testing,
-            CellExecutionStateEnum.StartingTest => ChannelTestState
-                                                   .Testing,
-            CellExecutionStateEnum.FormationProcessing => ChannelTestState
-                                                          .Testing,
-            CellExecutionStateEnum.Testing => ChannelTestState
-                                              .Testing,
-            CellExecutionStateEnum.WaitWorkingMode => ChannelTestState
-                                                      .Testing,
-            CellExecutionStateEnum.Finished => ChannelTestState
-                                               .Finished,
-            CellExecutionStateEnum.Error => ChannelTestState.Error,
+            CellExecutionStateEnum.Idle => ChannelTestState.NotTesting,
+            CellExecutionStateEnum.StartingWithReset => ChannelTestState.Testing,
+            CellExecutionStateEnum.StartingWithScript => ChannelTestState.Testing,
+            CellExecutionStateEnum.ScriptRunning => ChannelTestState.Testing,
+            CellExecutionStateEnum.Stopping => ChannelTestState.Testing,
+            CellExecutionStateEnum.Aborting => ChannelTestState.Testing,
+            CellExecutionStateEnum.Finishing => ChannelTestState.Finished,
+            CellExecutionStateEnum.UnrecoverableError => ChannelTestState.Error,
             _ => throw new ArgumentOutOfRangeException(nameof(state), state, null)
         };
 }

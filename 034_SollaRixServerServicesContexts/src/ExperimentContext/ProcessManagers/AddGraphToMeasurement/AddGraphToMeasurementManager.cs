@@ -67,7 +67,7 @@ public class AddGraphToMeasurementManager : IHandleCommand<AddGraphToMeasurement
 
         // Last throws if the matching list is empty, so a run that ends in another state without
         // steps throws.
-        return processManager.Currentstate == ProcessManagerStateMachineStates.Finished
+        return processManager.Currentstate == ProcessManagerStateMachineStates.Sucessful
             ? processManager.StepsFinished.Last().Change.Result
             : processManager.StepsToCompensate.Last().Change.Result;
     }

@@ -1,4 +1,5 @@
 using System;
+using FluentValidation;
 using SollaRix.Server.Contract;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 
@@ -16,19 +17,19 @@ public class AddGraphToGraphColumnValidator : CommandValidator<AddGraphToGraphCo
         // Guid.
         RuleFor(item => item.SourceGraphId)
                .NotNull()
-               .BuildWithError(this);
+               .BuildWithError();
 
         RuleFor(item => item.SourceGraphId)
                .NotEqual(Guid.Empty)
-               .BuildWithError(this);
+               .BuildWithError();
 
 
         RuleFor(item => item.DestinationGraphId)
                .NotNull()
-               .BuildWithError(this);
+               .BuildWithError();
 
         RuleFor(item => item.DestinationGraphId)
                .NotEqual(Guid.Empty)
-               .BuildWithError(this);
+               .BuildWithError();
     }
 }

@@ -48,7 +48,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Cr
             // Errors already recorded by the validator stop the request before any read model is
             // queried.
             if (command.ValidationResult.Any(item =>
-                item.Severity == ValidationErrorEnumeration.ERROR))
+                item.Severity == ValidationErrorEnumeration.Error))
             {
                 return Task.FromResult(command.ToUnsuccessfulCommandResult(_logger));
             }
@@ -197,15 +197,15 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Cr
 
                     var testCell = _testCellReader.Get().Single(item => item.ResponseId == kvp.Id);
                     if (!testCell.AcceptableTestCellTransitions
-                            .HasFlag(AcceptableTestCellTransitionsEnum.OutsideMainExperiment))
+                            .HasFlag(AcceptableTestCellTransitionsEnum.AddTestCellToCellGroup))
                     {
                         internalCommand.ValidationResult =
                             internalCommand.ValidationResult.Append(new ValidationResult
                             {
                                 ErrorMessage =
-                                    $"Invalid Transition {AcceptableTestCellTransitionsEnum.OutsideMainExperiment}, acceptable transitions are: {testCell.AcceptableTestCellTransitions}, current state: {testCell.TestCellStateEnum}",
+                                    $"Invalid Transition {AcceptableTestCellTransitionsEnum.AddTestCellToCellGroup}, acceptable transitions are: {testCell.AcceptableTestCellTransitions}, current state: {testCell.TestCellStateEnum}",
                                 ErrorCode = "ChangeCellGroupNumberOfCellsManager-18",
-                                Severity = ValidationErrorEnumeration.ERROR,
+                                Severity = ValidationErrorEnumeration.Error,
                                 PropertyName = nameof(AcceptableTestCellTransitionsEnum)
                             });
                     }
@@ -233,7 +233,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Cr
                         internalCommand.ValidationResult =
                             internalCommand.ValidationResult.Append(new ValidationResult
                             {
-                                Severity = ValidationErrorEnumeration.ERROR,
+                                Severity = ValidationErrorEnumeration.Error,
                                 ErrorCode = "ChangeCellGroupNumberOfCellsManager-16",
                                 PropertyName = nameof(TestCell.CellTag),
                                 ErrorMessage =
@@ -260,15 +260,15 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Cr
                     // Throws if the id has no TestCell row.
                     var testCell = _testCellReader.Get().Single(item => item.ResponseId == newTestCellId);
                     if (!testCell.AcceptableTestCellTransitions
-                            .HasFlag(AcceptableTestCellTransitionsEnum.OutsideMainExperiment))
+                            .HasFlag(AcceptableTestCellTransitionsEnum.AddTestCellToCellGroup))
                     {
                         internalCommand.ValidationResult =
                             internalCommand.ValidationResult.Append(new ValidationResult
                             {
                                 ErrorMessage =
-                                    $"Invalid Transition {AcceptableTestCellTransitionsEnum.OutsideMainExperiment}, acceptable transitions are: {testCell.AcceptableTestCellTransitions}, current state: {testCell.TestCellStateEnum}",
+                                    $"Invalid Transition {AcceptableTestCellTransitionsEnum.AddTestCellToCellGroup}, acceptable transitions are: {testCell.AcceptableTestCellTransitions}, current state: {testCell.TestCellStateEnum}",
                                 ErrorCode = "ChangeCellGroupNumberOfCellsManager-18",
-                                Severity = ValidationErrorEnumeration.ERROR,
+                                Severity = ValidationErrorEnumeration.Error,
                                 PropertyName = nameof(AcceptableTestCellTransitionsEnum)
                             });
                     }
@@ -291,7 +291,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Cr
                         internalCommand.ValidationResult =
                             internalCommand.ValidationResult.Append(new ValidationResult
                             {
-                                Severity = ValidationErrorEnumeration.ERROR,
+                                Severity = ValidationErrorEnumeration.Error,
                                 ErrorCode = "ChangeCellGroupNumberOfCellsManager-17",
                                 PropertyName = nameof(TestCell.CellTag),
                                 ErrorMessage =

@@ -171,12 +171,12 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Cr
                     // still added and the in-use check still runs, so one cell can report both
                     // errors.
                     if (!testCell.AcceptableTestCellTransitions
-                            .HasFlag(AcceptableTestCellTransitionsEnum.AvailableInCellGroup))
+                            .HasFlag(AcceptableTestCellTransitionsEnum.AddTestCellToCellGroup))
                     {
                         internalCommand.ValidationResult = internalCommand.ValidationResult.Append(
                             new ValidationResult
                             {
-                                ErrorMessage = $"Invalid Transition {AcceptableTestCellTransitionsEnum.AvailableInCellGroup}, acceptable transitions are: {testCell.AcceptableTestCellTransitions}, current state: {testCell.TestCellStateEnum}",
+                                ErrorMessage = $"Invalid Transition {AcceptableTestCellTransitionsEnum.AddTestCellToCellGroup}, acceptable transitions are: {testCell.AcceptableTestCellTransitions}, current state: {testCell.TestCellStateEnum}",
                                 ErrorCode = $"{nameof(CreateCellGroupManager)}-18",
                                 Severity = ValidationErrorEnumeration.Error,
                                 PropertyName = nameof(ITestCellPropertyEntity
@@ -288,12 +288,12 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Cr
                 var testCell = _testCellReader.Get().Single(item => item.ResponseId == newTestCellId);
 
                 if (!testCell.AcceptableTestCellTransitions
-                        .HasFlag(AcceptableTestCellTransitionsEnum.AvailableInCellGroup))
+                        .HasFlag(AcceptableTestCellTransitionsEnum.AddTestCellToCellGroup))
                 {
                     internalCommand.ValidationResult = internalCommand.ValidationResult.Append(
                         new ValidationResult
                         {
-                            ErrorMessage = $"Invalid Transition {AcceptableTestCellTransitionsEnum.AvailableInCellGroup}, acceptable transitions are: {testCell.AcceptableTestCellTransitions}, current state: {testCell.TestCellStateEnum}",
+                            ErrorMessage = $"Invalid Transition {AcceptableTestCellTransitionsEnum.AddTestCellToCellGroup}, acceptable transitions are: {testCell.AcceptableTestCellTransitions}, current state: {testCell.TestCellStateEnum}",
                             ErrorCode = $"{nameof(CreateCellGroupManager)}-18",
                             Severity = ValidationErrorEnumeration.Error,
                             PropertyName = nameof(ITestCellPropertyEntity.AcceptableTestCellTransitionsEnum)

@@ -1,11 +1,9 @@
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Entities;
 using SollaRix.Server.Contract.Extensions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Commands.ProcessManager;
 using SollaRix.Server.Contract.Infrastructure.Commands.ProcessManager.Builder;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Composer;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.BeamEngine.CellsAssembly;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.CellGroups;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Composer;

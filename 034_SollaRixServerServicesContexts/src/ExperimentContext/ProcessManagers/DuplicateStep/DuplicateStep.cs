@@ -1,11 +1,9 @@
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Entities;
 using SollaRix.Server.Contract.Extensions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Commands.ProcessManager;
 using SollaRix.Server.Contract.Infrastructure.Commands.ProcessManager.Builder;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step.Components;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Step;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.BeamEngine.CellsAssembly;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Experiment;
 using Microsoft.Extensions.Logging;
 

@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Entities;
 using SollaRix.Server.Contract.Extensions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Commands.ProcessManager;
@@ -89,7 +88,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Li
 
             // On success the caller gets the AddGraph result; otherwise the result of the last
             // step queued for compensation, which holds the failure.
-            return processManager.Currentstate == ProcessManagerStateMachineStates.Finished
+            return processManager.Currentstate == ProcessManagerStateMachineStates.Sucessful
                 ? processManager.StepsFinished.Last().Change.Result
                 : processManager.StepsToCompensate.Last().Change.Result;
         }

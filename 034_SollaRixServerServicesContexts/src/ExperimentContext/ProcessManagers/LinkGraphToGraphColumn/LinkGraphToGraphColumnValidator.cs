@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Entities;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using FluentValidation;
 
