@@ -106,7 +106,7 @@ public class AddGraphToGraphColumnManager : IHandleCommand<AddGraphToGraphColumn
 
         // On failure the result comes from the last step that finished, which carries the error.
         // Otherwise it comes from the last step recorded for compensation.
-        return processManager.Currentstate == ProcessManagerStateMachineStates.ProcessManagerFailed
+        return processManager.Currentstate == ProcessManagerStateMachineStates.Failed
                    ? processManager.StepsFinished.Last().Change.Result
                    : processManager.StepsToCompensate.Last().Change.Result;
     }

@@ -15,6 +15,7 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.GraphColumnTem
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.GraphColumnTemplates;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.RemoveGraphFromGraphColumnSaga;
 using Microsoft.Extensions.Logging;
+using PlotType = SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.PlotType;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,7 +23,7 @@ using System.Threading.Tasks;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.SelectGraphColumnTemplate
 {
-    public class SelectGraphColumnTemplateManager : IHandleCommand<Contract.Contexts.ExperimentContext.Commands.SelectGraphColumnTemplate.SelectGraphColumnTemplate>
+    public class SelectGraphColumnTemplateManager : IHandleCommand<SelectGraphColumnTemplate>
     {
         private readonly IHandleCommand<RemoveGraphFromGraphColumn> _removeGraphFromGraphColumnHandler;
         private readonly IHandleCommand<CreateAndLinkToGraphColumn> _createGraphAndLinkToGraphColumnHandler;
@@ -53,7 +54,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Se
             _logger = logger;
         }
 
-        public async Task<CommandResult> HandleAsync(Contract.Contexts.ExperimentContext.Commands.SelectGraphColumnTemplate.SelectGraphColumnTemplate command)
+        public async Task<CommandResult> HandleAsync(SelectGraphColumnTemplate command)
         {
             // Only Error severity stops the handler. Warnings and info entries still let the
             // template be applied.

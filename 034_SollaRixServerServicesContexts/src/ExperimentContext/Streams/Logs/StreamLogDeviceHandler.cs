@@ -134,16 +134,16 @@ public class StreamLogDeviceHandler : IHandleDeviceEvent
         {
             "ERROR" => LogSeverity.Error,
             "WARNING" => LogSeverity.Warning,
-            "INFO" => LogSeverity.Information,
+            "INFO" => LogSeverity.Info,
             _ => LogSeverity.Debug
         };
     }
 
     private Task CreateAsync(HeaderPayloadMessage<MessageCreatedPayload> @event)
     {
-        // Messages on the debug channel go to the channel device log with a parsed severity. Every
+        // Messages from the main board (the debug channel) go to the channel device log with a parsed severity. Every
         // other channel type becomes a plain stream entry that keeps the severity as sent.
-        if (@event.ChannelType == ChannelType.Debug)
+        if (@event.ChannelType == ChannelType.MainBoard)
         {
             var deviceLogMessage = new ChannelDeviceLogEntry
             {

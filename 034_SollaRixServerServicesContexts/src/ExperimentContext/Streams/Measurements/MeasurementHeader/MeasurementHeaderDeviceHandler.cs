@@ -58,9 +58,9 @@ public class MeasurementHeaderDeviceHandler : IHandleDeviceEvent
     {
         var measurementId = Guid.NewGuid();
 
-        // Only a cell in the Launched state is looked up; if none matches, the header is dropped
+        // Only a cell in the ScriptRunning state is looked up; if none matches, the header is dropped
         // after logging and the channel is never paused.
-        var cell = _experimentCache.GetCell(@event.DeviceId, @event.ChannelId, CellExecutionStateEnum.Launched, false);
+        var cell = _experimentCache.GetCell(@event.DeviceId, @event.ChannelId, CellExecutionStateEnum.ScriptRunning, false);
         if (cell is null)
         {
             _logger.LogError("Cannot find started Experiment in Cache. Event :{@Event}", @event);

@@ -58,9 +58,9 @@ public class MeasurementValueDeviceHandler : IHandleDeviceEvent
 
     private async Task ProcessValueListAsync(HeaderPayloadMessage<DataCreatedPayload> @event)
     {
-        // Only a cell in the Measuring state on this device and channel receives data; anything
+        // Only a cell in the ScriptRunning state on this device and channel receives data; anything
         // else is dropped with a warning.
-        var cell = _experimentCache.GetCell(@event.DeviceId, @event.ChannelId, CellExecutionStateEnum.Measuring, false);
+        var cell = _experimentCache.GetCell(@event.DeviceId, @event.ChannelId, CellExecutionStateEnum.ScriptRunning, false);
         if (cell == null)
         {
             _logger.LogWarning("Cannot find Started Cell. Data will be discarded. DeviceId:{DeviceId}, ChannelId:{ChannelId}", @event.DeviceId, @event.ChannelId);
@@ -160,10 +160,10 @@ public class MeasurementValueDeviceHandler : IHandleDeviceEvent
         IMeasurementValue fieldValue;
         switch (typeEnum)
         {
-            case MeasurementValueType.String:
+            case MeasurementValueType.Text:
                 fieldValue = new Contract.Infrastructure.Streams.Events.Values.StringMeasurementValue(value.Trim());
                 break;
-            case MeasurementValueType.Time:
+            case MeasurementValueType.Timespan:
                 // Blank time, decimal and integer fields become "0".
                 fieldValue = (string.IsNullOrWhiteSpace(value))
                     ? new Contract.Infrastructure.Streams.Events.Values.TimespanMeasurementValue("0")
