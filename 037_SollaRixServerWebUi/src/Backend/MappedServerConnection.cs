@@ -125,12 +125,12 @@ internal class MappedServerConnection : IMappedServerConnection
                         {
                             if (getId(viewModels[i]) == getId(newModel))
                             {
-                                SimpleMapper.Map(newModel, viewModels[i]);
+                                SimpleMapper.Map(newModel, viewModels[i], []);
                             }
                         }
                     }
                 }
-                else if (ev.ValueType.ImplementsInterface<IPatch>())
+                else if (typeof(IPatch).IsAssignableFrom(ev.ValueType))
                 {
                     // Patches that arrive before the first Set have nothing to apply to and yield
                     // an empty list.
@@ -186,8 +186,8 @@ internal class MappedServerConnection : IMappedServerConnection
             if (ev.Order is not null)
             {
                 // Items are sorted by their position in Order. An id missing from Order gets
-                // FindIndexOf's not-found result, and that result decides where the item ends up.
-                viewModels = viewModels?.OrderBy(i => ev.Order.FindIndexOf(o => o == getId(i))).ToArray();
+                // FindIndex's not-found result (-1), and that result decides where the item ends up.
+                viewModels = viewModels?.OrderBy(i => Array.FindIndex(ev.Order, o => o == getId(i))).ToArray();
             }
 
             return new SubscriptionListResult<TViewModel>(viewModels ?? Array.Empty<TViewModel>()) { TotalCount = totalCount, InitialLoadingTime = initialLoadingTime, InitialServerProcessingTime = initialServerProcessingTime };

@@ -106,7 +106,7 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
             .AddMessagePackProtocol(options =>
             {
                 var resolver = CompositeResolver.Create(
-                    options: [new SafeDictionaryFormatter()],
+                    formatters: [new SafeDictionaryFormatter()],
                     resolvers:
                     [
                         TypelessContractlessStandardResolver.Instance,
@@ -182,7 +182,7 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
             return Disposable.Create(() =>
             {
                 subscription.Dispose();
-                _subscriptions.TryRemove(subscriptionKey, out _);
+                _subscriptions.TryRemove(subscriptionKey, out var _);
             });
         });
     }
@@ -215,7 +215,7 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
             {
                 disposable.Dispose();
                 subscription.Dispose();
-                _subscriptions.TryRemove(subscriptionKey, out _);
+                _subscriptions.TryRemove(subscriptionKey, out var _);
             });
         });
     }
@@ -306,7 +306,7 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
         }
     }
 
-    private async Task<Result<TResult>> InternalMessagePackQueryAsync<TResult>(ISubscribableSingleQuery<TResult> query)
+    private async Task<Result<TResult>> InternalMessagePackQueryAsync<TResult>(ISingleQuery<TResult> query)
     {
         try
         {
@@ -334,7 +334,7 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
         return await InternalMessagePackQueryAsync(query).ConfigureAwait(false);
     }
 
-    public async Task<Result<TResult>> QueryAsync<TResult>(ISubscribableSingleQuery<TResult> query)
+    public async Task<Result<TResult>> QueryAsync<TResult>(ISingleQuery<TResult> query)
         where TResult : IServerDto
     {
         return await InternalMessagePackQueryAsync(query).ConfigureAwait(false);
@@ -415,8 +415,8 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
                 "Checking server version: {ServerVersion} and webclient version: {WebclientVersion} for equality",
                 serverVersion, webclientVersion);
 
-            var normalizedWebvclient = webclientVersion.Normalize();
-            var normalizedServer = serverVersion.Normalize();
+            var normalizedWebvclient = Normalize(webclientVersion);
+            var normalizedServer = Normalize(serverVersion);
             if (normalizedWebvclient.CompareTo(normalizedServer) != 0)
             {
                 _logger.LogWarning(
@@ -441,6 +441,10 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
 
         return false;
     }
+
+    /// <summary>Missing parts count as 0, so 1.2 equals 1.2.0.0.</summary>
+    private static Version Normalize(Version version)
+        => new(version.Major, version.Minor, Math.Max(version.Build, 0), Math.Max(version.Revision, 0));
 
     private async Task HandleReconnectExceptionAsync(HubConnection connection, Exception e)
     {

@@ -6,7 +6,7 @@ namespace SollaRix.Server.WebUi.Backend;
 /// </summary>
 public record class ServerConnectionResult
 {
-    public ServerConnectionResult(ServerConnectionState State, string HostName)
+    public ServerConnectionResult(ServerConnectionState State, string? HostName = null)
     {
         this.State = State;
         this.HostName = HostName;
@@ -14,12 +14,12 @@ public record class ServerConnectionResult
 
     public ServerConnectionState State { get; init; }
 
-    public string HostName { get; init; }
+    public string? HostName { get; init; }
 
     /// <summary>
     /// Lets callers write var (state, host) = result.
     /// </summary>
-    public void Deconstruct(out ServerConnectionState State, out string HostName)
+    public void Deconstruct(out ServerConnectionState State, out string? HostName)
     {
         State = this.State;
         HostName = this.HostName;

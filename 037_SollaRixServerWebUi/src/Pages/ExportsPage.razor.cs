@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 
-using SollaRix.Server.Commands.Contract.Dtos;
 using SollaRix.Server.Domain.Experiments.Contract.Dtos;
 using SollaRix.Server.Domain.Systems.Contract.Exports;
 using SollaRix.Server.Utils.Common.Extensions;
@@ -9,7 +8,6 @@ using SollaRix.Server.WebUi.Shared.Controls.Grids;
 using SollaRix.Server.WebUi.Shared.Controls.Grids.DataProviders;
 using SollaRix.Server.WebUi.Shared.Icons;
 using SollaRix.Server.WebUi.Shared.Modals;
-using SollaRix.Server.WebUi.Shared.Validation;
 using SollaRix.Server.WebUi.Utils;
 
 using Havit.Blazor.Components.Web;

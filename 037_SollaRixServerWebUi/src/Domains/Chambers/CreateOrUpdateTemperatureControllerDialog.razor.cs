@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using SollaRix.Server.Domain.Chambers.Contract.Chambers.Dtos;
 using SollaRix.Server.Domain.Chambers.Contract.TemperatureControllers.Dtos;
 using SollaRix.Server.Domain.Chambers.Contract.TemperatureControllers.Requests;
 using SollaRix.Server.Utils.Common.Extensions;

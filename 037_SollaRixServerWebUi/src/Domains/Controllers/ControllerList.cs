@@ -16,7 +16,6 @@ using SollaRix.Server.Domain.Controllers.Contract.Dtos;
 using SollaRix.Server.WebUi.Domains.Controllers.Controls;
 using SollaRix.Server.WebUi.Shared.Layout;
 using SollaRix.Server.WebUi.Domains.Controllers.CreateConnections;
-using SollaRix.Server.WebUi.Domains.Controllers.UpdateController;
 using SollaRix.Server.WebUi.Shared.Modals;
 using SollaRix.Server.WebUi.Shared.Navigations;
 using SollaRix.Server.WebUi.Backend;

@@ -3,16 +3,13 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 
 using SollaRix.Server.WebUi.Domains.Experiments.Controls.Dialogs;
-using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Filters;
 using SollaRix.Server.WebUi.Shared;
 using SollaRix.Server.WebUi.Shared.Icons;
 using SollaRix.Server.WebUi.Shared.Navigations;
 using SollaRix.Server.WebUi.Shared.Dialogs;
 using SollaRix.Server.WebUi.Shared.Controls.Menus;
-using SollaRix.Server.WebUi.Shared.Controls.Tabs;
 using SollaRix.Server.WebUi.Shared.TooltipsAndOthers;
 using SollaRix.Server.WebUi.Domains.DataViews.UiSettings;
-using SollaRix.Server.WebUi.Domains.DataViews.Toolbars;
 using SollaRix.Server.WebUi.Domains.DataViews.Sidebars;
 using SollaRix.Server.WebUi.Domains.DataViews.Sidebars.Logs;
 using SollaRix.Server.WebUi.Domains.DataViews.Informations;

@@ -8,7 +8,6 @@ using SollaRix.Server.WebUi.Shared;
 using SollaRix.Server.WebUi.Shared.Controls.Grids;
 using SollaRix.Server.WebUi.Shared.Controls.Grids.DataProviders;
 using SollaRix.Server.WebUi.Shared.Icons;
-using SollaRix.Server.WebUi.Shared.McData;
 using SollaRix.Server.WebUi.Shared.Modals;
 using SollaRix.Server.WebUi.Shared.Navigations;
 using Microsoft.AspNetCore.Components;

@@ -1,14 +1,12 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using SollaRix.Server.Commands.Formatters;
 using SollaRix.Server.Domain.TestCells.Contract.Dtos;
 using SollaRix.Server.Domain.TestCells.Contract.Requests;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Shared.Controls.Grids;
 using SollaRix.Server.WebUi.Shared.Controls.Grids.DataProviders;
-using SollaRix.Server.WebUi.Domains.TestCellComponents.Services;
 using SollaRix.Server.WebUi.Shared;
 using SollaRix.Server.WebUi.Shared.Icons;
 using SollaRix.Server.WebUi.Shared.Modals;

@@ -224,7 +224,7 @@ public class ElDialogEditForm<TContext> : ComponentBase
 		{
 			await _dialog.HideAsync(_dialog.Context);
 		}
-		else if (reason.Messages.All(i => i.Severity != Utils.Common.Validation.ValidationErrorEnumeration.Error))
+		else if (reason.Messages.All(i => i.Severity != SollaRix.Server.Utils.Common.Validation.ValidationErrorEnumeration.Error))
 		{
 			LetUserConfirmReadInformation();
 		}

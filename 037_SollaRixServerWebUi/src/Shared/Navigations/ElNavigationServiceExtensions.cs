@@ -7,15 +7,12 @@ using SollaRix.Server.WebUi.Domains.Chambers;
 using SollaRix.Server.WebUi.Domains.Controllers;
 using SollaRix.Server.WebUi.Domains.DataViews;
 using SollaRix.Server.WebUi.Domains.Debugging;
-using SollaRix.Server.WebUi.Domains.Documentations;
 using SollaRix.Server.WebUi.Domains.Experiments;
 using SollaRix.Server.WebUi.Domains.Scripts;
 using SollaRix.Server.WebUi.Domains.Scripts.Composer;
 using SollaRix.Server.WebUi.Domains.Scripts.Lua;
 using SollaRix.Server.WebUi.Domains.TestCells;
 using SollaRix.Server.WebUi.Pages;
-using ApplicationRestartAndWait = SollaRix.Server.WebUi.Pages.ApplicationRestartAndWait;
-using DashboardPage = SollaRix.Server.WebUi.Domains.Dashboard.DashboardPage;
 using Information = SollaRix.Server.WebUi.Pages.Information;
 
 namespace SollaRix.Server.WebUi.Shared.Navigations

@@ -6,7 +6,6 @@ using SollaRix.Server.Domain.Scripts.Contract.Requests;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.ErrorHandling;
-using SollaRix.Server.WebUi.Logging;
 using SollaRix.Server.WebUi.Shared.Icons;
 using SollaRix.Server.WebUi.Shared.Modals;
 using SollaRix.Server.WebUi.Shared.Validations;

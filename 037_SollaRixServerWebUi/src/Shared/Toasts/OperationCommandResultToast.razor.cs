@@ -1,4 +1,3 @@
-using SollaRix.Server.Commands.Common;
 using SollaRix.Server.Domain.Systems.Contract.BackgroundJobs;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Common.Reasons;

@@ -1,5 +1,4 @@
 using SollaRix.Server.Domain.Controllers.Contract.Discovery.Dtos;
-using SollaRix.Server.Extensions;
 using System.ComponentModel.DataAnnotations;
 
 namespace SollaRix.Server.WebUi.Domains.Controllers.CreateConnections;

@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using DataViewDto = SollaRix.Server.Domain.Measurements.Contract.DataViews.DataViewDto;
 using DataViewChartsDeleteCommand = SollaRix.Server.Domain.Measurements.Contract.DataViews.DataViewChartsDeleteCommand;
 
 namespace SollaRix.Server.WebUi.Domains.DataViews.ChartDefinitions;

@@ -6,8 +6,6 @@ using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Utils;
 using SollaRix.Server.WebUi.Shared;
-using SollaRix.Server.WebUi.DataExports;
-using SollaRix.Server.WebUi.DataExports.Helpers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Logging;

@@ -4,9 +4,7 @@ using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.DataViews;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Domains.DataViews.UiSettings;
-using SollaRix.Server.WebUi.Domains.DesignDemo.ToDo;
 using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts;
-using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Filters;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 

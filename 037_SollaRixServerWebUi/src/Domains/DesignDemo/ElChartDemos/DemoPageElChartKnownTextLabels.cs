@@ -1,16 +1,11 @@
 using SollaRix.Server.Domain.Common.Contract.Charts;
-using SollaRix.Server.Domain.Common.Contract.Charts.ValueFilters;
 using SollaRix.Server.Domain.Common.Contract.ScriptExecutions;
-using SollaRix.Server.Domain.Common.Contract.ScriptExecutions.Logs;
 using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.DataViews;
 using SollaRix.Server.Domain.Systems.Contract;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Domains.DataViews.UiSettings;
-using SollaRix.Server.WebUi.Domains.DesignDemo.ToDo;
-using SollaRix.Server.WebUi.Domains.Measurements;
 using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts;
-using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Filters;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 

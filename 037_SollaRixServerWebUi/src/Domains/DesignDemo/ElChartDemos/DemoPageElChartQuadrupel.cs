@@ -7,7 +7,6 @@ using SollaRix.Server.Domain.Measurements.Contract.ScriptExecutions;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Domains.DataViews.UiSettings;
 using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts;
-using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Filters;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 

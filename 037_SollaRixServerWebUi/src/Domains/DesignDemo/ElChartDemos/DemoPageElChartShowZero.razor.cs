@@ -4,8 +4,6 @@ using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.DataViews;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Domains.DataViews.UiSettings;
-using SollaRix.Server.WebUi.Domains.DesignDemo.ToDo;
-using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Filters;
 using Microsoft.AspNetCore.Components;
 
 namespace SollaRix.Server.WebUi.Domains.DesignDemo.ElChartDemos;

@@ -3,7 +3,6 @@ using SollaRix.Server.Domain.Common.Contract.ScriptExecutions;
 using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.DataViews;
 using SollaRix.Server.Utils.Common.Extensions;
-using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Filters;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 

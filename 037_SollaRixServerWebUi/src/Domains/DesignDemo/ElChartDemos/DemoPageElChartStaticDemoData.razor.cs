@@ -1,9 +1,7 @@
 using SollaRix.Server.Domain.Common.Contract.Charts;
 using Microsoft.AspNetCore.Components;
-using SollaRix.Server.WebUi.Domains.DesignDemo.ToDo;
 using SollaRix.Server.WebUi.Domains.DataViews.UiSettings;
 using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts;
-using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Filters;
 using SollaRix.Server.Domain.Measurements.Contract.DataViews;
 using SollaRix.Server.Utils.Common.Extensions;
 using System;

@@ -1,13 +1,11 @@
 using SollaRix.Server.Domain.Common.Contract.Charts;
 using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.DataViews;
-using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Filters;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Common.Json;
-using SollaRix.Server.WebUi.Domains.DesignDemo.ToDo;
 using SollaRix.Server.WebUi.Domains.DataViews.UiSettings;
 namespace SollaRix.Server.WebUi.Domains.DesignDemo.ElChartDemos;
 

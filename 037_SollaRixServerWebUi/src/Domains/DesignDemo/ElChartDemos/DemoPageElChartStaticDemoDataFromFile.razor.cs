@@ -2,14 +2,12 @@ using SollaRix.Server.Domain.Common.Contract.Charts;
 using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.DataViews;
 using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts;
-using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Filters;
 using Microsoft.AspNetCore.Components;
 
 namespace SollaRix.Server.WebUi.Domains.DesignDemo.ElChartDemos;
 
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Domains.DataViews.UiSettings;
-using SollaRix.Server.WebUi.Domains.DesignDemo.ToDo;
 using SollaRix.Server.WebUi.Settings;
 
 public partial class DemoPageElChartStaticDemoDataFromFile 

@@ -4,7 +4,6 @@ using SollaRix.Server.Domain.Measurements.Contract.DataViews.Requests;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.DataViews;
-using SollaRix.Server.WebUi.Domains.DataViews.ChartDefinitions.DuplicateChartWithFieldDialog;
 using SollaRix.Server.WebUi.Domains.DataViews.Filters;
 using SollaRix.Server.WebUi.Domains.DataViews.Helpers;
 using SollaRix.Server.WebUi.Domains.DataViews.UiSettings;

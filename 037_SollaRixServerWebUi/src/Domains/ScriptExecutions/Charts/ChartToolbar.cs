@@ -11,7 +11,6 @@ using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.DataViews;
 using SollaRix.Server.WebUi.Domains.DataViews.Filters;
 using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Extensions;
-using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Filters;
 using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Units;
 using SollaRix.Server.WebUi.Shared;
 using SollaRix.Server.WebUi.Shared.Icons;

@@ -4,7 +4,6 @@ using SollaRix.Server.Domain.Common.Contract.Scripts.Dtos;
 using SollaRix.Server.Domain.Experiments.Contract;
 using SollaRix.Server.Domain.Experiments.Contract.Dtos;
 using SollaRix.Server.Domain.Scripts.Contract.Requests;
-using SollaRix.Server.Domain.Scripts.Contract.Requests.Extensions;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Common.Json;

@@ -83,7 +83,7 @@ public class LuaScriptPage : ComponentBase, IDisposable, INavigationEventListene
 	private bool _isDirty;
 	private CustomValidation _customValidation = new();
 	private bool _firstEditorChange = true;
-	private Utils.Common.Reasons.Dtos.ReasonDto? _reason;
+	private SollaRix.Server.Utils.Common.Reasons.Dtos.ReasonDto? _reason;
 	private IDisposable? _subscription;
 
 	private ElDeleteDialog<headerDomains.Dtos.ScriptDto> _deleteDialog = null!;

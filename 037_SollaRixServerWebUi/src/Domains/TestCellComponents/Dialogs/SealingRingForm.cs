@@ -3,7 +3,6 @@ using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Shared.DynamicFields;
 using SollaRix.Server.WebUi.Shared.Icons;
-using SollaRix.Server.WebUi.Shared.SubForms;
 using SollaRix.Server.WebUi.Shared.Validations;
 using Havit.Blazor.Components.Web.Bootstrap;
 using Microsoft.AspNetCore.Components;

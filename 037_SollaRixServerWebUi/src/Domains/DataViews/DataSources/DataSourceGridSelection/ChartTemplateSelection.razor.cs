@@ -12,7 +12,6 @@ using SollaRix.Server.Domain.Measurements.Contract.DataViews.Requests;
 using SollaRix.Server.Domain.Measurements.Contract.Templates;
 using SollaRix.Server.Domain.Measurements.Contract.Templates.Requests;
 using SollaRix.Server.Utils.Common.CQRS;
-using SollaRix.Server.Commands.Execution;
 using SollaRix.Server.WebUi.Backend;
 
 namespace SollaRix.Server.WebUi.Domains.DataViews.DataSources.DataSourceGridSelection

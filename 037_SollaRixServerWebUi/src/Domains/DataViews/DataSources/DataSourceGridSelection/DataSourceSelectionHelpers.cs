@@ -1,12 +1,6 @@
 using SollaRix.Server.Domain.Measurements.Contract.DataViews;
-using SollaRix.Server.ScriptLanguageServer;
 using SollaRix.Server.WebUi.Backend;
-using SollaRix.Server.WebUi.Components.TreeSelect;
-using SollaRix.Server.WebUi.Domains.CommonSystems.TestPanels.TestCells.TestCell;
-using SollaRix.Server.WebUi.Domains.CommonSystems.TestPanels.TestCells.TestCellSelection;
-using SollaRix.Server.WebUi.Domains.DataViews.DataSource;
 using SollaRix.Server.WebUi.Domains.DataViews.DataSources.DataSourceTreeSelection;
-using SollaRix.Server.WebUi.WebAssemblySignalRHub;
 
 namespace SollaRix.Server.WebUi.Domains.DataViews.DataSources.DataSourceGridSelection;
 

@@ -10,7 +10,6 @@ using SollaRix.Server.Domain.TestCells.Contract;
 using SollaRix.Server.Domain.TestCells.Contract.Dtos;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Backend;
-using SollaRix.Server.WebUi.Domains.Scripts.Components;
 using SollaRix.Server.WebUi.Utils;
 using Havit.Blazor.Components.Web;
 using Havit.Blazor.Components.Web.Bootstrap;

@@ -7,7 +7,6 @@ using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Common.Guids;
 using SollaRix.Server.WebUi.Domains.DataViews.ChartDefinitions.Selections;
-using SollaRix.Server.WebUi.Services.Shared;
 using SollaRix.Server.WebUi.Shared;
 using SollaRix.Server.WebUi.Shared.Controls.Grids;
 using SollaRix.Server.WebUi.Shared.Controls.Grids.DataProviders;

@@ -5,7 +5,6 @@ using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.DataViews.Sidebars.Status;
 using SollaRix.Server.WebUi.Shared;
-using SollaRix.Server.WebUi.Shared.Controls.Paginations;
 using SollaRix.Server.WebUi.Shared.Icons;
 using Havit.Blazor.Components.Web;
 using Havit.Blazor.Components.Web.Bootstrap;

@@ -1,4 +1,3 @@
-using SollaRix.Server.WebUi.Domains.ScriptExecutions.ConnectionMatrices;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 

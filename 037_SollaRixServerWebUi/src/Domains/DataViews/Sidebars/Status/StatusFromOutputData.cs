@@ -1,4 +1,3 @@
-using SollaRix.Server.WebUi.Domains.ScriptExecutions.ConnectionMatrices;
 using SollaRix.Server.WebUi.Shared.ScriptExecutions.ConnectionMatrices;
 
 namespace SollaRix.Server.WebUi.Domains.DataViews.Sidebars.Status;

@@ -15,7 +15,6 @@ using SollaRix.Server.WebUi.Shared.Modals;
 using Havit.Blazor.Components.Web.Bootstrap;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using EditMode = SollaRix.Server.WebUi.Domains.TestCells.Controls.EditMode;
 
 namespace SollaRix.Server.WebUi.Domains.Experiments.Controls.Composition;
 

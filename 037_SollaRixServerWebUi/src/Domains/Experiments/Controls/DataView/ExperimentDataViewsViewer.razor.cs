@@ -3,7 +3,6 @@ using SollaRix.Server.Domain.Measurements.Contract.DataViews;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.DataViews.DataSources;
-using SollaRix.Server.WebUi.Shared.Controls.Values;
 using SollaRix.Server.WebUi.Shared.Icons;
 using SollaRix.Server.WebUi.Shared.Modals;
 using SollaRix.Server.WebUi.Shared.Navigations;

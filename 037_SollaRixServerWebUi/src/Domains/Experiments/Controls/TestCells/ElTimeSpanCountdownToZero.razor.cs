@@ -15,7 +15,7 @@ public class ElTimeSpanCountdownToZero : ComponentBase, IDisposable
     [Parameter, EditorRequired]
     public required DateTimeOffset Until { get; set; }
 
-    private Timer? _timer;
+    private System.Timers.Timer? _timer;
     private TimeSpan _time = TimeSpan.FromSeconds(0);
 
     protected override void OnInitialized() => StartCountdown();
@@ -44,7 +44,7 @@ public class ElTimeSpanCountdownToZero : ComponentBase, IDisposable
             return;
         }
 
-        _timer = new Timer(1000);
+        _timer = new System.Timers.Timer(1000);
         _timer.Elapsed += OnTimerElapsed;
         _timer.AutoReset = true;
         _timer.Start();

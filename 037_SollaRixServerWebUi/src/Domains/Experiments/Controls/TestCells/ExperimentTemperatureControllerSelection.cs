@@ -9,7 +9,6 @@ using SollaRix.Server.Domain.Chambers.Contract.TemperatureControllers.Dtos;
 using SollaRix.Server.WebUi.Shared.Icons;
 using Microsoft.AspNetCore.Components.Web;
 using Havit.Blazor.Components.Web;
-using SollaRix.Server.WebUi.Shared.PropertyInputs;
 using SollaRix.Server.Domain.Controllers.Contract.Commands;
 using SollaRix.Server.WebUi.Shared.Navigations;
 

@@ -2,7 +2,6 @@ using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Common.Reasons.Dtos;
 using SollaRix.Server.WebUi.Shared;
 using SollaRix.Server.WebUi.Shared.Controls.Inputs;
-using SollaRix.Server.WebUi.Shared.Controls.Rendering;
 using Havit.Blazor.Components.Web.Bootstrap;
 using Microsoft.AspNetCore.Components;
 

@@ -1,7 +1,6 @@
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Extensions;
 using SollaRix.Server.WebUi.Shared;
-using SollaRix.Server.WebUi.Shared.Controls.Rendering;
 using Havit.Blazor.Components.Web;
 using Havit.Blazor.Components.Web.Bootstrap;
 using Microsoft.AspNetCore.Components;

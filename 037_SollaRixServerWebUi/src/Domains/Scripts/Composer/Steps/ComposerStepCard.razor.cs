@@ -8,8 +8,6 @@ using SollaRix.Server.WebUi.Extensions;
 using SollaRix.Server.WebUi.Shared.Controls.Disgnostics;
 using SollaRix.Server.WebUi.Domains.Scripts.Composer.Steps.Types;
 using SollaRix.Server.WebUi.Domains.Scripts.Composer.Steps.Limits;
-using SollaRix.Server.WebUi.Domains.Scripts.Composer.Steps.RecordingCriteria;
-using SollaRix.Server.WebUi.Domains.Scripts.Composer.Steps.Ranges;
 
 namespace SollaRix.Server.WebUi.Domains.Scripts.Composer.Steps;
 

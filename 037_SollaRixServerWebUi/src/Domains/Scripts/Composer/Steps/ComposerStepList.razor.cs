@@ -6,7 +6,6 @@ using SollaRix.Server.Domain.Common.Contract.ComposerContents.Models;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Extensions;
 using SollaRix.Server.WebUi.Shared.Controls.Grids.DataProviders;
-using SollaRix.Server.Domain.Common.Contract.ComposerContents.Models.StepTypeConfigurations;
 using SollaRix.Server.WebUi.Shared.Icons;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;

@@ -65,7 +65,7 @@ public class ElGridSubscriptionDataProvider<TServerDto> :
 				// An error result is logged and delivered as an empty list with a null total.
 				var serverDtos = data.Value?.Items ?? [];
 				await onNewDataAsync(serverDtos.ToList(), data.Value?.TotalCount).ConfigureAwait(false);
-			}).SubscribeResult(_logger, nameOfOperation: "EL-Grid Data Provider Subscription");
+			}).SubscribeResult(_logger, description: "EL-Grid Data Provider Subscription");
 
 		return Task.CompletedTask;
 	}

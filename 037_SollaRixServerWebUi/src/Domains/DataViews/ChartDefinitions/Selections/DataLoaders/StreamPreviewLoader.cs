@@ -2,7 +2,6 @@ using SollaRix.Server.Domain.Common.Contract.Charts;
 using SollaRix.Server.WebUi.Backend;
 using Microsoft.Extensions.Logging;
 using SollaRix.Server.Domain.Measurements.Contract;
-using SollaRix.Server.Domain.Measurements.Contract.Data;
 using SollaRix.Server.Domain.Measurements.Contract.Streams;
 using SollaRix.Server.Utils.Common.Results;
 

@@ -20,7 +20,7 @@ namespace SollaRix.Server.WebUi.Domains.Scripts.Composer.Steps.Types;
 public class ComposerStepTypeCard : ComponentBase
 {
     private ConnectionMatrixViewModelOptions? _connectionMatrixViewModelOptions;
-    private Utils.Common.Reasons.Dtos.ReasonMessagesDto[]? _indexedReasonMessages;
+    private SollaRix.Server.Utils.Common.Reasons.Dtos.ReasonMessagesDto[]? _indexedReasonMessages;
     private bool _shouldRender;
     private int _hashCode;
 
