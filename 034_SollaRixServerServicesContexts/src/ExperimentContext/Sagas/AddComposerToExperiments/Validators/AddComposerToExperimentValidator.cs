@@ -1,7 +1,4 @@
-using SollaRix.Server.Contract.Contexts.CellTrendContext.Aggregates.CellTrend.Data;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Graph.Data;
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Scene.Data;
-using SollaRix.Server.Contract.Extentions;
+using static SollaRix.Server.Contract.Extentions;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate;
@@ -54,7 +51,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.AddComposerT
                 rules.RuleFor(item => item.ComposerId)
                 .Must(composerId => scriptComposerReader.Get().SingleOrDefault(item => item.ResponseId == composerId) is not null)
                 .WithMessage("ScriptComposer does not exist.")
-                .WithName(nameof(ScriptComposer))
+                .WithName("ScriptComposer")
                 .WithErrorCode(Name + "_1")
                 .BuildWithError();
 
@@ -108,7 +105,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.AddComposerT
                         && model.CellGroupId == item.CellGroupId
                         && model.IsExperimentComposer) is null;
                 })
-                .WithName(nameof(ComposerBase.Name))
+                .WithName("Name")
                 .WithErrorCode(Name + "_3")
                 .WithSeverity(Severity.Error);
             })
