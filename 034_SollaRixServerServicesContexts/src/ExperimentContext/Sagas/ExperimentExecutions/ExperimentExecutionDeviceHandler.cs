@@ -236,7 +236,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
                     }
                 }
 
-                _logger.LogDebug("{DeviceId}-{ChannelId}-> : Could not find Cell with state InitialResetRunning in ExperimentCache, currently this is default behavior when scripts are finished", initComplete.DeviceId, initComplete.ChannelId);
+                _logger.LogDebug("{DeviceId}-{ChannelId}-> : Could not find Cell with state StartingWithReset in ExperimentCache, currently this is default behavior when scripts are finished", initComplete.DeviceId, initComplete.ChannelId);
                 return DispatchResult.Default;
             }
 

@@ -441,7 +441,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
         }
 
         /// <summary>
-        /// Only Resetting opens the channel log. Stopped, Aborted and Error close it. All other
+        /// Only StartingWithReset opens the channel log. Stopping, Aborting and UnrecoverableError close it. All other
         /// states leave it alone.
         /// </summary>
         private async Task NotifyChannelLogIfRequiredAsync(StateChangedCellExecution @event)

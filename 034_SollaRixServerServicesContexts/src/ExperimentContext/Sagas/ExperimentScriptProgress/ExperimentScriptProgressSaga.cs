@@ -120,7 +120,7 @@ public class ExperimentScriptProgressSaga : SagaBase, ILiveDataRegistry
             {
                 foreach (var createdScript in cell.Scripts)
                 {
-                    // Each script starts at zero percent in the Initial state, with a new response
+                    // Each script starts at zero percent in the Waiting state, with a new response
                     // id and version zero.
                     var scriptProgress = new ExperimentScriptProgress(Guid.NewGuid(), 0, @event.AggregateId, cell.ExperimentCellId,
                         createdScript.ComposerId, createdScript.ScriptId, ScriptState.Waiting);

@@ -16,7 +16,7 @@ public class ScriptProgressPublisher : IPublisher<ScriptProgressLiveData>
 {
     private readonly ILogger _logger;
     /// <summary>
-    /// Until the first change, subscribers receive Initial at zero percent.
+    /// Until the first change, subscribers receive Waiting at zero percent.
     /// </summary>
     private readonly BehaviorSubject<ScriptProgressLiveData> _progressSubject = new(new ScriptProgressLiveData
     {

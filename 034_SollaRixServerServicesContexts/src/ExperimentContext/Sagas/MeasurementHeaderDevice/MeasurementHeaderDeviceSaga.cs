@@ -585,7 +585,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.MeasurementH
             {
                 if (_experimentCache.FieldListCache.TryGetValue(item, out var fieldList))
                 {
-                    // Only ExperimentOutput lists are candidates for reuse.
+                    // Only Output lists are candidates for reuse.
                     if(fieldList.FielListType != FieldListTypeEnum.Output)
                         continue;
                     fieldLists.Add(new MeasurementFieldList

@@ -121,7 +121,7 @@ public class ExportExecutionSaga : SagaBase
             "Registering new ExportProcessor. IsLogfile : {IsLogfile}, Destination: {Destination} ChannelId : {ChannelId}",
             exportExecution.IsLogfile, exportExecution.Destination, exportExecution.ChannelId);
 
-        // Only file+StreamCSV, http(s)+StreamCommaJson and log exports get a processor; any other
+        // Only file+Csv, http(s)+Json and log exports get a processor; any other
         // combination is logged and nothing is registered, so the export stays marked started
         // without running.
         IExportExecutionProcessor? writer = null;

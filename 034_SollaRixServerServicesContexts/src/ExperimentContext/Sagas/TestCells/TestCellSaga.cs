@@ -863,7 +863,7 @@ public class TestCellSaga : SagaBase
 
     /// <summary>
     /// Only a stop for a cell execution ends in a stop command, and only when the simple state is
-    /// Stopped and the detailed state is Disconnected or Error. Any other state change returns
+    /// Stopped and the detailed state is Idle (the channel is released) or UnrecoverableError. Any other state change returns
     /// without doing anything.
     /// </summary>
     private Task HandleAsync(StateChangedCellExecution @event)
@@ -880,7 +880,7 @@ public class TestCellSaga : SagaBase
                 return Task.CompletedTask;
             }
 
-            if (@event.State != CellExecutionStateEnum.Aborting && @event.State != CellExecutionStateEnum.UnrecoverableError)
+            if (@event.State != CellExecutionStateEnum.Idle && @event.State != CellExecutionStateEnum.UnrecoverableError)
             {
                 return Task.CompletedTask;
             }
