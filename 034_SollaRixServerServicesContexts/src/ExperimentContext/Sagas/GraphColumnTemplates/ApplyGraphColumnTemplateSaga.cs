@@ -807,10 +807,10 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.GraphColumnT
             // Any value not listed throws, which stops the field list event from being stored.
             return fieldType switch
             {
-                FieldType.Undefined => FieldTypeEnum.Undefined,
-                FieldType.Bool => FieldTypeEnum.Bool,
-                FieldType.Float => FieldTypeEnum.Float,
-                FieldType.String => FieldTypeEnum.String,
+                FieldType.Text => FieldTypeEnum.Text,
+                FieldType.Decimal => FieldTypeEnum.Decimal,
+                FieldType.Integer => FieldTypeEnum.Integer,
+                FieldType.Timespan => FieldTypeEnum.Timespan,
                 _ => throw new ArgumentOutOfRangeException(nameof(fieldType), fieldType, null)
             };
         }

@@ -1,3 +1,4 @@
+using static SollaRix.Server.Contract.Extentions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -287,7 +288,7 @@ public class QsAutoCreateExperimentSaga : SagaBase
     {
         // The query supplies only the RefId. The visible name is built below.
         var experimentName =
-            await _getExperimentName.HandleAsync(new GetNoSingleQuery()).ConfigureAwait(false);
+            await _getExperimentName.HandleAsync(new GetNoSingleQuery(), CancellationToken.None).ConfigureAwait(false);
         // Names take the form "QS-{device}-{channel}-{variant name}". If earlier records already
         // start with that text, "-R-{count}" is added, so two earlier matches give
         // "QS-Dev1-Ch2-DA-R-2".
