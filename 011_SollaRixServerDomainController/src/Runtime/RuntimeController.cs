@@ -395,7 +395,7 @@ public class RuntimeController : IAsyncDisposable
     public async Task<Result<bool>> FactoryResetAsync()
     {
         CheckConnection();
-        return await _connection!.TellMaintenanceAsync(new FactoryResetAndShutdownControllerCommand()).ConfigureAwait(false);
+        return await _connection!.TellMaintenanceAsync(new FactoryResetAndRestartControllerCommand()).ConfigureAwait(false);
     }
 
     public async ValueTask DisposeAsync()

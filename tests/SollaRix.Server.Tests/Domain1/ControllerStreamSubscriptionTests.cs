@@ -78,7 +78,7 @@ public class ControllerStreamSubscriptionTests
         var connection = new StreamingConnection();
         var target = new Collector();
         var subscription = new ControllerStreamDataSubscription(NullLogger<ControllerStreamDataSubscription>.Instance, target, scheduler,
-            new StartStreamData(Execution, "data.csv", 40), _ => Task.CompletedTask) { Connection = connection };
+            new StartStreamData(Guid.NewGuid(), Execution, "data.csv", 40), _ => Task.CompletedTask) { Connection = connection };
         return (subscription, connection, target);
     }
 

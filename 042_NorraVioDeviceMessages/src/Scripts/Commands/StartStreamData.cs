@@ -3,10 +3,10 @@ using NorraVio.Device.Messages.Other;
 namespace NorraVio.Device.Messages.Scripts.Commands;
 
 /// <summary>
-/// Asks a controller to stream the lines of one output file of a script execution, starting at
+/// Asks the controller ControllerId to stream the lines of one output file of a script execution, starting at
 /// Position.
 /// </summary>
-public record StartStreamData(ScriptExecutionId ScriptExecutionId, string FileName, long Position) : IControllerRequest;
+public record StartStreamData(Guid ControllerId, ScriptExecutionId ScriptExecutionId, string FileName, long Position) : IControllerRequest;
 
 /// <summary>
 /// One item of such a stream: a data line, or an event such as the end of the file.
