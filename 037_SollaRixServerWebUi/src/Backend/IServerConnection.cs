@@ -3,7 +3,6 @@ using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.Streams;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Results;
-using Microsoft.AspNetCore.SignalR.Client;
 
 namespace SollaRix.Server.WebUi.Backend;
 
@@ -38,31 +37,4 @@ public interface IMappedServerConnection
     IObservable<Result<SubscriptionResult<TModel>>> Subscribe<TModel>(ISingleQuery<TModel> query) where TModel : IServerDto;
     IObservable<Result<SubscriptionResult<TModel>>> Subscribe<TModel>(ISubscribableSingleQuery<TModel> query) where TModel : IServerDto;
     IObservable<Result<SubscriptionListResult<TModel>>> SubscribeToList<TModel>(IListQuery<TModel> query) where TModel : IServerDto;
-}
-
-/// <summary>A hub stream that is (re)started on each connect.</summary>
-public interface IClientSubscription : IDisposable
-{
-    Task StartAsync(HubConnection connection);
-}
-
-public enum ServerConnectionState
-{
-    Disconnected,
-    Connected,
-    RestartRequiredOnConnect,
-}
-
-/// <summary>The client side of the hub's EntityListEvent: values arrive typed by MessagePack.</summary>
-public class ClientEntityListEvent
-{
-    public string ValueType { get; set; } = "";
-    public ClientEntityListEventItem[]? Set { get; set; }
-    public ClientEntityListEventItem[]? Added { get; set; }
-    public ClientEntityListEventItem[]? Updated { get; set; }
-    public ClientEntityListEventItem[]? Removed { get; set; }
-    public Guid[]? Order { get; set; }
-    public long? TotalCount { get; set; }
-    public long ServerDurationMilliseconds { get; set; }
-    public long SubscriptionMessageIndex { get; set; }
 }
