@@ -120,7 +120,7 @@ public class ControllerRuntimeRulesTests
         Assert.Equal("maintenance", link.Sent[3].Target);
         // The daemon's maintenance actor knows this name only.
         Assert.Equal("FactoryResetAndRestartControllerCommand", link.Sent[3].Message.GetType().Name);
-        Assert.IsType<GetDeviceState>(link.Sent[4].Message);
+        Assert.Equal("GetDeviceState", link.Sent[4].Message.GetType().Name);
         Assert.Empty(simulatedConnections.SignalR.Sent);
         await simulated.DisposeAsync();
     }
