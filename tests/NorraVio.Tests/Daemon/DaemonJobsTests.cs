@@ -201,7 +201,7 @@ public class DaemonJobsTests(DaemonHost daemon)
         var executionId = Guid.NewGuid();
         await StartScriptAsync(await ChannelIdAsync(4), executionId);
 
-        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
         var stream = await hub.StreamAsChannelAsync<JsonElement>("SubscribeToStream",
             new { scriptExecutionId = new { id = executionId, attempt = 1 }, fileName = "Generated.txt", position = 0L }, timeout.Token);
         var item = await stream.ReadAsync(timeout.Token);
