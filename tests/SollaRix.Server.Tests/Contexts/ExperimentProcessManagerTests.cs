@@ -69,4 +69,16 @@ public class ExperimentProcessManagerTests
         Assert.False((await manager.HandleAsync(command)).IsSuccessful);
         Assert.Single(addGraph.Handled);
     }
+
+    [Fact]
+    public async Task A_failing_AddGraph_returns_its_own_failure_result()
+    {
+        var addGraph = new Handler<AddGraph>(false, 7);
+        var manager = new AddGraphToMeasurementManager(NullLogger<AddGraphToMeasurementManager>.Instance, null!, addGraph);
+
+        var failed = await manager.HandleAsync(new AddGraphToMeasurement { AggregateId = Guid.NewGuid(), GraphId = Guid.NewGuid(), Name = "I(t)" });
+
+        Assert.False(failed.IsSuccessful);
+        Assert.Equal(7, failed.VersionNumber);
+    }
 }

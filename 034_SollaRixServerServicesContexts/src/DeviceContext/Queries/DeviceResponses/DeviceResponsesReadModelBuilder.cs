@@ -96,8 +96,8 @@ public class DeviceResponsesReadModelBuilder : CatchupReadModelBuilderBase
 
 		if (deviceInfo != null)
 		{
-			// Channels whose type is None drop out of every counter in CalculateChannelsAsync.
-			deviceInfo.HardwareDiscovered = @event.Type != ChannelHardwareType.None;
+			// Channels whose type is NoHardware drop out of every counter in CalculateChannelsAsync.
+			deviceInfo.HardwareDiscovered = @event.Type != ChannelType.NoHardware;
 
 			// CalculateChannelsAsync writes the counters onto the device, so it must run before
 			// UpsertAsync for the stored entry to carry them.

@@ -61,14 +61,13 @@ public class AddGraphToMeasurementManager : IHandleCommand<AddGraphToMeasurement
 
         var processManager = processManagerBuilder.Build();
 
-        // Afterwards the result comes from the last finished step on success, or otherwise from
-        // the last step marked for compensation.
+        // The run dequeues its steps, so they are kept here: on failure the result is that of the
+        // first step that did not succeed.
+        var steps = processManager.StepsToRun.ToList();
         await processManager.RunAsync().ConfigureAwait(false);
 
-        // Last throws if the matching list is empty, so a run that ends in another state without
-        // steps throws.
         return processManager.Currentstate == ProcessManagerStateMachineStates.Sucessful
             ? processManager.StepsFinished.Last().Change.Result
-            : processManager.StepsToCompensate.Last().Change.Result;
+            : steps.First(step => step.Change.Result?.IsSuccessful != true).Change.Result;
     }
 }

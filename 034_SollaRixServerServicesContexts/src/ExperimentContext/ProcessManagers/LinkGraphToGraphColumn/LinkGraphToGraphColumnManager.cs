@@ -84,13 +84,14 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Li
             var processManager = processManagerBuilder.Build();
 
 
+            var steps = processManager.StepsToRun.ToList();
             await processManager.RunAsync().ConfigureAwait(false);
 
-            // On success the caller gets the AddGraph result; otherwise the result of the last
-            // step queued for compensation, which holds the failure.
+            // On success the caller gets the AddGraph result; otherwise the result of the first
+            // step that did not succeed, which holds the failure.
             return processManager.Currentstate == ProcessManagerStateMachineStates.Sucessful
                 ? processManager.StepsFinished.Last().Change.Result
-                : processManager.StepsToCompensate.Last().Change.Result;
+                : steps.First(step => step.Change.Result?.IsSuccessful != true).Change.Result;
         }
     }
 }
