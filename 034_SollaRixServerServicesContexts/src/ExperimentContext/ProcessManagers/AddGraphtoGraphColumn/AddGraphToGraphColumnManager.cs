@@ -102,12 +102,13 @@ public class AddGraphToGraphColumnManager : IHandleCommand<AddGraphToGraphColumn
         // to DestinationGraphId.
         var processManager = builder.Build();
 
+        // The run dequeues its steps, so they are kept here: on failure the result is that of the
+        // first step that did not succeed.
+        var steps = processManager.StepsToRun.ToList();
         await processManager.RunAsync().ConfigureAwait(false);
 
-        // On failure the result comes from the last step that finished, which carries the error.
-        // Otherwise it comes from the last step recorded for compensation.
-        return processManager.Currentstate == ProcessManagerStateMachineStates.Failed
+        return processManager.Currentstate == ProcessManagerStateMachineStates.Sucessful
                    ? processManager.StepsFinished.Last().Change.Result
-                   : processManager.StepsToCompensate.Last().Change.Result;
+                   : steps.First(step => step.Change.Result?.IsSuccessful != true).Change.Result;
     }
 }
