@@ -3,7 +3,6 @@ using Microsoft.Extensions.Logging.Abstractions;
 using NorraVio.Device.Messages.Controllers;
 using NorraVio.Device.Messages.Controllers.Commands;
 using NorraVio.Device.Messages.Other;
-using NorraVio.Device.Messages.Requests;
 using NorraVio.Device.Messages.Scripts.Commands;
 using SollaRix.Server.Commands;
 using SollaRix.Server.Contract.Notifications;
@@ -120,7 +119,8 @@ public class ControllerRuntimeRulesTests
         Assert.Equal("maintenance", link.Sent[3].Target);
         // The daemon's maintenance actor knows this name only.
         Assert.Equal("FactoryResetAndRestartControllerCommand", link.Sent[3].Message.GetType().Name);
-        Assert.IsType<GetDeviceState>(link.Sent[4].Message);
+        Assert.Equal(typeof(ExecuteLuaCommand).Assembly, link.Sent[4].Message.GetType().Assembly);
+        Assert.Equal("GetDeviceState", link.Sent[4].Message.GetType().Name);
         Assert.Empty(simulatedConnections.SignalR.Sent);
         await simulated.DisposeAsync();
     }
