@@ -50,4 +50,9 @@ public class DelayedBackgroundOperation : BackgroundOperation
         
         return context;
     }
+
+    /// <summary>
+    /// The wrapped operation has no way to be stopped, so it runs to its end.
+    /// </summary>
+    public override Task StopAsync() => Task.CompletedTask;
 }

@@ -26,4 +26,42 @@ internal static class IntegrationApiKey
         // always 44 characters. Standard Base64 can hold '+', '/' and '=', but never '.'.
         return Convert.ToBase64String(bytes) + "." + Convert.ToBase64String(hash);
     }
+    /// <summary>
+    /// Checks a key made by GenerateKey: the signature must match its payload, and the tier after
+    /// the last ", " says whether it is a read or a write key.
+    /// </summary>
+    internal static bool TryValidateKey(string key, out bool isWriteKey, out bool isReadKey)
+    {
+        isWriteKey = false;
+        isReadKey = false;
+
+        var parts = key.Split('.');
+        if (parts.Length != 2)
+            return false;
+
+        byte[] bytes;
+        byte[] hash;
+        try
+        {
+            bytes = Convert.FromBase64String(parts[0]);
+            hash = Convert.FromBase64String(parts[1]);
+        }
+        catch (FormatException)
+        {
+            return false;
+        }
+
+        if (!CryptographicOperations.FixedTimeEquals(HMACSHA256.HashData(SigningKey, bytes), hash))
+            return false;
+
+        var payload = Encoding.UTF8.GetString(bytes);
+        var separator = payload.LastIndexOf(", ", StringComparison.Ordinal);
+        if (separator < 0)
+            return false;
+
+        var tier = payload[(separator + 2)..];
+        isWriteKey = tier == WriteTier;
+        isReadKey = tier == ReadTier;
+        return isWriteKey || isReadKey;
+    }
 }

@@ -1,6 +1,5 @@
 using Autofac;
 using SollaRix.Server.Utils.Certificates;
-using SollaRix.Server.Configurations.Statistics;
 using SollaRix.Server.Domain.Systems.Backup;
 using SollaRix.Server.Domain.Systems.Certificates;
 using SollaRix.Server.Domain.Systems.Certificates.Settings;

@@ -56,6 +56,7 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using ServerAdminSettings = SollaRix.Server.Settings.ServerAdminSettings;
 
 namespace SollaRix.Server.ContainerModules
 {
@@ -72,26 +73,26 @@ namespace SollaRix.Server.ContainerModules
             // below, and ImportFolder is fixed as a constructor parameter. The other settings
             // classes are bound the first time they are resolved instead.
             var commonSettings = new CommonSettings();
-            Program.Configuration.GetSection("Common").Bind(commonSettings);
+            App.Configuration.GetSection("Common").Bind(commonSettings);
 
             // The lambda returns this one object, so every consumer shares it. Configuration
             // changes after startup are not seen.
             builder.Register((_) => commonSettings).AsSelf().SingleInstance();
 
             var sagaSettings = new SagaSettings();
-            Program.Configuration.GetSection("Saga").Bind(sagaSettings);
+            App.Configuration.GetSection("Saga").Bind(sagaSettings);
 
             builder.Register((_) => sagaSettings).AsSelf().SingleInstance();
 
             var importSettings = new ImportSettings();
-            Program.Configuration.GetSection("Import").Bind(importSettings);
+            App.Configuration.GetSection("Import").Bind(importSettings);
 
             builder.Register((_) => importSettings).AsSelf().SingleInstance();
 
             builder.Register((_) =>
             {
                 var resultViewSettings = new ComposerScriptExportSettings();
-                Program.Configuration.GetSection("ComposerScriptExport").Bind(resultViewSettings);
+                App.Configuration.GetSection("ComposerScriptExport").Bind(resultViewSettings);
 
                 return resultViewSettings;
             }).As<IComposerScriptExportSettings>().GlobalAutofacRegistrationModifications().SingleInstance();
@@ -114,7 +115,7 @@ namespace SollaRix.Server.ContainerModules
             builder.Register((_) =>
             {
                 var controllerSshAdminSettings = new ControllerSshAdminSettings();
-                Program.Configuration.GetSection("ControllerSshAdmin").Bind(controllerSshAdminSettings);
+                App.Configuration.GetSection("ControllerSshAdmin").Bind(controllerSshAdminSettings);
 
                 return controllerSshAdminSettings;
             }).As<IControllerSshAdminSettings>().GlobalAutofacRegistrationModifications().SingleInstance();
@@ -122,7 +123,7 @@ namespace SollaRix.Server.ContainerModules
             builder.Register((_) =>
             {
                 var serverSettings = new ServerSettings();
-                Program.Configuration.GetSection("ServerSettings").Bind(serverSettings);
+                App.Configuration.GetSection("ServerSettings").Bind(serverSettings);
 
                 return serverSettings;
             }).As<IServerSettings>().GlobalAutofacRegistrationModifications().SingleInstance();
@@ -130,7 +131,7 @@ namespace SollaRix.Server.ContainerModules
             builder.Register((_) =>
             {
                 var serverAdminSettings = new ServerAdminSettings();
-                Program.Configuration.GetSection("ServerAdmin").Bind(serverAdminSettings);
+                App.Configuration.GetSection("ServerAdmin").Bind(serverAdminSettings);
 
                 return serverAdminSettings;
             }).As<IServerAdminSettings>().GlobalAutofacRegistrationModifications().SingleInstance();
@@ -144,7 +145,7 @@ namespace SollaRix.Server.ContainerModules
             builder.Register((ctx) =>
             {
                 var clientSetupSettings = new ClientSetupSettings();
-                Program.Configuration.GetSection("ClientSetup").Bind(clientSetupSettings);
+                App.Configuration.GetSection("ClientSetup").Bind(clientSetupSettings);
 
                 var versionNumber = ctx.Resolve<IVersionNumber>();
 

@@ -3,7 +3,6 @@ using SollaRix.Server.Contract.Connections.Query;
 using SollaRix.Server.Contract.Connections.Query.Statistics.Collector;
 using SollaRix.Server.Contract.Infrastructure.Ping;
 using SollaRix.Server.Contract.Infrastructure.Settings;
-using SollaRix.Server.Control.All;
 using SollaRix.Server.Extensions;
 using SollaRix.Server.PatTester;
 using SollaRix.Server.PatTester.Controller;
@@ -41,7 +40,7 @@ public class DeviceModule : Autofac.Module
         // Bound once while the container is built, so the version setting is read from
         // configuration only at startup; changes after that are not seen.
         var mc = new MinimumRequiredControllerVersionSetting();
-        Program.Configuration.GetSection("MinimumRequiredControllerVersion").Bind(mc);
+        App.Configuration.GetSection("MinimumRequiredControllerVersion").Bind(mc);
         builder.Register(_ => mc).AsSelf().SingleInstance();
             
         // StatisticsCollector is registered again further down as all its interfaces; for

@@ -1,6 +1,5 @@
 using Autofac;
 using SollaRix.Server.Contract.Infrastructure.Tools;
-using SollaRix.Server.Control.All;
 using SollaRix.Server.Tools;
 using Newtonsoft.Json;
 using Rssdp;

@@ -39,7 +39,7 @@ namespace SollaRix.Server.ContainerModules
             var eventStoreSettings = new EventstoreSettings();
             // Settings are read once at container build time, so changes to the "EventStore"
             // section need a restart to take effect.
-            Program.Configuration.GetSection("EventStore").Bind(eventStoreSettings);
+            App.Configuration.GetSection("EventStore").Bind(eventStoreSettings);
             builder.RegisterInstance(eventStoreSettings).SingleInstance();
 
             // Only assemblies already loaded whose name starts with "sollarix" (any case) are

@@ -29,13 +29,8 @@ namespace SollaRix.Server.ContainerModules
             builder.RegisterType<Mediator>()
                    .As<IMediator>().GlobalAutofacRegistrationModifications().SingleInstance();
 
-            builder.Register<ServiceFactory>(context =>
-            {
-                var c = context.Resolve<IComponentContext>();
-                // The component context is resolved again rather than captured as is, so the
-                // factory stays usable after this registration lambda returns.
-                return t => c.Resolve(t);
-            });
+            // MediatR 12 takes its handlers from the container's IServiceProvider, which the
+            // Autofac host registers; it needs no ServiceFactory any more.
 
             var typesToRegister = new[] { typeof(IRequestHandler<,>), typeof(INotificationHandler<>) };
             // Hosted services are excluded so that handler scanning does not register them a

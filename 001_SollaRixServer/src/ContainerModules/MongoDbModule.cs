@@ -35,7 +35,7 @@ public class MongoDbModule : Module
         base.Load(builder);
 
         var mongoDbSettings = new MongoDbSettings();
-        Program.Configuration.GetSection("MongoDb").Bind(mongoDbSettings);
+        App.Configuration.GetSection("MongoDb").Bind(mongoDbSettings);
 
         // Serializers are global to the process and must be registered before any class map that
         // holds a Guid or TimeSpan is built, so keep these ahead of the lookups below. Guids are

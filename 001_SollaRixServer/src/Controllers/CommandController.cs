@@ -5,6 +5,7 @@ using System.Threading;
 using System.Text.Json;
 using System.Threading.Tasks;
 using SollaRix.Server.Commands;
+using SollaRix.Server.Configurations;
 using Microsoft.AspNetCore.Mvc;
 using SollaRix.Server.Commands.Contract;
 using SollaRix.Server.Utils.Common;

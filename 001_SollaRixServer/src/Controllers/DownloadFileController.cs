@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using SollaRix.Server.Commands;
+using SollaRix.Server.Configurations;
 using SollaRix.Server.Controllers.Helpers;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Integration;

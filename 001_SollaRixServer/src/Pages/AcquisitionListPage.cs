@@ -22,4 +22,14 @@ public partial class AcquisitionListPage : PageModel
     /// Chosen group of cells whose acquisition list the page shows.
     /// </summary>
     public Guid CellGroupId { get; set; }
+
+    /// <summary>
+    /// The exploded drawing of a PAT cell the printed list shows (base64 PNG body): the file
+    /// wwwroot/images/pat-cell-explosion.png when it is installed, else empty (no picture).
+    /// </summary>
+    public string PatCellExplosionPicture { get; } = System.IO.File.Exists(PatCellExplosionFile)
+        ? Convert.ToBase64String(System.IO.File.ReadAllBytes(PatCellExplosionFile))
+        : string.Empty;
+
+    private static string PatCellExplosionFile => Path.Combine(AppContext.BaseDirectory, "wwwroot", "images", "pat-cell-explosion.png");
 }

@@ -12,9 +12,6 @@ namespace SollaRix.Server.Pages
 {
     public partial class AcquisitionListPage : PageModel
     {
-        private readonly IHandleSingleQuery<GetSingleQuery, AcquisitionList> _queryHandler;
-
-        public Guid CellGroupId { get; set; }
         public AcquisitionList? AcquisitionList { get; set; }
 
 
@@ -23,7 +20,7 @@ namespace SollaRix.Server.Pages
             ViewData["Title"] = "Acquisition list";
 
             CellGroupId = cellGroupId;
-            AcquisitionList = await _queryHandler.HandleAsync(new GetSingleQuery { ResponseId = cellGroupId }).ConfigureAwait(true);
+            AcquisitionList = await _queryHandler.HandleAsync(new GetSingleQuery { ResponseId = cellGroupId }, HttpContext.RequestAborted).ConfigureAwait(true);
             if (AcquisitionList is null)
             {
                 return NotFound($"{StatusCodes.Status404NotFound} {System.Net.HttpStatusCode.NotFound}");

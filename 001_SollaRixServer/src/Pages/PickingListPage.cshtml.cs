@@ -26,7 +26,7 @@ namespace SollaRix.Server.Pages
             ViewData["Title"] = "Picking list";
 
             CellGroupId = cellGroupId;
-            PickingList = await _queryHandler.HandleAsync(new GetSingleQuery { ResponseId = cellGroupId }).ConfigureAwait(true);
+            PickingList = await _queryHandler.HandleAsync(new GetSingleQuery { ResponseId = cellGroupId }, HttpContext.RequestAborted).ConfigureAwait(true);
             if (PickingList is null)
             {
                 return NotFound($"{StatusCodes.Status404NotFound} {System.Net.HttpStatusCode.NotFound}");

@@ -9,7 +9,7 @@ namespace SollaRix.Server.Configurations.Settings;
 /// instance serves both.
 /// </summary>
 [ConfigurationSection("ExportSettings")]
-public class ExportSettings : IExportSettings, Domain.Systems.Exports.IExportSettings
+public class ExportSettings : Domain.Measurements.Exports.IExportSettings, Domain.Systems.Exports.IExportSettings
 {
     public string Path { get; set; } = string.Empty;
     public string Pattern { get; set; } = string.Empty;

@@ -10,7 +10,6 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateComposersS
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.DuplicateComposers;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ImportComposers;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.UploadCustomScripts;
-using SollaRix.Server.Services.Infrastructure;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System;

@@ -1,3 +1,7 @@
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Contract.Infrastructure.Queries;
+using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
+using Microsoft.AspNetCore.Mvc;
 using SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.SelectGraphColumnTemplate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphColumnTemplates.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.GraphColumnTemplates;

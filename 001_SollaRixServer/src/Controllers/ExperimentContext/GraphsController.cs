@@ -1,3 +1,7 @@
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Contract.Infrastructure.Queries;
+using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
+using Microsoft.AspNetCore.Mvc;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.Graphs;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands.ApplySettings;

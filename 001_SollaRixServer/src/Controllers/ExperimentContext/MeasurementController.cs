@@ -1,3 +1,7 @@
+using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Contract.Infrastructure.Queries;
+using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
+using Microsoft.AspNetCore.Mvc;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellGrids;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExperimentCellGrids;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExperimentLastLogError;

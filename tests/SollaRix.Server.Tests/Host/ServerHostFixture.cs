@@ -1,0 +1,124 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Npgsql;
+using SollaRix.Server.Tests.Postgres;
+
+namespace SollaRix.Server.Tests.Host;
+
+/// <summary>
+/// The real SollaRix server (001's build output) started as its own process on a free loopback
+/// port, with a fresh PostgreSQL database (see PostgresFixture) and its event store in a temp folder.
+/// </summary>
+public sealed class ServerHostFixture : IDisposable
+{
+    private readonly PostgresFixture _postgres = new();
+    private readonly Process _process;
+    private readonly StringBuilder _output = new();
+    private readonly string _folder = Path.Combine(Path.GetTempPath(), "sollarix-host-" + Guid.NewGuid().ToString("N"));
+
+    public HttpClient Client { get; }
+
+    public ServerHostFixture()
+    {
+        var connection = new NpgsqlConnectionStringBuilder(_postgres.CreateDatabase().CreateNoTransaction().Connection.ConnectionString);
+        var port = FreePort();
+        var serverDll = FindServerDll();
+
+        var start = new ProcessStartInfo("dotnet", $"\"{serverDll}\"")
+        {
+            WorkingDirectory = Path.GetDirectoryName(serverDll)!,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true
+        };
+        start.Environment["WebServer__HttpPort"] = port.ToString();
+        start.Environment["Postgres__Host"] = connection.Host;
+        start.Environment["Postgres__Port"] = connection.Port.ToString();
+        start.Environment["Postgres__Username"] = connection.Username;
+        start.Environment["Postgres__Password"] = connection.Password ?? "";
+        start.Environment["Postgres__Database"] = connection.Database;
+        start.Environment["EVENTSTORE_DB"] = Path.Combine(_folder, "eventstore");
+        start.Environment["HOME"] = _folder;
+        start.Environment["ASPNETCORE_ENVIRONMENT"] = "Production";
+
+        _process = Process.Start(start)!;
+        _process.OutputDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
+        _process.ErrorDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
+        _process.BeginOutputReadLine();
+        _process.BeginErrorReadLine();
+
+        Client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/"), Timeout = TimeSpan.FromSeconds(30) };
+        WaitUntilAnswering();
+    }
+
+    private void WaitUntilAnswering()
+    {
+        var until = DateTime.UtcNow.AddMinutes(2);
+        while (DateTime.UtcNow < until)
+        {
+            if (_process.HasExited)
+                throw new InvalidOperationException($"The server exited with {_process.ExitCode}:\n{Output}");
+            try
+            {
+                using var response = Client.GetAsync("health/uptime").GetAwaiter().GetResult();
+                if (response.IsSuccessStatusCode)
+                    return;
+            }
+            catch (HttpRequestException)
+            {
+            }
+
+            Thread.Sleep(500);
+        }
+
+        throw new TimeoutException("The server did not answer within two minutes:\n" + Output);
+    }
+
+    public string Output
+    {
+        get { lock (_output) return _output.ToString(); }
+    }
+
+    private static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    /// <summary>
+    /// 001's own output folder, in the configuration the tests were built in.
+    /// </summary>
+    private static string FindServerDll()
+    {
+        var testFolder = new DirectoryInfo(AppContext.BaseDirectory);
+        var framework = testFolder.Name;
+        var configuration = testFolder.Parent!.Name;
+        var root = testFolder;
+        while (root != null && !File.Exists(Path.Combine(root.FullName, "BatteryTestSystem.sln")))
+            root = root.Parent;
+
+        return Path.Combine(root!.FullName, "001_SollaRixServer", "bin", configuration, framework, "SollaRix.Server.dll");
+    }
+
+    public void Dispose()
+    {
+        Client.Dispose();
+        if (!_process.HasExited)
+        {
+            _process.Kill(true);
+            _process.WaitForExit(10000);
+        }
+
+        _process.Dispose();
+        _postgres.Dispose();
+        if (Directory.Exists(_folder))
+            Directory.Delete(_folder, true);
+    }
+}
+
+[CollectionDefinition("server host")]
+public class ServerHostCollection : ICollectionFixture<ServerHostFixture>;

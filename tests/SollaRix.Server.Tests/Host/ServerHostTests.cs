@@ -1,0 +1,67 @@
+using System.Net;
+using System.Text;
+using System.Text.Json;
+
+namespace SollaRix.Server.Tests.Host;
+
+/// <summary>
+/// Jobs of the started server, asked over HTTP as a client asks them.
+/// </summary>
+[Collection("server host")]
+public class ServerHostTests(ServerHostFixture host)
+{
+    private static StringContent Json(string json) => new(json, Encoding.UTF8, "application/json");
+
+    private static async Task<JsonElement> ReadJsonAsync(HttpResponseMessage response)
+    {
+        var text = await response.Content.ReadAsStringAsync();
+        return JsonDocument.Parse(text).RootElement;
+    }
+
+    [Fact]
+    public async Task Health_reports_uptime_and_database()
+    {
+        using var response = await host.Client.GetAsync("health");
+        var body = await ReadJsonAsync(response);
+
+        Assert.True(response.StatusCode == HttpStatusCode.OK, body.ToString() + host.Output);
+        Assert.Equal("Healthy", body.GetProperty("status").GetString());
+        Assert.True(body.GetProperty("entries").TryGetProperty("DatabaseCheck", out _));
+    }
+
+    [Fact]
+    public async Task Version_names_the_server_build()
+    {
+        using var response = await host.Client.GetAsync("version");
+        var body = await ReadJsonAsync(response);
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.Matches(@"^\d+\.\d+\.\d+\.\d+$", body.GetProperty("version").GetString());
+    }
+
+    [Theory]
+    [InlineData("api/command/no-such-command", "{}", "no-such-command")]
+    [InlineData("api/command/VacuumDatabaseCommand", "{not json", "Failed deserializing")]
+    [InlineData("api/v9/command/VacuumDatabaseCommand", "{}", "Unsupported api version v9")]
+    public async Task Command_dispatch_answers_an_error_result_for_what_it_cannot_run(string path, string json, string reason)
+    {
+        using var response = await host.Client.PostAsync(path, Json(json));
+        var text = await response.Content.ReadAsStringAsync();
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.Equal("error", JsonDocument.Parse(text).RootElement.GetProperty("_t").GetString());
+        Assert.Contains(reason, text);
+    }
+
+    [Theory]
+    [InlineData("api/query/no-such-query", "no-such-query")]
+    [InlineData("api/v9/query/no-such-query", "Unsupported api version v9")]
+    public async Task Query_dispatch_answers_bad_request_for_an_unknown_type_or_version(string path, string reason)
+    {
+        using var response = await host.Client.GetAsync(path);
+        var text = await response.Content.ReadAsStringAsync();
+
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        Assert.Contains(reason, text);
+    }
+}
