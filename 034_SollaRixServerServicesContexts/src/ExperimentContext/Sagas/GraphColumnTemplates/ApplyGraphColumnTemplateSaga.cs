@@ -25,15 +25,11 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphColumn
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphColums.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands.ApplySettings;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.ExperimentDefinitions;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.ExperimentExecutions;
 using SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.LinkGraphToGraphColumn;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.GraphColumnTemplates;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.GraphColums;
 using MediatR;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellGrids;
 using SollaRix.Server.Contract.Extensions;
-using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.CellGrids;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.FieldLists;
 using FieldType = SollaRix.Server.Contract.Notification.Graph.FieldType;
 
@@ -811,10 +807,10 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.GraphColumnT
             // Any value not listed throws, which stops the field list event from being stored.
             return fieldType switch
             {
-                FieldType.Undefined => FieldTypeEnum.Undefined,
-                FieldType.Bool => FieldTypeEnum.Bool,
-                FieldType.Float => FieldTypeEnum.Float,
-                FieldType.String => FieldTypeEnum.String,
+                FieldType.Text => FieldTypeEnum.Text,
+                FieldType.Decimal => FieldTypeEnum.Decimal,
+                FieldType.Integer => FieldTypeEnum.Integer,
+                FieldType.Timespan => FieldTypeEnum.Timespan,
                 _ => throw new ArgumentOutOfRangeException(nameof(fieldType), fieldType, null)
             };
         }
