@@ -10,6 +10,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Serilog;
+using SollaRix.Server.Hosting;
 using Serilog.Events;
 using SollaRix.Server.Configurations;
 using SollaRix.Server.Configurations.Settings;

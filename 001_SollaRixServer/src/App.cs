@@ -1,15 +1,11 @@
 using System;
 using Microsoft.Extensions.Configuration;
 using Serilog;
+using SollaRix.Server.Hosting;
 using Serilog.Core;
 using Serilog.Events;
 
 namespace SollaRix.Server;
-
-/// <summary>
-/// The listener Kestrel was given; Secure turns on the HTTPS redirect in Startup.
-/// </summary>
-public record KestrelListener(string Protocol, int Port, bool Secure = false);
 
 /// <summary>
 /// The SollaRix server's process-wide state: its configuration chain, start time, listener and log level.
