@@ -45,4 +45,13 @@ public interface ICommandExecutor
     /// </summary>
     Task<TResult> ExecuteChildQueryAsync<TQuery, TResult>(TQuery query, IExecutionContext parentContext)
         where TQuery : IQuery<TResult>;
+
+    /// <summary>
+    /// Executes child query with transaction sharing, the result type taken from the query; the handler is found by the query's runtime type
+    /// </summary>
+    Task<TResult> ExecuteChildQueryAsync<TResult>(IQuery<TResult> query, IExecutionContext parentContext) =>
+        (Task<TResult>)typeof(ICommandExecutor).GetMethods()
+            .Single(m => m.Name == nameof(ExecuteChildQueryAsync) && m.GetGenericArguments().Length == 2)
+            .MakeGenericMethod(query.GetType(), typeof(TResult))
+            .Invoke(this, [query, parentContext])!;
 }

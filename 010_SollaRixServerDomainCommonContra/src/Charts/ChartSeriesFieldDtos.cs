@@ -11,6 +11,8 @@ namespace SollaRix.Server.Domain.Common.Contract.Charts;
 public interface IChartSeriesFieldDto
 {
     string Unit { get; }
+
+    string LabelSuggestion { get; }
 }
 
 public record ChartSeriesDatabaseFieldDto : IChartSeriesFieldDto
@@ -18,6 +20,8 @@ public record ChartSeriesDatabaseFieldDto : IChartSeriesFieldDto
     public string Name { get; set; } = string.Empty;
 
     public string Unit { get; set; } = string.Empty;
+
+    public string LabelSuggestion => Name;
 }
 
 public record ChartSeriesFormulaFieldDto : IChartSeriesFieldDto
@@ -25,6 +29,13 @@ public record ChartSeriesFormulaFieldDto : IChartSeriesFieldDto
     public string Formula { get; set; } = string.Empty;
 
     public string Unit { get; set; } = string.Empty;
+
+    public string LabelSuggestion => Formula;
+
+    /// <summary>
+    /// The stream column the formula's values are written to.
+    /// </summary>
+    public string Identifier => Formula;
 }
 
 public record ChartSeriesLabelDto

@@ -117,6 +117,13 @@ public enum ChartSeriesLineTypeDto
     Auto = 10,
     Line = 20,
     SimpleDashedLine = 30,
+    Point = 40,
+    MovingAvg = 50,
+    Dashed = 60,
+    _16_5or5_16 = 70,
+    Solid = 80,
+    DashedAll = 90,
+    NoLine = 100,
 }
 
 public enum ChartSeriesMarkerTypeDto

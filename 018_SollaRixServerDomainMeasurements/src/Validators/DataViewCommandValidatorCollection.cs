@@ -2,6 +2,7 @@ using Autofac;
 using SollaRix.Server.Commands.Validations;
 using SollaRix.Server.Domain.Measurements.Contract.DataViews;
 using SollaRix.Server.Domain.Measurements.Contract.DataViews.Requests;
+using SollaRix.Server.Domain.Measurements.Charts.Validators;
 using SollaRix.Server.Domain.Measurements.DataViews.Services;
 using FluentValidation.Results;
 

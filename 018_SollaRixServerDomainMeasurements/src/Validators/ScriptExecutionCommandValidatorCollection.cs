@@ -4,6 +4,7 @@ using Autofac;
 using SollaRix.Server.Commands.Validations;
 using SollaRix.Server.Domain.Measurements.Contract.DataViews.Requests;
 using SollaRix.Server.Domain.Measurements.Contract.Templates.Requests;
+using SollaRix.Server.Domain.Measurements.Charts.Validators;
 using SollaRix.Server.Domain.Measurements.Templates;
 using FluentValidation.Results;
 

@@ -25,4 +25,32 @@ public static class EnumerableExtensions
         list.RemoveAll(predicate);
         return removed;
     }
+
+    /// <summary>
+    /// The position of the first item that matches, or -1 when none does.
+    /// </summary>
+    public static int FindIndexOf<T>(this IEnumerable<T> source, Func<T, bool> predicate)
+    {
+        var index = 0;
+        foreach (var item in source)
+        {
+            if (predicate(item))
+                return index;
+            index++;
+        }
+        return -1;
+    }
+
+    /// <summary>
+    /// A hash code over the items in their order; 0 for a null sequence.
+    /// </summary>
+    public static int SafeSequenceGetHashCode<T>(this IEnumerable<T>? source)
+    {
+        if (source is null)
+            return 0;
+        var hash = new HashCode();
+        foreach (var item in source)
+            hash.Add(item);
+        return hash.ToHashCode();
+    }
 }

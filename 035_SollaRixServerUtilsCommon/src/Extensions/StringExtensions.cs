@@ -79,6 +79,18 @@ public static class StringExtensions
 
     public static string EncodeStringToBase64(this string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
 
+    public static string DecodeBase64ToString(this string base64) => Encoding.UTF8.GetString(Convert.FromBase64String(base64));
+
+    /// <summary>
+    /// The name as a Lua identifier: every character other than a letter, digit or underscore becomes an underscore,
+    /// and a leading digit gets an underscore before it.
+    /// </summary>
+    public static string ToLuaVariableName(this string name)
+    {
+        var text = new string(name.Select(c => char.IsAsciiLetterOrDigit(c) || c == '_' ? c : '_').ToArray());
+        return text.Length == 0 || char.IsAsciiDigit(text[0]) ? "_" + text : text;
+    }
+
     public static string[] ToStringArray<T>(this IEnumerable<T>? source) => source?.Select(i => i?.ToString() ?? string.Empty).ToArray() ?? [];
 
     /// <summary>
