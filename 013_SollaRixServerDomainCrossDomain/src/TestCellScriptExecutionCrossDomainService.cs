@@ -145,10 +145,9 @@ public class TestCellScriptExecutionCrossDomainService : ITestCellScriptExecutio
     }
 
     /// <inheritdoc />
-    public async Task<(Guid executionId, Guid testCellId)[]> ListActiveExecutionIdsForTestCellAsync(Guid[] testCellIds, SharedTransaction transaction)
+    public async Task<(Guid testCellId, Guid executionId)[]> ListActiveExecutionIdsForTestCellAsync(Guid[] testCellIds, SharedTransaction transaction)
     {
-        // The interface names the elements (executionId, testCellId), but callers read them as
-        // (test cell, execution), the order returned here. No empty-input shortcut; returns one
+        // No empty-input shortcut; returns one
         // tuple per running execution, so a cell can appear
         // more than once.
         var scriptExecutions = await _scriptExecutionRepository.LoadAllRunningByTestCellsIdsAsync(testCellIds, transaction).ConfigureAwait(false);

@@ -1,5 +1,4 @@
 using SollaRix.Server.BackgroundOperations;
-using SollaRix.Server.BackgroundOperations.Abstraction.Domain.Projections;
 using SollaRix.Server.BackgroundOperations.Extensions;
 using SollaRix.Server.Commands;
 using SollaRix.Server.Commands.Contract;

@@ -1,4 +1,5 @@
 using SollaRix.Server.Commands;
+using SollaRix.Server.Commands.Contract;
 using SollaRix.Server.Domain.Integrations.Contract.Commands;
 using SollaRix.Server.Domain.Integrations.Contract.Dtos;
 using SollaRix.Server.Domain.Integrations.Contract.Queries;

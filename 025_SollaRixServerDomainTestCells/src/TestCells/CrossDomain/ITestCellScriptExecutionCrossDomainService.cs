@@ -26,5 +26,5 @@ public interface ITestCellScriptExecutionCrossDomainService
     /// Each tuple pairs an active execution with its test cell, so one cell can appear more than
     /// once.
     /// </summary>
-    Task<(Guid executionId, Guid testCellId)[]> ListActiveExecutionIdsForTestCellAsync(Guid[] testCellIds, SharedTransaction transaction);
+    Task<(Guid testCellId, Guid executionId)[]> ListActiveExecutionIdsForTestCellAsync(Guid[] testCellIds, SharedTransaction transaction);
 }
