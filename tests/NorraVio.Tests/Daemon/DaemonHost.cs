@@ -64,3 +64,20 @@ public sealed class DaemonCollection : ICollectionFixture<DaemonHost>
 {
     public const string Name = "daemon";
 }
+
+/// <summary>
+/// 043's QueryTypeFinder scans the loaded assemblies once, at its first use; in the daemon every
+/// module's assembly is loaded by then, and the scan is not meant to run twice at once. Tests of
+/// other classes may use it first and side by side with the daemon, so the daemon's assemblies are
+/// loaded and scanned as the test assembly starts.
+/// </summary>
+internal static class DaemonAssemblies
+{
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Load()
+    {
+        foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "NorraVio*.dll"))
+            System.Reflection.Assembly.LoadFrom(file);
+        NorraVio.Core.Actors.TypeFinder.QueryTypeFinder.GetQueryTypeByName("");
+    }
+}
