@@ -333,9 +333,9 @@ using SollaRix.Server.Domain.Measurements.Contract.DataCollectors.Monitoring;nam
     {
         MakeSureNotDeleting();
         
-        // A message that is no longer live means the controller has no more data for this file, so
+        // A forced stop of live data means the controller sends no more live data for this file, so
         // the stream actor is told the data has ended.
-        if (!message.IsLive)
+        if (message.ForceStopLive)
         {
             await _streamActor.NotifyEndOfDataAsync(message.ScriptExecutionId, message.FileName).ConfigureAwait(false);
         }

@@ -409,7 +409,7 @@ public class ScriptExecutionService(
             {
                 var script = scripts.FirstOrDefault(i => i.Id == execution.Id) ??
                              throw new Exception($"Script execution script with id {execution.Id} not found");
-                await _outputManager.TellAsync(new OutputManager.CreateScriptFile(execution, script, live: true))
+                await _outputManager.TellAsync(new OutputManager.CreateScriptFile(execution, script, Live: true))
                     .ConfigureAwait(false);
             }
 

@@ -52,8 +52,8 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
             // still importing stay open so later lines keep being appended to the rewritten file.
             switch (output.ImportState)
             {
-                case ScriptExecutionOutputImportState.Success:
-                case ScriptExecutionOutputImportState.CompletedWithErrors:
+                case ScriptExecutionOutputImportState.Done:
+                case ScriptExecutionOutputImportState.Canceled:
                     await _outputManager.TellAsync(new OutputManager.FinishOutputFile(output.ScriptExecutionId, output.Name)).ConfigureAwait(false);
                     output.ExportComplete = true;
                     await _scriptExecutionOutputRepository.UpdateAsync(output, loopTransaction).ConfigureAwait(false);
@@ -85,7 +85,7 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
                 State.ScriptExecution.ToReferenceString(), output.Output.Name, lines.FirstOrDefault()?.LineNumber, lines.LastOrDefault()?.LineNumber);
             foreach (var line in lines)
             {
-                await _outputManager.TellAsync(new OutputManager.WriteToOutputFile(State.ScriptExecution, output.Output, line.ToDto(includeIsOutlier: true), prefix)).ConfigureAwait(false);
+                await _outputManager.TellAsync(new OutputManager.WriteToOutputFile(State.ScriptExecution, output.Output, line.ToDto(isRecord: true), prefix)).ConfigureAwait(false);
             }
 
             // Flushing once per block rather than per line keeps the output manager's buffering,
@@ -108,7 +108,7 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
     private async Task HandleCheckLostControllerAsync(CheckLostController lostController)
     {
         MakeSureNotDeleting();
-        if (State.ScriptExecution.Channel.ControllerId.IsIn(lostController.AvailableControllerIds))
+        if (lostController.AvailableControllerIds.Contains(State.ScriptExecution.Channel.ControllerId))
         {
             return;
         }
@@ -242,7 +242,7 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
             using var transaction = _transactionFactory.Create();
             await _scriptExecutionRepository.CreateOrUpdateAsync(State.ScriptExecution, transaction).ConfigureAwait(false);
             var deletionRequestNecessary = false;
-            // Marking every output ExportComplete stops further exporting. Unspecified imports
+            // Marking every output ExportComplete stops further exporting. Imports in progress
             // become Canceled, so no output is left looking like it might still import once the
             // execution is marked for deletion.
             foreach (var output in State.Outputs.Values)
@@ -253,7 +253,7 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
                     deletionRequestNecessary = true;
                 }
 
-                if (output.Output.ImportState == ScriptExecutionOutputImportState.Unspecified)
+                if (output.Output.ImportState == ScriptExecutionOutputImportState.InProgress)
                 {
                     output.Output.ImportState = ScriptExecutionOutputImportState.Canceled;
                 }
@@ -306,8 +306,8 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
         var deletionResult = await _scriptExecutionOutputRepository.DeleteOutputLinesPartiallyByExecutionIdAsync(execution.Id, 10000, transaction).ConfigureAwait(false);
         sw.Stop();
         _logger.LogInformation("Deleted {LineCount} lines until {UntilLineNumber} from script execution {ScriptExecutionId} in {Duration}ms",
-            deletionResult.DeletedLines, deletionResult.UntilLineNumber, State.ScriptExecution.Id, sw.ElapsedMilliseconds);
-        if (deletionResult.DeletedLines == 0)
+            deletionResult.Deleted, deletionResult.FromLineNumber, State.ScriptExecution.Id, sw.ElapsedMilliseconds);
+        if (deletionResult.Deleted == 0)
         {
             await _dataViewServiceFactory().DeleteByExecutionIdAsync(execution.Id, transaction).ConfigureAwait(false);
             await _scriptExecutionRepository.DeleteAsync(execution.Id, transaction).ConfigureAwait(false);
@@ -320,7 +320,7 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
         
         // Returning true means another batch is needed; the final call that removed the execution
         // returns false.
-        return deletionResult.DeletedLines > 0;
+        return deletionResult.Deleted > 0;
     }
 
     private async Task HandleCheckLostScriptAsync(CheckLostScript checklostScripts)

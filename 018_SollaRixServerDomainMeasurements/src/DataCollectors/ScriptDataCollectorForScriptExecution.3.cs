@@ -14,6 +14,7 @@ using SollaRix.Server.Domain.Measurements.ScriptExecutions;
 using SollaRix.Server.Domain.Measurements.Streams;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Server.Actors;
+using SollaRix.Server.Utils.Server.Extensions;
 using SollaRix.Server.Utils.Server.StreamControl;
 using NorraVio.Device.Messages.Scripts;
 using NorraVio.Device.Messages.Scripts.Commands;
@@ -300,7 +301,8 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
                 State.ScriptExecution.TestCell.TestCellId,
                 State.ScriptExecution.TestCell.CellTag,
                 State.ScriptExecution.Position,
-                State.ScriptExecution.Id
+                State.ScriptExecution.Id,
+                State.ScriptExecution.Channel.ControllerName?.ToProperTesterSerialNumber()
             )
         };
     }
@@ -326,19 +328,20 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
             states.Add(ScriptExecutionRuntimeStateDto.Deleting);
 
         if (State.Outputs.Values.Any(i => i.BrokenImport))
-            states.Add(ScriptExecutionRuntimeStateDto.ImportIsBroken);
+            states.Add(ScriptExecutionRuntimeStateDto.BrokenImport);
 
 
         var streams = State.Outputs.Values.Where(i => i.Stream != null).Select(i => i.Stream.State).ToArray();
 
-        if (streams.Contains(ControlledStreamState.Stored))
-            states.Add(ScriptExecutionRuntimeStateDto.DataStored);
+        // The reasons a controller stream pauses: storage almost full, queue almost full, lost connection.
+        if (streams.Contains(ControlledStreamState.SkipToStoreFullProtection))
+            states.Add(ScriptExecutionRuntimeStateDto.FullStorage);
 
-        if (streams.Contains(ControlledStreamState.Requested))
-            states.Add(ScriptExecutionRuntimeStateDto.DataRequested);
+        if (streams.Contains(ControlledStreamState.SkipToNewBufferReception))
+            states.Add(ScriptExecutionRuntimeStateDto.FullQueue);
 
-        if (streams.Contains(ControlledStreamState.Stopped))
-            states.Add(ScriptExecutionRuntimeStateDto.DataStopped);
+        if (streams.Contains(ControlledStreamState.ConnectionLost))
+            states.Add(ScriptExecutionRuntimeStateDto.NoConnection);
 
 
         var runningExport = State.RunningExport;

@@ -30,9 +30,9 @@ public partial class
         StreamDataResultItem item
     )
     {
-        if (item.Event == StreamDataResultEvent.OldDataCollectorEnded)
+        if (item.Event == StreamDataResultEvent.EndOfFile)
         {
-            // An old collector ending is reported as an end of collection for this single file and
+            // The end of the file is reported as an end of collection for this single file and
             // attempt, and it does not trigger a progress patch.
             await TellAsync(
                 new EndOfDataCollectorMessage(
@@ -43,21 +43,21 @@ public partial class
                 )
             ).ConfigureAwait(false);
         }
-        else if (item.Event == StreamDataResultEvent.ProcessingEnded)
+        else if (item.Event == StreamDataResultEvent.ContinueConnection)
         {
             if (State.Outputs.TryGetValue(
                     item.FileName,
                     out ScriptDataCollectorForScriptExecutionOutputState? stateForFile
                 ))
             {
-                // Finishing processing clears the broken-import mark for this file only. An
+                // A resumed stream clears the broken-import mark for this file only. An
                 // unknown file name is ignored silently.
                 stateForFile.BrokenImport = false;
             }
 
             await SetPatchShouldBeSendAsync().ConfigureAwait(false);
         }
-        else if (item.Event == StreamDataResultEvent.DataCollectionError)
+        else if (item.Event == StreamDataResultEvent.StoppedOrLostConnection)
         {
             await TellAsync(
                 new LiveDataCollectorMessage(
@@ -69,7 +69,7 @@ public partial class
             ).ConfigureAwait(false);
             await SetPatchShouldBeSendAsync().ConfigureAwait(false);
         }
-        else if (item.Event == StreamDataResultEvent.DataCollectorStarted)
+        else if (item.Event == StreamDataResultEvent.Live)
         {
             await TellAsync(
                 new LiveDataCollectorMessage(
@@ -81,9 +81,9 @@ public partial class
             ).ConfigureAwait(false);
             await SetPatchShouldBeSendAsync().ConfigureAwait(false);
         }
-        else if (item.Event == StreamDataResultEvent.DataCollectorEnded)
+        else if (item.Event == StreamDataResultEvent.PausedScript)
         {
-            // Only a normal collector end forces the live stream to stop; errors, starts and
+            // Only a paused script forces the live stream to stop; lost connections, live data and
             // unrecoverable connections pass ForceStopLive as false.
             await TellAsync(
                 new LiveDataCollectorMessage(

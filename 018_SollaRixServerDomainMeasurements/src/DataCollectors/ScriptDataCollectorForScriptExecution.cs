@@ -111,7 +111,7 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
         Register<ResetStateForRestartInternal>(HandleRestartAsync);
         Register<CheckLostScript>(HandleCheckLostScriptAsync);
         
-        Register<SingleScriptOnController>(HandleSingleScriptOnControllerAsync);
+        Register<SingleScriptOnController>(OnMessageAsync);
         Register<StopScriptExecutionManually>(HandleStopManuallyAsync);
         Register<StartQueuedScriptExecutionOnTester>(TaskHandleQueueScriptAsync);
         

@@ -384,7 +384,7 @@ public class ScriptExecutionStreamActor : Actor<object>,
         {
             foreach (var range in singleFilter.Ranges)
             {
-                if (range.FilterTypeFrom == ChartSeriesValueFilterTypeDto.Relative || range.FilterTypeTo == ChartSeriesValueFilterTypeDto.Relative)
+                if (range.FilterTypeFrom == ChartSeriesValueFilterTypeDto.RelativeFromLast || range.FilterTypeTo == ChartSeriesValueFilterTypeDto.RelativeFromLast)
                 {
                     // A field missing from the line counts as "0", so a relative start is then
                     // taken from zero.
@@ -396,16 +396,16 @@ public class ScriptExecutionStreamActor : Actor<object>,
 
                     var newFrom = range.FieldValueFrom;
 
-                    if (range.FilterTypeFrom == ChartSeriesValueFilterTypeDto.Relative)
+                    if (range.FilterTypeFrom == ChartSeriesValueFilterTypeDto.RelativeFromLast)
                     {
                         // A relative start is an offset from the latest value. For example, a
                         // latest value of 50 and FieldValueFrom of -10 give a start of 40.
-                        newFrom = lastLineValue.ToDoubleWithDefault(0) + range.FieldValueFrom;
+                        newFrom = lastLineValue.ToDoubleWithDefault(0) + (range.FieldValueFrom ?? 0);
                     }
 
                     double? newTo = range.FieldValueTo;
 
-                    if (range.FilterTypeTo == ChartSeriesValueFilterTypeDto.Relative)
+                    if (range.FilterTypeTo == ChartSeriesValueFilterTypeDto.RelativeFromLast)
                     {
                         // A relative end becomes open-ended, so new lines above the latest value
                         // still match while the stream is live.
@@ -414,7 +414,7 @@ public class ScriptExecutionStreamActor : Actor<object>,
 
                     yield return new ScriptExecutionStreamSubscriptionFilter(
                         singleFilter.FieldName,
-                        newFrom,
+                        newFrom ?? double.MinValue,
                         newTo);
                 }
                 else
@@ -422,7 +422,7 @@ public class ScriptExecutionStreamActor : Actor<object>,
                     ArgumentNullException.ThrowIfNull(nameof(range.FieldValueTo));
                     yield return new ScriptExecutionStreamSubscriptionFilter(
                         singleFilter.FieldName,
-                        range.FieldValueFrom,
+                        range.FieldValueFrom ?? double.MinValue,
                         range.FieldValueTo.Value);
                 }
             }

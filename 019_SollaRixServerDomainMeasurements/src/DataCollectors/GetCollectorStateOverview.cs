@@ -1,4 +1,5 @@
 using SollaRix.Server.Domain.Measurements.Contract.DataCollectors;
+using SollaRix.Server.Utils.Common.Actors;
 using SollaRix.Server.Utils.Common.CQRS;
 
 namespace SollaRix.Server.Domain.Measurements.Contract.DataCollectors;
@@ -10,4 +11,4 @@ namespace SollaRix.Server.Domain.Measurements.Contract.DataCollectors;
 [EntityInformation(Name = "DataCollector")]
 public record struct GetCollectorStateOverview(
     bool IncludeMetrics)
-    : ISubscribableSingleQuery<CollectorStateOverviewDto>;
+    : ISubscribableSingleQuery<CollectorStateOverviewDto>, IControllerRequestFor<CollectorStateOverviewDto>;

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 
 using SollaRix.Server.Domain.Measurements.Contract.DataCollectors.Monitoring;
+using SollaRix.Server.Utils.Common.Actors;
 using SollaRix.Server.Utils.Common.CQRS;
 
 namespace SollaRix.Server.Domain.Measurements.Contract.DataCollectors;
@@ -13,4 +14,4 @@ namespace SollaRix.Server.Domain.Measurements.Contract.DataCollectors;
 [EntityInformation(Name = "DataCollector")]
 public record struct GetExecutionDataCollectorMonitoringState(
     Guid ScriptExecutionId)
-    : ISubscribableSingleQuery<ScriptDataCollectorForScriptExecutionMonitoringState>;
+    : ISubscribableSingleQuery<ScriptDataCollectorForScriptExecutionMonitoringState>, IControllerRequestFor<ScriptDataCollectorForScriptExecutionMonitoringState>;

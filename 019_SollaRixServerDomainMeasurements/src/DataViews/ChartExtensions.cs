@@ -25,7 +25,7 @@ public static class ChartExtensions
     {
         // In slot-to-slot views the stored name wins, then the field's label suggestion, then "-";
         // slot-based naming is skipped.
-        if (dataView.Type == DataViewType.SlotToSlot)
+        if (dataView.Type == DataViewTypeDto.SlotToSlot)
         {
             return dto.Name.OrIfNullOrWhiteSpace(dto.YField.LabelSuggestion) ?? "-";
         }
@@ -51,7 +51,7 @@ public static class ChartExtensions
     /// Looks up the slot in Slots, while the series-name path uses ResolvedSlots; the two kinds of
     /// name may find different slots for one id.
     /// </summary>
-    private static string GetDefaultTitleSeriesName(IChartSeriesFieldDto yfield, int groupedFieldCountInChart, DataViewDto dataView, Guid slotId)
+    private static string GetDefaultTitleSeriesName(IChartSeriesFieldDto yfield, int groupedFieldCountInChart, DataViewDto dataView, Guid? slotId)
     {
         var analyseSlotDto = dataView.Slots.FirstOrDefault(i => i.SlotId == slotId);
         
@@ -67,7 +67,7 @@ public static class ChartExtensions
         }
     }
 
-    private static string GetDefaultSeriesName(IChartSeriesFieldDto yfield, int groupedFieldCountInChart, DataViewDto dataView, Guid slotId)
+    private static string GetDefaultSeriesName(IChartSeriesFieldDto yfield, int groupedFieldCountInChart, DataViewDto dataView, Guid? slotId)
     {
         var analyseSlotDto = dataView.ResolvedSlots.FirstOrDefault(i => i.SlotId == slotId);
         
@@ -92,7 +92,7 @@ public static class ChartExtensions
             return formulaName ?? "";
         }
         
-        if (dataView.Type == DataViewType.SlotToSlot)
+        if (dataView.Type == DataViewTypeDto.SlotToSlot)
         {
             return formulaName ?? "";
         }
@@ -120,7 +120,7 @@ public static class ChartExtensions
             return formulaName ?? "";
         }
         
-        if (dataView.Type == DataViewType.SlotToSlot)
+        if (dataView.Type == DataViewTypeDto.SlotToSlot)
         {
             return formulaName ?? "";
         }
@@ -145,7 +145,7 @@ public static class ChartExtensions
             return fieldName ?? "";
         }
         
-        if (dataView.Type == DataViewType.SlotToSlot)
+        if (dataView.Type == DataViewTypeDto.SlotToSlot)
         {
             return fieldName ?? "";
         }
@@ -170,7 +170,7 @@ public static class ChartExtensions
             return fieldName ?? "";
         }
         
-        if (dataView.Type == DataViewType.SlotToSlot)
+        if (dataView.Type == DataViewTypeDto.SlotToSlot)
         {
             return fieldName ?? "";
         }

@@ -7,4 +7,5 @@ public enum DataViewTypeDto
 {
     SingleCell,
     MultiCell,
+    SlotToSlot,
 }

@@ -1,6 +1,6 @@
 namespace SollaRix.Server.Domain.Measurements.DataCollectors.Messages
 {
-    public record LiveDataCollectorMessage(global::System.Guid ControllerId, global::System.Guid ScriptExecutionId, global::System.String FileName, global::System.Boolean IsLive) : IScriptExecutionDataCollectorMessage;
+    public record LiveDataCollectorMessage(global::System.Guid ControllerId, global::System.Guid ScriptExecutionId, global::System.String FileName, global::System.Boolean ForceStopLive) : IScriptExecutionDataCollectorMessage;
 }
 namespace SollaRix.Server.Domain.Measurements.DataCollectors.Messages
 {

@@ -556,7 +556,7 @@ public class DataViewService : IDataViewService,
         // the affected experiments.
         var all = await _dataViewRepository.LoadAllAsync(request.DataViewIds, transaction);
         // No list-change event is raised; only experiment updates are sent below.
-        await _dataViewRepository.DeleteManyAsync(request.DataViewIds, transaction, callListChange:false);
+        await _dataViewRepository.DeleteManyAsync(request.DataViewIds, transaction);
         
         foreach (var experimentId in all.SelectMany(i=>i.Slots).Select(i=>i.ScriptExecution.Experiment.ExperimentId).ToArray())
         {
