@@ -30,7 +30,7 @@ public static class ChartSettingsModelExtensions
     /// IsInitiallyCollapsed is never read from the update; it is carried over from oldChart and
     /// becomes null when there is no previous chart. Everything else comes from the update.
     /// </summary>
-    public static ChartSettings ToModel(this UpdateChartSettingsDto dto, ChartSettings? oldChart) => new()
+    public static ChartSettings ToModel(this UpdateChartSettingsDto dto, ChartSettings? oldChart = null) => new()
     {
         Position = dto.Position,
         Id = dto.Id,

@@ -529,7 +529,7 @@ public class DataViewService : IDataViewService,
                 ?.Style?.LineColor;
             if (lineColor is null)
             {
-                lineColor = dataView.Slots.Select(s => s.ToDto()).ToArray().GetNextFreeColor().ToModel();
+                lineColor = ChartLineColorConstants.GetNextFreeColor(dataView.Slots.Select(s => s.ToDto()).ToArray()).ToModel();
             }
         }
         
