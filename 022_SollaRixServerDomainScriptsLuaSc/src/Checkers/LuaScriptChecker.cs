@@ -31,9 +31,9 @@ public class LuaScriptChecker
 
     public LuaScriptCheckerError? CheckRunTime(string luaScript)
     {
-        // The template is read from the working directory on every call and is expected to run the
+        // The template is read from the program folder on every call and is expected to run the
         // user script it finds in the global "script".
-        var scriptTemplate = File.ReadAllText(Path.Join(Directory.GetCurrentDirectory(), "ec.lua"));
+        var scriptTemplate = File.ReadAllText(Path.Join(AppContext.BaseDirectory, "ec.lua"));
 
         try
         {

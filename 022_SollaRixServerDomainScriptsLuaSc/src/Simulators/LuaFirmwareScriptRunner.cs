@@ -391,7 +391,7 @@ public class LuaFirmwareScriptRunner : ILuaFirmwareScriptRunner, IScheduledProce
             var endType = State.CurrentState switch
             {
                 "Finished" => ScriptExecutionEndTypeDto.Finished,
-                "Stopped" => ScriptExecutionEndTypeDto.ExitedOrStopped,
+                "Stopped" => ScriptExecutionEndTypeDto.Stopped,
                 "Aborted" => ScriptExecutionEndTypeDto.Aborted,
                 _ => (ScriptExecutionEndTypeDto?)null
             };
@@ -470,7 +470,8 @@ public class LuaFirmwareScriptRunner : ILuaFirmwareScriptRunner, IScheduledProce
     private Lua CreateLuaEnvironment()
     {
         // create a fresh Lua runtime
-        var runtime = new Lua(useUnicodeStrings: true);
+        var runtime = new Lua(openLibs: true);
+        runtime.State.Encoding = System.Text.Encoding.UTF8;
 
         // The Lua scripts reach this runner through the global "simulator", and every callback
         // above is called through it.
@@ -492,7 +493,7 @@ public class LuaFirmwareScriptRunner : ILuaFirmwareScriptRunner, IScheduledProce
         {
             try
             {
-                var fullPath = Path.Join(Directory.GetCurrentDirectory(), scriptFileName);
+                var fullPath = Path.Join(AppContext.BaseDirectory, scriptFileName);
                 var script = File.ReadAllText(fullPath);
                 luaRuntime.DoString(script, chunkName ?? Path.GetFileNameWithoutExtension(scriptFileName));
             }
@@ -645,7 +646,7 @@ public class LuaFirmwareScriptRunner : ILuaFirmwareScriptRunner, IScheduledProce
         {
             ScriptExecutionId = Configuration.ScriptExecutionId,
             FileName = subscription.Message.FileName,
-            Event = StreamDataResultEvent.EndOfData
+            Event = StreamDataResultEvent.EndOfFile
         };
         // Unlike the other senders, this one does not check cancellation first, and Wait throws if
         // the token is already cancelled.
@@ -666,7 +667,7 @@ public class LuaFirmwareScriptRunner : ILuaFirmwareScriptRunner, IScheduledProce
         {
             ScriptExecutionId = Configuration.ScriptExecutionId,
             FileName = subscription.Message.FileName,
-            Event = StreamDataResultEvent.DataIsLive
+            Event = StreamDataResultEvent.Live
         };
         subscription.Writer.WriteAsync(eventItem, subscription.Token).AsTask().Wait(subscription.Token);
     }

@@ -9,4 +9,9 @@ public static class GuidExtensions
 
     /// <inheritdoc cref="OrNewIfIsNullOrEmpty(Guid?)"/>
     public static Guid OrNewIfIsNullOrEmpty(this Guid id) => id == Guid.Empty ? Guid.NewGuid() : id;
+
+    /// <summary>
+    /// The id itself; throws with the given message when it is empty.
+    /// </summary>
+    public static Guid ThrowIfDefault(this Guid id, string message) => id == Guid.Empty ? throw new ArgumentException(message, nameof(id)) : id;
 }

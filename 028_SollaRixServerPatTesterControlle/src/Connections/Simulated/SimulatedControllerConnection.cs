@@ -11,7 +11,6 @@ using NorraVio.Device.Messages.Controllers.Commands;
 using NorraVio.Device.Messages.Other;
 using NorraVio.Device.Messages.Scripts;
 using NorraVio.Device.Messages.Scripts.Commands;
-using CompleteControllerDto = NorraVio.Device.Messages.Messages.CompleteControllerDto;
 using Microsoft.Extensions.Logging;
 
 
@@ -83,7 +82,7 @@ public class SimulatedControllerConnection : IControllerConnection, IAsyncDispos
                     {
                         Name = $"Simulated Channel {n:D2}", Id = guid,
                         Board = new BoardDto("ChannelBoard", "0", "0", "0"),
-                        State = BoardConnectionStatesDto.DataChannelIsConnectedAndDoesNotContainCell,
+                        State = BoardConnectionStatesDto.Connected,
                         StateDescription = "Connected", Firmware = null,
                         Cell = n == 1
                             ? new CellDto(false, $"SC{n:D4}", 7, 5)
@@ -140,7 +139,7 @@ public class SimulatedControllerConnection : IControllerConnection, IAsyncDispos
                     TemperatureControllerId = manualTemp.TemperatureControllerId,
                     TemperatureControllerName = manualTemp.TemperatureControllerName,
                     AssignmentMode = TemperatureControllerAssignmentModeDto.Manual,
-                    Type = TemperatureControllerTypeDto.MR110_1NHT3,
+                    Type = TemperatureControllerTypeDto.TempController1,
                     Temperature = 20.0,
                     SetPointTemperature = null
                 };
@@ -233,7 +232,7 @@ public class SimulatedControllerConnection : IControllerConnection, IAsyncDispos
             },
             Channels = this.Channels.Select(i => i.Value.Channel).ToArray(),
             TemperatureControllers = this.TemperatureControllers.Values.ToArray(),
-            TesterType = TesterType.SimulatedCoinCellTester
+            TesterType = TesterType.Simulator
         };
     }
 
