@@ -123,7 +123,7 @@ public class ExperimentIntegrationService :
 
     /// <summary>
     /// The page is loaded and the total is counted in two separate queries. The total counts only
-    /// Ready and Running experiments that match the same search term.
+    /// open experiments (not being deleted) that match the same search term.
     /// </summary>
     public async Task<ListResult<IntegrationExperimentDto>> HandleAsync(QueryContext<ListExperimentsIntegrationQuery> context)
     {
@@ -131,7 +131,7 @@ public class ExperimentIntegrationService :
         var total = await CountExperimentsAsync(context.Query, context.Transaction).ConfigureAwait(false);
 
         var scripts = await _experimentScriptCrossDomainService
-            .LoadAllAsync(experiments, transaction: context.Transaction).ConfigureAwait(false);
+            .LoadAllAsync(experiments, true, transaction: context.Transaction).ConfigureAwait(false);
         
         var testCells = await _experimentTestCellService
             .LoadEntitiesByIdsAsync(experiments, context.Transaction).ConfigureAwait(false);
@@ -171,7 +171,7 @@ public class ExperimentIntegrationService :
         var channels = await _experimentControllerService.LoadChannelsAsync(testCells).ConfigureAwait(false);
 
         var scripts = await _experimentScriptCrossDomainService
-            .LoadAllAsync([experiment], transaction: context.Transaction).ConfigureAwait(false);
+            .LoadAllAsync([experiment], true, transaction: context.Transaction).ConfigureAwait(false);
 
         var executions = await _experimentScriptExecutionService.LoadExecutionsAsync([experiment], true, context.Transaction).ConfigureAwait(false);
         
@@ -203,7 +203,7 @@ public class ExperimentIntegrationService :
         SharedTransaction transaction)
     {
         return await _experimentRepository.CountByStateAsync(
-            states: [ExperimentState.Ready, ExperimentState.Running],
+            states: [ExperimentState.Open],
             searchTerm: request.SearchTerm ?? string.Empty,
             transaction).ConfigureAwait(false);
     }

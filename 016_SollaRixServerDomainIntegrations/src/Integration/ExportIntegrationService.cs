@@ -31,17 +31,17 @@ public class ExportIntegrationService : IExportIntegrationService,
             // Only the folder path is taken from the request; id, name, time, size and export type
             // are fixed filler, one record per path, duplicates kept.
             var dto = new ExperimentExportDto(
-                id: System.Guid.Empty,
-                name: "does not matter",
-                fullExportFolder: path,
-                fromUtc: System.DateTimeOffset.MinValue,
-                fileSizeBytes: 0,
-                exportType: ExportTypeEnum.Excel);
+                Id: System.Guid.Empty,
+                Name: "does not matter",
+                Path: path,
+                Created: System.DateTimeOffset.MinValue,
+                Size: 0,
+                ExportTypeEnum: ExportTypeEnum.Folder);
             exports.Add(dto);
         }
 
         var cmd = new DeleteExperimentExport(
-            exports: exports.ToArray()
+            Exports: exports.ToArray()
         );
 
         var result = await _commandExecutor

@@ -92,11 +92,11 @@ namespace SollaRix.Server.Domain.Integrations.Integration
 
             // A stopped import is never reported as end of file, even if it returned fewer lines
             // than asked for, so a reader can tell a cut-off file from a complete one.
-            var isBrokenImport = output.ImportState == ScriptExecutionOutputImportState.ImportStopped;
+            var isBrokenImport = output.ImportState == ScriptExecutionOutputImportState.Canceled;
             // End of file needs a fully finished import plus a short page. If the import is still
             // running, a short page only means no more lines have been stored yet.
             var isEndOfFile = !isBrokenImport
-                              && output.ImportState == ScriptExecutionOutputImportState.FinishedSuccessfully
+                              && output.ImportState == ScriptExecutionOutputImportState.Done
                               && lines.Length < page.LimitLines;
 
             // The next page starts one past the last returned line number, not at fromLineNumber
@@ -245,8 +245,8 @@ namespace SollaRix.Server.Domain.Integrations.Integration
                     Domain.Common.Contract.Scripts.ScriptType.DataExportScript,
                     Guid.NewGuid(),
                     data.ScriptName),
-                temperatureController: null,
-                onErrorBehaviour: ScriptExecutionOnErrorBehaviour.MoveToNextScript)
+                TemperatureController: null!,
+                Position: 0)
             {
                 // The run always gets a new id, so importing the same data twice creates two runs.
                 Id = Guid.NewGuid(),
@@ -301,7 +301,7 @@ namespace SollaRix.Server.Domain.Integrations.Integration
                     .ToArray())
             {
                 Id = Guid.NewGuid(),
-                ImportState = ScriptExecutionOutputImportState.FinishedSuccessfully
+                ImportState = ScriptExecutionOutputImportState.Done
             };
 
             // The output is created before its lines. Both calls share the command transaction.

@@ -362,6 +362,13 @@ public class ScriptIntegrationService :
 		return CommandResult.Ok();
 	}
 
+	private static IntegrationScriptType ToIntegrationScriptType(ScriptTypeDto type) => type switch
+	{
+		ScriptTypeDto.Lua => IntegrationScriptType.Lua,
+		ScriptTypeDto.Composer => IntegrationScriptType.Composer,
+		_ => throw new NotSupportedException($"Unsupported script type: {type}")
+	};
+
 	private static IntegrationScriptDetailsDto ToIntegrationDto(ScriptListItemDto script)
 	{
 		return new IntegrationScriptDetailsDto()
@@ -473,7 +480,7 @@ public class ScriptIntegrationService :
 			{
 				Ref = new IdRef { Value = file.ScriptId },
 				Name = file.Name,
-				ScriptType = file.ScriptType,
+				ScriptType = ToIntegrationScriptType(file.ScriptType),
 				ContentBase64 = file.ContentBase64
 			});
 	}

@@ -12,6 +12,19 @@ namespace SollaRix.Server.Domain.Integrations.Contract.Dtos
         Paused,
         Finished,
         Stopped,
-        Aborted
+        Aborted,
+        // The names the domain's script execution states map to and from, one member each.
+        NotSent,
+        Sent,
+        Waiting,
+        WaitingForLogin,
+        Executing,
+        WaitingForStop,
+        Executed,
+        FinishedSuccessfully,
+        FinishedWithError,
+        Failed,
+        Inconsistent,
+        Incomplete
     }
 }

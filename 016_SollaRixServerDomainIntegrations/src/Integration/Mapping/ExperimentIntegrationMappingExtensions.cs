@@ -54,8 +54,8 @@ public static class ExperimentIntegrationMappingExtensions
                                     Name = s.Name,
                                     Type = s.Content.ToType() switch
                                     {
-                                        ScriptType.Experiment => IntegrationScriptType.Experiment,
-                                        ScriptType.User => IntegrationScriptType.User,
+                                        ScriptType.Composer => IntegrationScriptType.Composer,
+                                        ScriptType.Lua => IntegrationScriptType.Lua,
                                         _ => throw new NotSupportedException($"Unsupported script type: {s.Content.ToType()}"),
                                     },
                                     Description = s.Description,

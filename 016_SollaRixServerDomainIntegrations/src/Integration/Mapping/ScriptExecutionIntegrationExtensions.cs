@@ -63,9 +63,9 @@ public static class ScriptExecutionIntegrationExtensions
         // outside systems as an unknown number.
         return importState switch
         {
-            ScriptExecutionOutputImportState.Pending => IntegrationScriptExecutionOutputImportState.Pending,
-            ScriptExecutionOutputImportState.Imported => IntegrationScriptExecutionOutputImportState.Imported,
-            ScriptExecutionOutputImportState.Failed => IntegrationScriptExecutionOutputImportState.Failed,
+            ScriptExecutionOutputImportState.InProgress => IntegrationScriptExecutionOutputImportState.InProgress,
+            ScriptExecutionOutputImportState.Done => IntegrationScriptExecutionOutputImportState.Done,
+            ScriptExecutionOutputImportState.Canceled => IntegrationScriptExecutionOutputImportState.Canceled,
             _ => throw new ArgumentOutOfRangeException(nameof(importState), importState, "Unknown ScriptExecutionOutputImportState value")
         };
     }
