@@ -11,7 +11,6 @@ using SollaRix.Server.Domain.TestCells.TestCells;
 using SollaRix.Server.Domain.TestCells.Validators;
 using SollaRix.Server.Infrastructure.Postgresql;
 using SollaRix.Server.Infrastructure.Postgresql.Components;
-using SollaRix.Server.Infrastructure.Postgresql.Components.TestCells;
 using FluentValidation;
 
 namespace SollaRix.Server.Configurations;

@@ -57,6 +57,8 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using ServerAdminSettings = SollaRix.Server.Settings.ServerAdminSettings;
+using KeyedService = Autofac.Core.KeyedService;
+using SollaRix.Server.Contract.Connections.Query.Statistics.Collector.Messages;
 
 namespace SollaRix.Server.ContainerModules
 {

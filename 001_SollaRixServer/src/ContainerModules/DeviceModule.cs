@@ -1,12 +1,10 @@
 using Autofac;
 using SollaRix.Server.Contract.Connections.Query;
 using SollaRix.Server.Contract.Connections.Query.Statistics.Collector;
-using SollaRix.Server.Contract.Infrastructure.Ping;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Extensions;
 using SollaRix.Server.PatTester;
 using SollaRix.Server.PatTester.Controller;
-using SollaRix.Server.PatTester.Controller.DDM;
 using SollaRix.Server.PatTester.Controller.RenneTra;
 using SollaRix.Server.PatTester.Controller.Http.Connection;
 using SollaRix.Server.PatTester.Controller.Http.Status;

@@ -135,7 +135,7 @@ public class ClientHub : Hub
 
             try
             {
-                var result = await _commandExecutor.ExecuteTypelessAsync(command).ConfigureAwait(false);
+                var result = await _commandExecutor.ExecuteTypelessAsync(command, Context.ConnectionAborted).ConfigureAwait(false);
                 return new CommandEnvelopeDto { Result = result.ToCommandResultDto() };
             }
             catch (Exception ex)
@@ -169,7 +169,7 @@ public class ClientHub : Hub
                 throw new ArgumentException($"Deserialization of {typeName} failed");
             }
             
-            var result = await _commandExecutor.ExecuteTypelessQueryAsync((IQuery)deserialized).ConfigureAwait(false);
+            var result = await _commandExecutor.ExecuteTypelessQueryAsync((IQuery)deserialized, Context.ConnectionAborted).ConfigureAwait(false);
 
             // Single results are unwrapped so the client receives the inner value and its runtime
             // type name, not the wrapper.

@@ -64,7 +64,7 @@ public class IntegrationApiDocumentationProvider : IIntegrationApiDocumentationP
         // Each sample ref is serialized with the application JSON options, so the shown shape
         // follows those options rather than a hand-written literal.
         sb.AppendLine($"{nameof(NameRef)}: {NameRef.From("Experiment A").SerializeObjectWithApplicationOptions()} - Good for simplicity and idempotency on upserts");
-        sb.AppendLine($"{nameof(ComplexNameRef)}: {ComplexNameRef.From("Experiment A", "Group A").SerializeObjectWithApplicationOptions()} - Names for hierarchical stuctures. Can be used when documented.");
+        sb.AppendLine($"{nameof(ComplexNameRef)}: {new ComplexNameRef { Value = ["Experiment A", "Group A"] }.SerializeObjectWithApplicationOptions()} - Names for hierarchical stuctures. Can be used when documented.");
         // A fresh Guid is produced on every call, so the output differs between calls even when
         // nothing else has changed.
         sb.AppendLine($"{nameof(IdRef)}: {IdRef.From(Guid.NewGuid()).SerializeObjectWithApplicationOptions()} - Good for performance");
