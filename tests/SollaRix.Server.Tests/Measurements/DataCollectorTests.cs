@@ -88,10 +88,9 @@ public class DataCollectorTests(PostgresFixture postgres)
         ScriptExecutionId = id, FileName = file, Data = new NewExportDataDto(id, file, number, values, true)
     };
 
-    [Fact]
-    public async Task Collector_stores_the_streamed_lines_aggregates_progress_and_time_and_ends_the_import_at_end_of_file()
+    /// <summary>A fresh database with every migration of the PostgreSQL part run, and its repositories.</summary>
+    internal static async Task<ServiceProvider> MigratedAsync(TestDatabase database)
     {
-        var database = postgres.CreateDatabase();
         var services = new ServiceCollection().AddLogging()
             .AddSingleton<ITransactionFactory>(database).AddSingleton<IImportService>(new ImportService()).AddSingleton<MigrationRepository>();
         foreach (var type in typeof(MigrationExecutor).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(IMigrationProvider).IsAssignableFrom(t)))
@@ -100,9 +99,12 @@ public class DataCollectorTests(PostgresFixture postgres)
         }
         var provider = services.AddSingleton<MigrationExecutor>().BuildServiceProvider();
         await provider.GetRequiredService<MigrationExecutor>().MigrateAsync();
-        var executions = provider.GetRequiredService<ScriptExecutionRepository>();
-        var outputs = provider.GetRequiredService<ScriptExecutionOutputRepository>();
+        return provider;
+    }
 
+    /// <summary>A running script execution on a simulated channel, its test cell and its outputs.</summary>
+    internal static async Task<ScriptExecution> StoreRunAsync(TestDatabase database, IServiceProvider provider, string[] outputFiles)
+    {
         var execution = new ScriptExecution(ScriptExecutionState.TestOpen,
             new ScriptExecutionExperimentReference(Guid.NewGuid(), "Experiment", Guid.NewGuid(), "Group"),
             new ScriptExecutionChannelReference(TesterType.Simulation, Guid.NewGuid(), "SIM-7", Guid.NewGuid(), "Channel 1", "B1", "S1"),
@@ -111,11 +113,29 @@ public class DataCollectorTests(PostgresFixture postgres)
             new ScriptExecutionTemperatureControllerReference(Guid.Empty, ""), 0) { Id = Guid.NewGuid() };
         await database.InTransactionAsync(async t =>
         {
-            await executions.CreateAsync(execution, t);
-            await outputs.CreateOrUpdateAsync(new ScriptExecutionOutput(execution.Id, "Output.txt", [new("t", "s", "double"), new("V12", "V", "double")]) { Id = Guid.NewGuid() }, t);
-            await outputs.CreateOrUpdateAsync(new ScriptExecutionOutput(execution.Id, "Progress.txt", [new("time", "", "double"), new("percent", "", "double"), new("step", "", "integer"), new("cycle", "", "integer")]) { Id = Guid.NewGuid() }, t);
+            await provider.GetRequiredService<ScriptExecutionRepository>().CreateAsync(execution, t);
+            await provider.GetRequiredService<ScriptExecutionTestCellRepository>().CreateOrUpdateAsync(
+                new ScriptExecutionTestCell(execution.TestCell.TestCellId, 1, "Cell 1", TestCellPatCellType.Standard, new([])) { Id = execution.Id }, t);
+            foreach (var file in outputFiles)
+            {
+                OutputField[] fields = file == "Progress.txt"
+                    ? [new("time", "", "double"), new("percent", "", "double"), new("step", "", "integer"), new("cycle", "", "integer")]
+                    : [new("t", "s", "double"), new("V12", "V", "double")];
+                await provider.GetRequiredService<ScriptExecutionOutputRepository>().CreateOrUpdateAsync(new ScriptExecutionOutput(execution.Id, file, fields) { Id = Guid.NewGuid() }, t);
+            }
             return 0;
         });
+        return execution;
+    }
+
+    [Fact]
+    public async Task Collector_stores_the_streamed_lines_aggregates_progress_and_time_and_ends_the_import_at_end_of_file()
+    {
+        var database = postgres.CreateDatabase();
+        var provider = await MigratedAsync(database);
+        var executions = provider.GetRequiredService<ScriptExecutionRepository>();
+        var outputs = provider.GetRequiredService<ScriptExecutionOutputRepository>();
+        var execution = await StoreRunAsync(database, provider, ["Output.txt", "Progress.txt"]);
 
         var parent = new Parent();
         var others = new OtherDomains();
