@@ -72,7 +72,7 @@ public class DataCollectorTests(PostgresFixture postgres)
         public Task ConfirmErrorOnChannelAsync(Guid controllerId, Guid channelId) => Task.CompletedTask;
         public Task<IScriptExecutionControllerCrossDomainService.ControllerConnectionInfo[]> GetConnectionOverviewAsync() => Task.FromResult<IScriptExecutionControllerCrossDomainService.ControllerConnectionInfo[]>([]);
         public Task<Guid[]> GetAllControllerIdsFromDatabaseAsync() => Task.FromResult<Guid[]>([]);
-        public Task<IControlledStream> StartDataStreamAsync(StartStreamData request, IStreamDataResultItemSubscriptionTarget target) => throw new NotSupportedException();
+        public Task<IControlledStream> StartDataStreamAsync(StartStreamData request, IStreamDataResultItemSubscriptionTarget target) => Task.FromResult<IControlledStream>(new Stream());
         public double? GetStorageUtilization() => 0;
         public ValueTask NotifyOnPatchUpdateAsync(string entityType, Guid entityId, IPatch patch, string reason) => ValueTask.CompletedTask;
         public ValueTask NotifyOnUpdateAsync(string entityType, Guid entityId, string reason) => ValueTask.CompletedTask;
@@ -81,6 +81,12 @@ public class DataCollectorTests(PostgresFixture postgres)
         public void RemoveSubscription(NotificationSubscription subscription) { }
         public ValueTask NotifyAsync(IList<NotificationObject?> notifications) => ValueTask.CompletedTask;
         public ValueTask NotifyNotNullableAsync(IList<NotificationObject> contextNotifications) => ValueTask.CompletedTask;
+    }
+
+    private sealed class Stream : IControlledStream
+    {
+        public ControlledStreamState State => ControlledStreamState.Initiated;
+        public Task DisposeAsync() => Task.CompletedTask;
     }
 
     private static StreamDataResultItem Line(ScriptExecutionId id, string file, long number, Dictionary<string, string> values) => new()
@@ -128,6 +134,47 @@ public class DataCollectorTests(PostgresFixture postgres)
         return execution;
     }
 
+    /// <summary>The collector of one run as its parent makes it, restored from the database.</summary>
+    private static async Task<(ScriptDataCollectorForScriptExecution, Parent, OtherDomains)> RestoredCollectorAsync(
+        TestDatabase database, IServiceProvider provider, ScriptExecution execution)
+    {
+        var parent = new Parent();
+        var others = new OtherDomains();
+        var outputs = provider.GetRequiredService<ScriptExecutionOutputRepository>();
+        var collector = new ScriptDataCollectorForScriptExecution(database, provider.GetRequiredService<ScriptExecutionRepository>(),
+            new OutputManager(new ExportSettings { Path = Directory.CreateTempSubdirectory().FullName }, NullLogger<OutputManager>.Instance), outputs,
+            NullLogger<ScriptDataCollectorForScriptExecution>.Instance, parent,
+            new ScriptDataCollectorScheduler(NullLogger<ScriptDataCollectorScheduler>.Instance), others, others,
+            provider.GetRequiredService<ScriptExecutionScriptRepository>(), others,
+            new ScriptExecutionStreamActor(NullLogger<ScriptExecutionStreamActor>.Instance, outputs, database), others,
+            () => throw new NotSupportedException(), execution.Id, provider.GetRequiredService<ScriptExecutionTestCellRepository>());
+        await collector.TellAsync(new ScriptDataCollectorForScriptExecution.RestoreState(execution.Id));
+        return (collector, parent, others);
+    }
+
+    [Fact]
+    public async Task A_gap_in_the_line_numbers_breaks_the_import_of_that_file_and_keeps_the_later_lines_out()
+    {
+        var database = postgres.CreateDatabase();
+        var provider = await MigratedAsync(database);
+        var execution = await StoreRunAsync(database, provider, ["Output.txt"]);
+        var (collector, parent, _) = await RestoredCollectorAsync(database, provider, execution);
+
+        var id = new ScriptExecutionId(execution.Id, execution.Attempt);
+        var request = new StartStreamData(execution.Channel.ControllerId, id, "Output.txt", 0);
+        foreach (var line in new[] { 0, 1, 3, 4 })
+        {
+            await collector.OnStreamDataMessageAsync(request, Line(id, "Output.txt", line, new() { ["t"] = $"{line}" }));
+        }
+        // The query is answered after every message queued before it.
+        await collector.AskAsync<RetryPatTesterDataImportDataCollectorMessage, Result<bool>>(new());
+
+        var latest = await database.InTransactionAsync(t =>
+            provider.GetRequiredService<ScriptExecutionOutputRepository>().GetLatestLinesAsync(execution.Id, "Output.txt", [], t));
+        Assert.Equal(1, latest!.LineNumber);
+        Assert.Contains(parent.States, s => s.Patch.RuntimeState.Contains(ScriptExecutionRuntimeStateDto.BrokenImport));
+    }
+
     [Fact]
     public async Task Collector_stores_the_streamed_lines_aggregates_progress_and_time_and_ends_the_import_at_end_of_file()
     {
@@ -137,17 +184,7 @@ public class DataCollectorTests(PostgresFixture postgres)
         var outputs = provider.GetRequiredService<ScriptExecutionOutputRepository>();
         var execution = await StoreRunAsync(database, provider, ["Output.txt", "Progress.txt"]);
 
-        var parent = new Parent();
-        var others = new OtherDomains();
-        var folder = Directory.CreateTempSubdirectory().FullName;
-        var collector = new ScriptDataCollectorForScriptExecution(database, executions,
-            new OutputManager(new ExportSettings { Path = folder }, NullLogger<OutputManager>.Instance), outputs,
-            NullLogger<ScriptDataCollectorForScriptExecution>.Instance, parent,
-            new ScriptDataCollectorScheduler(NullLogger<ScriptDataCollectorScheduler>.Instance), others, others,
-            provider.GetRequiredService<ScriptExecutionScriptRepository>(), others,
-            new ScriptExecutionStreamActor(NullLogger<ScriptExecutionStreamActor>.Instance, outputs, database), others,
-            () => throw new NotSupportedException(), execution.Id, provider.GetRequiredService<ScriptExecutionTestCellRepository>());
-        await collector.TellAsync(new ScriptDataCollectorForScriptExecution.RestoreState(execution.Id));
+        var (collector, parent, others) = await RestoredCollectorAsync(database, provider, execution);
 
         var id = new ScriptExecutionId(execution.Id, execution.Attempt);
         var request = new StartStreamData(execution.Channel.ControllerId, id, "Output.txt", 0);
