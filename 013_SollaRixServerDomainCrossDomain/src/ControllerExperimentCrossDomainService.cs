@@ -53,7 +53,7 @@ public class ControllerExperimentCrossDomainService : IControllerExperimentCross
         foreach (var experiment in experiments)
         {
             await _notificationService
-                .NotifyOnUpdateAsync("Experiment", experiment.Id)
+                .NotifyOnUpdateAsync("Experiment", experiment.Id, nameof(NotifyExperimentsOnAutomaticTemperatureControllerAssignmentAsync))
                 .ConfigureAwait(false);
         }
     }
@@ -78,7 +78,7 @@ public class ControllerExperimentCrossDomainService : IControllerExperimentCross
                 ExperimentId = g.ExperimentId,
                 ExperimentName = g.ExperimentName,
                 CellGroupId = g.ExperimentCellGroupId,
-                CellGroupName = g.CellGroupName,
+                CellGroupName = g.ExperimentCellGroupName,
                 TestCellId = g.TestCellId
             }));
 

@@ -3,7 +3,7 @@ using SollaRix.Server.Domain.Controller.Runtime.CrossDomain;
 using SollaRix.Server.Domain.Measurements;
 using SollaRix.Server.Domain.Measurements.DataCollectors;
 using SollaRix.Server.Domain.Measurements.DataCollectors.Messages;
-using SollaRix.Server.Domain.Measurements.DataCollectors.ScriptDataCollector;
+using static SollaRix.Server.Domain.Measurements.DataCollectors.ScriptDataCollector;
 using SollaRix.Server.Utils.Server.Database;
 
 namespace SollaRix.Server.Domain.CrossDomain;

@@ -19,7 +19,7 @@ public class ControllerTemperatureControllerCrossDomainService : IControllerTemp
 
     /// <summary>
     /// Each mapped chamber is handled in turn, one awaited call at a time, so a failure stops the
-    /// rest. A chamber is named after the device controller except for some non-Normal types. An
+    /// rest. A chamber is named after the device controller except for some non-I16Chamber types. An
     /// unknown assignment mode or type throws ArgumentOutOfRangeException before the manager is
     /// called.
     /// </summary>
@@ -42,9 +42,9 @@ public class ControllerTemperatureControllerCrossDomainService : IControllerTemp
     
     private string GenerateTemperatureControllerName(string controllerName, MappedTemperatureController temperatureController)
     {
-        // Normal chambers always get the controller name as a prefix, for example "Rig1" and "Hot"
-        // give "Rig1 Hot".
-        if (temperatureController.Type == TemperatureControllerTypeDto.Normal)
+        // I16Chamber chambers (the device names each one "Chamber") always get the controller name
+        // as a prefix, for example "Rig1" and "Chamber" give "Rig1 Chamber".
+        if (temperatureController.Type == TemperatureControllerTypeDto.I16Chamber)
         {
             return $"{controllerName} {temperatureController.TemperatureControllerName}";
         }
@@ -60,9 +60,9 @@ public class ControllerTemperatureControllerCrossDomainService : IControllerTemp
     {
         return mode switch
         {
-            TemperatureControllerAssignmentMode.OnlyTemperature => TemperatureControllerAssignmentModeDto.OnlyTemperature,
-            TemperatureControllerAssignmentMode.TemperatureAndVibration => TemperatureControllerAssignmentModeDto
-                .TemperatureAndVibration,
+            TemperatureControllerAssignmentMode.Automatic => TemperatureControllerAssignmentModeDto.Automatic,
+            TemperatureControllerAssignmentMode.Manual => TemperatureControllerAssignmentModeDto
+                .Manual,
             _ => throw new ArgumentOutOfRangeException(nameof(mode), mode, null)
         };
     }
@@ -71,10 +71,10 @@ public class ControllerTemperatureControllerCrossDomainService : IControllerTemp
     {
         return modeDto switch
         {
-            TemperatureControllerAssignmentModeDto.OnlyTemperature =>
-                TemperatureControllerAssignmentMode.OnlyTemperature,
-            TemperatureControllerAssignmentModeDto.TemperatureAndVibration =>
-                TemperatureControllerAssignmentMode.TemperatureAndVibration,
+            TemperatureControllerAssignmentModeDto.Automatic =>
+                TemperatureControllerAssignmentMode.Automatic,
+            TemperatureControllerAssignmentModeDto.Manual =>
+                TemperatureControllerAssignmentMode.Manual,
             _ => throw new ArgumentOutOfRangeException(nameof(modeDto), modeDto, null)
         };
     }
@@ -83,9 +83,9 @@ public class ControllerTemperatureControllerCrossDomainService : IControllerTemp
     {
         return modeDto switch
         {
-            TemperatureControllerTypeDto.Other => TemperatureControllerType.Other,
-            TemperatureControllerTypeDto.Normal => TemperatureControllerType.Normal,
-            TemperatureControllerTypeDto.AppLiquid => TemperatureControllerType.AppLiquid,
+            TemperatureControllerTypeDto.I16Chamber => TemperatureControllerType.I16Chamber,
+            TemperatureControllerTypeDto.TempController1 => TemperatureControllerType.TempController1,
+            TemperatureControllerTypeDto.Simulated => TemperatureControllerType.Simulated,
             _ => throw new ArgumentOutOfRangeException(nameof(modeDto), modeDto, null)
         };
     }

@@ -76,7 +76,7 @@ public class ControllerTestCellCrossDomainService : IControllerTestCellCrossDoma
             CellTag = i.CellTag,
             BuildName = i.CurrentBuild?.Composition.Fields.GetBuildName() ?? string.Empty,
             BuildNumber = i.CurrentBuild?.BuildNumber,
-            TestCellType = i.GetCapabilitiesAndTypeName().typeName
+            TestCellType = i.GetCapabilitiesAndTypeName().PatCellType
         }).ToArray();
     }
 

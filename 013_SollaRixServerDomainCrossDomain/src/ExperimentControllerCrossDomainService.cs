@@ -34,7 +34,7 @@ public class ExperimentControllerCrossDomainService : IExperimentControllerCross
 		{
 			// Each tag runs its own query one after another, so the cost grows with the number of
 			// tags.
-			var channel = await _commandExecutor.ExecuteQueryAsync<GetChannelForTestCellQuery, Utils.Common.CQRS.SingleResult<ChannelReferenceDto>>(new GetChannelForTestCellQuery(testCell)).ConfigureAwait(false);
+			var channel = await _commandExecutor.ExecuteQueryAsync<GetChannelForTestCellQuery, Utils.Common.CQRS.SingleResult<ChannelReferenceDto>>(new GetChannelForTestCellQuery(testCell), CancellationToken.None).ConfigureAwait(false);
 			// Tags without a channel are left out of the result instead of mapping to null, so
 			// callers must check for a missing key.
 			if (channel.Result != null)

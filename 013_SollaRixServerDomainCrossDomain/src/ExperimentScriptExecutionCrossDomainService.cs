@@ -34,7 +34,7 @@ using ScriptExecutionComposition = SollaRix.Server.Domain.Measurements.Models.Sc
 using ScriptExecutionExperimentReference = SollaRix.Server.Domain.Measurements.Models.ScriptExecutionExperimentReference;
 using ScriptExecutionScript = SollaRix.Server.Domain.Measurements.Models.ScriptExecutionScript;
 using ScriptExecutionScriptStartTemperature = SollaRix.Server.Domain.Measurements.Models.ScriptExecutionScriptStartTemperature;
-using ScriptExecutionTestCellPatCellType = SollaRix.Server.Domain.Measurements.Models.ScriptExecutionTestCellPatCellType;
+using ScriptExecutionTestCellPatCellType = SollaRix.Server.Domain.Common.Contract.TestCells.TestCellPatCellType;
 using ScriptExecutionTestCellReference = SollaRix.Server.Domain.Measurements.Models.ScriptExecutionTestCellReference;
 
 namespace SollaRix.Server.Domain.CrossDomain;
@@ -295,12 +295,12 @@ public class ExperimentScriptExecutionCrossDomainService : IExperimentScriptExec
             RelativeExportPath = i.RelativeExportPath,
 
             DataViews = dataViews.Where(d => d.Slots.Any(s => s.ScriptExecution.ScriptExecutionId == i.Id)).Select(
-                da => new Execution.ExecutionControl.ExperimentDataView
+                da => new Experiments.Execution.ExecutionControl.ExperimentDataView
                 {
                     Id = da.Id,
                     Name = da.Name,
                     Description = da.Description,
-                    IsDefaultScriptExecutionDataView = da.Type == DataViewType.AllChannels,
+                    IsDefaultScriptExecutionDataView = da.Type == DataViewType.SingleCell,
                     CreatedOn = da.CreatedOn
                 }).ToArray()
         };
@@ -329,7 +329,7 @@ public class ExperimentScriptExecutionCrossDomainService : IExperimentScriptExec
         var testCells = await testCellCrossDomainService.LoadEntitiesByIdsAsync(new[] { experiment }, transaction)
             .ConfigureAwait(false);
         var channelReferences = await controllerCrossDomainService.LoadChannelsAsync(testCells).ConfigureAwait(false);
-        var scripts = await scriptCrossDomainService.LoadAllAsync(new[] { experiment }, includeTestCells: true,
+        var scripts = await scriptCrossDomainService.LoadAllAsync(new[] { experiment }, withContent: true,
             transaction).ConfigureAwait(false);
         var lua = await composerScriptRepository.LoadAsync(transaction).ConfigureAwait(false);
 
@@ -363,7 +363,7 @@ public class ExperimentScriptExecutionCrossDomainService : IExperimentScriptExec
                     // The composer content is converted to Lua, and then the weight section is
                     // replaced with this test cell's build fields. As a result, the same script
                     // yields different Lua for each cell.
-                    var convertedLua = lua.ConvertToLua(usedScript.Content).ReplaceWeightSection(testCell.CellBuild.Fields);
+                    var convertedLua = ScriptConversionHelper.ConvertToLua(lua, usedScript.Content).ReplaceWeightSection(testCell.CellBuild.Fields);
 
                     var target = usedScript.Target.AsExperimentTarget();
 

@@ -54,7 +54,7 @@ public class ScriptExecutionControllerCrossDomainService : IScriptExecutionContr
 
         // This mutates the caller's dictionary. The same instance is then sent as the initial
         // variables, so field-derived variables are merged into whatever the caller passed.
-        vars.AddLuaVariablesFromFields(testCell.Composition.Fields);
+        DynamicFieldsHelper.AddLuaVariablesFromFields(vars, testCell.Composition.Fields);
 
         var scriptData = new QueueScriptData
         {
@@ -155,13 +155,13 @@ public class ScriptExecutionControllerCrossDomainService : IScriptExecutionContr
         return Task.FromResult(_controllerManagerFactory().GetAllControllers().Select(c =>
             {
                 var connectionState = ControllerConnectionState.Connected;
-                // Precedence when several reasons are present: NotInDatabase wins over
-                // StoppedInDatabase, which wins over any other reason. An empty reason set is the
+                // Precedence when several reasons are present: UpdateRequired wins over
+                // NoNetworkConnection, which wins over any other reason. An empty reason set is the
                 // only case reported as Connected.
-                if (c.ConnectionState.DisconnectionReasons.Contains(ControllerDisconnectionReasons.NotInDatabase))
-                    connectionState = ControllerConnectionState.NotInDatabase;
-                else if (c.ConnectionState.DisconnectionReasons.Contains(ControllerDisconnectionReasons.StoppedInDatabase))
-                    connectionState = ControllerConnectionState.StoppedInDatabase;
+                if (c.ConnectionState.DisconnectionReasons.Contains(ControllerDisconnectionReasons.UpdateRequired))
+                    connectionState = ControllerConnectionState.WaitingForUpdate;
+                else if (c.ConnectionState.DisconnectionReasons.Contains(ControllerDisconnectionReasons.NoNetworkConnection))
+                    connectionState = ControllerConnectionState.Disconnected;
                 else if (c.ConnectionState.DisconnectionReasons.Any())
                     connectionState = ControllerConnectionState.NotRunning;
 

@@ -1,5 +1,4 @@
 using SollaRix.Server.Contract.Notifications;
-using SollaRix.Server.Domain.Chambers.Contract.Cross;
 using SollaRix.Server.Domain.Common.Contract.ComposerContents.Models;
 using SollaRix.Server.Domain.Common.Contract.TestCells;
 using SollaRix.Server.Domain.Experiments.Definition;
@@ -64,10 +63,10 @@ namespace SollaRix.Server.Domain.CrossDomain
             var testCellIds = experiment.Groups.SelectMany(i => i.Cells).Select(i => i.TestCellId);
             foreach (var testCellId in testCellIds)
             {
-                result.Add(new NotificationObject("TestCell", testCellId));
+                result.Add(new NotificationObject("TestCell", testCellId, nameof(PrepareNotifyExperimentAndTestCellsAsync)));
             }
 
-            result.Add(new NotificationObject("Experiment", experimentId));
+            result.Add(new NotificationObject("Experiment", experimentId, nameof(PrepareNotifyExperimentAndTestCellsAsync)));
             return result;
         }
 
@@ -78,8 +77,8 @@ namespace SollaRix.Server.Domain.CrossDomain
         public ValueTask<IList<NotificationObject?>> PrepareNotifyExperimentAndTestCellAsync(Guid experimentId, Guid scriptExecutionId, Guid testCellId)
         {
             return ValueTask.FromResult<IList<NotificationObject?>>([
-                new("TestCell", testCellId),
-                new("Experiment", experimentId)]);
+                new("TestCell", testCellId, nameof(PrepareNotifyExperimentAndTestCellAsync)),
+                new("Experiment", experimentId, nameof(PrepareNotifyExperimentAndTestCellAsync))]);
         }
 
         public async Task<ExecutableScript?> GetSpecificExecutableAsync(
@@ -134,7 +133,7 @@ namespace SollaRix.Server.Domain.CrossDomain
 
             // Channels are looked up by the cell's tag, not its id; a tag with no channel yields
             // null.
-            var channel = channels.TryGetValueOrDefault(cell.TestCellTag);
+            var channel = channels.TryGetValueOrDefault(cell.TestCellTag, null);
 
             // With includeNotStartable a script is still built for a cell without a channel, and
             // its channel reference stays null.
@@ -184,7 +183,7 @@ namespace SollaRix.Server.Domain.CrossDomain
                     var foundTestCell = testCells.FirstOrDefault(i => i.Id == cell.TestCellId)
                         ?? throw new Exception($"Test cell not found for executable script creation with id {cell.TestCellId}");
 
-                    var channel = channels.TryGetValueOrDefault(cell.TestCellTag);
+                    var channel = channels.TryGetValueOrDefault(cell.TestCellTag, null);
 
                     if (channel is null)
                     {
@@ -220,7 +219,7 @@ namespace SollaRix.Server.Domain.CrossDomain
         {
             // The weight section is filled from the cell build's fields after conversion, so each
             // test cell gets its own script text even for the same script.
-            var scriptContents = baseScript.ConvertToLua(npScript.Content)
+            var scriptContents = ScriptConversionHelper.ConvertToLua(baseScript, npScript.Content)
                 .ReplaceWeightSection(foundTestCell.CellBuild.Fields);
 
             // Callers pass only scripts with an experiment target, which the null-forgiving
@@ -282,10 +281,10 @@ namespace SollaRix.Server.Domain.CrossDomain
 
         public async Task<Guid[]> GetExperimentIdsMarkedForDeletionAsync(SharedTransaction transaction)
         {
-            // Experiments are matched by the string form of the DeleteRequested state in the
+            // Experiments are matched by the string form of the Deleting state in the
             // "State" field.
             var experiments = await _experimentRepository
-                .LoadAllByFieldValueAsync("State", Domain.Experiments.Definition.Models.ExperimentState.DeleteRequested.ToString(), transaction)
+                .LoadAllByFieldValueAsync("State", Domain.Experiments.Definition.Models.ExperimentState.Deleting.ToString(), transaction)
                 .ConfigureAwait(false);
 
             return experiments.Select(i => i.Id).ToArray();
