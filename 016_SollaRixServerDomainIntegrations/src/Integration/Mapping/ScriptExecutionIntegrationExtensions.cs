@@ -83,6 +83,14 @@ public static class ScriptExecutionIntegrationExtensions
             ScriptExecutionState.Incomplete => IntegrationScriptExecutionState.Incomplete,
             ScriptExecutionState.Sent => IntegrationScriptExecutionState.Sent,
             ScriptExecutionState.Executing => IntegrationScriptExecutionState.Executing,
+            // The states an imported run is stored with, so an import reads back as it came in.
+            ScriptExecutionState.Waiting => IntegrationScriptExecutionState.Waiting,
+            ScriptExecutionState.WaitingForLogin => IntegrationScriptExecutionState.WaitingForLogin,
+            ScriptExecutionState.Running => IntegrationScriptExecutionState.Running,
+            ScriptExecutionState.WaitingForStop => IntegrationScriptExecutionState.WaitingForStop,
+            ScriptExecutionState.FinishedWithError => IntegrationScriptExecutionState.FinishedWithError,
+            ScriptExecutionState.FinishedSuccessfully => IntegrationScriptExecutionState.FinishedSuccessfully,
+            ScriptExecutionState.Stopped => IntegrationScriptExecutionState.Stopped,
             _ => throw new ArgumentOutOfRangeException(nameof(state), state, "Unknown ScriptExecutionState value")
         };
     }
