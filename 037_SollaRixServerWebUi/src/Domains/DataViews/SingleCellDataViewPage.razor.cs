@@ -16,6 +16,7 @@ using SollaRix.Server.WebUi.Domains.DataViews.Informations;
 using SollaRix.Server.WebUi.Domains.DataViews.ChartDefinitions;
 using SollaRix.Server.WebUi.Domains.DataViews.Templates;
 using SollaRix.Server.WebUi.Domains.DataViews.Dialogs;
+using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts;
 using SollaRix.Server.WebUi.Domains.ExperimentContexts;
 using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.ScriptExecutions;

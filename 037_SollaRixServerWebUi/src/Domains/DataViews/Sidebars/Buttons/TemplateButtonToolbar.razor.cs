@@ -6,7 +6,7 @@ using SollaRix.Server.Domain.Measurements.Contract.Templates.Requests;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.DataViews.Filters;
 using SollaRix.Server.WebUi.Domains.DataViews.Helpers;
-using SollaRix.Server.WebUi.Domains.DataViews.Templates.SelectChartTemplateDialog;
+using static SollaRix.Server.WebUi.Domains.DataViews.Templates.SelectChartTemplateDialog;
 using SollaRix.Server.WebUi.Domains.DataViews.UiSettings;
 using SollaRix.Server.WebUi.Shared.Dialogs;
 using SollaRix.Server.WebUi.Shared.Icons;
