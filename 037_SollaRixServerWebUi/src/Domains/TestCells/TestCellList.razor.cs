@@ -59,7 +59,7 @@ public partial class TestCellList : ComponentBase, IDisposable
 
 	private async Task OnNewAsync()
 	{
-		await this._createOrUpdateDialog!.ShowAsync(id: null).ConfigureAwait(false);
+		await this._createOrUpdateDialog!.ShowAsync(testCellId: null).ConfigureAwait(false);
 	}
 
 	private async Task OnEditAsync(Guid id)
@@ -78,7 +78,7 @@ public partial class TestCellList : ComponentBase, IDisposable
 				{
 					TestCellIds = this._selectedItems.Select(i => i.Id).ToArray(),
 				},
-				operationDescription: "delete test cell(s)").ConfigureAwait(false);
+				description: "delete test cell(s)").ConfigureAwait(false);
 		}
 	}
 
@@ -89,7 +89,7 @@ public partial class TestCellList : ComponentBase, IDisposable
 		var freeDialogResult = (await this.DialogService.ShowDialogAsync<bool>(
 			new FreeTestCellToDisassembleDialog.FreeEarlyDialogRequest(this._selectedItems
 				.Select(i => new FreeTestCellToDisassembleDialog.CellExperimentPair(
-					TestCellTag: i.CellTag,
+					CellTag: i.CellTag,
 					ExperimentName: i.InUse
 						? i.Experiment?.ExperimentName
 						: null))
@@ -115,7 +115,7 @@ public partial class TestCellList : ComponentBase, IDisposable
 							.CellGroupId,
 						TestCellIds = [testCell.Id],
 					},
-					operationDescription: "Release test cell from experiment").ConfigureAwait(false);
+					description: "Release test cell from experiment").ConfigureAwait(false);
 				// Stops at the first cell that fails to be freed, so nothing is disassembled;
 				// cells already released before the failure stay released.
 				if (!freeEarlyResult)
@@ -131,7 +131,7 @@ public partial class TestCellList : ComponentBase, IDisposable
 				{
 					TestCellIds = ids,
 				},
-				operationDescription: "disassemble test cell(s)").ConfigureAwait(false);
+				description: "disassemble test cell(s)").ConfigureAwait(false);
 		}
 	}
 

@@ -12,25 +12,25 @@ using SollaRix.Server.Domain.TestCells.Contract;
 
 namespace SollaRix.Server.WebUi.Shared.Modals;
 
-public partial class ElDeleteDialog<TContext>
+public partial class ElDeleteDialog<TItem>
 {
-	private ElDialog<TContext, bool> _dialog;
+	private ElDialog<TItem, bool> _dialog;
 	private string _title = "";
 
 	[Parameter]
-	public RenderFragment<TContext> BodyTemplate { get; set; }
+	public RenderFragment<TItem> BodyTemplate { get; set; }
 
 	[Parameter]
-	public EventCallback<TContext> OnConfirmClick { get; set; }
+	public EventCallback<TItem> OnConfirmClick { get; set; }
 
 	[Parameter]
-	public Func<TContext, string> ItemNameSelector { get; set; }
+	public Func<TItem, string> ItemNameSelector { get; set; }
 
 	[Parameter]
-	public Func<TContext, string> TitleSelector { get; set; }
+	public Func<TItem, string> TitleSelector { get; set; }
 
 	[Parameter]
-	public TContext[] ItemsToDelete { get; set; }
+	public TItem[] ItemsToDelete { get; set; }
 
 	[Parameter]
 	public string ItemTypeName { get; set; }
@@ -45,18 +45,18 @@ public partial class ElDeleteDialog<TContext>
 		{
 			// With two or more items this gives for example "Delete items"; with a null list the
 			// item type name part is null.
-			_title = "Delete " + ElDeleteDialogBody<TContext>.CalculateItemTypeName(ItemTypeName, ItemsToDelete);
+			_title = "Delete " + ElDeleteDialogBody<TItem>.CalculateItemTypeName(ItemTypeName, ItemsToDelete);
 		}
 	}
 
-	public async Task<DialogResult<bool>> ShowAsync(TContext[] context)
+	public async Task<DialogResult<bool>> ShowAsync(TItem[] context)
 	{
 		// Ensure it is resetted.
 		ItemsToDelete = context;
 		return await _dialog.ShowAsync().ConfigureAwait(false);
 	}
 	
-	public async Task<DialogResult<bool>> ShowAsync(TContext context)
+	public async Task<DialogResult<bool>> ShowAsync(TItem context)
 	{
 		// Ensure it is resetted.
 		ItemsToDelete = [context];
@@ -73,7 +73,7 @@ public partial class ElDeleteDialog<TContext>
 		return await _dialog.ShowAsync().ConfigureAwait(false);
 	}
 
-	private async Task OnConfirmClickInternalAsync(TContext context)
+	private async Task OnConfirmClickInternalAsync(TItem context)
 	{
 		await OnConfirmClick.InvokeAsync(context).ConfigureAwait(false);
 	}

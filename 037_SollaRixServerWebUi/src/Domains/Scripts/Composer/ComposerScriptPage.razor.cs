@@ -332,7 +332,7 @@ public class ComposerScriptPage : ComponentBase, IDisposable, INavigationEventLi
 			builder.AddMarkupContent(118, "Test Cells:");
 			builder.OpenElement(119, "span");
 			builder.AddAttribute(120, "class", "el-color-danger text-semibold");
-			builder.AddContent(121, liveUpdate.TestCells.Select(cell => cell.CellTag).JoinByComma());
+			builder.AddContent(121, liveUpdate.TestCells.Select(cell => cell.TestCellTag).JoinByComma());
 			builder.CloseElement();
 			builder.CloseElement();
 			builder.CloseElement();
@@ -526,7 +526,7 @@ public class ComposerScriptPage : ComponentBase, IDisposable, INavigationEventLi
 		var result = await _createOrUpdateDialog.ShowAsync(dto.Id, input).ConfigureAwait(false);
 
 		// A cancelled dialog returns null and the current name is kept.
-		_script!.Name = result?.Name ?? _script.Name;
+		_script = _script! with { Name = result?.Name ?? _script.Name };
 
 		Rerender();
 	}

@@ -1,3 +1,4 @@
+using SollaRix.Server.Domain.Common.Contract.ComposerContents.Models;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.Utils.Common.Reasons.Dtos;
 using SollaRix.Server.WebUi.Extensions;
@@ -19,7 +20,7 @@ public record ComposerState
 
     public void ClearValidation(int stepIndex)
     {
-        var messages = ReasonMessages.GetMessagesFor($"{nameof(ComposerModel.Steps)}", stepIndex);
+        var messages = ReasonMessages.GetMessagesFor($"{nameof(ComposerScriptContent.Steps)}", stepIndex);
         // Keeps ReasonMessages null when no validation has been set.
         ReasonMessages = ReasonMessages?.Except(messages).ToArray();
     }

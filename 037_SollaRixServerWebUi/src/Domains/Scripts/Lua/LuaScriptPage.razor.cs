@@ -278,7 +278,7 @@ public class LuaScriptPage : ComponentBase, IDisposable, INavigationEventListene
 				builder.AddContent(327, "Test Cells: ");
 				builder.OpenElement(328, "span");
 				builder.AddAttribute(329, "class", "el-color-danger text-semibold");
-				builder.AddContent(330, liveUpdate.TestCells.Select(cell => cell.CellTag).JoinByComma());
+				builder.AddContent(330, liveUpdate.TestCells.Select(cell => cell.TestCellTag).JoinByComma());
 				builder.CloseElement();
 				builder.CloseElement();
 				builder.CloseElement();
@@ -620,7 +620,7 @@ public class LuaScriptPage : ComponentBase, IDisposable, INavigationEventListene
 		}
 
 		var result = await _createOrUpdateDialog.ShowAsync(dto.Id, experimentOptions).ConfigureAwait(false);
-		_script.Name = result?.Name ?? _script.Name;
+		_script = _script! with { Name = result?.Name ?? _script.Name };
 	}
 
 	private async Task OnSaveAsync()
