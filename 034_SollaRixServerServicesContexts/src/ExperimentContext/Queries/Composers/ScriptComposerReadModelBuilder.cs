@@ -620,7 +620,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers
 			var composer = _composerReader.Get().Single(item => item.ResponseId == @event.AggregateId);
 
 			// A new step always starts with value 0, no SI prefix, and all three electrodes set to
-			// Transition. The event supplies only the name, type, mode, position and completion
+			// Off. The event supplies only the name, type, mode, position and completion
 			// flag.
 			ComposerStep step = new()
 			{
@@ -631,9 +631,9 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers
 
 				StepMode = @event.StepMode,
 
-				Electrode1 = ElectrodeModeEnum.Transition,
-				Electrode2 = ElectrodeModeEnum.Transition,
-				ElectrodeR = ElectrodeModeEnum.Transition,
+				Electrode1 = ElectrodeModeEnum.Off,
+				Electrode2 = ElectrodeModeEnum.Off,
+				ElectrodeR = ElectrodeModeEnum.Off,
 
 				Value = 0,
 				SiPrefix = SiPrefixEnum.None,
@@ -641,11 +641,11 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers
 			};
 
 			// The step type sets which parts of the step clients show and enable. For example,
-			// Galvanostatic enables delta current but not delta volts, and Potentiostatic does the
+			// ConstantCurrent enables delta current but not delta volts, and ConstantVoltage does the
 			// reverse.
 			switch (@event.StepType)
 			{
-				case ComposerStepTypeEnum.NoStep:
+				case ComposerStepTypeEnum.Off:
 				{
 					step.ShowRecords = false;
 					step.ShowEis = false;
@@ -657,7 +657,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers
 					step.RangesEnabled = false;
 					break;
 				}
-				case ComposerStepTypeEnum.Galvanostatic:
+				case ComposerStepTypeEnum.ConstantCurrent:
 				{
 					step.ShowRecords = true;
 					step.ShowEis = false;
@@ -669,7 +669,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers
 					step.RangesEnabled = true;
 					break;
 				}
-				case ComposerStepTypeEnum.Potentiostatic:
+				case ComposerStepTypeEnum.ConstantVoltage:
 				{
 					step.ShowRecords = true;
 					step.ShowEis = false;
@@ -681,7 +681,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers
 					step.RangesEnabled = true;
 					break;
 				}
-				case ComposerStepTypeEnum.PotentiostaticAmperage:
+				case ComposerStepTypeEnum.OpenCircuitVoltage:
 				{
 					step.ShowRecords = true;
 					step.ShowEis = false;
@@ -693,7 +693,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers
 					step.RangesEnabled = false;
 					break;
 				}
-				case ComposerStepTypeEnum.SlewCapacity:
+				case ComposerStepTypeEnum.VoltageScan:
 				{
 					step.ShowRecords = true;
 					step.ShowEis = false;
@@ -705,7 +705,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers
 					step.RangesEnabled = true;
 					break;
 				}
-				case ComposerStepTypeEnum.Dc:
+				case ComposerStepTypeEnum.GalvanostaticElectricalImpedanceSpectroscopy:
 				{
 					step.ShowRecords = true;
 					step.ShowEis = true;
@@ -717,7 +717,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers
 					step.RangesEnabled = false;
 					break;
 				}
-				case ComposerStepTypeEnum.Eis:
+				case ComposerStepTypeEnum.PotentiostaticElectricalImpedanceSpectroscopy:
 				{
 					step.ShowRecords = true;
 					step.ShowEis = true;
