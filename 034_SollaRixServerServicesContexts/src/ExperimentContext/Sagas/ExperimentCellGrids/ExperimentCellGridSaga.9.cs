@@ -1,4 +1,4 @@
-using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregates.Graphs.Events;
+using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellGrids;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using System;
@@ -11,14 +11,14 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentCe
 	public partial class ExperimentCellGridSaga : SagaBase
 	{
 		/// <summary>
-		/// One event type carries version increments for both graph columns and graphs. The
-		/// identification type name picks the branch, and any other type name changes nothing.
+		/// The not-processed callback: any event of a graph column or a graph moves the version of
+		/// its copies on. The identification type name picks the branch, and any other type name changes nothing.
 		/// </summary>
-		public async Task Handle(GraphColumnAggregateVersionIncremented  @event)
+		private async Task GraphAndColumnVersionNumberUpdaterAsync(IAggregateEvent @event)
 		{
 			if (@event.Identification.TypeName == "GraphColumnAggregate")
 			{
-				var target = _reader.Get();
+				var target = _reader.Get().ToList();
 				var cellGrids = target.SelectMany(x => x.CellGrids);
 				var filtered = cellGrids.Where(cg => cg.GridGraphColumns.Any(c => c.GridGraphColumnId == @event.AggregateId));
 				foreach (var cellGrid in filtered)

@@ -133,14 +133,14 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentCe
             subscription.RegisterEventHandler<GraphAdded>(HandleAsync);
             subscription.RegisterEventHandler<GraphPositionInListChanged>(HandleAsync);
             subscription.RegisterEventHandler<GraphLayoutChanged>(HandleAsync);
-            subscription.RegisterEventHandler<GraphRenamed>(HandleAsync); 
+            subscription.RegisterEventHandler<GraphRenamed>(Handle); 
             subscription.RegisterEventHandler<GraphDeleted>(HandleAsync); 
 
 
             subscription.RegisterEventHandler<SeriesCreated>(HandleAsync); 
             subscription.RegisterEventHandler<SeriesColorChanged>(HandleAsync); 
             subscription.RegisterEventHandler<SeriesPlotTypeChanged>(HandleAsync); 
-            subscription.RegisterEventHandler<SeriesDeleted>(HandleAsync);
+            subscription.RegisterEventHandler<SeriesDeleted>(Handle);
             subscription.RegisterEventHandler<SeriesDefinitionCompleted>(HandleAsync); 
             
             subscription.RegisterEventHandler<GraphSettingsApplied>(HandleAsync);
