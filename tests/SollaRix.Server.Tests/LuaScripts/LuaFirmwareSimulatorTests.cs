@@ -114,8 +114,10 @@ public class LuaFirmwareSimulatorTests : IDisposable
         Assert.Equal(3, error!.LineNumber);
     }
 
-    [Fact]
-    public async Task The_simulated_controller_connection_runs_a_started_script_on_its_channel_until_it_is_stopped()
+    [Theory]
+    [InlineData(false, ScriptExecutionEndTypeDto.Stopped)]
+    [InlineData(true, ScriptExecutionEndTypeDto.Aborted)]
+    public async Task The_simulated_controller_connection_runs_a_started_script_on_its_channel_until_it_is_stopped_or_aborted(bool abort, ScriptExecutionEndTypeDto endType)
     {
         var factory = new ControllerConnectionFactory(NullLogger<SignalRControllerConnection>.Instance, NullLogger<ControllerStreamDataSubscription>.Instance,
             null!, null!, () => new ControllerScriptDataStreamScheduler(NullLogger<ControllerScriptDataStreamScheduler>.Instance), new ControllerConnectionSettings(), _scheduler);
@@ -131,10 +133,10 @@ public class LuaFirmwareSimulatorTests : IDisposable
         var started = await connection.AskControllerAsync(new StartScriptCommand(channel.Id, Work(DischargeScript.Replace("return t < 3", "return true"), execution)));
         Assert.False(started.HasError);
         await WaitUntilAsync(() => connection.Channels[channel.Id].ScriptRunner!.State.OutputBuffers["data.csv"].Lines.Count >= 2);
-        await connection.TellControllerAsync(new StopScriptCommand(new ScriptExecutionId(execution, 1)));
+        await connection.TellControllerAsync(abort ? new AbortScriptCommand(new ScriptExecutionId(execution, 1)) : new StopScriptCommand(new ScriptExecutionId(execution, 1)));
 
         var ended = await EndedAsync(events);
-        Assert.Equal((execution, ScriptExecutionEndTypeDto.Stopped), (ended.ScriptExecutionId, ended.ScriptExecutionEndType));
+        Assert.Equal((execution, endType), (ended.ScriptExecutionId, ended.ScriptExecutionEndType));
         var reader = await connection.StartStreamAsync(new StartStreamData(Guid.Empty, new ScriptExecutionId(execution, 1), "data.csv", 0), CancellationToken.None);
         var items = new List<StreamDataResultItem>();
         while (reader.TryRead(out var item))

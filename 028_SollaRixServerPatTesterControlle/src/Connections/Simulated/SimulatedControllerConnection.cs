@@ -250,6 +250,12 @@ public class SimulatedControllerConnection : IControllerConnection, IAsyncDispos
                     .ScriptRunner?.SetScriptExecutionState("Stopped");
                 break;
             }
+            case AbortScriptCommand abort:
+            {
+                GetChannelByScriptExecutionId(abort.ScriptExecutionId.Id).Item2
+                    .ScriptRunner?.SetScriptExecutionState("Aborted");
+                break;
+            }
             case UpdateScriptCommand update:
             {
                 GetChannelByScriptExecutionId(update.ScriptExecutionId.Id).Item2
