@@ -19,7 +19,9 @@ public class PersistenceModule : Autofac.Module
         // No lifetime is given, so each resolve yields a new SharedTransaction; it is resolved as
         // its concrete type only.
         builder.RegisterType<SharedTransaction>();
-        builder.RegisterConfiguration<SollaRix.Server.Settings.PostgresSettings>();
+        // The database is created, when missing, before its settings are first handed out.
+        builder.RegisterConfiguration<SollaRix.Server.Settings.PostgresSettings>((context, settings) =>
+            PostgresRegistrations.CreateDbIfNotExists(settings, context.Resolve<ILogger<PersistenceModule>>()));
         builder.RegisterPostgresComponents();
     }
 }

@@ -163,7 +163,9 @@ namespace SollaRix.Server.Configurations
 
 
             services
-                .AddControllers()
+                // The code was written without nullable reference types: a parameter such as the
+                // optional api version of api/query is not required because its type is string.
+                .AddControllers(options => options.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true)
                 .AddControllersAsServices()
                 .AddJsonOptions(i =>
                 {

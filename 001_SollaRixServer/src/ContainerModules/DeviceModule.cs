@@ -1,6 +1,8 @@
 using Autofac;
 using SollaRix.Server.Contract.Connections.Query;
 using SollaRix.Server.Contract.Connections.Query.Statistics.Collector;
+using SollaRix.Server.Contract.Connections.Query.Statistics.Collector.Messages;
+using SollaRix.Server.Infrastructure.Controllers.SSDP;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Extensions;
 using SollaRix.Server.PatTester;

@@ -6,7 +6,8 @@ namespace SollaRix.Server.Settings;
 /// Bound from the "ServerSettings" section; serves the interface of both server generations.
 /// </summary>
 [ConfigurationSection("ServerSettings")]
-public class ServerSettings : Contract.Infrastructure.Settings.IServerSettings, Domain.Systems.Contract.Settings.IServerSettings
+public class ServerSettings : Contract.Infrastructure.Settings.IServerSettings, Domain.Systems.Contract.Settings.IServerSettings,
+    Domain.Controller.Versions.IServerSettingsForPatTester
 {
     public string BaseVersionFile { get; set; } = string.Empty;
     public string ServerVersionFile { get; set; } = string.Empty;

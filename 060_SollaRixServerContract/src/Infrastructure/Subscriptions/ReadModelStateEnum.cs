@@ -2,14 +2,15 @@ namespace SollaRix.Server.Contract.Infrastructure.Subscriptions
 {
     public enum ReadModelStateEnum
     {
+        /// <summary>Registered and waiting for its restore round (see StartReadmodels); the state a
+        /// read model is registered in, so it is the default.</summary>
+        Wait,
         WaitingForStart,
         Starting,
         CatchingUp,
         Live,
         Stopping,
         Stopped,
-        /// <summary>Registered and waiting for its restore round (see StartReadmodels).</summary>
-        Wait,
         /// <summary>The subscription is being set up.</summary>
         Subscribing,
         /// <summary>The event store ended the subscription (e.g. on shutdown).</summary>
