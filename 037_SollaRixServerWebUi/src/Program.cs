@@ -9,6 +9,7 @@ using SollaRix.Server.WebUi.Shared.Controls.Grids.DataProviders;
 using SollaRix.Server.WebUi.Shared.Dialogs;
 using SollaRix.Server.WebUi.Shared.Navigations;
 using SollaRix.Server.WebUi.Shared.Services;
+using SollaRix.Server.WebUi.Shared.SearchBox;
 using SollaRix.Server.WebUi.Shared.StateStorages;
 using SollaRix.Server.WebUi.Shared.Toasts;
 using SollaRix.Server.WebUi.Utils;
@@ -42,6 +43,7 @@ services.AddScoped<IDialogService, DialogService>();
 services.AddScoped<IElNavigationService, ElNavigationService>();
 services.AddScoped<WebStateStorageFactory>();
 services.AddTransient(typeof(ElGridSubscriptionDataProvider<>));
+services.AddTransient(typeof(SubscriptionHxWrapper<>));
 
 await builder.Build().RunAsync();
 

@@ -44,6 +44,17 @@ public class ErrorHandledServerConnection : IErrorHandledServerConnection
         return result;
     }
 
+    public Task<bool> ExecuteAsync<TCommand>(TCommand command, string description) where TCommand : ICommand
+        => ExecuteAsync((ICommand)command, description);
+
+    public async Task<Result<TResult>> QueryAsync<TResult>(ISingleQuery<TResult> query) where TResult : IServerDto
+    {
+        var result = await _innerConnection.QueryAsync(query).ConfigureAwait(false);
+        _errorService.LogResult(result);
+
+        return result;
+    }
+
     public async Task<Result<TResult>> QueryAsync<TResult>(ISubscribableSingleQuery<TResult> query) where TResult : IServerDto
     {
         var result = await _innerConnection.QueryAsync(query).ConfigureAwait(false);

@@ -26,6 +26,8 @@ public interface IServerConnection
 public interface IErrorHandledServerConnection
 {
     Task<bool> ExecuteAsync(ICommand command, string description);
+    Task<bool> ExecuteAsync<TCommand>(TCommand command, string description) where TCommand : ICommand;
+    Task<Result<TResult>> QueryAsync<TResult>(ISingleQuery<TResult> query) where TResult : IServerDto;
     Task<Result<TResult>> QueryAsync<TResult>(IQuery<TResult> query) where TResult : IServerDto;
     Task<Result<TResult>> QueryAsync<TResult>(ISubscribableSingleQuery<TResult> query) where TResult : IServerDto;
     Task<Result<ListResult<TResult>>> QueryListAsync<TResult>(IListQuery<TResult> query) where TResult : IServerDto;

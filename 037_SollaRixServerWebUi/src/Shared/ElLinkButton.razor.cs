@@ -126,7 +126,7 @@ namespace SollaRix.Server.WebUi.Shared
 			builder.AddComponentParameter(1, "Href", NavigationPath);
 			// Text is capped at 70 characters before it reaches the link; a null Text stays null
 			// so ChildContent can render instead.
-			builder.AddComponentParameter(2, "Text", Text == null ? null : StringExtensions.LimitLength(Text, 70));
+			builder.AddComponentParameter(2, "Text", Text == null ? null : Text.LimitLength(70));
 			builder.AddComponentParameter(3, "Color", Color);
 			builder.AddComponentParameter(4, "Size", Size);
 			builder.AddComponentParameter(5, "Enabled", Enabled);

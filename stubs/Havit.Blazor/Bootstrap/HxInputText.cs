@@ -8,7 +8,7 @@ public class HxInputText : HxInputBase<string>
 {
 	[Parameter] public string Placeholder { get; set; }
 	[Parameter] public BindEvent BindEvent { get; set; } = BindEvent.OnChange;
-	[Parameter] public InputMode? InputMode { get; set; }
+	[Parameter] public InputMode InputMode { get; set; }
 
 	private ElementReference _element;
 
@@ -25,7 +25,7 @@ public class HxInputText : HxInputBase<string>
 		builder.AddAttribute(4, "disabled", Enabled == false);
 		builder.AddAttribute(5, "value", Value);
 		builder.AddAttribute(6, BindEvent == BindEvent.OnInput ? "oninput" : "onchange", EventCallback.Factory.CreateBinder(this, SetValueAsync, Value));
-		builder.AddAttribute(7, "inputmode", InputMode?.ToString().ToLowerInvariant());
+		builder.AddAttribute(7, "inputmode", InputMode.ToString().ToLowerInvariant());
 		builder.AddElementReferenceCapture(8, element => _element = element);
 		builder.CloseElement();
 	}

@@ -109,8 +109,8 @@ public class TemperatureControlScriptList : ComponentBase, IDisposable
 			};
 			// Shows the specified minimum when one is set, and falls back to the script's
 			// MinTemperature otherwise; the Max column below does the same.
-			RenderFragment minContent = b2 => b2.AddContent(61, StringExtensions.ToTemperatureString(i.Settings.MinSpecifiedTemperature ?? i.Settings.MinTemperature));
-			RenderFragment maxContent = b2 => b2.AddContent(66, StringExtensions.ToTemperatureString(i.Settings.MaxSpecifiedTemperature ?? i.Settings.MaxTemperature));
+			RenderFragment minContent = b2 => b2.AddContent(61, (i.Settings.MinSpecifiedTemperature ?? i.Settings.MinTemperature).ToTemperatureString());
+			RenderFragment maxContent = b2 => b2.AddContent(66, (i.Settings.MaxSpecifiedTemperature ?? i.Settings.MaxTemperature).ToTemperatureString());
 
 			b.OpenComponent<ElGridCell>(50);
 			b.AddComponentParameter(51, "ResponsiveLabel", "Name");

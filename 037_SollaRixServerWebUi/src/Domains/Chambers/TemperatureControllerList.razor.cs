@@ -167,14 +167,14 @@ public class TemperatureControllerList : ComponentBase, IDisposable
 		row.AddComponentParameter(66, "ResponsiveLabel", "Temp.");
 		// The cell is left empty when no temperature has been reported yet, instead of showing a
 		// default value.
-		row.AddAttribute(67, "ChildContent", (RenderFragment)(cell => cell.AddContent(68, dto.LastTemperature == null ? null : StringExtensions.ToTemperatureString(dto.LastTemperature.CurrentTemperature))));
+		row.AddAttribute(67, "ChildContent", (RenderFragment)(cell => cell.AddContent(68, dto.LastTemperature == null ? null : (dto.LastTemperature.CurrentTemperature).ToTemperatureString())));
 		row.CloseComponent();
 		row.AddMarkupContent(69, "\n\t\t\t");
 
 		row.OpenComponent<ElGridCell>(70);
 		row.AddComponentParameter(71, "ResponsiveLabel", "Setpoint");
 		// The cell is left empty when no setpoint exists.
-		row.AddAttribute(72, "ChildContent", (RenderFragment)(cell => cell.AddContent(73, dto.SetPoint == null ? null : StringExtensions.ToTemperatureString(dto.SetPoint.Temperature))));
+		row.AddAttribute(72, "ChildContent", (RenderFragment)(cell => cell.AddContent(73, dto.SetPoint == null ? null : (dto.SetPoint.Temperature).ToTemperatureString())));
 		row.CloseComponent();
 		row.AddMarkupContent(74, "\n\t\t\t");
 

@@ -169,8 +169,8 @@ public class DebuggingBackgroundJobPage : ComponentBase, IDisposable
         // which limits re-rendering from frequent updates.
         _subscription = MappedServerConnection.Subscribe(query)
             .FirstOrThrottle(
-                dueTime: TimeSpan.FromMilliseconds(200),
-                throttle: TimeSpan.FromMilliseconds(2000))
+                TimeSpan.FromMilliseconds(200),
+                TimeSpan.FromMilliseconds(2000))
             .SelectTryAsync(async result =>
             {
                 // Loaded is set first, then downgraded to NotFound when the server returns no

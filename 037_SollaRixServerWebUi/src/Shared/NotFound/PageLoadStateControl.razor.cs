@@ -54,7 +54,7 @@ namespace SollaRix.Server.WebUi.Shared.NotFound
 			// The spinner only replaces the content while nothing has loaded yet. On a reload with
 			// an Entity already present, the old content stays visible instead of flashing a
 			// spinner.
-			if (State == PageLoadState.Loading && Entity == null)
+			if (State == PageLoadState.IsLoading && Entity == null)
 			{
 				builder.OpenElement(0, "div");
 				builder.AddAttribute(1, "class", "flex-grow-1 d-flex justify-content-center align-items-center");

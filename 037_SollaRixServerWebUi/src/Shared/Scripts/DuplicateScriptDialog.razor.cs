@@ -214,7 +214,7 @@ public class DuplicateScriptDialog : ComponentBase
 			Id = dialogResult.Value,
 			Name = _command.Name ?? "",
 			Description = _command.Description,
-			ScriptType = _command.TargetScriptType,
+			ScriptType = _command.TargetScriptType ?? _selectedComposerType,
 			Target = _command.ScriptTarget
 		};
 	}

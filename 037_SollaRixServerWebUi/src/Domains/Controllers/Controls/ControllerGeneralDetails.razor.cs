@@ -55,7 +55,7 @@ public class ControllerGeneralDetails : ComponentBase
 		builder.AddAttribute(15, "class", "controller-details__value");
 		var state = Dto.State;
 		// The tester type is shown by its description string. A null State leaves the cell empty.
-		builder.AddContent(16, state is null ? null : EnumExtensions.ToDescriptionString(state.TesterType));
+		builder.AddContent(16, state is null ? null : state.TesterType.ToDescriptionString());
 		builder.CloseElement();
 		builder.CloseElement();
 

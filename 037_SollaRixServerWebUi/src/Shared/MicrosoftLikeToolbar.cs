@@ -2,7 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
 
-namespace SollaRix.Server.WebUi.Shared.Layout;
+namespace SollaRix.Server.WebUi.Shared;
 
 /// <summary>The toolbar at the top of a page: an optional back button, then the page's buttons.</summary>
 public class MicrosoftLikeToolbar : ComponentBase
