@@ -1,3 +1,5 @@
+using SollaRix.Server.Domain.Chambers.Contract.TemperatureControllerScripts;
+using SollaRix.Server.Domain.Chambers.Contract.TemperatureControllerScripts.Requests;
 using SollaRix.Server.Domain.Chambers.Contract.TemperatureControllers.Dtos;
 using SollaRix.Server.Domain.Chambers.Contract.TemperatureControllers.Requests;
 using SollaRix.Server.Utils.Common.CQRS;
@@ -132,4 +134,80 @@ public class TemperatureControllerSelection : ComponentBase
 	private ILogger<TemperatureControlScriptSelection> Logger { get; set; } = null!;
 	[Inject]
 	private IServerConnection ServerConnection { get; set; } = null!;
+}
+
+
+/// <summary>
+/// Picker for the temperature control script of a temperature controller, built like
+/// TemperatureControllerSelection: a search box while nothing is chosen, else the script's name with
+/// a button that clears the choice.
+/// </summary>
+public class TemperatureControlScriptSelection : ComponentBase
+{
+	[Parameter]
+	public TemperatureControlScriptReferenceDto? ChamberControlScript { get; set; }
+
+	[Parameter]
+	public EventCallback<TemperatureControlScriptReferenceDto?> ChamberControlScriptChanged { get; set; }
+
+	protected override void BuildRenderTree(RenderTreeBuilder builder)
+	{
+		builder.OpenElement(0, "div");
+		if (ChamberControlScript == null)
+		{
+			Func<string, IListQuery<TemperatureControlScriptDto>> listQuery = static query => new ListTemperatureControllerScripts
+			{
+				SearchString = query
+			};
+			RenderFragment<TemperatureControlScriptDto> itemTemplate = static dto => b =>
+			{
+				b.OpenElement(7, "div");
+				b.AddAttribute(8, "class", "ms-1");
+				b.AddContent(9, dto.Name);
+				b.CloseElement();
+			};
+			builder.OpenComponent<SubscriptionSearchBox<TemperatureControlScriptDto>>(1);
+			builder.AddComponentParameter(2, "ListQuery", listQuery);
+			builder.AddComponentParameter(3, "Label", "Temperature Control Script");
+			builder.AddComponentParameter(4, "Placeholder", "Select Temperature Control Script");
+			builder.AddComponentParameter(5, "OnItemSelected", EventCallback.Factory.Create<TemperatureControlScriptDto>(this, OnItemSelectedAsync));
+			builder.AddAttribute(6, "ItemTemplate", itemTemplate);
+			builder.CloseComponent();
+		}
+		else
+		{
+			builder.OpenComponent<HxFormValue>(10);
+			builder.AddComponentParameter(11, "Label", "Temperature Control Script");
+			builder.AddAttribute(12, "ValueTemplate", (RenderFragment)(b =>
+			{
+				b.OpenElement(13, "div");
+				b.AddAttribute(14, "style", "flex-grow: 1; align-content: center;");
+				b.AddContent(15, ChamberControlScript.TemperatureControlScriptName);
+				b.CloseElement();
+			}));
+			builder.AddAttribute(16, "InputGroupEndTemplate", (RenderFragment)(b =>
+			{
+				b.OpenComponent<HxButton>(17);
+				b.AddComponentParameter(18, "Icon", (IconBase)FontAwesomeIcon.XmarkLarge);
+				b.AddComponentParameter(19, "CssClass", "rounded-end ps-1");
+				b.AddComponentParameter(20, "Color", (ThemeColor?)ThemeColor.Primary);
+				b.AddComponentParameter(21, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SetAsync(null)));
+				b.CloseComponent();
+			}));
+			builder.CloseComponent();
+		}
+		builder.CloseElement();
+	}
+
+	private Task OnItemSelectedAsync(TemperatureControlScriptDto dto) => SetAsync(new TemperatureControlScriptReferenceDto
+	{
+		TemperatureControlScriptId = dto.Id,
+		TemperatureControlScriptName = dto.Name
+	});
+
+	private async Task SetAsync(TemperatureControlScriptReferenceDto? value)
+	{
+		ChamberControlScript = value;
+		await ChamberControlScriptChanged.InvokeAsync(value).ConfigureAwait(false);
+	}
 }

@@ -506,3 +506,26 @@ namespace SollaRix.Server.WebUi.Domains.Controllers
 		}
 	}
 }
+
+namespace SollaRix.Server.WebUi.Shared.Controls.Links
+{
+	/// <summary>A PAT-Tester's name as a link to its page, with the icon of its tester type.</summary>
+	public class ControllerLink : ComponentBase
+	{
+		[Parameter] public RuntimeControllerStateDto? RuntimeControllerStateDto { get; set; }
+		[Parameter] public string? CssClass { get; set; }
+
+		protected override void BuildRenderTree(RenderTreeBuilder builder)
+		{
+			if (RuntimeControllerStateDto is not { } dto)
+				return;
+			builder.OpenComponent<ElLinkButton>(0);
+			builder.AddComponentParameter(1, "Color", ThemeColor.Link);
+			builder.AddComponentParameter(2, "Icon", FontAwesomeIcon.Server);
+			builder.AddComponentParameter(3, "CssClass", CssClass);
+			builder.AddComponentParameter(4, "NavigationPath", ElNavigationTargets.GetControllerPageNavigationPath(dto));
+			builder.AddComponentParameter(5, "Text", dto.Settings?.Name ?? dto.Id.ToString());
+			builder.CloseComponent();
+		}
+	}
+}
