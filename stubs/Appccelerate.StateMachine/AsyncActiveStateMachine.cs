@@ -77,13 +77,6 @@ public class AsyncActiveStateMachine<TState, TEvent>
         return Task.CompletedTask;
     }
 
-    public Task FirePriority(TEvent eventId, object? eventArgument = null)
-    {
-        Engine.Enqueue(eventId, eventArgument, priority: true);
-        _signal.Release();
-        return Task.CompletedTask;
-    }
-
     private async Task RunAsync(CancellationToken token)
     {
         OnWorker.Value = true;

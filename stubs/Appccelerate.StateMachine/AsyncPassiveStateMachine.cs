@@ -57,12 +57,6 @@ public class AsyncPassiveStateMachine<TState, TEvent>
         await ExecuteAsync().ConfigureAwait(false);
     }
 
-    public async Task FirePriority(TEvent eventId, object? eventArgument = null)
-    {
-        Engine.Enqueue(eventId, eventArgument, priority: true);
-        await ExecuteAsync().ConfigureAwait(false);
-    }
-
     public async Task Save(IAsyncStateMachineSaver<TState, TEvent> saver)
     {
         await saver.SaveCurrentState(Engine.CurrentStateId).ConfigureAwait(false);

@@ -49,7 +49,7 @@ public class StateMachineDefinitionBuilder<TState, TEvent>
 }
 
 /// <summary>
-/// One syntax for everything after In(state): entry and exit actions, then per event On, If,
+/// One syntax for everything after In(state): entry actions, then per event On, If,
 /// Otherwise, Goto and Execute in any order the callers chain them.
 /// </summary>
 public class StateSyntax<TState, TEvent>
@@ -74,10 +74,6 @@ public class StateSyntax<TState, TEvent>
     public StateSyntax<TState, TEvent> ExecuteOnEntry<T>(Action<T> action) => AddEntry(a => { action((T)a!); return Task.CompletedTask; });
 
     public StateSyntax<TState, TEvent> ExecuteOnEntry<T>(Func<T, Task> action) => AddEntry(a => action((T)a!));
-
-    public StateSyntax<TState, TEvent> ExecuteOnExit(Action action) => AddExit(_ => { action(); return Task.CompletedTask; });
-
-    public StateSyntax<TState, TEvent> ExecuteOnExit(Func<Task> action) => AddExit(_ => action());
 
     public StateSyntax<TState, TEvent> On(TEvent eventId)
     {
@@ -147,12 +143,6 @@ public class StateSyntax<TState, TEvent>
     private StateSyntax<TState, TEvent> AddEntry(Func<object?, Task> action)
     {
         _state.EntryActions.Add(action);
-        return this;
-    }
-
-    private StateSyntax<TState, TEvent> AddExit(Func<object?, Task> action)
-    {
-        _state.ExitActions.Add(action);
         return this;
     }
 }

@@ -185,7 +185,7 @@ internal sealed class StateMachineEngine<TState, TEvent> : IStateMachineInformat
             var commonSuper = CommonSuperState(transition.SourceState, target);
             for (var state = source; state is not null && state != commonSuper; state = state.Super)
             {
-                await ExitAsync(state, context).ConfigureAwait(false);
+                Exit(state);
             }
 
             await RunActionsAsync(transition.Actions, source, eventId, argument).ConfigureAwait(false);
@@ -288,26 +288,8 @@ internal sealed class StateMachineEngine<TState, TEvent> : IStateMachineInformat
         }
     }
 
-    private async Task ExitAsync(StateDefinition<TState, TEvent> state, TransitionContext<TState, TEvent> context)
+    private void Exit(StateDefinition<TState, TEvent> state)
     {
-        foreach (var action in state.ExitActions)
-        {
-            try
-            {
-                await action(context.EventArgument).ConfigureAwait(false);
-            }
-            catch (Exception e)
-            {
-                var exception = e;
-                foreach (var extension in _extensions)
-                {
-                    await extension.HandlingExitActionException(this, state, context, ref exception).ConfigureAwait(false);
-                }
-
-                ReportException(state.Id, context, exception);
-            }
-        }
-
         // Each super state remembers what was active below it: the direct sub state for shallow
         // history, the innermost state for deep history.
         if (state.Super is { HistoryType: not HistoryType.None } super)

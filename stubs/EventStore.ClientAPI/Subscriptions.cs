@@ -121,7 +121,6 @@ namespace EventStore.ClientAPI
             SubscriptionName = subscriptionName;
         }
 
-        public bool IsSubscribedToAll => false;
         public string StreamId { get; }
         public string SubscriptionName { get; }
 
@@ -153,9 +152,6 @@ namespace EventStore.ClientAPI
             _dropped = dropped;
             _forget = forget;
         }
-
-        /// <summary>The number of the last event handed over.</summary>
-        public long LastProcessedEventNumber => Interlocked.Read(ref _lastProcessed);
 
         internal void Start() => _ = Task.Run(RunAsync);
 

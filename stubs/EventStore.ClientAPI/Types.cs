@@ -8,7 +8,6 @@ namespace EventStore.ClientAPI
     {
         public const long Any = -2;
         public const long NoStream = -1;
-        public const long EmptyStream = -1;
         public const long StreamExists = -4;
     }
 
@@ -114,7 +113,6 @@ namespace EventStore.ClientAPI
         }
 
         public RecordedEvent? OriginalEvent => Link ?? Event;
-        public bool IsResolved => Link != null && Event != null;
         public string OriginalStreamId => OriginalEvent!.EventStreamId;
         public long OriginalEventNumber => OriginalEvent!.EventNumber;
     }

@@ -13,11 +13,6 @@ public class DiscoveredSsdpDevice
     public string Usn { get; set; } = string.Empty;
 
     /// <summary>
-    /// The search target the device answered to (ST).
-    /// </summary>
-    public string NotificationType { get; set; } = string.Empty;
-
-    /// <summary>
     /// Where its description document is served (LOCATION).
     /// </summary>
     public Uri DescriptionLocation { get; set; } = new("http://localhost/");
@@ -96,7 +91,6 @@ public class SsdpDeviceLocator : IDisposable
         results[usn] = new DiscoveredSsdpDevice
         {
             Usn = usn,
-            NotificationType = type,
             DescriptionLocation = location,
             CacheLifetime = MaxAge(response.Header("CACHE-CONTROL"))
         };

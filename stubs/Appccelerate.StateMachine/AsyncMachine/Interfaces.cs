@@ -14,8 +14,6 @@ public interface IStateMachineInformation<TState, TEvent>
 public interface IStateDefinition<TState, TEvent>
 {
     TState Id { get; }
-
-    IStateDefinition<TState, TEvent>? SuperState { get; }
 }
 
 public interface ITransitionDefinition<TState, TEvent>

@@ -13,8 +13,6 @@ public class StateDefinition<TState, TEvent> : IStateDefinition<TState, TEvent>
 
     public TState Id { get; }
 
-    public IStateDefinition<TState, TEvent>? SuperState => Super;
-
     public StateDefinition<TState, TEvent>? Super { get; set; }
 
     public StateDefinition<TState, TEvent>? InitialSubState { get; set; }
@@ -28,8 +26,6 @@ public class StateDefinition<TState, TEvent> : IStateDefinition<TState, TEvent>
     public Dictionary<TEvent, List<Transitions.TransitionDefinition<TState, TEvent>>> Transitions { get; } = new();
 
     public List<Func<object?, Task>> EntryActions { get; } = [];
-
-    public List<Func<object?, Task>> ExitActions { get; } = [];
 
     public override string ToString() => Id?.ToString() ?? string.Empty;
 }
