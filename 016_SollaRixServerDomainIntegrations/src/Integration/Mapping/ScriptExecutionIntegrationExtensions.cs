@@ -63,9 +63,9 @@ public static class ScriptExecutionIntegrationExtensions
         // outside systems as an unknown number.
         return importState switch
         {
-            ScriptExecutionOutputImportState.Pending => IntegrationScriptExecutionOutputImportState.Pending,
-            ScriptExecutionOutputImportState.Imported => IntegrationScriptExecutionOutputImportState.Imported,
-            ScriptExecutionOutputImportState.Failed => IntegrationScriptExecutionOutputImportState.Failed,
+            ScriptExecutionOutputImportState.InProgress => IntegrationScriptExecutionOutputImportState.InProgress,
+            ScriptExecutionOutputImportState.Done => IntegrationScriptExecutionOutputImportState.Done,
+            ScriptExecutionOutputImportState.Canceled => IntegrationScriptExecutionOutputImportState.Canceled,
             _ => throw new ArgumentOutOfRangeException(nameof(importState), importState, "Unknown ScriptExecutionOutputImportState value")
         };
     }
@@ -83,6 +83,14 @@ public static class ScriptExecutionIntegrationExtensions
             ScriptExecutionState.Incomplete => IntegrationScriptExecutionState.Incomplete,
             ScriptExecutionState.Sent => IntegrationScriptExecutionState.Sent,
             ScriptExecutionState.Executing => IntegrationScriptExecutionState.Executing,
+            // The states an imported run is stored with, so an import reads back as it came in.
+            ScriptExecutionState.Waiting => IntegrationScriptExecutionState.Waiting,
+            ScriptExecutionState.WaitingForLogin => IntegrationScriptExecutionState.WaitingForLogin,
+            ScriptExecutionState.Running => IntegrationScriptExecutionState.Running,
+            ScriptExecutionState.WaitingForStop => IntegrationScriptExecutionState.WaitingForStop,
+            ScriptExecutionState.FinishedWithError => IntegrationScriptExecutionState.FinishedWithError,
+            ScriptExecutionState.FinishedSuccessfully => IntegrationScriptExecutionState.FinishedSuccessfully,
+            ScriptExecutionState.Stopped => IntegrationScriptExecutionState.Stopped,
             _ => throw new ArgumentOutOfRangeException(nameof(state), state, "Unknown ScriptExecutionState value")
         };
     }
