@@ -236,7 +236,8 @@ namespace SollaRix.Server.ContainerModules
             // that resolving the concrete type and resolving its interfaces both give the same
             // running instance.
             builder.RegisterAssemblyTypes(toArray)
-                .Where(item => item.Namespace != null && item.Namespace.StartsWith("SollaRix"))
+                // Startup adds StartupHostedService itself; a second instance would run the migrations twice.
+                .Where(item => item.Namespace != null && item.Namespace.StartsWith("SollaRix") && item != typeof(Background.StartupHostedService))
                 .AssignableTo<IHostedService>()
                 .AsImplementedInterfaces().GlobalAutofacRegistrationModifications().AsSelf().SingleInstance();
 

@@ -4,6 +4,7 @@ using SollaRix.Server.Contract.Connections.Query.Statistics.Collector;
 using SollaRix.Server.Contract.Connections.Query.Statistics.Collector.Messages;
 using SollaRix.Server.Infrastructure.Controllers.SSDP;
 using SollaRix.Server.Contract.Infrastructure.Settings;
+using SollaRix.Server.Devices;
 using SollaRix.Server.Extensions;
 using SollaRix.Server.PatTester;
 using SollaRix.Server.PatTester.Controller;

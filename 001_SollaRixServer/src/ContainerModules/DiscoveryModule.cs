@@ -20,6 +20,8 @@ public class DiscoveryModule : Module
     protected override void Load(ContainerBuilder builder)
     {
         // Instances
+        builder.RegisterType<SollaRix.Server.Devices.DiscoveredDevicesCollection>().AsImplementedInterfaces().SingleInstance();
+
         builder.Register(item =>
         {
             var logger = item.Resolve<ILogger<DiscoveryModule>>();
