@@ -463,7 +463,7 @@ public class ComposerScriptPage : ComponentBase, IDisposable, INavigationEventLi
 			_subscription = MappedServerConnection
 				.Subscribe(new GetExperimentQuery { ExperimentId = ExperimentId.Value })
 				.FirstOrThrottle(TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(2000), null)
-				.SubscribeResult(null, e =>
+				.SubscribeResult(e =>
 				{
 					_experiment = e.Item;
 					// Read-only is set again from the built-in flag after each experiment update,

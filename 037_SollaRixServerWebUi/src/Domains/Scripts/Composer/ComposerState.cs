@@ -47,7 +47,8 @@ public record ComposerState
         }
 
         return IsReadonly == other.IsReadonly
-            && ReasonMessages.SafeSequenceEqual(other.ReasonMessages);
+            && (ReasonMessages == other.ReasonMessages
+                || (ReasonMessages != null && other.ReasonMessages != null && ReasonMessages.SequenceEqual(other.ReasonMessages)));
     }
 
     public override int GetHashCode()

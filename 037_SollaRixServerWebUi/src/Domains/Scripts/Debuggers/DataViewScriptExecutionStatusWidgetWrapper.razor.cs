@@ -110,7 +110,7 @@ namespace SollaRix.Server.WebUi.Domains.Scripts.Debuggers
 						_dataView = i.Item;
 						// The callback may run outside the renderer's synchronization context, so
 						// the re-render is marshalled through InvokeAsync.
-						return InvokeAsync(StateHasChanged);
+						_ = InvokeAsync(StateHasChanged);
 					},
 					"data view subscription");
 
@@ -121,7 +121,7 @@ namespace SollaRix.Server.WebUi.Domains.Scripts.Debuggers
 					i =>
 					{
 						_loadedScriptExecution = i.Item;
-						return InvokeAsync(StateHasChanged);
+						_ = InvokeAsync(StateHasChanged);
 					},
 					"script execution subscription");
 		}

@@ -42,7 +42,7 @@ namespace SollaRix.Server.WebUi.Domains.TestCellComponents.Dialogs
 
         private async Task OnConfirmAsync(CreateOrUpdateElectrolyteCommand command)
         {
-            CommandResult commandResult = await _form!.ConfirmAsync(command).ConfigureAwait(false);
+            var commandResult = await _form!.ConfirmAsync(command).ConfigureAwait(false);
 
             // On any error the dialog stays open so the form can show its messages; true is the
             // result handed back on hide.

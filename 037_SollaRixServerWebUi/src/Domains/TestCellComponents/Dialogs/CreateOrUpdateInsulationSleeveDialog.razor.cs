@@ -49,7 +49,7 @@ namespace SollaRix.Server.WebUi.Domains.TestCellComponents.Dialogs
 
         private async Task OnConfirmAsync(CreateOrUpdateInsulationSleeveCommand command)
         {
-            CommandResult commandResult = await _form!.ConfirmAsync(command).ConfigureAwait(false);
+            var commandResult = await _form!.ConfirmAsync(command).ConfigureAwait(false);
 
             // A failed save leaves the dialog open with the user's input; only success hides it
             // with true.

@@ -49,7 +49,7 @@ namespace SollaRix.Server.WebUi.Domains.TestCellComponents.Dialogs
 
         private async Task OnConfirmAsync(CreateOrUpdateLowerPlungerCommand command)
         {
-            CommandResult commandResult = await _form!.ConfirmAsync(command).ConfigureAwait(false);
+            var commandResult = await _form!.ConfirmAsync(command).ConfigureAwait(false);
 
             // Keeps the dialog open on error so messages stay visible; hides with true on success.
             if (!commandResult.HasErrorForCompatibility())

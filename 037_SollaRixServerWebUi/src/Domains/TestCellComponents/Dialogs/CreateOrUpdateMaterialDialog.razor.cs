@@ -40,7 +40,7 @@ namespace SollaRix.Server.WebUi.Domains.TestCellComponents.Dialogs
 
         private async Task OnConfirmAsync(CreateOrUpdateMaterialCommand command)
         {
-            CommandResult commandResult = await _form!.ConfirmAsync(command).ConfigureAwait(false);
+            var commandResult = await _form!.ConfirmAsync(command).ConfigureAwait(false);
 
             // On error the dialog stays open with the entered values; success hides it with true.
             if (!commandResult.HasErrorForCompatibility())

@@ -42,7 +42,7 @@ namespace SollaRix.Server.WebUi.Domains.TestCellComponents.Dialogs
 
         private async Task OnConfirmAsync(CreateOrUpdateSealingRingCommand command)
         {
-            CommandResult commandResult = await _form!.ConfirmAsync(command).ConfigureAwait(false);
+            var commandResult = await _form!.ConfirmAsync(command).ConfigureAwait(false);
 
             // Any error keeps the dialog open so the form can show it; success hides it with true.
             if (!commandResult.HasErrorForCompatibility())

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using SollaRix.Server.Domain.Common.Contract.ComposerContents.Models;
 using SollaRix.Server.Utils.Common.Extensions;
+using SollaRix.Server.Utils.Common.Json;
 using SollaRix.Server.WebUi.Extensions;
 using SollaRix.Server.WebUi.Shared.Controls.Grids.DataProviders;
 using SollaRix.Server.WebUi.Shared.Icons;
@@ -109,7 +110,7 @@ public partial class ComposerStepList : IDisposable
 	
 	private async Task OnDuplicateAsync(ComposerStep step)
 	{
-		var clonedStep = step.DeepCopy();
+		var clonedStep = step.CloneUsingJson();
 		
 		await OnAddStepAsync(clonedStep);
 	}
@@ -168,7 +169,7 @@ public partial class ComposerStepList : IDisposable
 		
 		// Limits are remapped against the list before deletion, so the removal must come first and
 		// the old copy must stay intact.
-		steps.RemoveRange(SelectedSteps);
+		steps.RemoveWhere(SelectedSteps.Contains);
 		
 		UpdateLimitsOnDelete(stepsBeforeDelete, steps, SelectedSteps);
 		

@@ -102,7 +102,7 @@ public class ComposerStepConfiguration : ComponentBase
                             {
                                 geisConfiguration.AmplitudeMilliAmpere = __value;
                                 return StepTypeConfigurationChangedHandler();
-                            }, geisConfiguration.AmplitudeMilliAmpere));
+                            }));
                             __builder.CloseComponent();
                             __builder.CloseElement();
                             __builder.OpenElement(27, "div");
@@ -127,7 +127,7 @@ public class ComposerStepConfiguration : ComponentBase
                             {
                                 geisConfiguration.FrequencyScanFromHz = __value;
                                 return StepTypeConfigurationChangedHandler();
-                            }, geisConfiguration.FrequencyScanFromHz));
+                            }));
                             __builder.CloseComponent();
                             // Whitespace text node kept between the two inline fields of the row.
                             __builder.AddMarkupContent(42, "\n\t\t");
@@ -141,7 +141,7 @@ public class ComposerStepConfiguration : ComponentBase
                             {
                                 geisConfiguration.FrequencyScanToHz = __value;
                                 return StepTypeConfigurationChangedHandler();
-                            }, geisConfiguration.FrequencyScanToHz));
+                            }));
                             __builder.CloseComponent();
                             __builder.CloseElement();
                             __builder.AddMarkupContent(50, "\n\t");
@@ -157,7 +157,7 @@ public class ComposerStepConfiguration : ComponentBase
                             {
                                 geisConfiguration.FrequencyPerDecadeHz = __value;
                                 return StepTypeConfigurationChangedHandler();
-                            }, geisConfiguration.FrequencyPerDecadeHz));
+                            }));
                             __builder.CloseComponent();
                             __builder.CloseElement();
                         }
@@ -190,7 +190,7 @@ public class ComposerStepConfiguration : ComponentBase
                                     {
                                         peisConfiguration.AmplitudeMilliVolts = __value;
                                         return StepTypeConfigurationChangedHandler();
-                                    }, peisConfiguration.AmplitudeMilliVolts));
+                                    }));
                                     __builder.CloseComponent();
                                     __builder.CloseElement();
                                     __builder.AddMarkupContent(74, "\n\t");
@@ -206,7 +206,7 @@ public class ComposerStepConfiguration : ComponentBase
                                     {
                                         peisConfiguration.FrequencyScanFromHz = __value;
                                         return StepTypeConfigurationChangedHandler();
-                                    }, peisConfiguration.FrequencyScanFromHz));
+                                    }));
                                     __builder.CloseComponent();
                                     __builder.AddMarkupContent(84, "\n\t\t");
                                     __builder.OpenComponent<SollaRix.Server.WebUi.Domains.Scripts.Composer.Controls.ComposerDoubleField>(85);
@@ -219,7 +219,7 @@ public class ComposerStepConfiguration : ComponentBase
                                     {
                                         peisConfiguration.FrequencyScanToHz = __value;
                                         return StepTypeConfigurationChangedHandler();
-                                    }, peisConfiguration.FrequencyScanToHz));
+                                    }));
                                     __builder.CloseComponent();
                                     __builder.CloseElement();
                                     __builder.AddMarkupContent(92, "\n\t");
@@ -235,7 +235,7 @@ public class ComposerStepConfiguration : ComponentBase
                                     {
                                         peisConfiguration.FrequencyPerDecadeHz = __value;
                                         return StepTypeConfigurationChangedHandler();
-                                    }, peisConfiguration.FrequencyPerDecadeHz));
+                                    }));
                                     __builder.CloseComponent();
                                     __builder.CloseElement();
                                 }
@@ -259,7 +259,7 @@ public class ComposerStepConfiguration : ComponentBase
                                     {
                                         vsConfiguration.VoltageSelection = __value;
                                         return StepTypeConfigurationChangedHandler();
-                                    }, vsConfiguration.VoltageSelection));
+                                    }));
                                     __builder.CloseComponent();
                                     __builder.AddMarkupContent(110, "\n\t\t");
                                     __builder.OpenComponent<SollaRix.Server.WebUi.Domains.Scripts.Composer.Controls.ComposerDoubleField>(111);
@@ -272,7 +272,7 @@ public class ComposerStepConfiguration : ComponentBase
                                     {
                                         vsConfiguration.SlewRateMilliVoltPerSecond = __value;
                                         return StepTypeConfigurationChangedHandler();
-                                    }, vsConfiguration.SlewRateMilliVoltPerSecond));
+                                    }));
                                     __builder.CloseComponent();
                                     __builder.CloseElement();
                                     __builder.AddMarkupContent(118, "\n\t");
@@ -289,7 +289,7 @@ public class ComposerStepConfiguration : ComponentBase
                                     {
                                         vsConfiguration.StartScanAtVoltage = __value;
                                         return StepTypeConfigurationChangedHandler();
-                                    }, vsConfiguration.StartScanAtVoltage));
+                                    }));
                                     __builder.CloseComponent();
                                     __builder.AddMarkupContent(127, "\n\t\t");
                                     __builder.OpenComponent<SollaRix.Server.WebUi.Domains.Scripts.Composer.Controls.ComposerSelectField<VoltageSetUnit, VoltageSetUnit>>(128);
@@ -300,7 +300,7 @@ public class ComposerStepConfiguration : ComponentBase
                                     {
                                         vsConfiguration.SetUnit = __value;
                                         return StepTypeConfigurationChangedHandler();
-                                    }, vsConfiguration.SetUnit));
+                                    }));
                                     __builder.CloseComponent();
                                     __builder.CloseElement();
                                 }
