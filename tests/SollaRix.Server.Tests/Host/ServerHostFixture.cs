@@ -9,7 +9,8 @@ namespace SollaRix.Server.Tests.Host;
 
 /// <summary>
 /// The real SollaRix server (001's build output) started as its own process on a free loopback
-/// port, with a fresh PostgreSQL database (see PostgresFixture) and its event store in a temp folder.
+/// port, with a fresh PostgreSQL database (see PostgresFixture) and its event store in a temp folder;
+/// it counts as started once its database is migrated.
 /// </summary>
 public sealed class ServerHostFixture : IDisposable
 {
@@ -61,7 +62,7 @@ public sealed class ServerHostFixture : IDisposable
                 throw new InvalidOperationException($"The server exited with {_process.ExitCode}:\n{Output}");
             try
             {
-                using var response = Client.GetAsync("health/uptime").GetAwaiter().GetResult();
+                using var response = Client.GetAsync("health/database").GetAwaiter().GetResult();
                 if (response.IsSuccessStatusCode)
                     return;
             }

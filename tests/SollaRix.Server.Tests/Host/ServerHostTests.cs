@@ -64,4 +64,26 @@ public class ServerHostTests(ServerHostFixture host)
         Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
         Assert.Contains(reason, text);
     }
+
+    [Fact]
+    public async Task Master_data_electrode_is_created_listed_and_a_bad_one_refused_with_its_reasons()
+    {
+        var matchcode = "E-" + Guid.NewGuid().ToString("N")[..8];
+        using var created = await host.Client.PutAsync("api/masterdata/electrodes",
+            Json($"{{\"aggregateId\":\"{Guid.NewGuid()}\",\"matchcode\":\"{matchcode}\",\"description\":\"host test\"}}"));
+        Assert.True(created.IsSuccessStatusCode, await created.Content.ReadAsStringAsync() + host.Output);
+
+        var listed = "";
+        for (var i = 0; i < 60 && !listed.Contains(matchcode); i++)
+        {
+            await Task.Delay(500);
+            listed = await host.Client.GetStringAsync("api/masterdata/electrodes");
+        }
+        Assert.Contains(matchcode, listed);
+
+        using var refused = await host.Client.PutAsync("api/masterdata/electrodes",
+            Json($"{{\"aggregateId\":\"{Guid.NewGuid()}\",\"matchcode\":\"\"}}"));
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        Assert.Contains("Matchcode", await refused.Content.ReadAsStringAsync());
+    }
 }
