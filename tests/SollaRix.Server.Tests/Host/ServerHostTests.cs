@@ -30,6 +30,18 @@ public class ServerHostTests(ServerHostFixture host)
     }
 
     [Fact]
+    public async Task Devices_list_what_discovery_found_and_the_tester_types_to_add()
+    {
+        using var discovered = await host.Client.GetAsync("api/masterdata/devices/discovereredDevices");
+        var page = await ReadJsonAsync(discovered);
+        Assert.True(discovered.StatusCode == HttpStatusCode.OK, page.ToString() + host.Output);
+        Assert.Equal(1, page.GetProperty("pageNumber").GetInt32());
+
+        var types = await ReadJsonAsync(await host.Client.GetAsync("api/masterdata/devices/availableTesterTypes"));
+        Assert.Equal(["I16", "X", "Test"], types.GetProperty("responses").EnumerateArray().Select(item => item.GetProperty("name").GetString()));
+    }
+
+    [Fact]
     public async Task Version_names_the_server_build()
     {
         using var response = await host.Client.GetAsync("version");
