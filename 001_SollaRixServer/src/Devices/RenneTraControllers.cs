@@ -4,10 +4,13 @@ using SollaRix.Server.PatTester.Controller.RenneTra;
 
 namespace SollaRix.Server.Devices;
 
-// Stand-ins: the event-sourced generation's RenneTra/MQTT controller connection (ControllerBase,
-// RenneTraConnection, RenneTraClientConnection) is in no file, and the NorraVio daemon runs no RenneTra
-// stream server; controllers connect through the newer generation (011 RuntimeController over SignalR).
-// These factories let DeviceModule register the device services and refuse to open such a connection.
+// Stand-ins: the event-sourced generation's controller (an IController over the tester's older HTTP
+// status/connect API, MQTT and RenneTra streams) is in no file; 032 holds only its parts (ControllerBase,
+// RenneTraConnection, RenneTraClientConnection). The NorraVio daemon serves none of that protocol (its older
+// api/device controller is left out of its build: no `isAvailable` in api/status/device, no
+// api/device/connect; no RenneTra stream server), so controllers connect through the newer generation
+// (011 RuntimeController over SignalR `/controller`). These factories let DeviceModule register the
+// device services and refuse to open such a connection.
 
 public record RenneTraConnectionConfig;
 

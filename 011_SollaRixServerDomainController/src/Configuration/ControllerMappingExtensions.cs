@@ -181,6 +181,7 @@ public static class ControllerMappingExtensions
             BoardConnectionStatesDto.Disconnected => BoardConnectionStateDto.Disconnected,
             BoardConnectionStatesDto.Error => BoardConnectionStateDto.Error,
             BoardConnectionStatesDto.NotFound => BoardConnectionStateDto.NotFound,
+            BoardConnectionStatesDto.Detected => BoardConnectionStateDto.Detected,
             _ => throw new ArgumentOutOfRangeException(nameof(BoardConnectionStatesDto), state, null)
         };
     }

@@ -19,5 +19,6 @@ public enum BoardConnectionStateDto
     Disconnected,
     Error,
     [Description("Not Found")]
-    NotFound
+    NotFound,
+    Detected
 }

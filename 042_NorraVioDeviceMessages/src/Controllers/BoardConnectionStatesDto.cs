@@ -15,6 +15,7 @@ namespace NorraVio.Device.Messages.Controllers
         Disconnected = 6,
         Error = 7,
         NotFound = 8,
+        Detected = 9,
     }
 
 }

@@ -200,6 +200,11 @@ public class DaemonJobsTests(DaemonHost daemon)
         await hub.InvokeAsync<ApiResult>("Connect", "test-host", pairing.Value!.Key, "tester");
         var executionId = Guid.NewGuid();
         await StartScriptAsync(await ChannelIdAsync(4), executionId);
+        // The run's actor and its Generated.txt come after startscript answered (later under load); a
+        // subscription before them is dropped (no actor) or never fed (no file yet).
+        await DaemonHost.EventuallyAsync(async () => (await GetJsonAsync("api/data")).EnumerateArray()
+            .Where(s => s.GetProperty("scriptExecutionId").GetGuid() == executionId)
+            .Any(s => s.GetProperty("exports").EnumerateArray().Any(e => e.GetProperty("name").GetString() == "Generated.txt")), found => found, 60);
 
         using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
         var stream = await hub.StreamAsChannelAsync<JsonElement>("SubscribeToStream",

@@ -38,7 +38,10 @@ public class ServerHostTests(ServerHostFixture host)
         Assert.Equal(1, page.GetProperty("pageNumber").GetInt32());
 
         var types = await ReadJsonAsync(await host.Client.GetAsync("api/masterdata/devices/availableTesterTypes"));
-        Assert.Equal(["I16", "X", "Test"], types.GetProperty("responses").EnumerateArray().Select(item => item.GetProperty("name").GetString()));
+        var items = types.GetProperty("responses").EnumerateArray().ToArray();
+        Assert.Equal(["I16", "X", "Test"], items.Select(item => item.GetProperty("name").GetString()));
+        Assert.Equal(3, items.Select(item => item.GetProperty("responseId").GetGuid()).Where(id => id != Guid.Empty).Distinct().Count());
+        Assert.All(items, item => Assert.False(string.IsNullOrEmpty(item.GetProperty("base64Picture").GetString())));
     }
 
     [Fact]

@@ -2,6 +2,8 @@ using SollaRix.Server.Contract.Connections;
 using SollaRix.Server.Contract.Connections.Discovery;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
+using SollaRix.Server.Services.Contexts.DeviceContext.Queries.DeviceResponses;
+using SollaRix.Server.Utils.Common.Guids;
 
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Queries.Discovery;
 
@@ -29,7 +31,8 @@ public class GetDiscoveredDevices : IHandlePagedQuery<GetFilteredDiscoveredDevic
 }
 
 /// <summary>
-/// The tester types a device can be added as: every known controller type.
+/// The tester types a device can be added as: every known controller type, with the picture a new
+/// device of it shows and an id that stays the same for the type.
 /// </summary>
 public class GetTesterTypes : IHandlePagedQuery<GetQuery, TesterTypeItem>
 {
@@ -37,7 +40,11 @@ public class GetTesterTypes : IHandlePagedQuery<GetQuery, TesterTypeItem>
     {
         var types = Enum.GetValues<ControllerType>()
             .Where(type => type != ControllerType.Unknown)
-            .Select(type => new TesterTypeItem { Name = type.ToString(), Type = type, ResponseId = Guid.Empty, IsSuccessful = true })
+            .Select(type => new TesterTypeItem
+            {
+                Name = type.ToString(), Type = type, Base64Picture = DeviceResponsesReadModelBuilder.DefaultBase64Picture,
+                ResponseId = DeterministicGuid.ToDeterministicGuid(nameof(ControllerType) + "." + type, null), IsSuccessful = true
+            })
             .ToList();
         return Task.FromResult(DiscoveryPages.ToPage(types, query));
     }
