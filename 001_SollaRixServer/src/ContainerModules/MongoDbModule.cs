@@ -43,6 +43,9 @@ public class MongoDbModule : Module
         // representations will not deserialize into these types.
         BsonSerializer.RegisterSerializer(typeof(Guid), new GuidSerializer(BsonType.String));
         BsonSerializer.RegisterSerializer(typeof(TimeSpan), new TimeSpanSerializer(BsonType.Int64));
+        // Members typed as interfaces or object (test cell capabilities and materials, tree view
+        // items, default values) hold the program's own types, which the serializer refuses unless allowed.
+        BsonSerializer.RegisterSerializer(new ObjectSerializer(type => ObjectSerializer.DefaultAllowedTypes(type) || type.FullName!.StartsWith("SollaRix")));
 
         // LookupClassMap auto-maps and registers each concrete type so its discriminator is known
         // when a document is read back through an interface or base type; a type missing here can

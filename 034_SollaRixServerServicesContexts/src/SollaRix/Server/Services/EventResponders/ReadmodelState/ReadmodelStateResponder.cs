@@ -131,6 +131,10 @@ namespace SollaRix.Server.Services.EventResponders.ReadmodelState
         /// </summary>
         private async Task<System.Reactive.Unit> StartNextReadmodelsAsync(int lastRestorePriority)
         {
+            // Leave the throttle's lock first: a batch whose subscriptions start synchronously
+            // reports its states from within this call, and the throttle drops values that arrive
+            // while it forwards one, so the next batch would never start.
+            await Task.Yield();
             var readmodelsWithSamePriority = _registry.Values.Where(item => item.RestorePriority == lastRestorePriority).ToList();
             if (!readmodelsWithSamePriority.All(item => item.State == ReadModelStateEnum.Live || item.State == ReadModelStateEnum.Subscribing))
             {
