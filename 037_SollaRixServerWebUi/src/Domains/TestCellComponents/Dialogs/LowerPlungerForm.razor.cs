@@ -66,7 +66,7 @@ public partial class LowerPlungerForm : ComponentBase
 		try
 		{
 			var file = ev.File;
-			if (ImageHelper.IsSupportedImage(file))
+			if (!ImageHelper.IsSupportedImage(file))
 			{
 				await _dropZone.ResetAsync().ConfigureAwait(false);
 				_dropZoneError = true;
