@@ -22,6 +22,8 @@ public record ChartSeriesDatabaseFieldDto : IChartSeriesFieldDto
     public string Unit { get; set; } = string.Empty;
 
     public string LabelSuggestion => Name;
+
+    public static explicit operator ChartSeriesDatabaseFieldDto((string Name, string Unit) field) => new() { Name = field.Name, Unit = field.Unit };
 }
 
 public record ChartSeriesFormulaFieldDto : IChartSeriesFieldDto

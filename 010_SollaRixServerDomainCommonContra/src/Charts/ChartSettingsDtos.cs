@@ -57,6 +57,17 @@ public record ChartSeriesDto
     public string? SourceFileName { get; set; }
 
     public Guid? SourceSlotId { get; set; }
+
+    private string? _resolvedYName;
+
+    /// <summary>
+    /// The name the series is shown and its visibility kept under: the resolved one when set, else its name, else the Y field's label.
+    /// </summary>
+    public string? ResolvedYName
+    {
+        get => _resolvedYName ?? (string.IsNullOrWhiteSpace(Name) ? YField?.LabelSuggestion : Name);
+        set => _resolvedYName = value;
+    }
 }
 
 public record ChartSeriesStyleDto
@@ -68,6 +79,17 @@ public record ChartSeriesStyleDto
     public ChartSeriesColorDto? LineColor { get; set; }
 
     public bool AutoMarker { get; set; } = true;
+
+    /// <summary>
+    /// The style a new data view slot starts with: automatic line and marker in the given colour.
+    /// </summary>
+    public static ChartSeriesStyleDto DefaultSlotsStyle(ChartSeriesColorDto color) => new()
+    {
+        LineType = ChartSeriesLineTypeDto.Auto,
+        MarkerType = ChartSeriesMarkerTypeDto.Point,
+        LineColor = color,
+        AutoMarker = true,
+    };
 }
 
 public record ResolvedChartSeriesStyleDto

@@ -50,3 +50,9 @@ window.Init_SubscriptionSearchBoxCore = (dotNet, id) => {
 
 // No image capture is available in the browser without a library: report failure.
 window.copyElementScreenshotToClipboard = selector => false;
+
+// Copies a formatted text (html) and its plain form at once; editors take the one they can show.
+window.copyRichTextToClipboard = (html, plainText) => navigator.clipboard.write([new ClipboardItem({
+    "text/html": new Blob([html], { type: "text/html" }),
+    "text/plain": new Blob([plainText], { type: "text/plain" })
+})]);

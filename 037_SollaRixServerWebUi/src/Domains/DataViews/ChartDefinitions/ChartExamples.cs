@@ -144,9 +144,9 @@ public static class ChartExamples
             {
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Curve,
+                    LineType = ChartSeriesLineTypeDto.Auto,
                     AutoMarker = true,
-                    MarkerType = ChartSeriesMarkerTypeDto.Square,
+                    MarkerType = ChartSeriesMarkerTypeDto.Point,
                     LineColor = ChartLineColorConstants.GetE12Color()
                 },
                 SourceSlotId = slot.SlotId,
@@ -160,9 +160,9 @@ public static class ChartExamples
             {
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Curve,
+                    LineType = ChartSeriesLineTypeDto.Auto,
                     AutoMarker = true,
-                    MarkerType = ChartSeriesMarkerTypeDto.Square,
+                    MarkerType = ChartSeriesMarkerTypeDto.Point,
                     LineColor = ChartLineColorConstants.GetE1Color()
                 },
                 SourceSlotId = slot.SlotId,
@@ -176,9 +176,9 @@ public static class ChartExamples
             {
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Curve,
+                    LineType = ChartSeriesLineTypeDto.Auto,
                     AutoMarker = true,
-                    MarkerType = ChartSeriesMarkerTypeDto.Square,
+                    MarkerType = ChartSeriesMarkerTypeDto.Point,
                     LineColor = ChartLineColorConstants.GetE2Color()
                 },
                 SourceSlotId = slot.SlotId,
@@ -198,9 +198,9 @@ public static class ChartExamples
             {
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Curve,
+                    LineType = ChartSeriesLineTypeDto.Auto,
                     AutoMarker = true,
-                    MarkerType = ChartSeriesMarkerTypeDto.Square,
+                    MarkerType = ChartSeriesMarkerTypeDto.Point,
                     LineColor = ChartLineColorConstants.GetE12Color()
                 },
                 SourceSlotId = slot.SlotId,
@@ -214,9 +214,9 @@ public static class ChartExamples
             {
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Curve,
+                    LineType = ChartSeriesLineTypeDto.Auto,
                     AutoMarker = true,
-                    MarkerType = ChartSeriesMarkerTypeDto.Square,
+                    MarkerType = ChartSeriesMarkerTypeDto.Point,
                     LineColor = ChartLineColorConstants.GetE1Color()
                 },
                 SourceSlotId = slot.SlotId,
@@ -230,9 +230,9 @@ public static class ChartExamples
             {
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Curve,
+                    LineType = ChartSeriesLineTypeDto.Auto,
                     AutoMarker = true,
-                    MarkerType = ChartSeriesMarkerTypeDto.Square,
+                    MarkerType = ChartSeriesMarkerTypeDto.Point,
                     LineColor = ChartLineColorConstants.GetE2Color()
                 },
                 SourceSlotId = slot.SlotId,
@@ -252,9 +252,9 @@ public static class ChartExamples
             {
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Curve,
+                    LineType = ChartSeriesLineTypeDto.Auto,
                     AutoMarker = true,
-                    MarkerType = ChartSeriesMarkerTypeDto.Square,
+                    MarkerType = ChartSeriesMarkerTypeDto.Point,
                     LineColor = ChartLineColorConstants.GetE12Color()
                 },
                 SourceSlotId = slot.SlotId,
@@ -268,9 +268,9 @@ public static class ChartExamples
             {
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Curve,
+                    LineType = ChartSeriesLineTypeDto.Auto,
                     AutoMarker = true,
-                    MarkerType = ChartSeriesMarkerTypeDto.Square,
+                    MarkerType = ChartSeriesMarkerTypeDto.Point,
                     LineColor = ChartLineColorConstants.GetE1Color()
                 },
                 SourceSlotId = slot.SlotId,
@@ -284,9 +284,9 @@ public static class ChartExamples
             {
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Curve,
+                    LineType = ChartSeriesLineTypeDto.Auto,
                     AutoMarker = true,
-                    MarkerType = ChartSeriesMarkerTypeDto.Square,
+                    MarkerType = ChartSeriesMarkerTypeDto.Point,
                     LineColor = ChartLineColorConstants.GetE2Color()
                 },
                 SourceSlotId = slot.SlotId,
@@ -315,10 +315,10 @@ public static class ChartExamples
                 Name = "Capacity Retention",
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Scatter,
+                    LineType = ChartSeriesLineTypeDto.Line,
                     LineColor = new ChartSeriesColorDto { R = 0, G = 126, B = 143 },
                     AutoMarker = true,
-                    MarkerType = ChartSeriesMarkerTypeDto.Square,
+                    MarkerType = ChartSeriesMarkerTypeDto.Point,
                 },
                 SourceSlotId = slot.SlotId,
                 SourceFileName = OutputCyclesFileName,
@@ -352,10 +352,10 @@ public static class ChartExamples
                 Name = "Capacity Endpoint Slippage",
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Scatter,
+                    LineType = ChartSeriesLineTypeDto.Line,
                     LineColor = new ChartSeriesColorDto { R = 222, G = 66, B = 91 },
                     AutoMarker = true,
-                    MarkerType = ChartSeriesMarkerTypeDto.Square,
+                    MarkerType = ChartSeriesMarkerTypeDto.Point,
                 },
                 SourceSlotId = slot.SlotId,
                 SourceFileName = OutputCyclesFileName,
@@ -385,10 +385,10 @@ public static class ChartExamples
                 Name = "Capacity Endpoint Slippage acc.",
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Scatter,
+                    LineType = ChartSeriesLineTypeDto.Line,
                     LineColor = new ChartSeriesColorDto { R = 222, G = 66, B = 91 },
                     AutoMarker = true,
-                    MarkerType = ChartSeriesMarkerTypeDto.Square,
+                    MarkerType = ChartSeriesMarkerTypeDto.Point,
                 },
                 SourceSlotId = slot.SlotId,
                 SourceFileName = OutputCyclesFileName,
@@ -439,7 +439,7 @@ public static class ChartExamples
                 Name = "Charge Voltage",
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Scatter,
+                    LineType = ChartSeriesLineTypeDto.Line,
                     LineColor = new ChartSeriesColorDto { R = 222, G = 66, B = 91 },
                     AutoMarker = false,
                     MarkerType = ChartSeriesMarkerTypeDto.None,
@@ -461,7 +461,7 @@ public static class ChartExamples
                 Name = "Discharge Voltage",
                 Style = new ChartSeriesStyleDto
                 {
-                    LineType = ChartSeriesLineTypeDto.Scatter,
+                    LineType = ChartSeriesLineTypeDto.Line,
                     LineColor = new ChartSeriesColorDto { R = 0, G = 126, B = 143 },
                     AutoMarker = true,
                     MarkerType = ChartSeriesMarkerTypeDto.None,

@@ -100,7 +100,7 @@ public class ChartSeriesDefinition : ComponentBase
 		builder.AddAttribute(8, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleVisibility));
 		// The series name takes priority. A blank or whitespace name falls back to the generated
 		// default series name.
-		builder.AddAttribute(9, "Text", StringExtensions.OrIfNullOrWhiteSpace(Series.Name, ChartExtensions.GetDefaultSeriesName(Series, Chart, DataView)));
+		builder.AddAttribute(9, "Text", StringExtensions.OrIfNullOrWhiteSpace(Series.Name, SollaRix.Server.Domain.Measurements.Contract.DataViews.ChartExtensions.GetDefaultSeriesName(Series, Chart, DataView)));
 		builder.CloseComponent();
 		builder.CloseElement();
 
@@ -119,7 +119,7 @@ public class ChartSeriesDefinition : ComponentBase
 
 		// A missing style still draws the sample line; only an explicit Hidden line type
 		// suppresses it.
-		if (Series.Style?.LineType != ChartSeriesLineTypeDto.Hidden)
+		if (Series.Style?.LineType != ChartSeriesLineTypeDto.None)
 		{
 			builder.OpenElement(16, "line");
 			builder.AddAttribute(17, "x1", "0");
@@ -170,7 +170,7 @@ public class ChartSeriesDefinition : ComponentBase
 			builder.AddMarkupContent(43, "<circle cx=\"24.5\" cy=\"5\" r=\"4\" fill=\"white\"></circle>");
 		}
 
-		if (Series.Style?.MarkerType == ChartSeriesMarkerTypeDto.Square)
+		if (Series.Style?.MarkerType == ChartSeriesMarkerTypeDto.Point)
 		{
 			builder.OpenElement(44, "circle");
 			builder.AddAttribute(45, "cx", "24.5");
@@ -192,7 +192,7 @@ public class ChartSeriesDefinition : ComponentBase
 			return;
 		}
 
-		if (Series.Style?.LineColor is null && Series.YField is not null && !string.IsNullOrWhiteSpace(Series.YField.LabelSuggestion) && DataView.Type == DataViewTypeDto.XyChart)
+		if (Series.Style?.LineColor is null && Series.YField is not null && !string.IsNullOrWhiteSpace(Series.YField.LabelSuggestion) && DataView.Type == DataViewTypeDto.SingleCell)
 		{
 			if (SeriesColors.IsOneOfTheAutoColors(Series.Style?.LineColor))
 			{

@@ -127,7 +127,7 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 		// Single-cell reports get a series list with multi-selection and editors for the
 		// selection. Every other data view type edits exactly one series, because
 		// SetLocalFieldsAsync trims those charts to their first series.
-		if (_dataView!.Type == DataViewTypeDto.SingleCellReport)
+		if (_dataView!.Type == DataViewTypeDto.SingleCell)
 		{
 			builder.OpenElement(26, "div");
 			builder.AddAttribute(27, "class", "d-flex gap-2");
@@ -557,7 +557,7 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 		// limitation is left unchanged.
 		chart.DataPointLimitation ??= new MaxDataPointLimitationDto() { Max = 100_000 };
 
-		if (_dataView?.Type == DataViewTypeDto.SingleCellReport)
+		if (_dataView?.Type == DataViewTypeDto.SingleCell)
 		{
 			var primarySlot = GetPrimarySlotForSingleCellReport();
 			// This rewrites every series in every chart of the loaded data view, not only _chart,
@@ -620,8 +620,8 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 		{
 			Style = new ChartSeriesStyleDto
 			{
-				LineType = ChartSeriesLineTypeDto.Dot,
-				MarkerType = ChartSeriesMarkerTypeDto.Times,
+				LineType = ChartSeriesLineTypeDto.Auto,
+				MarkerType = ChartSeriesMarkerTypeDto.Point,
 				AutoMarker = true,
 			},
 			LabelFields = Array.Empty<ChartSeriesLabelDto>()
@@ -629,13 +629,13 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 
 		// In multi-cell reports, the new series goes to the first slot that no existing series
 		// uses yet. The result is null once every slot is taken.
-		var primarySlot = _dataView!.Type == DataViewTypeDto.SingleCellReport
+		var primarySlot = _dataView!.Type == DataViewTypeDto.SingleCell
 			? GetPrimarySlotForSingleCellReport()
 			: _dataView.Slots.FirstOrDefault(i => _chart!.Series.All(series => series.SourceSlotId != i.SlotId));
 
 		var lastSlot = _dataView.Slots.FirstOrDefault(i => i.SlotId == _chart!.Series.LastOrDefault()?.SourceSlotId);
 		ChartSeriesColorDto? lastColor = null;
-		if (_dataView.Type == DataViewTypeDto.MultiCellReport)
+		if (_dataView.Type == DataViewTypeDto.MultiCell)
 		{
 			// The color comes from the chosen slot's style, falling back to the style of the slot
 			// of the last series. Other view types leave lastColor null and pick a color further
@@ -647,7 +647,7 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 
 		// Multi-cell: the new series copies file, X field and Y field from the last series but
 		// points at an unused slot, so each cell gets the same plot.
-		if (_dataView.Type == DataViewTypeDto.MultiCellReport && lastExistingSeries is not null && primarySlot is not null)
+		if (_dataView.Type == DataViewTypeDto.MultiCell && lastExistingSeries is not null && primarySlot is not null)
 		{
 			newSeries.SourceSlotId = primarySlot.SlotId;
 			newSeries.SourceFileName = lastExistingSeries.SourceFileName;
@@ -700,7 +700,7 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 			newSeries.YField = slotOutput?.Fields.FirstOrDefault(i => i.Name == "V12")?.ToField() ?? ChartSeriesDatabaseFieldDto.Empty;
 
 			newSeries.Style.LineColor = lastColor ?? SeriesColors.GetSeriesColor(newSeries.YField.LabelSuggestion);
-			newSeries.Style.LineType = ChartSeriesLineTypeDto.Dash;
+			newSeries.Style.LineType = ChartSeriesLineTypeDto.SimpleDashedLine;
 		}
 
 		// A new array is assigned instead of mutating the old one, and the grid picks it up
@@ -835,7 +835,7 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 		var slots = _dataView!.ResolvedSlots;
 		// Single-cell reports feed the example plots from the first resolved slot only. Other
 		// types use all resolved slots.
-		if (_dataView.Type == DataViewTypeDto.SingleCellReport)
+		if (_dataView.Type == DataViewTypeDto.SingleCell)
 		{
 			slots = slots.Take(1).ToArray();
 		}

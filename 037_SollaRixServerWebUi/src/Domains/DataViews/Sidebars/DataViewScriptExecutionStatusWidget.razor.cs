@@ -47,7 +47,7 @@ public class DataViewScriptExecutionStatusWidget : ComponentBase, IDisposable
     {
         // Only live data views show anything. For every other type the component renders no
         // markup.
-        if (DataView is not { Type: DataViewTypeDto.Live })
+        if (DataView is not { Type: DataViewTypeDto.SingleCell })
         {
             return;
         }

@@ -41,7 +41,7 @@ public class ScriptLogBig : ComponentBase, IDisposable
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        if (DataView is not { Type: DataViewTypeDto.Live })
+        if (DataView is not { Type: DataViewTypeDto.SingleCell })
         {
             return;
         }

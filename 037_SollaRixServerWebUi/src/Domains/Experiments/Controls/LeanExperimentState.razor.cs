@@ -17,8 +17,8 @@ public partial class LeanExperimentState
 	public string? CssClass { get; set; }
 
 	/// <summary>
-	/// Prepared and Running share the success color and Failed gets the danger color. Every other
-	/// state, including Preparing and Finished, gets no color class and keeps the surrounding text
+	/// Starting and Running share the success color and Deleting gets the danger color. Every other
+	/// state, including Creation and Finished, gets no color class and keeps the surrounding text
 	/// color.
 	/// </summary>
 	private string GetColorAndTextClass() {
@@ -26,24 +26,24 @@ public partial class LeanExperimentState
 
 		return LeanExperimentDto.CalculatedExperimentState switch
 		{
-			CalculatedExperimentState.Prepared => $"el-color-success {leftBorderClass}",
+			CalculatedExperimentState.Starting => $"el-color-success {leftBorderClass}",
 			CalculatedExperimentState.Running  => $"el-color-success {leftBorderClass}",
-			CalculatedExperimentState.Failed   => $"el-color-danger {leftBorderClass}",
+			CalculatedExperimentState.Deleting => $"el-color-danger {leftBorderClass}",
 			_                                  => leftBorderClass ?? ""
 		};
 	}
 
 	/// <summary>
-	/// Running differs from Prepared only by the solid variant of the same play icon. Any state not
+	/// Running differs from Starting only by the solid variant of the same play icon. Any state not
 	/// listed maps to FontAwesomeIcon.Null.
 	/// </summary>
 	private FontAwesomeIcon GetIcon() => LeanExperimentDto.CalculatedExperimentState switch
 	{
-		CalculatedExperimentState.Preparing => FontAwesomeIcon.FlaskGear,
-		CalculatedExperimentState.Prepared  => FontAwesomeIcon.Play,
+		CalculatedExperimentState.Creation  => FontAwesomeIcon.FlaskGear,
+		CalculatedExperimentState.Starting  => FontAwesomeIcon.Play,
 		CalculatedExperimentState.Running   => FontAwesomeIcon.Play.MakeSolid(),
 		CalculatedExperimentState.Finished  => FontAwesomeIcon.Check,
-		CalculatedExperimentState.Failed    => FontAwesomeIcon.TrashCan,
+		CalculatedExperimentState.Deleting  => FontAwesomeIcon.TrashCan,
 		_                                   => FontAwesomeIcon.Null
 	};
 }

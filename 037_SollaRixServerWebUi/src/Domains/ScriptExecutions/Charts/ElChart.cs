@@ -262,7 +262,7 @@ public class ElChart : ComponentBase, IDisposable
 	/// <summary>
 	/// The series' name, else its Y field; series visibility is looked up by it.
 	/// </summary>
-	private static string SeriesName(ChartSeriesDto series) => series.Name ?? FieldKey(series.YField);
+	private static string SeriesName(ChartSeriesDto series) => series.ResolvedYName ?? string.Empty;
 
 	private static string AxisTitle(ChartAxisDto? axis) => axis is null ? string.Empty : $"{axis.ResolvedName} [{axis.Unit}]";
 

@@ -48,7 +48,7 @@ public class ChartSeriesDataSourceSelection : ComponentBase
 
 		// The source picker stays visible for XY plots; in other view types it is shown only until
 		// a slot is chosen, so there the source cannot be changed afterwards.
-		if (DataView.Type == DataViewTypeDto.XyPlot || !Series.SourceSlotId.HasValue)
+		if (DataView.Type == DataViewTypeDto.MultiCell || !Series.SourceSlotId.HasValue)
 		{
 			builder.OpenComponent<HxSelect<Guid?, DataViewSlotDto>>(5);
 			builder.AddComponentParameter(6, "Label", "Data Source");
@@ -218,7 +218,7 @@ public class ChartSeriesDataSourceSelection : ComponentBase
 		// the user picked is kept. This applies to time-series views only.
 		if (Series.YField != null 
 		    && !Series.YField.LabelSuggestion.IsNullOrWhiteSpace() 
-		    && DataView.Type == DataViewTypeDto.TimeSeries
+		    && DataView.Type == DataViewTypeDto.SingleCell
 		    && SeriesColors.IsOneOfTheAutoColors(Series.Style?.LineColor))
 		{
 			Series.Style.LineColor = SeriesColors.GetSeriesColor(Series.YField.LabelSuggestion);
@@ -248,7 +248,7 @@ public class ChartSeriesDataSourceSelection : ComponentBase
 	{
 		// In XY plots a newly chosen slot passes its own line colour to the series. Other view
 		// types leave the colour unchanged.
-		if (DataView.Type == DataViewTypeDto.XyPlot)
+		if (DataView.Type == DataViewTypeDto.MultiCell)
 		{
 			var slot = DataView.Slots.FirstOrDefault(i => i.SlotId == Series.SourceSlotId);
 			if (slot?.Style?.LineColor != null)

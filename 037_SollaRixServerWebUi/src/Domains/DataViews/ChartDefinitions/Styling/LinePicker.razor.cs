@@ -38,9 +38,9 @@ public class LinePicker : ComponentBase
     /// </summary>
     private ChartSeriesLineTypeDto[] _lines = {
 	    ChartSeriesLineTypeDto.Auto,
-	    ChartSeriesLineTypeDto.No,
+	    ChartSeriesLineTypeDto.None,
 	    ChartSeriesLineTypeDto.Line,
-	    ChartSeriesLineTypeDto.Dash
+	    ChartSeriesLineTypeDto.SimpleDashedLine
     };
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -90,9 +90,9 @@ public class LinePicker : ComponentBase
 	    return s switch
 	    {
 		    ChartSeriesLineTypeDto.Auto => "Auto Line",
-		    ChartSeriesLineTypeDto.No => "No Line",
+		    ChartSeriesLineTypeDto.None => "No Line",
 		    ChartSeriesLineTypeDto.Line => "Solid Line",
-		    ChartSeriesLineTypeDto.Dash => "Dashed Line",
+		    ChartSeriesLineTypeDto.SimpleDashedLine => "Dashed Line",
 		    _ => throw new ArgumentOutOfRangeException(nameof(s), s, null)
 	    };
     }

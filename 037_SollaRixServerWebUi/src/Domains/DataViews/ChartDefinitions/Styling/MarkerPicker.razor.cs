@@ -22,11 +22,9 @@ public class MarkerPicker : ComponentBase
     public EventCallback<ChartSeriesMarkerTypeDto?> MarkerTypeChanged { get; set; }
     
     private readonly ChartSeriesMarkerTypeDto[] _lines = {
-	    ChartSeriesMarkerTypeDto.No,
+	    ChartSeriesMarkerTypeDto.None,
 	    ChartSeriesMarkerTypeDto.Circle,
-	    ChartSeriesMarkerTypeDto.Square,
-	    ChartSeriesMarkerTypeDto.Triangle,
-	    ChartSeriesMarkerTypeDto.Star,
+	    ChartSeriesMarkerTypeDto.Point,
 	    ChartSeriesMarkerTypeDto.Cross
     };
 
@@ -58,7 +56,7 @@ public class MarkerPicker : ComponentBase
     /// </summary>
     protected override void OnParametersSet()
     {
-	    MarkerType ??= ChartSeriesMarkerTypeDto.No;
+	    MarkerType ??= ChartSeriesMarkerTypeDto.None;
     }
 
     private async Task PublishMarkerAsync()

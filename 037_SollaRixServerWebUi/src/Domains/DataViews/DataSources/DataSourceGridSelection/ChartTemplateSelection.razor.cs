@@ -57,7 +57,7 @@ namespace SollaRix.Server.WebUi.Domains.DataViews.DataSources.DataSourceGridSele
         private async Task<AutosuggestDataProviderResult<ChartsTemplateDto>> ProvideFileSuggestionsAsync(AutosuggestDataProviderRequest request)
         {
             // Every keystroke re-queries all chart templates and filters them here on the client.
-            var result = await this.Api.SendQueryAsync(new ListChartsTemplatesQuery { TypeFilter = DataViewTypeDto.CHART}).ConfigureAwait(false);
+            var result = await this.Api.SendQueryAsync(new ListChartsTemplatesQuery { TypeFilter = DataViewTypeDto.MultiCell }).ConfigureAwait(false);
 
             return new AutosuggestDataProviderResult<ChartsTemplateDto>
             {

@@ -218,7 +218,7 @@ public class OutputFile : ComponentBase, IDisposable
 			Page = new Page(elGridPage?.Index ?? 0, elGridPage?.Size ?? 10),
 			ScriptExecutionId = ScriptExecutionId,
 			FileName = _simulatedSeries?.SourceFileName ?? string.Empty,
-			SortBy = [new SortOrder<ListRecentOutputItemsQuerySortFields>(ListRecentOutputItemsQuerySortFields.Line, _sortUp)],
+			SortBy = [new SortOrder<ListRecentOutputItemsQuerySortFields>(ListRecentOutputItemsQuerySortFields.LineNumber, _sortUp)],
 		};
 	}
 

@@ -56,7 +56,7 @@ namespace SollaRix.Server.WebUi.Domains.DataViews.Sidebars.Logs
 					ScriptExecutionId = ScriptExecutionId,
 					SearchString = elGridSearch?.Term ?? String.Empty,
 					Severities = _selectedSeverities?.ToArray(),
-					SortBy = new[] { new SortOrder<ListRecentOutputLogItemsQuerySortFields>(ListRecentOutputLogItemsQuerySortFields.ScriptTime, _sortUp) },
+					SortBy = new[] { new SortOrder<ListRecentOutputLogItemsQuerySortFields>(ListRecentOutputLogItemsQuerySortFields.LineNumber, _sortUp) },
 				};
 			};
 		}
@@ -98,7 +98,7 @@ namespace SollaRix.Server.WebUi.Domains.DataViews.Sidebars.Logs
 				content.AddComponentParameter(13, "DataProvider", (IElGridDataProvider<OutputLogLine>)DataProvider);
 				// The row key comes only from the line number, so two lines with the same number
 				// get the same key.
-				content.AddComponentParameter(14, "ItemKeySelector", new Func<OutputLogLine, Guid>(l => l.LineNumber.ToString().ToDeterministicGuid()));
+				content.AddComponentParameter(14, "ItemKeySelector", new Func<OutputLogLine, Guid>(l => DeterministicGuid.ToDeterministicGuid(l.LineNumber.ToString(), null)));
 				content.AddComponentParameter(15, "Settings", new ElGridSettings { EnableSearch = true, InitialPageSize = 10 });
 
 				content.AddAttribute(16, "FilterTemplate", (RenderFragment)(filter =>

@@ -108,7 +108,7 @@ namespace SollaRix.Server.WebUi.Domains.DataViews.Sidebars.Logs
 				SearchString = _searchString,
 				Severities = _selectedSeverities?.ToArray(),
 				SortBy = [
-					new SortOrder<ListRecentOutputLogItemsQuerySortFields>(ListRecentOutputLogItemsQuerySortFields.Time, _sortUp),
+					new SortOrder<ListRecentOutputLogItemsQuerySortFields>(ListRecentOutputLogItemsQuerySortFields.LineNumber, _sortUp),
 				],
 			}).Subscribe(i =>
 			{

@@ -285,7 +285,7 @@ public class ExperimentTestCellExecutionList : ComponentBase
             builder.AddComponentParameter(58, "Icon", FontAwesomeIcon.TemperatureHalf);
             builder.CloseComponent();
             builder.AddMarkupContent(59, "\n\t\t\t\t\t\tWaiting for ");
-            builder.AddContent(60, StringExtensions.ToTemperatureString(temperature.SetPointTemperature));
+            builder.AddContent(60, WebUiExtensions.ToTemperatureString(temperature.SetPointTemperature));
             // The countdown and its tooltip appear only when the wait has a fixed end time.
             // Without WillWaitUntil, only the set-point temperature is shown.
             if (temperature.WillWaitUntil.HasValue)
@@ -381,7 +381,7 @@ public class ExperimentTestCellExecutionList : ComponentBase
             builder.AddMarkupContent(104, "\n\t\t\t\t\t\tExporting..\n\t\t\t\t\t");
             builder.CloseElement();
         }
-        if (execution.RuntimeState.Contains(ExperimentScriptExecutionRuntimeStateDto.LostConnection))
+        if (execution.RuntimeState.Contains(ExperimentScriptExecutionRuntimeStateDto.NoConnection))
         {
             builder.OpenElement(105, "div");
             builder.AddAttribute(106, "class", "el-color-warning text-nowrap");

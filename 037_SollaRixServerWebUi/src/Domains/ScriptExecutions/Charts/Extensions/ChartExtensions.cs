@@ -27,7 +27,7 @@ public static class ChartExtensions
     private static string GetYFieldName(DataViewDto dataView, ChartSeriesDto seriesDto)
     {
         // Simple views use only the resolved Y name, and an empty string results when it is null.
-        if (dataView.Type == DataViewTypeDto.Simple)
+        if (dataView.Type == DataViewTypeDto.SingleCell)
         {
             return seriesDto.ResolvedYName ?? "";
         }
@@ -38,7 +38,7 @@ public static class ChartExtensions
 
     public static string CreateChartTitlePart1(this ChartSettingsDto settings, DataViewDto dataView)
     {
-        var autoName = dataView.Type == DataViewTypeDto.Simple
+        var autoName = dataView.Type == DataViewTypeDto.SingleCell
             ? settings.Series.Select(i => i.ResolvedYName.OrIfNullOrWhiteSpace(i.GetDefaultSeriesName(settings, dataView))
                                           ?? "").Distinct()
                 .JoinBy(" | ")
