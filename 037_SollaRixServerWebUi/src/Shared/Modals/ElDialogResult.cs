@@ -14,4 +14,11 @@ public static class ElDialogResultExtensions
 {
 	public static ElDialogResult<TResult> ToElDialogResult<TResult>(this DialogResult<TResult> result)
 		=> new() { Successful = result.Successful, Value = result.Successful ? result.Value : default! };
+
+	/// <summary>The same outcome with the value mapped; a dismissed dialog keeps the default value.</summary>
+	public static ElDialogResult<TNew> ToChangedTypeElDialogResult<TResult, TNew>(this DialogResult<TResult> result, Func<TResult, TNew> map)
+		=> new() { Successful = result.Successful, Value = result.Successful ? map(result.Value) : default! };
+
+	public static ElDialogResult<TNew> ToChangedTypeElDialogResult<TResult, TNew>(this IElDialogResult<TResult> result, Func<TResult, TNew> map)
+		=> new() { Successful = result.Successful, Value = result.Successful ? map(result.Value) : default! };
 }
