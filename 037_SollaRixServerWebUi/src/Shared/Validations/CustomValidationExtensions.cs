@@ -3,14 +3,16 @@ using Microsoft.AspNetCore.Components.Forms;
 
 namespace SollaRix.Server.WebUi.Shared.Validations;
 
-/// <summary>
-/// Marks an input that is bound through another expression than the validated field (a select of
-/// items, a picker) as invalid when the form holds messages for that field.
-/// </summary>
 public static class CustomValidationExtensions
 {
-	public static string? GetBootstrapIsInvalidCssForFieldExpression<T>(EditContext? editContext, Expression<Func<T>>? fieldExpression) =>
-		editContext is not null && fieldExpression is not null && editContext.GetValidationMessages(FieldIdentifier.Create(fieldExpression)).Any()
-			? "is-invalid"
-			: null;
+	/// <summary>
+	/// "is-invalid" when the edit context holds a message for the field the expression names, so an
+	/// input whose own value expression differs is still marked; empty without context or expression.
+	/// </summary>
+	public static string GetBootstrapIsInvalidCssForFieldExpression<TValue>(EditContext? editContext, Expression<Func<TValue>>? fieldExpression)
+	{
+		if (editContext is null || fieldExpression is null)
+			return string.Empty;
+		return editContext.GetValidationMessages(FieldIdentifier.Create(fieldExpression)).Any() ? "is-invalid" : string.Empty;
+	}
 }
