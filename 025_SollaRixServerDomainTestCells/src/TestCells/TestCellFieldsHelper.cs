@@ -63,6 +63,16 @@ public static class TestCellFieldsHelper
                     break;
                 case TestCellCapabilityEnum.ReferenceElectrode:
                     break;
+                // The kind and the device features of a cell (pat, press, button, script, network
+                // outage, ...) bring no composition field either.
+                case TestCellCapabilityEnum.Pat or TestCellCapabilityEnum.Press or TestCellCapabilityEnum.Force
+                    or TestCellCapabilityEnum.LowForce or TestCellCapabilityEnum.Ecd or TestCellCapabilityEnum.QSTest
+                    or TestCellCapabilityEnum.Temperature or TestCellCapabilityEnum.Humidity or TestCellCapabilityEnum.Button
+                    or TestCellCapabilityEnum.ExecuteScript or TestCellCapabilityEnum.Anodizing or TestCellCapabilityEnum.ApplyRemoveButtons
+                    or TestCellCapabilityEnum.NetworkOutage or TestCellCapabilityEnum.MainNetworkOutage or TestCellCapabilityEnum.Storage
+                    or TestCellCapabilityEnum.HighPower or TestCellCapabilityEnum.CardEdgePowerAdapter or TestCellCapabilityEnum.SCAdapters
+                    or TestCellCapabilityEnum.FCT or TestCellCapabilityEnum.MEMS or TestCellCapabilityEnum.QSFP or TestCellCapabilityEnum.VCSEL:
+                    break;
                 case TestCellCapabilityEnum.UpperPlunger:
 
                     fields.Add(new UpperPlungerDynamicField(

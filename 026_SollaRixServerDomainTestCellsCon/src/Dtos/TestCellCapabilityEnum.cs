@@ -49,7 +49,6 @@ public enum TestCellCapabilityEnum
     HighPower,
     Humidity,
     Independent,
-    InsulationSleeve = InsulationSleeveWithElectrodeR,
     LowForce,
     MEMS,
     MainNetworkOutage,
@@ -65,4 +64,6 @@ public enum TestCellCapabilityEnum
     Temperature,
     TemperatureProbe,
     VCSEL,
+    // An alias: placed last so that it does not restart the numbering of the members after it.
+    InsulationSleeve = InsulationSleeveWithElectrodeR,
 }

@@ -95,7 +95,7 @@ namespace SollaRix.Server.Controllers.ExperimentContext
         /// The command is bound only from the body because of [FromBody]. The {AggregateId} in the
         /// route is not copied into it, so the body must carry the aggregate id itself.
         /// </summary>
-        [HttpPost("{AggregateId}/name)")]
+        [HttpPost("{AggregateId}/name")]
         [ProducesResponseType(200, Type = typeof(CommandResult))]
 
         public async Task<IActionResult> Post([FromBody] RenameFieldList command)
@@ -109,7 +109,7 @@ namespace SollaRix.Server.Controllers.ExperimentContext
         /// A DELETE with a JSON body: clients have to send the command body as well as the id in
         /// the path.
         /// </summary>
-        [HttpDelete("{AggregateId})")]
+        [HttpDelete("{AggregateId}")]
         [ProducesResponseType(200, Type = typeof(CommandResult))]
 
         public async Task<IActionResult> Delete([FromBody] DeleteFieldList command)
@@ -135,7 +135,7 @@ namespace SollaRix.Server.Controllers.ExperimentContext
         /// Unit changes and renames of a field each have their own command. They keep separate
         /// routes so the two Post overloads do not collide.
         /// </summary>
-        [HttpPost("{AggregateId}/fields/{FieldId}/unit)")]
+        [HttpPost("{AggregateId}/fields/{FieldId}/unit")]
         [ProducesResponseType(200, Type = typeof(CommandResult))]
 
         public async Task<IActionResult> Post([FromBody] ChangeFieldUnit command)
@@ -145,7 +145,7 @@ namespace SollaRix.Server.Controllers.ExperimentContext
         }
 
 
-        [HttpPost("{AggregateId}/fields/{FieldId}/name)")]
+        [HttpPost("{AggregateId}/fields/{FieldId}/name")]
         [ProducesResponseType(200, Type = typeof(CommandResult))]
 
         public async Task<IActionResult> Post([FromBody] RenameField command)
@@ -158,7 +158,7 @@ namespace SollaRix.Server.Controllers.ExperimentContext
         /// Removes one field, addressed by list id and field id, both of which are read from the
         /// body.
         /// </summary>
-        [HttpDelete("{AggregateId}/fields/{FieldId})")]
+        [HttpDelete("{AggregateId}/fields/{FieldId}")]
         [ProducesResponseType(200, Type = typeof(CommandResult))]
 
         public async Task<IActionResult> Delete([FromBody] DeleteField command)

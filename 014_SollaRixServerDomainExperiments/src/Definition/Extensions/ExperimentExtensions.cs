@@ -163,6 +163,10 @@ public static class ExperimentExtensions
             TestCellPatCellType = cell.PatCellType,
             BuildNumber = cell.TestCellBuild,
             BuildName = testCell?.CellBuild?.ExperimentName ?? string.Empty,
+            // The fields of the build the group holds (the composition viewer and dialog read them).
+            Composition = testCell?.CellBuild is { } build && build.TestCellBuildNumber == cell.TestCellBuild
+                ? new TestCellCompositionDto { Fields = build.Fields }
+                : null,
             FreedEarly = cell.FreedEarly,
             Executions = groupExecutions
                 .Where(e => e.TestCellId == cell.TestCellId)
