@@ -23,15 +23,46 @@ public class DiscoveredDevicesCollection(IControllerDiscovery discovery) : IDisc
         })
         .ToList();
 
+    private static readonly TimeSpan SearchInterval = TimeSpan.FromMinutes(1);
+    private CancellationTokenSource? _searching;
+
+    /// <summary>
+    /// Starts searching (StartDeviceSaga starts the collection once the read models are live).
+    /// </summary>
     public Task StartAsync(CancellationToken token)
     {
+        if (IsStarted)
+            return Task.CompletedTask;
         IsStarted = true;
+        _searching = new CancellationTokenSource();
+        _ = SearchWhileStartedAsync(_searching.Token);
         return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Searches at once and then every minute (as often as the testers announce themselves), so the
+    /// list holds the testers on the network without a client asking for a search.
+    /// </summary>
+    private async Task SearchWhileStartedAsync(CancellationToken token)
+    {
+        while (!token.IsCancellationRequested)
+        {
+            await discovery.SearchAsync(token).ConfigureAwait(false);
+            try
+            {
+                await Task.Delay(SearchInterval, token).ConfigureAwait(false);
+            }
+            catch (OperationCanceledException)
+            {
+                return;
+            }
+        }
     }
 
     public Task StopAsync(CancellationToken token)
     {
         IsStarted = false;
+        _searching?.Cancel();
         return Task.CompletedTask;
     }
 }

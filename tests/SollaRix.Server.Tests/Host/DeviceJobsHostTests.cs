@@ -125,3 +125,27 @@ public class DeviceJobsHostTests(DaemonAndServerFixture fixture) : IClassFixture
         Assert.Equal(JsonValueKind.Undefined, (await ControllerAsync(id, c => c.ValueKind == JsonValueKind.Undefined)).ValueKind);
     }
 }
+
+/// <summary>
+/// Measurement jobs of the started server: the logs and last error of a run, both generations.
+/// </summary>
+[Collection("server host")]
+public class MeasurementJobsHostTests(ServerHostFixture host)
+{
+    [Fact]
+    public async Task Logs_of_a_run_list_its_entries_and_a_run_without_a_last_error_answers_not_found()
+    {
+        var run = Guid.NewGuid();
+
+        var logs = JsonDocument.Parse(await host.Client.GetStringAsync($"api/Measurement/log/{run}")).RootElement;
+        Assert.Equal(0, logs.GetProperty("totalResults").GetInt32());
+        using var lastError = await host.Client.GetAsync($"api/Measurement/log/lasterror?ResponseId={run}");
+        Assert.Equal(HttpStatusCode.NotFound, lastError.StatusCode);
+
+        using var response = await host.Client.PostAsync("api/query/ListRecentOutputLogItemsQuery",
+            new StringContent($"{{\"scriptExecutionId\":\"{run}\"}}", Encoding.UTF8, "application/json"));
+        var outputLog = JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        Assert.True(response.IsSuccessStatusCode, outputLog.ToString());
+        Assert.Equal(0, outputLog.GetProperty("items").GetArrayLength());
+    }
+}
