@@ -501,7 +501,25 @@ public partial class SignalRControllerConnection : IControllerConnection, IAsync
 			}
 
 			await StartControllerKeepAliveAsync(connection).ConfigureAwait(false);
-			await SendUpstreamAsync(Result.Ok(new ControllerEventArgs(new ConnectedEvent { StartId = Guid.NewGuid() }))).ConfigureAwait(false);
+			await SendUpstreamAsync(Result.Ok(new ControllerEventArgs(new ConnectedEvent { StartId = await GetStartIdAsync().ConfigureAwait(false) }))).ConfigureAwait(false);
+		}
+
+		/// <summary>
+		/// The start id the tester announces (SSDP StartGuid), by which discovery leaves connected testers
+		/// out of its list; a fresh id when the tester does not tell it.
+		/// </summary>
+		private async Task<Guid> GetStartIdAsync()
+		{
+			try
+			{
+				var tester = await _controllerDiscovery.CheckByNetworkAddressAsync(_controllerSettings!.NetworkAddresses).ConfigureAwait(false);
+				return tester?.Id ?? Guid.NewGuid();
+			}
+			catch (Exception e)
+			{
+				_logger.LogWarning(e, "Start id of {Name} not read", _controllerSettings?.Name);
+				return Guid.NewGuid();
+			}
 		}
 
 		private readonly Func<ILogger<ControllerStreamDataSubscription>> _loggerFactoryForSubscription;
