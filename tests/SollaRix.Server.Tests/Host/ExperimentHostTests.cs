@@ -1,0 +1,181 @@
+using System.Net;
+using System.Text;
+using System.Text.Json;
+
+namespace SollaRix.Server.Tests.Host;
+
+/// <summary>
+/// Experiment jobs of the started server (definitions, cell groups, test cells, graphs, field
+/// lists, exports), asked over HTTP as a client asks them.
+/// </summary>
+[Collection("server host")]
+public class ExperimentHostTests(ServerHostFixture host)
+{
+    private const string PatCellEeprom = "{\\\"T\\\":\\\"0\\\",\\\"VA\\\":\\\"0\\\"}";
+
+    private static StringContent Json(string json) => new(json, Encoding.UTF8, "application/json");
+
+    private static string NewId() => Guid.NewGuid().ToString();
+
+    private async Task<JsonElement> SendAsync(HttpMethod method, string path, string? json = null)
+    {
+        using var request = new HttpRequestMessage(method, path);
+        if (json != null)
+            request.Content = Json(json);
+        using var response = await host.Client.SendAsync(request);
+        var text = await response.Content.ReadAsStringAsync();
+        Assert.True(response.IsSuccessStatusCode, $"{method} {path}: {(int)response.StatusCode} {text}\n{host.Output}");
+        return JsonDocument.Parse(text).RootElement;
+    }
+
+    private Task<JsonElement> GetAsync(string path) => SendAsync(HttpMethod.Get, path);
+
+    /// <summary>
+    /// Read models follow the commands a moment later: asks until the answer holds what is looked for.
+    /// </summary>
+    private async Task<JsonElement> WaitForAsync(string path, Func<JsonElement, bool> holds)
+    {
+        async Task<JsonElement> AskAsync()
+        {
+            using var response = await host.Client.GetAsync(path);
+            return response.IsSuccessStatusCode ? JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement : default;
+        }
+
+        var answer = await AskAsync();
+        for (var i = 0; i < 60 && (answer.ValueKind == JsonValueKind.Undefined || !holds(answer)); i++)
+        {
+            await Task.Delay(500);
+            answer = await AskAsync();
+        }
+
+        Assert.True(answer.ValueKind != JsonValueKind.Undefined && holds(answer), $"GET {path} never held what was looked for: {answer}\n{host.Output}");
+        return answer;
+    }
+
+    private static IEnumerable<JsonElement> Items(JsonElement page) => page.GetProperty("responses").EnumerateArray();
+
+    [Fact]
+    public async Task An_experiment_definition_gets_a_cell_group_of_test_cells_from_master_data()
+    {
+        var tags = new[] { "H-" + NewId()[..8], "H-" + NewId()[..8] };
+        var cells = new[] { NewId(), NewId() };
+        for (var i = 0; i < 2; i++)
+            await SendAsync(HttpMethod.Put, "api/masterdata/testcell",
+                $"{{\"aggregateId\":\"{cells[i]}\",\"cellTag\":\"{tags[i]}\",\"eepromContent\":\"{PatCellEeprom}\"}}");
+        await WaitForAsync("api/masterdata/testcell?Filter=" + tags[0], page =>
+            Items(page).Any(cell => cell.GetProperty("cellTag").GetString() == tags[0] && cell.GetProperty("typeName").GetString() == "PAT-Cell"));
+
+        var experiment = NewId();
+        var name = "Host " + NewId()[..8];
+        await SendAsync(HttpMethod.Put, "api/ExperimentDefinitions", $"{{\"aggregateId\":\"{experiment}\",\"name\":\"{name}\",\"refId\":\"R\"}}");
+        var created = await WaitForAsync("api/ExperimentDefinitions/" + experiment, _ => true);
+
+        var group = NewId();
+        await SendAsync(HttpMethod.Put, $"api/ExperimentDefinitions/{experiment}/cells",
+            $"{{\"aggregateId\":\"{experiment}\",\"versionNumber\":{created.GetProperty("versionNumber")},\"cellGroupId\":\"{group}\",\"name\":\"Group\",\"nominalTemperature\":25,\"newTestCells\":[\"{cells[0]}\",\"{cells[1]}\"]}}");
+        var groups = await WaitForAsync($"api/ExperimentDefinitions/{experiment}/cells",
+            page => Items(page).Any(item => item.GetProperty("numberOfCells").GetInt32() == 2));
+        var groupId = Items(groups).Single().GetProperty("responseId").GetString();
+
+        var assembly = await WaitForAsync($"api/ExperimentDefinitions/{experiment}/cells/{groupId}/assembly", page => Items(page).Count() == 2);
+        Assert.Equal(tags.Order(), Items(assembly).Select(item => item.GetProperty("cellTag").GetString()).Order());
+        var available = await GetAsync($"api/AvailableTestCells/experiment/{experiment}/cellgroup/{groupId}/");
+        Assert.Equal(2, Items(available).Count());
+        await GetAsync("api/ReusableTestCells");
+
+        // A change carries the version the client read last.
+        var current = await GetAsync("api/ExperimentDefinitions/" + experiment);
+        await SendAsync(HttpMethod.Post, $"api/ExperimentDefinitions/{experiment}/name",
+            $"{{\"aggregateId\":\"{experiment}\",\"versionNumber\":{current.GetProperty("versionNumber")},\"name\":\"{name} renamed\"}}");
+        await WaitForAsync("api/ExperimentDefinitions", page => Items(page).Any(item => item.GetProperty("name").GetString() == name + " renamed"));
+    }
+
+    [Fact]
+    public async Task Graph_columns_hold_graphs_and_templates_are_listed()
+    {
+        var column = NewId();
+        var graph = NewId();
+        var template = NewId();
+        await SendAsync(HttpMethod.Put, "api/GraphColumns", $"{{\"aggregateId\":\"{column}\",\"name\":\"Column\"}}");
+        await SendAsync(HttpMethod.Put, "api/Graphs", $"{{\"aggregateId\":\"{graph}\",\"name\":\"Graph\",\"graphColumnId\":\"{column}\"}}");
+        await SendAsync(HttpMethod.Put, "api/GraphColumnTemplates/createtemplate",
+            $"{{\"aggregateId\":\"{template}\",\"name\":\"Template\",\"graphTemplates\":[{{\"name\":\"G\",\"fieldListName\":\"F\"}}]}}");
+
+        await WaitForAsync("api/GraphColumns/" + column, item => item.GetProperty("name").GetString() == "Column");
+        await WaitForAsync("api/Graphs", page => Items(page).Any(item => item.GetProperty("responseId").GetString() == graph));
+        await WaitForAsync("api/GraphColumnTemplates/gettemplateinfo", page => Items(page).Any(item => item.GetProperty("responseId").GetString() == template));
+    }
+
+    [Fact]
+    public async Task A_field_list_gets_a_field_whose_unit_is_changed()
+    {
+        var list = NewId();
+        var field = NewId();
+        await SendAsync(HttpMethod.Put, "api/FieldLists", $"{{\"aggregateId\":\"{list}\",\"name\":\"Fields\",\"fieldListType\":\"Output\"}}");
+        await SendAsync(HttpMethod.Put, $"api/FieldLists/{list}/fields",
+            $"{{\"aggregateId\":\"{list}\",\"versionNumber\":0,\"fieldId\":\"{field}\",\"name\":\"Voltage\",\"unit\":\"V\",\"fieldType\":\"Decimal\"}}");
+        await SendAsync(HttpMethod.Post, $"api/FieldLists/{list}/fields/{field}/unit",
+            $"{{\"aggregateId\":\"{list}\",\"versionNumber\":1,\"fieldId\":\"{field}\",\"unit\":\"mV\"}}");
+
+        await WaitForAsync("api/FieldLists/" + list, item =>
+            item.GetProperty("fields").EnumerateArray().Single().GetProperty("unit").GetString() == "mV");
+    }
+
+    [Fact]
+    public async Task An_export_definition_is_set_up_and_an_exported_file_downloaded()
+    {
+        var definition = NewId();
+        await SendAsync(HttpMethod.Put, $"api/Exports/Definition/?AggregateId={definition}&ExportName=Host&VersionNumber=-1");
+        await SendAsync(HttpMethod.Post, $"api/Exports/Definition/{definition}/template?VersionNumber=0&DestinationTemplate=file:///tmp/exports&ExportSerialisation=Csv");
+        await SendAsync(HttpMethod.Post, $"api/Exports/Definition/{definition}/activateAutoExport?VersionNumber=1");
+        await WaitForAsync("api/Exports/Definition", page => Items(page).Any(item =>
+            item.GetProperty("responseId").GetString() == definition && item.GetProperty("isAutoExportActive").GetBoolean()));
+        await GetAsync("api/Exports");
+
+        // The server's export folder (ExportSettings:Path).
+        var folder = "host-" + NewId()[..8];
+        var path = Path.Combine("/tmp/sollarix/exports", folder);
+        Directory.CreateDirectory(path);
+        try
+        {
+            await File.WriteAllTextAsync(Path.Combine(path, "cell.csv"), "time,voltage");
+            var exports = (await GetAsync("api/query/ListExperimentExportsQuery")).GetProperty("items").EnumerateArray();
+            Assert.Contains(exports, item => item.GetProperty("name").GetString() == folder);
+            Assert.Equal("time,voltage", await host.Client.GetStringAsync($"api/downloadFile/DownloadExperimentFile?Path={folder}/cell.csv"));
+        }
+        finally
+        {
+            Directory.Delete(path, true);
+        }
+    }
+
+    [Fact]
+    public async Task An_experiment_is_defined_through_the_generic_command_api_with_a_cell_and_its_composition()
+    {
+        async Task<JsonElement> CommandAsync(string type, string json)
+        {
+            var result = await SendAsync(HttpMethod.Post, "api/command/" + type, json);
+            Assert.NotEqual("error", result.GetProperty("_t").GetString());
+            return result;
+        }
+
+        var experiment = NewId();
+        await CommandAsync("CreateOrUpdateExperimentCommand", $"{{\"experimentId\":\"{experiment}\",\"name\":\"Generic {experiment[..8]}\",\"firstGroup\":{{\"cellGroupName\":\"G1\"}}}}");
+        var tag = "G-" + NewId()[..8];
+        var cell = (await CommandAsync("CreateOrUpdateTestCellCommand", $"{{\"cellTag\":\"{tag}\",\"mainType\":\"Pat\"}}")).GetProperty("entityId").GetString();
+        var group = (await GetAsync("api/query/GetExperimentQuery?experimentId=" + experiment)).GetProperty("groups")[0].GetProperty("id").GetString();
+
+        await CommandAsync("AddBestEffortExperimentCellCommand", $"{{\"experimentId\":\"{experiment}\",\"experimentCellGroupId\":\"{group}\",\"testCellIds\":[\"{cell}\"]}}");
+        const string composition = "{\"fields\":[{\"_t\":\"string\",\"definition\":{\"key\":\"CellBuildName\",\"name\":\"Name\",\"group\":\"Cell\",\"unit\":\"\",\"position\":0},\"value\":\"Build A\"}]}";
+        await CommandAsync("ChangeExperimentCellsCompositionCommand",
+            $"{{\"experimentId\":\"{experiment}\",\"experimentCellGroupId\":\"{group}\",\"composition\":{composition},\"testCells\":[{{\"testCellId\":\"{cell}\",\"composition\":{composition}}}]}}");
+
+        var defined = (await GetAsync("api/query/GetExperimentQuery?experimentId=" + experiment)).GetProperty("groups")[0].GetProperty("cells").EnumerateArray().Single();
+        Assert.Equal(tag, defined.GetProperty("cellTag").GetString());
+        Assert.Equal("Build A", defined.GetProperty("composition").GetProperty("fields")[0].GetProperty("value").GetString());
+
+        var testCell = await GetAsync("api/query/GetTestCellQuery?testCellId=" + cell);
+        Assert.Equal(["Pat", "Temperature", "Button", "ExecuteScript", "Anodizing", "ApplyRemoveButtons", "Humidity"],
+            testCell.GetProperty("capabilities").EnumerateArray().Select(item => item.GetString()));
+    }
+}
