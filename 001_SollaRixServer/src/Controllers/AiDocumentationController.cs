@@ -79,7 +79,8 @@ namespace SollaRix.Server.Controllers
             try
             {
                 // Mapování webroot/documentation
-                var webRoot = _env.WebRootPath;
+                // Without a wwwroot folder in the content root the host leaves WebRootPath unset.
+                var webRoot = _env.WebRootPath ?? Path.Combine(_env.ContentRootPath, "wwwroot");
                 // Files are resolved only under wwwroot/documentation, so the request path is
                 // always relative to that folder.
                 var docRoot = Path.Combine(webRoot, "documentation");
@@ -99,7 +100,8 @@ namespace SollaRix.Server.Controllers
                     // Only the caller's raw path is logged, never the resolved location outside
                     // the root.
                     _logger.LogWarning("Attempt to access path outside documentation root: {Path}", path);
-                    return Forbid();
+                    // No authentication scheme is registered, so Forbid() could not answer.
+                    return StatusCode(403);
                 }
 
                 if (!System.IO.File.Exists(fullPath))

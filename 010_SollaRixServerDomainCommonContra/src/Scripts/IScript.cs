@@ -25,7 +25,7 @@ public interface IScript
 /// Where a script belongs: the master data or a cell group of an experiment.
 /// </summary>
 [JsonPolymorphic(TypeDiscriminatorPropertyName = "_t")]
-[JsonDerivedType(typeof(MasterDataScriptTarget), "masterData")]
+[JsonDerivedType(typeof(MasterDataScriptTarget), "master")]
 [JsonDerivedType(typeof(ExperimentScriptTarget), "experiment")]
 public interface IScriptTarget;
 

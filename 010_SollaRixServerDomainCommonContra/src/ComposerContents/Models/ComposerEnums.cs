@@ -7,14 +7,14 @@ public enum ComposerLimitOperator
 {
     GreaterThan,
     LessThan,
-    Equal_True,
+    Equal_True = GreaterThan,
 }
 
 public enum ComposerLimitLogicalOperator
 {
     And,
     Or,
-    LimitsIfTrue,
+    LimitsIfTrue = And,
 }
 
 public enum ComposerStepRangeBandwidth

@@ -70,12 +70,16 @@ public static class ScriptExtensions {
     /// </summary>
     public static ScriptTypeDto ToDto(this ScriptType script) => script switch {
         ScriptType.Unknown => ScriptTypeDto.Unknown,
+        ScriptType.Lua => ScriptTypeDto.Lua,
+        ScriptType.Composer => ScriptTypeDto.Composer,
         ScriptType.Specialized => ScriptTypeDto.Specialized,
         _ => throw new NotSupportedException(script.ToString())
     };
 
     public static ScriptType ToModel(this ScriptTypeDto script) => script switch {
         ScriptTypeDto.Unknown => ScriptType.Unknown,
+        ScriptTypeDto.Lua => ScriptType.Lua,
+        ScriptTypeDto.Composer => ScriptType.Composer,
         ScriptTypeDto.Specialized => ScriptType.Specialized,
         _ => throw new NotSupportedException(script.ToString())
     };

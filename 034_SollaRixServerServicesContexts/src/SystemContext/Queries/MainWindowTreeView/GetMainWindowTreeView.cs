@@ -21,9 +21,9 @@ namespace SollaRix.Server.Services.Contexts.SystemContext.Queries.MainWindowTree
 
         public Task<MainWindowTreeView> HandleAsync(GetNoSingleQuery query, CancellationToken token)
         {
-            // Single requires exactly one tree view read model; with none or several the query
-            // throws.
-            MainWindowTreeView mainWindowTreeView = _reader.Get().Single();
+            // There is one tree view read model; until its tree is created (an empty database)
+            // the tree is answered empty. Several still throw.
+            MainWindowTreeView mainWindowTreeView = _reader.Get().SingleOrDefault() ?? new MainWindowTreeView(Guid.Empty, 0);
 
             // Sorting happens on every read and rewrites the lists on the object the reader
             // returned.

@@ -89,6 +89,9 @@ public class HostScriptRunner : IHostScriptRunner
         if (!string.IsNullOrEmpty(logFile))
         {
             var text = result.Output + result.Error;
+            // The log folder (e.g. logs/update-<date>) does not exist before the first run.
+            var logFolder = Path.GetDirectoryName(logFile);
+            if (!string.IsNullOrEmpty(logFolder)) Directory.CreateDirectory(logFolder);
             if (appendLog) await File.AppendAllTextAsync(logFile, text).ConfigureAwait(false);
             else await File.WriteAllTextAsync(logFile, text).ConfigureAwait(false);
         }
