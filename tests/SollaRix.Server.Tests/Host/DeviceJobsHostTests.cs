@@ -65,6 +65,7 @@ public sealed class DaemonAndServerFixture : IAsyncLifetime
 /// <summary>
 /// The device jobs of the started server against a running daemon, asked over HTTP as the UI asks them.
 /// </summary>
+[Collection("daemon in process")]
 public class DeviceJobsHostTests(DaemonAndServerFixture fixture) : IClassFixture<DaemonAndServerFixture>
 {
     private HttpClient Client => fixture.Server.Client;

@@ -17,8 +17,10 @@ namespace SollaRix.Server.Tests.Store;
 
 /// <summary>
 /// The server's SignalR controller connection against a NorraVio daemon (as its Program builds it,
-/// demo mode, in-memory database) on a free loopback port.
+/// demo mode, in-memory database) on a free loopback port. Daemons built in this process start one at a
+/// time: their LiteDB mappers are registered on one global mapper.
 /// </summary>
+[Collection("daemon in process")]
 public class ControllerConnectionTests
 {
     [Fact]
