@@ -1,6 +1,7 @@
 using System.Net;
 using System.Text;
 using System.Text.Json;
+using Microsoft.AspNetCore.SignalR.Client;
 
 namespace SollaRix.Server.Tests.Host;
 
@@ -177,5 +178,24 @@ public class ExperimentHostTests(ServerHostFixture host)
         var testCell = await GetAsync("api/query/GetTestCellQuery?testCellId=" + cell);
         Assert.Equal(["Pat", "Temperature", "Button", "ExecuteScript", "Anodizing", "ApplyRemoveButtons", "Humidity"],
             testCell.GetProperty("capabilities").EnumerateArray().Select(item => item.GetString()));
+    }
+
+    [Fact]
+    public async Task The_experiment_list_the_web_client_subscribes_to_receives_an_experiment_created_through_the_hub()
+    {
+        await using var hub = new HubConnectionBuilder().WithUrl(new Uri(host.Client.BaseAddress!, "webclienthub")).Build();
+        await hub.StartAsync();
+        using var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+        var events = await hub.StreamAsChannelAsync<JsonElement>("SubscribeToList", "Experiment", "ListLeanExperimentsQuery",
+            "{\"currentPage\":0,\"pageSize\":50}", "internal", cancel.Token);
+
+        var name = "Hub " + NewId()[..8];
+        var created = await hub.InvokeAsync<JsonElement>("ExecuteAsync", "internal", "CreateOrUpdateExperimentCommand",
+            $"{{\"name\":\"{name}\",\"firstGroup\":{{\"cellGroupName\":\"G1\"}}}}", cancel.Token);
+        Assert.DoesNotContain("\"error\"", created.ToString());
+
+        var seen = "";
+        while (!seen.Contains(name))
+            seen = (await events.ReadAsync(cancel.Token)).ToString();
     }
 }
