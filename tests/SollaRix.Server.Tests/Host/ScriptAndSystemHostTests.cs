@@ -21,7 +21,7 @@ public class ScriptAndSystemHostTests(ServerHostFixture host)
          "safetyLimits":{"minLimitV12":2.5,"maxLimitV12":4.2,"limitMilliI":100},
          "steps":[{"stepNumber":1,"typeConfiguration":{"_t":"rest"},
           "stepRecordingCriteria":{"deltaTimeSeconds":10,"deltaIMilliAmpere":1,"deltaV12MilliVolt":1,"deltaV1RMilliVolt":1,"deltaV2RMilliVolt":1},
-          "limits":[{"limits":[{"logicalOperator":"LimitsIfTrue","fieldName":"step_t","operator":"Equal_True","value":60}],"then":{"loops":0}}]}]}}
+          "limits":[{"limits":[{"logicalOperator":"LimitsIfTrue","fieldName":"step_t","operator":"Equal_True","value":1}],"then":{"loops":0}}]}]}}
         """;
 
     private static StringContent Json(string json) => new(json, Encoding.UTF8, "application/json");
@@ -34,11 +34,17 @@ public class ScriptAndSystemHostTests(ServerHostFixture host)
         return JsonDocument.Parse(text).RootElement;
     }
 
+    private async Task PutJsonAsync(string path, string json)
+    {
+        using var response = await host.Client.PutAsync(path, Json(json));
+        Assert.True(response.IsSuccessStatusCode, path + ": " + await response.Content.ReadAsStringAsync());
+    }
+
     private static string Export(JsonElement result) =>
         Encoding.UTF8.GetString(Convert.FromBase64String(result.GetProperty("exports")[0].GetProperty("contentBase64").GetString()!));
 
     [Fact]
-    public async Task Script_controller_creates_a_script_the_list_shows_and_the_composer_controller_refuses_with_reasons()
+    public async Task Script_and_composer_controllers_create_a_script_and_a_composer_with_steps_and_limits_and_export_it()
     {
         var id = Guid.NewGuid();
         using var created = await host.Client.PutAsync("api/script", new FormUrlEncodedContent(new Dictionary<string, string>
@@ -46,19 +52,38 @@ public class ScriptAndSystemHostTests(ServerHostFixture host)
             ["AggregateId"] = id.ToString(), ["Name"] = "S-" + id.ToString("N")[..8], ["Description"] = "host test", ["ScriptType"] = "Composer"
         }));
         Assert.True(created.IsSuccessStatusCode, await created.Content.ReadAsStringAsync() + host.Output);
-
-        var status = HttpStatusCode.NotFound;
-        for (var i = 0; i < 60 && status != HttpStatusCode.OK; i++)
+        var listed = "";
+        for (var i = 0; i < 60 && !listed.Contains(id.ToString()); i++)
         {
             await Task.Delay(500);
-            status = (await host.Client.GetAsync($"api/script/{id}")).StatusCode;
+            listed = await host.Client.GetStringAsync("api/script");
         }
-        Assert.Contains(id.ToString(), await host.Client.GetStringAsync("api/script"));
+        Assert.Contains(id.ToString(), listed);
 
-        using var refused = await host.Client.PutAsync("api/composer",
-            Json($"{{\"aggregateId\":\"{Guid.NewGuid()}\",\"name\":\"C\",\"delayCount\":0}}"));
+        using var refused = await host.Client.PutAsync("api/composer", Json($"{{\"aggregateId\":\"{Guid.NewGuid()}\",\"name\":\"C\",\"delayCount\":0}}"));
         Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
         Assert.Contains("DelayCount", await refused.Content.ReadAsStringAsync());
+
+        // A composer is made from the default script the first import brings, with an open circuit voltage step.
+        var composer = Guid.NewGuid();
+        var step = Guid.NewGuid();
+        await PutJsonAsync("api/composer", $"{{\"aggregateId\":\"{composer}\",\"correlationId\":\"{Guid.NewGuid()}\",\"name\":\"C-{composer:N}\",\"maxLimitV12\":4.2,\"siPrefixMaxLimitV12\":\"None\",\"minLimitV12\":2.5,\"siPrefixMinLimitV12\":\"None\",\"limitI\":100,\"siPrefixLimitI\":\"Milli\",\"delayCount\":3}}");
+        await PutJsonAsync($"api/composer/{composer}/steps", $"{{\"aggregateId\":\"{composer}\",\"composerStepId\":\"{step}\",\"stepType\":\"ConstantCurrent\",\"ignoreConcurrency\":true}}");
+        await PutJsonAsync($"api/composer/{composer}/steps/{step}/limits", $"{{\"aggregateId\":\"{composer}\",\"composerStepId\":\"{step}\",\"limitId\":\"{Guid.NewGuid()}\",\"fieldId\":\"07aea8e1-a913-4a90-a729-0a7dab0d808b\",\"operator\":\"BiggerThan\",\"value\":4.1,\"siPrefix\":\"None\",\"switchNext\":true,\"ignoreConcurrency\":true}}");
+
+        var lua = "";
+        for (var i = 0; i < 60 && !lua.Contains("if V12 > 4.1 then"); i++)
+        {
+            await Task.Delay(500);
+            using var exported = await host.Client.GetAsync($"api/composer/{composer}/exportfulllua");
+            lua = await exported.Content.ReadAsStringAsync();
+        }
+        Assert.Contains("if V12 > 4.1 then", lua);
+        Assert.Contains("step_type = \"OCV\"", lua);
+
+        using var elc = await host.Client.GetAsync($"api/composer/{composer}/exportelc");
+        Assert.Equal("application/octet-stream", elc.Content.Headers.ContentType!.MediaType);
+        Assert.NotEmpty(await elc.Content.ReadAsByteArrayAsync());
     }
 
     [Fact]
@@ -74,7 +99,7 @@ public class ScriptAndSystemHostTests(ServerHostFixture host)
 
         var lua = Export(await PostJsonAsync("api/query/GetScriptExportQuery", $"{{\"scriptIds\":[\"{id}\"],\"targetScriptType\":\"Lua\"}}"));
         Assert.Contains("safetylimits = { V12_min = 2.5, V12_max = 4.2, i = 0.1 }", lua);
-        Assert.Contains("if step_t > 60 then SwitchNext() end", lua);
+        Assert.Contains("if step_t > 1 then SwitchNext() end", lua);
         Assert.Contains("function OnBeat(t)", lua);
 
         var composer = Export(await PostJsonAsync("api/query/GetScriptExportQuery", $"{{\"scriptIds\":[\"{id}\"],\"targetScriptType\":\"Composer\"}}"));

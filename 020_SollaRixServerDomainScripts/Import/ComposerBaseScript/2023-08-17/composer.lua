@@ -2,6 +2,7 @@
 -- into the configuration section (stepconf, safetylimits) and the masses into the weight section;
 -- this part runs them on the firmware loop: OnBeat(t) each beat, the current in sim.i (A), the
 -- voltage in sim.v (V). A limit group ends its step with SwitchNext(), SwitchTo(n) or IncLoops.
+-- Steps count from 1 (composer scripts) or from 0 (composers of the event-sourced generation).
 sim = sim or { t = 0, i = 0, v = 0 }
 
 -- weight section --
@@ -14,7 +15,7 @@ safetylimits = { V12_min = 0, V12_max = 5, i = 0.1 }
 stepconf = { [1] = { step_type = "Rest", record = { V12 = 0.001, V1R = 0.001, V2R = 0.001, i = 0.00001, t = 1 }, limits = { [0] = function(limit) if step_t > 1 then SwitchNext() end end } } }
 -- end of configuration section --
 
-step, step_t, step_start, Qstep_abs, Qcd_abs = 1, 0, 0, 0, 0
+step, step_t, step_start, Qstep_abs, Qcd_abs = stepconf[0] and 0 or 1, 0, 0, 0, 0
 i, i12, i1R, i2R, V1R, V2R, dV12_dt_abs = 0, 0, 0, 0, 0, 0, 0
 V12 = sim.v
 local next_step, last_row = nil, nil
@@ -23,6 +24,7 @@ local loops = {}
 function SwitchTo(n) next_step = n end
 function SwitchNext() next_step = step + 1 end
 function IncLoops(limit) limit.loops = (limit.loops or 0) + 1 end
+function AddProgress(percent) ec.SetScriptProgress(0, step, percent) end
 
 local function set_point(conf, t)
   local r = battery and battery.r or 1
