@@ -37,6 +37,8 @@ using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentLiveDa
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.SeriesExecution;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.StreamLogExecutions;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Logs;
+using SollaRix.Server.Services.Contexts.SystemContext.Handlers.FactoryReset;
+using SollaRix.Server.Services.Contexts.SystemContext.Handlers.ServerRestart;
 using SollaRix.Server.Services.Contexts.SystemContext.Handlers.ServerUpdate;
 using SollaRix.Server.Services.Contexts.SystemContext.ProcessManagers.ImportProcess;
 using SollaRix.Server.Services.Contexts.SystemContext.Services.FactoryReset;
@@ -209,6 +211,8 @@ namespace SollaRix.Server.ContainerModules
             builder.RegisterType<AddGraphToMeasurementManager>().AsImplementedInterfaces().GlobalAutofacRegistrationModifications();
             builder.RegisterType<SelectGraphColumnTemplateManager>().AsImplementedInterfaces().GlobalAutofacRegistrationModifications();
             builder.RegisterType<ServerUpdateHandler>().AsImplementedInterfaces().GlobalAutofacRegistrationModifications();
+            builder.RegisterType<FactoryResetHandler>().AsImplementedInterfaces().GlobalAutofacRegistrationModifications();
+            builder.RegisterType<ServerRestartHandler>().AsImplementedInterfaces().GlobalAutofacRegistrationModifications();
 
             // Autofac applies decorators in registration order, so each later one wraps the
             // previous. The resulting chain runs from the outside in: persister (when enabled),
