@@ -153,7 +153,7 @@ namespace SollaRix.Server.WebUi.Shared.Navigations
 	{
 		public static string ExperimentPagePath(Guid? experimentId)
 		{
-			return ExperimentPage.BuildNavigationPath(experimentId);
+			return $"/experiment/{experimentId}";
 		}
 
 		/// <summary>
@@ -171,7 +171,7 @@ namespace SollaRix.Server.WebUi.Shared.Navigations
 
 		public static string GetSingleCellDataViewNavigationPath(Guid scriptExecutionId)
 		{
-			return SingleCellDataViewPage.BuildNavigationPath(scriptExecutionId);
+			return $"/data-view/single-cell/{scriptExecutionId}";
 		}
 
 		public static string GetMultiCellDataViewNavigationPath(Guid dataViewId)
@@ -181,17 +181,17 @@ namespace SollaRix.Server.WebUi.Shared.Navigations
 
 		public static string GetExperimentListNavigationPath()
 		{
-			return ExperimentsList.BuildNavigationPath();
+			return "/experiments";
 		}
 
 		public static string GetExperimentListNavigationPath(Guid fromExperimentId)
 		{
-			return ExperimentsList.BuildNavigationPath(fromExperimentId);
+			return $"/experiments?fromExperimentId={fromExperimentId}";
 		}
 
 		public static string GetExperimentPageGroupNavigationPath(Guid experimentId, Guid groupId)
 		{
-			return ExperimentPage.BuildNavigationPath(experimentId, groupId);
+			return $"/experiment/{experimentId}/group/{groupId}";
 		}
 
 		/// <summary>
@@ -201,7 +201,7 @@ namespace SollaRix.Server.WebUi.Shared.Navigations
 		public static string GetExperimentPageGroupNavigationPath(ExperimentScriptTarget target)
 		{
 			// Unlike the Guid overload, this one tolerates a missing target or missing ids.
-			return ExperimentPage.BuildNavigationPath(target?.ExperimentId, target?.ExperimentCellGroupId);
+			return target?.ExperimentCellGroupId is not null ? $"/experiment/{target.ExperimentId}/group/{target.ExperimentCellGroupId}" : $"/experiment/{target?.ExperimentId}";
 		}
 
 		/// <summary>
