@@ -13,6 +13,7 @@ public abstract class HxInputBase<TValue> : ComponentBase
 	[Parameter] public EventCallback<TValue> ValueChanged { get; set; }
 	[Parameter] public Expression<Func<TValue>> ValueExpression { get; set; }
 	[Parameter] public string Label { get; set; }
+	[Parameter] public RenderFragment LabelTemplate { get; set; }
 	[Parameter] public string CssClass { get; set; }
 	[Parameter] public string InputCssClass { get; set; }
 	[Parameter] public bool? Enabled { get; set; }
@@ -48,11 +49,12 @@ public abstract class HxInputBase<TValue> : ComponentBase
 	{
 		builder.OpenElement(0, "div");
 		builder.AddAttribute(1, "class", CssClass);
-		if (Label != null)
+		if (Label != null || LabelTemplate != null)
 		{
 			builder.OpenElement(2, "label");
 			builder.AddAttribute(3, "class", "form-label");
 			builder.AddContent(4, Label);
+			builder.AddContent(5, LabelTemplate);
 			builder.CloseElement();
 		}
 		bool inputGroup = InputGroupStartText != null || InputGroupStartTemplate != null || InputGroupEndText != null || InputGroupEndTemplate != null;

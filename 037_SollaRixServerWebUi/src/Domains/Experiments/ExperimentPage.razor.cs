@@ -180,7 +180,7 @@ public partial class ExperimentPage : ComponentBase, IDisposable
 
 	private async Task StartExperimentAsync()
 	{
-		await ServerConnection.ExecuteAsync(new StartExperimentCommand { Experiments = new[] { new ExperimentToStart(ExperimentId) } }, "start experiment").ConfigureAwait(false);
+		await ServerConnection.ExecuteAsync(new StartExperimentCommand { Experiments = new[] { new ExperimentToStart(ExperimentId, [], []) } }, "start experiment").ConfigureAwait(false);
 	}
 
 	private async Task StopExperimentAsync()
@@ -190,7 +190,7 @@ public partial class ExperimentPage : ComponentBase, IDisposable
 
 	private async Task StartCellGroupAsync()
 	{
-		await ServerConnection.ExecuteAsync(new StartExperimentCommand { Experiments = new[] { new ExperimentToStart(ExperimentId, new[] { _selectedCellGroup!.Id }) } }, "start scripts in cell group")
+		await ServerConnection.ExecuteAsync(new StartExperimentCommand { Experiments = new[] { new ExperimentToStart(ExperimentId, new[] { _selectedCellGroup!.Id }, []) } }, "start scripts in cell group")
 			.ConfigureAwait(false);
 	}
 

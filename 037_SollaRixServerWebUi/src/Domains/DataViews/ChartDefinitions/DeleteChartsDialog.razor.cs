@@ -64,12 +64,12 @@ public class DeleteChartsDialog : ComponentBase, IDialog<DeleteChartsDialog.Dele
 
     public async Task ShowAsync(DataViewDto dataView, ChartSettingsDto[] chartsToDelete)
     {
-        await this._deleteModal.ShowAsync(new(dataView, chartsToDelete)).ConfigureAwait(false);
+        await this._deleteModal.ShowAsync(new DeleteChartsDialogParameter(dataView, chartsToDelete)).ConfigureAwait(false);
     }
 
     public async Task<IElDialogResult<bool>> OpenAsync(DeleteChartsDialogParameter request)
     {
-        IElDialogResult<bool> result = await this._deleteModal.ShowAsync(request).ConfigureAwait(false);
+        IElDialogResult<bool> result = (await this._deleteModal.ShowAsync(request).ConfigureAwait(false)).ToElDialogResult();
         // The result from the modal is mapped so its value is always true; callers read
         // confirmation from the result itself, not from the value.
         return result.ToChangedTypeElDialogResult(_ => true);

@@ -46,7 +46,7 @@ namespace SollaRix.Server.WebUi.Domains.DataViews.Helpers
                     XAxis = xAxisZoom ?? new() { From = "0", To = "1" },
                     YAxis = yAxisZoom ?? new() { From = "0", To = "1" },
 
-                    Filter = localFilter ?? new(IsMaster: true, []),
+                    Filter = localFilter ?? new(IsEnabled: true, []),
 
                     Series = []
                 };

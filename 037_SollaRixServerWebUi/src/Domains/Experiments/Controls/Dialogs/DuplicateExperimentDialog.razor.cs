@@ -116,7 +116,7 @@ public class DuplicateExperimentDialog : ComponentBase
 		_customValidation.ApplyReasonAsValidation(_editForm.Model, null);
 
 		var result = await ServerConnection.ExecuteAsync(_command).ConfigureAwait(false);
-		string? reason = result.GetReasonForCompatibility();
+		var reason = result.GetReasonForCompatibility();
 		// A null reason leaves the form without errors. Otherwise the server's reason is shown as
 		// validation on the model.
 		_customValidation.ApplyReasonAsValidation(_editForm.Model, reason);
