@@ -170,9 +170,9 @@ public static class TestCellFieldsHelper
                     fields.Add(IndirectlyConnectedTestCellSetupOptionDynamicFieldHelper.Create(new DynamicFieldDefinition("SchematicTestCellSetup", "Test Cell Setup", "Cell", string.Empty, fieldPosition), null, false));
                     break;
                 default:
-                    // The other capabilities (functions such as Button, ExecuteScript, Pat or
-                    // Temperature, which every PAT cell has) bring no field of their own.
-                    break;
+                    // Any capability value not listed here throws, so a new enum member needs its
+                    // own case before cells with it can be filled.
+                    throw new ArgumentOutOfRangeException();
             }
 
             // Each capability gets its own block of 1000, and sub-fields sit at offset +10 inside
