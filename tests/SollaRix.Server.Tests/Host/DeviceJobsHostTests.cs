@@ -63,9 +63,20 @@ public sealed class DaemonAndServerFixture : IAsyncLifetime
 }
 
 /// <summary>
+/// Runs on its own: a daemon built in this process maps its LiteDB types through LiteDB's one global
+/// mapper, which fails ("Member ... not found") while another test builds a daemon at the same time.
+/// </summary>
+[CollectionDefinition(Name, DisableParallelization = true)]
+public sealed class DaemonAndServerCollection : ICollectionFixture<DaemonAndServerFixture>
+{
+    public const string Name = "daemon and server";
+}
+
+/// <summary>
 /// The device jobs of the started server against a running daemon, asked over HTTP as the UI asks them.
 /// </summary>
-public class DeviceJobsHostTests(DaemonAndServerFixture fixture) : IClassFixture<DaemonAndServerFixture>
+[Collection(DaemonAndServerCollection.Name)]
+public class DeviceJobsHostTests(DaemonAndServerFixture fixture)
 {
     private HttpClient Client => fixture.Server.Client;
 
