@@ -1,8 +1,8 @@
-using Havit.Blazor.Components.Web.Bootstrap;
 using SollaRix.Server.Domain.Common.Contract.ScriptExecutions;
+using SollaRix.Server.Domain.Common.Contract.DynamicFields;
+using SollaRix.Server.Domain.Common.Contract.TestCells;
 using SollaRix.Server.Domain.Experiments.Contract.Dtos;
-using SollaRix.Server.WebUi.Shared.Dialogs;
-using SollaRix.Server.WebUi.Shared.Modals;
+using SollaRix.Server.Domain.TestCells.Contract.Dtos;
 
 // In the UI's root namespace, like WebUiExtensions, so the experiment and data view pages find them.
 namespace SollaRix.Server.WebUi;
@@ -41,9 +41,20 @@ public static class ExperimentUiExtensions
 		selected.AddRange(replaced);
 	}
 
-	public static IElDialogResult<TNew> ToChangedTypeElDialogResult<TResult, TNew>(this IElDialogResult<TResult> result, Func<TResult, TNew> convert) =>
-		new ElDialogResult<TNew> { Successful = result.Successful, Value = result.Successful ? convert(result.Value) : default! };
+	private static IEnumerable<IDynamicField> GroupFields(this TestCellCompositionDto? composition) =>
+		composition?.Fields.Where(f => f.Definition.Group == "Group") ?? [];
 
-	public static IElDialogResult<TNew> ToChangedTypeElDialogResult<TResult, TNew>(this DialogResult<TResult> result, Func<TResult, TNew> convert) =>
-		result.ToElDialogResult().ToChangedTypeElDialogResult(convert);
+	/// <summary>
+	/// A cell fits a cell group when its build has the group's values (the fields marked "Group") of
+	/// the group's leading cell; any cell fits a group without cells.
+	/// </summary>
+	public static bool IsCompatible(this CompatibleTestCellDto cell, ExperimentTestCellDto? leadingCell)
+	{
+		var own = cell.CurrentBuild?.Composition.GroupFields().ToDictionary(f => f.Definition.Key) ?? [];
+		return leadingCell?.Composition.GroupFields().All(f => own.TryGetValue(f.Definition.Key, out var mine) && mine.IsSameValue(f)) ?? true;
+	}
+
+	/// <summary>The group's values of a composition, one "Name: value" a line.</summary>
+	public static string ToDisplayCompositionOfGroupValue(this TestCellCompositionDto? composition) =>
+		string.Join("\n", composition.GroupFields().OrderBy(f => f.Definition.Position).Select(f => $"{f.Definition.Name}: {f.ToDisplayStringValue()}"));
 }

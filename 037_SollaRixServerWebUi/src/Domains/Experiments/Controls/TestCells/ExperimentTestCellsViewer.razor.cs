@@ -40,7 +40,7 @@ public partial class ExperimentTestCellsViewer
     [Parameter]
     public required ExperimentTestCellDto[] TestCells { get; set; }
 
-    private bool IsExperimentOpen => Experiment.State == ExperimentStateDto.Declared;
+    private bool IsExperimentOpen => Experiment.State == ExperimentStateDto.Open;
 
     protected override void OnParametersSet()
     {
@@ -121,7 +121,7 @@ public partial class ExperimentTestCellsViewer
             disassembleNew = (result.Value == DisassembleOnAddDialog.DissembleOnAddResult.DisassembleNew ||
                               result.Value == DisassembleOnAddDialog.DissembleOnAddResult.DisassembleBoth);
             disassembleExisting =
-                result.Value == DisassembleOnAddDialog.DissembleOnAddResult.DisassembleExisting ||
+                result.Value == DisassembleOnAddDialog.DissembleOnAddResult.DisassembleReference ||
                 result.Value == DisassembleOnAddDialog.DissembleOnAddResult.DisassembleBoth;
         }
 
