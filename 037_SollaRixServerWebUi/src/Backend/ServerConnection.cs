@@ -228,7 +228,7 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
                 throw new ArgumentNullException(nameof(_connection));
 
             var dtoType = request.GetType().Name;
-            var serializedCommand = JsonSerializer.Serialize(request, JsonOptionsProvider.Options);
+            var serializedCommand = JsonSerializer.Serialize(request, request.GetType(), JsonOptionsProvider.Options);
 
             var envelope =
                 await _connection.InvokeAsync<CommandEnvelopeDto>("ExecuteAsync", "internal", dtoType,
@@ -257,7 +257,7 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
                 throw new ArgumentNullException(nameof(_connection));
 
             var dtoType = request.GetType().Name;
-            var serializedCommand = JsonSerializer.Serialize(request, JsonOptionsProvider.Options);
+            var serializedCommand = JsonSerializer.Serialize(request, request.GetType(), JsonOptionsProvider.Options);
 
             var result =
                 await _connection.InvokeAsync<object?>("ExecuteAsync", "internal", dtoType, serializedCommand)
