@@ -1,47 +1,52 @@
 namespace SollaRix.Server.Domain.Common.Contract.ScriptExecutions;
 
 /// <summary>
-/// Life cycle of a script execution, in order: waiting and queued states, running states, paused
-/// states, then the final states. The parts of the server name the steps differently, so every
-/// name is its own member; comparisons by order rely on this order.
+/// Life cycle of a script execution, in order. The data collector's chain is
+/// Created -> QueuedToControllerInProgress -> StartedExecutionOnController &lt;-> PausedExecution ->
+/// Finished, Stopped or CancelledByScript (Failed when it is cancelled or lost). The parts of the
+/// server name these steps differently: each other name of one step is an alias with the same
+/// value, declared right after it (JSON writes the first name of a value). The names that the
+/// integration maps one by one (Waiting, WaitingForLogin, Executing, WaitingForStop, Executed,
+/// FinishedWithError, ...) are states of their own, placed in order; comparisons by order rely on
+/// this order.
 /// </summary>
 public enum ScriptExecutionState
 {
     Created,
-    NotStarted,
-    Pending,
+    Pending = Created,
+    NotStarted = Created,
+    CreatedOnService = Created,
+    Scheduled = Created,
+    QueuedOnTester = Created,
+    NotSent = Created,
     Waiting,
-    Scheduled,
-    CreatedOnService,
-    NotSent,
-    Queued,
     QueuedToControllerInProgress,
-    Sent,
-    Preparing,
-    Starting,
+    Queued = QueuedToControllerInProgress,
+    InProgress = QueuedToControllerInProgress,
+    Sent = QueuedToControllerInProgress,
+    Preparing = QueuedToControllerInProgress,
+    Starting = QueuedToControllerInProgress,
     WaitingForLogin,
-    QueuedOnTester,
-    RunningPreOpen,
     StartedExecutionOnController,
-    Running,
-    InProgress,
+    Running = StartedExecutionOnController,
+    RunningPreOpen = StartedExecutionOnController,
+    TestOpen = StartedExecutionOnController,
+    RunningPost = StartedExecutionOnController,
+    ExecutingTestPhase = StartedExecutionOnController,
     Executing,
-    ExecutingTestPhase,
-    TestOpen,
-    RunningPost,
-    Paused,
     PausedExecution,
-    PausedOnTester,
+    Paused = PausedExecution,
+    PausedOnTester = PausedExecution,
     WaitingForStop,
     Finished,
-    Done,
-    Completed,
-    Success,
-    FinishedSuccessfully,
+    Done = Finished,
+    Completed = Finished,
+    Success = Finished,
+    FinishedSuccessfully = Finished,
     Executed,
     Stopped,
-    Aborted,
     CancelledByScript,
+    Aborted = CancelledByScript,
     Failed,
     FinishedWithError,
     BrokenImport,

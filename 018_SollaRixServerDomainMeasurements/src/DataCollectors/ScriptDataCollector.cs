@@ -691,11 +691,10 @@ namespace SollaRix.Server.Domain.Measurements.DataCollectors
         private async Task TryStartNextScriptExecutionAsync(Guid? testCellId = null)
         {
             // Nothing starts while any collector is still initializing. Beyond that, a start is
-            // attempted only when at least one known execution is in a running state from
-            // RunningPreOpen to RunningPost.
+            // attempted only when at least one known execution waits for its tester.
             if (_collectors.Values.All(c=>c.PublicState.HasValue))
             {
-                if (_collectors.Values.Where(i=>i.PublicState.HasValue).Any(i=>i.PublicState!.Value.Patch?.State is >= ScriptExecutionState.RunningPreOpen and <= ScriptExecutionState.RunningPost))
+                if (_collectors.Values.Where(i=>i.PublicState.HasValue).Any(i=>i.PublicState!.Value.Patch?.State == ScriptExecutionState.QueuedOnTester))
                 {
                     await TryStartNextScriptAsync(testCellId).ConfigureAwait(false);
                 }
@@ -716,9 +715,9 @@ namespace SollaRix.Server.Domain.Measurements.DataCollectors
                 var first = group.OrderBy(i=>i.PublicState!.Value.Info.Position).FirstOrDefault(i => i.PublicState!.Value.Patch?.State == ScriptExecutionState.QueuedOnTester);
                 if (first != null)
                 {
-                    // The candidate starts only if no execution in the same cell is in
-                    // RunningPreOpen, TestOpen or RunningPost, so at most one runs per cell.
-                    if (@group.All(i => i.PublicState!.Value.Patch?.State is not (ScriptExecutionState.RunningPreOpen or ScriptExecutionState.TestOpen or ScriptExecutionState.RunningPost)))
+                    // The candidate starts only if no execution in the same cell is active
+                    // (queued to, running or paused on the tester), so at most one runs per cell.
+                    if (@group.All(i => i.PublicState!.Value.Patch?.State.IsActive() != true))
                     {
                         await first.Collector.TellAsync(
                             new StartQueuedScriptExecutionOnTester(first.PublicState!.Value.Patch!.ScriptExecutionId)).ConfigureAwait(false);
