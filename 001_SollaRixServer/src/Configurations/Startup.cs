@@ -91,7 +91,8 @@ namespace SollaRix.Server.Configurations
             });
 
             services.AddMemoryCache();
-            services.AddRazorPages();
+            // The server's own pages (update, factory reset, server restart, lists) lie in src/Pages.
+            services.AddRazorPages(options => options.RootDirectory = "/src/Pages");
 
 
 

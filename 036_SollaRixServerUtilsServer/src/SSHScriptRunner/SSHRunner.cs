@@ -302,7 +302,8 @@ public class SSHRunner : ISSHRunner
             throw new ArgumentNullException(nameof(text));
         }
         
-        return text.Replace(_config.Password, "***");
+        // Without a password (none configured, none given) there is nothing to hide.
+        return string.IsNullOrEmpty(_config.Password) ? text : text.Replace(_config.Password, "***");
     }
 
     private Task<SSHRunnerResult> DeletePasswordScriptAsync(string pwPath)
