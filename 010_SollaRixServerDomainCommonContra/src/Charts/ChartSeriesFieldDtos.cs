@@ -23,6 +23,11 @@ public record ChartSeriesDatabaseFieldDto : IChartSeriesFieldDto
 
     public string LabelSuggestion => Name;
 
+    /// <summary>
+    /// A new field with no name and unit, for a series whose field is still to be picked.
+    /// </summary>
+    public static ChartSeriesDatabaseFieldDto Empty => new();
+
     public static explicit operator ChartSeriesDatabaseFieldDto((string Name, string Unit) field) => new() { Name = field.Name, Unit = field.Unit };
 }
 

@@ -175,14 +175,30 @@ public record ChartSettingsFilterDto(bool IsEnabled, ChartSeriesValueFilterDto[]
 
 public record ChartSeriesValueFilterDto(string FieldName, ChartSeriesValueFilterRangeDto[] Ranges);
 
+/// <summary>
+/// One range of a value filter; the filter dialog edits its bounds in place.
+/// </summary>
 public record ChartSeriesValueFilterRangeDto(
     ChartSeriesValueFilterTypeDto? FilterTypeFrom,
     double? FieldValueFrom,
     ChartSeriesValueFilterTypeDto? FilterTypeTo,
-    double? FieldValueTo);
+    double? FieldValueTo)
+{
+    public ChartSeriesValueFilterTypeDto? FilterTypeFrom { get; set; } = FilterTypeFrom;
+    public double? FieldValueFrom { get; set; } = FieldValueFrom;
+    public ChartSeriesValueFilterTypeDto? FilterTypeTo { get; set; } = FilterTypeTo;
+    public double? FieldValueTo { get; set; } = FieldValueTo;
+}
 
+/// <summary>
+/// Absolut and LessEqual bound a range with fixed values (From &lt;= value &lt;= To); RelativeFromLast counts back from
+/// the field's last value; Equal (From only) keeps the lines whose value is From. The server's stream and templates
+/// know Absolut and RelativeFromLast: the UI hands LessEqual and Equal on as absolute ranges.
+/// </summary>
 public enum ChartSeriesValueFilterTypeDto
 {
     Absolut = 0,
     RelativeFromLast = 1,
+    LessEqual = 2,
+    Equal = 3,
 }

@@ -11,6 +11,11 @@ public static class GuidExtensions
     public static Guid OrNewIfIsNullOrEmpty(this Guid id) => id == Guid.Empty ? Guid.NewGuid() : id;
 
     /// <summary>
+    /// The id itself, or the alternative when it is null or empty.
+    /// </summary>
+    public static Guid OrIfIsNullOrEmpty(this Guid? id, Guid alternative) => id is null || id == Guid.Empty ? alternative : id.Value;
+
+    /// <summary>
     /// The id itself; throws with the given message when it is empty.
     /// </summary>
     public static Guid ThrowIfDefault(this Guid id, string message) => id == Guid.Empty ? throw new ArgumentException(message, nameof(id)) : id;

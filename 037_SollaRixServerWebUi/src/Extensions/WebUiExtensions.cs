@@ -51,5 +51,13 @@ public static class WebUiExtensions
 			},
 			e => Console.WriteLine($"Failed {description}: {e}"));
 
+	/// <summary>As above, for a handler that works asynchronously; its failure goes to the console too.</summary>
+	public static IDisposable SubscribeResult<T>(this IObservable<Result<T>> source, Func<T, Task> onNext, string description)
+		=> source.SubscribeResult((Action<T>)(async value =>
+		{
+			try { await onNext(value); }
+			catch (Exception e) { Console.WriteLine($"Failed {description}: {e}"); }
+		}), description);
+
 	public static void DisposeWith(this IDisposable disposable, CompositeDisposable disposables) => disposables.Add(disposable);
 }

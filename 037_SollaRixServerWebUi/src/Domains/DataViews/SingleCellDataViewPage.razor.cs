@@ -16,6 +16,7 @@ using SollaRix.Server.WebUi.Domains.DataViews.Informations;
 using SollaRix.Server.WebUi.Domains.DataViews.ChartDefinitions;
 using SollaRix.Server.WebUi.Domains.DataViews.Templates;
 using SollaRix.Server.WebUi.Domains.DataViews.Dialogs;
+using SollaRix.Server.WebUi.Domains.DataViews.Toolbars;
 using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts;
 using SollaRix.Server.WebUi.Domains.ExperimentContexts;
 using SollaRix.Server.Domain.Measurements.Contract;
@@ -366,7 +367,7 @@ public class SingleCellDataViewPage : ComponentBase, IDisposable
 		// If the current cell is not in the list, the selector falls back to the first entry, so
 		// it never shows an empty value.
 		builder.AddComponentParameter(124, "Value", GuidExtensions.OrIfIsNullOrEmpty(
-			items.FirstOrDefault(i => i.Cell.TestCellId == _selectedSlot!.ScriptExecution.TestCell.TestCellId).Cell.TestCellId,
+			items.FirstOrDefault(i => i.Cell.TestCellId == _selectedSlot!.ScriptExecution.TestCell.TestCellId).Cell?.TestCellId,
 			items.FirstOrDefault().Cell.TestCellId));
 		builder.AddComponentParameter(125, "ValueExpression", (Expression<Func<Guid>>)(() => _selectedSlot!.ScriptExecution.TestCell.TestCellId));
 		// Choosing a cell navigates to another route. It does not change local state.

@@ -153,7 +153,7 @@ namespace SollaRix.Server.WebUi.Shared.Navigations
 	{
 		public static string ExperimentPagePath(Guid? experimentId)
 		{
-			return $"/experiment/{experimentId}";
+			return ExperimentPage.BuildNavigationPath(experimentId);
 		}
 
 		/// <summary>
@@ -171,7 +171,7 @@ namespace SollaRix.Server.WebUi.Shared.Navigations
 
 		public static string GetSingleCellDataViewNavigationPath(Guid scriptExecutionId)
 		{
-			return $"/data-view/single-cell/{scriptExecutionId}";
+			return SingleCellDataViewPage.BuildNavigationPath(scriptExecutionId);
 		}
 
 		public static string GetMultiCellDataViewNavigationPath(Guid dataViewId)
@@ -181,17 +181,17 @@ namespace SollaRix.Server.WebUi.Shared.Navigations
 
 		public static string GetExperimentListNavigationPath()
 		{
-			return "/experiments";
+			return ExperimentsList.BuildNavigationPath();
 		}
 
 		public static string GetExperimentListNavigationPath(Guid fromExperimentId)
 		{
-			return $"/experiments?fromExperimentId={fromExperimentId}";
+			return ExperimentsList.BuildNavigationPath(fromExperimentId);
 		}
 
 		public static string GetExperimentPageGroupNavigationPath(Guid experimentId, Guid groupId)
 		{
-			return $"/experiment/{experimentId}/group/{groupId}";
+			return ExperimentPage.BuildNavigationPath(experimentId, groupId);
 		}
 
 		/// <summary>
@@ -201,7 +201,7 @@ namespace SollaRix.Server.WebUi.Shared.Navigations
 		public static string GetExperimentPageGroupNavigationPath(ExperimentScriptTarget target)
 		{
 			// Unlike the Guid overload, this one tolerates a missing target or missing ids.
-			return target?.ExperimentCellGroupId is not null ? $"/experiment/{target.ExperimentId}/group/{target.ExperimentCellGroupId}" : $"/experiment/{target?.ExperimentId}";
+			return ExperimentPage.BuildNavigationPath(target?.ExperimentId, target?.ExperimentCellGroupId);
 		}
 
 		/// <summary>

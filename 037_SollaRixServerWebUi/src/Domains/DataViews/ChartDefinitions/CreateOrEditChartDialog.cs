@@ -347,7 +347,7 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 		row.AddComponentParameter(100, "ResponsiveLabel", "Series");
 		row.AddAttribute(101, "ChildContent", (RenderFragment)(cell =>
 		{
-			cell.AddContent(102, series.Name.OrIfNullOrWhiteSpace(ChartExtensions.GetDefaultSeriesName(series, _chart, _dataView)));
+			cell.AddContent(102, series.Name.OrIfNullOrWhiteSpace(SollaRix.Server.Domain.Measurements.Contract.DataViews.ChartExtensions.GetDefaultSeriesName(series, _chart, _dataView)));
 			// " vs. x-label" is appended only when the chart's series use more than one distinct X
 			// label. A null label counts as "", so a null label and an empty label are treated as
 			// the same.
@@ -465,11 +465,11 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 		if (_chart.DataPointLimitation is MaxDataPointLimitationDto max)
 		{
 			builder.OpenElement(215, "div");
-			builder.OpenComponent<HxInputNumber<long>>(216);
+			builder.OpenComponent<HxInputNumber<int>>(216);
 			builder.AddComponentParameter(217, "Label", "Max data points");
 			builder.AddComponentParameter(218, "Value", max.Max);
-			builder.AddComponentParameter(219, "ValueChanged", EventCallback.Factory.Create<long>(this, value => max.Max = value));
-			builder.AddComponentParameter(220, "ValueExpression", (Expression<Func<long>>)(() => max.Max));
+			builder.AddComponentParameter(219, "ValueChanged", EventCallback.Factory.Create<int>(this, value => max.Max = value));
+			builder.AddComponentParameter(220, "ValueExpression", (Expression<Func<int>>)(() => max.Max));
 			builder.CloseComponent();
 			builder.CloseElement();
 		}

@@ -13,7 +13,7 @@ namespace SollaRix.Server.WebUi.Domains.DataViews.Filters;
 public partial class EditChartFilterDialog : ComponentBase
 {
 	private ElDialog<EditChartFilterDialogResult, EditChartFilterDialogResult> _dialog = null!;
-	private DataViewTypeDto _dataViewType = null!;
+	private DataViewTypeDto _dataViewType;
 	private readonly FieldInfo[] _fields = [
 		new("t", "s"),
 		new("cycle", ""),
@@ -111,7 +111,7 @@ public partial class EditChartFilterDialog : ComponentBase
 		return await _dialog.ShowAsync().ConfigureAwait(false);
 	}
 
-	private void SetFromValueTo(DialogChartSeriesValueFilterDto filter, ChartSeriesValueFilterTypeDto rangeType)
+	internal static void SetFromValueTo(DialogChartSeriesValueFilterDto filter, ChartSeriesValueFilterTypeDto rangeType)
 	{
 		var filterRange = filter.Range;
 

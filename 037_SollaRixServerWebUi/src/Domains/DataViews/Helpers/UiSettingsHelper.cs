@@ -21,7 +21,7 @@ namespace SollaRix.Server.WebUi.Domains.DataViews.Helpers
 
             if (ui?.GlobalFilter != null)
             {
-                resultSettings.InitialGlobalFilter = ui.GlobalFilter;
+                resultSettings.InitialGlobalFilter = ui.GlobalFilter.ForServer();
             }
 
             foreach (var chart in dataView.Charts)
@@ -46,7 +46,7 @@ namespace SollaRix.Server.WebUi.Domains.DataViews.Helpers
                     XAxis = xAxisZoom ?? new() { From = "0", To = "1" },
                     YAxis = yAxisZoom ?? new() { From = "0", To = "1" },
 
-                    Filter = localFilter ?? new(IsEnabled: true, []),
+                    Filter = localFilter?.ForServer() ?? new(IsEnabled: true, []),
 
                     Series = []
                 };

@@ -5,6 +5,7 @@ using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.DataViews;
 using SollaRix.Server.WebUi.Domains.DataViews.Filters;
+using static SollaRix.Server.WebUi.Domains.DataViews.ChartDefinitions.DuplicateChartWithFieldDialog;
 using SollaRix.Server.WebUi.Domains.DataViews.Helpers;
 using SollaRix.Server.WebUi.Domains.DataViews.UiSettings;
 using SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts.Extensions;

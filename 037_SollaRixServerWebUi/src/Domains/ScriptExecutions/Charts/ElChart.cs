@@ -6,6 +6,7 @@ using SollaRix.Server.Domain.Common.Contract.Charts;
 using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.Streams;
 using SollaRix.Server.WebUi.Backend;
+using SollaRix.Server.WebUi.Domains.DataViews.Filters;
 using SollaRix.Server.WebUi.Domains.DataViews.Helpers;
 
 namespace SollaRix.Server.WebUi.Domains.ScriptExecutions.Charts;
@@ -74,7 +75,7 @@ public class ElChart : ComponentBase, IDisposable
 		var series = ViewModel.Chart.Series.Where(s => SourceOf(s) == source).ToArray();
 		var formulas = series.SelectMany(s => new[] { s.XField, s.YField }).OfType<ChartSeriesFormulaFieldDto>()
 			.Select(f => new StreamTransformation(f.Identifier, f.Formula, f.Unit)).ToArray();
-		var filter = ViewModel.MergedFilter is { IsEnabled: true } f2 ? f2.Filters : null;
+		var filter = ViewModel.MergedFilter is { IsEnabled: true } f2 ? f2.Filters.ForServer() : null;
 		var request = new StreamRequest
 		{
 			ScriptExecutionId = source.ExecutionId,
@@ -128,7 +129,7 @@ public class ElChart : ComponentBase, IDisposable
 	internal static bool PassesFilter(ScriptExecutionOutputLineDto line, ChartSettingsFilterDto? filter, IReadOnlyList<ScriptExecutionOutputLineDto> all)
 	{
 		if (filter is not { IsEnabled: true }) return true;
-		foreach (var f in filter.Filters)
+		foreach (var f in filter.Filters.ForServer())
 		{
 			var value = ValueOf(line, f.FieldName, null);
 			if (double.IsNaN(value)) continue;

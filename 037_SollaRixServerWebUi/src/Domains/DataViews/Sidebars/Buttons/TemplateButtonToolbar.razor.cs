@@ -7,6 +7,7 @@ using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.DataViews.Filters;
 using SollaRix.Server.WebUi.Domains.DataViews.Helpers;
 using static SollaRix.Server.WebUi.Domains.DataViews.Templates.SelectChartTemplateDialog;
+using static SollaRix.Server.WebUi.Domains.DataViews.Templates.CreateChartTemplateDialog;
 using SollaRix.Server.WebUi.Domains.DataViews.UiSettings;
 using SollaRix.Server.WebUi.Shared.Dialogs;
 using SollaRix.Server.WebUi.Shared.Icons;

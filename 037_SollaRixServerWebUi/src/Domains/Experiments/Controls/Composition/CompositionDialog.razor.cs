@@ -228,7 +228,7 @@ public partial class CompositionDialog : ComponentBase, IDialog<CompositionDialo
 					__builder3.AddMarkupContent(88, "<div class=\"h6\">Components</div>\n\n\t\t\t\t\t\t");
 					__builder3.OpenElement(89, "div");
 					__builder3.AddAttribute(90, "class", "composition-dialog__body-composition rounded");
-					__builder3.OpenComponent<TestCells.Controls.TestCellCompositionViewer>(91);
+					__builder3.OpenComponent<Domains.TestCells.Controls.TestCellCompositionViewer>(91);
 					__builder3.AddComponentParameter(92, "EditMode", true);
 					__builder3.AddComponentParameter(93, "GroupFields", context.GroupFields);
 					__builder3.CloseComponent();
@@ -303,7 +303,7 @@ public partial class CompositionDialog : ComponentBase, IDialog<CompositionDialo
 				TestCellId = cellCopy.Item1.Id,
 				CellTag = cellCopy.Item1.CellTag,
 				BuildNumber = cellCopy.Item2.BuildNumber,
-				BuildName = cellCopy.Item2.Name,
+				BuildName = cellCopy.Item2.Composition?.Fields.GetBuildName() ?? string.Empty,
 				HasPatButton = cellCopy.Item1.HasPatButton,
 				TestCellPatCellType = cellCopy.Item1.PatCellType,
 				Composition = new TestCellCompositionDto
