@@ -85,18 +85,21 @@ public class ButtonBox : ComponentBase
 	}
 }
 
-/// <summary>An outside link that opens in a new tab, showing its address.</summary>
+/// <summary>An outside link that opens in a new tab, showing its address unless LinkTemplate gives the text.</summary>
 public class Href : ComponentBase
 {
 	[Parameter] public string? Link { get; set; }
-	[Parameter] public string? Text { get; set; }
+	[Parameter] public RenderFragment? LinkTemplate { get; set; }
 
 	protected override void BuildRenderTree(RenderTreeBuilder builder)
 	{
 		builder.OpenElement(0, "a");
 		builder.AddAttribute(1, "href", Link);
 		builder.AddAttribute(2, "target", "_blank");
-		builder.AddContent(3, Text ?? Link);
+		if (LinkTemplate is null)
+			builder.AddContent(3, Link);
+		else
+			builder.AddContent(4, LinkTemplate);
 		builder.CloseElement();
 	}
 }
