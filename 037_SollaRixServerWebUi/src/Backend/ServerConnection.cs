@@ -289,8 +289,9 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
             if (_connection == null)
                 throw new ArgumentNullException(nameof(_connection));
 
+            await WaitUntilStartedAsync(_connection).ConfigureAwait(false);
             var dtoType = query.GetType().Name;
-            var serializedQuery = JsonSerializer.Serialize(query, JsonOptionsProvider.Options);
+            var serializedQuery = JsonSerializer.Serialize(query, query.GetType(), JsonOptionsProvider.Options);
 
             var result = await _connection
                 .InvokeAsync<QueryResultDto>("QueryAsync", dtoType, serializedQuery, "internal")
@@ -312,8 +313,9 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
         {
             if (_connection == null)
                 throw new ArgumentNullException(nameof(_connection));
+            await WaitUntilStartedAsync(_connection).ConfigureAwait(false);
             var dtoType = query.GetType().Name;
-            var serializedQuery = JsonSerializer.Serialize(query, JsonOptionsProvider.Options);
+            var serializedQuery = JsonSerializer.Serialize(query, query.GetType(), JsonOptionsProvider.Options);
 
             var result = await _connection
                 .InvokeAsync<QueryResultDto>("QueryAsync", dtoType, serializedQuery, "internal")
@@ -327,6 +329,16 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
         {
             return Result.Fail<TResult>(e, "Failed request " + query.GetType().Name);
         }
+    }
+
+    /// <summary>
+    /// A query asked while the hub is still starting (a page opened by its address asks before the
+    /// first connect is through) waits up to ten seconds for the start instead of failing.
+    /// </summary>
+    private static async Task WaitUntilStartedAsync(HubConnection connection)
+    {
+        for (var i = 0; i < 100 && connection.State is HubConnectionState.Disconnected or HubConnectionState.Connecting; i++)
+            await Task.Delay(100).ConfigureAwait(false);
     }
 
     public async Task<Result<TResult>> QueryAsync<TResult>(IQuery<TResult> query) where TResult : IServerDto
