@@ -166,7 +166,12 @@ namespace SollaRix.Server.Configurations
             services
                 // The code was written without nullable reference types: a parameter such as the
                 // optional api version of api/query is not required because its type is string.
-                .AddControllers(options => options.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true)
+                .AddControllers(options =>
+                {
+                    options.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true;
+                    // A long-running query (the experiment export zip) answers 202 until its result is ready.
+                    options.Filters.Add<SollaRix.Server.Controllers.Filters.StillProcessingFilterAttribute>();
+                })
                 .AddControllersAsServices()
                 .AddJsonOptions(i =>
                 {
