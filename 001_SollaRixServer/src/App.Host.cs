@@ -36,6 +36,8 @@ public partial class App
             .MinimumLevel.ControlledBy(LoggingLevelSwitch)
             .MinimumLevel.Override("Microsoft", LogEventLevel.Warning)
             .WriteTo.Console()
+            // LoggingService zips the newest "server-*" files of ServerSettings:LogFilePath.
+            .WriteTo.RollingFile(Path.Combine(Configuration["ServerSettings:LogFilePath"] ?? "logs", "server-{Date}.log"))
             .CreateLogger();
 
         Log.Information("Current loaded config: Runtime:{Runtime}, Stage:{Stage}, User:{User}", Runtime, Stage, User);
