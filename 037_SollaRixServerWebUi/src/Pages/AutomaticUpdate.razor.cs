@@ -6,6 +6,9 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using SollaRix.Server.Domain.Systems.Contract.Updates;
 using SollaRix.Server.Utils.Common;
+using SollaRix.Server.Utils.Common.CQRS;
+using SollaRix.Server.Utils.Common.Json;
+using SollaRix.Server.Utils.Common.Reasons;
 using SollaRix.Server.Utils.Common.Extensions;
 using SollaRix.Server.WebUi.Shared;
 using SollaRix.Server.WebUi.Shared.Icons;
@@ -207,15 +210,38 @@ namespace SollaRix.Server.WebUi.Pages
 
 		private async Task CompareVersionsAsync()
 		{
-			string responseBody = await Http.GetStringAsync(AppSettings.ServerUrl + "api/query/GetCurrentVersionQuery").ConfigureAwait(true);
-			_currentServerVersion = responseBody;
-
-			responseBody = await Http.GetStringAsync(AppSettings.ServerUrl + "api/query/GetAvailableVersionQuery").ConfigureAwait(true);
-			_availableServerVersion = responseBody;
+			try
+			{
+				_currentServerVersion = await GetVersionAsync("GetCurrentVersionQuery").ConfigureAwait(true);
+				_availableServerVersion = await GetVersionAsync("GetAvailableVersionQuery").ConfigureAwait(true);
+			}
+			catch (Exception e)
+			{
+				// The page shows the cause the server names (e.g. the update server cannot be
+				// reached) and offers no update.
+				_availableServerVersion = null;
+				_result = new Message(e.Message, MessageType.Error);
+			}
 
 			// Any difference counts, not only a newer version, so the update offer also appears
 			// when the available version is older.
 			_automaticUpdatePossible = _currentServerVersion != _availableServerVersion && _availableServerVersion != null;
+		}
+
+		/// <summary>
+		/// The version a query answers as text; an error answer (a query result with its error
+		/// reason) throws with the reason's messages.
+		/// </summary>
+		private async Task<string> GetVersionAsync(string query)
+		{
+			using var response = await Http.GetAsync(AppSettings.ServerUrl + "api/query/" + query).ConfigureAwait(true);
+			if (response.IsSuccessStatusCode)
+			{
+				return await response.Content.ReadAsStringAsync().ConfigureAwait(true);
+			}
+
+			var error = await response.Content.ReadFromJsonAsync<QueryResultDto>(JsonOptionsProvider.Options).ConfigureAwait(true);
+			throw new InvalidOperationException(error?.ErrorReason.ToClientReason()?.ToString() ?? response.ReasonPhrase);
 		}
 
 		private async Task CheckOnlineForAvailableVersionAsync()

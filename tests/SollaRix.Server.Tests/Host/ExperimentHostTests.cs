@@ -127,7 +127,7 @@ public class ExperimentHostTests(ServerHostFixture host)
     {
         var definition = NewId();
         await SendAsync(HttpMethod.Put, $"api/Exports/Definition/?AggregateId={definition}&ExportName=Host&VersionNumber=-1");
-        await SendAsync(HttpMethod.Post, $"api/Exports/Definition/{definition}/template?VersionNumber=0&DestinationTemplate=file:///tmp/exports&ExportSerialisation=Csv");
+        await SendAsync(HttpMethod.Post, $"api/Exports/Definition/{definition}/template?VersionNumber=0&DestinationTemplate=file:///tmp/sollarix/exports/%5BExperimentName%5D&ExportSerialisation=Csv");
         await SendAsync(HttpMethod.Post, $"api/Exports/Definition/{definition}/activateAutoExport?VersionNumber=1");
         await WaitForAsync("api/Exports/Definition", page => Items(page).Any(item =>
             item.GetProperty("responseId").GetString() == definition && item.GetProperty("isAutoExportActive").GetBoolean()));
@@ -143,6 +143,21 @@ public class ExperimentHostTests(ServerHostFixture host)
             var exports = (await GetAsync("api/query/ListExperimentExportsQuery")).GetProperty("items").EnumerateArray();
             Assert.Contains(exports, item => item.GetProperty("name").GetString() == folder);
             Assert.Equal("time,voltage", await host.Client.GetStringAsync($"api/downloadFile/DownloadExperimentFile?Path={folder}/cell.csv"));
+
+            // The folder's zip (the active definition's destination) is a long-running query: 202
+            // while it is zipped, then the zip, to each download within the minute it stays cached.
+            for (var download = 0; download < 2; download++)
+            {
+                var zip = await host.Client.GetAsync("api/ExperimentExecution/experimentexports/" + folder);
+                for (var i = 0; i < 100 && zip.StatusCode == HttpStatusCode.Accepted; i++)
+                {
+                    await Task.Delay(200);
+                    zip = await host.Client.GetAsync("api/ExperimentExecution/experimentexports/" + folder);
+                }
+
+                Assert.Equal(HttpStatusCode.OK, zip.StatusCode);
+                Assert.Equal("PK"u8.ToArray(), (await zip.Content.ReadAsByteArrayAsync())[..2]);
+            }
         }
         finally
         {

@@ -1,5 +1,14 @@
+using System.Reactive.Subjects;
+using SollaRix.Server.Commands.Contract;
+using SollaRix.Server.Domain.Measurements.Contract;
+using SollaRix.Server.Domain.Measurements.Contract.Streams;
+using SollaRix.Server.Domain.Systems.Contract.Statistics;
+using SollaRix.Server.Utils.Common.CQRS;
+using SollaRix.Server.Utils.Common.Results;
+using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.Navigations.Menus;
 using SollaRix.Server.WebUi.Shared.Menus;
+using SollaRix.Server.WebUi.Shared.Services;
 
 namespace SollaRix.Server.Tests.WebUi;
 
@@ -35,5 +44,45 @@ public class NavigationMenuRulesTests
         var active = menu.Where(i => i.IsActiveFor(new Uri(new Uri("http://ui.test"), path))).Select(i => i.Text);
 
         Assert.Equal([expected], active);
+    }
+
+    [Fact]
+    public async Task The_menu_asked_before_the_server_connection_is_up_follows_the_servers_host_once_it_is()
+    {
+        var server = new LinuxServer();
+        var menu = new NavigationMenuService(new HelperService(server, new PollHttpClient(new HttpClientHandler()))).GetMenuItemsAsync();
+
+        server.Connected.OnNext(new ServerConnectionResult(ServerConnectionState.Connected, "host"));
+        var update = (await menu).Single(i => i.Text == "System").SubItems[1];
+
+        Assert.Equal(["update/automatic", "update/manual"], update.SubItems.Select(i => i.Href));
+    }
+
+    /// <summary>A Linux server that answers only once it is connected, as the hub does.</summary>
+    private class LinuxServer : IServerConnection
+    {
+        public readonly BehaviorSubject<ServerConnectionResult> Connected = new(new ServerConnectionResult(ServerConnectionState.Disconnected));
+
+        public IObservable<ServerConnectionResult> IsConnected => Connected;
+
+        public Task<Result<TResult>> QueryAsync<TResult>(IQuery<TResult> query) where TResult : IServerDto =>
+            Task.FromResult(Connected.Value.State != ServerConnectionState.Connected
+                ? Result.CustomFail<TResult>("not connected")
+                : Result.Ok((TResult)(object)new StatisticsDto
+                {
+                    CpuList = [], Drives = [], NetworkAdapters = [], Os = new OsDto("Ubuntu Linux", "24.04", "host"), Bios = new BiosDto("", ""),
+                    Mainboard = new MainboardDto("", ""), Ram = new RamDto { RamUsagePercent = 0, RamUsage = 0, RamTotal = 0 },
+                    ServerVersion = "", ControllerVersion = "", DatabaseVersion = "", TableSizes = [],
+                }));
+
+        public IObservable<ServerInfo?> ServerInfo => throw new NotSupportedException();
+        public IObservable<Result<ParsedEntityListEvent>> Subscribe(IQuery query) => throw new NotSupportedException();
+        public IObservable<Result<T>> SubscribeSingle<T>(ISingleQuery<T> query) => throw new NotSupportedException();
+        public IObservable<Result<T>> SubscribeSingle<T>(ISubscribableSingleQuery<T> query) => throw new NotSupportedException();
+        public IObservable<Result<ScriptExecutionOutputLineDto[]>> Stream(StreamRequest request) => throw new NotSupportedException();
+        public Task<ICommandResultDto> ExecuteAsync(ICommand request) => throw new NotSupportedException();
+        public Task<ICommandResultDto> ExecuteJsonAsync(ICommand request) => throw new NotSupportedException();
+        public Task<Result<ListResult<TResult>>> QueryListAsync<TResult>(IListQuery<TResult> query) where TResult : IServerDto => throw new NotSupportedException();
+        public Task<Result<TResult>> QueryAsync<TResult>(ISingleQuery<TResult> query) where TResult : IServerDto => throw new NotSupportedException();
     }
 }

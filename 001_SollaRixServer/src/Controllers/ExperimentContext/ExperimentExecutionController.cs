@@ -110,9 +110,17 @@ public class ExperimentExecutionController : ControllerBase
         {
             return BadRequest($"Error while zipping folder: {response.FolderToZip} to zip archive: {response.FileName}, error: {response.ErrorMessage}");
         }
-        // The FileStreamResult takes over response.Stream and disposes it after writing, so it is
-        // not disposed here.
-        return File(response.Stream, "application/octet-stream", response.FileName);
+        // The successful response stays cached a minute (SingleQueryHandlerCacheDecorator) and is
+        // answered to every download in that minute: each download gets its own copy of the zip,
+        // which the FileStreamResult disposes (and so deletes) after writing.
+        var copy = new FileStream(Path.GetTempFileName(), FileMode.Open, FileAccess.ReadWrite, FileShare.None, 4096, FileOptions.DeleteOnClose);
+        lock (response.Stream)
+        {
+            response.Stream.Position = 0;
+            response.Stream.CopyTo(copy);
+        }
+        copy.Position = 0;
+        return File(copy, "application/octet-stream", response.FileName);
     }
     
     [HttpGet("{ExperimentId}/runningscripts/")]

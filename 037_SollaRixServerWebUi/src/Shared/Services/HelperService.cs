@@ -1,4 +1,5 @@
 using System.Net.Http.Json;
+using System.Reactive.Linq;
 using SollaRix.Server.Domain.Systems.Contract.Statistics;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Settings;
@@ -23,8 +24,13 @@ public class HelperService
 		_httpClient = httpClient;
 	}
 
+	/// <summary>
+	/// The menu asks while the app starts, before the server connection is up: the question waits
+	/// for the connection, so the answer is the server's and not the failed query's false.
+	/// </summary>
 	public async Task<bool> IsLinuxAsync()
 	{
+		await _serverConnection.IsConnected.FirstAsync(result => result.State == ServerConnectionState.Connected);
 		var statistics = await _serverConnection.QueryAsync(new GetStatistics()).ConfigureAwait(false);
 		return statistics.Value?.Os.Name.Contains("Linux", StringComparison.OrdinalIgnoreCase) == true;
 	}
