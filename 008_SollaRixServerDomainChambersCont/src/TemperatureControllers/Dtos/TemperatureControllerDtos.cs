@@ -1,5 +1,6 @@
 using System.Text.Json.Serialization;
 using SollaRix.Server.Utils.Common.CQRS;
+using SollaRix.Server.Utils.Common.Mapping;
 using SollaRix.Server.Utils.Common.Reasons.Dtos;
 
 namespace SollaRix.Server.Domain.Chambers.Contract.TemperatureControllers.Dtos;
@@ -48,6 +49,11 @@ public record QueuedTemperatureRequestDto
 
     public string TestCellTag { get; init; } = string.Empty;
 
+    /// <summary>
+    /// One request is queued per script execution; the UI matches queued requests by it when a
+    /// controller's update arrives.
+    /// </summary>
+    [Key]
     public Guid ScriptExecutionId { get; init; }
 
     public DateTimeOffset RequestedAt { get; init; }
