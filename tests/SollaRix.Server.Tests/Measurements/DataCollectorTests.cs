@@ -34,7 +34,7 @@ namespace SollaRix.Server.Tests.Measurements;
 public class DataCollectorTests(PostgresFixture postgres)
 {
     /// <summary>The parent collector: keeps the states its children report.</summary>
-    private sealed class Parent : IScriptDataCollector
+    internal sealed class Parent : IScriptDataCollector
     {
         public List<DataCollectorPublicState> States { get; } = new();
         public Task TellAsync(IScriptExecutionDataCollectorMessage message)
@@ -49,10 +49,12 @@ public class DataCollectorTests(PostgresFixture postgres)
     }
 
     /// <summary>The experiment, controller and statistics sides of the collector, which other parts own.</summary>
-    private sealed class OtherDomains : IScriptExecutionExperimentCrossDomainService, IScriptExecutionControllerCrossDomainService,
+    internal sealed class OtherDomains : IScriptExecutionExperimentCrossDomainService, IScriptExecutionControllerCrossDomainService,
         IMeasurementsStatisticsCrossDomainService, INotificationService
     {
         public List<string> DeleteRequests { get; } = new();
+        /// <summary>What was sent to the controller: queued executions and script actions.</summary>
+        public List<object> Sent { get; } = new();
         public string ExperimentEntityName => "Experiment";
         public ValueTask<IList<NotificationObject?>> PrepareNotifyExperimentAndTestCellsAsync(Guid experimentId, SharedTransaction transaction) => new([]);
         public ValueTask<IList<NotificationObject?>> PrepareNotifyExperimentAndTestCellAsync(Guid experimentId, Guid scriptExecutionId, Guid testCellId) => new([]);
@@ -60,8 +62,16 @@ public class DataCollectorTests(PostgresFixture postgres)
         public Task<Guid[]> GetExperimentIdsMarkedForDeletionAsync(SharedTransaction transaction) => Task.FromResult<Guid[]>([]);
         public Task DeleteExperimentIfAlreadyRequestedAsync(Guid experimentId) => Task.CompletedTask;
         public Task<ExecutableScript?> GetSpecificExecutableAsync(Guid experimentId, Guid cellGroupId, Guid scriptId, Guid testCellId, bool includeNotStartable, SharedTransaction transaction) => Task.FromResult<ExecutableScript?>(null);
-        public Task QueueOnControllerAsync(ScriptExecution scriptExecution, ScriptExecutionScript script, ScriptExecutionTestCell testCell, Dictionary<string, string> vars) => Task.CompletedTask;
-        public Task ExecuteScriptActionOnControllerAsync(BaseScriptExecutionAction action) => Task.CompletedTask;
+        public Task QueueOnControllerAsync(ScriptExecution scriptExecution, ScriptExecutionScript script, ScriptExecutionTestCell testCell, Dictionary<string, string> vars)
+        {
+            lock (Sent) Sent.Add(scriptExecution);
+            return Task.CompletedTask;
+        }
+        public Task ExecuteScriptActionOnControllerAsync(BaseScriptExecutionAction action)
+        {
+            lock (Sent) Sent.Add(action);
+            return Task.CompletedTask;
+        }
         public Task LiveUpdateOnControllerAsync(ScriptExecution scriptExecution, ScriptExecutionScript script, ScriptExecutionTestCell testCell) => Task.CompletedTask;
         public Task RequestDeleteDataAsync(Guid controllerId, Guid scriptExecutionId, int scriptExecutionAttempt, string fileName)
         {
@@ -135,7 +145,7 @@ public class DataCollectorTests(PostgresFixture postgres)
     }
 
     /// <summary>The collector of one run as its parent makes it, restored from the database.</summary>
-    private static async Task<(ScriptDataCollectorForScriptExecution, Parent, OtherDomains)> RestoredCollectorAsync(
+    internal static async Task<(ScriptDataCollectorForScriptExecution, Parent, OtherDomains)> RestoredCollectorAsync(
         TestDatabase database, IServiceProvider provider, ScriptExecution execution)
     {
         var parent = new Parent();

@@ -1,6 +1,16 @@
 using System.Text.Json;
+using Microsoft.Extensions.DependencyInjection;
+using NorraVio.Device.Messages.Scripts.Commands;
+using SollaRix.Server.Domain.Common.Contract.LuaContents.Models;
 using SollaRix.Server.Domain.Common.Contract.ScriptExecutions;
+using SollaRix.Server.Domain.Common.Contract.Scripts;
+using SollaRix.Server.Domain.Measurements.DataCollectors.Dtos;
+using SollaRix.Server.Domain.Measurements.DataCollectors.Messages;
+using SollaRix.Server.Domain.Measurements.Models;
+using SollaRix.Server.Infrastructure.Postgresql.ScriptExecutions;
+using SollaRix.Server.Tests.Postgres;
 using SollaRix.Server.Utils.Common.Json;
+using SollaRix.Server.Utils.Common.Results;
 
 namespace SollaRix.Server.Tests.Measurements;
 
@@ -49,5 +59,60 @@ public class ScriptExecutionStateChainTests
     {
         Assert.Equal((finished, active, stoppable, liveUpdateable),
             (state.IsFinished(), state.IsActive(), state.IsStoppable(), state.IsLiveUpdateable()));
+    }
+}
+
+/// <summary>
+/// The chain as the collector of one run walks it, from the state the service creates to the end the
+/// controller reports.
+/// </summary>
+[Collection("postgres")]
+public class ScriptExecutionChainCollectorTests(PostgresFixture postgres)
+{
+    [Fact]
+    public async Task A_created_run_waits_for_its_tester_is_queued_on_the_controller_and_follows_its_reports_to_the_stop()
+    {
+        var database = postgres.CreateDatabase();
+        var provider = await DataCollectorTests.MigratedAsync(database);
+        var executions = provider.GetRequiredService<ScriptExecutionRepository>();
+        var execution = await DataCollectorTests.StoreRunAsync(database, provider, []);
+        execution.State = ScriptExecutionState.Pending;
+        await database.InTransactionAsync(async t =>
+        {
+            await executions.CreateOrUpdateAsync(execution, t);
+            await provider.GetRequiredService<ScriptExecutionScriptRepository>().CreateOrUpdateAsync(
+                new ScriptExecutionScript(ScriptType.Lua, execution.Script.ScriptId, 1, "Cycling", "", 0, new DataViewTemplateSource(), null!, null!,
+                    new LuaScriptContent { Code = "print('run')" }) { Id = execution.Id }, t);
+            return 0;
+        });
+        var (collector, parent, others) = await DataCollectorTests.RestoredCollectorAsync(database, provider, execution);
+        async Task<ScriptExecutionState> StateAfterAsync(object message)
+        {
+            await collector.TellAsync(message);
+            // The query is answered after every message queued before it.
+            await collector.AskAsync<RetryPatTesterDataImportDataCollectorMessage, Result<bool>>(new());
+            return (await database.InTransactionAsync(t => executions.LoadAsync(execution.Id, t)))!.State;
+        }
+        SingleScriptOnController Report(DateTimeOffset? started, DateTimeOffset? paused, DateTimeOffset? ended) =>
+            new(execution.Channel.ControllerId, new MeasurementScriptExecutionOverviewDto
+            {
+                ScriptExecutionId = execution.Id, ScriptExecutionAttempt = execution.Attempt, StartedOn = started, PausedOn = paused, EndedOn = ended,
+                ScriptExecutionEndType = ended == null ? null : MeasurementScriptExecutionEndTypeDto.Stopped
+            });
+
+        // What the scheduler looks for before it starts a run.
+        await collector.AskAsync<RetryPatTesterDataImportDataCollectorMessage, Result<bool>>(new());
+        Assert.Equal(ScriptExecutionState.QueuedOnTester, parent.States.Last().Patch.State);
+
+        Assert.Equal(ScriptExecutionState.QueuedToControllerInProgress, await StateAfterAsync(new StartQueuedScriptExecutionOnTester(execution.Id)));
+        Assert.Equal(execution.Id, Assert.IsType<ScriptExecution>(Assert.Single(others.Sent)).Id);
+        var now = DateTimeOffset.Now;
+        Assert.Equal(ScriptExecutionState.StartedExecutionOnController, await StateAfterAsync(Report(now, null, null)));
+        Assert.Equal(ScriptExecutionState.PausedExecution, await StateAfterAsync(Report(now, now, null)));
+        Assert.Equal(ScriptExecutionState.StartedExecutionOnController, await StateAfterAsync(Report(now, null, null)));
+        // A stop of a run on the controller is sent there; the run ends when the controller reports its end.
+        Assert.Equal(ScriptExecutionState.StartedExecutionOnController, await StateAfterAsync(new StopScriptExecutionManually(execution.Id)));
+        Assert.IsType<StopScriptExecutionAction>(others.Sent.Last());
+        Assert.Equal(ScriptExecutionState.Stopped, await StateAfterAsync(Report(now, null, now)));
     }
 }
