@@ -17,6 +17,7 @@ public class SimulatedBoardConnection : IBoardConnection
     private readonly ISimulatedBoardSettings _settings;
     private readonly ILogger<SimulatedBoardConnection> _logger;
     private bool _isScriptRunning;
+    private bool _isScriptPaused;
 
     private readonly Channel<IBoardMessage> _messages;
 
@@ -52,11 +53,21 @@ public class SimulatedBoardConnection : IBoardConnection
 
     public async Task ExecuteCommandSequenceAsync(SerialCommandSequence commandSequence)
     {
-        // Only the script upload command is acted on; every other command in the sequence is
-        // ignored.
+        // Only the script upload and the Pause()/Resume() a server sends into a running script
+        // are acted on; every other command in the sequence is ignored.
         if (commandSequence.Items.Any(i => i.Command.Contains("ReceiveScript")))
         {
             await TryStartScriptAsync().ConfigureAwait(false);
+        }
+        else if (_isScriptRunning && commandSequence.Items.Any(i => i.Command.Contains("Pause()") || i.Command.Contains("Resume()")))
+        {
+            // As a board does: a paused script records no rows until it is resumed.
+            _isScriptPaused = commandSequence.Items.Any(i => i.Command.Contains("Pause()"));
+            await _messages.Writer.WriteAsync(new ScriptExecutionStateMessage
+            {
+                ChannelTag = ChannelTag,
+                ExecutionState = _isScriptPaused ? "Paused" : "Resumed"
+            }).ConfigureAwait(false);
         }
     }
 
@@ -145,6 +156,7 @@ public class SimulatedBoardConnection : IBoardConnection
         // Set before the first write so a repeated start during the awaits below is already
         // rejected.
         _isScriptRunning = true;
+        _isScriptPaused = false;
         await _messages.Writer.WriteAsync(new ScriptExecutionStateMessage
         {
             ChannelTag = ChannelTag,
@@ -201,6 +213,10 @@ public class SimulatedBoardConnection : IBoardConnection
                 // each row is worth 100 ms, so a 250 ms gap adds 2.5 rows.
                 toSend += (stopwatch.ElapsedMilliseconds - lastTime) / (1000d / _settings.DataPointsPerSecond);
                 lastTime = stopwatch.ElapsedMilliseconds;
+                if (_isScriptPaused)
+                {
+                    toSend = 0;
+                }
                 // Sends whole rows only while more than one is due; the fraction carries over to
                 // the next pass, so over time the rate matches the setting.
                 while (toSend > 1)
