@@ -10,7 +10,7 @@ namespace SollaRix.Server.Tests.Host;
 [Collection("server host")]
 public class MasterDataImportHostTests(ServerHostFixture host)
 {
-    [Fact(Skip = "Issue 13: in the shared test server the read models at times never all go live, so the first import (default script, N/D materials) does not run; seen in full runs only")]
+    [Fact]
     public async Task The_imported_N_D_materials_are_listed_and_a_first_cell_group_keeps_the_acquisition_list_live()
     {
         var materials = new Dictionary<string, string>

@@ -68,7 +68,7 @@ public class ScriptAndSystemHostTests(ServerHostFixture host)
     private static string Export(JsonElement result) =>
         Encoding.UTF8.GetString(Convert.FromBase64String(result.GetProperty("exports")[0].GetProperty("contentBase64").GetString()!));
 
-    [Fact(Skip = "Issue 13: in the shared test server the read models at times never all go live, so the first import (default script, N/D materials) does not run; seen in full runs only")]
+    [Fact]
     public async Task Script_and_composer_controllers_create_a_script_and_a_composer_with_steps_and_limits_and_export_it()
     {
         var id = Guid.NewGuid();

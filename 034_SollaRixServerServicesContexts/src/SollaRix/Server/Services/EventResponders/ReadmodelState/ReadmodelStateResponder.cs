@@ -56,8 +56,11 @@ namespace SollaRix.Server.Services.EventResponders.ReadmodelState
                 .DisposeWith(_disposable);
             // The state-change stream is published so that one subscription updates the registry
             // and two throttled ones react to it. The registry subscription is attached first, so
-            // the state is already set when they run.
-            var connectedStateChangedSubject = _stateChangedSubject.Publish();
+            // the state is already set when they run. Read models report their states from their
+            // own subscription threads: Synchronize hands the changes on one at a time, as Throttle
+            // needs (two changes at once could leave the earlier one scheduled and the last one
+            // dropped, and then the next batch never starts).
+            var connectedStateChangedSubject = _stateChangedSubject.Synchronize().Publish();
             connectedStateChangedSubject.CatchLogAndIgnore(_logger, "Error handling change read model state").Subscribe(ChangeReadmodelState).DisposeWith(_disposable);
             // The throttle waits until state changes have been quiet for 1 second. Only the last
             // change of a burst decides whether the next batch starts, using the priority of that
@@ -111,8 +114,16 @@ namespace SollaRix.Server.Services.EventResponders.ReadmodelState
         private bool CheckAllItemsLive()
         {
             // An empty registry counts as all live. Subscribing counts the same as Live.
-            return _registry.Values.All(rm => (rm.State == ReadModelStateEnum.Live || rm.State == ReadModelStateEnum.Subscribing) && !_isLive);
+            return _registry.Values.All(rm => IsReady(rm.State) && !_isLive);
         }
+        /// <summary>
+        /// Live or Subscribing, or stopped: a read model that stops on its own (the snapshot
+        /// service of an aggregate that allows no snapshots stops on its first event) is not waited
+        /// for, or an event during the startup would keep the later priorities from ever starting.
+        /// </summary>
+        private static bool IsReady(ReadModelStateEnum state) =>
+            state is ReadModelStateEnum.Live or ReadModelStateEnum.Subscribing or ReadModelStateEnum.Stopped or ReadModelStateEnum.TerminationSignalReceived;
+
         private void ChangeReadmodelState(Contract.Notification.Internal.Readmodel.ReadmodelStateChanged item)
         {
             if (!_registry.TryGetValue(item.ReadmodelName, out var readmodelState))
@@ -126,8 +137,8 @@ namespace SollaRix.Server.Services.EventResponders.ReadmodelState
         }
 
         /// <summary>
-        /// Starts the next batch only when every read model at the given priority is Live or
-        /// Subscribing. It does nothing while any of them is still starting.
+        /// Starts the next batch only when every read model at the given priority is ready (see
+        /// IsReady). It does nothing while any of them is still starting.
         /// </summary>
         private async Task<System.Reactive.Unit> StartNextReadmodelsAsync(int lastRestorePriority)
         {
@@ -136,7 +147,7 @@ namespace SollaRix.Server.Services.EventResponders.ReadmodelState
             // while it forwards one, so the next batch would never start.
             await Task.Yield();
             var readmodelsWithSamePriority = _registry.Values.Where(item => item.RestorePriority == lastRestorePriority).ToList();
-            if (!readmodelsWithSamePriority.All(item => item.State == ReadModelStateEnum.Live || item.State == ReadModelStateEnum.Subscribing))
+            if (!readmodelsWithSamePriority.All(item => IsReady(item.State)))
             {
                 return System.Reactive.Unit.Default;
             }
