@@ -286,11 +286,12 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
     {
         try
         {
+            await WhenConnectedAsync().ConfigureAwait(false);
             if (_connection == null)
                 throw new ArgumentNullException(nameof(_connection));
 
             var dtoType = query.GetType().Name;
-            var serializedQuery = JsonSerializer.Serialize(query, JsonOptionsProvider.Options);
+            var serializedQuery = JsonSerializer.Serialize(query, query.GetType(), JsonOptionsProvider.Options);
 
             var result = await _connection
                 .InvokeAsync<QueryResultDto>("QueryAsync", dtoType, serializedQuery, "internal")
@@ -310,10 +311,11 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
     {
         try
         {
+            await WhenConnectedAsync().ConfigureAwait(false);
             if (_connection == null)
                 throw new ArgumentNullException(nameof(_connection));
             var dtoType = query.GetType().Name;
-            var serializedQuery = JsonSerializer.Serialize(query, JsonOptionsProvider.Options);
+            var serializedQuery = JsonSerializer.Serialize(query, query.GetType(), JsonOptionsProvider.Options);
 
             var result = await _connection
                 .InvokeAsync<QueryResultDto>("QueryAsync", dtoType, serializedQuery, "internal")
@@ -327,6 +329,15 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
         {
             return Result.Fail<TResult>(e, "Failed request " + query.GetType().Name);
         }
+    }
+
+    /// <summary>
+    /// A query asked while the hub still connects (a page opened by its address) waits for the connection, up to half a minute.
+    /// </summary>
+    private async Task WhenConnectedAsync()
+    {
+        if (_connection?.State != HubConnectionState.Connected)
+            await _isConnected.FirstAsync(r => r.State == ServerConnectionState.Connected).Timeout(TimeSpan.FromSeconds(30));
     }
 
     public async Task<Result<TResult>> QueryAsync<TResult>(IQuery<TResult> query) where TResult : IServerDto
