@@ -286,10 +286,10 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
     {
         try
         {
-            await WhenConnectedAsync().ConfigureAwait(false);
             if (_connection == null)
                 throw new ArgumentNullException(nameof(_connection));
 
+            await WaitUntilStartedAsync(_connection).ConfigureAwait(false);
             var dtoType = query.GetType().Name;
             var serializedQuery = JsonSerializer.Serialize(query, query.GetType(), JsonOptionsProvider.Options);
 
@@ -311,9 +311,9 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
     {
         try
         {
-            await WhenConnectedAsync().ConfigureAwait(false);
             if (_connection == null)
                 throw new ArgumentNullException(nameof(_connection));
+            await WaitUntilStartedAsync(_connection).ConfigureAwait(false);
             var dtoType = query.GetType().Name;
             var serializedQuery = JsonSerializer.Serialize(query, query.GetType(), JsonOptionsProvider.Options);
 
@@ -332,12 +332,13 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
     }
 
     /// <summary>
-    /// A query asked while the hub still connects (a page opened by its address) waits for the connection, up to half a minute.
+    /// A query asked while the hub is still starting (a page opened by its address asks before the
+    /// first connect is through) waits up to ten seconds for the start instead of failing.
     /// </summary>
-    private async Task WhenConnectedAsync()
+    private static async Task WaitUntilStartedAsync(HubConnection connection)
     {
-        if (_connection?.State != HubConnectionState.Connected)
-            await _isConnected.FirstAsync(r => r.State == ServerConnectionState.Connected).Timeout(TimeSpan.FromSeconds(30));
+        for (var i = 0; i < 100 && connection.State is HubConnectionState.Disconnected or HubConnectionState.Connecting; i++)
+            await Task.Delay(100).ConfigureAwait(false);
     }
 
     public async Task<Result<TResult>> QueryAsync<TResult>(IQuery<TResult> query) where TResult : IServerDto
