@@ -49,7 +49,7 @@ public class ServerPagesHostTests(ServerHostFixture host)
         var (cell, experiment, group) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
         var name = "Picking " + experiment.ToString()[..8];
         await PutAsync("api/masterdata/testcell", $"{{\"aggregateId\":\"{cell}\",\"cellTag\":\"P-{cell.ToString()[..8]}\",\"eepromContent\":\"{{\\\"T\\\":\\\"0\\\",\\\"VA\\\":\\\"0\\\"}}\"}}");
-        await PutAsync("api/ExperimentDefinitions", $"{{\"aggregateId\":\"{experiment}\",\"name\":\"{name}\",\"refId\":\"R\"}}");
+        await PutAsync("api/ExperimentDefinitions", $"{{\"aggregateId\":\"{experiment}\",\"name\":\"{name}\",\"refId\":\"P-{experiment.ToString()[..8]}\"}}");
 
         // The read models follow the commands a moment later: the group is created once the test
         // cell is known, its picking list is written once the group is.
