@@ -1,6 +1,7 @@
 using SollaRix.Server.Domain.Common.Contract.DynamicFields;
 using SollaRix.Server.Domain.Common.Contract.TestCells;
 using SollaRix.Server.Domain.Experiments.Contract.Dtos;
+using SollaRix.Server.WebUi.Shared.Controls.TestCells;
 using SollaRix.Server.WebUi.Shared.DynamicFields;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.CompilerServices;
