@@ -10,7 +10,8 @@ namespace SollaRix.Server.WebUi;
 /// <summary>What the experiment pages ask of an experiment before they offer an action.</summary>
 public static class ExperimentUiExtensions
 {
-	public static bool HasExecutions(this LeanExperimentDto experiment) => experiment.ScriptExecutionsCount > 0;
+	/// <summary>False for no experiment (the create dialog has none yet).</summary>
+	public static bool HasExecutions(this LeanExperimentDto? experiment) => experiment?.ScriptExecutionsCount > 0;
 
 	public static bool HasUnfinishedScripts(this LeanExperimentDto experiment) => experiment.FinishedScriptExecutionsCount < experiment.ScriptExecutionsCount;
 
