@@ -10,14 +10,14 @@ namespace SollaRix.Server.WebUi;
 /// <summary>What the experiment pages ask of an experiment before they offer an action.</summary>
 public static class ExperimentUiExtensions
 {
-	/// <summary>False for no experiment (the create dialog has none yet).</summary>
+	/// <summary>False for no experiment or group (the create dialogs have none yet).</summary>
 	public static bool HasExecutions(this LeanExperimentDto? experiment) => experiment?.ScriptExecutionsCount > 0;
 
 	public static bool HasUnfinishedScripts(this LeanExperimentDto experiment) => experiment.FinishedScriptExecutionsCount < experiment.ScriptExecutionsCount;
 
-	public static bool HasExecutions(this ExperimentCellGroupDto group) => group.Cells.Any(c => c.Executions.Length > 0);
+	public static bool HasExecutions(this ExperimentCellGroupDto? group) => group?.Cells.Any(c => c.Executions.Length > 0) == true;
 
-	public static bool HasExecutions(this ExperimentDto experiment) => experiment.Groups.Any(g => g.HasExecutions());
+	public static bool HasExecutions(this ExperimentDto? experiment) => experiment?.Groups.Any(g => g.HasExecutions()) == true;
 
 	public static bool HasNotFinishedScripts(this ExperimentDto experiment) =>
 		experiment.Groups.SelectMany(g => g.Cells).SelectMany(c => c.Executions).Any(e => !e.ScriptExecutionState.IsFinished());
