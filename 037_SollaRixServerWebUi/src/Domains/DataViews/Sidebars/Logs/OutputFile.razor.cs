@@ -167,6 +167,12 @@ public class OutputFile : ComponentBase, IDisposable
 		builder.CloseElement();
 	}
 
+	/// <summary>
+	/// The grid renders and asks its provider before the stored settings are read, so the query is there from the
+	/// start; it reads the file name when it runs.
+	/// </summary>
+	protected override void OnInitialized() => SetupDataProvider();
+
 	protected override async Task OnParametersSetAsync()
 	{
 		// Settings are keyed per data view and script execution, so they are only reloaded when
@@ -174,6 +180,11 @@ public class OutputFile : ComponentBase, IDisposable
 		if (_previousScriptExecutionId != ScriptExecutionId || _previousDataViewId != DataView.Id)
 		{
 			await InitializeSettingsAsync().ConfigureAwait(false);
+			// The grid asked before the settings named the file: it asks again for the stored file.
+			if (_grid is not null)
+			{
+				await _grid.StartOrReloadAsync().ConfigureAwait(false);
+			}
 
 			_previousScriptExecutionId = ScriptExecutionId;
 			_previousDataViewId = DataView.Id;
