@@ -20,7 +20,7 @@ public class TemperatureControllerLuaScriptRuntime : IDisposable
         _script.LoadCLRPackage();
 
         _script.State.Encoding = Encoding.UTF8;
-        _script["system"] = new { tcp = new LuaTcpModule(), web = new LuaWebModule(), debug = new LuaDebuggingModule() };
+        _script["system"] = new { Tcp = new LuaTcpModule(), web = new LuaWebModule(), debug = new LuaDebuggingModule() };
         _script.RegisterFunction("print", this, GetType().GetMethod(nameof(Print)));
         _script.RegisterFunction("error", this, GetType().GetMethod(nameof(Error)));
         _script.RegisterFunction("dump", this, GetType().GetMethod(nameof(Dump)));
@@ -149,13 +149,13 @@ public class TemperatureControllerLuaScriptRuntime : IDisposable
     public void SetBuiltInTemperatureController(IBuiltInTemperatureControllerControl runtimeTemperatureController)
     {
         lock (_lock)
-            _script["builtin"] = new { controller = runtimeTemperatureController };
+            _script["builtin"] = new { TemperatureController = runtimeTemperatureController };
     }
 
     public void SetNetworkSettings(LuaNetworkTemperatureControllerConnectionSettings settings)
     {
         lock (_lock)
-            _script["settings"] = new { settings };
+            _script["settings"] = new { Connection = settings };
     }
 
     private void EnqueueLog(string message)
