@@ -51,11 +51,16 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
         {
             using (var uow = _transactionFactory.Create())
             {
-                // A missing export list counts as empty. Each export gets a fresh Id, and the
-                // in-memory entry is replaced by name, so a repeated file name keeps only the last
-                // one.
+                // A missing export list counts as empty. Each export not yet known gets a fresh
+                // Id; a known one keeps its output (the controller reports every export each time,
+                // and a second output of one file broke the unique index).
                 foreach (var output in message.ScriptExecution.Exports ?? [])
                 {
+                    if (State.Outputs.ContainsKey(output.FileName))
+                    {
+                        continue;
+                    }
+
                     var scriptExecutionOutput = new ScriptExecutionOutput(message.ScriptExecution.ScriptExecutionId, output.FileName, output.FieldTypes)
                     {
                         Id = Guid.NewGuid()
@@ -69,9 +74,10 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
                     };
                 }
 
-                // An import still in progress when the controller reports its run has lost its
-                // export stream, so it is canceled and its stream stopped.
-                foreach (var output in State.Outputs.Values.Where(i => i.Output.ImportState == ScriptExecutionOutputImportState.InProgress))
+                // An import still in progress whose export the controller no longer reports has lost
+                // its export stream, so it is canceled and its stream stopped.
+                foreach (var output in State.Outputs.Values.Where(i => i.Output.ImportState == ScriptExecutionOutputImportState.InProgress)
+                             .Where(i => message.ScriptExecution.Exports?.Any(e => e.FileName == i.Output.Name) != true).ToArray())
                 {
                     _logger.LogWarning("Due to the lost export {FileName} from script execution {ScriptExecutionId} the import was canceled", output.Output.Name, State.ScriptExecution.ToReferenceString());
 

@@ -47,8 +47,8 @@ namespace SollaRix.Server.Domain.Experiments.Execution.ExecutionControl
             var scriptExecutions = await scriptExecutionCrossDomainService.LoadExecutionsAsync(new[] { experimentId }, false, transaction)
                 .ConfigureAwait(false);
             // All() is true on an empty list, so an experiment with no loaded runs is refused too.
-            var isExperimentRunning = scriptExecutions.All(i => i.ScriptExecutionState == ScriptExecutionState.Running);
-            if (isExperimentRunning)
+            var hasNoRunningExecutions = scriptExecutions.All(i => i.ScriptExecutionState != ScriptExecutionState.Running);
+            if (hasNoRunningExecutions)
             {
                 // The failure is tied to this target's path, so the error points at the target
                 // that named the experiment.
