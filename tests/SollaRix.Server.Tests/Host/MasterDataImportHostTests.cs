@@ -29,6 +29,9 @@ public class MasterDataImportHostTests(ServerHostFixture host)
         var cell = Guid.NewGuid().ToString();
         await PutAsync("api/masterdata/testcell", $"{{\"aggregateId\":\"{cell}\",\"cellTag\":\"I-{cell[..8]}\",\"eepromContent\":\"{{\\\"T\\\":\\\"0\\\",\\\"VA\\\":\\\"0\\\"}}\"}}");
         await WaitForAsync("api/masterdata/testcell?Filter=I-" + cell[..8], page => Items(page).Any());
+        // Cell groups that other tests add before the first import have no N/D materials to find
+        // yet; only what follows this test's own cell group counts.
+        var outputBefore = host.Output.Length;
         var experiment = Guid.NewGuid().ToString();
         await PutAsync("api/ExperimentDefinitions", $"{{\"aggregateId\":\"{experiment}\",\"name\":\"Import {experiment[..8]}\",\"refId\":\"Import {experiment[..8]}\"}}");
         var created = await WaitForAsync("api/ExperimentDefinitions/" + experiment, _ => true);
@@ -39,7 +42,7 @@ public class MasterDataImportHostTests(ServerHostFixture host)
 
         // The acquisition list builder looks each template material up with Single: a missing one
         // throws there and its subscription stops.
-        Assert.DoesNotContain(host.Output.Split('\n'), line => line.Contains("AcquisitionListReadModelBuilder") && line.Contains("ERR]"));
+        Assert.DoesNotContain(host.Output[outputBefore..].Split('\n'), line => line.Contains("AcquisitionListReadModelBuilder") && line.Contains("ERR]"));
     }
 
     private static IEnumerable<JsonElement> Items(JsonElement page) => page.GetProperty("responses").EnumerateArray();
