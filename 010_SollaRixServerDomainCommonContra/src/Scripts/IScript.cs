@@ -55,7 +55,7 @@ public enum ScriptType
     ComposerApp = Composer,
     ComposerJson = Composer,
     Experiment = Composer,
-    ESSF3 = ElcConf,
+    ESSF3 = Composer,
 }
 
 /// <summary>
@@ -77,7 +77,7 @@ public enum ScriptTypeDto
     ComposerApp = Composer,
     ComposerJson = Composer,
     Experiment = Composer,
-    ESSF3 = ElcConf,
+    ESSF3 = Composer,
 }
 
 public static class ScriptExtensions
