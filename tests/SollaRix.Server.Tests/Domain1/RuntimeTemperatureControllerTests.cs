@@ -79,4 +79,45 @@ public class RuntimeTemperatureControllerTests
             await runtime.SetTemperatureSetPointAsync(new RequestedTemperatureByScriptOrUser(200, null, DateTimeOffset.Now)));
         Assert.Equal(40, runtime.SetPoint.Temperature);
     }
+
+    private sealed class Chamber : IBuiltInTemperatureControllerControl
+    {
+        public double? SetTo;
+        public bool IsConnected() => true;
+        public double GetTemperature() => 23.5;
+        public bool SetTemperature(double temperature, double? slope) { SetTo = temperature; return true; }
+    }
+
+    [Fact]
+    public async Task The_built_in_chamber_script_and_a_network_script_find_the_objects_their_environment_hands_in()
+    {
+        var chamber = new Chamber();
+        var requests = new Requests();
+        var factory = new RuntimeTemperatureControllerFactory(() => NullLogger<RuntimeTemperatureController>.Instance, () => new Silent(),
+            () => new TemperatureControllerSharedScheduler(NullLogger<TemperatureControllerSharedScheduler>.Instance), null!,
+            () => requests, () => requests, _ => chamber, () => new TemperatureControllerScheduler(NullLogger<TemperatureControllerScheduler>.Instance));
+        var builtIn = new TemperatureController
+        {
+            Id = Guid.NewGuid(), Name = "Simulated", Description = "",
+            TemperatureControlScript = new BuiltInTemperatureControlScriptReference { TemperatureControllerType = TemperatureControllerType.Simulated },
+            Connection = new BuiltInTemperatureControllerConnection
+            {
+                ControllerId = Guid.NewGuid(), ControllerName = "D", TemperatureControllerId = Guid.NewGuid(), TemperatureControllerName = "Chamber",
+                AssignmentMode = TemperatureControllerAssignmentMode.Manual, TemperatureControllerType = TemperatureControllerType.Simulated
+            },
+        };
+
+        var runtime = await factory.CreateAsync(builtIn, await factory.LoadScriptAsync(builtIn, null!));
+        Assert.Equal(23.5, (await runtime.GetTemperatureAsync()).CurrentTemperature);
+        Assert.True(await runtime.SetTemperatureSetPointAsync(new RequestedTemperatureByScriptOrUser(30, null, DateTimeOffset.Now)));
+        Assert.Equal(30, chamber.SetTo);
+
+        var networkScript = new TemperatureControlScript
+        {
+            Name = "Net", Description = "", Settings = new TemperatureControllerScriptSettings { MinTemperature = -10, MaxTemperature = 100 },
+            Lua = "function GetTemperature() return tonumber(settings.Connection.ConnectionString) + (system.Tcp and 0 or 1000) end",
+        };
+        builtIn.Connection = new NetworkTemperatureControllerConnection { ConnectionString = "17" };
+        Assert.Equal(17, (await (await factory.CreateAsync(builtIn, networkScript)).GetTemperatureAsync()).CurrentTemperature);
+    }
 }
