@@ -101,7 +101,15 @@ public class RunHostTests(DaemonAndServerFixture fixture)
         await StateAsync(run, "Stopped");
     }
 
-    private Task DisconnectAsync(Run run) => CommandAsync("DisconnectTesterCommand", $"{{\"id\":\"{run.Tester}\"}}");
+    /// <summary>
+    /// The disconnect runs in the background: the next test connects the tester again only once it is gone.
+    /// </summary>
+    private async Task DisconnectAsync(Run run)
+    {
+        await CommandAsync("DisconnectTesterCommand", $"{{\"id\":\"{run.Tester}\"}}");
+        await EventuallyAsync(() => PostAsync("api/query/ListController", "{}"),
+            list => list.GetProperty("items").EnumerateArray().All(c => c.GetProperty("id").GetGuid() != run.Tester), "tester disconnected");
+    }
 
     [Fact]
     public async Task A_started_experiment_runs_its_script_on_the_channel_is_paused_resumed_and_stopped()
