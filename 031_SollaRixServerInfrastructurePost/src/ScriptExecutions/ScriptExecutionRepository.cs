@@ -259,6 +259,12 @@ ON script_executions ((value->'experiment'->>'experimentName'));";
 	}
 
 	/// <summary>
+	/// Every name of the given states: one state has several names (aliases), and the JSON holds whichever name it was written with.
+	/// </summary>
+	private static string[] NamesOf(params ScriptExecutionState[] states) =>
+		Enum.GetNames<ScriptExecutionState>().Where(name => states.Contains(Enum.Parse<ScriptExecutionState>(name))).ToArray();
+
+	/// <summary>
 	/// Running here means Queued, Starting or Running.
 	/// </summary>
 	public async Task<ScriptExecution[]> LoadAllRunningByControllerIdAsync(Guid controllerId, SharedTransaction transaction)
@@ -270,7 +276,7 @@ ON script_executions ((value->'experiment'->>'experimentName'));";
 						     AND value->>'{nameof(ScriptExecution.State).ToLowerFirstLetter()}' = ANY(@states)",
 			new {
 				id = controllerId,
-				states = new[]{ScriptExecutionState.Queued.ToString(), ScriptExecutionState.Starting.ToString(), ScriptExecutionState.Running.ToString()}
+				states = NamesOf(ScriptExecutionState.Queued, ScriptExecutionState.Starting, ScriptExecutionState.Running)
 			}, transaction).ConfigureAwait(false);
 	}
 
@@ -288,7 +294,7 @@ ON script_executions ((value->'experiment'->>'experimentName'));";
 			new
 			{
 				ids = controllerIds,
-				states = new[]{ScriptExecutionState.Queued.ToString(), ScriptExecutionState.Starting.ToString(), ScriptExecutionState.Running.ToString()}
+				states = NamesOf(ScriptExecutionState.Queued, ScriptExecutionState.Starting, ScriptExecutionState.Running)
 			}, transaction).ConfigureAwait(false);
 	}
 
@@ -300,14 +306,13 @@ ON script_executions ((value->'experiment'->>'experimentName'));";
 						  WHERE value->>'{nameof(ScriptExecution.State).ToLowerFirstLetter()}' = ANY(@states)",
 			new
 				{
-				states = new[]{ScriptExecutionState.Queued.ToString(), ScriptExecutionState.Starting.ToString(), ScriptExecutionState.Running.ToString()}
+				states = NamesOf(ScriptExecutionState.Queued, ScriptExecutionState.Starting, ScriptExecutionState.Running)
 			}, transaction).ConfigureAwait(false);
 	}
 
 	public async Task<ScriptExecution[]> LoadAllRunningByTestCellsIdsAsync(Guid[] testCellIds, SharedTransaction transaction)
 	{
-		// These literals must match the ScriptExecutionState names stored in the JSON.
-		var running = new[] { "Queued", "Starting", "Running" };
+		var running = NamesOf(ScriptExecutionState.Queued, ScriptExecutionState.Starting, ScriptExecutionState.Running);
         return await RepositoryHelpers.LoadEntitiesWithCustomQueryAsync<ScriptExecution>(
 			$@"SELECT id, version, value
 						  FROM {this.TableName}
@@ -325,7 +330,7 @@ ON script_executions ((value->'experiment'->>'experimentName'));";
 	/// </summary>
 	public async Task<ScriptExecution[]> LoadAllByStateAsync(ScriptExecutionState[] states, SharedTransaction transaction)
 	{
-		var stateNames = states.Select(i => i.ToString()).ToArray();
+		var stateNames = NamesOf(states);
         return await RepositoryHelpers.LoadEntitiesWithCustomQueryAsync<ScriptExecution>(
 			$@"SELECT id, version, value
 						  FROM {this.TableName}
