@@ -79,5 +79,8 @@ public class TemperatureControllerHostTests(DaemonAndServerFixture fixture)
         Assert.InRange(Temperature(chamber)!.Value - 1000, builtInTemperature - 20, builtInTemperature + 20);
 
         AssertNoError(await PostAsync("api/command/DisconnectTesterCommand", new { id }));
+        // The disconnect runs in the background: the collection's next test connects the tester again once it is gone.
+        for (var i = 0; i < 60 && (await PostAsync("api/query/ListController", new { })).GetProperty("items").EnumerateArray().Any(c => c.GetProperty("id").GetGuid() == id); i++)
+            await Task.Delay(500);
     }
 }
