@@ -84,10 +84,18 @@ public class ExperimentHostTests(ServerHostFixture host)
         Assert.Equal(2, Items(available).Count());
         await GetAsync("api/ReusableTestCells");
 
-        // A change carries the version the client read last.
-        var current = await GetAsync("api/ExperimentDefinitions/" + experiment);
-        await SendAsync(HttpMethod.Post, $"api/ExperimentDefinitions/{experiment}/name",
-            $"{{\"aggregateId\":\"{experiment}\",\"versionNumber\":{current.GetProperty("versionNumber")},\"name\":\"{name} renamed\"}}");
+        // A change carries the version the client read last; while the cell group's last events still reach
+        // the read model, that version is behind and the change is refused until the client reads again.
+        HttpResponseMessage? renamed = null;
+        for (var i = 0; i < 20 && renamed?.IsSuccessStatusCode != true; i++)
+        {
+            await Task.Delay(i * 250);
+            var current = await GetAsync("api/ExperimentDefinitions/" + experiment);
+            renamed = await host.Client.PostAsync($"api/ExperimentDefinitions/{experiment}/name",
+                Json($"{{\"aggregateId\":\"{experiment}\",\"versionNumber\":{current.GetProperty("versionNumber")},\"name\":\"{name} renamed\"}}"));
+        }
+
+        Assert.True(renamed!.IsSuccessStatusCode, $"rename: {(int)renamed.StatusCode} {await renamed.Content.ReadAsStringAsync()}\n{host.Output}");
         await WaitForAsync("api/ExperimentDefinitions", page => Items(page).Any(item => item.GetProperty("name").GetString() == name + " renamed"));
     }
 
