@@ -150,6 +150,8 @@ public class RunHostTests(DaemonAndServerFixture fixture)
                 execution => execution.GetProperty("time").GetDouble() > 0, "run time");
 
             await StopAsync(run);
+            // The run's files are exported under the experiment's folder (appsettings' ExportSettings patterns).
+            Assert.NotEmpty(Directory.GetFiles(Path.Combine("/tmp/sollarix/exports", "Run " + run.Experiment[..8]), "Generated.txt", SearchOption.AllDirectories));
         }
         finally
         {
