@@ -140,6 +140,8 @@ public class ScriptAndSystemHostTests(ServerHostFixture host)
     [InlineData("api/license", HttpStatusCode.OK, "refused")]
     [InlineData("ai-documentation/toc", HttpStatusCode.OK, "ai-documentation/file?path=")]
     [InlineData("ai-documentation/integration-api", HttpStatusCode.OK, "X-Api-Key")]
+    [InlineData("ai-documentation/file?path=server%2F05%20Getting%20Started%2F10%20Short%20Introduction.md", HttpStatusCode.OK, "# Introduction to SollaRix")]
+    [InlineData("documentation/server/05%20Getting%20Started/10%20Short%20Introduction.md", HttpStatusCode.OK, "# Introduction to SollaRix")]
     [InlineData("ai-documentation/file?path=server%2Fnone.md", HttpStatusCode.NotFound, "")]
     [InlineData("ai-documentation/file?path=..%2F..%2Fetc%2Fpasswd", HttpStatusCode.Forbidden, "")]
     [InlineData("swagger/integration-v1-alpha/swagger.json", HttpStatusCode.OK, "\"openapi\"")]
