@@ -2,6 +2,7 @@ using SollaRix.Server.Domain.Measurements.Contract.DataCollectors;
 using SollaRix.Server.Domain.Measurements.Contract.DataCollectors.Monitoring;
 using SollaRix.Server.Utils.Common.Json;
 using SollaRix.Server.WebUi.Backend;
+using SollaRix.Server.WebUi.Shared.NotFound;
 using Microsoft.AspNetCore.Components;
 
 namespace SollaRix.Server.WebUi.Domains.Debugging;
@@ -20,6 +21,7 @@ public partial class DebuggingDataCollectorPage :
 {
 	private IDisposable _subscription;
 	private ScriptDataCollectorForScriptExecutionMonitoringState _data;
+	private PageLoadState _pageLoadState;
 
 	/// <summary>
 	/// Gets or sets the unique identifier (GUID) of the script execution.
@@ -37,15 +39,20 @@ public partial class DebuggingDataCollectorPage :
 			.Subscribe(
 				overview =>
 				{
-					// An error result is only logged and the last good state stays on screen, so a
-					// transient failure does not blank the page.
+					// An error result is only logged (stdout: a stderr line raises Blazor's error bar)
+					// and the last good state stays on screen, so a transient failure does not blank
+					// the page; one before any state (e.g. an unknown id, which the server answers
+					// with 500) shows the not-found notice as the other pages do.
 					if (overview.HasError)
 					{
-						Console.Error.WriteLine(
+						Console.WriteLine(
 							"Error fetching collector state overview: " + overview.ErrorReason.SerializeWithPrettyOptions());
+						_pageLoadState = _data is null ? PageLoadState.NotFound : PageLoadState.Loaded;
+						StateHasChanged();
 						return;
 					}
 
+					_pageLoadState = PageLoadState.Loaded;
 					_data = overview.Value;
 					StateHasChanged();
 				},
