@@ -78,7 +78,8 @@ public class ExperimentHostTests(ServerHostFixture host)
             page => Items(page).Any(item => item.GetProperty("numberOfCells").GetInt32() == 2));
         var groupId = Items(groups).Single().GetProperty("responseId").GetString();
 
-        var assembly = await WaitForAsync($"api/ExperimentDefinitions/{experiment}/cells/{groupId}/assembly", page => Items(page).Count() == 2);
+        var assembly = await WaitForAsync($"api/ExperimentDefinitions/{experiment}/cells/{groupId}/assembly",
+            page => Items(page).Count(item => !string.IsNullOrEmpty(item.GetProperty("cellTag").GetString())) == 2);
         Assert.Equal(tags.Order(), Items(assembly).Select(item => item.GetProperty("cellTag").GetString()).Order());
         var available = await GetAsync($"api/AvailableTestCells/experiment/{experiment}/cellgroup/{groupId}/");
         Assert.Equal(2, Items(available).Count());
