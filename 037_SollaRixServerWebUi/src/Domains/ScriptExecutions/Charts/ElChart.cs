@@ -28,6 +28,7 @@ public class ElChart : ComponentBase, IDisposable
 	private readonly Dictionary<(Guid ExecutionId, string FileName), List<ScriptExecutionOutputLineDto>> _lines = new();
 	private readonly List<IDisposable> _subscriptions = [];
 	private ElChartViewModel? _loadedFor;
+	private bool _renderPending;
 
 	[Parameter, EditorRequired] public required ElChartViewModel ViewModel { get; set; }
 	[Parameter] public string? CssClass { get; set; }
@@ -81,6 +82,8 @@ public class ElChart : ComponentBase, IDisposable
 			ScriptExecutionId = source.ExecutionId,
 			FileName = source.FileName,
 			FromLineNumber = 0,
+			// With no start the server begins MaxLines back from the end: the chart draws the whole file.
+			MaxLines = long.MaxValue,
 			Fields = series.SelectMany(s => new[] { FieldKey(s.XField), FieldKey(s.YField) })
 				.Concat(filter?.Select(i => i.FieldName) ?? []).Where(k => k.Length > 0).Distinct().ToArray(),
 			Filters = filter,
@@ -96,7 +99,12 @@ public class ElChart : ComponentBase, IDisposable
 			{
 				lines.AddRange(result.Value.Where(l => l.IsRecord && !l.IsControlValue()));
 			}
-			_ = InvokeAsync(StateHasChanged);
+			// Lines of a live run come one by one and each render draws the whole file: one render per second at most.
+			if (!_renderPending)
+			{
+				_renderPending = true;
+				_ = InvokeAsync(async () => { await Task.Delay(1000); _renderPending = false; StateHasChanged(); });
+			}
 		}));
 	}
 
