@@ -30,6 +30,8 @@ window.ElDialog_Init = (dotNet, id) => {
         if (e.key !== "Enter" || e.target.tagName === "TEXTAREA") return;
         if (await dotNet.invokeMethodAsync("ElDialog_GetDoNotConfirmOnEnter")) return;
         e.preventDefault();
+        // The inputs bind on change: the value typed last reaches the dialog before it confirms.
+        e.target.dispatchEvent(new Event("change", { bubbles: true }));
         await dotNet.invokeMethodAsync("ElDialog_HandleKeyPressAsync", e.key);
     });
 };
