@@ -170,7 +170,8 @@ namespace SollaRix.Server.Domain.Controller.Runtime
 
             // Collects the cell tags of all channels so that test cells and open experiments are
             // loaded once for the whole list instead of per controller.
-            var scriptExecutionIds = _controllers
+            // Taken from a copy: a connect or disconnect in the background changes the list meanwhile.
+            var scriptExecutionIds = _controllers.ToArray()
                 .Where(i => i.ControllerSettings is not null)
                 .SelectMany(i => i.State.Channels?.Where(channelDto => channelDto.Cell?.CellTag is not null)
                     .Select(channelDto => channelDto.Cell?.CellTag)
@@ -183,7 +184,7 @@ namespace SollaRix.Server.Domain.Controller.Runtime
             var openExperiments = await _controllerExperimentCrossDomainService.GetExperimentsWithNonReleasedTestCellsAsync(testCells.Select(i=>i.TestCellId).ToArray(), transaction2).ConfigureAwait(false);
             transaction2.Commit();
 
-            var all = _controllers
+            var all = _controllers.ToArray()
                 .Where(i => i.ControllerSettings is not null)
                 .ToArray();
 
