@@ -1,5 +1,7 @@
-// Stand-in for the MongoDB driver and server (no server can be had): clients reach an in-memory
-// server per address, whose databases hold collections of BSON documents for the life of the process.
+// Stand-in for the MongoDB driver and server (no server can be had): clients reach an in-process
+// server per address, whose databases hold collections of BSON documents kept in files: the data
+// folder is $MONGODB_DB, else "data/mongodb" beside the program, with a folder per server address and
+// database and a file per collection, so a restart finds every collection as it was.
 using System.Collections.Concurrent;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization;
@@ -41,8 +43,8 @@ namespace MongoDB.Driver
 
     public class MongoClient : IMongoClient
     {
-        private static readonly ConcurrentDictionary<string, InMemoryServer> Servers = new();
-        private readonly InMemoryServer _server;
+        private static readonly ConcurrentDictionary<string, LocalServer> Servers = new();
+        private readonly LocalServer _server;
 
         public MongoClient() : this(new MongoClientSettings())
         {
@@ -55,12 +57,12 @@ namespace MongoDB.Driver
         public MongoClient(MongoClientSettings settings)
         {
             Settings = settings;
-            _server = Servers.GetOrAdd(settings.Server.ToLowerInvariant(), _ => new InMemoryServer());
+            _server = Servers.GetOrAdd(settings.Server.ToLowerInvariant(), key => new LocalServer(key));
         }
 
         public MongoClientSettings Settings { get; }
 
-        public IMongoDatabase GetDatabase(string name) => _server.Databases.GetOrAdd(name, _ => new InMemoryDatabase(name, _server));
+        public IMongoDatabase GetDatabase(string name) => _server.Databases.GetOrAdd(name, _ => new LocalDatabase(name, _server));
 
         public IClientSessionHandle StartSession() => new ClientSession(this);
 
@@ -75,18 +77,27 @@ namespace MongoDB.Driver
         }
     }
 
-    internal sealed class InMemoryServer
+    internal sealed class LocalServer
     {
-        public ConcurrentDictionary<string, InMemoryDatabase> Databases { get; } = new();
+        public LocalServer(string key)
+        {
+            var root = Environment.GetEnvironmentVariable("MONGODB_DB");
+            if (string.IsNullOrWhiteSpace(root))
+                root = Path.Combine(AppContext.BaseDirectory, "data", "mongodb");
+            Folder = Path.Combine(root, key.Replace(':', '_'));
+        }
+
+        public string Folder { get; }
+        public ConcurrentDictionary<string, LocalDatabase> Databases { get; } = new();
         public ConcurrentDictionary<string, BsonDocument> Users { get; } = new();
     }
 
-    internal sealed class InMemoryDatabase : IMongoDatabase
+    internal sealed class LocalDatabase : IMongoDatabase
     {
-        private readonly InMemoryServer _server;
-        private readonly ConcurrentDictionary<string, DocumentStore> _collections = new();
+        private readonly LocalServer _server;
+        private readonly Dictionary<string, DocumentStore> _collections = new();
 
-        public InMemoryDatabase(string name, InMemoryServer server)
+        public LocalDatabase(string name, LocalServer server)
         {
             Name = name;
             _server = server;
@@ -97,12 +108,28 @@ namespace MongoDB.Driver
         public IMongoCollection<TDocument> GetCollection<TDocument>(string name) =>
             new MongoCollection<TDocument>(this, name);
 
-        /// <summary>A collection springs into being with its first use, as on a server.</summary>
-        internal DocumentStore Store(string name) => _collections.GetOrAdd(name, n => new DocumentStore($"{Name}.{n}"));
+        private string FileOf(string name) =>
+            Path.Combine(_server.Folder, Uri.EscapeDataString(Name), Uri.EscapeDataString(name) + ".bson");
+
+        /// <summary>A collection is read from its file with its first use, or springs into being then, as on a server.</summary>
+        internal DocumentStore Store(string name)
+        {
+            lock (_collections)
+            {
+                if (!_collections.TryGetValue(name, out var store))
+                    _collections.Add(name, store = new DocumentStore($"{Name}.{name}", FileOf(name)));
+                return store;
+            }
+        }
 
         public Task DropCollectionAsync(string name, CancellationToken cancellationToken = default)
         {
-            _collections.TryRemove(name, out _);
+            lock (_collections)
+            {
+                if (_collections.Remove(name, out var store)) store.Drop();
+                else File.Delete(FileOf(name));
+            }
+
             return Task.CompletedTask;
         }
 

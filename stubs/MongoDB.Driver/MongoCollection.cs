@@ -1,6 +1,7 @@
 // Stand-in for the MongoDB driver's collections (no server can be had): documents are kept as BSON,
 // written and read through MongoDB.Bson's serializers and class maps as a server round trip would;
 // filters and LINQ queries run over the documents read back, and unique indexes refuse duplicates.
+// Each collection appends its writes to a file (see DocumentStore), so a restart finds it as it was.
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization;
 using MongoDB.Driver.Linq;
@@ -34,20 +35,125 @@ namespace MongoDB.Driver
 
     internal sealed record IndexSpec(string Name, IReadOnlyList<(string Path, int Direction)> Keys, bool Unique, bool Sparse);
 
+    /// <summary>
+    /// A collection's documents and indexes, with every write appended to its file as a BSON record:
+    /// {put: document} (replaces the document of that _id or adds it), {delete: _id} or {index: spec}.
+    /// Loading replays the file, then writes it anew with the live documents and indexes only.
+    /// </summary>
     internal sealed class DocumentStore
     {
         private static readonly IndexSpec IdIndex = new("_id_", new[] { ("_id", 1) }, true, false);
+        private readonly string _file;
+        private FileStream? _log;
 
-        public DocumentStore(string fullName)
+        public DocumentStore(string fullName, string file)
         {
             FullName = fullName;
+            _file = file;
             Indexes.Add(IdIndex);
+            Load();
         }
 
         public string FullName { get; }
         public object Gate { get; } = new();
         public List<BsonDocument> Documents { get; } = new();
         public List<IndexSpec> Indexes { get; } = new();
+
+        private void Load()
+        {
+            if (File.Exists(_file))
+            {
+                var bytes = File.ReadAllBytes(_file);
+                var documents = new List<BsonDocument?>();
+                var positions = new Dictionary<BsonValue, int>();
+                for (var offset = 0; offset + 4 <= bytes.Length;)
+                {
+                    var length = BitConverter.ToInt32(bytes, offset);
+                    // A record cut short by a crash during its write ends the log.
+                    if (length < 5 || offset + length > bytes.Length) break;
+                    var record = BsonSerializer.Deserialize<BsonDocument>(new MemoryStream(bytes, offset, length));
+                    offset += length;
+                    if (record.TryGetValue("put", out var put))
+                    {
+                        if (positions.TryGetValue(put["_id"], out var at)) documents[at] = put.AsBsonDocument;
+                        else
+                        {
+                            positions[put["_id"]] = documents.Count;
+                            documents.Add(put.AsBsonDocument);
+                        }
+                    }
+                    else if (record.TryGetValue("delete", out var id) && positions.Remove(id, out var at))
+                        documents[at] = null;
+                    else if (record.TryGetValue("index", out var index))
+                        Indexes.Add(new IndexSpec(index["name"].AsString,
+                            index["keys"].AsBsonArray.Select(key => (key["path"].AsString, key["direction"].AsInt32)).ToList(),
+                            index["unique"].AsBoolean, index["sparse"].AsBoolean));
+                }
+
+                Documents.AddRange(documents.OfType<BsonDocument>());
+            }
+
+            Directory.CreateDirectory(Path.GetDirectoryName(_file)!);
+            var temp = _file + ".tmp";
+            using (var compacted = File.Create(temp))
+            {
+                foreach (var index in Indexes.Skip(1)) compacted.Write(IndexRecord(index).ToBson());
+                foreach (var document in Documents) compacted.Write(new BsonDocument("put", document).ToBson());
+            }
+
+            File.Move(temp, _file, true);
+            _log = new FileStream(_file, FileMode.Append, FileAccess.Write, FileShare.Read);
+        }
+
+        private static BsonDocument IndexRecord(IndexSpec index) => new("index", new BsonDocument
+        {
+            { "name", index.Name },
+            { "keys", new BsonArray(index.Keys.Select(key => new BsonDocument { { "path", key.Path }, { "direction", key.Direction } })) },
+            { "unique", index.Unique },
+            { "sparse", index.Sparse }
+        });
+
+        private void Append(BsonDocument record)
+        {
+            if (_log == null) return;
+            _log.Write(record.ToBson());
+            _log.Flush();
+        }
+
+        public void Add(BsonDocument document)
+        {
+            Documents.Add(document);
+            Append(new BsonDocument("put", document));
+        }
+
+        public void Replace(int index, BsonDocument document)
+        {
+            Documents[index] = document;
+            Append(new BsonDocument("put", document));
+        }
+
+        public void RemoveAt(int index)
+        {
+            Append(new BsonDocument("delete", Documents[index]["_id"]));
+            Documents.RemoveAt(index);
+        }
+
+        public void AddIndex(IndexSpec index)
+        {
+            Indexes.Add(index);
+            Append(IndexRecord(index));
+        }
+
+        /// <summary>Closes the file and deletes it: the collection is dropped.</summary>
+        public void Drop()
+        {
+            lock (Gate)
+            {
+                _log?.Dispose();
+                _log = null;
+                File.Delete(_file);
+            }
+        }
 
         /// <summary>The index key of a document, or null when a sparse index leaves it out.</summary>
         public static BsonArray? KeyOf(IndexSpec index, BsonDocument document)
@@ -86,9 +192,9 @@ namespace MongoDB.Driver
 
     internal sealed class MongoCollection<TDocument> : IMongoCollection<TDocument>, IMongoIndexManager<TDocument>
     {
-        private readonly InMemoryDatabase _database;
+        private readonly LocalDatabase _database;
 
-        public MongoCollection(InMemoryDatabase database, string name)
+        public MongoCollection(LocalDatabase database, string name)
         {
             _database = database;
             CollectionName = name;
@@ -151,7 +257,7 @@ namespace MongoDB.Driver
         {
             var bson = Serialize(document);
             store.CheckUnique(bson, -1);
-            store.Documents.Add(bson);
+            store.Add(bson);
         }
 
         public Task InsertOneAsync(TDocument document, CancellationToken cancellationToken = default) =>
@@ -191,7 +297,7 @@ namespace MongoDB.Driver
                     throw new MongoWriteException($"After applying the update, the (immutable) field '_id' was found to have been altered to _id: {bson["_id"]}");
 
                 store.CheckUnique(bson, index);
-                store.Documents[index] = bson;
+                store.Replace(index, bson);
                 return new ReplaceOneResult(1, 1, null);
             }
         }
@@ -209,7 +315,7 @@ namespace MongoDB.Driver
                     long deleted = 0;
                     for (var index = IndexOf(store, filter); index >= 0; index = many ? IndexOf(store, filter, index) : -1)
                     {
-                        store.Documents.RemoveAt(index);
+                        store.RemoveAt(index);
                         deleted++;
                     }
 
@@ -227,9 +333,10 @@ namespace MongoDB.Driver
         {
             var document = Deserialize(store.Documents[index]);
             update.Apply(document!);
-            var bson = Serialize(document);
+            var bson = Serialize(document, out var idGenerated);
+            if (idGenerated) bson["_id"] = store.Documents[index]["_id"];
             store.CheckUnique(bson, index);
-            store.Documents[index] = bson;
+            store.Replace(index, bson);
         }
 
         /// <summary>Returns the document as it was before the update, or the default when none matches.</summary>
@@ -292,7 +399,7 @@ namespace MongoDB.Driver
                             new BsonDocument("createIndexes", CollectionName));
                 }
 
-                store.Indexes.Add(index);
+                store.AddIndex(index);
                 return index.Name;
             }
         }

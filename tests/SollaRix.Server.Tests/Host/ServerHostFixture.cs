@@ -9,8 +9,8 @@ namespace SollaRix.Server.Tests.Host;
 
 /// <summary>
 /// The real SollaRix server (001's build output) started as its own process on a free loopback
-/// port, with a fresh PostgreSQL database (see PostgresFixture) and its event store in a temp folder;
-/// it counts as started once its database is migrated.
+/// port, with a fresh PostgreSQL database (see PostgresFixture) and its event store and read model
+/// database in a temp folder; it counts as started once its database is migrated.
 /// </summary>
 public sealed class ServerHostFixture : IDisposable
 {
@@ -40,6 +40,7 @@ public sealed class ServerHostFixture : IDisposable
         start.Environment["Postgres__Password"] = connection.Password ?? "";
         start.Environment["Postgres__Database"] = connection.Database;
         start.Environment["EVENTSTORE_DB"] = Path.Combine(_folder, "eventstore");
+        start.Environment["MONGODB_DB"] = Path.Combine(_folder, "mongodb");
         start.Environment["HOME"] = _folder;
         start.Environment["ASPNETCORE_ENVIRONMENT"] = "Production";
 

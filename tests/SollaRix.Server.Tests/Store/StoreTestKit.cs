@@ -66,7 +66,7 @@ public sealed class StoreTestKit : IDisposable
     public ProjectionsManager Projections() =>
         new(new SilentEventStoreLog(), new System.Net.IPEndPoint(System.Net.IPAddress.Parse(Server), 2113), TimeSpan.FromSeconds(10));
 
-    /// <summary>A database of its own on the in-memory MongoDB.</summary>
+    /// <summary>A database of its own on the MongoDB stand-in.</summary>
     public static IMongoDatabase NewReadModelDatabase()
     {
         UseMongoDbModuleSerialization();
