@@ -10,12 +10,14 @@ namespace SollaRix.Server.Tests.Host;
 /// <summary>
 /// The real SollaRix server (001's build output) started as its own process on a free loopback
 /// port, with a fresh PostgreSQL database (see PostgresFixture) and its event store and read model
-/// database in a temp folder; it counts as started once its database is migrated.
+/// database in a temp folder; it counts as started once its database is migrated, and may be
+/// restarted on the same database and folders.
 /// </summary>
 public sealed class ServerHostFixture : IDisposable
 {
     private readonly PostgresFixture _postgres = new();
-    private readonly Process _process;
+    private readonly ProcessStartInfo _start;
+    private Process _process = null!;
     private readonly StringBuilder _output = new();
     private readonly string _folder = Path.Combine(Path.GetTempPath(), "sollarix-host-" + Guid.NewGuid().ToString("N"));
 
@@ -27,7 +29,7 @@ public sealed class ServerHostFixture : IDisposable
         var port = FreePort();
         var serverDll = FindServerDll();
 
-        var start = new ProcessStartInfo("dotnet", $"\"{serverDll}\"")
+        var start = _start = new ProcessStartInfo("dotnet", $"\"{serverDll}\"")
         {
             WorkingDirectory = Path.GetDirectoryName(serverDll)!,
             RedirectStandardOutput = true,
@@ -44,13 +46,25 @@ public sealed class ServerHostFixture : IDisposable
         start.Environment["HOME"] = _folder;
         start.Environment["ASPNETCORE_ENVIRONMENT"] = "Production";
 
-        _process = Process.Start(start)!;
+        Client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/"), Timeout = TimeSpan.FromSeconds(30) };
+        Start();
+    }
+
+    /// <summary>Kills the server and starts it again; Output then holds the new process's output only.</summary>
+    public void Restart()
+    {
+        Stop();
+        lock (_output) _output.Clear();
+        Start();
+    }
+
+    private void Start()
+    {
+        _process = Process.Start(_start)!;
         _process.OutputDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
         _process.ErrorDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
         _process.BeginOutputReadLine();
         _process.BeginErrorReadLine();
-
-        Client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/"), Timeout = TimeSpan.FromSeconds(30) };
         WaitUntilAnswering();
     }
 
@@ -106,9 +120,8 @@ public sealed class ServerHostFixture : IDisposable
         return Path.Combine(root!.FullName, "001_SollaRixServer", "bin", configuration, framework, "SollaRix.Server.dll");
     }
 
-    public void Dispose()
+    private void Stop()
     {
-        Client.Dispose();
         if (!_process.HasExited)
         {
             _process.Kill(true);
@@ -116,6 +129,12 @@ public sealed class ServerHostFixture : IDisposable
         }
 
         _process.Dispose();
+    }
+
+    public void Dispose()
+    {
+        Client.Dispose();
+        Stop();
         _postgres.Dispose();
         if (Directory.Exists(_folder))
             Directory.Delete(_folder, true);
