@@ -51,6 +51,8 @@ internal sealed class StreamPreviewLoader
 			ScriptExecutionId = scriptExecutionId,
 			FileName = fileName,
 			FromLineNumber = 0,
+			// With no start the server begins MaxLines back from the end: the head starts at the first line.
+			MaxLines = long.MaxValue,
 			Fields = fields,
 			Transformations = transformations,
 		}, HeadCount, CancellationToken.None).ConfigureAwait(false);
