@@ -273,7 +273,7 @@ public class ElChart : ComponentBase, IDisposable
 	/// </summary>
 	private static string SeriesName(ChartSeriesDto series) => series.ResolvedYName ?? string.Empty;
 
-	private static string AxisTitle(ChartAxisDto? axis) => axis is null ? string.Empty : $"{axis.ResolvedName} [{axis.Unit}]";
+	private static string AxisTitle(ChartAxisDto? axis) => axis?.ResolvedName ?? string.Empty;
 
 	private static string Label(double value, ChartAxisDto? axis)
 	{
