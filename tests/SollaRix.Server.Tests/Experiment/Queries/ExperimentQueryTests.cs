@@ -1,4 +1,5 @@
 using Autofac;
+using System.Linq.Expressions;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellsGroups;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.TestCells;
 using SollaRix.Server.Contract.Infrastructure.Queries;
@@ -30,6 +31,14 @@ public class ExperimentQueryTests
         public List<IConcurrentSignalRMessage> Sent { get; } = new();
         public Task NotifyAsync(IConcurrentSignalRMessage message) { lock (Sent) Sent.Add(message); return Task.CompletedTask; }
         public Task StartSignalRMessageQueueAsync() => Task.CompletedTask;
+    }
+
+    private sealed class Experiments : IReadModelReader<ExperimentModel>
+    {
+        public List<ExperimentModel> Items { get; } = new();
+        public string CollectionName { get; set; } = nameof(ExperimentModel);
+        public IQueryable<ExperimentModel> Get() => Items.AsQueryable();
+        public IQueryable<TItem> HasFlags<TItem, TProperty, TEnum>(IQueryable<TItem> items, Expression<Func<TItem, TProperty>> itemPropertyExpression, params TEnum[] enumValues) where TEnum : Enum => throw new NotSupportedException();
     }
 
     private static Task<ContextTestKit> StartAsync() => ContextTestKit.StartAsync(builder =>
@@ -126,5 +135,20 @@ public class ExperimentQueryTests
         remove.ChannelId = insert.ChannelId;
         Assert.True((await kit.SendAsync(remove)).IsSuccessful);
         await kit.WaitForAsync<TestCell>(item => item.ResponseId == cellId && item.InsertedStateEnum == InsertedStateEnum.Removed);
+    }
+
+    [Fact]
+    public async Task The_experiment_list_filter_matches_a_number_as_text_and_a_state_name_as_state()
+    {
+        var experiments = new Experiments();
+        experiments.Items.Add(new ExperimentModel(Guid.NewGuid(), 0, "Aging 2", "R-1", "", DateTimeOffset.Now));
+        experiments.Items.Add(new ExperimentModel(Guid.NewGuid(), 0, "Cycling", "R-3", "", DateTimeOffset.Now) { State = ExperimentState.Running });
+        var handler = new GetFilteredExperiment(experiments);
+
+        var byNumber = await handler.HandleAsync(new GetFilteredQuery { Filter = "2" }, CancellationToken.None);
+        var byState = await handler.HandleAsync(new GetFilteredQuery { Filter = "running" }, CancellationToken.None);
+
+        Assert.Equal("Aging 2", Assert.Single(byNumber.Responses).Name);
+        Assert.Equal("Cycling", Assert.Single(byState.Responses).Name);
     }
 }

@@ -37,9 +37,9 @@ public class
 
 
     /// <summary>
-    /// An empty or null filter matches everything. A filter that parses as an ExperimentState,
-    /// ignoring case, matches only that state. Any other text matches Name, Description or RefId
-    /// case-insensitively.
+    /// An empty or null filter matches everything. A filter that names an ExperimentState,
+    /// ignoring case, matches only that state. Any other text, numbers included, matches Name,
+    /// Description or RefId case-insensitively.
     /// </summary>
     private static Expression<Func<Experiment, bool>> FilterExperiments(GetFilteredQuery query)
     {
@@ -48,9 +48,8 @@ public class
             return experiment => true;
         }
 
-        // Numeric text also parses as an enum value, so a filter like "2" selects by state rather
-        // than by text.
-        if (Enum.TryParse(query.Filter, true, out ExperimentState state))
+        // Numeric text would also parse as an enum value; it is matched as text.
+        if (!int.TryParse(query.Filter, out _) && Enum.TryParse(query.Filter, true, out ExperimentState state))
         {
             return experiment => experiment.State == state;
         }
