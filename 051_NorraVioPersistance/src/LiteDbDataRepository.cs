@@ -92,8 +92,10 @@ public class LiteDbDataRepository : IDataRepository
 
     private static int GetOutputFileId(ScriptExecutionId id, string fileName)
     {
-        // Math.Abs throws OverflowException when the combined hash is int.MinValue.
-        return Math.Abs(System.HashCode.Combine(id, fileName));
+        // A SHA-256 of run and file name, so every process computes the same id; the sign bit is
+        // masked off.
+        return BitConverter.ToInt32(System.Security.Cryptography.SHA256.HashData(
+            System.Text.Encoding.UTF8.GetBytes($"{id}/{fileName}"))) & int.MaxValue;
     }
 
     public void AddData(ICollection<ScriptExecutionOutputLineDto> lines)
@@ -166,14 +168,16 @@ public class LiteDbDataRepository : IDataRepository
 
     public Measurement? GetFile(ScriptExecutionId scriptExecutionId, string fileName)
     {
-        // Lookup uses the unbumped hash, so a file whose id was shifted on a clash in AddHeader is
-        // not found here.
-        var fileId = GetOutputFileId(scriptExecutionId, fileName);
-        var header = _header.Query().Where(i => i.PositiveHashForIndex == fileId).FirstOrDefault();
+        // The header is found by run and file name; its stored id, also one shifted on a clash in
+        // AddHeader, keys the lines.
+        var header = _header.Query().Where(i => i.ScriptExecutionId == scriptExecutionId && i.FileName == fileName)
+            .FirstOrDefault();
         if (header == null)
         {
             return null;
         }
+
+        var fileId = header.PositiveHashForIndex;
 
         // The FileName filter keeps lines of another file that happens to share this hash out of
         // the result.
@@ -405,10 +409,9 @@ public class LiteDbDataRepository : IDataRepository
         var from = ComputeUniqueId(header, fromLineNumber);
         var to = ComputeUniqueId(header, toLineNumber);
 
-        // Find returns the first match in the window, not necessarily the highest line number in
-        // it.
-        var result = _data.Find(Query.Between(nameof(ScriptExecutionOutputLine.UniqueIndex), from, to), 0, 1)
-            .FirstOrDefault();
+        // The line with the highest line number in the window is the last.
+        var result = _data.Find(Query.Between(nameof(ScriptExecutionOutputLine.UniqueIndex), from, to))
+            .MaxBy(i => i.LineNumber);
 
         return result;
     }

@@ -5,6 +5,7 @@ using System.CommandLine;
 using System.Globalization;
 using NorraVio.Core.Extensions;
 using NorraVio.Scripts;
+using NorraVio.Scripts.Data;
 using NorraVio.Scripts.Messages;
 using NorraVio.Scripts.State;
 using NorraVio.Board.Messages;
@@ -77,6 +78,40 @@ public class DaemonRulesTests
         Assert.Null(repository.GetFile(deleted, "data.txt"));
         Assert.Equal(["0", "1", "2"], repository.GetFile(kept, "data.txt")!.Values.Select(v => v["t"]));
         Assert.Empty(repository.GetFileValues(orphan, 0, 3));
+    }
+
+    [Fact]
+    public void A_file_stored_under_an_id_of_an_earlier_process_is_downloaded_again()
+    {
+        using var db = new LiteDatabase(new MemoryStream());
+        var repository = new LiteDbDataRepository(db, NullLogger<LiteDbDataRepository>.Instance);
+        var id = new ScriptExecutionId(Guid.NewGuid(), 1);
+        var header = new ScriptExecutionOutput
+        {
+            ScriptExecutionId = id, FileName = "Generated.txt", PositiveHashForIndex = 12345,
+            FieldTypes = [new() { Name = "t", Unit = "s", FieldType = "double" }]
+        };
+        db.GetCollection<ScriptExecutionOutput>("header").Insert(header);
+        repository.AddData(header, new Dictionary<string, string> { ["t"] = "0" }, 0);
+
+        Assert.Equal("0", Assert.Single(repository.GetFile(id, "Generated.txt")!.Values)["t"]);
+    }
+
+    [Fact]
+    public void The_last_line_number_of_a_stored_file_is_its_highest_line()
+    {
+        using var db = new LiteDatabase(new MemoryStream());
+        var repository = new LiteDbDataRepository(db, NullLogger<LiteDbDataRepository>.Instance);
+        var id = new ScriptExecutionId(Guid.NewGuid(), 1);
+        var header = repository.AddHeader(new("", id, Guid.Empty, "", Guid.Empty, "", Guid.Empty, "", null, null, null),
+            "Generated.txt", [new() { Name = "t", Unit = "s", FieldType = "double" }]);
+        repository.AddData(Enumerable.Range(0, 1500).Select(line => new ScriptExecutionOutputLineDto
+        {
+            ScriptExecutionId = id, FileName = "Generated.txt", LineNumber = line, Record = true, Header = header,
+            Values = new Dictionary<string, string> { ["t"] = $"{line}" }
+        }).ToList());
+
+        Assert.Equal(1499, repository.GetLastLineNumber(header));
     }
 
     [Fact]
