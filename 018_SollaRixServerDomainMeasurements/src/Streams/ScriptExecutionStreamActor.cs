@@ -373,13 +373,6 @@ public class ScriptExecutionStreamActor : Actor<object>,
             yield break;
         }
 
-        // With no stored line there is nothing to measure relative values against, so all filters
-        // are dropped, including absolute ones.
-        if (lastLine == null)
-        {
-            yield break;
-        }
-
         foreach (var singleFilter in filter)
         {
             foreach (var range in singleFilter.Ranges)
@@ -387,8 +380,9 @@ public class ScriptExecutionStreamActor : Actor<object>,
                 if (range.FilterTypeFrom == ChartSeriesValueFilterTypeDto.RelativeFromLast || range.FilterTypeTo == ChartSeriesValueFilterTypeDto.RelativeFromLast)
                 {
                     // A field missing from the line counts as "0", so a relative start is then
-                    // taken from zero.
-                    var lastLineValue = lastLine.Values.GetValueOrDefault(singleFilter.FieldName, "0");
+                    // taken from zero. With no stored line there is nothing to measure relative
+                    // values against, so the relative range is dropped; absolute ranges still apply.
+                    var lastLineValue = lastLine?.Values.GetValueOrDefault(singleFilter.FieldName, "0");
                     if (lastLineValue == null)
                     {
                         continue;
