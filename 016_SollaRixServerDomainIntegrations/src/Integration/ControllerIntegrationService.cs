@@ -125,14 +125,6 @@ IQueryHandler<GetControllerIntegrationQuery, SingleResult<IntegrationControllerD
             return SingleResult<IntegrationControllerDto>.Empty;
         }
 
-        // A controller is returned only if at least one channel has both a test cell id and a
-        // non-blank tag; otherwise the result is empty, even though the controller exists. The
-        // list query does not apply this filter.
-        if (controller.State.Channels.Where(channel => channel.Cell?.TestCellId != null &&  !string.IsNullOrWhiteSpace(channel.Cell.CellTag)).ToArray().Length == 0)
-        {
-            return SingleResult<IntegrationControllerDto>.Empty;
-        }
-
         IntegrationControllerDto controllerDto = ToControllerDto(controller);
 
         return controllerDto;
