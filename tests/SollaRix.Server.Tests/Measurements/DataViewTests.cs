@@ -5,6 +5,7 @@ using SollaRix.Server.Commands;
 using SollaRix.Server.Domain.Common.Contract.Charts;
 using SollaRix.Server.Domain.Common.Contract.LuaContents.Models;
 using SollaRix.Server.Domain.Measurements.Contract.DataViews;
+using SollaRix.Server.Domain.Measurements.Contract.Templates.Requests;
 using SollaRix.Server.Domain.Measurements.DataViews.Services;
 using SollaRix.Server.Domain.Measurements.Extensions;
 using SollaRix.Server.Domain.Measurements.Validators;
@@ -23,12 +24,7 @@ public class DataViewTests(PostgresFixture postgres)
         var database = postgres.CreateDatabase();
         var provider = await DataCollectorTests.MigratedAsync(database);
         var execution = await DataCollectorTests.StoreRunAsync(database, provider, ["Output-Impedance.txt"]);
-        var container = new ContainerBuilder().Build();
-        var service = new DataViewService(provider.GetRequiredService<DataViewRepository>(),
-            new DataViewCommandValidatorCollection(container), new ScriptExecutionCommandValidatorCollection(container),
-            provider.GetRequiredService<ScriptExecutionRepository>(), provider.GetRequiredService<ScriptExecutionOutputRepository>(),
-            NullLogger<DataViewService>.Instance, provider.GetRequiredService<ChartsTemplateRepository>(),
-            provider.GetRequiredService<ScriptExecutionTestCellRepository>());
+        var service = Service(provider);
 
         var templateName = new LuaScriptContent("-- @meta template: EIS\nec.print(3, 'hello')").GetMetadateTemplateName();
         await database.InTransactionAsync(t => service.CreateDefaultScriptExecutionDataViewAsync(execution, null, new(), templateName, null, t));
@@ -50,5 +46,48 @@ public class DataViewTests(PostgresFixture postgres)
         Assert.True(nyquist.AspectRatioOneToOne);
         Assert.Equal(["Im(Z12)", "Im(Z1)", "Im(Z2)"], nyquist.Series.Select(s => ((ChartSeriesDatabaseFieldDto)s.YField).Name));
         Assert.All(dataView.Charts.SelectMany(c => c.Series), s => Assert.Equal(slot.SlotId, s.SourceSlotId));
+    }
+
+    [Fact]
+    public async Task A_duplicated_chart_takes_the_sent_zoom_and_series_visibility_and_the_source_chart_keeps_its_own()
+    {
+        var database = postgres.CreateDatabase();
+        var provider = await DataCollectorTests.MigratedAsync(database);
+        var execution = await DataCollectorTests.StoreRunAsync(database, provider, ["Output-Impedance.txt"]);
+        var service = Service(provider);
+        var dataViews = provider.GetRequiredService<DataViewRepository>();
+        await database.InTransactionAsync(t => service.CreateDefaultScriptExecutionDataViewAsync(execution, null, new(), "EIS", null, t));
+        var view = (await database.InTransactionAsync(t => dataViews.LoadForScriptExecutionsAsync([execution.Id], t))).Single();
+        var source = view.Charts[0];
+        ChartUiSettings zoomed = new()
+        {
+            ChartId = source.Id, XAxis = new() { From = "0", To = "5" }, YAxis = new() { From = "-2", To = "0" },
+            Series = source.Series.Select(_ => new ChartSeriesUiSettings { IsVisible = false }).ToArray()
+        };
+
+        await database.InTransactionAsync(t => service.HandleAsync(new CommandContext<DataViewChartDuplicateCommand>
+        {
+            Command = new() { DataViewId = view.Id, ChartIds = [source.Id], Charts = [zoomed] },
+            Transaction = t, CancellationToken = default
+        }));
+
+        var charts = (await database.InTransactionAsync(t => dataViews.LoadForScriptExecutionsAsync([execution.Id], t))).Single().Charts;
+        var (kept, copy) = (charts.Single(c => c.Id == source.Id), charts.Single(c => c.Position == 1));
+        Assert.Equal((source.XAxes[0].InitialVisibleRange, source.YAxes[0].InitialVisibleRange), (kept.XAxes[0].InitialVisibleRange, kept.YAxes[0].InitialVisibleRange));
+        Assert.Equal(source.Series.Select(s => s.InitiallyVisible), kept.Series.Select(s => s.InitiallyVisible));
+        Assert.Equal(("0", "5"), (copy.XAxes[0].InitialVisibleRange!.From, copy.XAxes[0].InitialVisibleRange!.To));
+        Assert.All(copy.Series, s => Assert.False(s.InitiallyVisible));
+    }
+
+    private static DataViewService Service(IServiceProvider provider)
+    {
+        var builder = new ContainerBuilder();
+        builder.RegisterType<DuplicateDataViewChartCommandValidator>();
+        var container = builder.Build();
+        return new DataViewService(provider.GetRequiredService<DataViewRepository>(),
+            new DataViewCommandValidatorCollection(container), new ScriptExecutionCommandValidatorCollection(container),
+            provider.GetRequiredService<ScriptExecutionRepository>(), provider.GetRequiredService<ScriptExecutionOutputRepository>(),
+            NullLogger<DataViewService>.Instance, provider.GetRequiredService<ChartsTemplateRepository>(),
+            provider.GetRequiredService<ScriptExecutionTestCellRepository>());
     }
 }

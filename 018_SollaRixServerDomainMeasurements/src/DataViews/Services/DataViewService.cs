@@ -299,9 +299,10 @@ public class DataViewService : IDataViewService,
             // First throws if a requested chart id is not in the view. A duplicate made earlier in
             // this loop is also in the list, but it has a fresh id and cannot match.
             var chart = chartsResult.First(i=>i.Id == chartId);
-            // The record copy is shallow: the duplicate shares the Series and axis collections
-            // with the source chart.
-            var duplicatedChartSettings = chart with { Id = Guid.NewGuid() };
+            // The axes and series are copied too, so the UI settings applied to the duplicate leave
+            // the source chart's initial ranges and series visibility unchanged.
+            var duplicatedChartSettings = chart with { Id = Guid.NewGuid(), XAxes = chart.XAxes.Select(a => a with { }).ToArray(),
+                YAxes = chart.YAxes.Select(a => a with { }).ToArray(), Series = chart.Series.Select(s => s with { }).ToArray() };
 
             // The request's UI settings for the source chart are retargeted to the copy, so
             // ApplyUiSettingsToChart changes the duplicate and not the original.
