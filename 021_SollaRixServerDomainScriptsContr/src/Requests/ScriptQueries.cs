@@ -11,7 +11,7 @@ public record GetScriptQuery : ISingleQuery<ScriptDto>
 }
 
 [EntityInformation(Name = ScriptConstants.ScriptEntityName)]
-public record GetSingleScriptListItemQuery : ISingleQuery<ScriptListItemDto>
+public record GetSingleScriptListItemQuery : ISubscribableSingleQuery<ScriptListItemDto>
 {
     public Guid ScriptId { get; init; }
 }
