@@ -149,10 +149,12 @@ public class ExportScriptService :
     public async Task TrySetDefaultScriptTemperaturesAsync(Guid experimentId, Guid groupId, SharedTransaction transaction)
     {
         var experimentScripts = await _scriptRepository.LoadAllByExperimentAsync(experimentId, groupId, transaction).ConfigureAwait(false);
-        // The inner check only saves scripts whose start temperature is set, but the filter keeps
-        // only those where it is null, so nothing is saved here.
+        var temperature = await _scriptExperimentService.GetDefaultStartTemperatureForScriptAsync(experimentId, groupId, transaction).ConfigureAwait(false);
+        // Scripts without a start temperature take the chamber's common set point (no wait); with
+        // no common set point they stay without one and nothing is saved.
         foreach (var es in experimentScripts.Where(i => i.Target.AsExperimentTarget().StartTemperature == null))
         {
+            es.Target.AsExperimentTarget().StartTemperature = temperature == null ? null : new ExperimentScriptStartTemperature { Temperature = temperature.Value, WaitInMinutes = 0 };
             if (es.Target.AsExperimentTarget().StartTemperature != null)
             {
                 await _scriptRepository.CreateOrUpdateAsync(es, transaction).ConfigureAwait(false);
