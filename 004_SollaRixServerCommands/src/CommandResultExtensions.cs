@@ -72,7 +72,8 @@ public static class CommandResultExtensions
 				Operation = new OperationDto()
 				{
 					Id = accepted.Operation.Id
-				}
+				},
+				Reason = accepted.Reason.ToReasonDto()
 			};
 		}
 		

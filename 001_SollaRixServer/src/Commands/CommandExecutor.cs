@@ -285,6 +285,12 @@ public sealed class CommandExecutor : ICommandExecutor
 				{
 					DelayedBackgroundOperation operation = new DelayedBackgroundOperation(acceptedCommandResult.Operation);
 					_backgroundJobScheduler.Queue(operation);
+					// Warnings collected in the context go with the accepted result, as with the
+					// results below.
+					if (acceptedCommandResult.Reason == null && context.Messages.Count > 0)
+					{
+						return new AcceptedCommandResult { Operation = acceptedCommandResult.Operation, Reason = new Reason(context.Messages.ToArray()) };
+					}
 					return result;
 				}
 			case EntityCommandResult entityCommandResult:

@@ -225,6 +225,21 @@ public class ScriptAndSystemHostTests(ServerHostFixture host)
         Assert.Contains(name, queried.GetProperty("value").ToString());
     }
 
+    [Fact]
+    public async Task Saving_a_lua_script_with_a_syntax_error_over_the_web_client_hub_answers_the_warning()
+    {
+        await using var connection = new HubConnectionBuilder().WithUrl(new Uri(host.Client.BaseAddress!, "webclienthub")).Build();
+        await connection.StartAsync();
+
+        // The editor's save: the script is stored, and the syntax check's warning comes back with it.
+        var saved = await connection.InvokeAsync<JsonElement>("ExecuteAsync", "internal", "CreateOrUpdateScriptCommand",
+            $$$"""{"name":"L-{{{Guid.NewGuid().ToString("N")[..8]}}}","description":"","scriptTarget":{"_t":"master"},"content":{"_t":"lua","code":"if x then"}}""");
+
+        var result = saved.GetProperty("result");
+        Assert.Equal("accepted", result.GetProperty("_t").GetString());
+        Assert.Contains("has a syntax error", result.GetProperty("reason").ToString());
+    }
+
     /// <summary>
     /// The command or query types that a handler of the SollaRix assemblies takes.
     /// </summary>
