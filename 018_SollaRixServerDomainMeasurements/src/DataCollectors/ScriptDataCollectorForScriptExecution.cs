@@ -235,7 +235,7 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
             var (timeout, estimatedSize, lineCount) = await GetMaxTAsync(State.ScriptExecution, transaction).ConfigureAwait(false);
             State.ScriptExecution.StatisticsCache.Time = timeout;
             State.ScriptExecution.StatisticsCache.LineCount = lineCount;
-            State.ScriptExecution.StatisticsCache.EstimatedFileSizeInMb = estimatedSize;
+            State.ScriptExecution.StatisticsCache.EstimatedFileSizeInMb = estimatedSize / 1024d / 1024d;
             foreach (var output in outputs) {
                 var maxLine = await _scriptExecutionOutputRepository.GetLatestLinesAsync(scriptExecutionId, output.Name, [], transaction).ConfigureAwait(false);
                 // Resumes after the highest stored line; with no stored lines the latest-line
