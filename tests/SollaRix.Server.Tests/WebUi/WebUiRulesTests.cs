@@ -1,10 +1,15 @@
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using SollaRix.Server.WebUi.Documentations;
 using SollaRix.Server.WebUi.Shared.Controls.Grids;
 using SollaRix.Server.WebUi.Shared.Controls.Grids.DataProviders;
 using SollaRix.Server.WebUi.Shared.Dialogs;
 using SollaRix.Server.WebUi.Shared.Modals;
 using SollaRix.Server.WebUi.Utils;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.JSInterop;
 
 namespace SollaRix.Server.Tests.WebUi;
@@ -39,6 +44,22 @@ public class WebUiRulesTests
 
         Assert.Equal(["alps"], page);
         Assert.Equal(3, total);
+    }
+
+    [Fact]
+    public async Task Grid_pager_offers_the_first_and_last_page_and_the_pages_around_the_current_one()
+    {
+        await using var renderer = new HtmlRenderer(new ServiceCollection().BuildServiceProvider(), NullLoggerFactory.Instance);
+        var html = await renderer.Dispatcher.InvokeAsync(async () => (await renderer.RenderComponentAsync<ElGrid<int>>(ParameterView.FromDictionary(new Dictionary<string, object?>
+        {
+            ["DataProvider"] = new InMemoryElGridDataProvider<int>(Enumerable.Range(0, 1000).ToList()),
+            ["ItemKeySelector"] = (Func<int, Guid>)(i => new Guid(i, 0, 0, new byte[8])),
+            ["Settings"] = new ElGridSettings { InitialPageIndex = 49, InitialPageSize = 10 },
+        }))).ToHtmlString());
+
+        var pages = Regex.Matches(html, "class=\"page-link\"[^>]*>(\\d+)<").Select(m => m.Groups[1].Value);
+
+        Assert.Equal(["1", "48", "49", "50", "51", "52", "100"], pages);
     }
 
     [Fact]
