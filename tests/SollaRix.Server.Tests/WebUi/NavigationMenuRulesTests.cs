@@ -1,14 +1,29 @@
+using System.Net;
+using System.Net.Http.Json;
 using System.Reactive.Subjects;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 using SollaRix.Server.Commands.Contract;
 using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.Streams;
 using SollaRix.Server.Domain.Systems.Contract.Statistics;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Results;
+using SollaRix.Server.Utils.Common.Json;
+using SollaRix.Server.Utils.Common.Reasons;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.Navigations.Menus;
 using SollaRix.Server.WebUi.Shared.Menus;
+using SollaRix.Server.WebUi.Settings;
 using SollaRix.Server.WebUi.Shared.Services;
+using SollaRix.Server.WebUi.Shared.Toasts;
+using SollaRix.Server.WebUi.Utils;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.RenderTree;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.JSInterop;
 
 namespace SollaRix.Server.Tests.WebUi;
 
@@ -56,6 +71,132 @@ public class NavigationMenuRulesTests
         var update = (await menu).Single(i => i.Text == "System").SubItems[1];
 
         Assert.Equal(["update/automatic", "update/manual"], update.SubItems.Select(i => i.Href));
+    }
+
+    [Theory]
+    [InlineData(null)]
+    [InlineData("No connection could be made to localhost:22")]
+    public async Task System_Logs_opens_a_page_that_downloads_the_last_logs_or_shows_the_servers_error(string? sshError)
+    {
+        AppSettings.ServerUrl = "http://server.test/";
+        var logs = NavigationStructure.GenerateNavMenuStructure(isLinux: true, isDevelopment: false)
+            .Single(i => i.Text == "System").SubItems.Single(i => i.Text == "Logs");
+        var page = typeof(NavigationStructure).Assembly.GetTypes()
+            .Single(t => t.GetCustomAttributes<RouteAttribute>().Any(r => r.Template == "/" + logs.Href));
+        var server = new LogsServer(sshError);
+        var browser = new DownloadingBrowser();
+        var services = new ServiceCollection()
+            .AddSingleton(new HttpClient(server) { BaseAddress = new Uri("http://server.test/") })
+            .AddSingleton<IJSRuntime>(browser)
+            .AddSingleton<IToastService, ToastService>()
+            .AddSingleton<DownloadFileService>()
+            .BuildServiceProvider();
+        using var renderer = new PageRenderer(services);
+
+        var id = await renderer.RenderAsync(page);
+        await renderer.ClickAsync(id, "Download");
+
+        const string zip = "/api/downloadFile/GetLastLogsQuery?fileCount=1";
+        Assert.Equal(zip, server.Asked);
+        if (sshError is null)
+        {
+            Assert.EndsWith(zip, browser.Downloaded);
+        }
+        else
+        {
+            Assert.Null(browser.Downloaded);
+            Assert.Contains(renderer.Texts(id), t => t.Contains(sshError));
+        }
+    }
+
+    /// <summary>The download route as DownloadFileController answers it: the zip, or the handler's exception as a query result.</summary>
+    private class LogsServer(string? sshError) : HttpMessageHandler
+    {
+        public string? Asked { get; private set; }
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            Asked = request.RequestUri!.PathAndQuery;
+            return Task.FromResult(sshError is null
+                ? new HttpResponseMessage(HttpStatusCode.OK) { Content = new ByteArrayContent([0x50, 0x4b, 5, 6]) }
+                : new HttpResponseMessage(HttpStatusCode.BadRequest)
+                {
+                    Content = JsonContent.Create(Result.Fail<object>(new Exception(sshError), "Failed handling GetLastLogsQuery").ToQueryResultDto(),
+                        options: JsonOptionsProvider.Options)
+                });
+        }
+    }
+
+    /// <summary>The browser functions of app.js the page reaches: a file download by its address.</summary>
+    private class DownloadingBrowser : IJSRuntime
+    {
+        public string? Downloaded { get; private set; }
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args)
+        {
+            Assert.Equal("triggerFileDownload", identifier);
+            Downloaded = (string)args![1]!;
+            return ValueTask.FromResult(default(TValue)!);
+        }
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
+            => InvokeAsync<TValue>(identifier, args);
+    }
+
+    /// <summary>Renders a page and clicks its buttons through the renderer's event handlers, as the browser does.</summary>
+    private class PageRenderer(IServiceProvider services) : Renderer(services, NullLoggerFactory.Instance)
+    {
+        public override Dispatcher Dispatcher { get; } = Dispatcher.CreateDefault();
+
+        public Task<int> RenderAsync(Type page) => Dispatcher.InvokeAsync(async () =>
+        {
+            var id = AssignRootComponentId(InstantiateComponent(page));
+            await RenderRootComponentAsync(id);
+            return id;
+        });
+
+        public Task ClickAsync(int id, string text) => Dispatcher.InvokeAsync(() =>
+            DispatchEventAsync(Walk(id).First(t => t.Text.Contains(text) && t.Click != 0).Click, null, new MouseEventArgs()));
+
+        /// <summary>The texts the page shows, in order.</summary>
+        public List<string> Texts(int id) => Walk(id).Select(t => t.Text).ToList();
+
+        /// <summary>Each text of the component and its children, with the click handler of the button it sits in.</summary>
+        private IEnumerable<(string Text, ulong Click)> Walk(int id, ulong click = 0)
+        {
+            var frames = GetCurrentRenderTreeFrames(id);
+            return Walk(frames.Array, 0, frames.Count, click).ToList();
+        }
+
+        private IEnumerable<(string Text, ulong Click)> Walk(RenderTreeFrame[] frames, int start, int end, ulong click)
+        {
+            for (var i = start; i < end; i++)
+            {
+                var frame = frames[i];
+                if (frame.FrameType == RenderTreeFrameType.Element)
+                {
+                    var onclick = frames.Skip(i + 1).TakeWhile(a => a.FrameType == RenderTreeFrameType.Attribute)
+                        .FirstOrDefault(a => a.AttributeName == "onclick").AttributeEventHandlerId;
+                    foreach (var text in Walk(frames, i + 1, i + frame.ElementSubtreeLength, frame.ElementName == "button" && onclick != 0 ? onclick : click))
+                        yield return text;
+                    i += frame.ElementSubtreeLength - 1;
+                }
+                else if (frame.FrameType == RenderTreeFrameType.Component)
+                {
+                    foreach (var text in Walk(frame.ComponentId, click))
+                        yield return text;
+                    i += frame.ComponentSubtreeLength - 1;
+                }
+                else if (frame.FrameType == RenderTreeFrameType.Text)
+                    yield return (frame.TextContent, click);
+                else if (frame.FrameType == RenderTreeFrameType.Markup)
+                    yield return (frame.MarkupContent, click);
+            }
+        }
+
+        protected override void HandleException(Exception exception) => ExceptionDispatchInfo.Capture(exception).Throw();
+
+        protected override Task UpdateDisplayAsync(in RenderBatch renderBatch) => Task.CompletedTask;
     }
 
     /// <summary>A Linux server that answers only once it is connected, as the hub does.</summary>
