@@ -97,8 +97,8 @@ public class Home : ComponentBase
 			            __builder2.AddAttribute(35, "ValueTemplate", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
 			                __builder3.OpenElement(36, "div");
 			                __builder3.AddMarkupContent(37, "\n\t\t\t\t\t\t\t\t\tCPU: ");
-			                // CPU load is taken as a fraction and scaled to a whole percent, e.g.
-			                // 0.437 shows "44%". A missing value shows "0%".
+			                // CPU, RAM and disk load come as fractions and are scaled to a whole
+			                // percent, e.g. 0.437 shows "44%". A missing value shows "0%".
 			                __builder3.AddContent(38, $"{(pc.Utilization?.CpuUtilisation ?? 0d) * 100d:0}%");
 			                __builder3.CloseElement();
 			                __builder3.AddMarkupContent(39, "\n\t\t\t\t\t\t\t\t");
@@ -110,16 +110,13 @@ public class Home : ComponentBase
 			                __builder3.AddMarkupContent(44, "\n\t\t\t\t\t\t\t\t");
 			                __builder3.OpenElement(45, "div");
 			                __builder3.AddMarkupContent(46, "\n\t\t\t\t\t\t\t\t\tRAM: ");
-			                // RAM and disk values are printed as they come, with "%" appended and
-			                // no scaling. Changing their units would need the CPU handling
-			                // instead.
-			                __builder3.AddContent(47, pc.Utilization?.RamUtilisation ?? 0d);
+			                __builder3.AddContent(47, $"{(pc.Utilization?.RamUtilisation ?? 0d) * 100d:0}");
 			                __builder3.AddMarkupContent(48, "%\n\t\t\t\t\t\t\t\t");
 			                __builder3.CloseElement();
 			                __builder3.AddMarkupContent(49, "\n\t\t\t\t\t\t\t\t");
 			                __builder3.OpenElement(50, "div");
 			                __builder3.AddMarkupContent(51, "\n\t\t\t\t\t\t\t\t\tDisk: ");
-			                __builder3.AddContent(52, pc.Utilization?.HddUtilisation ?? 0d);
+			                __builder3.AddContent(52, $"{(pc.Utilization?.HddUtilisation ?? 0d) * 100d:0}");
 			                __builder3.AddMarkupContent(53, "%\n\t\t\t\t\t\t\t\t");
 			                __builder3.CloseElement();
 			            }));
