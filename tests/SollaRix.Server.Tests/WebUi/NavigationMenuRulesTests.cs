@@ -2,7 +2,6 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Reactive.Subjects;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using SollaRix.Server.Commands.Contract;
 using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.Streams;
@@ -19,10 +18,7 @@ using SollaRix.Server.WebUi.Shared.Services;
 using SollaRix.Server.WebUi.Shared.Toasts;
 using SollaRix.Server.WebUi.Utils;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.RenderTree;
-using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.JSInterop;
 
 namespace SollaRix.Server.Tests.WebUi;
@@ -93,7 +89,7 @@ public class NavigationMenuRulesTests
             .BuildServiceProvider();
         using var renderer = new PageRenderer(services);
 
-        var id = await renderer.RenderAsync(page);
+        var (id, _) = await renderer.RenderAsync(page);
         await renderer.ClickAsync(id, "Download");
 
         const string zip = "/api/downloadFile/GetLastLogsQuery?fileCount=1";
@@ -141,62 +137,6 @@ public class NavigationMenuRulesTests
 
         public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
             => InvokeAsync<TValue>(identifier, args);
-    }
-
-    /// <summary>Renders a page and clicks its buttons through the renderer's event handlers, as the browser does.</summary>
-    private class PageRenderer(IServiceProvider services) : Renderer(services, NullLoggerFactory.Instance)
-    {
-        public override Dispatcher Dispatcher { get; } = Dispatcher.CreateDefault();
-
-        public Task<int> RenderAsync(Type page) => Dispatcher.InvokeAsync(async () =>
-        {
-            var id = AssignRootComponentId(InstantiateComponent(page));
-            await RenderRootComponentAsync(id);
-            return id;
-        });
-
-        public Task ClickAsync(int id, string text) => Dispatcher.InvokeAsync(() =>
-            DispatchEventAsync(Walk(id).First(t => t.Text.Contains(text) && t.Click != 0).Click, null, new MouseEventArgs()));
-
-        /// <summary>The texts the page shows, in order.</summary>
-        public List<string> Texts(int id) => Walk(id).Select(t => t.Text).ToList();
-
-        /// <summary>Each text of the component and its children, with the click handler of the button it sits in.</summary>
-        private IEnumerable<(string Text, ulong Click)> Walk(int id, ulong click = 0)
-        {
-            var frames = GetCurrentRenderTreeFrames(id);
-            return Walk(frames.Array, 0, frames.Count, click).ToList();
-        }
-
-        private IEnumerable<(string Text, ulong Click)> Walk(RenderTreeFrame[] frames, int start, int end, ulong click)
-        {
-            for (var i = start; i < end; i++)
-            {
-                var frame = frames[i];
-                if (frame.FrameType == RenderTreeFrameType.Element)
-                {
-                    var onclick = frames.Skip(i + 1).TakeWhile(a => a.FrameType == RenderTreeFrameType.Attribute)
-                        .FirstOrDefault(a => a.AttributeName == "onclick").AttributeEventHandlerId;
-                    foreach (var text in Walk(frames, i + 1, i + frame.ElementSubtreeLength, frame.ElementName == "button" && onclick != 0 ? onclick : click))
-                        yield return text;
-                    i += frame.ElementSubtreeLength - 1;
-                }
-                else if (frame.FrameType == RenderTreeFrameType.Component)
-                {
-                    foreach (var text in Walk(frame.ComponentId, click))
-                        yield return text;
-                    i += frame.ComponentSubtreeLength - 1;
-                }
-                else if (frame.FrameType == RenderTreeFrameType.Text)
-                    yield return (frame.TextContent, click);
-                else if (frame.FrameType == RenderTreeFrameType.Markup)
-                    yield return (frame.MarkupContent, click);
-            }
-        }
-
-        protected override void HandleException(Exception exception) => ExceptionDispatchInfo.Capture(exception).Throw();
-
-        protected override Task UpdateDisplayAsync(in RenderBatch renderBatch) => Task.CompletedTask;
     }
 
     /// <summary>A Linux server that answers only once it is connected, as the hub does.</summary>

@@ -1,11 +1,22 @@
 using System.Globalization;
+using System.Reflection;
 using SollaRix.Server.Domain.Common.Contract.ComposerContents.Models;
+using SollaRix.Server.Domain.Common.Contract.Scripts;
 using SollaRix.Server.Domain.Scripts.ComposerContents.ComposerLuaGenerators;
+using SollaRix.Server.WebUi;
+using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.Scripts.Composer.Steps.Limits.LimitGroup.Limit;
+using SollaRix.Server.WebUi.ErrorHandling;
+using SollaRix.Server.WebUi.Shared.Scripts;
+using SollaRix.Server.WebUi.Shared.Toasts;
+using Havit.Blazor.Components.Web.Bootstrap;
+using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
 
 namespace SollaRix.Server.Tests.WebUi;
 
-/// <summary>Rules of the composer UI that the server's Lua generation relies on.</summary>
+/// <summary>Rules of the script UI: the composer's limits the server's Lua generation relies on, the import dialog's list.</summary>
 public class ScriptUiRulesTests
 {
     /// <summary>
@@ -34,5 +45,50 @@ public class ScriptUiRulesTests
                 Assert.Equal(250 * factor, double.Parse(parts[^1], CultureInfo.InvariantCulture), 9);
             }
         }
+    }
+
+    [Fact]
+    public async Task Import_dialog_lists_the_scripts_a_drop_added_before_a_rejected_file()
+    {
+        var services = new ServiceCollection()
+            .AddLogging()
+            .AddSingleton<IToastService, ToastService>()
+            .AddSingleton<IErrorService, ErrorService>()
+            .AddSingleton(DispatchProxy.Create<IServerConnection, NoServer>())
+            .AddSingleton<IJSRuntime, NoScript>()
+            .BuildServiceProvider();
+        using var renderer = new PageRenderer(services);
+        var (id, dialog) = await renderer.RenderAsync(typeof(ImportScriptDialog));
+        await renderer.Dispatcher.InvokeAsync(() => { _ = ((ImportScriptDialog)dialog).ShowAsync(); });
+        var dropZone = renderer.Find<HxInputFileDropZone>(id)!;
+
+        await renderer.Dispatcher.InvokeAsync(() => dropZone.OnChange.InvokeAsync(new InputFileChangeEventArgs([new DroppedFile("pump.lua"), new DroppedFile("notes.txt")])));
+
+        var texts = renderer.Texts(id);
+        Assert.Contains(texts, t => t.Contains("not a valid script file"));
+        Assert.Single(texts, t => t == ScriptTypeDto.Lua.ToDescriptionString());
+    }
+
+    private class DroppedFile(string name) : IBrowserFile
+    {
+        public string Name => name;
+        public DateTimeOffset LastModified => DateTimeOffset.UnixEpoch;
+        public long Size => 3;
+        public string ContentType => "";
+        public Stream OpenReadStream(long maxAllowedSize = 512000, CancellationToken cancellationToken = default) => new MemoryStream("x=1"u8.ToArray());
+    }
+
+    /// <summary>The dialog asks the server nothing until Import is pressed.</summary>
+    public class NoServer : DispatchProxy
+    {
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => throw new NotSupportedException(targetMethod?.Name);
+    }
+
+    /// <summary>The browser's functions (dialog keys, focus, file input) have nothing to do here.</summary>
+    private class NoScript : IJSRuntime
+    {
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args) => ValueTask.FromResult(default(TValue)!);
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args) => ValueTask.FromResult(default(TValue)!);
     }
 }

@@ -210,13 +210,12 @@ public class ImportScriptDialog : ComponentBase
 		foreach (IBrowserFile file in files)
         {
             ScriptTypeDto? scriptType = GetTypeFromFileName(file.Name);
-            // A file over 5,000,000 bytes or with an unknown extension stops the whole loop: files
-            // already added earlier in this drop stay in the list, and the rest of the drop is
-            // skipped, including the drop zone reset and grid reload below.
+            // A file over 5,000,000 bytes or with an unknown extension stops the loop: the rest of
+            // the drop is skipped, and the files added before it are listed below.
             if (file.Size > 5000000 || !scriptType.HasValue)
             {
 				_dropZoneError = true;
-                return;
+                break;
             }
 			_dropZoneError = false;
 			// Passing file.Size as the limit lets OpenReadStream read the whole file, since its
@@ -238,8 +237,6 @@ public class ImportScriptDialog : ComponentBase
 
 		}
 
-        // The grid and drop zone are refreshed only after a loop that did not return early; a
-        // rejected file leaves the grid showing the previous list.
         if(files.Any())
         {
 			await _hxDropZone.ResetAsync().ConfigureAwait(false);
