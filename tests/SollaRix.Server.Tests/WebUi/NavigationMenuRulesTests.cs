@@ -1,14 +1,25 @@
+using System.Net;
+using System.Net.Http.Json;
 using System.Reactive.Subjects;
+using System.Reflection;
 using SollaRix.Server.Commands.Contract;
 using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.Streams;
 using SollaRix.Server.Domain.Systems.Contract.Statistics;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Results;
+using SollaRix.Server.Utils.Common.Json;
+using SollaRix.Server.Utils.Common.Reasons;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.Navigations.Menus;
 using SollaRix.Server.WebUi.Shared.Menus;
+using SollaRix.Server.WebUi.Settings;
 using SollaRix.Server.WebUi.Shared.Services;
+using SollaRix.Server.WebUi.Shared.Toasts;
+using SollaRix.Server.WebUi.Utils;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
 
 namespace SollaRix.Server.Tests.WebUi;
 
@@ -56,6 +67,76 @@ public class NavigationMenuRulesTests
         var update = (await menu).Single(i => i.Text == "System").SubItems[1];
 
         Assert.Equal(["update/automatic", "update/manual"], update.SubItems.Select(i => i.Href));
+    }
+
+    [Theory]
+    [InlineData(null)]
+    [InlineData("No connection could be made to localhost:22")]
+    public async Task System_Logs_opens_a_page_that_downloads_the_last_logs_or_shows_the_servers_error(string? sshError)
+    {
+        AppSettings.ServerUrl = "http://server.test/";
+        var logs = NavigationStructure.GenerateNavMenuStructure(isLinux: true, isDevelopment: false)
+            .Single(i => i.Text == "System").SubItems.Single(i => i.Text == "Logs");
+        var page = typeof(NavigationStructure).Assembly.GetTypes()
+            .Single(t => t.GetCustomAttributes<RouteAttribute>().Any(r => r.Template == "/" + logs.Href));
+        var server = new LogsServer(sshError);
+        var browser = new DownloadingBrowser();
+        var services = new ServiceCollection()
+            .AddSingleton(new HttpClient(server) { BaseAddress = new Uri("http://server.test/") })
+            .AddSingleton<IJSRuntime>(browser)
+            .AddSingleton<IToastService, ToastService>()
+            .AddSingleton<DownloadFileService>()
+            .BuildServiceProvider();
+        using var renderer = new PageRenderer(services);
+
+        var (id, _) = await renderer.RenderAsync(page);
+        await renderer.ClickAsync(id, "Download");
+
+        const string zip = "/api/downloadFile/GetLastLogsQuery?fileCount=1";
+        Assert.Equal(zip, server.Asked);
+        if (sshError is null)
+        {
+            Assert.EndsWith(zip, browser.Downloaded);
+        }
+        else
+        {
+            Assert.Null(browser.Downloaded);
+            Assert.Contains(renderer.Texts(id), t => t.Contains(sshError));
+        }
+    }
+
+    /// <summary>The download route as DownloadFileController answers it: the zip, or the handler's exception as a query result.</summary>
+    private class LogsServer(string? sshError) : HttpMessageHandler
+    {
+        public string? Asked { get; private set; }
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            Asked = request.RequestUri!.PathAndQuery;
+            return Task.FromResult(sshError is null
+                ? new HttpResponseMessage(HttpStatusCode.OK) { Content = new ByteArrayContent([0x50, 0x4b, 5, 6]) }
+                : new HttpResponseMessage(HttpStatusCode.BadRequest)
+                {
+                    Content = JsonContent.Create(Result.Fail<object>(new Exception(sshError), "Failed handling GetLastLogsQuery").ToQueryResultDto(),
+                        options: JsonOptionsProvider.Options)
+                });
+        }
+    }
+
+    /// <summary>The browser functions of app.js the page reaches: a file download by its address.</summary>
+    private class DownloadingBrowser : IJSRuntime
+    {
+        public string? Downloaded { get; private set; }
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args)
+        {
+            Assert.Equal("triggerFileDownload", identifier);
+            Downloaded = (string)args![1]!;
+            return ValueTask.FromResult(default(TValue)!);
+        }
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
+            => InvokeAsync<TValue>(identifier, args);
     }
 
     /// <summary>A Linux server that answers only once it is connected, as the hub does.</summary>
