@@ -1,35 +1,66 @@
 using SollaRix.Server.Contract;
+using SollaRix.Server.Contract.Connections.Query;
+using SollaRix.Server.Contract.Connections.Update;
+using SollaRix.Server.PatTester;
 using SollaRix.Server.PatTester.Controller;
+using SollaRix.Server.PatTester.Controller.Http.Connection;
 using SollaRix.Server.PatTester.Controller.RenneTra;
+using RenneTra.Client;
 
 namespace SollaRix.Server.Devices;
 
-// Stand-ins: the event-sourced generation's controller (an IController over the tester's older HTTP
-// status/connect API, MQTT and RenneTra streams) is in no file; 032 holds only its parts (ControllerBase,
-// RenneTraConnection, RenneTraClientConnection). The NorraVio daemon serves none of that protocol (its older
-// api/device controller is left out of its build: no `isAvailable` in api/status/device, no
-// api/device/connect; no RenneTra stream server), so controllers connect through the newer generation
-// (011 RuntimeController over SignalR `/controller`). These factories let DeviceModule register the
-// device services and refuse to open such a connection.
-
-public record RenneTraConnectionConfig;
-
-public record RenneTraClientConnectionConfig;
-
-public class RenneTraConnectionFactory : IFactory<IRenneTraConnection, RenneTraConnectionConfig>
-{
-    public IRenneTraConnection Create(RenneTraConnectionConfig config) =>
-        throw new NotSupportedException("RenneTra controller connections are not part of this build");
-}
-
-public class RenneTraClientConnectionFactory : IFactory<IRenneTraClientConnection, RenneTraClientConnectionConfig>
+/// <summary>
+/// Creates a channel stream's connection: a RenneTra stream client on the tester's broker, whose
+/// items go to the controller's handler.
+/// </summary>
+public class RenneTraClientConnectionFactory(RenneTra.Shared.IFactory<IStreamClient, StreamClientConfig> streamClientFactory)
+    : IFactory<IRenneTraClientConnection, RenneTraClientConnectionConfig>
 {
     public IRenneTraClientConnection Create(RenneTraClientConnectionConfig config) =>
-        throw new NotSupportedException("RenneTra controller connections are not part of this build");
+        new RenneTraClientConnection(streamClientFactory.Create(new StreamClientConfig
+            {
+                Name = config.Channel.StreamName,
+                ServerUri = config.Connection.MqttServer,
+                ClientId = config.Connection.ClientId,
+                User = config.Connection.UserName,
+                Password = config.Connection.Password
+            }).Value,
+            config.Channel.ChannelType,
+            (item, channelType) => config.Connection.HandleItem(config.Channel, item, channelType));
 }
 
-public class ControllerFactory : IFactory<IController, ControllerConfiguration>
+/// <summary>
+/// Creates a controller's stream connection, which opens one client connection per channel stream.
+/// </summary>
+public class RenneTraConnectionFactory(IFactory<IRenneTraClientConnection, RenneTraClientConnectionConfig> clientConnectionFactory)
+    : IFactory<IRenneTraConnection, RenneTraConnectionConfig>
+{
+    public IRenneTraConnection Create(RenneTraConnectionConfig config) =>
+        new RenneTraConnection(channel => clientConnectionFactory.Create(new RenneTraClientConnectionConfig(config, channel)));
+}
+
+/// <summary>
+/// Creates the controller of a registered tester (032 RenneTraController) with its HTTP connection
+/// on the tester's HTTP port. The controller collection is taken when a controller is created, as
+/// it creates its controllers through this factory.
+/// </summary>
+public class ControllerFactory(
+    ILogger<RenneTraController> logger,
+    IFactory<IConnectionHttp, ConnectionHttpConfiguration> connectionHttpFactory,
+    IFactory<IRenneTraConnection, RenneTraConnectionConfig> renneTraConnectionFactory,
+    IFactory<IControllerUpdater, SshConnectionParams> updaterFactory,
+    Func<IDeviceEventDispatcher> dispatcherFactory,
+    IEventResolver resolver,
+    Func<IChangeControllerChannels> controllerChannels) : IFactory<IController, ControllerConfiguration>
 {
     public IController Create(ControllerConfiguration config) =>
-        throw new NotSupportedException($"RenneTra controller {config} cannot be connected: its connection is not part of this build");
+        new RenneTraController(config,
+            logger,
+            connectionHttpFactory.Create(new ConnectionHttpConfiguration(config.DeviceId,
+                new UriBuilder(Uri.UriSchemeHttp, config.ConnectionUri.Host, config.HttpPort).Uri)),
+            renneTraConnectionFactory,
+            updaterFactory,
+            dispatcherFactory(),
+            resolver,
+            controllerChannels());
 }
