@@ -63,8 +63,9 @@ public class ControllerState : IDeviceState
     public void ChangeName(string name) => Name = name;
 
     /// <summary>
-    /// A channel list replaces the channels: listed ones are added or brought up to date (with
-    /// the capabilities the controller gives them), the others are dropped.
+    /// A channel list replaces the channels: listed ones are added or brought up to date, with the
+    /// capabilities of what the controller does on a channel (reset it, start a script on it); the
+    /// others are dropped.
     /// </summary>
     public Task ProcessDeviceEventAsync(IDeviceEvent deviceEvent)
     {

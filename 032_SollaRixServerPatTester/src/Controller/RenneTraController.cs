@@ -3,7 +3,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Text;
 using Appccelerate.StateMachine;
-using Appccelerate.StateMachine.AsyncMachine;
 using Appccelerate.StateMachine.AsyncMachine.Events;
 using SollaRix.Server.Contract;
 using SollaRix.Server.Contract.Connections;
