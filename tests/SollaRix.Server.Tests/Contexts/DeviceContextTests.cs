@@ -16,6 +16,7 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.SyncDeviceToChannel;
 using ChannelEvents = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events;
 using DeviceInfoChanged = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.DeviceInfoChanged;
 using DeviceRenamed = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.DeviceRenamed;
+using TesterTypeChanged = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.TesterTypeChanged;
 using RenameDevice = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands.RenameDevice;
 using SynchronizeChannel = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands.SynchronizeChannel;
 
@@ -182,5 +183,25 @@ public class DeviceContextTests
         Assert.Equal(new Version(2, 1), changed.ControllerTargetVersion);
         Assert.Empty(again.Events);
         Assert.True(again.ForceSuccessful);
+    }
+
+    [Fact]
+    public void A_device_records_the_tester_type_its_tester_reports_once_even_when_created_with_it()
+    {
+        var deviceId = Guid.NewGuid();
+        var create = ContextTestKit.Command<CreateDevice>(deviceId);
+        create.DeviceName = "Tester 5";
+        create.Type = TesterType.I16;
+        create.IsValidated = true;
+        var history = new DeviceAggregate(create, NullLogger.Instance).Events.ToList();
+        ChangeTesterType Report() => new() { AggregateId = deviceId, VersionNumber = 1, IsValidated = true, Type = TesterType.I16 };
+
+        var first = new DeviceAggregate(history, NullLogger.Instance);
+        first.Process(Report());
+        var again = new DeviceAggregate(history.Concat(first.Events), NullLogger.Instance);
+        again.Process(Report());
+
+        Assert.Equal(TesterType.I16, Assert.IsType<TesterTypeChanged>(Assert.Single(first.Events)).TesterType);
+        Assert.Empty(again.Events);
     }
 }

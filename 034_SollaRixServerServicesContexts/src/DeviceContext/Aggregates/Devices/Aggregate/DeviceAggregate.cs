@@ -154,7 +154,8 @@ public class DeviceAggregate : AggregateBase
     }
 
     /// <summary>
-    /// The type is reported on every synchronisation; only a different type raises an event.
+    /// The type is reported on every synchronisation; only a type other than the one reported last
+    /// (Unknown before the first report) raises an event, from which the device read model shows it.
     /// </summary>
     private void Process(ChangeTesterType command)
     {
@@ -306,7 +307,6 @@ public class DeviceAggregate : AggregateBase
     private void Hydrate(DeviceCreated @event)
     {
         _snapshot.DeviceName = @event.DeviceName;
-        _snapshot.Type = @event.TesterType;
     }
 
     private void Hydrate(DeviceRenamed @event) => _snapshot.DeviceName = @event.DeviceName;
