@@ -116,9 +116,9 @@ public class PatTesterHostTests
         using var tester = new PatTesterProcess();
         using var host = new ServerHostFixture();
         // The server's sagas see a new tester once its read models are live, and its first import comes after
-        // that (its upper plunger is one of the last items).
-        await WaitForAsync(host, tester, "api/masterdata/upperplungers",
-            page => Items(page).Any(item => item.GetProperty("responseId").GetString() == "dd18dcbd-35c1-407d-9915-3e938a117669"));
+        // that (its default graph column template is the last item).
+        await WaitForAsync(host, tester, "api/GraphColumnTemplates/gettemplateinfo",
+            page => Items(page).Any(item => item.GetProperty("name").GetString() == "V_I_Step"));
 
         var device = Guid.NewGuid();
         await SendAsync(host, HttpMethod.Put, "api/masterdata/devices",
@@ -165,6 +165,11 @@ public class PatTesterHostTests
         Assert.Equal(device, grid.GetProperty("deviceId").GetGuid());
         Assert.Equal(channelName, grid.GetProperty("channelName").GetString());
         var log = grid.GetProperty("gridGraphColumns")[0].GetProperty("logMeasurementId").GetString();
+        // The default graph column template gives the column graphs whose series read that measurement.
+        await WaitForAsync(host, tester, $"api/Measurement/cell/{experiment}/", item =>
+            item.GetProperty("cellGrids")[0].GetProperty("gridGraphColumns")[0] is var column
+            && column.GetProperty("gridGraphs").EnumerateArray().SelectMany(graph => graph.GetProperty("gridSeries").EnumerateArray())
+                .Any(series => column.GetProperty("startedMeasurements").TryGetProperty(series.GetProperty("measurementId").GetString()!, out _)));
         await WaitForAsync(host, tester, $"api/Measurement/log/{log}",
             page => Items(page).Any(entry => entry.GetProperty("message").GetString() == "Ignoring script and generating data"));
 
