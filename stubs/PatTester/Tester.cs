@@ -169,12 +169,13 @@ public class TesterChannel
             {
                 Time = "0",
                 MsgCount = Count(),
-                File = "Generated.txt",
+                File = "Output.txt",
                 FieldListType = new[]
                 {
-                    new { Name = "t", Unit = "s", FieldType = "Decimal" },
-                    new { Name = "U", Unit = "V", FieldType = "Decimal" },
-                    new { Name = "I", Unit = "mA", FieldType = "Decimal" }
+                    new { Name = "t", Unit = "s", FieldType = "Timespan" },
+                    new { Name = "V12", Unit = "V", FieldType = "Decimal" },
+                    new { Name = "I12", Unit = "mA", FieldType = "Decimal" },
+                    new { Name = "step", Unit = "", FieldType = "Integer" }
                 }
             }), token).ConfigureAwait(false);
 
@@ -183,12 +184,12 @@ public class TesterChannel
             {
                 await Task.Delay(500, token).ConfigureAwait(false);
                 var seconds = (DateTime.UtcNow - started).TotalSeconds;
-                var values = new[] { seconds, 3.7 + 0.1 * Math.Sin(seconds / 10), 1.0 };
+                var values = new[] { seconds, 3.7 + 0.1 * Math.Sin(seconds / 10), 1.0, 1 };
                 await _stream.AddItemAsync(StreamItems.Header("DataCreated", new
                 {
                     Time = seconds.ToString("0.###", CultureInfo.InvariantCulture),
                     MsgCount = Count(),
-                    File = "Generated.txt",
+                    File = "Output.txt",
                     Save = 1,
                     Data = string.Join('\t', values.Select(value => value.ToString("0.######", CultureInfo.InvariantCulture)))
                 }), token).ConfigureAwait(false);

@@ -165,11 +165,16 @@ public class PatTesterHostTests
         Assert.Equal(device, grid.GetProperty("deviceId").GetGuid());
         Assert.Equal(channelName, grid.GetProperty("channelName").GetString());
         var log = grid.GetProperty("gridGraphColumns")[0].GetProperty("logMeasurementId").GetString();
-        // The default graph column template gives the column graphs whose series read that measurement.
-        await WaitForAsync(host, tester, $"api/Measurement/cell/{experiment}/", item =>
+        // The default graph column template gives the column graphs whose series read that measurement and
+        // stream the rows the tester sent.
+        var graphed = (await WaitForAsync(host, tester, $"api/Measurement/cell/{experiment}/", item =>
             item.GetProperty("cellGrids")[0].GetProperty("gridGraphColumns")[0] is var column
             && column.GetProperty("gridGraphs").EnumerateArray().SelectMany(graph => graph.GetProperty("gridSeries").EnumerateArray())
-                .Any(series => column.GetProperty("startedMeasurements").TryGetProperty(series.GetProperty("measurementId").GetString()!, out _)));
+                .Any(series => column.GetProperty("startedMeasurements").TryGetProperty(series.GetProperty("measurementId").GetString()!, out _))))
+            .GetProperty("cellGrids")[0].GetProperty("gridGraphColumns")[0].GetProperty("gridGraphs")[0].GetProperty("gridSeries")[0];
+        await WaitForAsync(host, tester,
+            $"api/ExperimentExecution/measurement/{graphed.GetProperty("measurementId")}/series/{graphed.GetProperty("gridSeriesId")}",
+            series => series.GetProperty("canStream").GetBoolean());
         await WaitForAsync(host, tester, $"api/Measurement/log/{log}",
             page => Items(page).Any(entry => entry.GetProperty("message").GetString() == "Ignoring script and generating data"));
 
