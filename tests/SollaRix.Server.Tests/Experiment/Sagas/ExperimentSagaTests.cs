@@ -147,6 +147,51 @@ public class ExperimentSagaTests
     }
 
     [Fact]
+    public async Task A_stopped_run_resets_its_channel_so_the_tester_ends_the_script()
+    {
+        var tester = new ResettableTester();
+        await using var kit = await ContextTestKit.StartAsync(builder =>
+        {
+            builder.RegisterInstance(new SagaSettings());
+            builder.RegisterType<ExperimentExecutionCache>().As<IExperimentExecutionCache>().SingleInstance();
+            builder.RegisterInstance(tester).As<IControllerCollection>();
+            builder.RegisterInstance(new RecordingStream()).AsImplementedInterfaces();
+            builder.RegisterType<ExperimentExecutionSaga>();
+            builder.RegisterType<SyncExperimentExecutionToChannels>();
+        });
+        await kit.StartBuilderAsync<ExperimentExecutionSaga>();
+        await kit.StartBuilderAsync<SyncExperimentExecutionToChannels>();
+        Guid executionId = Guid.NewGuid(), channelId = Guid.NewGuid();
+        var create = ContextTestKit.Command<CreateExperimentExecution>(executionId);
+        create.ExperimentName = "E1";
+        create.CellGroups = new List<CreateCellGroup>
+        {
+            new()
+            {
+                CellGroupId = Guid.NewGuid(), CellGroupName = "G1",
+                Cells = new List<CreateCell>
+                {
+                    new()
+                    {
+                        ExperimentCellId = Guid.NewGuid(), DeviceId = Guid.NewGuid(), ChannelId = channelId, CellTag = "C1",
+                        Scripts = new List<CreateScript> { new() { ScriptId = Guid.NewGuid(), ComposerId = Guid.NewGuid(), ComposerName = "Charge" } }
+                    }
+                }
+            }
+        };
+        Assert.True((await kit.SendAsync(create)).IsSuccessful);
+        // The start resets the channel before its script is sent.
+        await StoreTestKit.WaitUntilAsync(() => tester.Resets.Count == 1);
+
+        var stop = ContextTestKit.Command<AbortAllExecution>(executionId);
+        stop.IgnoreConcurrency = true;
+        Assert.True((await kit.SendAsync(stop)).IsSuccessful);
+
+        await StoreTestKit.WaitUntilAsync(() => tester.Resets.Count == 2);
+        Assert.All(tester.Resets, item => Assert.Equal(channelId, item));
+    }
+
+    [Fact]
     public async Task A_composer_is_refused_while_no_default_script_exists_to_copy()
     {
         await using var kit = await ContextTestKit.StartAsync(builder =>
@@ -191,6 +236,46 @@ public class ExperimentSagaTests
             Commands.Add(command);
             return Task.FromResult(new CommandResult { IsSuccessful = true });
         }
+    }
+
+    /// <summary>One connected tester whose channels take every reset (the only way to end a script there).</summary>
+    private sealed class ResettableTester : IControllerCollection, IDeviceConnection
+    {
+        public List<Guid> Resets { get; } = new();
+        public bool IsStarted => true;
+        public SystemDevicesState DevicesState => throw new NotSupportedException();
+        public IDeviceState State => throw new NotSupportedException();
+        public IDeviceConnection GetConnection(Guid deviceId) => this;
+        public bool ConnectionExists(Guid deviceId) => true;
+        public bool InstanceIdExists(Guid instanceId) => false;
+        public Task StartAsync(CancellationToken token) => Task.CompletedTask;
+        public Task StopAsync(CancellationToken token) => Task.CompletedTask;
+        public Task<bool> CheckConnectionAsync(Uri connectionUri, CancellationToken token) => Task.FromResult(true);
+        public Task<IDeviceConnection> RegisterDeviceAsync(Guid deviceId, Uri connectionUri, string controllerName, ControllerType type, bool resetOnStart, CancellationToken token) =>
+            Task.FromResult<IDeviceConnection>(this);
+        public Task UnregisterDeviceAsync(Guid deviceId) => Task.CompletedTask;
+        public Task PauseChannelAsync(Guid channelId) => Task.CompletedTask;
+        public Task ResumeChannelAsync(Guid channelId) => Task.CompletedTask;
+
+        public Task<bool> ResetChannelAsync(Guid channelId, CancellationToken token)
+        {
+            lock (Resets) Resets.Add(channelId);
+            return Task.FromResult(true);
+        }
+
+        public Task<bool> StartScriptOnChannelAsync(Guid channelId, string script, CancellationToken token) => Task.FromResult(true);
+        public Task<bool> UpdateCustomScriptOnChannelAsync(Guid channelId, string customScript, CancellationToken token) => Task.FromResult(true);
+        public Task<bool> ChangeNominalTemperatureAsync(decimal temperature) => Task.FromResult(true);
+        public Task<bool> ChangeControllerNameAsync(string deviceAlias) => Task.FromResult(true);
+        public Task<bool> ShutdownAsync(CancellationToken token) => Task.FromResult(true);
+        public Task<bool> RestartAsync(CancellationToken token) => Task.FromResult(true);
+        public Task<bool> ChannelSyncedAsync(Guid channelId) => Task.FromResult(true);
+        public Task<bool> InsertCellAsync(Guid channelId) => Task.FromResult(true);
+        public Task<bool> ChangeCellTagAsync(Guid channelId, string cellTag) => Task.FromResult(true);
+        public Task<bool> RemoveCellAsync(Guid channelId) => Task.FromResult(true);
+        public Task<bool> DisconnectDeviceFromServerAsync() => Task.FromResult(true);
+        public Task UpdateControllerAsync(Version targetVersion, string rootPassword, CancellationToken token) => Task.CompletedTask;
+        public Task<bool> PerformUpdateControllerPasswordValidAsync(string rootPassword) => Task.FromResult(true);
     }
 
     /// <summary>No controller is connected: pausing a channel is only logged.</summary>

@@ -417,8 +417,13 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
                     await OnCellStateChangeErrorResetRequestAsync(@event, @event.DeviceId, @event.ChannelId, @event.AggregateId).ConfigureAwait(false);
                     break;
 
-                case CellExecutionStateEnum.ScriptRunning:
+                // A stop resets the channel, the only way to end the script it still runs; a failed
+                // reset is logged.
                 case CellExecutionStateEnum.Stopping:
+                    await ResetChannelOnDeviceAsync(@event.DeviceId, @event.ChannelId).ConfigureAwait(false);
+                    break;
+
+                case CellExecutionStateEnum.ScriptRunning:
                 case CellExecutionStateEnum.Idle:
                 case CellExecutionStateEnum.Finishing:
                     break;
