@@ -27,10 +27,13 @@ public class ExportExecutionScriptWriter
     public async Task WriteScriptAsync(StreamScriptLogEntry scriptLogEntry)
     {
         // FileName on the shared ExportExecution is changed so GetDestination resolves the target
-        // path, and it is left set to the .elc name afterwards.
+        // path; it names the export's own file again once both paths are known, so the log goes on
+        // to its file.
+        var exportFileName = _exportExecution.FileName;
         _exportExecution.FileName = scriptLogEntry.FileName;
         var fileName = _exportExecution.GetDestination().LocalPath;
         CheckAndDeleteIfExists(fileName);
+        new FileInfo(fileName).CreateDirectory();
         _logger.LogDebug("Writing Script {ScriptFileName}", fileName);
         await File.WriteAllTextAsync(fileName, scriptLogEntry.Script).ConfigureAwait(false);
 
@@ -46,6 +49,7 @@ public class ExportExecutionScriptWriter
             FileName = _exportExecution.FileName,
             ComposerId = scriptLogEntry.ComposerId
         }, CancellationToken.None).ConfigureAwait(false);
+        _exportExecution.FileName = exportFileName;
 
         // A failed query is skipped silently; the script file has already been written.
         if (!exportErcResponse.IsSuccessful)

@@ -1,0 +1,80 @@
+using Microsoft.Extensions.Logging.Abstractions;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.StreamExportDefinitions;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExportComposers;
+using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
+using SollaRix.Server.Contract.Infrastructure.Streams.Events;
+using SollaRix.Server.Contract.Infrastructure.Subscriptions;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.StreamExportExecutions;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Logs;
+
+namespace SollaRix.Server.Tests.Experiment.Sagas;
+
+public class StreamExportExecutionTests
+{
+    [Fact]
+    public async Task A_run_log_export_writes_the_script_and_then_the_log_lines_into_a_new_folder()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "sollarix-export-" + Guid.NewGuid().ToString("N"));
+        var execution = new ExportExecution(Guid.NewGuid(), 0, Guid.NewGuid(), "Auto", Guid.NewGuid(), "Run", false, Guid.NewGuid(), Guid.NewGuid(), "C1",
+            Guid.NewGuid(), "G1", Guid.NewGuid(), "Charge", Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.Empty, "log.txt",
+            new Uri($"file://{folder}/[CellTag]/[FileName]"), null!, ExportSerialisationEnum.Csv, true, -1, true);
+        // As the run's log stream holds them: the script sent at the start, then what the channel logged.
+        var stream = new OneBatch(new IStreamEvent[]
+        {
+            new StreamScriptLogEntry { EventId = Guid.NewGuid(), FileName = "Charge.lua", Script = "ec.print(1, 'hi')", ComposerId = execution.ComposerId },
+            new StreamLogEntry { EventId = Guid.NewGuid(), Time = "1", Severity = "INFO", Message = "Ignoring script and generating data" }
+        });
+        var processor = new ExportExecutionTextLogProcessor(NullLogger<ExportExecutionTextLogProcessor>.Instance, execution, () => stream,
+            () => new NoElc(), (_, _, _) => Task.CompletedTask);
+        try
+        {
+            await processor.StartAsync();
+
+            Assert.Equal("ec.print(1, 'hi')", await File.ReadAllTextAsync(Path.Combine(folder, "C1", "Charge.lua")));
+            Assert.Contains("Ignoring script and generating data", await File.ReadAllTextAsync(Path.Combine(folder, "C1", "log.txt")));
+        }
+        finally
+        {
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+        }
+    }
+
+    /// <summary>The stored log stream: its events come as one batch when the export starts.</summary>
+    private sealed class OneBatch : IStreamCatchupSubscriptionHandler
+    {
+        private readonly IStreamEvent[] _events;
+        private Func<IList<PositionWithStreamData>, Task> _processor = null!;
+
+        public OneBatch(IStreamEvent[] events) => _events = events;
+
+        public long NumberOfEventsAvailable => _events.Length;
+        public long NumberOfEventsProcessed => _events.Length;
+
+        public Task RegisterAsync(Func<IList<PositionWithStreamData>, Task> eventProcessor, Func<PositionSavePoint, Task>? positionUpdater = null,
+            Func<Task>? startBatchCallback = null, Func<Task>? endBatchCallback = null, Func<Task>? isLiveCallback = null,
+            Func<PositionWithStreamData, Task>? hasFooter = null)
+        {
+            _processor = eventProcessor;
+            return Task.CompletedTask;
+        }
+
+        public Task StartAsync(PositionSavePoint savePoint, Guid streamId, string name, TimeSpan timeSpanToBuffer = default) =>
+            _processor(_events.Select((item, index) => new PositionWithStreamData(item, new PositionSavePoint { Position = index })).ToList());
+
+        public void Stop()
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>No packaged composer file can be had for the script.</summary>
+    private sealed class NoElc : IHandleSingleQuery<ExportElcQuery, ExportComposerResponse>
+    {
+        public Task<ExportComposerResponse?> HandleAsync(ExportElcQuery query, CancellationToken token) =>
+            Task.FromResult<ExportComposerResponse?>(new ExportComposerResponse { IsSuccessful = false });
+    }
+}
