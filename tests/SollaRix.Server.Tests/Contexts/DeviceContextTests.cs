@@ -12,7 +12,11 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Command
 using SollaRix.Server.Services.Contexts.DeviceContext.ProcessManagers.DeviceConnectionHandlers;
 using SollaRix.Server.Services.Contexts.DeviceContext.Queries.ChannelsDeviceNames;
 using SollaRix.Server.Services.Contexts.DeviceContext.Queries.RegisteredDevices;
+using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.ResetChannels;
 using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.SyncDeviceToChannel;
+using SollaRix.Server.Contract.Infrastructure.Settings;
+using SollaRix.Server.Tests.Experiment.Sagas;
+using SollaRix.Server.Tests.Store;
 using ChannelEvents = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events;
 using DeviceInfoChanged = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.DeviceInfoChanged;
 using DeviceRenamed = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.DeviceRenamed;
@@ -156,6 +160,31 @@ public class DeviceContextTests
         Assert.Equal("Tester 3", channel.DeviceName);
         Assert.False(refused.IsSuccessful);
         Assert.Contains(refused.ValidationResults, item => item.ErrorCode == "channelNameLength");
+    }
+
+    [Fact]
+    public async Task A_reset_requested_on_a_new_channel_reaches_its_tester()
+    {
+        var tester = new ExperimentSagaTests.ResettableTester();
+        await using var kit = await ContextTestKit.StartAsync(builder =>
+        {
+            builder.RegisterInstance(new SagaSettings());
+            builder.RegisterInstance(tester).As<SollaRix.Server.Contract.Connections.IControllerCollection>();
+            builder.RegisterType<ResetChannelsSaga>();
+        });
+        await kit.StartBuilderAsync<ResetChannelsSaga>();
+        var create = ContextTestKit.Command<CreateChannel>(Guid.NewGuid());
+        create.DeviceId = Guid.NewGuid();
+        create.DeviceName = "Tester 4";
+        create.ChannelName = "Channel 1";
+        create.ChannelType = ChannelType.ChannelBoard;
+        var created = await kit.SendAsync(create);
+        Assert.True(created.IsSuccessful, string.Join(",", created.ValidationResults));
+
+        Assert.True((await kit.SendAsync(ContextTestKit.Command<RequestResetChannel>(create.AggregateId, created.VersionNumber))).IsSuccessful);
+
+        await StoreTestKit.WaitUntilAsync(() => tester.Resets.Count == 1);
+        Assert.Equal(create.AggregateId, tester.Resets[0]);
     }
 
     [Fact]

@@ -239,7 +239,7 @@ public class ExperimentSagaTests
     }
 
     /// <summary>One connected tester whose channels take every reset (the only way to end a script there).</summary>
-    private sealed class ResettableTester : IControllerCollection, IDeviceConnection
+    internal sealed class ResettableTester : IControllerCollection, IDeviceConnection
     {
         public List<Guid> Resets { get; } = new();
         public bool IsStarted => true;

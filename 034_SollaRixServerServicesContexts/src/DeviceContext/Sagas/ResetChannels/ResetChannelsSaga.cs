@@ -50,6 +50,7 @@ public class ResetChannelsSaga : SagaBase
         subscription.RegisterEventHandler<ResetFinished>(HandleAsync);
         subscription.RegisterEventHandler<DeviceChannelRemoved>(HandleAsync);
         subscription.RegisterEventHandler<ChannelAvailable>(HandleAsync);
+        subscription.RegisterEventHandler<Aggregates.Channels.Events.ChannelCreated>(HandleAsync);
         subscription.RegisterEventHandler<ChannelUnavailable>(HandleAsync);
     }
 
@@ -64,9 +65,16 @@ public class ResetChannelsSaga : SagaBase
     /// <summary>
     /// Either this event or ResetRequested can be the second flag to arrive, so both try the reset.
     /// </summary>
-    private async Task HandleAsync(ChannelAvailable @event)
+    private Task HandleAsync(ChannelAvailable @event) => ChannelAvailableAsync(@event.AggregateId, @event.DeviceId);
+
+    /// <summary>
+    /// A new channel is available, as the channel aggregate takes it.
+    /// </summary>
+    private Task HandleAsync(Aggregates.Channels.Events.ChannelCreated @event) => ChannelAvailableAsync(@event.AggregateId, @event.DeviceId);
+
+    private async Task ChannelAvailableAsync(Guid channelId, Guid deviceId)
     {
-        var request = LoadOrCreate(@event.AggregateId, @event.DeviceId);
+        var request = LoadOrCreate(channelId, deviceId);
         request.ChannelAvailable = true;
         await _writer.UpsertAsync(request).ConfigureAwait(false);
         await ResetIfPossibleAsync(request).ConfigureAwait(false);
