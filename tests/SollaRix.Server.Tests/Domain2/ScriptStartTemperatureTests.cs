@@ -3,9 +3,8 @@ using SollaRix.Server.Domain.Common.Contract.Scripts;
 using SollaRix.Server.Domain.Scripts.Scripts;
 using SollaRix.Server.Domain.Scripts.Scripts.CrossDomain;
 using SollaRix.Server.Domain.Scripts.Scripts.Models;
-using SollaRix.Server.Infrastructure.Postgresql;
-using SollaRix.Server.Infrastructure.Postgresql.Migrations;
 using SollaRix.Server.Infrastructure.Postgresql.Scripts;
+using SollaRix.Server.Tests.Measurements;
 using SollaRix.Server.Tests.Postgres;
 using SollaRix.Server.Utils.Server.Database;
 
@@ -26,18 +25,7 @@ public class ScriptStartTemperatureTests(PostgresFixture postgres)
     public async Task A_cell_added_in_a_chamber_gives_the_group_scripts_without_a_start_temperature_the_chamber_set_point()
     {
         var database = postgres.CreateDatabase();
-        var services = new ServiceCollection().AddLogging()
-            .AddSingleton<ITransactionFactory>(database)
-            .AddSingleton<IImportService>(new ImportService())
-            .AddSingleton<MigrationRepository>();
-        foreach (var type in typeof(MigrationExecutor).Assembly.GetTypes()
-                     .Where(t => !t.IsAbstract && typeof(IMigrationProvider).IsAssignableFrom(t)))
-        {
-            services.AddSingleton(type).AddSingleton(typeof(IMigrationProvider), p => p.GetRequiredService(type));
-        }
-
-        var provider = services.AddSingleton<MigrationExecutor>().BuildServiceProvider();
-        await provider.GetRequiredService<MigrationExecutor>().MigrateAsync();
+        var provider = await DataCollectorTests.MigratedAsync(database);
         var repository = provider.GetRequiredService<ScriptRepository>();
         var (experimentId, groupId) = (Guid.NewGuid(), Guid.NewGuid());
         var unset = new Script { Id = Guid.NewGuid(), Name = "Unset", Target = new ExperimentScriptTarget { ExperimentId = experimentId, ExperimentCellGroupId = groupId, Position = 1 } };
