@@ -21,7 +21,7 @@ public sealed class ServerHostFixture : IDisposable
     private readonly StringBuilder _output = new();
     private readonly string _folder = Path.Combine(Path.GetTempPath(), "sollarix-host-" + Guid.NewGuid().ToString("N"));
 
-    public HttpClient Client { get; }
+    public HttpClient Client { get; private set; } = null!;
 
     public ServerHostFixture()
     {
@@ -35,7 +35,6 @@ public sealed class ServerHostFixture : IDisposable
             RedirectStandardOutput = true,
             RedirectStandardError = true
         };
-        start.Environment["WebServer__HttpPort"] = port.ToString();
         start.Environment["Postgres__Host"] = connection.Host;
         start.Environment["Postgres__Port"] = connection.Port.ToString();
         start.Environment["Postgres__Username"] = connection.Username;
@@ -46,8 +45,14 @@ public sealed class ServerHostFixture : IDisposable
         start.Environment["HOME"] = _folder;
         start.Environment["ASPNETCORE_ENVIRONMENT"] = "Production";
 
-        Client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/"), Timeout = TimeSpan.FromSeconds(30) };
+        UsePort(port);
         Start();
+    }
+
+    private void UsePort(int port)
+    {
+        _start.Environment["WebServer__HttpPort"] = port.ToString();
+        Client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/"), Timeout = TimeSpan.FromSeconds(30) };
     }
 
     /// <summary>Kills the server and starts it again; Output then holds the new process's output only.</summary>
@@ -60,12 +65,25 @@ public sealed class ServerHostFixture : IDisposable
 
     private void Start()
     {
-        _process = Process.Start(_start)!;
-        _process.OutputDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
-        _process.ErrorDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
-        _process.BeginOutputReadLine();
-        _process.BeginErrorReadLine();
-        WaitUntilAnswering();
+        for (var attempt = 0; ; attempt++)
+        {
+            _process = Process.Start(_start)!;
+            _process.OutputDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
+            _process.ErrorDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
+            _process.BeginOutputReadLine();
+            _process.BeginErrorReadLine();
+            try
+            {
+                WaitUntilAnswering();
+                return;
+            }
+            catch (InvalidOperationException) when (attempt < 5 && Output.Contains("address already in use", StringComparison.OrdinalIgnoreCase))
+            {
+                // A test running beside this one took the free port before the server bound it: take another.
+                lock (_output) _output.Clear();
+                UsePort(FreePort());
+            }
+        }
     }
 
     private void WaitUntilAnswering()

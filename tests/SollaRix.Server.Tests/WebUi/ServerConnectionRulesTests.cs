@@ -51,18 +51,23 @@ public class ServerConnectionRulesTests
     /// <summary>Answers /version with the given version and every hub request with the given status.</summary>
     private sealed class FakeServer : IDisposable
     {
-        private readonly HttpListener _listener = new();
+        private HttpListener _listener = new();
         private int _versionRequests, _hubRequests;
 
         public FakeServer(string version, int hubStatus)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = $"http://127.0.0.1:{port}/";
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
+            // A free port may be taken by a test running beside this one before the listener binds it: take another.
+            for (var attempt = 0; ; attempt++)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                Url = $"http://127.0.0.1:{port}/";
+                _listener.Prefixes.Add(Url);
+                try { _listener.Start(); break; }
+                catch (HttpListenerException) when (attempt < 10) { _listener = new HttpListener(); }
+            }
             _ = Task.Run(async () =>
             {
                 while (_listener.IsListening)
