@@ -1,7 +1,8 @@
 using System.Net;
-using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.SignalR.Client;
+
+using static SollaRix.Server.Tests.Host.ServerHostFixture;
 
 namespace SollaRix.Server.Tests.Host;
 
@@ -13,8 +14,6 @@ namespace SollaRix.Server.Tests.Host;
 public class ExperimentHostTests(ServerHostFixture host)
 {
     private const string PatCellEeprom = "{\\\"T\\\":\\\"0\\\",\\\"VA\\\":\\\"0\\\"}";
-
-    private static StringContent Json(string json) => new(json, Encoding.UTF8, "application/json");
 
     private static string NewId() => Guid.NewGuid().ToString();
 
@@ -31,30 +30,6 @@ public class ExperimentHostTests(ServerHostFixture host)
 
     private Task<JsonElement> GetAsync(string path) => SendAsync(HttpMethod.Get, path);
 
-    /// <summary>
-    /// Read models follow the commands a moment later: asks until the answer holds what is looked for.
-    /// </summary>
-    private async Task<JsonElement> WaitForAsync(string path, Func<JsonElement, bool> holds)
-    {
-        async Task<JsonElement> AskAsync()
-        {
-            using var response = await host.Client.GetAsync(path);
-            return response.IsSuccessStatusCode ? JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement : default;
-        }
-
-        var answer = await AskAsync();
-        for (var i = 0; i < 60 && (answer.ValueKind == JsonValueKind.Undefined || !holds(answer)); i++)
-        {
-            await Task.Delay(500);
-            answer = await AskAsync();
-        }
-
-        Assert.True(answer.ValueKind != JsonValueKind.Undefined && holds(answer), $"GET {path} never held what was looked for: {answer}\n{host.Output}");
-        return answer;
-    }
-
-    private static IEnumerable<JsonElement> Items(JsonElement page) => page.GetProperty("responses").EnumerateArray();
-
     [Fact]
     public async Task An_experiment_definition_gets_a_cell_group_of_test_cells_from_master_data()
     {
@@ -63,22 +38,22 @@ public class ExperimentHostTests(ServerHostFixture host)
         for (var i = 0; i < 2; i++)
             await SendAsync(HttpMethod.Put, "api/masterdata/testcell",
                 $"{{\"aggregateId\":\"{cells[i]}\",\"cellTag\":\"{tags[i]}\",\"eepromContent\":\"{PatCellEeprom}\"}}");
-        await WaitForAsync("api/masterdata/testcell?Filter=" + tags[0], page =>
+        await host.WaitForAsync("api/masterdata/testcell?Filter=" + tags[0], page =>
             Items(page).Any(cell => cell.GetProperty("cellTag").GetString() == tags[0] && cell.GetProperty("typeName").GetString() == "PAT-Cell"));
 
         var experiment = NewId();
         var name = "Host " + NewId()[..8];
         await SendAsync(HttpMethod.Put, "api/ExperimentDefinitions", $"{{\"aggregateId\":\"{experiment}\",\"name\":\"{name}\",\"refId\":\"R\"}}");
-        var created = await WaitForAsync("api/ExperimentDefinitions/" + experiment, _ => true);
+        var created = await host.WaitForAsync("api/ExperimentDefinitions/" + experiment, _ => true);
 
         var group = NewId();
         await SendAsync(HttpMethod.Put, $"api/ExperimentDefinitions/{experiment}/cells",
             $"{{\"aggregateId\":\"{experiment}\",\"versionNumber\":{created.GetProperty("versionNumber")},\"cellGroupId\":\"{group}\",\"name\":\"Group\",\"nominalTemperature\":25,\"newTestCells\":[\"{cells[0]}\",\"{cells[1]}\"]}}");
-        var groups = await WaitForAsync($"api/ExperimentDefinitions/{experiment}/cells",
+        var groups = await host.WaitForAsync($"api/ExperimentDefinitions/{experiment}/cells",
             page => Items(page).Any(item => item.GetProperty("numberOfCells").GetInt32() == 2));
         var groupId = Items(groups).Single().GetProperty("responseId").GetString();
 
-        var assembly = await WaitForAsync($"api/ExperimentDefinitions/{experiment}/cells/{groupId}/assembly",
+        var assembly = await host.WaitForAsync($"api/ExperimentDefinitions/{experiment}/cells/{groupId}/assembly",
             page => Items(page).Count(item => !string.IsNullOrEmpty(item.GetProperty("cellTag").GetString())) == 2);
         Assert.Equal(tags.Order(), Items(assembly).Select(item => item.GetProperty("cellTag").GetString()).Order());
         var available = await GetAsync($"api/AvailableTestCells/experiment/{experiment}/cellgroup/{groupId}/");
@@ -97,7 +72,7 @@ public class ExperimentHostTests(ServerHostFixture host)
         }
 
         Assert.True(renamed!.IsSuccessStatusCode, $"rename: {(int)renamed.StatusCode} {await renamed.Content.ReadAsStringAsync()}\n{host.Output}");
-        await WaitForAsync("api/ExperimentDefinitions", page => Items(page).Any(item => item.GetProperty("name").GetString() == name + " renamed"));
+        await host.WaitForAsync("api/ExperimentDefinitions", page => Items(page).Any(item => item.GetProperty("name").GetString() == name + " renamed"));
     }
 
     [Fact]
@@ -111,9 +86,9 @@ public class ExperimentHostTests(ServerHostFixture host)
         await SendAsync(HttpMethod.Put, "api/GraphColumnTemplates/createtemplate",
             $"{{\"aggregateId\":\"{template}\",\"name\":\"Template\",\"graphTemplates\":[{{\"name\":\"G\",\"fieldListName\":\"F\"}}]}}");
 
-        await WaitForAsync("api/GraphColumns/" + column, item => item.GetProperty("name").GetString() == "Column");
-        await WaitForAsync("api/Graphs", page => Items(page).Any(item => item.GetProperty("responseId").GetString() == graph));
-        await WaitForAsync("api/GraphColumnTemplates/gettemplateinfo", page => Items(page).Any(item => item.GetProperty("responseId").GetString() == template));
+        await host.WaitForAsync("api/GraphColumns/" + column, item => item.GetProperty("name").GetString() == "Column");
+        await host.WaitForAsync("api/Graphs", page => Items(page).Any(item => item.GetProperty("responseId").GetString() == graph));
+        await host.WaitForAsync("api/GraphColumnTemplates/gettemplateinfo", page => Items(page).Any(item => item.GetProperty("responseId").GetString() == template));
     }
 
     [Fact]
@@ -127,7 +102,7 @@ public class ExperimentHostTests(ServerHostFixture host)
         await SendAsync(HttpMethod.Post, $"api/FieldLists/{list}/fields/{field}/unit",
             $"{{\"aggregateId\":\"{list}\",\"versionNumber\":1,\"fieldId\":\"{field}\",\"unit\":\"mV\"}}");
 
-        await WaitForAsync("api/FieldLists/" + list, item =>
+        await host.WaitForAsync("api/FieldLists/" + list, item =>
             item.GetProperty("fields").EnumerateArray().Single().GetProperty("unit").GetString() == "mV");
     }
 
@@ -138,7 +113,7 @@ public class ExperimentHostTests(ServerHostFixture host)
         await SendAsync(HttpMethod.Put, $"api/Exports/Definition/?AggregateId={definition}&ExportName=Host&VersionNumber=-1");
         await SendAsync(HttpMethod.Post, $"api/Exports/Definition/{definition}/template?VersionNumber=0&DestinationTemplate=file:///tmp/sollarix/exports/%5BExperimentName%5D&ExportSerialisation=Csv");
         await SendAsync(HttpMethod.Post, $"api/Exports/Definition/{definition}/activateAutoExport?VersionNumber=1");
-        await WaitForAsync("api/Exports/Definition", page => Items(page).Any(item =>
+        await host.WaitForAsync("api/Exports/Definition", page => Items(page).Any(item =>
             item.GetProperty("responseId").GetString() == definition && item.GetProperty("isAutoExportActive").GetBoolean()));
         await GetAsync("api/Exports");
 

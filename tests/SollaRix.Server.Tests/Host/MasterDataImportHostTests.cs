@@ -1,5 +1,6 @@
-using System.Text;
 using System.Text.Json;
+
+using static SollaRix.Server.Tests.Host.ServerHostFixture;
 
 namespace SollaRix.Server.Tests.Host;
 
@@ -23,21 +24,21 @@ public class MasterDataImportHostTests(ServerHostFixture host)
             ["upperplungers"] = "dd18dcbd-35c1-407d-9915-3e938a117669",
         };
         foreach (var (kind, id) in materials)
-            await WaitForAsync("api/masterdata/" + kind, page => Items(page).Any(item =>
+            await host.WaitForAsync("api/masterdata/" + kind, page => Items(page).Any(item =>
                 item.GetProperty("responseId").GetString() == id && item.GetProperty("matchcode").GetString() == "N/D"));
 
         var cell = Guid.NewGuid().ToString();
         await PutAsync("api/masterdata/testcell", $"{{\"aggregateId\":\"{cell}\",\"cellTag\":\"I-{cell[..8]}\",\"eepromContent\":\"{{\\\"T\\\":\\\"0\\\",\\\"VA\\\":\\\"0\\\"}}\"}}");
-        await WaitForAsync("api/masterdata/testcell?Filter=I-" + cell[..8], page => Items(page).Any());
+        await host.WaitForAsync("api/masterdata/testcell?Filter=I-" + cell[..8], page => Items(page).Any());
         // Cell groups that other tests add before the first import have no N/D materials to find
         // yet; only what follows this test's own cell group counts.
         var outputBefore = host.Output.Length;
         var experiment = Guid.NewGuid().ToString();
         await PutAsync("api/ExperimentDefinitions", $"{{\"aggregateId\":\"{experiment}\",\"name\":\"Import {experiment[..8]}\",\"refId\":\"Import {experiment[..8]}\"}}");
-        var created = await WaitForAsync("api/ExperimentDefinitions/" + experiment, _ => true);
+        var created = await host.WaitForAsync("api/ExperimentDefinitions/" + experiment, _ => true);
         await PutAsync($"api/ExperimentDefinitions/{experiment}/cells",
             $"{{\"aggregateId\":\"{experiment}\",\"versionNumber\":{created.GetProperty("versionNumber")},\"cellGroupId\":\"{Guid.NewGuid()}\",\"name\":\"Group\",\"nominalTemperature\":25,\"newTestCells\":[\"{cell}\"]}}");
-        await WaitForAsync($"api/ExperimentDefinitions/{experiment}/cells", page => Items(page).Any());
+        await host.WaitForAsync($"api/ExperimentDefinitions/{experiment}/cells", page => Items(page).Any());
         await Task.Delay(2000);
 
         // The acquisition list builder looks each template material up with Single: a missing one
@@ -45,30 +46,9 @@ public class MasterDataImportHostTests(ServerHostFixture host)
         Assert.DoesNotContain(host.Output[outputBefore..].Split('\n'), line => line.Contains("AcquisitionListReadModelBuilder") && line.Contains("ERR]"));
     }
 
-    private static IEnumerable<JsonElement> Items(JsonElement page) => page.GetProperty("responses").EnumerateArray();
-
     private async Task PutAsync(string path, string json)
     {
-        using var response = await host.Client.PutAsync(path, new StringContent(json, Encoding.UTF8, "application/json"));
+        using var response = await host.Client.PutAsync(path, Json(json));
         Assert.True(response.IsSuccessStatusCode, $"PUT {path}: {await response.Content.ReadAsStringAsync()}");
-    }
-
-    private async Task<JsonElement> WaitForAsync(string path, Func<JsonElement, bool> holds)
-    {
-        var answer = default(JsonElement);
-        for (var i = 0; i < 60; i++)
-        {
-            using var response = await host.Client.GetAsync(path);
-            if (response.IsSuccessStatusCode)
-            {
-                answer = JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
-                if (holds(answer))
-                    return answer;
-            }
-            await Task.Delay(3000);
-        }
-
-        Assert.Fail($"GET {path} never held what was looked for: {answer}\n{host.Output}");
-        return answer;
     }
 }

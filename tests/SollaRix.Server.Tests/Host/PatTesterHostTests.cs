@@ -2,6 +2,8 @@ using System.Diagnostics;
 using System.Text;
 using System.Text.Json;
 
+using static SollaRix.Server.Tests.Host.ServerHostFixture;
+
 namespace SollaRix.Server.Tests.Host;
 
 /// <summary>
@@ -77,10 +79,6 @@ public sealed class PatTesterProcess : IDisposable
 /// </summary>
 public class PatTesterHostTests
 {
-    private static StringContent Json(string json) => new(json, Encoding.UTF8, "application/json");
-
-    private static IEnumerable<JsonElement> Items(JsonElement page) => page.GetProperty("responses").EnumerateArray();
-
     private static async Task SendAsync(ServerHostFixture host, HttpMethod method, string path, string json)
     {
         using var response = await host.Client.SendAsync(new HttpRequestMessage(method, path) { Content = Json(json) });
@@ -88,27 +86,8 @@ public class PatTesterHostTests
         Assert.True(response.IsSuccessStatusCode && !text.Contains("\"isSuccessful\":false"), $"{method} {path}: {(int)response.StatusCode} {text}\n{host.Output}");
     }
 
-    /// <summary>
-    /// Read models follow the commands a moment later: asks until the answer holds, for at most a minute.
-    /// </summary>
-    private static async Task<JsonElement> WaitForAsync(ServerHostFixture host, PatTesterProcess tester, string path, Func<JsonElement, bool> holds)
-    {
-        async Task<JsonElement> AskAsync()
-        {
-            using var response = await host.Client.GetAsync(path);
-            return response.IsSuccessStatusCode ? JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement : default;
-        }
-
-        var answer = await AskAsync();
-        for (var i = 0; i < 120 && (answer.ValueKind == JsonValueKind.Undefined || !holds(answer)); i++)
-        {
-            await Task.Delay(500);
-            answer = await AskAsync();
-        }
-
-        Assert.True(answer.ValueKind != JsonValueKind.Undefined && holds(answer), $"GET {path} never held what was looked for: {answer}\n{host.Output}\n{tester.Output}");
-        return answer;
-    }
+    private static Task<JsonElement> WaitForAsync(ServerHostFixture host, PatTesterProcess tester, string path, Func<JsonElement, bool> holds) =>
+        host.WaitForAsync(path, holds, () => tester.Output);
 
     [Fact]
     public async Task A_tester_added_by_its_address_runs_an_experiment_whose_log_and_cell_grid_show_what_it_streamed()

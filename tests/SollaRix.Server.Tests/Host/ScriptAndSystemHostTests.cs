@@ -6,6 +6,8 @@ using Microsoft.AspNetCore.SignalR.Client;
 using SollaRix.Server.Commands;
 using SollaRix.Server.Utils.Common.Integration;
 
+using static SollaRix.Server.Tests.Host.ServerHostFixture;
+
 namespace SollaRix.Server.Tests.Host;
 
 /// <summary>
@@ -23,8 +25,6 @@ public class ScriptAndSystemHostTests(ServerHostFixture host)
           "stepRecordingCriteria":{"deltaTimeSeconds":10,"deltaIMilliAmpere":1,"deltaV12MilliVolt":1,"deltaV1RMilliVolt":1,"deltaV2RMilliVolt":1},
           "limits":[{"limits":[{"logicalOperator":"LimitsIfTrue","fieldName":"step_t","operator":"Equal_True","value":1}],"then":{"loops":0}}]}]}}
         """;
-
-    private static StringContent Json(string json) => new(json, Encoding.UTF8, "application/json");
 
     private async Task<JsonElement> PostJsonAsync(string path, string json)
     {

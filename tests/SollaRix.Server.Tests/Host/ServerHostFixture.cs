@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using Npgsql;
 using SollaRix.Server.Tests.Postgres;
 
@@ -107,6 +108,32 @@ public sealed class ServerHostFixture : IDisposable
         }
 
         throw new TimeoutException("The server did not answer within two minutes:\n" + Output);
+    }
+
+    public static StringContent Json(string json) => new(json, Encoding.UTF8, "application/json");
+
+    public static IEnumerable<JsonElement> Items(JsonElement page) => page.GetProperty("responses").EnumerateArray();
+
+    /// <summary>
+    /// Read models follow the commands a moment later: asks until the answer holds, for at most three minutes.
+    /// </summary>
+    public async Task<JsonElement> WaitForAsync(string path, Func<JsonElement, bool> holds, Func<string>? moreOutput = null)
+    {
+        async Task<JsonElement> AskAsync()
+        {
+            using var response = await Client.GetAsync(path);
+            return response.IsSuccessStatusCode ? JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement : default;
+        }
+
+        var answer = await AskAsync();
+        for (var i = 0; i < 360 && (answer.ValueKind == JsonValueKind.Undefined || !holds(answer)); i++)
+        {
+            await Task.Delay(500);
+            answer = await AskAsync();
+        }
+
+        Assert.True(answer.ValueKind != JsonValueKind.Undefined && holds(answer), $"GET {path} never held what was looked for: {answer}\n{Output}\n{moreOutput?.Invoke()}");
+        return answer;
     }
 
     public string Output

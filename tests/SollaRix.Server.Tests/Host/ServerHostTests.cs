@@ -1,6 +1,7 @@
 using System.Net;
-using System.Text;
 using System.Text.Json;
+
+using static SollaRix.Server.Tests.Host.ServerHostFixture;
 
 namespace SollaRix.Server.Tests.Host;
 
@@ -10,8 +11,6 @@ namespace SollaRix.Server.Tests.Host;
 [Collection("server host")]
 public class ServerHostTests(ServerHostFixture host)
 {
-    private static StringContent Json(string json) => new(json, Encoding.UTF8, "application/json");
-
     private static async Task<JsonElement> ReadJsonAsync(HttpResponseMessage response)
     {
         var text = await response.Content.ReadAsStringAsync();
