@@ -28,7 +28,7 @@ public class RegistryConfigurationProvider : ConfigurationProvider
             return;
         }
    
-        var data = new Dictionary<string, string?>();
+        var data = new Dictionary<string, string?>(StringComparer.OrdinalIgnoreCase);
         using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(fn))
         {
             // A missing subkey produces an empty set of keys instead of an error.
