@@ -95,7 +95,8 @@ namespace SollaRix.Server.Controllers
                 var fullPath = Path.GetFullPath(Path.Combine(docRoot, sanitized));
 
                 // Ochrana proti path traversal - pokud výsledná cesta neleží v docRoot, odmítni
-                if (!fullPath.StartsWith(Path.GetFullPath(docRoot), StringComparison.OrdinalIgnoreCase))
+                var docRootFull = Path.GetFullPath(docRoot).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                if (!fullPath.StartsWith(docRootFull, StringComparison.OrdinalIgnoreCase))
                 {
                     // Only the caller's raw path is logged, never the resolved location outside
                     // the root.
