@@ -237,7 +237,7 @@ public class DevicesController : ControllerBase
     
     [HttpPost("{DeviceId}/channels/{ResponseId}/name")]
     [ProducesResponseType(typeof(CommandResult), 200)]
-    public async Task<IActionResult> Post(RenameChannel command)
+    public async Task<IActionResult> Post([FromBody] RenameChannel command)
     {
         var result = await _renameChannelHandler.HandleAsync(command).ConfigureAwait(false);
         return ToActionResult(result);
