@@ -80,9 +80,18 @@ public static class QueryHelper
             return null;
         }
 
-        // A property with no matching parameter is given every parameter that matches no top-level
-        // property, as an object. This lets nested types bind from flat keys, but each such
+        // A non-scalar property with no matching parameter is given every parameter that matches no
+        // top-level property, as an object. This lets nested types bind from flat keys, but each such
         // unmatched property receives the same object.
+        var propertyType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+        if (Type.GetTypeCode(propertyType) != TypeCode.Object
+            || propertyType == typeof(Guid) || propertyType == typeof(DateTimeOffset)
+            || propertyType == typeof(TimeSpan) || propertyType == typeof(DateOnly)
+            || propertyType == typeof(TimeOnly))
+        {
+            return null;
+        }
+
         var topLevelPropertyNames = property.DeclaringType?
             .GetProperties()
             .Select(p => p.Name.ToLowerFirstLetter())
