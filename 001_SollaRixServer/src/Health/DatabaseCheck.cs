@@ -52,8 +52,9 @@ public class DatabaseCheck : IHealthCheck
         catch (Exception ex)
         {
             _logger.LogError(ex, "Database check failed");
-            // No data dictionary here, so readers of "migrated" find no entry for this outcome.
-            return Task.FromResult(HealthCheckResult.Unhealthy("Server database check", ex, null));
+            // The data dictionary carries "migrated" so readers find an entry for this outcome.
+            var failedData = new Dictionary<string, object> { { "migrated", false } };
+            return Task.FromResult(HealthCheckResult.Unhealthy("Server database check", ex, failedData));
         }
     }
 
