@@ -101,12 +101,10 @@ public class StreamLiveData<T> : IDisposable where T : ILiveDataPublishable
         }
         finally
         {
-            if (!_isComplete)
-            {
-                // This completes the writer on error or cancellation paths when the Finally
-                // callback has not already done so.
-                _isComplete = channelWriter.TryComplete(); // TryComplete returns true if successful
-            }
+            // This completes the writer on error, cancellation or stop paths when the Finally
+            // callback has not already done so.
+            channelWriter.TryComplete(); // TryComplete returns false if already completed
+            _isComplete = true;
         }
     }
 
