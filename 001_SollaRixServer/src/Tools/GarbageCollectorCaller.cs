@@ -27,7 +27,11 @@ public class GarbageCollectorCaller : IHostedService, IDisposable
     /// </summary>
     public void Dispose()
     {
-        _gcCalls?.Dispose();
+        // The loop task can be disposed only once it has ended, that is after StopAsync.
+        if (_gcCalls?.IsCompleted == true)
+        {
+            _gcCalls.Dispose();
+        }
         _process.Dispose();
     }
 
@@ -42,7 +46,7 @@ public class GarbageCollectorCaller : IHostedService, IDisposable
         _stop = false;
         // The loop runs on a dedicated long-running thread so its one-second ticks never occupy a
         // thread-pool worker; the cancellation token is not passed, so only the stop flag ends it.
-        _gcCalls = Task.Factory.StartNew(ExecuteGcInLoopAsync, TaskCreationOptions.LongRunning);
+        _gcCalls = Task.Factory.StartNew(ExecuteGcInLoopAsync, TaskCreationOptions.LongRunning).Unwrap();
         return Task.CompletedTask;
     }
 
