@@ -38,7 +38,9 @@ public class CommaSeparatedModelBinder : IModelBinder
         }
 
         bindingContext.ModelState.SetModelValue(bindingContext.ModelName, val);
-        bindingContext.Result = ModelBindingResult.Success(typedValues);
+        bindingContext.Result = ModelBindingResult.Success(bindingContext.ModelType.IsInstanceOfType(typedValues)
+            ? typedValues
+            : Activator.CreateInstance(bindingContext.ModelType, new object[] { typedValues }));
         return Task.CompletedTask;
     }
 }
