@@ -52,8 +52,8 @@ namespace SollaRix.Server.Tools
         {
             var qsScriptHeader = new QsScriptHeader();
             var indexOfLinebreak = script.IndexOf("\n", StringComparison.Ordinal);
-            // No line break (-1) or an empty first line (0) leaves the default header.
-            if (indexOfLinebreak <= 0)
+            // No line break (-1) or a first line shorter than the comment prefix leaves the default header.
+            if (indexOfLinebreak < 2)
             {
                 _logger.LogWarning("Script with less than 2 Lines Found. Aborting ScriptHeader retrieval");
                 return qsScriptHeader;
