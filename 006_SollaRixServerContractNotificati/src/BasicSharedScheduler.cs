@@ -11,6 +11,7 @@ namespace SollaRix.Server.Contract.Notifications
     public class BasicSharedScheduler : IDisposable
     {
         private ConcurrentBag<IScheduledProcessor> _scheduledProcessors = new();
+        private readonly object _registrationLock = new();
         private bool _isStopped;
         private readonly ILogger _logger;
 
@@ -25,7 +26,10 @@ namespace SollaRix.Server.Contract.Notifications
 
         public virtual void Register(IScheduledProcessor actor)
         {
-            _scheduledProcessors.Add(actor);
+            lock (_registrationLock)
+            {
+                _scheduledProcessors.Add(actor);
+            }
         }
 
         /// <summary>
@@ -35,9 +39,12 @@ namespace SollaRix.Server.Contract.Notifications
         /// </summary>
         public virtual void Unregister(IScheduledProcessor actor)
         {
-            var validIncomingMessagesProcessors = new ConcurrentBag<IScheduledProcessor>(
-                _scheduledProcessors.Where(a => a != actor));
-            Interlocked.Exchange(ref _scheduledProcessors, validIncomingMessagesProcessors);
+            lock (_registrationLock)
+            {
+                var validIncomingMessagesProcessors = new ConcurrentBag<IScheduledProcessor>(
+                    _scheduledProcessors.Where(a => a != actor));
+                Interlocked.Exchange(ref _scheduledProcessors, validIncomingMessagesProcessors);
+            }
         }
 
         private async Task LoopAsync()
