@@ -48,9 +48,12 @@ public class BuiltInTemperatureControllerControl : IBuiltInTemperatureController
         {
             // The call waits at most 20 seconds for the set operation. Because the wait is
             // synchronous, the calling thread is blocked for that time.
-            _temperatureControllerToControllerCrossDomainService.SetTemperatureAsync(_connection.ControllerId, _connection.TemperatureControllerId, temperature, slope, commandContext)
-                .Wait(TimeSpan.FromSeconds(20));
-            _systemCommandContextService.ApplySystemCommandChangesAsync(commandContext);
+            if (!_temperatureControllerToControllerCrossDomainService.SetTemperatureAsync(_connection.ControllerId, _connection.TemperatureControllerId, temperature, slope, commandContext)
+                .Wait(TimeSpan.FromSeconds(20)))
+            {
+                throw new TimeoutException("The set temperature operation did not complete within 20 seconds.");
+            }
+            _systemCommandContextService.ApplySystemCommandChangesAsync(commandContext).GetAwaiter().GetResult();
             return true;
         }
         catch (Exception)
