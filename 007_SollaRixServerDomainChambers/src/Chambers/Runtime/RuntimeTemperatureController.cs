@@ -95,15 +95,15 @@ namespace SollaRix.Server.Domain.Chambers.Chambers.Runtime
                 catch (Exception e)
                 {
                     ErrorReason = e.GetExceptionReason("Failed to pull temperature from chamber");
+                    _lastRun = DateTimeOffset.Now;
                     await _notificationService.NotifyOnUpdateAsync("TemperatureController", TemperatureController.Id, "Temperate pull error").ConfigureAwait(false);
                     return false;
                 }
                 
                 try
                 {
-                    // _lastRun is updated only after both steps succeed. After a failure it keeps
-                    // its old value, and the error interval alone decides when the next attempt
-                    // runs.
+                    // _lastRun is updated after both steps succeed and also after a failure, so
+                    // the error interval decides when the next attempt runs.
                     await CheckForNextTemperatureAsync().ConfigureAwait(false);
                     _lastRun = DateTimeOffset.Now;
                     await _notificationService.NotifyOnUpdateAsync("TemperatureController", TemperatureController.Id, "Temperate pulled").ConfigureAwait(false);
@@ -111,6 +111,7 @@ namespace SollaRix.Server.Domain.Chambers.Chambers.Runtime
                 catch (Exception e)
                 {
                     ErrorReason = e.GetExceptionReason("Failed to check and set next setpoint.");
+                    _lastRun = DateTimeOffset.Now;
                     await _notificationService.NotifyOnUpdateAsync("TemperatureController", TemperatureController.Id, "Temperate check and set error").ConfigureAwait(false);
                     return false;
                 }
@@ -139,7 +140,19 @@ namespace SollaRix.Server.Domain.Chambers.Chambers.Runtime
                     SetPoint.Temperature.IsSameTemperatureAs(request.Value.Setpoint) == false ||
                     SetPoint.RequestedAt != request.Value.RequestedAt)
                 {
-                    await SetTemperatureSetPointAsync(request.Value).ConfigureAwait(false);   
+                    var previousSetPoint = SetPoint;
+                    var applied = false;
+                    try
+                    {
+                        applied = await SetTemperatureSetPointAsync(request.Value).ConfigureAwait(false);
+                    }
+                    finally
+                    {
+                        if (!applied)
+                        {
+                            SetPoint = previousSetPoint;
+                        }
+                    }
                 }
             }
         }
