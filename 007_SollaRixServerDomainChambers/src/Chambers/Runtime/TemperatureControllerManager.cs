@@ -132,7 +132,7 @@ public class TemperatureControllerManager(
                 .Take(request.PageSize)
                 .Select(i => i.ToListResultItem())
                 .ToArray(),
-            TotalCount = _temperatureControllers.Count
+            TotalCount = dtos.Length
         });
     }
 
@@ -443,7 +443,7 @@ public class TemperatureControllerManager(
             {
                 // The new script is pushed into each matching controller by rebuilding its runtime
                 // instance.
-                await RestartRuntimeChamberAsync(isNew, runtimeController.TemperatureController, script).ConfigureAwait(false);
+                await RestartRuntimeChamberAsync(false, runtimeController.TemperatureController, script).ConfigureAwait(false);
             }
 
             context.Logger.LogInfo($"Applied new temperature control script {script.Name} in active temperature controllers");
