@@ -1,6 +1,7 @@
 using SollaRix.Server.Contract.Notifications;
 using SollaRix.Server.Utils.Common.Extensions;
 using Microsoft.Extensions.Logging;
+using System.Collections.Concurrent;
 
 namespace SollaRix.Server.Domain.Chambers.Chambers.Runtime;
 
@@ -18,6 +19,7 @@ public class TemperatureControllerScheduler : BasicSharedScheduler
     }
     private bool _isStopped;
     private CancellationTokenSource _cancellationTokenSource = null!;
+    private readonly ConcurrentDictionary<IScheduledProcessor, CancellationTokenSource> _loops = new();
 
     public override void Register(IScheduledProcessor scheduledProcessor)
     {
@@ -26,20 +28,24 @@ public class TemperatureControllerScheduler : BasicSharedScheduler
         _isStopped = false;
         // Each registration gets a fresh token source, because a cancelled one cannot be reused.
         _cancellationTokenSource = new CancellationTokenSource();
+        _loops[scheduledProcessor] = _cancellationTokenSource;
         LoopAsync(scheduledProcessor).DoNotWait(_logger, "TemperatureControllerScheduler loop");
     }
 
     public override void Unregister(IScheduledProcessor scheduledProcessor)
     {
-        _isStopped = true;
         // Cancelling wakes a pending delay at once, so the loop exits without waiting out the 500
         // ms.
-        _cancellationTokenSource.Cancel();
+        if (_loops.TryRemove(scheduledProcessor, out var cancellationTokenSource))
+        {
+            cancellationTokenSource.Cancel();
+        }
     }
 
     private async Task LoopAsync(IScheduledProcessor scheduledProcessor)
     {
-        while (!_isStopped && !_cancellationTokenSource.IsCancellationRequested)
+        var cancellationTokenSource = _cancellationTokenSource;
+        while (!_isStopped && !cancellationTokenSource.IsCancellationRequested)
         {
             // When messages remain, the loop runs again immediately with no delay.
             var hasMoreMessages = await scheduledProcessor.ProcessAsync().ConfigureAwait(false);
@@ -47,7 +53,7 @@ public class TemperatureControllerScheduler : BasicSharedScheduler
             {
                 try
                 {
-                    await Task.Delay(500, _cancellationTokenSource.Token).ConfigureAwait(false);
+                    await Task.Delay(500, cancellationTokenSource.Token).ConfigureAwait(false);
                 }
                 catch (TaskCanceledException)
                 {
@@ -60,10 +66,13 @@ public class TemperatureControllerScheduler : BasicSharedScheduler
     public void Dispose()
     {
         _isStopped = true;
-        // Skips a second Cancel when Unregister has already cancelled.
-        if (!_cancellationTokenSource.IsCancellationRequested)
+        foreach (var cancellationTokenSource in _loops.Values)
         {
-            _cancellationTokenSource.Cancel();
+            // Skips a second Cancel when Unregister has already cancelled.
+            if (!cancellationTokenSource.IsCancellationRequested)
+            {
+                cancellationTokenSource.Cancel();
+            }
         }
     }
 }
