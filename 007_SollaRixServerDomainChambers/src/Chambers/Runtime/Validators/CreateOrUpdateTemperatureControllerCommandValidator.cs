@@ -16,8 +16,10 @@ public class CreateOrUpdateTemperatureControllerCommandValidator :
         RuleFor(x => x.Name).NotEmpty().CustomAsync(BeUniqueNameAsync);
         RuleFor(x => x.TemperatureControlScript).NotEmpty();
         // The script object alone is not enough; both its id and its name must be set.
-        RuleFor(x => x.TemperatureControlScript.TemperatureControlScriptId).NotEmpty();
-        RuleFor(x => x.TemperatureControlScript.TemperatureControlScriptName).NotEmpty();
+        RuleFor(x => x.TemperatureControlScript.TemperatureControlScriptId).NotEmpty()
+            .When(x => x.TemperatureControlScript != null);
+        RuleFor(x => x.TemperatureControlScript.TemperatureControlScriptName).NotEmpty()
+            .When(x => x.TemperatureControlScript != null);
     }
 
     private async Task BeUniqueNameAsync(string name, ValidationContext<CreateOrUpdateTemperatureControllerCommand> context, CancellationToken cancellationToken)
