@@ -350,14 +350,15 @@ public class ComposerContentDtoValidation : AbstractValidator<ComposerScriptCont
     }
 
     /// <summary>
-    /// These rules reach StepRecordingCriteria members directly, so a null criteria object is
-    /// reported by the first rule, and the member rules also run against it.
+    /// A null StepRecordingCriteria object is reported by the first rule, and the member rules
+    /// run only when it is set.
     /// </summary>
     private static void SetupRecordingCriteriaRules(InlineValidator<ComposerStep> step)
     {
         step.RuleFor(s => s.StepRecordingCriteria)
             .NotNull();
 
+        step.When(s => s.StepRecordingCriteria != null, () => {
         // Δt between 0.01 and 0.1 s is allowed with a warning, and below 0.01 s it is an error.
         // For example, 0.05 s gets only the warning.
         step.RuleFor(s => s.StepRecordingCriteria.DeltaTimeSeconds)
@@ -427,6 +428,7 @@ public class ComposerContentDtoValidation : AbstractValidator<ComposerScriptCont
             .GreaterThanOrEqualTo(0.1)
             .WithMessage(_ => "ΔV2R below 0.1 mV is out of specification")
             .BuildWithWarning();
+        });
 
         step.RuleFor(item => item.Bandwidth)
             .NotNull();
