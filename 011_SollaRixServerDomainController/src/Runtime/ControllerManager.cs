@@ -114,11 +114,20 @@ namespace SollaRix.Server.Domain.Controller.Runtime
             {
                 var runtimeController = await _runtimeControllerFactory.CreateAsync().ConfigureAwait(false);
 
-                // The controller is added before starting; if StartAsync throws here, it stays in
-                // the list and startup of the remaining controllers is aborted.
+                // The controller is added before starting; if StartAsync throws here, it is removed
+                // and disposed again and startup continues with the remaining controllers.
                 _controllers.Add(runtimeController);
 
-                await runtimeController.StartAsync(controller, GetHostName()).ConfigureAwait(false);
+                try
+                {
+                    await runtimeController.StartAsync(controller, GetHostName()).ConfigureAwait(false);
+                }
+                catch (Exception e)
+                {
+                    _logger.LogError(e, "Failed to start tester {Name}", controller.Name);
+                    _controllers.Remove(runtimeController);
+                    await runtimeController.DisposeAsync().ConfigureAwait(false);
+                }
             }
 
             await _notificationService.NotifyOnListChangeAsync("Controller", "controller manager started").ConfigureAwait(false);
@@ -589,7 +598,7 @@ namespace SollaRix.Server.Domain.Controller.Runtime
             // A null field keeps the stored value, so a partial update changes only what was
             // supplied. An empty address array is not null and replaces the stored addresses.
             controllerSettings.NetworkAddresses = request.NetworkAddresses ?? controllerSettings.NetworkAddresses;
-            controllerSettings.Name = request.Name?.Trim() ?? controllerSettings.Name;
+            controllerSettings.Name = string.IsNullOrWhiteSpace(request.Name) ? controllerSettings.Name : request.Name.Trim();
 
             await _repository.CreateOrUpdateAsync(controllerSettings, context.Transaction).ConfigureAwait(false);
 
