@@ -149,6 +149,10 @@ public record ControllerStreamDataSubscription : IScheduledProcessing, IControll
       catch (Exception ex)
       {
         _logger.LogError(ex, "Failed to start stream data subscription for {ScriptExecutionId} {FileName} at position {Position}", _request.ScriptExecutionId, _request.FileName, _currentPosition);
+        if (_channel == null)
+        {
+          _token = null;
+        }
         await _target.OnStreamDataErrorAsync(_request, ex).ConfigureAwait(false);
         // Holds this check for one second after reporting a start failure.
         await System.Threading.Tasks.Task.Delay(1000).ConfigureAwait(false);
