@@ -187,9 +187,9 @@ namespace SollaRix.Server.Domain.Controller.Runtime.States.Controller
 
         private static ChannelDto? MapMultiMeter(ControllerState state, MultiMeterChangedDto multiMeterChanged)
         {
-            // Unlike the snapshot branch, this assumes Channels is not null; a null list throws
-            // here.
-            var channel = state.Channels.FirstOrDefault(i => i.Id == multiMeterChanged.ChannelId);
+            // As in the snapshot branch, a null channel list is treated like an unknown channel
+            // and the reading is dropped.
+            var channel = state.Channels?.FirstOrDefault(i => i.Id == multiMeterChanged.ChannelId);
             if (channel == null)
             {
                 return null;
@@ -230,7 +230,7 @@ namespace SollaRix.Server.Domain.Controller.Runtime.States.Controller
 
         private static ChannelDto? MapChannelUtilization(ControllerState state, ControllerChannelUtilizationChangedDto dto)
         {
-            var channel = state.Channels.FirstOrDefault(i => i.Id == dto.ChannelId);
+            var channel = state.Channels?.FirstOrDefault(i => i.Id == dto.ChannelId);
             if (channel == null)
             {
                 return null;
