@@ -131,13 +131,16 @@ public class TestCellScriptExecutionCrossDomainService : ITestCellScriptExecutio
         // No empty-input shortcut here; an empty array goes straight to the repository.
         var ids = requestCells.Select(i => new TestCellBuildId(i.TestCellId, i.CellBuildNumber)).ToArray();
         var scriptExecutions = await _scriptExecutionRepository.LoadAllByCellBuildsAsync(ids, transaction).ConfigureAwait(false);
+        var scriptExecutionTestCells = await _scriptExecutionTestCellRepository
+            .LoadEntitiesByIdsAsync(scriptExecutions.Select(se => se.Id).ToArray(), transaction)
+            .ConfigureAwait(false);
 
         return scriptExecutions.Select(e => new TestCellScriptExecutionDto
         {
             Cell = new TestCellBuildsForTestCellDto
             {
                 TestCellId = e.TestCell.TestCellId,
-                CellBuildNumber = ids.First(i => i.TestCellId == e.TestCell.TestCellId).CellBuildNumber
+                CellBuildNumber = scriptExecutionTestCells.First(cell => cell.Id == e.Id).CellBuildNumber
             },
             ScriptExecutionId = e.Id,
             Experiment = e.Experiment.ToDto()
