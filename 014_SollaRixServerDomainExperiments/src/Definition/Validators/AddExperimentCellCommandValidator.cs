@@ -59,6 +59,12 @@ public class AddExperimentCellCommandValidator
 
         var experimentTestCellService = context.GetFromContextData<IExperimentTestCellCrossDomainService>();
 
+        // an empty id is already reported by the NotEmpty rule
+        if (testCellId == Guid.Empty)
+        {
+            return;
+        }
+
         // the group has no cell
         if (!group.Cells.Any())
         {
@@ -70,8 +76,16 @@ public class AddExperimentCellCommandValidator
         var newTestCell = await experimentTestCellService
             .LoadEntitiesByIdsAsync([testCellId], transaction)
             .ConfigureAwait(false);
-        // Throws unless exactly one entity comes back for the requested id.
-        var singleNewTestCell = newTestCell.Single();
+        // Throws if more than one entity comes back for the requested id.
+        var singleNewTestCell = newTestCell.SingleOrDefault();
+        if (singleNewTestCell is null)
+        {
+            context.AddFailure(
+                context.PropertyPath,
+                $"The test cell {testCellId} does not exist");
+
+            return;
+        }
 
         var testCells = await experimentTestCellService
             .LoadEntitiesByIdsAsync(
