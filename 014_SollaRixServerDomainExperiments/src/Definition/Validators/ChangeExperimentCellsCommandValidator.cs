@@ -70,7 +70,7 @@ public class ChangeExperimentCellsCommandValidator
 
         // A group that is not found is already reported by the group id rule, so no second failure
         // is added here.
-        if (cellGroup is not null)
+        if (cellGroup is not null && testCells is not null)
         {
             // Both id lists are sorted so that order does not matter. Duplicates are still
             // counted, so a repeated or left-out cell fails the check, e.g. [b, a] matches [a, b]
