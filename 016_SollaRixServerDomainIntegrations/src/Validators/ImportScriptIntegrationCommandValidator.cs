@@ -40,6 +40,8 @@ public class ImportScriptIntegrationCommandValidator : ContextAbstractValidator<
 	/// = 6 bytes, and real output is at most 6.
 	/// </summary>
 	private static bool IsValidBase64(string value) {
+		// A missing value is already reported by NotEmpty.
+		if (value is null) return true;
 		Span<byte> buffer = new Span<byte>(new byte[(value.Length * 3 + 3) / 4]);
 		return Convert.TryFromBase64String(value, buffer, out _);
 	}
