@@ -257,9 +257,15 @@ public static class ChartSettingsExtensions
 
         ResolvedChartSeriesStyleDto? resolvedStyle = null;
         // For single cell the series are specific per cell, so we need to use the values calculated on the client side
-        if (dataView.Type is DataViewType.SingleCell)
+        if (dataView.Type is DataViewType.SingleCell && defaultSlot.ResolvedStyle is { } slotStyle)
         {
-            resolvedStyle = defaultSlot.ResolvedStyle;
+            resolvedStyle = new ResolvedChartSeriesStyleDto
+            {
+                LineType = slotStyle.LineType,
+                MarkerType = slotStyle.MarkerType,
+                AutoMarker = slotStyle.AutoMarker,
+                LineColor = slotStyle.LineColor, LineTypeDashArray = slotStyle.LineTypeDashArray
+            };
         }
         
         // For multi cell we calculate the series style here on the server because we have only one series that is used to generate all other series.
