@@ -351,9 +351,9 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
 
     private async Task CancelThisScriptExecutionAsync(ScriptExecutionState endState)
     {
-        // Already Failed executions are not cancelled again. This avoids repeated successor
+        // Already finished executions are not cancelled again. This avoids repeated successor
         // cancellation and notifications when several lost checks arrive.
-        if (State.ScriptExecution.State == ScriptExecutionState.Failed)
+        if (State.ScriptExecution.State.IsFinished())
         {
             _logger.LogDebug("Script execution {ScriptExecutionId} is already in state {State}, no need to cancel", State.ScriptExecution.ToReferenceString(), State.ScriptExecution.State);
             return;
