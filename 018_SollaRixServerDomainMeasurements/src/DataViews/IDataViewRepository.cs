@@ -19,7 +19,7 @@ public interface IDataViewRepository : IDefaultRepository<DataView>
     /// </summary>
     [CustomMethodImplFooter("""
         var results = await LoadForScriptExecutionAsync(scriptExecutionId, transaction);
-        var result = results?.FirstOrDefault(x => x.DataViewType == DataViewType.SingleCell);
+        var result = results?.FirstOrDefault(x => x.Type == DataViewType.SingleCell);
         return result?.Id;
         """
     )]
