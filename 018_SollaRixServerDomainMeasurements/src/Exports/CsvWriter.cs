@@ -15,11 +15,13 @@ namespace SollaRix.Server.Domain.Measurements.Exports {
         /// </summary>
         public async Task WriteCsvLineAsync(params string[] values) {
             var lineBuilder = new System.Text.StringBuilder();
+            bool isFirstValue = true;
             foreach (string value in values) {
-                if (lineBuilder.Length > 0) {
+                if (!isFirstValue) {
                     lineBuilder.Append(_delimiter);
                 }
 
+                isFirstValue = false;
                 lineBuilder.Append(value);
             }
 
