@@ -260,6 +260,11 @@ using SollaRix.Server.Domain.Measurements.Contract.DataCollectors.Monitoring;nam
             // call throws, the queued state is never stored.
             transaction.Commit();
         }
+        catch (Exception)
+        {
+            State.ScriptExecution.State = ScriptExecutionState.Created;
+            throw;
+        }
         finally
         {
             transaction?.Dispose();
