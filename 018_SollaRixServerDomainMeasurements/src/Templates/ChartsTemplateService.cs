@@ -80,7 +80,7 @@ public class ChartsTemplateService : IChartsTemplateService
 		{
 			// Reusing the id of the template already under that name turns the child command into
 			// an update, not a second template of the same name.
-			ChartsTemplate? def = await _chartsTemplateRepository.LoadByNameAsync("Default", transaction).ConfigureAwait(continueOnCapturedContext: false);
+			ChartsTemplate? def = (await _chartsTemplateRepository.LoadAllByFieldValueAsync("Name", "Default", transaction).ConfigureAwait(continueOnCapturedContext: false)).FirstOrDefault(i => i.DataViewType == dataView.Type);
 			CreateOrUpdateChartsTemplateCommand request3 = new CreateOrUpdateChartsTemplateCommand
 			{
 				Id = def?.Id,
