@@ -12,11 +12,10 @@ public class ListRecentOutputItemsQuery : IListQuery<OutputLine>,
 
     public bool IsInterestedIn(IQueryContext context)
     {
-        // Matches only contexts for this execution whose file is log.txt; the FileName property
-        // plays no part in this check.
+        // Matches only contexts for this execution whose file is the one named by the FileName property.
         return context is OutputQueryContext i &&
                i.ScriptExecutionId == ScriptExecutionId &&
-               i.FileName == "log.txt";
+               i.FileName == FileName;
     }
     public Guid GetIdForModel(OutputLine model) => model.Id;
     /// <summary>
