@@ -29,7 +29,7 @@ public class ImportScriptCommandValidator : ContextAbstractValidator<ImportScrip
                 _ = target.RuleFor(x => ((ExperimentScriptTargetDto)x).InitialExperimentGroupName).NotEmpty();
             });
         });
-        _ = RuleFor(x => x.Files).NotNull().Custom((list, context) =>
+        _ = RuleFor(x => x.Files).Cascade(CascadeMode.Stop).NotNull().Custom((list, context) =>
         {
             // Duplicates are compared by Name only, so two files with different content but the
             // same name still fail the whole request.
