@@ -288,7 +288,12 @@ public class LuaFirmwareScriptRunner : ILuaFirmwareScriptRunner, IScheduledProce
             case "Finished" or "Stopped" or "Aborted":
                 State.EndedOn = DateTimeOffset.UtcNow;
                 // Notify all subscribers that the data stream has ended
-                foreach (var subscription in _subscriptions.Values.ToArray())
+                SimulatedSubscription[] endedSubscriptions;
+                lock (_bufferLock)
+                {
+                    endedSubscriptions = _subscriptions.Values.ToArray();
+                }
+                foreach (var subscription in endedSubscriptions)
                 {
                     SendEndOfData(subscription);
                 }
@@ -582,7 +587,10 @@ public class LuaFirmwareScriptRunner : ILuaFirmwareScriptRunner, IScheduledProce
         var subscription = new SimulatedSubscription { Message = message, Writer = writer, Token = token };
         // A second subscription for the same file replaces the first one in the dictionary. The
         // earlier writer then gets no further data from here.
-        _subscriptions[message.FileName] = subscription;
+        lock (_bufferLock)
+        {
+            _subscriptions[message.FileName] = subscription;
+        }
         SendInitialData(subscription);
     }
 
@@ -595,9 +603,9 @@ public class LuaFirmwareScriptRunner : ILuaFirmwareScriptRunner, IScheduledProce
         {
             if (State.OutputBuffers.TryGetValue(subscription.Message.FileName, out var buffer))
             {
-                // Position counts held lines to skip, not a line number, so after trimming it
-                // points at a different line. The list is copied before writing begins.
-                foreach (var (lineNumber, data) in buffer.Lines.Skip((int)subscription.Message.Position).ToList())
+                // Position is the first line number to send, so trimmed lines do not shift it.
+                // The list is copied before writing begins.
+                foreach (var (lineNumber, data) in buffer.Lines.Where(l => l.Key >= subscription.Message.Position).ToList())
                 {
                     if (subscription.Token.IsCancellationRequested)
                     {
@@ -648,8 +656,13 @@ public class LuaFirmwareScriptRunner : ILuaFirmwareScriptRunner, IScheduledProce
             FileName = subscription.Message.FileName,
             Event = StreamDataResultEvent.EndOfFile
         };
-        // Unlike the other senders, this one does not check cancellation first, and Wait throws if
-        // the token is already cancelled.
+        // Like the other senders, this one checks cancellation first, since Wait throws if the
+        // token is already cancelled.
+        if (subscription.Token.IsCancellationRequested)
+        {
+            return;
+        }
+
         subscription.Writer.WriteAsync(eventItem, subscription.Token).AsTask().Wait(subscription.Token);
     }
 
@@ -861,7 +874,10 @@ public class LuaFirmwareScriptRunner : ILuaFirmwareScriptRunner, IScheduledProce
             catch (Exception e)
             {
                 _logger.LogError(e, "Failed to live update Lua script");
-                SetScriptExecutionState("Aborted");
+                if (!State.EndedOn.HasValue)
+                {
+                    SetScriptExecutionState("Aborted");
+                }
             }
         }
     }
@@ -877,7 +893,10 @@ public class LuaFirmwareScriptRunner : ILuaFirmwareScriptRunner, IScheduledProce
             catch (Exception e)
             {
                 _logger.LogError(e, "Failed to execute Lua command during script execution");
-                SetScriptExecutionState("Aborted");
+                if (!State.EndedOn.HasValue)
+                {
+                    SetScriptExecutionState("Aborted");
+                }
             }
         }
     }
