@@ -7,7 +7,7 @@ public class LuaSimulationScriptError(
         int lineNumber,
         string message,
         string codeBlock)
-    : Exception
+    : Exception(message)
 {
     public int LineNumber { get; init; } = lineNumber;
     public string CodeBlock { get; init; } = codeBlock;
