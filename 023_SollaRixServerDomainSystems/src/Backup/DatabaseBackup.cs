@@ -280,13 +280,24 @@ public class DatabaseBackup : IDatabaseBackup,
 
     public record BackupFileFromScript(string FullName, long Size);
 
+    private static bool IsInsideDirectory(string fullPath, string directory)
+    {
+        var root = Path.GetFullPath(directory);
+        if (!root.EndsWith(Path.DirectorySeparatorChar))
+        {
+            root += Path.DirectorySeparatorChar;
+        }
+
+        return fullPath.StartsWith(root, IsLinux() ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
+    }
+
     public async Task<SingleResult<FileQueryResult>> HandleAsync(QueryContext<DownloadBackupFile> context)
     {
         var query = context.Query;
         
         var commonPathsResult = await _commandExecutor.ExecuteChildQueryAsync<GetPossibleBackupDirectories, SingleResult<PotentialBackupLocations>>(new GetPossibleBackupDirectories(), context).ConfigureAwait(false);
         var fullPath = Path.GetFullPath(query.FilePath);
-        if (commonPathsResult.Result?.Locations.All(p => !fullPath.Contains(p.Path)) != false)
+        if (commonPathsResult.Result?.Locations.All(p => !IsInsideDirectory(fullPath, p.Path)) != false)
         {
             throw new Exception($"{fullPath} is in a not allowed backup folder");
         }
