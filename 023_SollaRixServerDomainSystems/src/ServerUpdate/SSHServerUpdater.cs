@@ -206,8 +206,24 @@ public class SSHServerUpdater : ISSHServerUpdater
         await sshRunner.UploadFileAsync(command.Filename, updateFilePath).ConfigureAwait(false);
         // Extraction must finish before chmod and the script run, so these steps are awaited in
         // order.
-        await sshRunner.RunCommandOnHostAsync($"tar xf {updateFilePath} -C {tempFolder}").ConfigureAwait(false);
-        await sshRunner.RunCommandOnHostAsync($"chmod u+x {updateScriptPath}").ConfigureAwait(false);
+        // sudo covers only the first command of a line, so the folder is made in a call of its own
+        // and tar still runs through sudo.
+        var extractResult = await sshRunner.RunCommandOnHostAsync($"mkdir -p {tempFolder}").ConfigureAwait(false);
+        if (extractResult.Success)
+        {
+          extractResult = await sshRunner.RunCommandOnHostAsync($"tar xf {updateFilePath} -C {tempFolder}").ConfigureAwait(false);
+        }
+        if (!extractResult.Success)
+        {
+          _logger.LogError("Extracting {File} to {Folder} failed: {Error}", updateFilePath, tempFolder, extractResult.Error);
+          return CommandResult.Fail(nameof(SSHServerUpdater), extractResult.Error);
+        }
+        var chmodResult = await sshRunner.RunCommandOnHostAsync($"chmod u+x {updateScriptPath}").ConfigureAwait(false);
+        if (!chmodResult.Success)
+        {
+          _logger.LogError("Making {Script} executable failed: {Error}", updateScriptPath, chmodResult.Error);
+          return CommandResult.Fail(nameof(SSHServerUpdater), chmodResult.Error);
+        }
         // Not awaited: the upgrade may restart the server this process runs on.
         sshRunner.RunCommandOnHostAsync($"{updateScriptPath}").DoNotWait(_logger, "run upgrade script");
       }
