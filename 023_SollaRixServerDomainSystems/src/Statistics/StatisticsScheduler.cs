@@ -59,9 +59,15 @@ public class StatisticsScheduler : IStatisticsScheduler
   private async Task StartLongLoopAsync(CancellationToken cancellationToken)
   {
     await Task.Delay(1, cancellationToken).ConfigureAwait(false);
-    // This first full refresh sits outside the try, so an exception here ends the long loop for
-    // good.
-    _statisticsManager.RefreshAll();
+    // This first full refresh is only logged on error, so the long loop still starts.
+    try
+    {
+      _statisticsManager.RefreshAll();
+    }
+    catch (Exception e)
+    {
+      _logger.LogError(e, $"error in {nameof(StartLongLoopAsync)} initial refresh");
+    }
     while (!cancellationToken.IsCancellationRequested)
     {
       try
