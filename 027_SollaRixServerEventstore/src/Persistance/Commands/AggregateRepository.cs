@@ -182,7 +182,7 @@ namespace SollaRix.Server.Eventstore.Persistance.Commands
                     {
                         useEvent = converters.TryGetValue(i, out converter)
                             ? converter(@event)
-                            : @event;
+                            : useEvent;
                     }
 
                     eventList.Add(new EventData(useEvent.EventId, useEvent.GetType().FullName, true,
