@@ -238,7 +238,7 @@ public class SimulatedControllerConnection : IControllerConnection, IAsyncDispos
 
     /// <summary>
     /// Script commands find their channel by execution id. When no runner matches, FirstOrDefault
-    /// yields a null channel, and accessing ScriptRunner on it throws.
+    /// yields a null channel, and the command is ignored.
     /// </summary>
     public Task<Result<bool>> TellControllerAsync(IControllerRequest message)
     {
@@ -246,25 +246,25 @@ public class SimulatedControllerConnection : IControllerConnection, IAsyncDispos
         {
             case StopScriptCommand stop:
             {
-                GetChannelByScriptExecutionId(stop.ScriptExecutionId.Id).Item2
+                GetChannelByScriptExecutionId(stop.ScriptExecutionId.Id).Item2?
                     .ScriptRunner?.SetScriptExecutionState("Stopped");
                 break;
             }
             case AbortScriptCommand abort:
             {
-                GetChannelByScriptExecutionId(abort.ScriptExecutionId.Id).Item2
+                GetChannelByScriptExecutionId(abort.ScriptExecutionId.Id).Item2?
                     .ScriptRunner?.SetScriptExecutionState("Aborted");
                 break;
             }
             case UpdateScriptCommand update:
             {
-                GetChannelByScriptExecutionId(update.ScriptExecutionId.Id).Item2
+                GetChannelByScriptExecutionId(update.ScriptExecutionId.Id).Item2?
                     .ScriptRunner?.LiveUpdateScript(update.Script);
                 break;
             }
             case ExecuteLuaDuringScriptExecutionCommand executeLua:
             {
-                GetChannelByScriptExecutionId(executeLua.ScriptExecutionId.Id).Item2
+                GetChannelByScriptExecutionId(executeLua.ScriptExecutionId.Id).Item2?
                     .ScriptRunner?.ExecuteLuaDuringScriptExecution(executeLua.Script);
 
                 break;
@@ -321,7 +321,7 @@ public class SimulatedControllerConnection : IControllerConnection, IAsyncDispos
             case MarkScriptDataAsTransferredToServer markScriptDataAsTransferredToServer:
             {
                 this.GetChannelByScriptExecutionId(markScriptDataAsTransferredToServer.ScriptExecutionId.Id)
-                    .Item2.ScriptRunner?.MarkAsTransferred(markScriptDataAsTransferredToServer.ScriptExecutionId.Id,
+                    .Item2?.ScriptRunner?.MarkAsTransferred(markScriptDataAsTransferredToServer.ScriptExecutionId.Id,
                         markScriptDataAsTransferredToServer.FileName,
                         markScriptDataAsTransferredToServer.UntilLineNumber);
                 break;
