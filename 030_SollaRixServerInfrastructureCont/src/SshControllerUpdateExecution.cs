@@ -113,10 +113,14 @@ namespace SollaRix.Server.Infrastructure.Controllers.Updaters.SSH
                 throw new DirectoryNotFoundException($"Controller repository directory not found: {repositoryDirectory}");
             }
 
-            // The trailing wildcard means version 1.2 also matches norravio_1.2.3.deb, so several
-            // files can match.
+            // The trailing wildcard means version 1.2 also matches norravio_1.2.3.deb, so matches
+            // whose name continues the version number are filtered out.
             var searchPattern = $"{PackageName}_{version}*.deb";
-            var files = Directory.GetFiles(repositoryDirectory, searchPattern, SearchOption.AllDirectories);
+            var versionPrefix = $"{PackageName}_{version}";
+            var files = Directory.GetFiles(repositoryDirectory, searchPattern, SearchOption.AllDirectories)
+                .Where(f => IsSameVersionPackage(Path.GetFileName(f), versionPrefix))
+                .OrderBy(f => f, StringComparer.Ordinal)
+                .ToArray();
             if (files.Length == 0)
             {
                 throw new FileNotFoundException(
@@ -132,9 +136,17 @@ namespace SollaRix.Server.Infrastructure.Controllers.Updaters.SSH
                     files[0]);
             }
 
-            // Directory.GetFiles gives no ordering guarantee, so "first" can differ between
-            // systems.
+            // Directory.GetFiles gives no ordering guarantee, so the matches are sorted ordinally
+            // to keep "first" the same between systems.
             return files[0];
+        }
+
+        private static bool IsSameVersionPackage(string fileName, string versionPrefix)
+        {
+            var rest = fileName.Substring(versionPrefix.Length);
+            var continuesNumber = rest.Length > 0 && char.IsDigit(rest[0]);
+            var continuesVersion = rest.Length > 1 && rest[0] == '.' && char.IsDigit(rest[1]);
+            return !continuesNumber && !continuesVersion;
         }
 
         private static SSHRunnerConfig CreateSshRunnerConfig(ControllerAccess access)
