@@ -24,13 +24,14 @@ public abstract class BaseRepository<T> : IDefaultRepository<T> where T : BaseEn
 	public async Task CreateAsync(T entity, SharedTransaction transaction)
 	{
 		await RepositoryHelpers.CreateAsync(entity, transaction, TableName).ConfigureAwait(false);
+		await OnInsertOrUpdateAsync(transaction).ConfigureAwait(false);
 	}
 
 	public async Task UpdateAsync(T entity, SharedTransaction transaction)
 	{
 		await RepositoryHelpers.UpdateAsync(entity, transaction, TableName).ConfigureAwait(false);
-		// Every write except CreateAsync runs the hook afterwards in the same transaction, so
-		// overrides see the change before commit; CreateAsync skips it.
+		// Every write runs the hook afterwards in the same transaction, so
+		// overrides see the change before commit.
 		await OnInsertOrUpdateAsync(transaction).ConfigureAwait(false);
 	}
 
