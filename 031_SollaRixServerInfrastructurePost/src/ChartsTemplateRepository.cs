@@ -36,11 +36,11 @@ public class ChartsTemplateRepository : BaseRepository<ChartsTemplate>, IChartsT
 					// the marker is taken from the old line type, and color is renamed to
 					// lineColor.
 					var command = @"UPDATE public.charts_templates
-  SET value = jsonb_set(
+  SET value = COALESCE(jsonb_set(
 	  value,
 	  '{settings}',
 	  (SELECT jsonb_agg(
-		  jsonb_set(
+		  COALESCE(jsonb_set(
 			  chart,
 			  '{series}',
 			  (SELECT jsonb_agg(
@@ -79,9 +79,9 @@ public class ChartsTemplateRepository : BaseRepository<ChartsTemplate>, IChartsT
 					series_item->'color' -- color has different name
 				  )
 			  ) FROM jsonb_array_elements(chart->'series') AS series_item)
-		  )
+		  ), chart)
 	  ) FROM jsonb_array_elements(value->'settings') AS chart)
-  )
+  ), value)
   WHERE value->'settings' IS NOT NULL;";
 					// Templates without settings are left untouched by the WHERE clause.
 					await RepositoryHelpers.SimpleSqlAsync(connection, command).ConfigureAwait(false);
