@@ -131,7 +131,7 @@ public class InsulationSleeveRepository: BaseRepository<InsulationSleeve>, IInsu
 				(
 					$@"SELECT id, version, value
                           FROM {TableName}
-                          WHERE CAST(value->>'{nameof(InsulationSleeve.ElectrodeId)}' as uuid) = @electrodeId", new { electrodeId }, transaction
+                          WHERE CAST(value->>'{nameof(InsulationSleeve.ElectrodeId).ToLowerFirstLetter()}' as uuid) = @electrodeId", new { electrodeId }, transaction
 				)
 				.ConfigureAwait(false);
     }
