@@ -129,7 +129,7 @@ public class LowerPlungerRepository: BaseRepository<LowerPlunger>, ILowerPlunger
 				(
 					$@"SELECT id, version, value
                           FROM {TableName}
-                          WHERE CAST(value->>'{nameof(LowerPlunger.MaterialId)}' as uuid) = @MaterialId", new { materialId }, transaction
+                          WHERE CAST(value->>'{nameof(LowerPlunger.MaterialId).ToLowerFirstLetter()}' as uuid) = @MaterialId", new { materialId }, transaction
 				)
 				.ConfigureAwait(false);
     }
