@@ -47,7 +47,7 @@ public class UpperPlungerRepository : BaseRepository<UpperPlunger>, IUpperPlunge
     }
 
     /// <summary>
-    /// The MaterialId key is matched as spelled by nameof, and the JSON text is cast to uuid before
+    /// The MaterialId key is matched in camel case, and the JSON text is cast to uuid before
     /// comparison with the parameter.
     /// </summary>
     public async Task<UpperPlunger[]> LoadAllByMaterialAsync(Guid materialId, SharedTransaction transaction)
@@ -55,7 +55,7 @@ public class UpperPlungerRepository : BaseRepository<UpperPlunger>, IUpperPlunge
         return await RepositoryHelpers.LoadEntitiesWithCustomQueryAsync<UpperPlunger>(
             $@"SELECT id, version, value
                           FROM {TableName}
-                          WHERE CAST(value->>'{nameof(UpperPlunger.MaterialId)}' as uuid) = @MaterialId",
+                          WHERE CAST(value->>'{nameof(UpperPlunger.MaterialId).ToLowerFirstLetter()}' as uuid) = @MaterialId",
             new { MaterialId = materialId }, transaction).ConfigureAwait(false);
     }
 
