@@ -115,7 +115,7 @@ SELECT
                 )
             )
         ),
-        'charts', charts
+        'charts', CASE WHEN jsonb_typeof(charts) = 'array' THEN charts ELSE '[]'::jsonb END
     )
 FROM tmp_data_views;
 
@@ -167,7 +167,7 @@ SET value = jsonb_set(
         )
     ) FROM jsonb_array_elements(value->'charts') AS chart)
 )
-WHERE value->'charts' IS NOT NULL;
+WHERE jsonb_typeof(value->'charts') = 'array' AND value->'charts' <> '[]'::jsonb;
 
 -- Step 3: Remove old charts data
 UPDATE public.script_executions
@@ -401,8 +401,7 @@ SET value = jsonb_set(
                                             SELECT jsonb_agg(
                                                 CASE
                                                     WHEN range->>'filterTypeFrom' = 'RelativeFromLast' AND
-                                                         ((range->>'fieldValueFrom')::numeric < 0 OR
-                                                          (range->'fieldValueFrom')::numeric < 0)
+                                                         (range->>'fieldValueFrom')::numeric < 0
                                                     THEN range || jsonb_build_object('fieldValueFrom',
                                                                                    ABS((CASE
                                                                                           WHEN jsonb_typeof(range->'fieldValueFrom') = 'string'
@@ -432,7 +431,7 @@ WHERE EXISTS (
          jsonb_array_elements(chart->'initialFilter'->'filters') AS filter,
          jsonb_array_elements(filter->'ranges') AS range
     WHERE range->>'filterTypeFrom' = 'RelativeFromLast'
-        AND ((range->>'fieldValueFrom')::numeric < 0 OR (range->'fieldValueFrom')::numeric < 0)
+        AND (range->>'fieldValueFrom')::numeric < 0
 );";
 
 					await RepositoryHelpers.SimpleSqlAsync(connection, sqlMigration).ConfigureAwait(false);
