@@ -316,12 +316,11 @@ CREATE INDEX idx_script_execution_output_script_id ON {TableName} ((CAST(value->
 	}
 
 	/// <summary>
-	/// The insert has three positional values (id, version, JSON value), the shape the lines table
-	/// had before the partition migration.
+	/// The insert names the five columns of the partitioned lines table explicitly.
 	/// </summary>
 	private const string InsertSql =
-		$"INSERT INTO {LinesTableName} " +
-		$"VALUES (@Id, @Version, CAST(@Value AS jsonb))";
+		$"INSERT INTO {LinesTableName} (script_execution_id, file_name, line_number, values, stored_at) " +
+		$"VALUES (@ScriptExecutionId, @FileName, @LineNumber, CAST(@Values AS jsonb), @StoredAt)";
 
 	public async Task CreateLineAsync(
 		ScriptExecutionOutputLine entity,
@@ -333,7 +332,14 @@ CREATE INDEX idx_script_execution_output_script_id ON {TableName} ((CAST(value->
 		var insertedItems = await transaction.Connection
 			.ExecuteAsync(
 				InsertSql,
-				entity)
+				new
+				{
+					entity.ScriptExecutionId,
+					entity.FileName,
+					entity.LineNumber,
+					Values = entity.Values.SerializeWithApplicationOptions(),
+					entity.StoredAt,
+				})
 			.ConfigureAwait(false);
 
 		if (insertedItems != 1)
@@ -672,15 +678,15 @@ CREATE INDEX idx_script_execution_output_script_id ON {TableName} ((CAST(value->
 	}
 
 	/// <summary>
-	/// COALESCE only replaces a null t in the chosen row. DESC ordering puts nulls first in
-	/// PostgreSQL, so a null t on any line makes the result 0 rather than the largest t.
+	/// COALESCE only replaces a null t in the chosen row. NULLS LAST keeps lines without t behind
+	/// the largest t, so 0 is returned only when no line has a t.
 	/// </summary>
 	private static string _maxTSql =
 		@"SELECT
 								COALESCE(CAST(values->>'t' as numeric),0)
 								FROM public.script_execution_output_lines
 								WHERE script_execution_id = @scriptExecutionId
-								ORDER BY (CAST(values->>'t' as numeric)) desc
+								ORDER BY (CAST(values->>'t' as numeric)) desc NULLS LAST
 							    LIMIT 1;";
 
 
