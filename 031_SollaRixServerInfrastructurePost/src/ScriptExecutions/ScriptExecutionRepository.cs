@@ -59,7 +59,8 @@ FROM
 WHERE
     CAST(se.value->'experiment'->>'experimentId' as UUID) = ed.experiment_id AND
     CAST(se.value->'experiment'->>'experimentCellGroupId' as UUID) = ed.group_id AND
-    CAST(se.value->'testCell'->>'testCellId' as UUID) = ed.testCellId;";
+    CAST(se.value->'testCell'->>'testCellId' as UUID) = ed.testCellId AND
+    ed.testCellBuild IS NOT NULL;";
 				await RepositoryHelpers.SimpleSqlAsync(connetion, sql).ConfigureAwait(false);
 			}
 		},
