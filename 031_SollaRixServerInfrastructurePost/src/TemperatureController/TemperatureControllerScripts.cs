@@ -80,8 +80,16 @@ local function SendAndReceiveMessage(message)
     local bytesToRead = encoding:GetString(buffer, 0, bytesRead)
 
     -- Receive the response
-    stream:Read(buffer, 0, tonumber(bytesToRead))
-    local result = encoding:GetString(buffer, 0, tonumber(bytesToRead))
+    local total = tonumber(bytesToRead)
+    local received = 0
+    while received < total do
+        local n = stream:Read(buffer, received, total - received)
+        if n == 0 then
+            break
+        end
+        received = received + n
+    end
+    local result = encoding:GetString(buffer, 0, received)
     dump(result, ""result"")
 
     return result
