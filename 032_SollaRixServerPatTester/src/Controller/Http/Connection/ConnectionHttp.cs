@@ -82,8 +82,17 @@ public class ConnectionHttp : IConnectionHttp
 
         // DeserializeObject returns null for a body such as "null" or an empty string, which the
         // following check covers.
-        var status = JsonConvert.DeserializeObject<DeviceStatus>(await response.Content.ReadAsStringAsync(token)
-            .ConfigureAwait(false));
+        DeviceStatus? status;
+        try
+        {
+            status = JsonConvert.DeserializeObject<DeviceStatus>(await response.Content.ReadAsStringAsync(token)
+                .ConfigureAwait(false));
+        }
+        catch (Exception e)
+        {
+            _logger.LogError(e, "Error reading DeviceStatus from {Uri}", uriBuilder.Uri);
+            return new DeviceStatus { IsAvailable = false, TesterType = "unknown", IsReachable = false };
+        }
 
         if (status is null)
         {
