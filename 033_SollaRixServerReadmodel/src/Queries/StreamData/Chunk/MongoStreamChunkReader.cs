@@ -87,14 +87,15 @@ public class MongoStreamChunkReader : IStreamChunkReader
                 _logger.LogTrace("Query with Timespan {TimespanToQuery} on Series: {SeriesId}, Measurement {MeasurementId} ", timespanToQuery ,seriesId, measurementId);
 
                 // Keeps the newest chunks that end after the start time. With limitMaxPoints 1000
-                // and ChunkSize 100 that is 10 chunks; a limit below ChunkSize gives Take(0) and
-                // no points. It then keeps the newest limitMaxPoints points and sorts them
+                // and ChunkSize 100 that is 12 chunks, which allows for a partial chunk and a
+                // partly filled newest chunk. It then keeps the newest limitMaxPoints points and sorts them
                 // ascending for the caller.
+                var chunksToTake = limitMaxPoints / _setting.ChunkSize + 2;
                 points = collection
                     .AsQueryable(new AggregateOptions {AllowDiskUse = true})
                     .Where(item => item.LastTimeSpanInPoints > fromPointInTime)
                     .OrderByDescending(item => item.LastTimeSpanInPoints)
-                    .Take(limitMaxPoints / _setting.ChunkSize)
+                    .Take(chunksToTake)
                     .SelectMany(item => item.Points, (_, data) => new SeriesData
                     {
                         X = data.X,
