@@ -16,7 +16,7 @@ public class MongoStreamChunkWriter : IStreamChunkWriter
     private readonly ILogger<MongoStreamChunkWriter> _logger;
     private readonly StreamChunkSetting _setting;
     /// <summary>
-    /// One permit serializes AppendAsync and CloseChunksAsync, because both read and change the
+    /// One permit serializes AppendAsync, CloseChunksAsync and DeleteAsync, because all read or change the
     /// shared cached chunk and filter.
     /// </summary>
     private readonly SemaphoreSlim _chunkWritingAccess = new SemaphoreSlim(1, 1);
@@ -64,9 +64,9 @@ public class MongoStreamChunkWriter : IStreamChunkWriter
             List<SeriesData> itemsToAdd = new List<SeriesData>();
             while (data.Count != 0)
             {
-                // Counts only points already stored in the chunk; pending items are flushed first
+                // Counts points already stored in the chunk plus pending items; pending items are flushed first
                 // so a full chunk is written before the next one is created.
-                if (_lastChunk!.Points.Count >= _setting.ChunkSize)
+                if (_lastChunk!.Points.Count + itemsToAdd.Count >= _setting.ChunkSize)
                 {
                     // The pending items must be pushed before CreateNewChunkAsync, which replaces
                     // _filter and _lastChunk with the new chunk.
@@ -97,16 +97,25 @@ public class MongoStreamChunkWriter : IStreamChunkWriter
         }
     }
     /// <summary>
-    /// Drops the whole per-series collection; the cached chunk is not reset here.
+    /// Drops the whole per-series collection and resets the cached chunk.
     /// </summary>
-    public Task DeleteAsync(Guid seriesId , Guid measurementId)
+    public async Task DeleteAsync(Guid seriesId , Guid measurementId)
     {
-        return _dataBase.DropCollectionAsync(GetCollectionName(seriesId, measurementId));
+        await _chunkWritingAccess.WaitAsync().ConfigureAwait(false);
+        try
+        {
+            _lastChunk = null;
+            await _dataBase.DropCollectionAsync(GetCollectionName(seriesId, measurementId)).ConfigureAwait(false);
+        }
+        finally
+        {
+            _chunkWritingAccess.Release();
+        }
     }
 
     /// <summary>
-    /// Marks the cached newest chunk as last and stores the attribute ids; returns false when
-    /// nothing has been appended since start.
+    /// Marks the newest chunk of the series as last and stores the attribute ids; returns false when
+    /// no chunk is found.
     /// </summary>
     public async Task<bool> CloseChunksAsync(int chunkId, Guid seriesId, Guid measurementId, bool seriesFinished,
         IList<Guid> attributesFieldIds)
@@ -122,19 +131,23 @@ public class MongoStreamChunkWriter : IStreamChunkWriter
             _logger.LogInformation("CloseChunksAsync {SeriesId}-{MeasurementId}", seriesId, measurementId);
             var collection = _dataBase.GetCollection<MongoSeriesChunk>(GetCollectionName(seriesId, measurementId));
             var chunk = await collection.AsQueryable().OrderByDescending(item => item.Id).FirstOrDefaultAsync().ConfigureAwait(false);
-            if (_lastChunk != null)
+            if (_lastChunk != null && _lastSeriesId == seriesId && _lastMeasurementId == measurementId)
             {
-                // A mismatch is only logged, and the cached chunk is closed anyway.
-                if (_lastChunk.Id != chunkId)
+                chunk = _lastChunk;
+            }
+            if (chunk != null)
+            {
+                // A mismatch is only logged, and the newest chunk is closed anyway.
+                if (chunk.Id != chunkId)
                 {
                     _logger.LogWarning("CloseChunksAsync {SeriesId}-{MeasurementId}: expected last Chunk id:{Expected}, actual chunk Id:{Found}.", seriesId, measurementId
-                    ,chunkId, _lastChunk.Id);
+                    ,chunkId, chunk.Id);
                 }
-                _lastChunk.IsLastChunk = true;
-                _lastChunk.IsSeriesFinished = seriesFinished;
-                _lastChunk.AttributeFieldIds = attributesFieldIds.ToList();
+                chunk.IsLastChunk = true;
+                chunk.IsSeriesFinished = seriesFinished;
+                chunk.AttributeFieldIds = attributesFieldIds.ToList();
                 //Update last Chunk
-                await collection.ReplaceOneAsync(item => item.Id == _lastChunk.Id, _lastChunk, new ReplaceOptions() { IsUpsert = true }).ConfigureAwait(false);
+                await collection.ReplaceOneAsync(item => item.Id == chunk.Id, chunk, new ReplaceOptions() { IsUpsert = true }).ConfigureAwait(false);
                 return true;
             }
             _logger.LogError("CloseChunksAsync {SeriesId}-{MeasurementId}: Expected Chunk Id:{Expected}, No Chunk found!", seriesId, measurementId
@@ -206,6 +219,7 @@ public class MongoStreamChunkWriter : IStreamChunkWriter
         catch (Exception e)
         {
             _logger.LogError(e, "Creating new chunk failed for {SeriesName}", _lastCollectionName);
+            _lastChunk = null;
             throw;
         }
     }
@@ -215,13 +229,13 @@ public class MongoStreamChunkWriter : IStreamChunkWriter
     private async Task InitValuesIfRequiredAsync(Guid seriesId, Guid measurementId, MeasurementValueType xValueType,
         MeasurementValueType yValueType)
     {
-        // On a fresh instance both cached ids are Guid.Empty, so a call with empty ids would skip
-        // loading.
-        if (_lastSeriesId == seriesId && _lastMeasurementId == measurementId)
+        // On a fresh instance or after a failed load the cached chunk is null, so loading runs.
+        if (_lastChunk != null && _lastSeriesId == seriesId && _lastMeasurementId == measurementId)
         {
             return;
         }
         // If collection changes, the last values will be loaded again
+        _lastChunk = null;
         _lastSeriesId = seriesId;
         _lastMeasurementId = measurementId;
         _lastCollectionName = GetCollectionName(seriesId, measurementId);
