@@ -56,7 +56,7 @@ namespace SollaRix.Server.Readmodel.Queries.StreamData.Time
                     var values = query
                         .SelectMany(item => item.Minutes)
                         .SelectMany(item => item.Seconds)
-                        .Where(item => item.Date <= startPoint)
+                        .Where(item => item.Date >= startPoint)
                         .OrderBy(item => item.Date);
 
                     // The query runs synchronously while it is enumerated; the Task only wraps
@@ -66,7 +66,7 @@ namespace SollaRix.Server.Readmodel.Queries.StreamData.Time
                 case TimeResolutionEnum.Minutes:
                     var result = query
                         .SelectMany(item => item.Minutes)
-                        .Where(item => item.Minute <= startPoint)
+                        .Where(item => item.Minute >= startPoint)
                         .SelectMany(item => item.AggregatedValues)
                         .Where(item => (int)item.Enum == (int)timeAggregation)
                         .Select(item => item.Value);
