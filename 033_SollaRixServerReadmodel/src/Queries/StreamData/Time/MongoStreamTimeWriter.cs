@@ -34,6 +34,10 @@ public class MongoStreamTimeWriter<T> : IStreamTimeWriter<T>where T : IStreamTim
             {
                 var existingDocumentDataBase = await collection.AsQueryable().SingleOrDefaultAsync(item => item.Hour == reducedtoHour).ConfigureAwait(false);
                 existingDocument = existingDocumentDataBase ?? CreateHourDocumentAsync(aggregateFunctions, timeValue, TimeResolutionEnum.Sekunde);
+                if (existingDocumentDataBase != null)
+                {
+                    existingDocument.Add(timeValue, aggregateFunctions);
+                }
             }
             else if(existingDocument.Hour != reducedtoHour)
             {
