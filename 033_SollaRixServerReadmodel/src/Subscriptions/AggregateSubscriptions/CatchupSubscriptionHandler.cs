@@ -173,6 +173,7 @@ namespace SollaRix.Server.Readmodel.Subscriptions.AggregateSubscriptions
             {
                 _logger.LogError(ex, "{Projection}: Exception in processing Catchup-Subscription. Type: {Type}, Stream: {Stream}, EventNumber: {EventNumber}",
                         _settings.ProjectionName, resolvedEvent.Event.EventType, resolvedEvent.OriginalStreamId, resolvedEvent.OriginalEventNumber);                
+                throw;
             }
         }
         
