@@ -138,8 +138,19 @@ namespace SollaRix.Server.Readmodel.Subscriptions.AggregateSubscriptions
                         _logger.LogWarning(exception, "Subscription dropped due to {Reason}. Trying to Restart", subscriptionDropReason);
                         // The restart runs outside the drop callback and reuses the stored
                         // settings; it skips projection synchronization and the event count step,
-                        // and failures inside it are not observed here.
-                        _ = Task.Run(() => StartAsync());
+                        // and a failed restart marks the read model dead.
+                        _ = Task.Run(async () =>
+                        {
+                            try
+                            {
+                                await StartAsync().ConfigureAwait(false);
+                            }
+                            catch (Exception e)
+                            {
+                                _logger.LogError(e, "Subscription DEAD: restart after {Reason} failed.", subscriptionDropReason);
+                                await _changeStateAsync(ReadModelStateEnum.Dead).ConfigureAwait(false);
+                            }
+                        });
                         break;
                     default:
                         // Any other drop reason is final: the read model is marked dead with no
