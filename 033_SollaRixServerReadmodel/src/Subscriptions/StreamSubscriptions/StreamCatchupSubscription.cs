@@ -331,6 +331,7 @@ public class StreamCatchupSubscription : IStreamCatchupSubscriptionHandler
                 // Waits 10 seconds, then restarts from the last in-memory save point. That point
                 // may be ahead of the persisted one. The restart is not awaited.
                 await Task.Delay(TimeSpan.FromSeconds(10)).ConfigureAwait(false);
+                if (ShouldDisconnect) break;
                 StartAsync(_lastSavePoint, _streamId, _name).DoNotWait(_logger);
                 break;
             default:
