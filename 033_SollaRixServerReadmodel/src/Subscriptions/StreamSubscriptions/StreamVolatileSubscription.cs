@@ -51,6 +51,8 @@ namespace SollaRix.Server.Readmodel.Subscriptions.StreamSubscriptions;
         
         public void Dispose()
         {
+            ShouldDisconnect = true;
+            _subscription?.Close();
             _eventDisposeable?.Dispose();
             _eventSubject?.Dispose();
         }
@@ -92,7 +94,7 @@ namespace SollaRix.Server.Readmodel.Subscriptions.StreamSubscriptions;
 
             _subscription = await _connection.SubscribeToStreamAsync(
                 SteamName,
-                false,
+                true,
                 EventAppearedAsync,
                 SubscriptionDropped
             ).ConfigureAwait(false);
@@ -111,13 +113,14 @@ namespace SollaRix.Server.Readmodel.Subscriptions.StreamSubscriptions;
             ShouldDisconnect = true;
 
             _subscription.Close();
-            // Completes the subject; observers get OnCompleted even when Stop is followed by a
-            // restart.
+            // Completes the subject; a restart detaches observers first, so they do not get
+            // OnCompleted.
             _eventSubject.OnCompleted();
         }
 
         private void Restart()
         {
+            _eventDisposeable?.Dispose();
             Stop();
             // Blocks the drop callback until the new subscription exists. The counters reset to
             // the stream end, so events from the gap are not delivered.
