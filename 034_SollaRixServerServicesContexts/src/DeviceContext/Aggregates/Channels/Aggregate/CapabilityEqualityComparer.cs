@@ -13,6 +13,6 @@ public class CapabilityEqualityComparer: IEqualityComparer<IChannelCapability>
 
     public int GetHashCode(IChannelCapability obj)
     {
-        return obj.GetHashCode();
+        return obj.GetType().GetHashCode();
     }
 }
