@@ -33,7 +33,7 @@ public class ChannelListReadModelBuilder : CatchupReadModelBuilderBase
             new ProjectionSettings(typeof(Aggregates.Channels.Aggregate.ChannelAggregate), typeof(ChannelListReadModelBuilder)));
 
         // Events with no specific handler fall through to the generic handler, which only advances
-        // the version of the device's channels.
+        // the version of the event's channel.
         subscription.NotProcessedCallback = HandleAsync;
 
         subscription.RegisterEventHandler<ChannelCreated>(HandleAsync);
@@ -49,12 +49,12 @@ public class ChannelListReadModelBuilder : CatchupReadModelBuilderBase
     }
 
     /// <summary>
-    /// Stamps the event version on every channel whose device id equals the event's aggregate id,
+    /// Stamps the event version on every channel whose channel id equals the event's aggregate id,
     /// so the stored version follows the event stream.
     /// </summary>
     private async Task HandleAsync(IAggregateEvent @event)
     {
-        var collection = _reader.Get().Where(item => item.DeviceId == @event.AggregateId);
+        var collection = _reader.Get().Where(item => item.ResponseId == @event.AggregateId);
 
         foreach (var model in collection)
         {
