@@ -60,28 +60,31 @@ public class AbortExperimentSaga : SagaBase
     /// </summary>
     private async Task HandleAsync(ChannelRemoved @event)
     {
-        // SingleOrDefault throws if two rows exist for the same device and channel, for example
-        // when a second start arrives before the first stop.
-        var abortQuery = _reader.Get().SingleOrDefault(item => item.DeviceId == @event.DeviceId && item.ChannelId == @event.AggregateId);
-        if (abortQuery != null)
+        // Several rows may exist for the same device and channel, for example when a second start
+        // arrives before the first stop; each of them is aborted.
+        var abortQueries = _reader.Get().Where(item => item.DeviceId == @event.DeviceId && item.ChannelId == @event.AggregateId).ToList();
+        if (abortQueries.Count > 0)
         {
             // While the saga replays history, removals are only observed; issuing abort commands
             // then would re-abort experiments that were already handled. The row is kept either
             // way and removed later by the Stopped event.
             if (!RestoreRunning)
             {
-                _logger.LogInformation($"Aborting Experiment on ExperimentExecutionChannel {{{nameof(abortQuery.ExperimentCellId)}}} due to Channel-Removal",
-                                       abortQuery.ExperimentCellId);
-                // IgnoreConcurrency lets the abort apply whatever version the execution aggregate
-                // has reached; a fresh correlation id is made per abort.
-                await _abortCellExecutionHandler.HandleAsync(new AbortChannelExecutionChannelRemoval
+                foreach (var abortQuery in abortQueries)
                 {
-                    AggregateId       = abortQuery.ExperimentCellId,
-                    ChannelId         = abortQuery.ChannelId,
-                    DeviceId = abortQuery.DeviceId,
-                    CorrelationId     = Guid.NewGuid(),
-                    IgnoreConcurrency = true
-                }).ConfigureAwait(false);
+                    _logger.LogInformation($"Aborting Experiment on ExperimentExecutionChannel {{{nameof(abortQuery.ExperimentCellId)}}} due to Channel-Removal",
+                                           abortQuery.ExperimentCellId);
+                    // IgnoreConcurrency lets the abort apply whatever version the execution aggregate
+                    // has reached; a fresh correlation id is made per abort.
+                    await _abortCellExecutionHandler.HandleAsync(new AbortChannelExecutionChannelRemoval
+                    {
+                        AggregateId       = abortQuery.ExperimentCellId,
+                        ChannelId         = abortQuery.ChannelId,
+                        DeviceId = abortQuery.DeviceId,
+                        CorrelationId     = Guid.NewGuid(),
+                        IgnoreConcurrency = true
+                    }).ConfigureAwait(false);
+                }
             }
         }
         else
