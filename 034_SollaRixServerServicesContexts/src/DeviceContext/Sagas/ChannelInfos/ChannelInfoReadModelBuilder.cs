@@ -342,8 +342,8 @@ public class ChannelInfoReadModelBuilder : SagaBase
 
     private async Task HandleAsync(ChannelAvailable @event)
     {
-        // This rebuilds from scratch, so board and firmware details, Type, CellId and a stored
-        // ExperimentId are not carried over. Type keeps its default rather than Voltage.
+        // This rebuilds from scratch, so board and firmware details, Type and CellId are not
+        // carried over. Type keeps its default rather than Voltage.
         var channel = new ChannelInfo(@event.AggregateId, @event.VersionNumber)
                       {
                           CellId           = Guid.Empty,
@@ -359,11 +359,12 @@ public class ChannelInfoReadModelBuilder : SagaBase
                           
                       };
 
-        // The run found here restores the tag, the occupied flag and the testing flag.
-        // ExperimentId stays Guid.Empty even while IsTesting is true.
+        // The run found here restores the tag, the occupied flag, the testing flag and the
+        // ExperimentId.
         var channelExperiment = _experimentReader.Get().SingleOrDefault(item => item.ResponseId == channel.ResponseId);
         if (channelExperiment is not null)
         {
+            channel.ExperimentId = channelExperiment.ExperimentId;
             channel.CellTag = channelExperiment.CellTag;
             channel.IsOccupied = true;
             channel.IsTesting = true;
