@@ -43,10 +43,13 @@ public class GetAllChannelsPerDevice : IHandlePagedQuery<GetFilteredQueryByRespo
         {
             var device = _controllerCollection.GetConnection(channel.DeviceId);
 
-            // A channel whose device has no live connection keeps whatever ChannelInfoState the
-            // reader returned, unlike the single-channel query, which sets Disconnected.
+            // A channel whose device has no live connection reports Disconnected, like the
+            // single-channel query.
             if(device == null)
+            {
+                channel.ChannelInfoState = UsbConnectionState.Disconnected.ToString();
                 continue;
+            }
 
             // SingleOrDefault throws if two connections report the same channel id, failing the
             // whole page.
