@@ -251,8 +251,8 @@ public class DeviceLogExecutionsSaga : SagaBase
     }
 
     /// <summary>
-    /// Starts a processor for every stored execution. The first failure is logged and stops the
-    /// loop, so later devices are not started.
+    /// Starts a processor for every stored execution. A failure for one device is logged and the
+    /// loop goes on with the later devices.
     /// </summary>
     public override async Task AllReadmodelsLiveAsync()
     {
@@ -260,7 +260,15 @@ public class DeviceLogExecutionsSaga : SagaBase
         {
             foreach (var id in this._reader.Get())
             {
-                await this.RegisterAndStartExecutionAsync(id).ConfigureAwait(false);
+                try
+                {
+                    await this.RegisterAndStartExecutionAsync(id).ConfigureAwait(false);
+                }
+                catch (Exception e)
+                {
+                    this.Logger.LogError(e, "Starting DeviceLogExecutionProcessor failed. DeviceId : {DeviceId}",
+                        id.ResponseId);
+                }
             }
         }
         catch (Exception e)
