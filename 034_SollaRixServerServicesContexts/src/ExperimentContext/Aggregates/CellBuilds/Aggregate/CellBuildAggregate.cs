@@ -34,9 +34,9 @@ public class CellBuildAggregate: AggregateBase
         RegisterProcessor<CellBuildStartExperiment>(Process);
         RegisterProcessor<ChangeCellBuildTag>(Process);
 
-        // Only events with a registered hydrator change the snapshot; a tag change has no hydrator
-        // here, so the snapshot keeps the tag from creation.
+        // Only events with a registered hydrator change the snapshot.
         RegisterHydrator<CellBuildCreated>(Hydrate);
+        RegisterHydrator<CellBuildTagChanged>(Hydrate);
         RegisterHydrator<CellBuildStateChanged>(Hydrate);
         RegisterHydrator<CellBuildDisassembled>(Hydrate);
         RegisterHydrator<CellBuildDeleted>(Hydrate);
@@ -157,6 +157,11 @@ public class CellBuildAggregate: AggregateBase
     private void Hydrate(CellBuildStateChanged @event)
     {
         _snapshot.TestCellStateEnum = @event.TestCellStateEnum;
+    }
+
+    private void Hydrate(CellBuildTagChanged @event)
+    {
+        _snapshot.CellTag = @event.CellTag;
     }
     private void Hydrate(CellBuildDisassembled @event)
     {
