@@ -262,8 +262,13 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
 
             this.CheckIfComposerStepExists(command);
 
+            if (!IsValid)
+            {
+                return;
+            }
+
             // Reading the position needs the step to exist. CheckIfComposerStepExists only records
-            // a failure, so Single here throws for an unknown id before IsValid is checked.
+            // a failure, so IsValid is checked before Single runs for an unknown id.
             var pos = _snapShot!.Steps.Single(item => item.ComposerStepId == command.ComposerStepId).PositionInList;
             var maxpos = _snapShot.Steps.Max(item => item.PositionInList);
 
@@ -305,7 +310,12 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
 
             this.CheckIfComposerStepExists(command);
 
-            // Single throws for an unknown id here too, because it runs before the IsValid guard.
+            if (!IsValid)
+            {
+                return;
+            }
+
+            // IsValid is checked first here too, so Single only runs for a known id.
             var pos = _snapShot!.Steps.Single(item => item.ComposerStepId == command.ComposerStepId).PositionInList;
 
             if (pos == 0)
