@@ -39,6 +39,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
 
                 foreach (var (type, mode) in command.ElectrodeModesToSet)
                 {
+                    changed = false;
                     switch (type)
                     {
                         case ElectrodeTypeEnum.Electrode1:
@@ -340,10 +341,10 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                                     );
             }
             
-            // First throws if no step has this id. It runs even when
-            // CheckIfComposerStepWithLimitExists has already failed, so an unknown step id raises
-            // an exception here before IsValid is tested.
-            var step = _snapShot.Steps.First(item => item.ComposerStepId == command.ComposerStepId);
+            // If no step has this id, CheckIfComposerStepWithLimitExists has already recorded the
+            // failure, and the method ends without an event.
+            var step = _snapShot.Steps.FirstOrDefault(item => item.ComposerStepId == command.ComposerStepId);
+            if (step == null) return;
 
             var fieldiId = CreateDefaultFieldId(step.StepType);
             CheckIfFieldExists(fieldiId);
