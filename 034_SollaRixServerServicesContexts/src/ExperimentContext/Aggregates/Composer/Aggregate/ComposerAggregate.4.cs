@@ -329,9 +329,10 @@ public partial class ComposerAggregate : AggregateBase
         if (!IsValid)
             return;
 
-        // No ComposerStepId is copied onto this event, unlike the one emitted from the recording
+        // The ComposerStepId is copied onto this event, like the one emitted from the recording
         // criteria path.
         var evnt = ToEvent<ComposerStepDifferntialCapacityChanged>(command);
+        evnt.ComposerStepId = command.ComposerStepId;
         evnt.DifferentialCapacity = command.DifferentialCapacity;
         evnt.SiPrefix = command.SiPrefix ?? ((SiPrefixEnum)SiPrefixEnum.Milli);
         AddEvent(evnt);
