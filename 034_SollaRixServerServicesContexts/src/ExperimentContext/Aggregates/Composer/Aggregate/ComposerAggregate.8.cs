@@ -56,18 +56,18 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
             average.Average = decimal.One;
             lastEvent = this.AddEvent(average);
 
-            // The sweep runs from 100000 down to 0.1, both stored with the Kilo prefix, at 6
+            // The sweep runs from 100000 down to 0.1, both stored with no prefix (hertz), at 6
             // frequencies per decade.
             ComposerStepFromFequencyChanged fromFrequency = this.ToEvent<ComposerStepFromFequencyChanged>(lastEvent);
             fromFrequency.ComposerStepId = command.ComposerStepId;
             fromFrequency.Frequency = 100000;
-            fromFrequency.SiPrefix = SiPrefixEnum.Kilo;
+            fromFrequency.SiPrefix = SiPrefixEnum.None;
             lastEvent = this.AddEvent(fromFrequency);
 
             ComposerStepToFrequencyChanged toFrequency = this.ToEvent<ComposerStepToFrequencyChanged>(lastEvent);
             toFrequency.ComposerStepId = command.ComposerStepId;
             toFrequency.Frequency = 0.1M;
-            toFrequency.SiPrefix = SiPrefixEnum.Kilo;
+            toFrequency.SiPrefix = SiPrefixEnum.None;
             lastEvent = this.AddEvent(toFrequency);
 
             ComposerStepFrequenciesPerDecadeChanged frequenciesPerDecade = this.ToEvent<ComposerStepFrequenciesPerDecadeChanged>(lastEvent);
