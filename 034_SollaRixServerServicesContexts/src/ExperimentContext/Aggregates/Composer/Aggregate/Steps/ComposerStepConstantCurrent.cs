@@ -89,7 +89,8 @@ public class ComposerStepConstantCurrent
                                 + Connection.ScriptConnectionType + @""",
 			range = """
                                 + ScriptRange + @""",
-			diffcap_dV = 0.001,
+			diffcap_dV = "
+                                + _scriptDifferentialCapacity + @",
 			bw = """
                                 + ScriptBandwidth + @""","
                                 ;
