@@ -56,7 +56,7 @@ public class GalvanoStaticStateMachine : IStateMachineElectrodeConnection
     }
 
     public void SaveState(IAsyncStateMachineSaver<ElectrodeState, ElectrodeTransition> saver) =>
-        _stateMachine.Save(saver);
+        _stateMachine.Save(saver).GetAwaiter().GetResult();
 
     /// <summary>
     /// Builds a fresh machine from the loader in place of the current one, with handlers attached
@@ -310,7 +310,7 @@ public class GalvanoStaticStateMachine : IStateMachineElectrodeConnection
         // LoadState rebuilds the whole machine and only then loads the saved state into it. The
         // acceptable roles set above stay at their initial values whatever state is loaded.
         if(loader!=null)
-            _stateMachine.Load(loader);
+            _stateMachine.Load(loader).GetAwaiter().GetResult();
 
         // Handlers are attached before Start so that no transition goes unobserved.
         _stateMachine.TransitionCompleted += StateMachineOnTransitionCompleted;
