@@ -22,6 +22,7 @@ public class ComposerStepDifferentialCapacity<T> : ValidatorBase<T> where T : IC
         this.RuleFor(item => SiPrefixExtentions.CalculateToBaseSiUnit(item.SiPrefix.Value, item.DifferentialCapacity))
             .InclusiveBetween(-8m, 8m)
             .WithMessage((_) => $"Value must be between {-8} and {8}")
+            .When(item => item.SiPrefix != null)
             .BuildWithError();
     }
 }
