@@ -21,15 +21,16 @@ public class ComposerValidatorTests
     }
 
     [Theory]
-    [InlineData(10, true)]
-    [InlineData(1001, false)]
-    public void OrderMagnitude_TwoAndTenAreWarnedAndAboveThousandRefused(int magnitude, bool valid)
+    [InlineData(10, true, false)]    // in specification
+    [InlineData(5, true, true)]      // allowed, out of specification: a warning only
+    [InlineData(1001, false, true)]  // above the hard limit
+    public void OrderMagnitude_OtherThanTwoOrTenIsWarnedAndAboveThousandRefused(int magnitude, bool valid, bool warned)
     {
         var command = new ChangeComposerStepOrderMagnitude { ComposerStepId = Guid.NewGuid(), OrderMagnitude = magnitude };
 
         Assert.Equal(valid, new ChangeComposerStepOrderMagnitudeValidator().ValidateCommand(command));
         Assert.Equal(valid, command.ValidationResult.All(item => item.Severity == ValidationErrorEnumeration.Warning));
-        Assert.NotEmpty(command.ValidationResult);
+        Assert.Equal(warned, command.ValidationResult.Any(item => item.Severity == ValidationErrorEnumeration.Warning));
     }
 
     [Fact]

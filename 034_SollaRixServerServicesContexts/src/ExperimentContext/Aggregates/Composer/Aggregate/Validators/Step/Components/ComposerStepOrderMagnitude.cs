@@ -20,11 +20,10 @@ public class ComposerStepOrderMagnitude<T> : ValidatorBase<T> where T : ICompose
             .WithMessage((_) => $"Value must be between {0} and {1000}.")
             .BuildWithError();
 
-        // Both NotEqual checks apply, so a warning is raised when the value is exactly 2 or 10;
-        // every other in-range value passes.
+        // A warning is raised when the value is neither 2 nor 10;
+        // the values 2 and 10 pass.
         this.RuleFor(item => item.OrderMagnitude)
-            .NotEqual(2)
-            .NotEqual(10)
+            .Must(value => value == 2 || value == 10)
             .WithMessage((_) => $"Value not equal to {2} or {10} is out of specification.")
             .BuildWithWarning();
     }
