@@ -190,7 +190,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             if (cellGroup is not null)
             {
                 // The index comes from the list order, not from the stored PositionInList.
-                currentIndex = cellGroup.AssignedComposers.ToList().IndexOf(cellGroup.AssignedComposers.Single(item => item.ComposerId == command.ComposerId));
+                currentIndex = cellGroup.AssignedComposers.ToList().FindIndex(item => item.ComposerId == command.ComposerId);
                 // The first composer cannot move up any further.
                 if (currentIndex == 0)
                 {
@@ -200,7 +200,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
                         ErrorCode = "ComposerId-3",
                     });
                 }
-                else
+                else if (currentIndex > 0)
                 {
                     // The composer just before this one is the swap partner.
                     idToReplace = cellGroup.AssignedComposers[currentIndex - 1].ComposerId;
@@ -240,7 +240,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
             if (cellGroup is not null)
             {
                 // The index comes from the list order, not from the stored PositionInList.
-                currentIndex = cellGroup.AssignedComposers.ToList().IndexOf(cellGroup.AssignedComposers.Single(item => item.ComposerId == command.ComposerId));
+                currentIndex = cellGroup.AssignedComposers.ToList().FindIndex(item => item.ComposerId == command.ComposerId);
                 var maxIndex = cellGroup.AssignedComposers.Count - 1;
                 // The last composer cannot move down any further. For a list of 4, maxIndex is 3.
                 if (currentIndex == maxIndex)
@@ -251,7 +251,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
                         ErrorCode = "ComposerId-2",
                     });
                 }
-                else
+                else if (currentIndex >= 0)
                 {
                     // The composer just after this one is the swap partner.
                     idToReplace = cellGroup.AssignedComposers[currentIndex + 1].ComposerId;
