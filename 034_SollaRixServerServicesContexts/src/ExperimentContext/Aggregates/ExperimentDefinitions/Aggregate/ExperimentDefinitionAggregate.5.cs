@@ -94,9 +94,9 @@ public partial class ExperimentDefinitionAggregate : AggregateBase
             });
         }
 
-        // This only checks cells in the same group, so one device/channel pair can still be held
+        // This checks cells in every group, so one device/channel pair cannot be held
         // by cells in two different groups.
-        if (cellGroup?.AssembledCells.Any(item => item.DeviceId == command.DeviceId && item.ChannelId == command.ChannelId) == true)
+        if (_snapShot.CellGroups.SelectMany(group => group.AssembledCells).Any(item => item.DeviceId == command.DeviceId && item.ChannelId == command.ChannelId))
         {
             AddValidationFailure(new ValidationFailure("ExperimentCellId", $"Other Cell with Device/Channel Combination already assigned")
             {
