@@ -51,8 +51,14 @@ public class
         RuleFor(item => item)
             .Must(command =>
             {
-                // Single throws if the group id matches no cell group or more than one.
-                var cellGroup = cellGroupReader.Get().Single(item => item.ResponseId == command.CellGroupId);
+                // SingleOrDefault throws if the group id matches more than one cell group; a missing
+                // group fails the rule.
+                var cellGroup = cellGroupReader.Get().SingleOrDefault(item => item.ResponseId == command.CellGroupId);
+                if (cellGroup is null)
+                {
+                    return false;
+                }
+
                 // An empty group has no capabilities yet, so any cells may join.
                 if (cellGroup.NumberOfCells == 0)
                 {
