@@ -442,9 +442,9 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
         private void Process(SetLastErrorVisible command)
         {
-            // GetCurrentScript is dereferenced without a null check, so this requires a current
-            // script. At most one log measurement may exist per script, or SingleOrDefault throws.
-            var logMeasurement = _snapShot.GetCurrentScript().Measurements.SingleOrDefault(item => item.IsLog);
+            // Without a current script no log measurement is attached to the event. At most one
+            // log measurement may exist per script, or SingleOrDefault throws.
+            var logMeasurement = _snapShot.GetCurrentScript()?.Measurements.SingleOrDefault(item => item.IsLog);
 
             var ev = ToEvent<LastErrorLogVisible>(command);
             ev.ExperimentExecutionId = _snapShot.ExperimentExecutionId;
@@ -469,7 +469,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
         private void Process(SetLastErrorHidden command)
         {
-            var logMeasurement = _snapShot.GetCurrentScript().Measurements.SingleOrDefault(item => item.IsLog);
+            var logMeasurement = _snapShot.GetCurrentScript()?.Measurements.SingleOrDefault(item => item.IsLog);
 
             var ev = ToEvent<LastErrorLogHidden>(command);
             ev.ExperimentExecutionId = _snapShot.ExperimentExecutionId;
