@@ -297,6 +297,10 @@ public class FieldListAggregate : AggregateBase
 
     private void Process(DeleteField command)
     {
+        CheckFieldIdUsedInSeries(command.FieldId);
+        if (!IsValid)
+            return;
+
         CheckIfFieldExists(command);
         if (!IsValid)
             return;
