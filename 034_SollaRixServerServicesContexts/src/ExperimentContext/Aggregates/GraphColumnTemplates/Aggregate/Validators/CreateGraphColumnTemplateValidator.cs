@@ -21,11 +21,11 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphCo
 
             RuleFor(item => item.GraphTemplates).NotNull().BuildWithError();
 
-            // The Custom rule still runs on a null list, where reading Count would throw a
-            // NullReferenceException.
+            // The Custom rule still runs on a null list, so Count is read only when the list is
+            // set; a null list is reported by the NotNull rule above.
             RuleFor(item => item.GraphTemplates).Custom((List<GraphTemplate> templates, ValidationContext<CreateGraphColumnTemplate> context) =>
             {
-                if (templates.Count == 0)
+                if (templates != null && templates.Count == 0)
                 {
                     context.AddFailure(new FluentValidation.Results.ValidationFailure("CreateGraphColumnTemplate", "The number of templates must not be zero!"));
                 }
