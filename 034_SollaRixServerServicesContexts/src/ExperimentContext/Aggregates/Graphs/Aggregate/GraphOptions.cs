@@ -36,8 +36,8 @@ public class GraphOptions
     };
 
     /// <summary>
-    /// Each pair plots a magnitude or phase field against "freq" on log-log axes with no zero
-    /// lines.
+    /// Each pair plots a magnitude or phase field against "freq" on a logarithmic X axis and a
+    /// linear Y axis with no zero lines.
     /// </summary>
     public BodeDiagramOptions BodeDiagramOptions { get; } = new ()
     {
@@ -58,7 +58,7 @@ public class GraphOptions
         {
             IsOneToOne = false,
             IsXLog = true,
-            IsYLog = true,
+            IsYLog = false,
             IsXInverted = false,
             IsYInverted = false,
             ShowXZero = false,
