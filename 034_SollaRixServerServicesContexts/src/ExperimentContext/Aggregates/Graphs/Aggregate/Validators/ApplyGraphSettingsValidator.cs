@@ -59,15 +59,21 @@ public class ApplyGraphSettingsValidator : CommandValidator<ApplyGraphSettings>
             // Unlike Name, an empty FieldListName string is rejected, not just null.
             series.RuleFor(i => i.FieldListName).NotEmpty().BuildWithError();
             series.RuleFor(i => i.YAxis).NotNull().BuildWithError();
-            // If YAxis is null this rule reads through a null reference, so it fails alongside the
-            // NotNull rule above rather than being skipped.
-            series.RuleFor(i => i.YAxis.Name).NotNull().BuildWithError();
-            series.RuleFor(i => i.YAxis.Unit).NotNull().BuildWithError();
-            series.RuleFor(i => i.YAxis.FieldId).NotEqual(Guid.Empty).BuildWithError();
+            // These rules run only when YAxis is set, so a missing axis reports only the
+            // NotNull rule above.
+            series.When(i => i.YAxis != null, () =>
+            {
+                series.RuleFor(i => i.YAxis.Name).NotNull().BuildWithError();
+                series.RuleFor(i => i.YAxis.Unit).NotNull().BuildWithError();
+                series.RuleFor(i => i.YAxis.FieldId).NotEqual(Guid.Empty).BuildWithError();
+            });
             series.RuleFor(i => i.XAxis).NotNull().BuildWithError();
-            series.RuleFor(i => i.XAxis.Name).NotNull().BuildWithError();
-            series.RuleFor(i => i.XAxis.Unit).NotNull().BuildWithError();
-            series.RuleFor(i => i.XAxis.FieldId).NotEqual(Guid.Empty).BuildWithError();
+            series.When(i => i.XAxis != null, () =>
+            {
+                series.RuleFor(i => i.XAxis.Name).NotNull().BuildWithError();
+                series.RuleFor(i => i.XAxis.Unit).NotNull().BuildWithError();
+                series.RuleFor(i => i.XAxis.FieldId).NotEqual(Guid.Empty).BuildWithError();
+            });
         });
     }
 }
