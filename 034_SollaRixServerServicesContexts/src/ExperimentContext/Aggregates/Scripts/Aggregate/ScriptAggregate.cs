@@ -283,8 +283,8 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
 
         /// <summary>
         /// A script holds at most one graph column. When a different column is already set, a
-        /// removal event is added first. Both events carry the new id, and the removal hydrator
-        /// ignores that id and just clears the field.
+        /// removal event is added first. The removal event carries the old id and the add event the
+        /// new one; the removal hydrator ignores the id and just clears the field.
         /// </summary>
         private void Process(AddGraphColumn command)
         {
@@ -293,7 +293,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts
             if (_snapshot.GraphColumnId != default && _snapshot.GraphColumnId != command.GraphColumnId)
             {
                 var removeEvent = ToEvent<GraphColumnRemoved>(command);
-                removeEvent.GraphColumnId = command.GraphColumnId;
+                removeEvent.GraphColumnId = _snapshot.GraphColumnId;
 
                 AddEvent(removeEvent);
             }
