@@ -225,9 +225,11 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Cr
                         Capabilities = testCell.Capabilities
                     });
 
-                    // Searched across every experiment and group. Cells in this group were already
-                    // excluded by Except, so any match means the cell belongs somewhere else.
-                    var model = _availableTestCellReader.Get().SingleOrDefault(item => item.ResponseId == kvp.Id);
+                    // Searched across every experiment and group except this one, whose rows may
+                    // still hold the cell under an old Hash, so any match means it belongs elsewhere.
+                    var model = _availableTestCellReader.Get().SingleOrDefault(item => item.ResponseId == kvp.Id
+                        && !(item.AvailableInExperimentId == internalCommand.AggregateId
+                             && item.AvailableInCellGroupId == internalCommand.CellGroupId));
                     if (model != null)
                     {
                         internalCommand.ValidationResult =
