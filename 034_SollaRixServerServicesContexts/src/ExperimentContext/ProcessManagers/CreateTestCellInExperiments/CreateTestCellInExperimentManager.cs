@@ -72,7 +72,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Cr
             // Single throws if the experiment or cell group read model is missing or duplicated,
             // so a stale read model surfaces as an exception rather than a failed result.
             var response = _experimentReader.Get()
-                .Single(item => item.ResponseId == command.AggregateId);
+                .Single(item => item.ResponseId == command.ExperimentId);
             var experimentName = response.Name;
 
             var response1 = _cellGroupReader.Get()
