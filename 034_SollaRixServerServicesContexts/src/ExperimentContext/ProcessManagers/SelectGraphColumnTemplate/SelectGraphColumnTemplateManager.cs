@@ -445,13 +445,12 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Se
             }
 
             // Picks the first name-matched field list that is the source of a started measurement.
-            // SingleOrDefault throws if two started measurements use the same field list. The
-            // top-level catch turns that into a failed run.
+            // If several started measurements use the same field list, the first one is taken.
             var firstFieldListMatchingStartedMeasurements = matchingFieldLists
-                .Select(fl => startedMeasurements.Values.SingleOrDefault(m => m.FieldListId == fl.ResponseId))
+                .Select(fl => startedMeasurements.Values.FirstOrDefault(m => m.FieldListId == fl.ResponseId))
                 .FirstOrDefault(fl => fl != null);
             
-            if (firstFieldListMatchingStartedMeasurements == null)
+            if (firstFieldListMatchingStartedMeasurements == null && (startedMeasurements.Count > 0 || matchingFieldLists.Count == 0))
             {
                 _logger.LogError(
                     "Error, StartedMeasurementInfo does not contain a measurement based on the matching fieldlist {Name}. The matching fieldlist must be the source of at least one started measurement, to which the GraphTemplate is applied!",
@@ -461,7 +460,10 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Se
 
             // Single assumes the name-matched field lists have distinct ResponseIds. A duplicate
             // would throw.
-            var matchingFieldList = matchingFieldLists.Single(fl => fl.ResponseId == firstFieldListMatchingStartedMeasurements.FieldListId);
+            // With no started measurements, the first name-matched field list is used as default.
+            var matchingFieldList = firstFieldListMatchingStartedMeasurements == null
+                ? matchingFieldLists.First()
+                : matchingFieldLists.Single(fl => fl.ResponseId == firstFieldListMatchingStartedMeasurements.FieldListId);
 
             // Every series must find both axes, with exact name, unit and type, in the chosen
             // field list. One missing axis rejects the whole graph template.
