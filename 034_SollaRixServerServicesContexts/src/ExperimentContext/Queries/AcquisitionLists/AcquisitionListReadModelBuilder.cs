@@ -72,13 +72,13 @@ internal class AcquisitionListReadModelBuilder : CatchupReadModelBuilderBase
 
         // The subscription invokes this callback for events with no registered handler. It still
         // advances VersionNumber on the matching AcquisitionList. The match is by aggregate id, so
-        // a list is found only where its ResponseId equals that id.
+        // a list is found where its ExperimentId equals that id.
         subscription.NotProcessedCallback = async x =>
         {
             await base.WriteVersionNumberAsync<AcquisitionList>(x,
                     this._acquisitionListReader,
                     this._acquisitionListWriter,
-                    item => item.ResponseId == x.AggregateId)
+                    item => item.ExperimentId == x.AggregateId)
                 .ConfigureAwait(false);
         };
 
