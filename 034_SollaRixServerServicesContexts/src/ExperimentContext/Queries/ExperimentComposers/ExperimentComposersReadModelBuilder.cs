@@ -168,10 +168,11 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Experiment
 		{
 			// An empty composer id means the cell run belongs to no step, so it is ignored.
 			if (@event.ComposerId == Guid.Empty) return;
-			// Expects at most one row per composer. SingleOrDefault throws if several rows match,
-			// unlike the rename handlers, which update every row.
-			var experimentComposer = _reader.Get().SingleOrDefault(item => 
-				item.ComposerId == @event.ComposerId);
+			// Takes the row of this composer within the event's cell group, so rows of the same
+			// composer in other cell groups are left untouched.
+			var experimentComposer = _reader.Get().FirstOrDefault(item => 
+				item.ComposerId == @event.ComposerId
+				&& item.CellGroupId == @event.CellGroupId);
 			if (experimentComposer is null) return;
 			var runningCells = experimentComposer.RunningCellTags;
 
