@@ -32,10 +32,10 @@ public class ExperimentNameReadmodelBuilder
         Register(position, new ProjectionSettings(typeof(ExperimentDefinitionAggregate), typeof(ExperimentNameReadmodelBuilder)));
         subscription.RegisterEventHandler<ExperimentCreated>(HandleAsync);
         // Seeds the counter at 1 on the first start so the first generated name ends in E1. The
-        // upsert is not awaited, so it may still be pending when events arrive.
+        // upsert is waited on, so the counter exists before events are handled.
         if (!_reader.Get().Any())
         {
-            _writer.UpsertAsync(new ExperimentCounter(Guid.NewGuid(), 0) { NameCounter = 1 });
+            _writer.UpsertAsync(new ExperimentCounter(Guid.NewGuid(), 0) { NameCounter = 1 }).GetAwaiter().GetResult();
         }
     }
 
