@@ -169,7 +169,7 @@ public class ExperimentReadModelBuilder : CatchupReadModelBuilderBase
 
         await _context.NotifyAsync(new ExperimentStateMessage
         {
-            ExperimentId = @event.AggregateId,
+            ExperimentId = @event.ExperimentExecutionId,
             State = exp.State,
             VersionNumber = exp.VersionNumber,
             LastChannelErrorVisibleList = exp.LastChannelErrorVisibleList,
@@ -205,7 +205,7 @@ public class ExperimentReadModelBuilder : CatchupReadModelBuilderBase
 
         await _context.NotifyAsync(new ExperimentStateMessage
         {
-            ExperimentId = @event.AggregateId,
+            ExperimentId = @event.ExperimentExecutionId,
             State = exp.State,
             VersionNumber = exp.VersionNumber,
             LastChannelErrorVisibleList = exp.LastChannelErrorVisibleList,
