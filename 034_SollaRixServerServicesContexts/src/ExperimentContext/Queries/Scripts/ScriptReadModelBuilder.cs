@@ -243,7 +243,7 @@ public class ScriptReadModelBuilder : CatchupReadModelBuilderBase
     /// those holding the field are written. The version number is left unchanged because the event
     /// comes from a field list aggregate.
     /// </summary>
-    private Task HandleAsync(FieldRenamed @event)
+    private async Task HandleAsync(FieldRenamed @event)
     {
         foreach (var script in _scriptReader.Get())
         {
@@ -259,10 +259,11 @@ public class ScriptReadModelBuilder : CatchupReadModelBuilderBase
             }
             if (changed)
             {
-                // The upsert is not awaited, and the handler completes before the writes do.
-                _ = _scriptWriter.UpsertAsync(script);
+                // Each upsert is awaited, so the handler completes only after the writes do.
+                await _scriptWriter
+                    .UpsertAsync(script)
+                    .ConfigureAwait(false);
             }
         }
-        return Task.CompletedTask;
     }
 }
