@@ -371,7 +371,7 @@ public class AddComposerToExperimentSaga : SagaBase,
 
         // Last command for this composer. Its AddComposerToExperimentFinished event advances the
         // command loop.
-        await _addComposerToExperimentFinishHandler.HandleAsync(new AddComposerToExperimentFinish
+        var result = await _addComposerToExperimentFinishHandler.HandleAsync(new AddComposerToExperimentFinish
                                                                 {
                                                                     AggregateId = nextComposer.NewComposerId,
                                                                     ExperimentId = entity.ExperimentId,
@@ -380,6 +380,12 @@ public class AddComposerToExperimentSaga : SagaBase,
                                                                 }
                                                                )
                                    .ConfigureAwait(false);
+
+        if (!result.IsSuccessful)
+        {
+            _channel.Writer.TryComplete();
+            throw result.ToException("AddComposerToExperimentFinish");
+        }
     }
 
     private async Task HandleAsync(AddComposerToExperimentFinished @event)
@@ -464,6 +470,7 @@ public class AddComposerToExperimentSaga : SagaBase,
 
                 if (!result.IsSuccessful)
                 {
+                    _channel.Writer.TryComplete();
                     throw result.ToException("AddComposerToExperiment");
                 }
 
@@ -743,7 +750,7 @@ public class AddComposerToExperimentSaga : SagaBase,
         await _entityWriter.UpsertAsync(entity)
                            .ConfigureAwait(false);
 
-        await _composerCopyAsyncFinishHandler.HandleAsync(new ComposerCopyAsyncFinish
+        var finishResult = await _composerCopyAsyncFinishHandler.HandleAsync(new ComposerCopyAsyncFinish
                                                           {
                                                               AggregateId = nextComposer.NewComposerId,
                                                               CorrelationId = entity.ResponseId,
@@ -751,6 +758,12 @@ public class AddComposerToExperimentSaga : SagaBase,
                                                           }
                                                          )
                                              .ConfigureAwait(false);
+
+        if (!finishResult.IsSuccessful)
+        {
+            _channel.Writer.TryComplete();
+            throw finishResult.ToException("ComposerCopyAsyncFinish");
+        }
 
         return result;
     }
