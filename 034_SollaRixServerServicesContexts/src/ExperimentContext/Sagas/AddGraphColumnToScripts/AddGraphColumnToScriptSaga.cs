@@ -111,13 +111,18 @@ public class AddGraphColumnToScriptSaga : SagaBase, IHandleCommand<AddGraphColum
             return;
         }
 
-        await _addGraphColumn.HandleAsync(new AddGraphColumn
+        var addResult = await _addGraphColumn.HandleAsync(new AddGraphColumn
         {
             AggregateId = entity.ScriptId,
             IgnoreConcurrency = true,
             CorrelationId = entity.ResponseId,
             GraphColumnId = entity.GraphColumnId
         }).ConfigureAwait(false);
+
+        if (!addResult.IsSuccessful)
+        {
+            return;
+        }
 
         // The entry is removed only after the add, so a failed add leaves it for a replayed event.
         await _entityWriter.DeleteAsync(entity).ConfigureAwait(false);
