@@ -102,6 +102,15 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ChangeCustom
                     VersionNumber = command.VersionNumber
                 }).ConfigureAwait(false);
 
+                // An existing script that is only not write-protected (ScriptAggregate_5) still
+                // gets its body changed, as a retry after a failed body change needs.
+                if (!resaultDisable.IsSuccessful
+                    && (resaultDisable.VersionNumber < 0
+                        || resaultDisable.ValidationResults.Any(item => item.ErrorCode != "ScriptAggregate_5")))
+                {
+                    return resaultDisable;
+                }
+
                 _logger.LogInformation("Change Script Body. ScriptId : {ScriptId}", command.ScriptId);
                 var changeScriptBodyResult = await _changeScriptBodyHandler.HandleAsync( new ChangeScriptBody
                 {
