@@ -171,7 +171,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateCompos
                     return command.ToUnsuccessfulCommandResult(_logger);
 
                 if (await _repository
-                        .ExistsAsync<ComposerAggregate>(command.AggregateId)
+                        .ExistsAsync<ComposerAggregate>(command.ComposerId)
                         .ConfigureAwait(false))
                 {
                     command.ValidationResult = command.ValidationResult.Append(
@@ -179,7 +179,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateCompos
                         {
                             ErrorCode = $"{nameof(CreateComposerInExperimentSaga)}_1",
                             Severity = ValidationErrorEnumeration.Error,
-                            ErrorMessage = $"Composer with Id {command.AggregateId} already exists",
+                            ErrorMessage = $"Composer with Id {command.ComposerId} already exists",
                         }
                     );
 
