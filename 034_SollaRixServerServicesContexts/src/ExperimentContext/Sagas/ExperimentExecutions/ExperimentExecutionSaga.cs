@@ -748,6 +748,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentEx
                 .Single(item => item.ResponseId == @event.ComposerId);
 
             experimentScript.Body = @event.CustomScriptBody;
+            experimentScript.Hash = experimentScript.Body.UnCompressScript().CalculateScriptHash();
             await _scriptWriter.UpsertAsync(experimentScript).ConfigureAwait(false);
 
             var cell = _experimentCache.GetCell(@event.ExperimentId, @event.CellGroupId, @event.AggregateId);
