@@ -257,6 +257,7 @@ public class ExperimentLiveDataSaga : SagaBase, ILiveDataRegistry, INotification
             // no processor are dropped without notice.
             while (reader.TryRead(out var readItem))
             {
+                await _isAvailable.WaitAsync().ConfigureAwait(false);
                 try
                 {
                     var processor = _processors.Values
@@ -267,6 +268,10 @@ public class ExperimentLiveDataSaga : SagaBase, ILiveDataRegistry, INotification
                 catch (Exception exception)
                 {
                     Logger.LogError(exception, "Error in Handling MeasurementValueList");
+                }
+                finally
+                {
+                    _isAvailable.Release();
                 }
             }
 
