@@ -174,9 +174,16 @@ public class ExperimentScriptProgressSaga : SagaBase, ILiveDataRegistry
 
         scriptProgress.State = @event.State.ToScriptState();
 
-        // Unlike the percentage handler this indexer throws when no publisher is registered, and
-        // the upsert below is then skipped.
-        await _registry[scriptProgress].ExperimentScriptProgressChangedAsync(scriptProgress).ConfigureAwait(false);
+        // Like the percentage handler, a missing publisher is logged and the state is still stored.
+        if (_registry.TryGetValue(scriptProgress, out var publisher))
+        {
+            await publisher.ExperimentScriptProgressChangedAsync(scriptProgress).ConfigureAwait(false);
+        }
+        else
+        {
+            Logger.LogError("Registry does not contain Key. Key : {@Key}", scriptProgress);
+        }
+
         await _writer.UpsertAsync(scriptProgress).ConfigureAwait(false);
     }
 
