@@ -38,7 +38,7 @@ public class ScriptProgressPublisher : IPublisher<ScriptProgressLiveData>
         _logger.LogTrace("Starting Script Progress Publisher");
         // DataObservable stays null until StartAsync runs; the shared subscription is made on
         // first subscriber and dropped when the last leaves.
-        DataObservable = _progressSubject.Publish().RefCount();
+        DataObservable = _progressSubject.Replay(1).RefCount();
         return Task.CompletedTask;
     }
 
