@@ -110,7 +110,14 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentSt
                     // one at a time in arrival order.
                     while (reader.TryRead(out var readItem))
                     {
-                        await ProcessCleanupAsync(readItem).ConfigureAwait(false);
+                        try
+                        {
+                            await ProcessCleanupAsync(readItem).ConfigureAwait(false);
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.LogError(ex, "Error processing ExperimentStreamInfo Channel item");
+                        }
                     }
 
                     // WaitToReadAsync returns false only after the writer side has been completed,
@@ -126,8 +133,8 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentSt
             }
             catch (Exception ex)
             {
-                // Any exception from processing ends the loop for good; later items stay queued
-                // and are not handled.
+                // Exceptions from processing a single item are logged and the loop continues;
+                // only failures of the loop itself end up here.
                 Logger.LogError(ex, "Error processing ExperimentStreamInfo Channel");
             }
         }
