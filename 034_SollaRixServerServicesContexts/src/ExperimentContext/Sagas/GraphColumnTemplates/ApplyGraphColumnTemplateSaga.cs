@@ -135,11 +135,10 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.GraphColumnT
                 .ConfigureAwait(false);
 
             // One entry per distinct template field list name; FieldListId stays Guid.Empty until
-            // a matching measurement arrives. GroupBy is case-sensitive, so names that differ only
-            // in case become duplicate lower-case entries, which makes the later Single lookups
-            // throw.
+            // a matching measurement arrives. Names are grouped lower-cased, so names that differ
+            // only in case share one entry.
             var matchingFieldLists = template.GraphTemplates
-                .GroupBy(x => x.FieldListName).Select(x => new FieldListMatchingGraphTemplate
+                .GroupBy(x => x.FieldListName.ToLowerInvariant()).Select(x => new FieldListMatchingGraphTemplate
                 {
                     FieldListName = x.Key.ToLowerInvariant(),
                     FieldListId = Guid.Empty
