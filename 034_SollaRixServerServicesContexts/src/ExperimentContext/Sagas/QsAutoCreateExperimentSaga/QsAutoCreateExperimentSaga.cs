@@ -234,14 +234,20 @@ public class QsAutoCreateExperimentSaga : SagaBase
             .ConfigureAwait(false);
         // The record is written before the create command is sent, so it carries the new
         // experiment id and the inserted cell's id before any event for that experiment arrives.
-        await _experimentWriter.UpsertAsync(
-                new QsAutoCreateExperiments(
-                    createExperiment.AggregateId,
-                    createExperiment.VersionNumber,
-                    createExperiment.Name,
-                    @event.AggregateId))
+        var record = new QsAutoCreateExperiments(
+            createExperiment.AggregateId,
+            createExperiment.VersionNumber,
+            createExperiment.Name,
+            @event.AggregateId);
+        await _experimentWriter.UpsertAsync(record)
             .ConfigureAwait(false);
-        return await _createExperimentHandler.HandleAsync(createExperiment).ConfigureAwait(false);
+        var result = await _createExperimentHandler.HandleAsync(createExperiment).ConfigureAwait(false);
+        if (!result.IsSuccessful)
+        {
+            await _experimentWriter.DeleteAsync(record).ConfigureAwait(false);
+        }
+
+        return result;
     }
 
     private async Task<CommandResult> CreateCellGroupAsync(TestCellInserted @event, Guid experimentId,
