@@ -64,8 +64,18 @@ public class ObservableWrapperStreamCatchupSubscriptionHandler : IObservable<ICa
                 return Task.CompletedTask;
             });
         // Starting runs in the background so Subscribe returns at once; a failure in StartAsync is
-        // not passed to the observer.
-        Task.Run(async () => { await _handler.StartAsync(_fromPoint, _streamId, _name, _timeSpanToBuffer).ConfigureAwait(false); });
+        // passed to the observer through OnError.
+        Task.Run(async () =>
+        {
+            try
+            {
+                await _handler.StartAsync(_fromPoint, _streamId, _name, _timeSpanToBuffer).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                observer.OnError(ex);
+            }
+        });
         return Disposable.Create(() =>
         {
             // Disposing stops the handler and then registers null callbacks so later calls no
