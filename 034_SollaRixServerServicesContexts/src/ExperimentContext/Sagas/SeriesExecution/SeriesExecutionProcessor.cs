@@ -413,6 +413,8 @@ public class SeriesExecutionProcessor : IDisposable, ISeriesExecutionProcessor
   /// </summary>
   public async Task ResetAsync()
   {
+    _wrapperDisposable?.Dispose();
+    _wrapperDisposable = null;
     await _position.ResetPositionAsync(_positionPrimaryKey).ConfigureAwait(false);
     await _writer.DeleteAsync(_seriesExecuting.SeriesId, _seriesExecuting.MeasurementId).ConfigureAwait(false);
     await StartAsync().ConfigureAwait(false);
