@@ -670,7 +670,14 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.SeriesExecut
                         // after another on this single reader.
                         foreach (var p in _processors.Values.Where(p => p.MeasurementId == readItem.StreamId))
                         {
-                            p.HandleLiveValuesArrived(readItem);
+                            try
+                            {
+                                p.HandleLiveValuesArrived(readItem);
+                            }
+                            catch (Exception exception)
+                            {
+                                Logger.LogError(exception, "Error Processing Live Data");
+                            }
                         }
                     }
                 }
