@@ -134,6 +134,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.StreamExport
                     if (!result.Item1)
                     {
                         await _exportFinishedCallback(_exportExecution, result.Item1, result.Item2).ConfigureAwait(false);
+                        return;
                     }
                 }
             }
@@ -160,6 +161,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.StreamExport
                 if (!result.Item1)
                 {
                     await _exportFinishedCallback(_exportExecution, result.Item1, result.Item2).ConfigureAwait(false);
+                    return;
                 }
             }
 
