@@ -112,6 +112,7 @@ public class ExportExecutionSaga : SagaBase
     {
         var export = _executingReader.Get().Single(item => item.ResponseId == @event.AggregateId);
 
+        await UnregisterAndStopExecutionAsync(@event.AggregateId).ConfigureAwait(false);
         await _executingWriter.DeleteAsync(export).ConfigureAwait(false);
     }
 
