@@ -194,7 +194,7 @@ public class ExportExecutionTextFileProcessor : IExportExecutionProcessor, IAsyn
             PrepareHeader(header);
         }
 
-        if (_file == null)
+        if (_file == null || _writer == null)
             CreateFile();
 
         var values = measurementValueList.Values.Select(item => item.ToString() ?? string.Empty).ToList();
