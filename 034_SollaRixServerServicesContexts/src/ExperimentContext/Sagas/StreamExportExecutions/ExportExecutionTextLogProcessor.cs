@@ -62,6 +62,7 @@ public class ExportExecutionTextLogProcessor : IExportExecutionProcessor, IAsync
         catch (Exception e)
         {
             _logger.LogError(e, "Error processing EventStreams");
+            await _exportFinishedCallback(_exportExecution, false, $"Export failed: {e.Message}").ConfigureAwait(false);
         }
     }
 
@@ -72,6 +73,7 @@ public class ExportExecutionTextLogProcessor : IExportExecutionProcessor, IAsync
         {
             case StreamExperimentFinished:
             {
+                await WriteBufferAsync(_buffer).ConfigureAwait(false);
                 await _exportFinishedCallback(_exportExecution, true, "Export completed.").ConfigureAwait(false);
                 break;
             }
