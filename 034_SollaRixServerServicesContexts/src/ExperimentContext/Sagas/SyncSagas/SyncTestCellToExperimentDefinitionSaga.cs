@@ -414,6 +414,9 @@ public class SyncTestCellToExperimentDefinitionSaga : SagaBase
     /// </summary>
     private Task HandleAsync(TestCellCreateCellGroupFinished @event)
     {
+        if (RestoreRunning)
+            return Task.CompletedTask;
+
         var command = @event.ToCommand<ExperimentFinishCreateCellGroup>(this);
         command.IgnoreConcurrency = true;
         command.CorrelationId = @event.CorrelationId;
@@ -429,6 +432,9 @@ public class SyncTestCellToExperimentDefinitionSaga : SagaBase
     /// </summary>
     private async Task HandleAsync(TestCellChangeNumberOfCellsFinished @event)
     {
+        if (RestoreRunning)
+            return;
+
         var command = @event.ToCommand<ExperimentFinishChangeNumberOfCells>(this);
         command.IgnoreConcurrency = true;
         command.CorrelationId = @event.CorrelationId;
