@@ -507,11 +507,14 @@ public class TestCellSaga : SagaBase
     }
 
     /// <summary>
-    /// There is no RestoreRunning check here, so this handler also sends commands and writes the
-    /// materials row while a restore is running.
+    /// While a restore is running, no commands are sent and the materials row is not written.
     /// </summary>
     private async Task HandleAsync(CellsCompositionChanged @event)
     {
+        if (RestoreRunning)
+        {
+            return;
+        }
         // Reusable cells are left out, so a composition change reaches only cells that have not
         // yet run an experiment.
         var cells = _sagaTestCellReader.Get().Where(testCell => testCell.ExperimentId == @event.AggregateId && testCell.CellGroupId == @event.CellGroupId && !testCell.IsReusableCell);
@@ -767,11 +770,15 @@ public class TestCellSaga : SagaBase
     #region -- ExperimentExecution
 
     /// <summary>
-    /// There is no RestoreRunning check here. The finish command is sent to the aggregate named by
-    /// LastTestCellId.
+    /// The finish command is sent to the aggregate named by LastTestCellId.
     /// </summary>
     private Task HandleAsync(CreateCellGroupCommandFinished @event)
     {
+        if (RestoreRunning)
+        {
+            return Task.CompletedTask;
+        }
+
         return _finishCreateCellGroupHandler.HandleAsync(new FinishCreateCellGroup
         {
             IgnoreConcurrency = true,
@@ -787,6 +794,11 @@ public class TestCellSaga : SagaBase
     /// </summary>
     private Task HandleAsync(ChangeNumberOfCellsCommandFinished @event)
     {
+        if (RestoreRunning)
+        {
+            return Task.CompletedTask;
+        }
+
         if (@event.LastTestCellId == Guid.Empty)
         {
             return _experimentFinishChangeNumberOfCells.HandleAsync(new ExperimentFinishChangeNumberOfCells
