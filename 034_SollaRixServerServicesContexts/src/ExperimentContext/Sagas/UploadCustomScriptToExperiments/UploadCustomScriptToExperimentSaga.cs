@@ -154,9 +154,9 @@ public class UploadCustomScriptToExperimentSaga : SagaBase, IHandleCommand<Uploa
                 return command.ToUnsuccessfulCommandResult(_logger);
             }
 
-            // This checks a ComposerAggregate under the experiment id (AggregateId), not under
-            // ComposerId.
-            var composerExists = await _repository.ExistsAsync<ComposerAggregate>(command.AggregateId).ConfigureAwait(false);
+            // This checks a ComposerAggregate under the composer id (ComposerId), not under the
+            // experiment id.
+            var composerExists = await _repository.ExistsAsync<ComposerAggregate>(command.ComposerId).ConfigureAwait(false);
             if (composerExists)
             {
                 command.ValidationResult = command.ValidationResult.Append(
@@ -164,7 +164,7 @@ public class UploadCustomScriptToExperimentSaga : SagaBase, IHandleCommand<Uploa
                     {
                         ErrorCode = $"{nameof(UploadCustomScriptToExperimentSaga)}_1",
                         Severity = ValidationErrorEnumeration.Error,
-                        ErrorMessage = $"Composer with Id {command.AggregateId} already exists",
+                        ErrorMessage = $"Composer with Id {command.ComposerId} already exists",
                     }).ToArray();
 
                 return command.ToUnsuccessfulCommandResult(_logger);
