@@ -25,7 +25,7 @@ namespace SollaRix.Server.Services.Contexts.SystemContext.Handlers.ServerRestart
         /// </summary>
         public async Task<CommandResult> HandleAsync(ServerRestartCommand command)
         {
-            _logger.LogTrace("Executing {@Command}", command);
+            _logger.LogTrace("Executing {Command} for {AggregateId}", nameof(ServerRestartCommand), command.AggregateId);
 
             if (command
                 .ValidationResult
