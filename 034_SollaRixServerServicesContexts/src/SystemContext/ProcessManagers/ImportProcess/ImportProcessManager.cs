@@ -112,7 +112,12 @@ namespace SollaRix.Server.Services.Contexts.SystemContext.ProcessManagers.Import
 
                     // create command object by reading first
                     var lines = (await File.ReadAllTextAsync(file.FullName).ConfigureAwait(false)).Split(System.Environment.NewLine.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries).ToList();
-                    var commandHeader = lines.First();
+                    var commandHeader = lines.FirstOrDefault();
+                    if (commandHeader == null)
+                    {
+                        _logger.LogError("File {FileName} is empty. Jumping to next file", file.FullName);
+                        continue;
+                    }
                     lines.Remove(commandHeader);
 
                     ImportHeader header;
