@@ -48,9 +48,10 @@ namespace SollaRix.Server.Services.Contexts.SystemContext.Queries.ServerUpdate
                     await _updater.CheckOnlineForAvailableVersionAsync(query.CheckForNewVersionRootPassword).ConfigureAwait(false);
                 }
 
-                // IsSuccessful is not set here and stays false.
+                // IsSuccessful is set here because failures are rethrown below.
                 return new CurrentServerVersion
                 {
+                    IsSuccessful = true,
                     CurrentVersion = await _updater.GetCurrentVersionAsync().ConfigureAwait(false),
                     AvailableVersion = await _updater.GetAvailableVersionAsync().ConfigureAwait(false)
                 };
