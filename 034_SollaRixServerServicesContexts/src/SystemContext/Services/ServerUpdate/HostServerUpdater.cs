@@ -243,9 +243,13 @@ namespace SollaRix.Server.Services.Contexts.SystemContext.Services.ServerUpdate
                         
                         // Extraction runs without the password, so the archive must be readable by
                         // the server user; the path is single-quoted for the shell.
-                        await _scriptRunner.RunCommandOnTargetSystemAsync(
+                        var extractResult = await _scriptRunner.RunCommandOnTargetSystemAsync(
                                 $"tar xf '{EscapeSingleQuotes(file)}' -C '{EscapeSingleQuotes(tempdir)}'")
                             .ConfigureAwait(false);
+                        if (!extractResult.Success)
+                        {
+                            throw new Exception($"Extracting upgrade file {file} failed. Error: {extractResult.Error} Output: {extractResult.Output}");
+                        }
         
                         // The upgrade script is expected at the archive root, matching the name
                         // checked in TestUpgradeFileAsync.
