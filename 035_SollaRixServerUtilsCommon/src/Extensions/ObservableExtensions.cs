@@ -426,8 +426,8 @@ namespace SollaRix.Server.Utils.Common.Extensions
             this IObservable<Result<T>> source, Action<T> onNext, ILogger logger,
             string description = "SubscribeResult")
         {
-            // No OnError handler is passed to Subscribe, so an error on the source sequence is not
-            // handled here. Exceptions from onNext are logged and swallowed, so the subscription
+            // An error on the source sequence is logged by the OnError handler passed to
+            // Subscribe. Exceptions from onNext are logged and swallowed, so the subscription
             // continues.
             return source.Subscribe(result =>
             {
@@ -446,7 +446,8 @@ namespace SollaRix.Server.Utils.Common.Extensions
                 {
                     logger.LogError(e, "Failed {Description}", description);
                 }
-            });
+            },
+            e => { logger.LogError(e, "Error while: \"{Description}\"", description); });
 
         }
 
