@@ -97,14 +97,13 @@ public class SimpleMapper
         {
             HandleMatchingTypeProperties(context, sourceProperty, targetProperty, source, target);
         }
-        else if (sourceProperty.CanRead && !isSameType && !isPrimitiveOrValueType)
+        else if (sourceProperty.CanRead && !isSameType && !isPrimitiveOrValueType && !IsUnsupportedCollectionType(sourceProperty.PropertyType))
         {
             HandleNonMatchingNonPrimitiveTypeProperties(context, sourceProperty, targetProperty, source, target);
         }
         else if (IsUnsupportedCollectionType(sourceProperty.PropertyType))
         {
-            // Only reached when the types differ or the source cannot be read, and one side is a
-            // simple type.
+            // Only reached when the types differ or the source cannot be read.
             throw new InvalidOperationException($"Unsupported collection type: {sourceProperty.PropertyType.FullName}");
         }
     }
@@ -214,11 +213,12 @@ public class SimpleMapper
 
         // The creation itself is reported once above; changes to the fresh object's members are
         // not reported again, since rule checking is off during this copy.
+        var previousCheckRules = context.CheckRules;
         context.CheckRules = false;
         MapInternal(context, sourceValue, newTargetValue);
-        // Always set back to true, not to its earlier value, so a nested creation turns checking
-        // back on while an outer creation is still filling its object.
-        context.CheckRules = true;
+        // Set back to its earlier value, so a nested creation leaves checking off while an outer
+        // creation is still filling its object.
+        context.CheckRules = previousCheckRules;
     }
     
     /// <summary>
@@ -288,9 +288,11 @@ public class SimpleMapper
         // If source array is null, set target array to null and return
         if (sourceArray is null)
         {
-            // Reports a change, even when the target array is already null, to every rule matching
-            // this path.
-            SetTargetValueToNull(context, targetProperty, targetProperty.GetValue(target), target);
+            // Reports a change to every rule matching this path, unless the target array is
+            // already null.
+            var currentTargetArray = targetProperty.GetValue(target);
+            if (currentTargetArray is not null)
+                SetTargetValueToNull(context, targetProperty, currentTargetArray, target);
             return;
         }
 
@@ -455,9 +457,10 @@ public class SimpleMapper
                 // match rules on the array's path.
                 AddNewItemToList(context, targetValue);
 
+                var previousCheckRules = context.CheckRules;
                 context.CheckRules = false;
                 MapInternal(context, sourceValue, targetValue);
-                context.CheckRules = true;
+                context.CheckRules = previousCheckRules;
             }
             else
             {
@@ -498,12 +501,13 @@ public class SimpleMapper
     /// <returns><see langword="true"/> if the type is a generic collection interface; otherwise, <see langword="false"/>.</returns>
     private static bool IsUnsupportedCollectionType(Type type)
     {
-        // Checks the property's declared generic definition, for example List<>, against the open
-        // interfaces.
+        // Checks the property's type and its interfaces, for example those of List<>, against the
+        // open interfaces.
         return type.IsGenericType &&
-               (typeof(ICollection<>).IsAssignableFrom(type.GetGenericTypeDefinition()) ||
-                typeof(IList<>).IsAssignableFrom(type.GetGenericTypeDefinition()) ||
-                typeof(IEnumerable<>).IsAssignableFrom(type.GetGenericTypeDefinition()));
+               type.GetInterfaces().Append(type).Any(i => i.IsGenericType &&
+                   (i.GetGenericTypeDefinition() == typeof(ICollection<>) ||
+                    i.GetGenericTypeDefinition() == typeof(IList<>) ||
+                    i.GetGenericTypeDefinition() == typeof(IEnumerable<>)));
     }
 
 }
