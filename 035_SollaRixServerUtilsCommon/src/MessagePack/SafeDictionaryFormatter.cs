@@ -80,7 +80,7 @@ public class SafeDictionaryFormatter : IMessagePackFormatter<Dictionary<string, 
             
             JsonValueKind.String => element.GetString(),
             
-            JsonValueKind.Number => element.TryGetInt64(out var l) ? l : element.GetDouble(),
+            JsonValueKind.Number => element.TryGetInt64(out var l) ? (object)l : element.GetDouble(),
             
             JsonValueKind.True => true,
             
