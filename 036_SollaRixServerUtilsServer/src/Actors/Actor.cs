@@ -198,12 +198,13 @@ namespace SollaRix.Server.Utils.Server.Actors
             this.OnDispose();
 
             // Clear queue.
-            while (_messageChannel.Reader.TryRead(out var _))
+            while (_messageChannel.Reader.TryRead(out var pending))
             {
+                pending.OnException?.Invoke(new ObjectDisposedException(this.GetType().Name));
             }
 
-            // Pending Ask calls whose messages were drained get no callback, so they finish only
-            // when their timeout ends or never if they had none.
+            // Pending Ask calls whose messages were drained are failed through their OnException
+            // callback.
             this.CurrentOrLastProcessedMessage = null;
         }
 
@@ -373,8 +374,8 @@ namespace SollaRix.Server.Utils.Server.Actors
                         this.Metrics[(message.Message?.GetType().Name ?? "n/a") + "/Batch/Failed"].Add(1L);
                     }
 
-                    // For a batch only the first message is passed to OnException, and no
-                    // OnException callback of any message in the batch is invoked.
+                    // For a batch only the first message is passed to OnException; an error from
+                    // the handler has already been passed to each message's OnException callback.
                     this.OnException(message, e);
                 }
                 finally
@@ -652,8 +653,25 @@ namespace SollaRix.Server.Utils.Server.Actors
             }
 
             var list = messages.Select(i => i.Message).ToArray();
-            var task = registration.Function(list);
-            await task.ConfigureAwait(false);
+            try
+            {
+                var task = registration.Function(list);
+                await task.ConfigureAwait(false);
+            }
+            catch (Exception e)
+            {
+                foreach (var msg in messages)
+                {
+                    msg.OnException?.Invoke(e);
+                }
+
+                throw;
+            }
+
+            foreach (var msg in messages)
+            {
+                msg.Callback?.Invoke(null);
+            }
         }
 
         private async ValueTask ProcessSingleMessageAsync(ActorMessage message, ActorHandlerRegistration registration)
