@@ -19,6 +19,7 @@ namespace SollaRix.Server.Utils.Server.Actors.Scheduling
         /// its old snapshot.
         /// </summary>
         private ConcurrentBag<IScheduledProcessing> _scheduled = [];
+        private readonly object _registrationLock = new();
 
         /// <summary>
         /// Initializes the scheduler.
@@ -40,7 +41,10 @@ namespace SollaRix.Server.Utils.Server.Actors.Scheduling
         {
             // Duplicates are not checked, so registering an actor twice makes it polled twice,
             // possibly at the same time.
-            _scheduled.Add(scheduled);
+            lock (_registrationLock)
+            {
+                _scheduled.Add(scheduled);
+            }
         }
 
         /// <summary>
@@ -49,10 +53,13 @@ namespace SollaRix.Server.Utils.Server.Actors.Scheduling
         /// <param name="scheduled">Unregistered actor.</param>
         public void Unregister(IScheduledProcessing scheduled)
         {
-            // ConcurrentBag has no removal, so a filtered copy replaces it. Concurrent Register
-            // calls during this swap can be lost.
-            var newBag = new ConcurrentBag<IScheduledProcessing>(_scheduled.Where((a) => !ReferenceEquals(a, scheduled)));
-            Interlocked.Exchange(ref _scheduled, newBag);
+            // ConcurrentBag has no removal, so a filtered copy replaces it. Register and Unregister
+            // share a lock, so no registration is lost during this swap.
+            lock (_registrationLock)
+            {
+                var newBag = new ConcurrentBag<IScheduledProcessing>(_scheduled.Where((a) => !ReferenceEquals(a, scheduled)));
+                Interlocked.Exchange(ref _scheduled, newBag);
+            }
         }
 
         private async Task LoopAsync()
