@@ -50,10 +50,12 @@ public class SharedTransaction : ISharedTransaction
             {
                 // Ignore rollback if the transaction is already closed.
             }
-
-            // Still runs when the rollback hit an already disposed transaction.
-            Transaction.Dispose();
-            Connection.Dispose();
+            finally
+            {
+                // Still runs when the rollback hit an already disposed transaction.
+                Transaction.Dispose();
+                Connection.Dispose();
+            }
         }
     }
 }
