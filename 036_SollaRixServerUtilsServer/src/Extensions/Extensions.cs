@@ -169,7 +169,7 @@ public static class Extensions
                     }
                 }
 
-                if (inString && i + 2 < input.Length && input.IndexOf("]]", i + 2, 2, StringComparison.InvariantCultureIgnoreCase) != -1)
+                if (inString && i + 3 < input.Length && input.IndexOf("]]", i + 2, 2, StringComparison.InvariantCultureIgnoreCase) != -1)
                 {
                     inString = false;
                     sb.Append(input.Substring(copyFrom, i - copyFrom + 2));
