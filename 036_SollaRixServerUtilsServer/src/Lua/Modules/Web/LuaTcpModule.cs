@@ -1,3 +1,4 @@
+using System.IO;
 using System.Net.Sockets;
 using System.Text;
 
@@ -29,17 +30,25 @@ public class LuaTcpModule
 			byte[] msgEncoded = encoding.GetBytes(message);
 			stream.Write(msgEncoded, 0, msgEncoded.Length);
 
-			byte[] bytes = new byte[1024];
-			int bytesRead = stream.Read(bytes, 0, bytes.Length);
+			byte[] buffer = new byte[1024];
+			using MemoryStream bytes = new();
+			int bytesRead = stream.Read(buffer, 0, buffer.Length);
+			// The reply has no end mark, and the server may keep the connection open: what follows
+			// within a short pause, up to the server closing the connection, belongs to it.
+			while (bytesRead > 0)
+			{
+				bytes.Write(buffer, 0, bytesRead);
+				bytesRead = client.Client.Poll(100_000, SelectMode.SelectRead) ? stream.Read(buffer, 0, buffer.Length) : 0;
+			}
 
-			sb.Append(encoding.GetString(bytes, 0, bytesRead));
+			sb.Append(encoding.GetString(bytes.ToArray()));
 
 			stream.Close();
 			client.Close();
 		}
-		catch (Exception e)
+		catch (Exception)
 		{
-			return sb?.ToString() + e.Message;
+			throw;
 		}
 
 		return sb!.ToString();
