@@ -5,6 +5,7 @@ using Common.Extensions;
 using Microsoft.Extensions.Logging;
 using Renci.SshNet;
 using Renci.SshNet.Common;
+using System.Text;
 
 public class SSHRunner : ISSHRunner
 {
@@ -38,6 +39,7 @@ public class SSHRunner : ISSHRunner
             }
 
             var result = await ExecuteCommandAsync(commandToExecute).ConfigureAwait(false);
+            await DeletePasswordScriptAsync(pwPath).ConfigureAwait(false);
             if (!result.Success)
             {
                 LogError($"Executing of {command} on {_config.Hostname} failed");
@@ -168,19 +170,22 @@ public class SSHRunner : ISSHRunner
         var executionResult = cmd.BeginExecute();
         using var reader = new StreamReader(cmd.OutputStream);
 
+        var streamedOutput = new StringBuilder();
         if (_config.Log != null)
         {
-            await ReadStreamAndLogAsync(reader, executionResult).ConfigureAwait(false);
+            await ReadStreamAndLogAsync(reader, executionResult, streamedOutput).ConfigureAwait(false);
+            cmd.EndExecute(executionResult);
         }
         else
         {
             cmd.EndExecute(executionResult);
         }
         
+        var resultText = streamedOutput + cmd.Result;
         LogDebug($"Command execution completed with exit code {cmd.ExitStatus}");
-        if (!string.IsNullOrWhiteSpace(cmd.Result))
+        if (!string.IsNullOrWhiteSpace(resultText))
         {
-            LogDebug("Command result: " + cmd.Result.Trim());
+            LogDebug("Command result: " + resultText.Trim());
         }
 
         if (cmd.ExitStatus != 0)
@@ -188,16 +193,17 @@ public class SSHRunner : ISSHRunner
             LogError($"Execution of \"{ReplacePassword(command)}\" on {_config.Hostname} failed with message: {cmd.Error?.Trim()}");
         }
 
-        return new SSHRunnerResult(cmd.ExitStatus, cmd.Result.Trim(), cmd.Error?.Trim() ?? string.Empty);
+        return new SSHRunnerResult(cmd.ExitStatus, resultText.Trim(), cmd.Error?.Trim() ?? string.Empty);
     }
 
-    private async Task ReadStreamAndLogAsync(StreamReader reader, IAsyncResult executionResult)
+    private async Task ReadStreamAndLogAsync(StreamReader reader, IAsyncResult executionResult, StringBuilder output)
     {
         do
         {
             var line = await reader.ReadLineAsync().ConfigureAwait(false);
             while (line != null)
             {
+                output.AppendLine(line);
                 foreach (var part in line.Split('\n'))
                 {
                     LogDebugForInformationForScript(part);
@@ -216,7 +222,7 @@ public class SSHRunner : ISSHRunner
         var dir = await CreateTargetTempDirectoryAsync(application).ConfigureAwait(false);
         var targetPath = $"{dir}/pw-{Random.Shared.Next()}.sh";
         await ExecuteCommandAsync(
-                $"echo \"#!/bin/sh\necho {_config.Password}\" > {QuoteForShell(targetPath)} && chmod 700 {QuoteForShell(targetPath)}")
+                $"printf '%s\\n' {QuoteForShell("#!/bin/sh")} {QuoteForShell("printf '%s\\n' " + QuoteForShell(_config.Password))} > {QuoteForShell(targetPath)} && chmod 700 {QuoteForShell(targetPath)}")
             .ConfigureAwait(false);
 
         return targetPath;
@@ -255,9 +261,10 @@ public class SSHRunner : ISSHRunner
         }
         
         var downloadFilename = Path.GetFileName(remoteFile);
+        string? remoteFileCopy = null;
         if (!fileHasReadPermissions)
         {
-            var remoteFileCopy = "/tmp/" + Path.GetRandomFileName();
+            remoteFileCopy = "/tmp/" + Path.GetRandomFileName();
             LogDebug("Copying " + remoteFile + " to " + remoteFileCopy);
             await RunCommandOnHostAsync($"cp {QuoteForShell(remoteFile)} {QuoteForShell(remoteFileCopy)}; sudo -A chmod o+r {QuoteForShell(remoteFileCopy)}")
                 .ConfigureAwait(false);
@@ -285,6 +292,10 @@ public class SSHRunner : ISSHRunner
         {
             await DisconnectSftpAsync(client).ConfigureAwait(false);
             await fileStream.DisposeAsync().ConfigureAwait(false);
+            if (remoteFileCopy != null)
+            {
+                await RunCommandOnHostAsync($"rm -f {QuoteForShell(remoteFileCopy)}").ConfigureAwait(false);
+            }
         }
 
         var downloadStream = new FileStream(localFile, FileMode.Open, FileAccess.Read, FileShare.None, 4096, FileOptions.DeleteOnClose);
@@ -302,8 +313,12 @@ public class SSHRunner : ISSHRunner
             throw new ArgumentNullException(nameof(text));
         }
         
-        // Without a password (none configured, none given) there is nothing to hide.
-        return string.IsNullOrEmpty(_config.Password) ? text : text.Replace(_config.Password, "***");
+        // Without a password (none configured, none given) there is nothing to hide. The password
+        // script holds the password shell-quoted twice, which changes each quote in it, so that
+        // form is hidden as well.
+        return string.IsNullOrEmpty(_config.Password)
+            ? text
+            : text.Replace(_config.Password.Replace("'", "'\\''").Replace("'", "'\\''"), "***").Replace(_config.Password, "***");
     }
 
     private Task<SSHRunnerResult> DeletePasswordScriptAsync(string pwPath)
