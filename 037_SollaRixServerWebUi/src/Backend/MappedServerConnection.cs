@@ -163,8 +163,8 @@ internal class MappedServerConnection : IMappedServerConnection
             if (ev.Added.Any())
             {
                 var added = ev.Added.Select(x => Map(mapping, x)).ToArray();
-                // Spreading a null array throws, so an Add before any Set fails here.
-                viewModels = [..viewModels, ..added];
+                // A list not yet set counts as empty, so an Add after an empty Set starts the list.
+                viewModels = [..(viewModels ?? Array.Empty<TViewModel>()), ..added];
                 totalCount = ev.TotalCount;
             }
 
