@@ -260,15 +260,14 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
             var serializedCommand = JsonSerializer.Serialize(request, request.GetType(), JsonOptionsProvider.Options);
 
             var result =
-                await _connection.InvokeAsync<object?>("ExecuteAsync", "internal", dtoType, serializedCommand)
-                    .ConfigureAwait(false);
+                (await _connection.InvokeAsync<CommandEnvelopeDto>("ExecuteAsync", "internal", dtoType, serializedCommand)
+                    .ConfigureAwait(false)).Result;
 
             if (result == null)
                 throw new NullReferenceException("ExecuteAsync returned no result for " +
                                                  request.GetType().Name);
 
-            return JsonSerializer.Deserialize<ICommandResultDto>((JsonElement)result,
-                JsonOptionsProvider.Options)!;
+            return result;
         }
         catch (Exception e)
         {
