@@ -102,12 +102,12 @@ public class CertificateUploadDialog : ComponentBase {
 	private async Task OnConfirmClickAsync() {
 		// Cert is read before key; each read must fit the size limit checked on selection.
 		var certBytes = await _certFile!
-			.OpenReadStream()
+			.OpenReadStream(1024L * 1024L)
 			.ToByteArrayAsync()
 			.ConfigureAwait(false);
 
 		var keyBytes = await _keyFile!
-			.OpenReadStream()
+			.OpenReadStream(1024L * 1024L)
 			.ToByteArrayAsync()
 			.ConfigureAwait(false);
 
