@@ -88,7 +88,7 @@ namespace SollaRix.Server.WebUi.Domains.Controllers
 			builder.AddComponentParameter(11, "DataProvider", DataProvider);
 			builder.AddComponentParameter(12, "ExpandedColSpan", (short)4);
 			builder.AddComponentParameter(13, "OnDeleteKey",
-				EventCallback.Factory.Create<RuntimeControllerStateDto[]>(this, dtos => OnDeleteAsync(dtos.Single())));
+				EventCallback.Factory.Create<RuntimeControllerStateDto[]>(this, dtos => dtos.Length == 1 ? OnDeleteAsync(dtos[0]) : Task.CompletedTask));
 			builder.AddComponentParameter(14, "OnEnterKey",
 				EventCallback.Factory.Create<RuntimeControllerStateDto>(this, dto => OnOpenAsync(dto)));
 			builder.AddComponentParameter(15, "OnRowDoubleClick",
@@ -450,10 +450,8 @@ namespace SollaRix.Server.WebUi.Domains.Controllers
 				await ErrorHandledServerConnection.ExecuteAsync<DisconnectTesterCommand>(new
 					DisconnectTesterCommand
 					{
-						// Disconnects the first currently selected item, not the dto passed in;
-						// these differ if the selection changes while the dialog is open, and
-						// First throws if the selection is empty by then.
-						Id = _selectedItems.First().Id
+						// Disconnects the dto that was confirmed in the dialog.
+						Id = dto.Id
 					}, "Disconnect PAT-Tester").ConfigureAwait(false);
 			}
 		}
