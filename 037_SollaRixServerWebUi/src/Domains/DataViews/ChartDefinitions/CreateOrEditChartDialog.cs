@@ -560,9 +560,9 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 		if (_dataView?.Type == DataViewTypeDto.SingleCell)
 		{
 			var primarySlot = GetPrimarySlotForSingleCellReport();
-			// This rewrites every series in every chart of the loaded data view, not only _chart,
-			// so that all of them point at the primary slot.
-			foreach (var c in _dataView.Charts)
+			// This rewrites every series of the edited chart so that all of them point at the
+			// primary slot.
+			foreach (var c in new[] { _chart })
 			{
 				foreach (var s in c.Series)
 				{
