@@ -251,7 +251,7 @@ public class ChartSeriesDataSourceSelection : ComponentBase
 		if (DataView.Type == DataViewTypeDto.MultiCell)
 		{
 			var slot = DataView.Slots.FirstOrDefault(i => i.SlotId == Series.SourceSlotId);
-			if (slot?.Style?.LineColor != null)
+			if (slot?.Style?.LineColor != null && Series.Style != null)
 				Series.Style.LineColor = slot.Style.LineColor;
 		}
 		
