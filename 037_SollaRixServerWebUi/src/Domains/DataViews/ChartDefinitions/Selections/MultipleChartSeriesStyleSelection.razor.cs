@@ -169,6 +169,11 @@ public class MultipleChartSeriesStyleSelection : ComponentBase
     {
         foreach (var i in Series)
         {
+            if (i.Style is null)
+            {
+                continue;
+            }
+
             action(i);
         }
 
