@@ -31,6 +31,7 @@ namespace SollaRix.Server.WebUi.Domains.DataViews.Sidebars.Logs
 		private List<LogSeverity> _selectedSeverities;
 		private ElGrid<OutputLogLine> _grid;
 		private bool _sortUp;
+		private Guid _lastScriptExecutionId;
 
 		[Parameter]
 		public ScriptExecutionDto? ScriptExecution { get; set; }
@@ -59,6 +60,21 @@ namespace SollaRix.Server.WebUi.Domains.DataViews.Sidebars.Logs
 					SortBy = new[] { new SortOrder<ListRecentOutputLogItemsQuerySortFields>(ListRecentOutputLogItemsQuerySortFields.LineNumber, _sortUp) },
 				};
 			};
+		}
+
+		/// <summary>
+		/// Restarts the stream when a different script execution id is passed in after the grid exists.
+		/// </summary>
+		protected override async Task OnParametersSetAsync()
+		{
+			await base.OnParametersSetAsync();
+
+			bool changed = ScriptExecutionId != _lastScriptExecutionId;
+			_lastScriptExecutionId = ScriptExecutionId;
+			if (changed && (_grid != null))
+			{
+				await RestartStreamAsync();
+			}
 		}
 
 		/// <summary>
