@@ -289,11 +289,11 @@ public partial class CompositionDialog : ComponentBase, IDialog<CompositionDialo
 			.Select(i => i.Item1)
 			.GetLeadingCell();
 
-		// Single throws if the leading cell appears more than once or not at all. A build without
-		// a composition yields no group fields.
+		// SingleOrDefault throws if the leading cell appears more than once. No cells, or a build
+		// without a composition, yields no group fields.
 		var groupFields = testCellsCopy
-			.Single(i => i.Item1 == leading)
-			.Item2.Composition?.Fields.Where(item => item.Definition.Group == "Group").ToArray() ?? [];
+			.SingleOrDefault(i => i.Item1 == leading)
+			.Item2?.Composition?.Fields.Where(item => item.Definition.Group == "Group").ToArray() ?? [];
 		
 		// Each cell keeps only its "Cell" fields here. Fields in any group other than "Cell" or
 		// "Group" are dropped and are not part of the result.
