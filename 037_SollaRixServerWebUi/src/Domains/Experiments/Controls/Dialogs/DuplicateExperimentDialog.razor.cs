@@ -86,9 +86,8 @@ public class DuplicateExperimentDialog : ComponentBase
 	{
 		var result = await GetLeanExperimentAsync(id).ConfigureAwait(false);
 		this._sourceExperiment = result;
-		// Passing null asks the server for a name without basing it on the source experiment's
-		// name.
-		var newName = await GetDuplicateNameAsync(null).ConfigureAwait(false);
+		// Passing the source experiment's name asks the server for a name based on it.
+		var newName = await GetDuplicateNameAsync(_sourceExperiment?.Name).ConfigureAwait(false);
 
 		this._command = new DuplicateExperimentCommand()
 		{
