@@ -148,7 +148,7 @@ public partial class ComposerStepList : IDisposable
 		var steps = Steps.ToList();
 		// Processed bottom-up, mirroring the move up, so a selected block moves down together.
 		foreach (var index in SelectedSteps.Select(step => steps.IndexOf(step))
-			         .Where(index => index < steps.Count - 1)
+			         .Where(index => index >= 0 && index < steps.Count - 1)
 			         .OrderByDescending(index => index).ToList())
 		{
 			if (!SelectedSteps.Contains(steps[index+1]))
