@@ -17,6 +17,8 @@ namespace SollaRix.Server.WebUi.Domains.Scripts.Debuggers
 	{
 		private IDisposable? _subscription;
 		private IDisposable? _scriptExecutionSubscription;
+		private int _loadVersion;
+		private bool _disposed;
 
 		[Parameter]
 		public string CssClass { get; set; } = "border p-2 rounded-1 bg-white";
@@ -91,14 +93,21 @@ namespace SollaRix.Server.WebUi.Domains.Scripts.Debuggers
 			// for the previous execution would keep overwriting the fields.
 			_subscription?.Dispose();
 			_scriptExecutionSubscription?.Dispose();
+			var version = ++_loadVersion;
 
 			var result = await ErrorHandledServerConnection.QueryAsync<DataViewResolveResult>(
 					new GetSingleCellDataViewForScriptExecutionQuery { ScriptExecutionId = ScriptExecutionId })
 				.ConfigureAwait(false);
-			// If no data view resolves, nothing is subscribed and the fields keep their current
-			// values.
+			if (_disposed || version != _loadVersion)
+			{
+				return;
+			}
+
+			// If no data view resolves, nothing is subscribed and the fields are cleared.
 			if (result.Value == null)
 			{
+				_dataView = null;
+				_loadedScriptExecution = null;
 				return;
 			}
 
@@ -131,6 +140,7 @@ namespace SollaRix.Server.WebUi.Domains.Scripts.Debuggers
 		/// </summary>
 		public void Dispose()
 		{
+			_disposed = true;
 			_subscription?.Dispose();
 			_scriptExecutionSubscription?.Dispose();
 		}
