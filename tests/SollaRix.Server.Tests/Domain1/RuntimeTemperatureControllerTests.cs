@@ -46,12 +46,12 @@ public class RuntimeTemperatureControllerTests
         public bool IsConnected(Guid controllerId) => throw new NotSupportedException();
     }
 
-    [Fact]
-    public async Task A_cycle_reads_the_chamber_and_applies_the_requested_set_point_and_one_out_of_limits_is_denied()
+    /// <summary>A chamber on the given script that is asked for 40 °C at 2 K/min.</summary>
+    private static (RuntimeTemperatureController Runtime, Requests Requests) ChamberAskedFor40Degrees(string chamberLua, BasicSharedScheduler scheduler, TemperatureControllerLuaScriptRuntime lua)
     {
         var script = new TemperatureControlScript
         {
-            Name = "Chamber", Description = "", Lua = ChamberLua,
+            Name = "Chamber", Description = "", Lua = chamberLua,
             Settings = new TemperatureControllerScriptSettings { MinTemperature = -70, MaxTemperature = 180 },
         };
         var model = new TemperatureController
@@ -61,9 +61,15 @@ public class RuntimeTemperatureControllerTests
             Connection = new NetworkTemperatureControllerConnection { ConnectionString = "127.0.0.1:5000" },
         };
         var requests = new Requests { Next = new RequestedTemperatureByScriptOrUser(40, 2, DateTimeOffset.Now) };
+        return (new RuntimeTemperatureController(new Silent(), requests, script, model, requests) { Scheduler = scheduler, ScriptRuntime = lua }, requests);
+    }
+
+    [Fact]
+    public async Task A_cycle_reads_the_chamber_and_applies_the_requested_set_point_and_one_out_of_limits_is_denied()
+    {
         using var scheduler = new BasicSharedScheduler(NullLogger.Instance);
         using var lua = new TemperatureControllerLuaScriptRuntime(ChamberLua);
-        var runtime = new RuntimeTemperatureController(new Silent(), requests, script, model, requests) { Scheduler = scheduler, ScriptRuntime = lua };
+        var (runtime, requests) = ChamberAskedFor40Degrees(ChamberLua, scheduler, lua);
 
         await runtime.ProcessAsync();
         Assert.Equal((null, 21.5), requests.SentToScripts.Single());
@@ -78,6 +84,23 @@ public class RuntimeTemperatureControllerTests
         await Assert.ThrowsAsync<TemperatureControllerException>(async () =>
             await runtime.SetTemperatureSetPointAsync(new RequestedTemperatureByScriptOrUser(200, null, DateTimeOffset.Now)));
         Assert.Equal(40, runtime.SetPoint.Temperature);
+    }
+
+    [Fact]
+    public async Task A_set_point_the_chamber_script_does_not_take_is_not_kept_as_applied()
+    {
+        const string refusingLua = """
+            function GetTemperature() return 21.5 end
+            function SetTemperature(t, slope) return false end
+            """;
+        using var scheduler = new BasicSharedScheduler(NullLogger.Instance);
+        using var lua = new TemperatureControllerLuaScriptRuntime(refusingLua);
+        var (runtime, requests) = ChamberAskedFor40Degrees(refusingLua, scheduler, lua);
+
+        await runtime.ProcessAsync();
+
+        // Without a set point the unchanged request is sent to the chamber again on the next cycle.
+        Assert.Null(runtime.SetPoint);
     }
 
     private sealed class Chamber : IBuiltInTemperatureControllerControl
