@@ -83,4 +83,31 @@ public class TemperatureControllerHostTests(DaemonAndServerFixture fixture)
         for (var i = 0; i < 60 && (await PostAsync("api/query/ListController", new { })).GetProperty("items").EnumerateArray().Any(c => c.GetProperty("id").GetGuid() == id); i++)
             await Task.Delay(500);
     }
+
+    [Fact]
+    public async Task A_search_counts_only_the_temperature_controllers_it_finds()
+    {
+        var scriptId = Guid.NewGuid();
+        AssertNoError(await PostAsync("api/command/CreateOrUpdateTemperatureControlScriptCommand", new
+        {
+            temperatureControlScriptId = scriptId, name = "Counted chamber script", description = "", lua = "function GetTemperature() return 20 end",
+            settings = new { minTemperature = -10, maxTemperature = 100 }
+        }));
+        var ids = new[] { Guid.NewGuid(), Guid.NewGuid() };
+        foreach (var (controllerId, name) in ids.Zip(["Counted chamber A", "Counted chamber B"]))
+        {
+            AssertNoError(await PostAsync("api/command/CreateOrUpdateTemperatureControllerCommand", new
+            {
+                temperatureControllerId = controllerId, name, description = "",
+                connection = new Dictionary<string, object> { ["_t"] = "network", ["connectionString"] = "127.0.0.1:1" },
+                temperatureControlScript = new { temperatureControlScriptId = scriptId, temperatureControlScriptName = "Counted chamber script" }
+            }));
+        }
+
+        var list = await PostAsync("api/query/ListTemperatureControllers", new { searchString = "Counted chamber A", pageSize = 100 });
+        AssertNoError(await PostAsync("api/command/DeleteTemperatureControllerCommand", new { temperatureControllerIds = ids }));
+
+        Assert.Single(list.GetProperty("items").EnumerateArray());
+        Assert.Equal(1, list.GetProperty("totalCount").GetInt64());
+    }
 }
