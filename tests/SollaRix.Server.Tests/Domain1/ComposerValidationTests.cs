@@ -56,6 +56,18 @@ public class ComposerValidationTests
     }
 
     [Fact]
+    public void A_step_without_recording_criteria_is_refused_with_a_reason()
+    {
+        var validator = new ComposerContentDtoValidation();
+        var step = Step(10, new StepTypeRestConfiguration());
+        step.StepRecordingCriteria = null!;
+
+        var result = validator.Validate(Script(step));
+
+        Assert.Contains(result.Errors, e => e.Severity == Severity.Error && e.PropertyName.EndsWith("StepRecordingCriteria"));
+    }
+
+    [Fact]
     public void Script_contents_keep_their_kind_through_json()
     {
         IScriptContent content = Script(Step(10, new StepTypeGEISConfiguration { AmplitudeAdaptionSelection = AmplitudeAdaptionSelection.AdaptV1R }));
