@@ -55,6 +55,8 @@ public class DataCollectorTests(PostgresFixture postgres)
         public List<string> DeleteRequests { get; } = new();
         /// <summary>What was sent to the controller: queued executions and script actions.</summary>
         public List<object> Sent { get; } = new();
+        /// <summary>Thrown by the next queuing on the controller, once.</summary>
+        public Exception? QueueFailure { get; set; }
         public string ExperimentEntityName => "Experiment";
         public ValueTask<IList<NotificationObject?>> PrepareNotifyExperimentAndTestCellsAsync(Guid experimentId, SharedTransaction transaction) => new([]);
         public ValueTask<IList<NotificationObject?>> PrepareNotifyExperimentAndTestCellAsync(Guid experimentId, Guid scriptExecutionId, Guid testCellId) => new([]);
@@ -64,6 +66,11 @@ public class DataCollectorTests(PostgresFixture postgres)
         public Task<ExecutableScript?> GetSpecificExecutableAsync(Guid experimentId, Guid cellGroupId, Guid scriptId, Guid testCellId, bool includeNotStartable, SharedTransaction transaction) => Task.FromResult<ExecutableScript?>(null);
         public Task QueueOnControllerAsync(ScriptExecution scriptExecution, ScriptExecutionScript script, ScriptExecutionTestCell testCell, Dictionary<string, string> vars)
         {
+            if (QueueFailure is { } failure)
+            {
+                QueueFailure = null;
+                throw failure;
+            }
             lock (Sent) Sent.Add(scriptExecution);
             return Task.CompletedTask;
         }

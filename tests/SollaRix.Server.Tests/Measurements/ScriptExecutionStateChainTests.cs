@@ -4,6 +4,7 @@ using NorraVio.Device.Messages.Scripts.Commands;
 using SollaRix.Server.Domain.Common.Contract.LuaContents.Models;
 using SollaRix.Server.Domain.Common.Contract.ScriptExecutions;
 using SollaRix.Server.Domain.Common.Contract.Scripts;
+using SollaRix.Server.Domain.Measurements.DataCollectors;
 using SollaRix.Server.Domain.Measurements.DataCollectors.Dtos;
 using SollaRix.Server.Domain.Measurements.DataCollectors.Messages;
 using SollaRix.Server.Domain.Measurements.Models;
@@ -69,8 +70,12 @@ public class ScriptExecutionStateChainTests
 [Collection("postgres")]
 public class ScriptExecutionChainCollectorTests(PostgresFixture postgres)
 {
-    [Fact]
-    public async Task A_created_run_waits_for_its_tester_is_queued_on_the_controller_and_follows_its_reports_to_the_stop()
+    /// <summary>
+    /// A pending run with its Lua script and its restored collector, and the state the run holds once the
+    /// collector has handled a message.
+    /// </summary>
+    private async Task<(ScriptExecution, ScriptDataCollectorForScriptExecution, DataCollectorTests.Parent, DataCollectorTests.OtherDomains,
+        Func<object, Task<ScriptExecutionState>>)> PendingRunAsync()
     {
         var database = postgres.CreateDatabase();
         var provider = await DataCollectorTests.MigratedAsync(database);
@@ -93,6 +98,13 @@ public class ScriptExecutionChainCollectorTests(PostgresFixture postgres)
             await collector.AskAsync<RetryPatTesterDataImportDataCollectorMessage, Result<bool>>(new());
             return (await database.InTransactionAsync(t => executions.LoadAsync(execution.Id, t)))!.State;
         }
+        return (execution, collector, parent, others, StateAfterAsync);
+    }
+
+    [Fact]
+    public async Task A_created_run_waits_for_its_tester_is_queued_on_the_controller_and_follows_its_reports_to_the_stop()
+    {
+        var (execution, collector, parent, others, StateAfterAsync) = await PendingRunAsync();
         SingleScriptOnController Report(DateTimeOffset? started, DateTimeOffset? paused, DateTimeOffset? ended) =>
             new(execution.Channel.ControllerId, new MeasurementScriptExecutionOverviewDto
             {
@@ -114,5 +126,18 @@ public class ScriptExecutionChainCollectorTests(PostgresFixture postgres)
         Assert.Equal(ScriptExecutionState.StartedExecutionOnController, await StateAfterAsync(new StopScriptExecutionManually(execution.Id)));
         Assert.IsType<StopScriptExecutionAction>(others.Sent.Last());
         Assert.Equal(ScriptExecutionState.Stopped, await StateAfterAsync(Report(now, null, now)));
+    }
+
+    [Fact]
+    public async Task A_run_whose_queuing_on_the_controller_fails_is_queued_again_on_the_next_request()
+    {
+        var (execution, collector, _, others, StateAfterAsync) = await PendingRunAsync();
+
+        others.QueueFailure = new IOException("controller unreachable");
+        Assert.Equal(ScriptExecutionState.Created, await StateAfterAsync(new StartQueuedScriptExecutionOnTester(execution.Id)));
+        Assert.Empty(others.Sent);
+
+        Assert.Equal(ScriptExecutionState.QueuedToControllerInProgress, await StateAfterAsync(new StartQueuedScriptExecutionOnTester(execution.Id)));
+        Assert.Equal(execution.Id, Assert.IsType<ScriptExecution>(Assert.Single(others.Sent)).Id);
     }
 }
