@@ -231,4 +231,26 @@ public class DataCollectorTests(PostgresFixture postgres)
         // The patch sent on the progress line counts the three recorded data lines before it.
         Assert.Contains(parent.States, s => s.Patch is { Progress: 40, Step: 2, LineCount: 3 });
     }
+
+    [Fact]
+    public async Task A_lost_controller_leaves_a_run_that_finished_and_is_still_importing_finished()
+    {
+        var database = postgres.CreateDatabase();
+        var provider = await MigratedAsync(database);
+        var executions = provider.GetRequiredService<ScriptExecutionRepository>();
+        var execution = await StoreRunAsync(database, provider, ["Output.txt"]);
+        execution.State = ScriptExecutionState.Finished;
+        await database.InTransactionAsync(async t =>
+        {
+            await executions.CreateOrUpdateAsync(execution, t);
+            return 0;
+        });
+        var (collector, _, _) = await RestoredCollectorAsync(database, provider, execution);
+
+        await collector.TellAsync(new ScriptDataCollectorForScriptExecution.CheckLostController([]));
+        // The query is answered after every message queued before it.
+        await collector.AskAsync<RetryPatTesterDataImportDataCollectorMessage, Result<bool>>(new());
+
+        Assert.Equal(ScriptExecutionState.Finished, (await database.InTransactionAsync(t => executions.LoadAsync(execution.Id, t)))!.State);
+    }
 }
