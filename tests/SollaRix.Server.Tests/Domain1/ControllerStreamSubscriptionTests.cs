@@ -23,10 +23,17 @@ public class ControllerStreamSubscriptionTests
         public List<StartStreamData> Started { get; } = new();
         public Queue<StreamDataResultItem[]> Streams { get; } = new();
         public List<ControllerStreamDataSubscription> Subscriptions { get; } = new();
+        /// <summary>Thrown by the next start of a stream, once.</summary>
+        public Exception? FailNextStart { get; set; }
 
         public Task<ChannelReader<StreamDataResultItem>> StartStreamAsync(StartStreamData message, CancellationToken token)
         {
             Started.Add(message);
+            if (FailNextStart is { } failure)
+            {
+                FailNextStart = null;
+                throw failure;
+            }
             var channel = Channel.CreateUnbounded<StreamDataResultItem>();
             foreach (var item in Streams.Count > 0 ? Streams.Dequeue() : [])
             {
@@ -105,6 +112,20 @@ public class ControllerStreamSubscriptionTests
         await subscription.SchedulerCheckAsync();
         Assert.Equal(42, connection.Started[1].Position);
         Assert.Equal(40, subscription.Request.Position);
+    }
+
+    [Fact]
+    public async Task A_stream_whose_start_fails_once_is_started_again_on_the_next_check()
+    {
+        var (subscription, connection, target) = Subscribe();
+        connection.FailNextStart = new IOException("connection reset");
+        connection.Streams.Enqueue([Line(40), Line(41)]);
+
+        await subscription.SchedulerCheckAsync();
+        await subscription.SchedulerCheckAsync();
+
+        Assert.Equal([40L, 40L], connection.Started.Select(s => s.Position));
+        Assert.Equal([40L, 41L], target.Items.Where(i => i.Data != null).Select(i => i.Data!.Value.LineNumber));
     }
 
     [Fact]
