@@ -89,6 +89,28 @@ public class LuaFirmwareSimulatorTests : IDisposable
         Assert.True(voltages[0] > voltages[1] && voltages[1] > voltages[2] && voltages[2] > 3.0);
     }
 
+    [Fact]
+    public async Task A_stream_resumed_after_transferred_rows_were_trimmed_starts_at_the_requested_line()
+    {
+        var events = new ConcurrentQueue<object>();
+        var runner = new LuaFirmwareSimulator { Logger = NullLogger.Instance, OnUpstreamEvent = events.Enqueue }
+            .CreateRunner(_scheduler, Work(DischargeScript, Guid.NewGuid()));
+        runner.Start();
+        await EndedAsync(events);
+
+        // Row 0 was transferred and dropped; the subscriber resumes after it at line 1.
+        runner.MarkAsTransferred(runner.Configuration.ScriptExecutionId.Id, "data.csv", 0);
+        var stream = System.Threading.Channels.Channel.CreateUnbounded<StreamDataResultItem>();
+        runner.StartSteamData(new StartStreamData(Guid.Empty, runner.Configuration.ScriptExecutionId, "data.csv", 1), stream.Writer, CancellationToken.None);
+        var items = new List<StreamDataResultItem>();
+        while (stream.Reader.TryRead(out var item))
+        {
+            items.Add(item);
+        }
+
+        Assert.Equal(new[] { 1L, 2L }, items.Where(i => i.Data != null).Select(i => i.Data!.Value.LineNumber));
+    }
+
     [Theory]
     [InlineData("function OnBeat(t) if then end")]
     [InlineData("function OnBeat(t) return undefined_call(t) end")]
