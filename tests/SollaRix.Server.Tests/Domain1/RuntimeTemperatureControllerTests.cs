@@ -143,4 +143,34 @@ public class RuntimeTemperatureControllerTests
         builtIn.Connection = new NetworkTemperatureControllerConnection { ConnectionString = "17" };
         Assert.Equal(17, (await (await factory.CreateAsync(builtIn, networkScript)).GetTemperatureAsync()).CurrentTemperature);
     }
+
+    [Fact]
+    public async Task A_network_script_gets_the_whole_reply_of_a_chamber_that_sends_it_in_parts_and_keeps_the_connection_open()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        var reply = "1\u00b6" + new string('7', 1500) + "\r\n";
+        var chamber = Task.Run(async () =>
+        {
+            using var connection = await listener.AcceptTcpClientAsync();
+            var stream = connection.GetStream();
+            var request = new byte[64];
+            _ = await stream.ReadAsync(request);
+            var bytes = System.Text.Encoding.Latin1.GetBytes(reply);
+            await stream.WriteAsync(bytes.AsMemory(0, 1000));
+            await Task.Delay(20);
+            await stream.WriteAsync(bytes.AsMemory(1000));
+            // The connection stays open until the client closes it.
+            _ = await stream.ReadAsync(request);
+        });
+
+        var started = DateTime.UtcNow;
+        var answer = await Task.Run(() => new SollaRix.Server.Utils.Server.Lua.Modules.Web.LuaTcpModule().SendMessage("99990\u00b661\r", "127.0.0.1", port));
+
+        Assert.Equal(reply, answer);
+        Assert.True(DateTime.UtcNow - started < TimeSpan.FromSeconds(5));
+        await chamber.WaitAsync(TimeSpan.FromSeconds(10));
+        listener.Stop();
+    }
 }
