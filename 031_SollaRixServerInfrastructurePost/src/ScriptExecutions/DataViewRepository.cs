@@ -125,7 +125,7 @@ SET value = jsonb_set(
     value,
     '{charts}',
     (SELECT jsonb_agg(
-        jsonb_set(
+        COALESCE(jsonb_set(
             chart,
             '{series}',
             (SELECT jsonb_agg(
@@ -164,7 +164,7 @@ SET value = jsonb_set(
 					series_item->'color' -- color has different name
                 )
             ) FROM jsonb_array_elements(chart->'series') AS series_item)
-        )
+        ), chart)
     ) FROM jsonb_array_elements(value->'charts') AS chart)
 )
 WHERE jsonb_typeof(value->'charts') = 'array' AND value->'charts' <> '[]'::jsonb;
