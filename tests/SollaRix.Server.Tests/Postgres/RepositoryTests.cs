@@ -120,4 +120,42 @@ public class RepositoryTests(PostgresFixture postgres)
         Assert.Equal(["2.5", "3.5"], read.Select(l => l.Values["u"]));
         Assert.All(read, l => Assert.False(l.Values.ContainsKey("i")));
     }
+
+    [Fact]
+    public async Task Chart_and_cell_build_migrations_keep_rows_without_charts_series_or_cell_build()
+    {
+        var database = postgres.CreateDatabase();
+        var (executor, services) = Migrations(database);
+        await executor.MigrateAsync();
+        var (experiment, group, cell, withoutCharts, withEmptySeries, template) =
+            (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
+        await database.InTransactionAsync(t => t.Connection.ExecuteAsync("""
+            INSERT INTO experiments (id, version, value) VALUES
+                (@experiment, 0, jsonb_build_object('groups', jsonb_build_array(jsonb_build_object('id', @group,
+                    'cells', jsonb_build_array(jsonb_build_object('testCellId', @cell))))));
+            INSERT INTO script_executions (id, version, value) VALUES
+                (@withoutCharts, 0, jsonb_build_object('testCell', jsonb_build_object('testCellId', @cell, 'cellTag', 'C1'),
+                    'experiment', jsonb_build_object('experimentId', @experiment, 'experimentCellGroupId', @group))),
+                (@withEmptySeries, 0, jsonb_build_object('charts', jsonb_build_array(jsonb_build_object('title', 'U', 'series', '[]'::jsonb))));
+            INSERT INTO charts_templates (id, version, value) VALUES
+                (@template, 0, jsonb_build_object('name', 'Empty', 'settings', '[]'::jsonb));
+            """, new { experiment, group, cell, withoutCharts, withEmptySeries, template }));
+
+        // The steps as they run on a database that still holds rows of the older shape.
+        async Task RunAsync(IMigrationProvider provider, string version) =>
+            await database.InTransactionAsync(async t => { await provider.Migrations.First(m => m.Version == version).Action(t); return 0; });
+        await RunAsync(services.GetRequiredService<ScriptExecutionRepository>(), "2024-06-19-missing-cell-build-number");
+        await RunAsync(services.GetRequiredService<DataViewRepository>(), "2024-06-21-Migrate-Data-Analysis");
+        await RunAsync(services.GetRequiredService<ChartsTemplateRepository>(), "2024-06-22-Migrate-Templates-for-Data-View");
+
+        var (execution, chartsWithout, chartsWithEmptySeries, settings) = await database.InTransactionAsync(async t => (
+            await t.Connection.ExecuteScalarAsync<string>("SELECT value->'testCell'->>'testCellId' FROM script_executions WHERE id = @withoutCharts", new { withoutCharts }),
+            await t.Connection.ExecuteScalarAsync<string>("SELECT value->>'charts' FROM data_views WHERE id = @withoutCharts", new { withoutCharts }),
+            await t.Connection.ExecuteScalarAsync<string>("SELECT value->'charts'->0->>'title' FROM data_views WHERE id = @withEmptySeries", new { withEmptySeries }),
+            await t.Connection.ExecuteScalarAsync<string>("SELECT value->>'settings' FROM charts_templates WHERE id = @template", new { template })));
+        Assert.Equal(cell.ToString(), execution);
+        Assert.Equal("[]", chartsWithout);
+        Assert.Equal("U", chartsWithEmptySeries);
+        Assert.Equal("[]", settings);
+    }
 }
