@@ -44,4 +44,42 @@ public class SeriesChunkTests
         Assert.Equal(50, ((DoubleSeriesDataValue)read[^1].Y).Value);
         Assert.Equal(Tuple.Create(3, true), await reader.GetLastChunkNumberAndSeriesFinishedAsync(series, measurement));
     }
+
+    [Fact]
+    public async Task A_batch_larger_than_a_chunk_is_split_and_a_limit_below_the_chunk_size_reads_the_newest_points()
+    {
+        var database = StoreTestKit.NewReadModelDatabase();
+        var setting = new StreamChunkSetting { ChunkSize = 3 };
+        var writer = new MongoStreamChunkWriter(StoreTestKit.Log<MongoStreamChunkWriter>(), database, setting);
+        var reader = new MongoStreamChunkReader(StoreTestKit.Log<MongoStreamChunkReader>(), database, setting);
+        var series = Guid.NewGuid();
+        var measurement = Guid.NewGuid();
+
+        // Seven points in one call fill chunks 1 and 2 and start chunk 3.
+        Assert.Equal(3, await writer.AppendAsync(series, measurement, MeasurementValueType.Decimal, MeasurementValueType.Decimal, Points(1, 2, 3, 4, 5, 6, 7)));
+
+        var (_, last, points) = reader.GetSeriesData(series, measurement, TimeSpan.Zero, 2);
+
+        Assert.Equal(TimeSpan.FromSeconds(7), last);
+        Assert.Equal(new[] { 6.0, 7 }, (await points.ToList()).Select(point => point.PointInTime.TotalSeconds));
+    }
+
+    [Fact]
+    public async Task Points_appended_after_the_series_was_deleted_are_stored_again()
+    {
+        var database = StoreTestKit.NewReadModelDatabase();
+        var setting = new StreamChunkSetting { ChunkSize = 10 };
+        var writer = new MongoStreamChunkWriter(StoreTestKit.Log<MongoStreamChunkWriter>(), database, setting);
+        var reader = new MongoStreamChunkReader(StoreTestKit.Log<MongoStreamChunkReader>(), database, setting);
+        var series = Guid.NewGuid();
+        var measurement = Guid.NewGuid();
+
+        await writer.AppendAsync(series, measurement, MeasurementValueType.Decimal, MeasurementValueType.Decimal, Points(1, 2));
+        await writer.DeleteAsync(series, measurement);
+        Assert.Equal(1, await writer.AppendAsync(series, measurement, MeasurementValueType.Decimal, MeasurementValueType.Decimal, Points(3)));
+
+        var (_, _, points) = reader.GetSeriesData(series, measurement, TimeSpan.Zero, 100);
+
+        Assert.Equal(new[] { 3.0 }, (await points.ToList()).Select(point => point.PointInTime.TotalSeconds));
+    }
 }
