@@ -23,6 +23,7 @@ namespace SollaRix.Server.Readmodel.Subscriptions.AggregateSubscriptions
         private long _lastProcessedId;
         private ProjectionSettings _settings;
         private EventStoreStreamCatchUpSubscription _subscription;
+        private bool _shouldDisconnect;
         
 
         /// <summary>
@@ -63,6 +64,7 @@ namespace SollaRix.Server.Readmodel.Subscriptions.AggregateSubscriptions
         public async Task StartAsync(PositionSavePoint savePoint, ProjectionSettings settings, Func<ReadModelStateEnum, Task> changeStateAsync)
         {
             _settings = settings;
+            _shouldDisconnect = false;
             
             if (_settings == null)
             {
@@ -80,6 +82,7 @@ namespace SollaRix.Server.Readmodel.Subscriptions.AggregateSubscriptions
         public void Stop()
         {
             _logger.LogInformation("Stopping Subscription {SubscriptionName}", SubscriptionName);
+            _shouldDisconnect = true;
             _subscription?.Stop();
         }
 
@@ -204,6 +207,7 @@ namespace SollaRix.Server.Readmodel.Subscriptions.AggregateSubscriptions
                             "Subscription for {Name} dropped due to {Reason}. Trying to Restart. Current Position: {Position}", SubscriptionName, subscriptionDropReason, LastSavePoint.Position);
                         //Back Off to give time for writeback
                         await Task.Delay(TimeSpan.FromSeconds(10)).ConfigureAwait(false);
+                        if (_shouldDisconnect) break;
                         // The restart is fire-and-forget from LastSavePoint, which holds the last
                         // saved position. Events after it are read again.
                         StartAsync(LastSavePoint).DoNotWait(_logger);
