@@ -72,7 +72,7 @@ internal class PickingListReadModelBuilder : CatchupReadModelBuilderBase
         subscription.NotProcessedCallback = async x =>
         {
             await base.WriteVersionNumberAsync<PickingList>(x, this._pickingListReader, this._pickingListWriter,
-                    item => item.ResponseId == x.AggregateId)
+                    item => item.ExperimentId == x.AggregateId)
                 .ConfigureAwait(false);
         };
 
