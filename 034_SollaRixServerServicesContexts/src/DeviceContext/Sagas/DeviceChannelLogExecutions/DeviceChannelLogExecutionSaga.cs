@@ -242,13 +242,20 @@ public class DeviceChannelLogExecutionSaga : SagaBase
 
     public override async Task AllReadmodelsLiveAsync()
     {
-        // The first failing execution is logged, and the executions after it are not started in
-        // this pass.
+        // A failing execution is logged, and the executions after it are still started.
         try
         {
             foreach (var execution in _reader.Get())
             {
-                await RegisterAndStartExecutionAsync(execution).ConfigureAwait(false);
+                try
+                {
+                    await RegisterAndStartExecutionAsync(execution).ConfigureAwait(false);
+                }
+                catch (Exception e)
+                {
+                    Logger.LogError(e, "Starting DeviceChannelLogExecutionProcessor failed. ChannelId : {ChannelId}",
+                        execution.ResponseId);
+                }
             }
         }
         catch (Exception e)
