@@ -1,10 +1,17 @@
+using System.Linq.Expressions;
 using Microsoft.Extensions.Logging.Abstractions;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellsGroups;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.TestCells;
 using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Contract.Infrastructure.Queries;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Commands.TestCellInExperiment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.GraphColums.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.AddGraphToMeasurement;
+using SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.CreateTestCellInExperiments;
 using SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.DeleteComposerFromExperiments;
 using DeleteComposer = SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Composer.DeleteComposer;
+using ExperimentModel = SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.Experiments.Experiment;
 
 namespace SollaRix.Server.Tests.Contexts;
 
@@ -22,6 +29,14 @@ public class ExperimentProcessManagerTests
             Handled.Add(command);
             return Task.FromResult(_result);
         }
+    }
+
+    private sealed class Reader<T> : IReadModelReader<T> where T : IResponse
+    {
+        public List<T> Items { get; } = new();
+        public string CollectionName { get; set; } = typeof(T).Name;
+        public IQueryable<T> Get() => Items.AsQueryable();
+        public IQueryable<TItem> HasFlags<TItem, TProperty, TEnum>(IQueryable<TItem> items, Expression<Func<TItem, TProperty>> itemPropertyExpression, params TEnum[] enumValues) where TEnum : Enum => throw new NotSupportedException();
     }
 
     private static DeleteComposerFromExperiment Delete() => new()
@@ -80,5 +95,32 @@ public class ExperimentProcessManagerTests
 
         Assert.False(failed.IsSuccessful);
         Assert.Equal(7, failed.VersionNumber);
+    }
+
+    [Fact]
+    public async Task A_test_cell_created_in_an_experiment_is_forwarded_with_the_names_of_its_experiment_and_cell_group()
+    {
+        var experiments = new Reader<ExperimentModel>();
+        var groups = new Reader<CellGroup>();
+        Guid experimentId = Guid.NewGuid(), groupId = Guid.NewGuid();
+        experiments.Items.Add(new ExperimentModel(experimentId, 3, "Aging 12", "R-12", "", DateTimeOffset.Now));
+        groups.Items.Add(new CellGroup(groupId, 3, experimentId, "Group A", "", new CellsGroupTemperature(), 1, default, new CellGroupCellCounter(),
+            new List<SollaRix.Server.Contract.Connections.Query.TestCellInterface.Capabilities.ITestCellCapability>()));
+        var create = new Handler<CreateTestCellInExperimentInternal>(true, 0);
+        var manager = new CreateTestCellInExperimentManager(new Reader<TestCell>(), experiments, groups, create);
+        // The command's aggregate is the new test cell; the experiment comes by its own id.
+        var command = new CreateTestCellInExperiment
+        {
+            AggregateId = Guid.NewGuid(), ExperimentId = experimentId, CellGroupId = groupId, ExperimentCellId = Guid.NewGuid(),
+            CellTag = "C-17", Electrode1Weight = 0.02m, Electrode2Weight = 0.03m, CorrelationId = Guid.NewGuid()
+        };
+
+        var created = await manager.HandleAsync(command);
+
+        Assert.True(created.IsSuccessful, string.Join("; ", created.ValidationResults));
+        var forwarded = Assert.Single(create.Handled);
+        Assert.Equal(command.AggregateId, forwarded.AggregateId);
+        Assert.Equal("Aging 12", forwarded.ExperimentName);
+        Assert.Equal("Group A", forwarded.CellGroupName);
     }
 }
