@@ -12,9 +12,11 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Command
 using SollaRix.Server.Services.Contexts.DeviceContext.ProcessManagers.DeviceConnectionHandlers;
 using SollaRix.Server.Services.Contexts.DeviceContext.Queries.ChannelsDeviceNames;
 using SollaRix.Server.Services.Contexts.DeviceContext.Queries.RegisteredDevices;
+using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.AbortExperiments;
 using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.ResetChannels;
 using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.SyncDeviceToChannel;
 using SollaRix.Server.Contract.Infrastructure.Settings;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Commands;
 using SollaRix.Server.Tests.Experiment.Sagas;
 using SollaRix.Server.Tests.Store;
 using ChannelEvents = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events;
@@ -185,6 +187,58 @@ public class DeviceContextTests
 
         await StoreTestKit.WaitUntilAsync(() => tester.Resets.Count == 1);
         Assert.Equal(create.AggregateId, tester.Resets[0]);
+    }
+
+    private sealed class AbortRecorder : IHandleCommand<AbortChannelExecutionChannelRemoval>
+    {
+        public List<AbortChannelExecutionChannelRemoval> Commands { get; } = new();
+
+        public Task<CommandResult> HandleAsync(AbortChannelExecutionChannelRemoval command)
+        {
+            lock (Commands) Commands.Add(command);
+            return Task.FromResult(new CommandResult { IsSuccessful = true });
+        }
+    }
+
+    [Fact]
+    public async Task Removing_a_channel_aborts_every_cell_run_tracked_on_it()
+    {
+        var aborts = new AbortRecorder();
+        await using var kit = await ContextTestKit.StartAsync(builder =>
+        {
+            builder.RegisterInstance(new SagaSettings());
+            builder.RegisterInstance(aborts).As<IHandleCommand<AbortChannelExecutionChannelRemoval>>();
+            builder.RegisterType<AbortExperimentSaga>();
+        });
+        await kit.StartBuilderAsync<AbortExperimentSaga>();
+        var channel = ContextTestKit.Command<CreateChannel>(Guid.NewGuid());
+        channel.DeviceId = Guid.NewGuid();
+        channel.DeviceName = "Tester 6";
+        channel.ChannelName = "Channel 1";
+        channel.ChannelType = ChannelType.ChannelBoard;
+        var created = await kit.SendAsync(channel);
+        Assert.True(created.IsSuccessful, string.Join(",", created.ValidationResults));
+
+        // A second run starts on the channel before the first one has stopped.
+        var cells = new[] { Guid.NewGuid(), Guid.NewGuid() };
+        foreach (var cell in cells)
+        {
+            var start = ContextTestKit.Command<StartExperimentExecutionChannel>(cell, -1);
+            start.ExperimentExecutionId = Guid.NewGuid();
+            start.DeviceId = channel.DeviceId;
+            start.ChannelId = channel.AggregateId;
+            start.CellTag = "C1";
+            start.Scripts = new List<CreateScript>();
+            var started = await kit.SendAsync(start);
+            Assert.True(started.IsSuccessful, string.Join(",", started.ValidationResults));
+        }
+        await StoreTestKit.WaitUntilAsync(() => kit.ReadModels<AbortExperiment>().AsEnumerable().Count() == 2);
+
+        Assert.True((await kit.SendAsync(ContextTestKit.Command<SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Commands.RemoveChannel>(channel.AggregateId, created.VersionNumber))).IsSuccessful);
+
+        await StoreTestKit.WaitUntilAsync(() => { lock (aborts.Commands) return aborts.Commands.Count == 2; });
+        Assert.Equal(cells.OrderBy(id => id), aborts.Commands.Select(item => item.AggregateId).OrderBy(id => id));
+        Assert.All(aborts.Commands, item => Assert.Equal(channel.AggregateId, item.ChannelId));
     }
 
     [Fact]
