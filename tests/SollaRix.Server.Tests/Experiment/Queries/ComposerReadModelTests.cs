@@ -1,14 +1,23 @@
 using Autofac;
 using Microsoft.Extensions.Logging.Abstractions;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.Composers;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExperimentComposers;
+using SollaRix.Server.Contract.Infrastructure;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Notification.SignalR;
 using SollaRix.Server.Contract.Notification.SignalR.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Step;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.Composer;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Aggregate;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Events;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.ExperimentComposers;
 using SollaRix.Server.Tests.Contexts;
+using SollaRix.Server.Tests.Store;
 using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 using ComposerStepTypeEnum = SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer.ComposerStepTypeEnum;
 using ElectrodeModeEnum = SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer.ElectrodeModeEnum;
@@ -70,5 +79,41 @@ public class ComposerReadModelTests
         Assert.Equal(ElectrodeModeEnum.CounterElectrodeOn, readStep.Electrode2);
         lock (notifications.Sent)
             Assert.Contains(notifications.Sent, item => item is ComposerStepCreatedMessage created && created.ComposerStepId == stepId);
+    }
+
+    [Fact]
+    public async Task A_running_cell_marks_its_composer_running_only_in_its_own_cell_group()
+    {
+        await using var kit = await ContextTestKit.StartAsync(builder =>
+        {
+            builder.RegisterInstance(new Notifications()).As<INotification>();
+            builder.RegisterType<ExperimentComposersReadModelBuilder>();
+        });
+        await kit.StartBuilderAsync<ExperimentComposersReadModelBuilder>();
+        var repository = kit.Container.Resolve<IAggregateRepository>();
+        Guid experimentId = Guid.NewGuid(), composerId = Guid.NewGuid(), cellId = Guid.NewGuid();
+        var groups = new[] { Guid.NewGuid(), Guid.NewGuid() };
+
+        // One composer in two cell groups of the experiment.
+        await repository.ImportEventsAsync(experimentId, groups.Select((group, index) => (IAggregateEvent)new ExperimentComposerAdded
+        {
+            Identification = new AggregateIdentification(experimentId, nameof(ExperimentDefinitionAggregate)), VersionNumber = index,
+            CellGroupId = group, ComposerId = composerId, ComposerName = "Charge", ComposerDescription = ""
+        }).ToList(), typeof(ExperimentDefinitionAggregate));
+        await StoreTestKit.WaitUntilAsync(() => kit.ReadModels<ExperimentComposer>().AsEnumerable().Count() == 2);
+        await repository.ImportEventsAsync(cellId, new List<IAggregateEvent>
+        {
+            new StateChangedCellExecution
+            {
+                Identification = new AggregateIdentification(cellId, nameof(ExperimentExecutionChannelAggregate)),
+                CellGroupId = groups[1], ExperimentExecutionId = experimentId, ComposerId = composerId, CellTag = "C1",
+                State = CellExecutionStateEnum.ScriptRunning
+            }
+        }, typeof(ExperimentExecutionChannelAggregate));
+
+        var running = await kit.WaitForAsync<ExperimentComposer>(item => item.IsRunning);
+        Assert.Equal(groups[1], running.CellGroupId);
+        Assert.Equal(new[] { "C1" }, running.RunningCellTags);
+        Assert.False(kit.ReadModels<ExperimentComposer>().AsEnumerable().Single(item => item.CellGroupId == groups[0]).IsRunning);
     }
 }
