@@ -113,10 +113,9 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentLi
                     })
                 .DisposeWith(_disposable);
 
-            // Publish().RefCount() shares one subscription to the subject; because the subject is
-            // a BehaviorSubject, the latest state is delivered when that shared subscription is
-            // made.
-            DataObservable = _subject.Publish().RefCount();
+            // Replay(1).RefCount() shares one subscription to the subject and hands the latest
+            // state to every subscriber, also to one that joins while the subscription is shared.
+            DataObservable = _subject.Replay(1).RefCount();
 
             return Task.CompletedTask;
         }
