@@ -159,8 +159,9 @@ public class ExportExecutionTextFileProcessor : IExportExecutionProcessor, IAsyn
                         break;
 
                     case MeasurementFooter:
-                        // The footer reports completion but processing of the batch still
-                        // continues, and buffered rows are saved afterwards.
+                        // Buffered rows are saved before the footer reports completion, because
+                        // the completion stops the export and closes the file.
+                        await SaveBufferToDiskAsync().ConfigureAwait(false);
                         await _exportFinishedCallback(_exportExecution, true, "Processing Complete").ConfigureAwait(false);
                         break;
                 }
