@@ -36,11 +36,13 @@ public class SyncScriptComposerToScriptSaga : SagaBase
 
 
     /// <summary>
-    /// Unlike the other saga, this has no restore check, so these commands are sent again for
-    /// replayed events as well.
+    /// Like the other sagas, this sends no commands for events replayed during a restore.
     /// </summary>
     private async Task HandleAsync(ComposerDeleted @event)
     {
+        if (RestoreRunning)
+            return;
+
         // Write protection is cleared first; after that the graph column and the script are
         // deleted, one at a time and each awaited, so a failed step skips the ones after it.
         await _disableWriteProtectionHandler.HandleAsync(new DisableWriteProtection()
