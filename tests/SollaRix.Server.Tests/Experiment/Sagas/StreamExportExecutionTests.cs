@@ -40,6 +40,43 @@ public class StreamExportExecutionTests
         }
     }
 
+    [Fact]
+    public async Task A_log_export_writes_the_last_log_lines_before_the_run_end_stops_and_disposes_it()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "sollarix-export-" + Guid.NewGuid().ToString("N"));
+        var execution = new ExportExecution(Guid.NewGuid(), 0, Guid.NewGuid(), "Auto", Guid.NewGuid(), "Run", false, Guid.NewGuid(), Guid.NewGuid(), "C1",
+            Guid.NewGuid(), "G1", Guid.NewGuid(), "Charge", Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.Empty, "log.txt",
+            new Uri($"file://{folder}/[CellTag]/[FileName]"), null!, ExportSerialisationEnum.Csv, true, -1, true);
+        // The channel's last log line and the end of the run arrive in one batch.
+        var stream = new OneBatch(new IStreamEvent[]
+        {
+            new StreamLogEntry { EventId = Guid.NewGuid(), Time = "9", Severity = "INFO", Message = "Last line of the run" },
+            new StreamExperimentFinished { EventId = Guid.NewGuid() }
+        });
+        var reports = new List<bool>();
+        ExportExecutionTextLogProcessor processor = null!;
+        // As the export saga does on the reported end: the processor is stopped and disposed.
+        processor = new ExportExecutionTextLogProcessor(NullLogger<ExportExecutionTextLogProcessor>.Instance, execution, () => stream,
+            () => new NoElc(), async (_, successful, _) =>
+            {
+                reports.Add(successful);
+                await processor.StopAsync();
+                await processor.DisposeAsync();
+            });
+        try
+        {
+            await processor.StartAsync();
+
+            Assert.Contains("Last line of the run", await File.ReadAllTextAsync(Path.Combine(folder, "C1", "log.txt")));
+            Assert.Equal(new[] { true }, reports);
+        }
+        finally
+        {
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+        }
+    }
+
     /// <summary>The stored log stream: its events come as one batch when the export starts.</summary>
     private sealed class OneBatch : IStreamCatchupSubscriptionHandler
     {
