@@ -1,11 +1,18 @@
+using System.Net;
+using System.Net.Sockets;
 using Microsoft.Extensions.Logging.Abstractions;
+using Polly;
+using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.StreamExportDefinitions;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.ExportComposers;
 using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
+using SollaRix.Server.Contract.Infrastructure.Streams;
 using SollaRix.Server.Contract.Infrastructure.Streams.Events;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.StreamExportExecutions;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Logs;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Measurements.MeasurementHeader;
+using SollaRix.Server.Tests.Store;
 
 namespace SollaRix.Server.Tests.Experiment.Sagas;
 
@@ -75,6 +82,89 @@ public class StreamExportExecutionTests
             if (Directory.Exists(folder))
                 Directory.Delete(folder, true);
         }
+    }
+
+    [Fact]
+    public async Task A_json_export_whose_header_post_fails_keeps_its_position_and_reports_the_failure()
+    {
+        var port = FreePort();
+        using var listener = new HttpListener();
+        listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+        listener.Start();
+        var posted = new List<string>();
+        // The destination refuses the header and accepts everything else.
+        var serving = Task.Run(async () =>
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await listener.GetContextAsync();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+
+                lock (posted) posted.Add(context.Request.Url!.AbsolutePath);
+                context.Response.StatusCode = context.Request.Url!.AbsolutePath.EndsWith("/header") ? 500 : 200;
+                context.Response.Close();
+            }
+        });
+        var execution = new ExportExecution(Guid.NewGuid(), 0, Guid.NewGuid(), "Auto", Guid.NewGuid(), "Run", false, Guid.NewGuid(), Guid.NewGuid(), "C1",
+            Guid.NewGuid(), "G1", Guid.NewGuid(), "Charge", Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.Empty, "",
+            new Uri($"http://127.0.0.1:{port}/api"), new Uri($"http://127.0.0.1:{port}/api"), ExportSerialisationEnum.Json, true, -1, false);
+        var stream = new OneBatch(new IStreamEvent[]
+        {
+            new MeasurementHeader { EventId = Guid.NewGuid() },
+            new MeasurementValueList { EventId = Guid.NewGuid(), ShouldBeSaved = true }
+        });
+        var positions = new SavedPositions();
+        var reports = new List<bool>();
+        var policies = StoreTestKit.Policies();
+        policies[CommandPolicyEnum.Resiliency] = Policy.NoOpAsync<HttpResponseMessage>();
+        var processor = new ExportExecutionHttpJsonProcessor(policies, NullLogger.Instance, execution, () => stream, positions,
+            (_, successful, _) =>
+            {
+                reports.Add(successful);
+                return Task.CompletedTask;
+            });
+
+        await processor.StartAsync();
+        listener.Stop();
+        await serving;
+
+        Assert.Equal(new[] { false }, reports);
+        // The unsent header is not passed over: the next start reads the stream from the start again.
+        Assert.Empty(positions.Saved);
+        Assert.Equal(new[] { "/api/header" }, posted);
+    }
+
+    private static int FreePort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
+    /// <summary>The export's stored stream positions: none yet.</summary>
+    private sealed class SavedPositions : IStreamPositionRepository
+    {
+        public List<long?> Saved { get; } = new();
+
+        public PositionSavePoint GetLastPosition(StreamPositionPrimaryKey key, long startMeasurementVersionNumber = -1) =>
+            new() { Position = startMeasurementVersionNumber };
+
+        public Task SetLastPositionAsync(StreamPositionPrimaryKey key, PositionSavePoint savePoint)
+        {
+            Saved.Add(savePoint.Position);
+            return Task.CompletedTask;
+        }
+
+        public Task ResetPositionAsync(StreamPositionPrimaryKey key) => Task.CompletedTask;
     }
 
     /// <summary>The stored log stream: its events come as one batch when the export starts.</summary>
