@@ -43,6 +43,18 @@ public class ListSubscriptionRulesTests
     }
 
     [Fact]
+    public void An_item_added_to_a_list_that_started_empty_is_shown()
+    {
+        var (server, lists) = Subscribe();
+        server.Send(set: [], total: 0);
+
+        server.Send(added: [Cell(A, "a")], total: 1);
+
+        Assert.Equal([A], lists[^1].Items.Select(i => i.Id));
+        Assert.Equal(1, lists[^1].TotalCount);
+    }
+
+    [Fact]
     public void A_changed_item_is_copied_onto_the_item_the_page_holds_and_unknown_ids_change_nothing()
     {
         var (server, lists) = Subscribe();
