@@ -79,7 +79,7 @@ public class PotentioStaticStateMachine : IStateMachineElectrodeConnection
 
 
     /// <inheritdoc />
-    public void SaveState(IAsyncStateMachineSaver<ElectrodeState, ElectrodeTransition> saver) => _stateMachine.Save(saver);
+    public void SaveState(IAsyncStateMachineSaver<ElectrodeState, ElectrodeTransition> saver) => _stateMachine.Save(saver).GetAwaiter().GetResult();
 
     /// <inheritdoc />
     public void LoadState(IAsyncStateMachineLoader<ElectrodeState, ElectrodeTransition> loader) => InitStateMachine(loader);
@@ -1209,7 +1209,7 @@ public class PotentioStaticStateMachine : IStateMachineElectrodeConnection
         // initial state being entered.
         if (loader is not null)
         {
-            _stateMachine.Load(loader);
+            _stateMachine.Load(loader).GetAwaiter().GetResult();
             // The arguments are evaluated only when a logger is set. In that case the cast
             // requires loader to be an AsyncStateMachineLoader, and any other
             // IAsyncStateMachineLoader implementation throws InvalidCastException after the state
