@@ -88,6 +88,27 @@ public class ComposerCommandTests
         Assert.Equal(ElectrodeModeEnum.CounterElectrodeOn, stored.Connection.Electrode2);
     }
 
+    [Fact]
+    public async Task ChangeDifferentialCapacity_OfAConstantCurrentStep_IsStoredAndWrittenToTheScript()
+    {
+        await using var kit = await ExperimentTestKit.StartAsync();
+        var (id, version) = await CreateComposerAsync(kit);
+        var stepId = Guid.NewGuid();
+        var step = await kit.SendAsync(new CreateComposerStep { AggregateId = id, VersionNumber = version, ComposerStepId = stepId, StepType = ComposerStepTypeEnum.ConstantCurrent },
+            new CreateComposerStepValidator());
+        Assert.True(step.IsSuccessful, string.Join("; ", step.ValidationResults));
+
+        var result = await kit.SendAsync(new ChangeComposerStepDifferentialCapacity
+        {
+            AggregateId = id, VersionNumber = step.VersionNumber, ComposerStepId = stepId, DifferentialCapacity = 5, SiPrefix = SiPrefixEnum.Milli
+        }, new ChangeComposerStepDifferntialCapacityValidator());
+
+        Assert.True(result.IsSuccessful, string.Join("; ", result.ValidationResults));
+        var stored = Assert.IsType<ComposerStepConstantCurrent>(Assert.Single(((ComposerSnapshot)(await kit.LoadAsync<ComposerAggregate>(id)).Snapshot).Steps));
+        Assert.Equal(5, stored.DifferentialCapacity);
+        Assert.Contains("diffcap_dV = 0.005,", stored.ScriptContent);
+    }
+
     [Theory]
     [InlineData(ComposerStepTypeEnum.ConstantVoltage, typeof(ComposerStepConstantVoltage))]
     [InlineData(ComposerStepTypeEnum.OpenCircuitVoltage, typeof(ComposerStepOpenCircuitVoltage))]
@@ -107,6 +128,24 @@ public class ComposerCommandTests
         Assert.IsType(stepClass, step);
         if (step is IComposerStepWithElectrodes withElectrodes)
             Assert.Equal("1vs2", withElectrodes.Connection.ScriptConnectionType);
+    }
+
+    [Fact]
+    public async Task AddImpedanceStep_SweepsFromOneHundredKilohertzDownToATenthOfAHertz()
+    {
+        await using var kit = await ExperimentTestKit.StartAsync();
+        var (id, version) = await CreateComposerAsync(kit);
+
+        var result = await kit.SendAsync(new CreateComposerStep
+        {
+            AggregateId = id, VersionNumber = version, ComposerStepId = Guid.NewGuid(),
+            StepType = ComposerStepTypeEnum.PotentiostaticElectricalImpedanceSpectroscopy, CreateDefaultLimit = false
+        }, new CreateComposerStepValidator());
+
+        Assert.True(result.IsSuccessful, string.Join("; ", result.ValidationResults));
+        var step = Assert.IsType<ComposerStepPeis>(Assert.Single(((ComposerSnapshot)(await kit.LoadAsync<ComposerAggregate>(id)).Snapshot).Steps));
+        Assert.Equal("100000", step.ScriptFrom);
+        Assert.Equal("0.1", step.ScriptTo);
     }
 
     [Fact]
