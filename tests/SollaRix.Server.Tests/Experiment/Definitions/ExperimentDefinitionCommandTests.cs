@@ -1,15 +1,20 @@
 using Microsoft.Extensions.Logging.Abstractions;
 using System.Linq.Expressions;
 using SollaRix.Server.Contract.Connections.Query.TestCellInterface.Capabilities;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.AssignableCells;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellsGroups;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.TestCells;
 using CellGroup = SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellsGroups.CellGroup;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Infrastructure.Queries;
+using SollaRix.Server.Contract.Notification.SignalR;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.CellGroups;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.CellsAssignment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.CellGroups;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Experiment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellGroup;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellsAssignment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Experiment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellGroup;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellsAssembly;
@@ -106,6 +111,48 @@ public class ExperimentDefinitionCommandTests
 
         Assert.False(result.IsSuccessful);
         Assert.Contains(result.ValidationResults, item => item.ErrorCode == "CheckCapabilitiesChangeNumberOfCells-3");
+    }
+
+    [Fact]
+    public async Task AssignCells_OfTwoGroupsToOneChannel_RefusesTheSecond()
+    {
+        await using var kit = await ExperimentTestKit.StartAsync();
+        var (id, version) = await CreateExperimentAsync(kit, new Reader<ExperimentModel>());
+        var groupIds = new[] { Guid.NewGuid(), Guid.NewGuid() };
+        foreach (var (groupId, index) in groupIds.Select((groupId, index) => (groupId, index)))
+        {
+            var testCell = Guid.NewGuid();
+            var cell = Cell(testCell, $"C-{index}", "2032");
+            cell.AcceptableTestCellTransitionsEnum = AcceptableTestCellTransitionsEnum.Assign;
+            var group = await kit.SendAsync(new CreateCellGroupInternal
+            {
+                AggregateId = id, VersionNumber = version, CellGroupId = groupId, Name = $"Group {index}", NumberOfCells = 1, NominalTemperature = 25,
+                Electrode1 = Part("NMC"), Electrode2 = Part("Li"), Electrolyte = Part("LP30"), ElectrolyteVolume = 0.1m, InsulationSleeve = Part("PP"),
+                SealingRing = Part("PE"), LowerPlunger = Part("Steel"), UpperPlunger = Part("Steel"),
+                NewTestCells = new[] { testCell }, ReusableTestCells = new List<IdHash>(), TestCellsPropertiesList = { cell }
+            }, new CreateCellGroupInternalValidator());
+            Assert.True(group.IsSuccessful, string.Join("; ", group.ValidationResults));
+            version = group.VersionNumber;
+        }
+
+        var snapshot = (ExperimentDefinitionSnapshot)(await kit.LoadAsync<ExperimentDefinitionAggregate>(id)).Snapshot;
+        var (deviceId, channelId) = (Guid.NewGuid(), Guid.NewGuid());
+        AssignCell Assign(Guid groupId, long versionNumber) => new()
+        {
+            AggregateId = id, VersionNumber = versionNumber, CellGroupId = groupId, DeviceId = deviceId, ChannelId = channelId,
+            ExperimentCellId = Assert.Single(snapshot.CellGroups.Single(item => item.Id == groupId).AssembledCells).ExperimentCellId
+        };
+        // The test cell projection has not caught up with the first assignment yet.
+        var assignable = new Reader<AssignableCell>();
+        assignable.Items.Add(new AssignableCell(Guid.NewGuid(), 0, deviceId, "Tester", channelId, "Ch 1", 25, false, 25, "", false, false, true));
+        var validator = new AssignCellValidator(assignable, new Reader<TestCell>());
+        var first = await kit.SendAsync(Assign(groupIds[0], version), validator);
+        Assert.True(first.IsSuccessful, string.Join("; ", first.ValidationResults));
+
+        var second = await kit.SendAsync(Assign(groupIds[1], first.VersionNumber), validator);
+
+        Assert.False(second.IsSuccessful);
+        Assert.Contains(second.ValidationResults, item => item.ErrorCode == "CellAssignment-2");
     }
 
     [Fact]
