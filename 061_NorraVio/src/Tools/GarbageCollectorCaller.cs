@@ -24,14 +24,18 @@ namespace NorraVio.Tools
         }
         public void Dispose()
         {
-            _gcCalls?.Dispose();
+            // The loop task can be disposed only once it has ended, that is after StopAsync.
+            if (_gcCalls?.IsCompleted == true)
+            {
+                _gcCalls.Dispose();
+            }
             _process.Dispose();
         }
 
         public Task StartAsync(CancellationToken cancellationToken)
         {
             _stop = false;
-            _gcCalls = Task.Factory.StartNew(ExecuteGcInLoopAsync, TaskCreationOptions.LongRunning);
+            _gcCalls = Task.Factory.StartNew(ExecuteGcInLoopAsync, TaskCreationOptions.LongRunning).Unwrap();
             return Task.CompletedTask;
         }
 
