@@ -428,7 +428,7 @@ public static class Extentions
                 continue;
             }
 
-            if (inQuote && p + 2 < input.Length &&
+            if (inQuote && p + 3 < input.Length &&
                 input.IndexOf("]]", p + 2, 2, StringComparison.InvariantCultureIgnoreCase) != -1)
             {
                 inQuote = false;
