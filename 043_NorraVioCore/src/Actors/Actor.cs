@@ -136,9 +136,12 @@ namespace NorraVio.Core.Actors
             _messageChannel.Writer.TryComplete();
 
             OnDispose();
-            // Discards any queued messages; pending asks among them never get a callback and wait
-            // until their timeout.
-            while (_messageChannel.Reader.TryRead(out _)) { }
+            // Discards any queued messages; pending asks among them are failed through their
+            // OnException callback.
+            while (_messageChannel.Reader.TryRead(out var pending))
+            {
+                pending.OnException?.Invoke(new ObjectDisposedException(GetType().Name));
+            }
 
             CurrentOrLastProcessedMessage = null;
         }
