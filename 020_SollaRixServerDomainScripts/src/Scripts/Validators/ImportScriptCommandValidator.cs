@@ -45,7 +45,9 @@ public class ImportScriptCommandValidator : ContextAbstractValidator<ImportScrip
             // If encoding did not work the item is invalid
             _ = i.RuleFor(item => item.ContentBase64.DecodeBase64ToString()).Cascade(CascadeMode.Stop).NotNull()
                 .CustomAsync(ScriptValidationHelper.CheckSyntaxAsync).When(item => item.ScriptType == ScriptTypeDto.LuaScript, ApplyConditionTo.CurrentValidator)
-                .CustomAsync(ScriptValidationHelper.CheckRuntimeAsync).When(item => item.ScriptType == ScriptTypeDto.LuaScript, ApplyConditionTo.CurrentValidator);
+                .CustomAsync(ScriptValidationHelper.CheckRuntimeAsync).When(item => item.ScriptType == ScriptTypeDto.LuaScript, ApplyConditionTo.CurrentValidator)
+                // A missing content is already reported by NotNull above.
+                .When(item => item.ContentBase64 is not null);
         });
     }
     
