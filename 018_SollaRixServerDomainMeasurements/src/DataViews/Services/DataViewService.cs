@@ -434,7 +434,7 @@ public class DataViewService : IDataViewService,
 
         if (template == null)
         {
-            template = await _chartsTemplateRepository.LoadByNameAsync("Default", transaction);
+            template = (await _chartsTemplateRepository.LoadAllByFieldValueAsync("Name", "Default", transaction)).FirstOrDefault(i => i.DataViewType == DataViewType.SingleCell);
         }
         
         if (template == null)
