@@ -138,18 +138,25 @@ public class DeviceContextTests
         }
     }
 
+    /// <summary>Creates "Channel 1" on a new device of the given name; the channel is known to be stored.</summary>
+    private static async Task<(CreateChannel Command, CommandResult Created)> CreatedChannelAsync(ContextTestKit kit, string deviceName)
+    {
+        var create = ContextTestKit.Command<CreateChannel>(Guid.NewGuid());
+        create.DeviceId = Guid.NewGuid();
+        create.DeviceName = deviceName;
+        create.ChannelName = "Channel 1";
+        create.ChannelType = ChannelType.ChannelBoard;
+        var created = await kit.SendAsync(create);
+        Assert.True(created.IsSuccessful, string.Join(",", created.ValidationResults));
+        return (create, created);
+    }
+
     [Fact]
     public async Task A_renamed_channel_reaches_the_channel_names_and_a_name_over_50_characters_is_refused()
     {
         await using var kit = await StartAsync();
         await kit.StartBuilderAsync<ChannelDeviceNameReadModelBuilder>();
-        var create = ContextTestKit.Command<CreateChannel>(Guid.NewGuid());
-        create.DeviceId = Guid.NewGuid();
-        create.DeviceName = "Tester 3";
-        create.ChannelName = "Channel 1";
-        create.ChannelType = ChannelType.ChannelBoard;
-        var created = await kit.SendAsync(create);
-        Assert.True(created.IsSuccessful, string.Join(",", created.ValidationResults));
+        var (create, created) = await CreatedChannelAsync(kit, "Tester 3");
 
         var rename = ContextTestKit.Command<RenameChannel>(create.AggregateId, created.VersionNumber);
         rename.ChannelName = "Reference cell";
@@ -175,13 +182,7 @@ public class DeviceContextTests
             builder.RegisterType<ResetChannelsSaga>();
         });
         await kit.StartBuilderAsync<ResetChannelsSaga>();
-        var create = ContextTestKit.Command<CreateChannel>(Guid.NewGuid());
-        create.DeviceId = Guid.NewGuid();
-        create.DeviceName = "Tester 4";
-        create.ChannelName = "Channel 1";
-        create.ChannelType = ChannelType.ChannelBoard;
-        var created = await kit.SendAsync(create);
-        Assert.True(created.IsSuccessful, string.Join(",", created.ValidationResults));
+        var (create, created) = await CreatedChannelAsync(kit, "Tester 4");
 
         Assert.True((await kit.SendAsync(ContextTestKit.Command<RequestResetChannel>(create.AggregateId, created.VersionNumber))).IsSuccessful);
 
@@ -211,13 +212,7 @@ public class DeviceContextTests
             builder.RegisterType<AbortExperimentSaga>();
         });
         await kit.StartBuilderAsync<AbortExperimentSaga>();
-        var channel = ContextTestKit.Command<CreateChannel>(Guid.NewGuid());
-        channel.DeviceId = Guid.NewGuid();
-        channel.DeviceName = "Tester 6";
-        channel.ChannelName = "Channel 1";
-        channel.ChannelType = ChannelType.ChannelBoard;
-        var created = await kit.SendAsync(channel);
-        Assert.True(created.IsSuccessful, string.Join(",", created.ValidationResults));
+        var (channel, created) = await CreatedChannelAsync(kit, "Tester 6");
 
         // A second run starts on the channel before the first one has stopped.
         var cells = new[] { Guid.NewGuid(), Guid.NewGuid() };
