@@ -119,7 +119,8 @@ public class EditorDebuggerSidebar : ComponentBase
 			// with the echoed ID does not fire the callback again.
 			if (PreferredTestCellId != _selectedTestCellId.TestCellId)
 			{
-				await PreferredTestCellIdChanged.InvokeAsync(_selectedTestCellId.TestCellId).ConfigureAwait(false);
+				var cellId = _selectedTestCellId.TestCellId;
+				await InvokeAsync(() => PreferredTestCellIdChanged.InvokeAsync(cellId)).ConfigureAwait(false);
 			}
 		}
 	}
