@@ -168,7 +168,7 @@ public class ElectrodeForm : ComponentBase
 	/// </summary>
 	public async Task<ICommandResultDto> ConfirmAsync(CreateOrUpdateElectrodeCommand command)
 	{
-		var result = await ServerConnection.ExecuteAsync(command).ConfigureAwait(false);
+		var result = await ServerConnection.ExecuteAsync(command);
 		ApplyServerReason(result.GetReasonForCompatibility());
 		return result;
 	}
