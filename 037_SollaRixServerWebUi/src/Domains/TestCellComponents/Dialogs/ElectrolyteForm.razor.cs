@@ -168,7 +168,7 @@ public class ElectrolyteForm : ComponentBase
 	/// </summary>
 	public async Task<ICommandResultDto> ConfirmAsync(CreateOrUpdateElectrolyteCommand command)
 	{
-		var result = await ServerConnection.ExecuteAsync(command).ConfigureAwait(false);
+		var result = await ServerConnection.ExecuteAsync(command);
 		ApplyServerReason(result.GetReasonForCompatibility());
 		return result;
 	}
