@@ -33,6 +33,7 @@ public class InsulationSleeveForm : ComponentBase
     [Parameter, EditorRequired]
     public required CreateOrUpdateInsulationSleeveCommand Model { get; set; }
 
+    [Parameter]
     public required InsulationSleeveDto InsulationSleeveDto { get; set; }
 
     /// <summary>
