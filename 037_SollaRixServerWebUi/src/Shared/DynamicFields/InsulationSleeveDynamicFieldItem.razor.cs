@@ -418,7 +418,7 @@ public class InsulationSleeveDynamicFieldItem : ComponentBase
                     // UI event of this component triggers a render here.
                     await InvokeAsync(async () =>
                     {
-                        await OnFieldSelectedAsync(sleeve.Value).ConfigureAwait(false);
+                        await OnFieldSelectedAsync(sleeve.Value);
                         // The context is cleared only after the new item is applied to the field.
                         RequestedMaterialContext.Clear();
                         StateHasChanged();
