@@ -25,7 +25,7 @@ namespace SollaRix.Server.WebUi.Shared.Navigations
 		{
 			// Every listener is asked, even after one has cancelled. A single cancel is enough to
 			// block the move.
-			foreach (var listener in _listeners)
+			foreach (var listener in new List<INavigationEventListener>(_listeners))
 			{
 				// Each listener gets its own context, so one listener cannot see or undo another's
 				// cancel.
