@@ -163,6 +163,8 @@ public class CreateOrUpdateScriptDialog : ComponentBase
 	public async Task<ScriptListItemDto?> ShowAsync(CreateOrUpdateExperimentScriptInput? experimentScriptInput = null)
 	{
 		_isNew = true;
+		_isBuiltIn = false;
+		_hasExecutions = false;
 		_experimentScriptInput = experimentScriptInput;
 		_selectedScriptTarget = GetInitialScriptTarget(_experimentScriptInput);
 		_command = new CreateOrUpdateScriptCommand()
