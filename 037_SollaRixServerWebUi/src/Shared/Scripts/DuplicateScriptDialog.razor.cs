@@ -165,7 +165,7 @@ public class DuplicateScriptDialog : ComponentBase
 	/// </summary>
 	public async Task<ScriptListItemDto> ShowAsync( Guid scriptId )
 	{
-		var scriptResult = await ErrorHandledServerConnection.QueryAsync(new GetScriptQuery { ScriptId = scriptId }).ConfigureAwait(false);
+		var scriptResult = await ErrorHandledServerConnection.QueryAsync(new GetScriptQuery { ScriptId = scriptId });
 		var script = scriptResult.Value;
 		// A missing script ends the call before anything is shown. Callers get null, just as they
 		// do on cancel.
@@ -183,8 +183,7 @@ public class DuplicateScriptDialog : ComponentBase
 				{
 					OldScriptName = script.Name ?? string.Empty,
 					Target = script.Target
-				})
-			.ConfigureAwait(false);
+				});
 
 		_experimentScriptTarget = script.Target as ExperimentScriptTarget;
 		_selectedComposerType = script.Content is ComposerScriptContent ? ComposerTypes[0] : ComposerTypes[1];
