@@ -102,7 +102,7 @@ public class OperationCommandResultToast : CustomToastBase, IDisposable
 
 						await StartAutoCloseAsync(10000).ConfigureAwait(false);
 					}
-					else
+					else if (immResult != null)
 					{
 						await StartAutoCloseAsync(10000).ConfigureAwait(false);
 					}
