@@ -60,7 +60,7 @@ public class MqttClientConnectionLogger : IMqttClientConnection
         // config.
         _config = config;
         
-        _logger.LogInformation("{Server}-{Name}-> Starting Client with Config : {@Config}", _config.ServerUri, _config.Name, config);
+        _logger.LogInformation("{Server}-{Name}-> Starting Client", _config.ServerUri, _config.Name);
         return _connection.StartAsync(config);
     }
 
