@@ -69,11 +69,12 @@ public class StreamClient : IStreamClient
                 catch (Exception e)
                 {
                     _logger.LogError(e, "Error deserializing Message");
-                    // Rethrowing ends the shared response sequence, so one undecodable message
-                    // stops items, errors and state for this client.
-                    throw;
+                    // An undecodable message is logged and skipped, so the shared response
+                    // sequence keeps delivering items, errors and state for this client.
+                    return null;
                 }
             })
+            .Where(item => item != null)
             .Publish();
         StreamItemObservable = response
             .OfType<StreamResponse>()
