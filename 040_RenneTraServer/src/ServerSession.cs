@@ -96,6 +96,8 @@ namespace RenneTra.Server
             // final state.
             LastState = SessionStateEnum.Disposed;
             _state.Dispose();
+            // Queued behind the final notification so subscribers still receive it.
+            _scheduler.Schedule(() => _scheduler.Dispose());
             _logger.LogInformation("{SessionKey} -> Disposed", Key);
         }
 
