@@ -24,6 +24,7 @@ public class Stream : IStream
     private ulong _itemsDropped;
     private ulong _itemsReTransferred;
     private ulong _itemsTransferred;
+    private ulong _lastAssignedItemId;
 
     public Stream(ILogger<Stream> logger,
         string streamName,
@@ -117,6 +118,9 @@ public class Stream : IStream
     public async ValueTask AddItemAsync(StreamItem item, CancellationToken token = default)
     {
         _logger.LogTrace("{StreamName}-> Trying to add Item. Item: {@Item}", StreamName, item);
+        // Every add takes the next sequence number, as every add bumps the added count, so a single
+        // writer keeps its ids and concurrent writers get distinct ones.
+        var itemId = Interlocked.Increment(ref _lastAssignedItemId);
         try
         {
             if (await _streamChannel.Writer.WaitToWriteAsync(token).ConfigureAwait(false))
@@ -131,11 +135,11 @@ public class Stream : IStream
                         case StreamFullMode.DropWrite:
                         case StreamFullMode.DropOldest:
                             Interlocked.Increment(ref _itemsDropped);
-                            await WaitForAddingNewItemAsync(item, token).ConfigureAwait(false);
+                            await WaitForAddingNewItemAsync(item, itemId, token).ConfigureAwait(false);
                             return;
                     }
 
-                await WaitForAddingNewItemAsync(item, token).ConfigureAwait(false);
+                await WaitForAddingNewItemAsync(item, itemId, token).ConfigureAwait(false);
             }
             else
             {
@@ -234,13 +238,12 @@ public class Stream : IStream
         return itemsAdded - others;
     }
 
-    private async Task WaitForAddingNewItemAsync(StreamItem item, CancellationToken token)
+    private async Task WaitForAddingNewItemAsync(StreamItem item, ulong itemId, CancellationToken token)
     {
-        // Items without a valid id get the next sequence number, one past the added count; the
-        // counter is bumped only after the write, so concurrent writers can get the same id.
+        // Items without a valid id get the sequence number their add took.
         if (!item.StreamItemId.IdValid)
             await _streamChannel.Writer
-                .WriteAsync(new StreamItem(new StreamItemId(_itemsAdded + 1), item.ItemType, item.Item), token)
+                .WriteAsync(new StreamItem(new StreamItemId(itemId), item.ItemType, item.Item), token)
                 .ConfigureAwait(false);
         else
             await _streamChannel.Writer.WriteAsync(item, token).ConfigureAwait(false);
