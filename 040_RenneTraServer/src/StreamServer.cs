@@ -163,6 +163,12 @@ namespace RenneTra.Server
                 "Client disconnected. ConnectionDetails: {@ConnectionDetails}",
                 arg);
 
+            foreach (var pendingKey in _pendingSessions.Keys
+                         .Where(item => item.ClientId == arg.ClientId).ToList())
+            {
+                _pendingSessions.TryRemove(pendingKey, out _);
+            }
+
             var sessionsToRemove = _sessions
                 .Keys.Where(
                     item => item.ClientId == arg.ClientId)
