@@ -120,9 +120,6 @@ public class BoardConnection : AsyncExtensionBase<BoardConnectionStates, BoardCo
 
     public async ValueTask DisposeAsync()
     {
-        // The writer is completed before the machine closes. From here on, Send drops its messages
-        // and the reader sees the end of the stream once it has drained what is left.
-        _messages.Writer.Complete();
         // StopAsync throws when the machine is not running, so DisposeAsync needs a started
         // connection.
         await StopAsync().ConfigureAwait(false);
@@ -135,6 +132,10 @@ public class BoardConnection : AsyncExtensionBase<BoardConnectionStates, BoardCo
         {
             await _stateMachine.Stop().ConfigureAwait(false);
         }
+
+        // The writer is completed once the machine has stopped. From here on, Send drops its messages
+        // and the reader sees the end of the stream once it has drained what is left.
+        _messages.Writer.Complete();
 
         _stateMachine.TransitionDeclined -= OnStateMachineOnTransitionDeclined;
         _stateMachine.TransitionExceptionThrown -= OnStateMachineOnTransitionExceptionThrown;
@@ -436,7 +437,10 @@ public class BoardConnection : AsyncExtensionBase<BoardConnectionStates, BoardCo
 
     public async Task TechnicalResetAsync(string reason)
     {
-        await (_hardwareCommunication?.ResetAsync()).ConfigureAwait(false);
+        if (_hardwareCommunication is not null)
+        {
+            await _hardwareCommunication.ResetAsync().ConfigureAwait(false);
+        }
         // The message is queued only after the hardware reset has finished.
         await SendAsync(new ResettedCustomBoardMessage { ChannelTag = Input.ChannelTag, Reason = reason }).ConfigureAwait(false);
     }
