@@ -72,6 +72,15 @@ public class FirmwareUpdater : IFirmwareUpdater
         {
             _logger.LogError(fluentUpdaterInitUpdateException, "Error on Init on Updating to Version {Version}: Message :{Message}",
                 _repository.FirmwareVersion, fluentUpdaterInitUpdateException.Message);
+            try
+            {
+                _updater.Close();
+            }
+            catch (Exception)
+            {
+                _logger.LogError("Could not close after init exception");
+            }
+
             return FirmwareUpdaterResult.NotFound;
         }
         catch (Exception ex)
