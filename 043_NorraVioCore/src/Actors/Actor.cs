@@ -306,15 +306,31 @@ namespace NorraVio.Core.Actors
                 return;
             }
 
-            foreach (var msg in messages)
+            try
             {
-                if (msg.CallbackReturnType != null)
+                foreach (var msg in messages)
                 {
-                    throw new Exception("Callback type not allowed for batch messages. Message type " + msg.Message?.GetType().Name);
+                    if (msg.CallbackReturnType != null)
+                    {
+                        throw new Exception("Callback type not allowed for batch messages. Message type " + msg.Message?.GetType().Name);
+                    }
                 }
+
+                await registration.Function(messages.Select(i => i.Message).ToArray()).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                foreach (var msg in messages)
+                {
+                    msg.OnException?.Invoke(ex);
+                }
+                throw;
             }
 
-            await registration.Function(messages.Select(i => i.Message).ToArray()).ConfigureAwait(false);
+            foreach (var msg in messages)
+            {
+                msg.Callback?.Invoke(null!);
+            }
         }
 
         private async Task ProcessSingleMessageAsync(ActorMessage message, ActorHandlerRegistration registration)
