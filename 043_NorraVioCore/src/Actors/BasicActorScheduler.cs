@@ -12,6 +12,7 @@ namespace NorraVio.Core.Actors
     {
         private bool _isStopped;
         private ConcurrentBag<IScheduledProcessing> _actors = new();
+        private readonly object _registrationLock = new();
         public BasicActorScheduler(ILogger logger)
         {
             LoopAsync().DoNotWait(logger, "Actor message scheduling");
@@ -19,15 +20,21 @@ namespace NorraVio.Core.Actors
 
         public void Register(IScheduledProcessing actor)
         {
-            _actors.Add(actor);
+            lock (_registrationLock)
+            {
+                _actors.Add(actor);
+            }
         }
 
         public void Unregister(IScheduledProcessing actor)
         {
             // Swaps in a filtered copy so that an iteration already running keeps using the old
             // collection.
-            var newList = new ConcurrentBag<IScheduledProcessing>(_actors.Where(a => a != actor));
-            Interlocked.Exchange(ref _actors, newList);
+            lock (_registrationLock)
+            {
+                var newList = new ConcurrentBag<IScheduledProcessing>(_actors.Where(a => a != actor));
+                Interlocked.Exchange(ref _actors, newList);
+            }
         }
 
         private async Task LoopAsync()
