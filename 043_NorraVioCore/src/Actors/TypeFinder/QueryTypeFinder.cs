@@ -11,7 +11,7 @@ namespace NorraVio.Core.Actors.TypeFinder
         {
             // Built once; assemblies loaded later are never scanned, and a later type with the
             // same simple name overwrites an earlier one.
-            _queryTypes = [];
+            Dictionary<string, Type> queryTypes = [];
 
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
@@ -21,10 +21,12 @@ namespace NorraVio.Core.Actors.TypeFinder
                     // assemblies that cannot load their types throw here.
                     if (type.GetInterfaces().Contains(typeof(IControllerRequest)))
                     {
-                        _queryTypes[type.Name] = type;
+                        queryTypes[type.Name] = type;
                     }
                 }
             }
+
+            _queryTypes = queryTypes;
         }
 
         public static Type? GetQueryTypeByName(string typeName)
