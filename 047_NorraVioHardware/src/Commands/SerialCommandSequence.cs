@@ -23,8 +23,7 @@ public class SerialCommandSequence
     public const string                   SetDisplayDeviceIpTemplate        = "\nec.SetDisplayDeviceIP(\"{0}\") \n"         ;
     public const string                   SetDisplayDeviceAliasTemplate     = "\nec.SetDisplayDeviceAlias(\"{0}\") \n"      ;
     /// <summary>
-    /// string.Format uses the current culture, so 21.5 is written "21,5" where the decimal
-    /// separator is a comma.
+    /// The value is formatted with the invariant culture, so 21.5 is always written "21.5".
     /// </summary>
     public const string                   SetTemperatureTemplate            = "\nec.SetTemperature({0}) \n"                ;
     public const string                   AllocateScriptMemoryTemplate      = "\nec.AllocateScriptMem({0}) \n"             ;
@@ -206,7 +205,7 @@ public class SerialCommandSequence
 
     public SerialCommandSequence AddSetTemperature(double temperature)
     {
-        AddCommand(string.Format(SetTemperatureTemplate, temperature));
+        AddCommand(string.Format(System.Globalization.CultureInfo.InvariantCulture, SetTemperatureTemplate, temperature));
         return this;
     }
 
