@@ -117,9 +117,15 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
                 IsInitialized = false;
                 // Cleared both before and after stopping the loop, because the loop can still
                 // dequeue or the caller can still enqueue while it winds down.
-                _commandSequences.Clear();
+                lock (_commandSequences)
+                {
+                    _commandSequences.Clear();
+                }
                 await WaitForListenerTaskToStopAsync().ConfigureAwait(false);
-                _commandSequences.Clear();
+                lock (_commandSequences)
+                {
+                    _commandSequences.Clear();
+                }
                 _logger.LogInformation("Resetting channel");
 
                 // DTR is pulsed high then low with 200 ms pauses and both buffers purged, with
@@ -163,7 +169,10 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
                 commandSequence);
         }
 
-        _commandSequences.Enqueue(commandSequence);
+        lock (_commandSequences)
+        {
+            _commandSequences.Enqueue(commandSequence);
+        }
     }
 
     public async Task StartAsync()
@@ -188,7 +197,10 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
             IsInitialized = false;
             _logger.LogInformation("Closing Connection");
             await WaitForListenerTaskToStopAsync().ConfigureAwait(false);
-            _commandSequences.Clear();
+            lock (_commandSequences)
+            {
+                _commandSequences.Clear();
+            }
             _fluentFtdi.PurgeAndClose();
             _logger.LogInformation("Connection closed");
         }
@@ -397,9 +409,16 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
         }
 
         // Only one sequence per cycle, so reads are interleaved between sequences.
-        if (_commandSequences.TryDequeue(out var sequence))
+        SerialCommandSequence? sequence;
+        bool dequeued;
+        lock (_commandSequences)
         {
-            WriteData(sequence, fluent);
+            dequeued = _commandSequences.TryDequeue(out sequence);
+        }
+
+        if (dequeued)
+        {
+            WriteData(sequence!, fluent);
         }
     }
 
