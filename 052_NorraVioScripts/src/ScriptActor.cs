@@ -446,12 +446,14 @@ public class ScriptActor : Actor
         }
 
         // The export may have been deleted after transfer. The stream then stops without being
-        // requeued, and nothing is sent to the subscriber.
+        // requeued, the subscription is removed and end of file is sent to the subscriber.
         if (!_state.Exports.ContainsKey(subscription.Request.FileName))
         {
             _logger.LogError(
                 "File {FileName} for script {ScriptExecutionId} does not exist anymore, cannot continue stream. Sending end of data. Stopping stream.",
                 subscription.Request.FileName, subscription.Request.ScriptExecutionId);
+            _connections.Remove(subscription);
+            await subscription.SendEndOfFileAsync(ScriptExecutionId, subscription.Request.FileName).ConfigureAwait(false);
             return;
         }
 
