@@ -28,6 +28,7 @@ public class ScriptActorManager : Actor, IScriptActorManager, IScriptActorParent
         Register<RestoreMessage>(RestoreHandlerAsync);
         Register<SendToScriptActor>(TellHandlerAsync);
         Register<OnStoppedMessage>(OnStoppedHandlerAsync);
+        RegisterQuery<AskScriptActorMessage, object?>(m => AskScriptActorHandlerAsync(m.Message));
 
         Tell(new RestoreMessage());
     }
@@ -228,5 +229,8 @@ public class ScriptActorManager : Actor, IScriptActorManager, IScriptActorParent
 
     public record SendToScriptActor(object Message);
 
-    protected record AskScriptActorMessage(object Message);
+    protected record AskScriptActorMessage(object Message) : IControllerRequestFor<object?>
+    {
+        public string? NetworkConnectionId { get; set; }
+    }
 }
