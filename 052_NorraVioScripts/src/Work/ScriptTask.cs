@@ -490,8 +490,10 @@ public class ScriptTask(
             case InitCompletedMessage when _phase == ScriptWorkPhase.Init:
                 await GoToPhaseScriptAsync(board).ConfigureAwait(false);
                 break;
-            // InitCompletedMessage outside the Init phase, including after the reset for a resend,
-            // is ignored here.
+            case InitCompletedMessage when _phase == ScriptWorkPhase.Reset:
+                await GoToPhaseScriptAsync(board).ConfigureAwait(false);
+                break;
+            // InitCompletedMessage in any other phase is ignored here.
             case ScriptMemoryAllocatedMessage or ScriptReceivedMessage or InitCompletedMessage or PGStatChangedMessage:
                 break;
             case CustomExceptionMessage customException:
