@@ -52,7 +52,7 @@ public class CertificateGenerator
             return null;
         }
 
-        var certificate = new X509Certificate2(certPath, password);
+        var certificate = new X509Certificate2(certPath, password, X509KeyStorageFlags.Exportable);
         var rsa = RSA.Create();
         rsa.ImportFromPem(File.ReadAllText(keyPath).ToCharArray());
         if (!certificate.HasPrivateKey)
@@ -66,7 +66,7 @@ public class CertificateGenerator
         }
 
         // Export as PFX (without password), because this causes problems with the key storage flags
-        return new X509Certificate2(certificate.Export(X509ContentType.Pfx));
+        return new X509Certificate2(certificate.Export(X509ContentType.Pfx), "", X509KeyStorageFlags.Exportable);
     }
 
     /// <summary>
