@@ -57,9 +57,7 @@ public class CertificateStore
         }
 
         // Hole den privaten Schlüssel
-        using var privateKey = new X509Certificate2(certificate.Export(X509ContentType.Pfx), (string?) null,
-            X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable |
-            X509KeyStorageFlags.PersistKeySet).GetRSAPrivateKey();
+        using var privateKey = certificate.GetRSAPrivateKey();
             
         if (privateKey == null)
         {
