@@ -49,6 +49,9 @@ public class WorkerBoard : IWorkerBoard
 
             }
         }
+        catch (OperationCanceledException) when (_cancellationTokenSource.IsCancellationRequested)
+        {
+        }
         catch (Exception exception)
         {
             OnBoardError(exception);
