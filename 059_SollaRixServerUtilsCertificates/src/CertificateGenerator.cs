@@ -91,7 +91,8 @@ public class CertificateGenerator
 
                     // The result is re-imported from PFX for the same reason as in
                     // LoadCertificateFromStrings: the temporaries are disposed on return.
-                    return new X509Certificate2(publicKeyWithPrivate.Export(X509ContentType.Pfx));
+                    return new X509Certificate2(publicKeyWithPrivate.Export(X509ContentType.Pfx), "", 
+                        X509KeyStorageFlags.Exportable);
                 }
             }
         }
