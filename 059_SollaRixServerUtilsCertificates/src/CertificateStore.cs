@@ -208,7 +208,8 @@ public class CertificateStore
             store.Open(OpenFlags.ReadOnly);
 
             // order by validity, so the most current cert is on top.
-            foreach (var certificate in store.Certificates.OrderByDescending(i => i.NotAfter))
+            var ordered = store.Certificates.OrderByDescending(i => i.NotAfter).ToList();
+            foreach (var certificate in ordered)
             {
                 if (certificate.Thumbprint.Equals(subjectOrThumbprintOrCommonName, StringComparison.OrdinalIgnoreCase))
                 {
@@ -223,6 +224,11 @@ public class CertificateStore
                     return certificate;
                 }
                 
+            }
+
+            // exact matches take precedence over partial subject matches
+            foreach (var certificate in ordered)
+            {
                 // try to find the value partially in the subject
                 if (certificate.Subject.Contains(subjectOrThumbprintOrCommonName, StringComparison.OrdinalIgnoreCase))
                 {
