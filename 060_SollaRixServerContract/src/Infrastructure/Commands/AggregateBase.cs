@@ -337,7 +337,7 @@ public abstract class AggregateBase
 
         CheckSuccess();
 
-        IsPersisted = IsSuccessful;
+        IsPersisted = IsSuccessful || (IsDeleted && NoExceptions);
         if (IsPersisted)
             VersionNumber = persistAsync.NextVersionNumber;
 
