@@ -56,8 +56,16 @@ public class SingleQueryHandlerCacheDecorator<TQuery, TResponse> : IHandleSingle
             var longRunningToken = new CancellationToken();
             Task.Run(async () =>
             {
-                var response = await InvokeAndCacheInnerHandlerAsync(query, key, longRunningToken).ConfigureAwait(false);
-                cacheResult.Response = response;
+                try
+                {
+                    var response = await InvokeAndCacheInnerHandlerAsync(query, key, longRunningToken).ConfigureAwait(false);
+                    cacheResult.Response = response;
+                }
+                catch
+                {
+                    _cache.Remove(key);
+                    throw;
+                }
             }, longRunningToken).DoNotWait(_logger);
             // Callers must catch this and retry later to get the result.
             throw new StillProcessingException();
