@@ -31,7 +31,7 @@ public class JsonMeasurementValueConverter : JsonConverter<IMeasurementValue>
             case StringMeasurementValue stringMeasurementValue:
                 writer.WritePropertyName("V");
                 // Text is trimmed, so leading and trailing spaces do not survive a round trip.
-                writer.WriteValue(stringMeasurementValue.Value.Trim());
+                writer.WriteValue(stringMeasurementValue.Value?.Trim());
                 writer.WritePropertyName("T");
                 writer.WriteValue(MeasurementValueType.Text);
                 break;
@@ -54,6 +54,11 @@ public class JsonMeasurementValueConverter : JsonConverter<IMeasurementValue>
     {
         try
         {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
+
             var jo = JObject.Load(reader);
             // A missing "T" or "V" throws InvalidOperationException; an unknown type number throws
             // ArgumentOutOfRangeException.
