@@ -211,9 +211,11 @@ public class DeviceState : IDeviceState, IDisposable
             foreach (var channel in channels)
             {
                 _channels.Remove(channel.ConnectionId, out _);
-                SyncChannelOverview(device);
+                device.Channels.Remove(channel);
                 channel.Dispose();
             }
+
+            SyncChannelOverview(device);
 
             _logger.LogDebug("Removed Device. DevicePath : {DevicePath}", @event.Path);
         }
