@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace NorraVio.Device.Connections
@@ -40,7 +41,13 @@ namespace NorraVio.Device.Connections
 
         public override int GetHashCode()
         {
-            return Items.GetHashCode();
+            var hash = new HashCode();
+            foreach (var item in Items)
+            {
+                hash.Add(item);
+            }
+
+            return hash.ToHashCode();
         }
 
         public static bool operator ==(SerialCommandSequence left, SerialCommandSequence right)
@@ -179,12 +186,11 @@ namespace NorraVio.Device.Connections
         }
 
         /// <summary>
-        /// string.Format uses the current culture, so 21.5 becomes "21,5" where the comma is the
-        /// decimal separator.
+        /// string.Format uses the invariant culture, so 21.5 is always sent as "21.5".
         /// </summary>
         public SerialCommandSequence AddSetTemperature(decimal temperature)
         {
-            AddCommand(string.Format(SetTemperatureTemplate, temperature));
+            AddCommand(string.Format(CultureInfo.InvariantCulture, SetTemperatureTemplate, temperature));
             return this;
         }
 
