@@ -546,9 +546,9 @@ namespace NorraVio.Device.Connections.Usb.FluentInterface
 
         public void Dispose()
         {
-            // A closed or faulted port is left untouched here. It can still be released through
-            // Close or PurgeAndClose, which ignore the fault state.
-            if (!IsOpen || IsFaulted) return;
+            // A closed port is left untouched here. An open port is purged and closed whether or
+            // not the chain is faulted.
+            if (!IsOpen) return;
 
             _ftdi.Purge(3);
             _ftdi.Close();
