@@ -232,18 +232,19 @@ public class HardwareCommunication
 
         try
         {
-            // Close is only defined in these three states. In Closing, Closed or Error the request
+            // Close is only defined in these four states. In Closing or Closed the request
             // is logged and nothing is fired.
             if (State.Current is HardwareCommunicationStates.Opening or
                 HardwareCommunicationStates.WaitingForInitialize
-                or HardwareCommunicationStates.Processing)
+                or HardwareCommunicationStates.Processing
+                or HardwareCommunicationStates.Error)
             {
                 _logger.LogInformation("Processing StopProcessingAsync");
                 await _stateMachine.Fire(HardwareCommunicationCommands.Close).ConfigureAwait(false);
             }
             else
             {
-                _logger.LogError("State: {State} is not Opening or WaitingForInitialize or Processing",
+                _logger.LogError("State: {State} is not Opening or WaitingForInitialize or Processing or Error",
                     State.Current);
             }
         }
@@ -283,7 +284,7 @@ public class HardwareCommunication
                 if (State.Current == HardwareCommunicationStates.Processing)
                 {
                     // stop sending all pending commands in queue if in Processing State
-                    _commandSequences.Clear();
+                    lock (_commandSequences) { _commandSequences.Clear(); }
                     State.IsInitialized = false;
                 }
 
@@ -330,7 +331,7 @@ public class HardwareCommunication
                 commandSequence);
         }
 
-        _commandSequences.Enqueue(commandSequence);
+        lock (_commandSequences) { _commandSequences.Enqueue(commandSequence); }
         return Task.CompletedTask;
     }
 
@@ -391,7 +392,7 @@ public class HardwareCommunication
             // the handle while it is being closed.
             await WaitForListenerTaskToStopAsync().ConfigureAwait(false);
 
-            _commandSequences.Clear();
+            lock (_commandSequences) { _commandSequences.Clear(); }
             _fluentFtdi.PurgeAndClose();
 
             // On FT_OK this fires Next, which moves Closing to Closed.
@@ -416,9 +417,9 @@ public class HardwareCommunication
             // Error therefore never fires another Error, and the machine waits for Reset or Close.
             await WaitForListenerTaskToStopAsync().ConfigureAwait(false);
 
-            _commandSequences.Clear();
+            lock (_commandSequences) { _commandSequences.Clear(); }
             _fluentFtdi.PurgeAndClose();
-            await ActOnLastStatusAsync(_fluentFtdi, nameof(PerformErrorAsync), false).ConfigureAwait(false);
+            await ActOnLastStatusAsync(_fluentFtdi, nameof(PerformErrorAsync), false, false).ConfigureAwait(false);
         }
         catch (Exception e)
         {
@@ -707,10 +708,18 @@ public class HardwareCommunication
         {
             // Drains the queue completely in one cycle, so a sequence enqueued during draining is
             // also sent in this cycle.
-            while (_commandSequences.TryDequeue(out var sequence))
+            while (TryDequeueCommand(out var sequence))
             {
                 await WriteDataAsync(sequence, fluent).ConfigureAwait(false);
             }
+        }
+    }
+
+    private bool TryDequeueCommand([System.Diagnostics.CodeAnalysis.MaybeNullWhen(false)] out SerialCommandSequence sequence)
+    {
+        lock (_commandSequences)
+        {
+            return _commandSequences.TryDequeue(out sequence);
         }
     }
 
