@@ -466,6 +466,7 @@ public class UsbConnection
     public async ValueTask DisposeAsync()
     {
         _isDisposed = true;
+        await CancelHeartbeatAsync().ConfigureAwait(false);
         _hardwareStateDisposable?.Dispose();
         _hardwareStateDisposable = null;
         await _handler.StopAsync().ConfigureAwait(false);
@@ -702,8 +703,7 @@ public class UsbConnection
     }
 
     /// <summary>
-    /// An exception is only logged, and no command is fired, so the machine stays in
-    /// InstallFirmware.
+    /// An exception is logged and Error is fired, so the machine leaves InstallFirmware.
     /// </summary>
     private async Task PerformFirmwareInstallationAsync()
     {
@@ -727,6 +727,7 @@ public class UsbConnection
         catch (Exception e)
         {
             _logger.LogError(e, "Unhandled Error in PerformFirmwareInstallationAsync");
+            await _stateMachine.Fire(UsbConnectionCommand.Error).ConfigureAwait(false);
         }
     }
 
