@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -63,6 +64,8 @@ namespace NorraVio.Device.Monitors
                             RamUtilisation = ram,
                             CpuTemperature = cpuTemperature
                         })
+                    .Do(_ => { }, ex => _logger.LogError(ex, "Hardware polling failed"))
+                    .Retry()
                     .Select(item => Observable.FromAsync(async () =>
                     {
                         // Concat runs these writes one at a time in arrival order. A slow
@@ -85,6 +88,10 @@ namespace NorraVio.Device.Monitors
                             item.CpuUtilisation, item.RamUtilisation, item.HddUtilisation);
 
                         return true;
+                    }).Catch<bool, Exception>(ex =>
+                    {
+                        _logger.LogError(ex, "Failed to publish hardware statistics");
+                        return Observable.Return(false);
                     }))
                     .Concat()
                     .Subscribe()
@@ -121,7 +128,7 @@ namespace NorraVio.Device.Monitors
                     // Sums the %CPU of every process and divides by the core count to get 0..100.
                     // For example, a sum of 250 on 4 cores gives 62.5, which Math.Round (to even)
                     // turns into 62. Commas are turned into dots before parsing.
-                    return executor.ExecuteAsync("ps x -o pcpu | tail -n+2| awk '{s+=$1} END {print s}'");
+                    return executor.ExecuteAsync("ps ax -o pcpu | tail -n+2| awk '{s+=$1} END {print s}'");
                 }))
                 .Concat()
                 .Where(item => item != string.Empty)
@@ -179,7 +186,7 @@ namespace NorraVio.Device.Monitors
                 .Concat()
                 .Where(item => item != string.Empty)
                 .Select(item => item.Substring(0, 5).Trim().Replace("%", ""))
-                .Select(item => decimal.TryParse(item, out var output) ? Math.Round(output, 0) : 0)
+                .Select(item => decimal.TryParse(item, NumberStyles.Number, CultureInfo.InvariantCulture, out var output) ? Math.Round(output, 0) : 0)
                 .Where(item => item != 0)
                 .DistinctUntilChanged();
         }
