@@ -78,7 +78,8 @@ namespace NorraVio.Device.Monitors
                     UseShellExecute = false,
                     RedirectStandardError = true,
                     CreateNoWindow = true,
-                }
+                },
+                EnableRaisingEvents = true
             };
             // Each handler catches its own exceptions, because these lambdas are async void and
             // would otherwise surface unobserved.
