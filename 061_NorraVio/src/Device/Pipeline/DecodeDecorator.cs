@@ -68,7 +68,7 @@ public class DecodeDecorator : HandlerBase, IHandleMessage
         var index = message.LastIndexOf(StartOfHeader);
         if (index == -1) return null;
         var indexOfData = message.LastIndexOf(StartOfData);
-        if (indexOfData == -1) return null;
+        if (indexOfData < index) return null;
 
         var result = new HeaderPayloadMessage
         {
