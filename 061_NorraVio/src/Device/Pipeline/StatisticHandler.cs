@@ -152,6 +152,7 @@ public class StatisticHandler : HandlerBase, IHandleMessage
         {
             _disposable?.Dispose();
             _eventTrafficSubject?.Dispose();
+            _scheduler.Dispose();
             _stream?.Dispose();
         }
 
