@@ -116,12 +116,13 @@ public class BashToChannelExecute : IBashToChannelExecute
         catch (Exception ex)
         {
             _logger.LogError(ex, "{Command} -> Unhandled Exception",_lastCommand);
+            _standardOutputChannel?.Writer.TryComplete();
         }
     }
 
     private DataReceivedEventHandler OnOutputDataReceived()
     {
-        return async (_, args) =>
+        return (_, args) =>
         {
             try
             {
@@ -129,7 +130,7 @@ public class BashToChannelExecute : IBashToChannelExecute
                 // Null data marks the end of the stream and is not queued.
                 if (args.Data == null) return;
                 if(_standardOutputChannel != null)
-                    await _standardOutputChannel.Writer.WriteAsync(args.Data).ConfigureAwait(false);
+                    _standardOutputChannel.Writer.WriteAsync(args.Data).AsTask().GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
@@ -140,14 +141,14 @@ public class BashToChannelExecute : IBashToChannelExecute
     
     private DataReceivedEventHandler OnErrorDataReceived()
     {
-        return async (_, args) =>
+        return (_, args) =>
         {
             try
             {
                 if (args.Data == null) return;
                 _logger.LogError("{Command} -> Error received. {Data}", _lastCommand, args.Data);
                 if(_standardOutputChannel != null)
-                    await _standardOutputChannel.Writer.WriteAsync(args.Data).ConfigureAwait(false);
+                    _standardOutputChannel.Writer.WriteAsync(args.Data).AsTask().GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
