@@ -413,6 +413,7 @@ public static class Extentions
             if (!inQuote && p + 1 < input.Length && input[p] == '[' && input[p + 1] == '[')
             {
                 inQuote = true;
+                quoteChar = '\0';
                 output.Append(input[start..p]);
                 output.Append(input[p]);
                 output.Append(input[p + 1]);
