@@ -150,6 +150,7 @@ public static class Extensions
             if (!inString && i + 1 < input.Length && input[i] == '[' && input[i + 1] == '[')
             {
                 inString = true;
+                stringChar = '\0';
                 sb.Append(input.Substring(copyFrom, i - copyFrom));
                 sb.Append(input[i]);
                 sb.Append(input[i + 1]);
