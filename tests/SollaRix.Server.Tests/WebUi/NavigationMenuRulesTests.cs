@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Reactive.Subjects;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using SollaRix.Server.Commands.Contract;
 using SollaRix.Server.Domain.Measurements.Contract;
 using SollaRix.Server.Domain.Measurements.Contract.Streams;
@@ -13,11 +14,13 @@ using SollaRix.Server.Utils.Common.Reasons;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.Navigations.Menus;
 using SollaRix.Server.WebUi.Shared.Menus;
+using SollaRix.Server.WebUi.Shared.Navigations;
 using SollaRix.Server.WebUi.Settings;
 using SollaRix.Server.WebUi.Shared.Services;
 using SollaRix.Server.WebUi.Shared.Toasts;
 using SollaRix.Server.WebUi.Utils;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
 
@@ -103,6 +106,45 @@ public class NavigationMenuRulesTests
             Assert.Null(browser.Downloaded);
             Assert.Contains(renderer.Texts(id), t => t.Contains(sshError));
         }
+    }
+
+    [Fact]
+    public async Task A_page_that_registers_its_guard_while_another_guard_is_asked_does_not_break_the_navigation()
+    {
+        var navigation = new GuardedNavigation();
+        var service = new ElNavigationService(navigation);
+        var opened = new Guard();
+        service.AddListener(new Guard(() => service.AddListener(opened)));
+
+        Assert.True(await navigation.ChangeToAsync("http://ui.test/scripts"));
+
+        await navigation.ChangeToAsync("http://ui.test/experiments");
+        Assert.True(opened.Asked);
+    }
+
+    /// <summary>A page with unsaved work asks before leaving; this one lets every move through after its own step.</summary>
+    private class Guard(Action? whileAsked = null) : INavigationEventListener
+    {
+        public bool Asked { get; private set; }
+
+        public Task OnNavigationChangingAsync(ElNavigationContext context)
+        {
+            Asked = true;
+            whileAsked?.Invoke();
+            return Task.CompletedTask;
+        }
+    }
+
+    /// <summary>The browser's navigation as the page's guards see it: a move the user starts.</summary>
+    private class GuardedNavigation : NavigationManager
+    {
+        public GuardedNavigation() => Initialize("http://ui.test/", "http://ui.test/");
+
+        public ValueTask<bool> ChangeToAsync(string uri) => NotifyLocationChangingAsync(uri, null, isNavigationIntercepted: true);
+
+        protected override void SetNavigationLockState(bool value) { }
+
+        protected override void HandleLocationChangingHandlerException(Exception ex, LocationChangingContext context) => ExceptionDispatchInfo.Throw(ex);
     }
 
     /// <summary>The download route as DownloadFileController answers it: the zip, or the handler's exception as a query result.</summary>
