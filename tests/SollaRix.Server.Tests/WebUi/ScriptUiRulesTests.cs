@@ -1,8 +1,11 @@
 using System.Globalization;
 using System.Reflection;
 using SollaRix.Server.Domain.Common.Contract.ComposerContents.Models;
+using SollaRix.Server.Domain.Common.Contract.LuaContents.Models;
 using SollaRix.Server.Domain.Common.Contract.Scripts;
+using SollaRix.Server.Domain.Common.Contract.Scripts.Dtos;
 using SollaRix.Server.Domain.Scripts.ComposerContents.ComposerLuaGenerators;
+using SollaRix.Server.Utils.Common.Results;
 using SollaRix.Server.WebUi;
 using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Domains.Scripts.Composer.Steps.Limits.LimitGroup.Limit;
@@ -67,6 +70,38 @@ public class ScriptUiRulesTests
         var texts = renderer.Texts(id);
         Assert.Contains(texts, t => t.Contains("not a valid script file"));
         Assert.Single(texts, t => t == ScriptTypeDto.Lua.ToDescriptionString());
+    }
+
+    [Fact]
+    public async Task A_new_script_can_be_named_after_editing_a_built_in_script_with_the_same_dialog()
+    {
+        var services = new ServiceCollection()
+            .AddLogging()
+            .AddSingleton(DispatchProxy.Create<IErrorHandledServerConnection, BuiltInScriptServer>())
+            .AddSingleton(DispatchProxy.Create<IServerConnection, NoServer>())
+            .AddSingleton<IJSRuntime, NoScript>()
+            .BuildServiceProvider();
+        using var renderer = new PageRenderer(services);
+        var (id, dialog) = await renderer.RenderAsync(typeof(CreateOrUpdateScriptDialog));
+        await renderer.Dispatcher.InvokeAsync(() => { _ = ((CreateOrUpdateScriptDialog)dialog).ShowAsync(Guid.NewGuid()); });
+
+        await renderer.Dispatcher.InvokeAsync(() => { _ = ((CreateOrUpdateScriptDialog)dialog).ShowAsync(); });
+
+        Assert.Equal(true, renderer.Find<HxInputText>(id)!.Enabled);
+        Assert.Equal(true, renderer.Find<HxInputTextArea>(id)!.Enabled);
+    }
+
+    /// <summary>Answers the script query with a built-in script that has run in an experiment.</summary>
+    public class BuiltInScriptServer : DispatchProxy
+    {
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => Task.FromResult(Result.Ok(new ScriptDto
+        {
+            Name = "Formation",
+            IsBuiltin = true,
+            ExperimentScriptInfo = new ExperimentScriptInfoDto { HasExecutions = true },
+            Content = new LuaScriptContent(),
+            Target = new MasterDataScriptTarget()
+        }));
     }
 
     private class DroppedFile(string name) : IBrowserFile
