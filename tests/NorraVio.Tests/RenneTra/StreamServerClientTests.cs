@@ -2,6 +2,7 @@ using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
 using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Text;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -77,6 +78,25 @@ public class StreamServerClientTests
         Assert.Empty(_log.Errors);
     }
 
+    [Fact]
+    public async Task A_client_gone_before_its_stream_is_registered_gets_no_session()
+    {
+        var port = FreeLoopbackPort();
+        await using var server = await TestServer.StartAsync(port, _log);
+        var client = CreateClient(port, "late", TimeSpan.FromMilliseconds(200));
+        var connected = client.ConnectionStateObservable.Where(state => state.IsConnected).FirstAsync().ToTask();
+        await client.StartAsync(CancellationToken.None);
+        await connected.WaitAsync(Patience);
+        // The subscription, then the disconnect, reach the server in their own time.
+        await Task.Delay(500);
+        await client.DisposeAsync();
+        await Task.Delay(500);
+
+        server.Collector.RegisterStream("late", capacity: 10, warningAtCapacity: 9);
+
+        Assert.Empty(server.Sessions);
+    }
+
     private readonly ErrorLog _log = new();
 
     private IStreamClient CreateClient(int port, string streamName, TimeSpan reconnectDelay)
@@ -142,6 +162,8 @@ public class StreamServerClientTests
         }
 
         public StreamCollector Collector { get; }
+
+        public Dictionary<SessionKey, IServerSession> Sessions => _server.Sessions;
 
         public static async Task<TestServer> StartAsync(int port, ErrorLog log)
         {
