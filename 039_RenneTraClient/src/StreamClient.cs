@@ -163,5 +163,7 @@ public class StreamClient : IStreamClient
         // The connection is closed before the subscriptions on its observables are disposed.
         await _connection.DisposeAsync().ConfigureAwait(false);
         _disposable.Dispose();
+        // Queued behind pending state notifications, so they are still delivered.
+        _scheduler.Schedule(() => _scheduler.Dispose());
     }
 }
