@@ -57,7 +57,13 @@ public class SerialCommandSequence
 
     public override int GetHashCode()
     {
-        return Items.GetHashCode();
+        var hash = new HashCode();
+        foreach (var item in Items)
+        {
+            hash.Add(item);
+        }
+
+        return hash.ToHashCode();
     }
 
     public static bool operator ==(SerialCommandSequence left, SerialCommandSequence right)
