@@ -47,6 +47,18 @@ public class BoardConnectionTests
         Assert.Equal(5, updaters.Created);
     }
 
+    [Fact]
+    public async Task Stop_request_before_the_board_link_is_opened_still_queues_the_reset_notice()
+    {
+        var connection = Create(new FakeDetector(available: 7, installed: 7), new FakeHardware(),
+            new FakeUpdaterFactory(FirmwareUpdaterResult.Success));
+
+        await connection.TechnicalResetAsync(ResettedCustomBoardMessage.ReasonStopCurrentScript);
+
+        Assert.True(connection.Messages.TryRead(out var message));
+        Assert.Equal(ResettedCustomBoardMessage.ReasonStopCurrentScript, Assert.IsType<ResettedCustomBoardMessage>(message).Reason);
+    }
+
     private static BoardConnection Create(FakeDetector detector, FakeHardware hardware, FakeUpdaterFactory updaters) =>
         new(new BoardConnectionInput(Channel, TimeSpan.FromMinutes(5)), NullLogger<BoardConnection>.Instance,
             new FakeHardwareFactory(hardware), new FakeDetectFactory(detector), new BoardMessageDecoder(), updaters);
