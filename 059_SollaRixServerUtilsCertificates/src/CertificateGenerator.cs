@@ -72,7 +72,7 @@ public class CertificateGenerator
             return null;
         }
         
-        using (var t = new X509Certificate2(certPath, password))
+        using (var t = new X509Certificate2(certPath, password, X509KeyStorageFlags.Exportable))
         {
             using (var rsa = RSA.Create())
             {
@@ -81,7 +81,8 @@ public class CertificateGenerator
                 rsa.ImportFromPem(File.ReadAllText(keyPath));
                 
                 using (var publicKeyWithPrivate = t.HasPrivateKey ? 
-                           new X509Certificate2(t.Export(X509ContentType.Pfx)) : 
+                           new X509Certificate2(t.Export(X509ContentType.Pfx), "", 
+                               X509KeyStorageFlags.Exportable) : 
                            t.CopyWithPrivateKey(rsa))
                 {
                     if (!publicKeyWithPrivate.HasPrivateKey)
