@@ -94,9 +94,9 @@ public class CertificateStore
     }
 
     /// <summary>
-    /// Always searches LocalMachine. For each certificate the checks are thumbprint, then exact CN,
-    /// then substring of the subject, all ignoring case, and the first hit wins. A short value such
-    /// as "web" also matches "CN=webserver".
+    /// Always searches LocalMachine. Thumbprint or exact CN is tried on all certificates before a
+    /// substring of the subject, all ignoring case. A short value such as "web" also matches
+    /// "CN=webserver".
     /// </summary>
     public X509Certificate2? LoadCertificateFromStore(StoreName storeName, string subjectOrThumbprintOrCommonName)
     {
@@ -106,7 +106,7 @@ public class CertificateStore
 
         // Certificates expiring latest are tried first, so a renewed certificate wins over an
         // older one with the same name.
-        var certificates = store.Certificates.OrderByDescending(i => i.NotAfter);
+        var certificates = store.Certificates.OrderByDescending(i => i.NotAfter).ToList();
         foreach (var certificate in certificates)
         {
             if (certificate.Thumbprint.Equals(subjectOrThumbprintOrCommonName, StringComparison.OrdinalIgnoreCase))
@@ -121,7 +121,11 @@ public class CertificateStore
                 store.Close();
                 return certificate;
             }
+        }
 
+        // exact matches take precedence over partial subject matches
+        foreach (var certificate in certificates)
+        {
             if (certificate.Subject.Contains(subjectOrThumbprintOrCommonName, StringComparison.OrdinalIgnoreCase))
             {
                 store.Close();
