@@ -213,4 +213,25 @@ public class LongRunningQueryTests
         Assert.Same(answer, result);
         Assert.Equal(1, handler.Calls);
     }
+
+    [Fact]
+    public async Task A_long_running_query_whose_handler_threw_is_started_again()
+    {
+        var handler = new GatedHandler();
+        using var cache = new MemoryCache(new MemoryCacheOptions());
+        var decorator = new SingleQueryHandlerCacheDecorator<SlowQuery, Answer>(handler,
+            NullLogger<SingleQueryHandlerCacheDecorator<SlowQuery, Answer>>.Instance, cache);
+        var query = new SlowQuery { CorrelationId = Guid.NewGuid() };
+
+        await Assert.ThrowsAsync<StillProcessingException>(() => decorator.HandleAsync(query, CancellationToken.None));
+        handler.Gate.SetException(new InvalidOperationException("read model not ready"));
+        for (var attempt = 0; attempt < 100 && handler.Calls < 2; attempt++)
+        {
+            await Task.Delay(20);
+            await Assert.ThrowsAsync<StillProcessingException>(() => decorator.HandleAsync(query, CancellationToken.None));
+        }
+
+        // A retry that finds the second run failed too starts a third, so two is the least.
+        Assert.True(handler.Calls >= 2);
+    }
 }
