@@ -171,4 +171,15 @@ public class ContractRulesTests
 
         Assert.Equal("x = 1 \ny = \"--not a comment\"\nz = 3", stripped);
     }
+
+    [Fact]
+    public void A_long_string_after_a_quoted_string_keeps_its_quotes_and_dashes()
+    {
+        const string script = "a = 'x'\nb = [[it's -- kept]] -- gone\nc = 1";
+
+        var stripped = script.RemoveLuaComments();
+
+        Assert.Equal("a = 'x'\nb = [[it's -- kept]] \nc = 1", stripped);
+    }
+
 }
