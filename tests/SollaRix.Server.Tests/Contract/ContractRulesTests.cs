@@ -1,8 +1,11 @@
+using Newtonsoft.Json;
 using SollaRix.Server.Contract;
 using SollaRix.Server.Contract.Connections.State;
 using SollaRix.Server.Contract.Entities;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
+using SollaRix.Server.Contract.Infrastructure.Streams;
+using SollaRix.Server.Contract.Infrastructure.Streams.Events.Values;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
 using DeviceVersion = SollaRix.Server.Contract.Connections.Query.DeviceInterface.Version;
 using HashCode = SollaRix.Server.Contract.Infrastructure.Tools.HashCode;
@@ -182,4 +185,16 @@ public class ContractRulesTests
         Assert.Equal("a = 'x'\nb = [[it's -- kept]] \nc = 1", stripped);
     }
 
+    [Fact]
+    public void Measurement_values_with_null_text_or_null_entries_survive_a_json_round_trip()
+    {
+        var list = new MeasurementValueList { Values = { new StringMeasurementValue(null!), null!, new IntegerMeasurementValue(3) } };
+
+        var json = JsonConvert.SerializeObject(list);
+        var back = JsonConvert.DeserializeObject<MeasurementValueList>(json)!;
+
+        Assert.Null(Assert.IsType<StringMeasurementValue>(back.Values[0]).Value);
+        Assert.Null(back.Values[1]);
+        Assert.Equal(3, Assert.IsType<IntegerMeasurementValue>(back.Values[2]).Value);
+    }
 }
