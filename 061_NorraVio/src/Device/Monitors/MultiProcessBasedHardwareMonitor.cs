@@ -133,7 +133,7 @@ namespace NorraVio.Device.Monitors
                 .Concat()
                 .Where(item => item != string.Empty)
                 .Select(item => item.Replace(",", "."))
-                .Select(item => decimal.TryParse(item, out var output)
+                .Select(item => decimal.TryParse(item, NumberStyles.Number, CultureInfo.InvariantCulture, out var output)
                     ? Math.Round(output / Environment.ProcessorCount, 0)
                     : 0)
                 .Where(item => item != 0)
