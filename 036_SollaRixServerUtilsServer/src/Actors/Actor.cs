@@ -642,19 +642,19 @@ namespace SollaRix.Server.Utils.Server.Actors
                 return;
             }
 
-            foreach (var msg in messages)
-            {
-                // Typed Ask messages are refused as a batch; the whole batch fails and no message
-                // in it gets a reply.
-                if (msg.CallbackReturnType != null)
-                {
-                    throw new Exception("Callback type not allowed for batch messages. Message type " + msg.Message?.GetType().Name);
-                }
-            }
-
             var list = messages.Select(i => i.Message).ToArray();
             try
             {
+                foreach (var msg in messages)
+                {
+                    // Typed Ask messages are refused as a batch; the whole batch fails and every
+                    // message in it gets the error.
+                    if (msg.CallbackReturnType != null)
+                    {
+                        throw new Exception("Callback type not allowed for batch messages. Message type " + msg.Message?.GetType().Name);
+                    }
+                }
+
                 var task = registration.Function(list);
                 await task.ConfigureAwait(false);
             }
