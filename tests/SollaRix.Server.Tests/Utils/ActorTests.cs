@@ -12,6 +12,8 @@ public class ActorTests
 
     private sealed record Sample(int Value);
 
+    private sealed record Reading(int Value) : IControllerRequestFor<int>;
+
     private sealed class Collector : Actor<int>
     {
         public TaskCompletionSource Gate { get; } = new();
@@ -26,6 +28,7 @@ public class ActorTests
                 Samples.AddRange(samples.Select(s => s.Value));
                 return Task.CompletedTask;
             });
+            RegisterBatch<Reading>(_ => Task.CompletedTask);
         }
 
         protected override void OnException(object message, Exception exception) { }
@@ -54,5 +57,13 @@ public class ActorTests
         await Assert.ThrowsAsync<ObjectDisposedException>(() => queued.WaitAsync(TimeSpan.FromSeconds(10)));
         actor.Gate.SetResult();
         Assert.Equal(1, await holding.WaitAsync(TimeSpan.FromSeconds(10)));
+    }
+
+    [Fact]
+    public async Task A_typed_ask_on_a_batch_handler_fails_instead_of_waiting_forever()
+    {
+        using var actor = new Collector();
+
+        await Assert.ThrowsAsync<Exception>(() => actor.AskAsync<Reading, int>(new Reading(7), TimeSpan.FromSeconds(10)));
     }
 }
