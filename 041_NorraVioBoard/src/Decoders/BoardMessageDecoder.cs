@@ -71,9 +71,11 @@ public class BoardMessageDecoder : IBoardMessageDecoder
 
         // Keys are type names without a trailing "Message", for example "HardwareInfo" for
         // HardwareInfoMessage. Two types that end up with the same key make ToDictionary throw,
-        // and assemblies loaded after the first call are never included.
+        // and assemblies loaded after the first call are never included. Dynamic assemblies are left
+        // out: one that is emitting a type meanwhile (MessagePack's resolvers do) makes GetTypes throw.
         var supportedTypes = AppDomain.CurrentDomain
             .GetAssemblies()
+            .Where(s => !s.IsDynamic)
             .SelectMany(s => s.GetTypes())
             .Where(i => i.IsAssignableTo(typeof(IBoardMessage)))
             .OrderBy(i => i.Name)
