@@ -158,8 +158,8 @@ public class RuntimeTemperatureControllerTests
             var request = new byte[64];
             _ = await stream.ReadAsync(request);
             var bytes = System.Text.Encoding.Latin1.GetBytes(reply);
+            // Longer than the module's 1024-byte buffer, so it is read in more than one part.
             await stream.WriteAsync(bytes.AsMemory(0, 1000));
-            await Task.Delay(20);
             await stream.WriteAsync(bytes.AsMemory(1000));
             // The connection stays open until the client closes it.
             _ = await stream.ReadAsync(request);
