@@ -56,7 +56,9 @@ public class ExperimentHostTests(ServerHostFixture host)
         var assembly = await host.WaitForAsync($"api/ExperimentDefinitions/{experiment}/cells/{groupId}/assembly",
             page => Items(page).Count(item => !string.IsNullOrEmpty(item.GetProperty("cellTag").GetString())) == 2);
         Assert.Equal(tags.Order(), Items(assembly).Select(item => item.GetProperty("cellTag").GetString()).Order());
-        var available = await GetAsync($"api/AvailableTestCells/experiment/{experiment}/cellgroup/{groupId}/");
+        // The available cells are a read model of their own, which may still lag behind the assembly.
+        var available = await host.WaitForAsync($"api/AvailableTestCells/experiment/{experiment}/cellgroup/{groupId}/",
+            page => Items(page).Count() == 2);
         Assert.Equal(2, Items(available).Count());
         await GetAsync("api/ReusableTestCells");
 
