@@ -27,6 +27,8 @@ using Microsoft.JSInterop;
 namespace SollaRix.Server.Tests.WebUi;
 
 /// <summary>The main navigation: what the host and build show, and which entry lights up for a page.</summary>
+// AppSettings.ServerUrl is static: the classes that set it share one collection, so they do not run side by side.
+[Collection("server host")]
 public class NavigationMenuRulesTests
 {
     [Fact]

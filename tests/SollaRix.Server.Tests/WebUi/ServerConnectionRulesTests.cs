@@ -15,6 +15,8 @@ namespace SollaRix.Server.Tests.WebUi;
 /// before the hub is opened; a server that answers 503 while the hub connects (it is restarting) asks for
 /// a reload too; any other refusal leaves the UI disconnected and retrying.
 /// </summary>
+// AppSettings.ServerUrl is static: the classes that set it share one collection, so they do not run side by side.
+[Collection("server host")]
 public class ServerConnectionRulesTests
 {
     [Theory]
