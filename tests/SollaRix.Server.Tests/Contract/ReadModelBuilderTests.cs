@@ -156,7 +156,7 @@ public class ReadModelBuilderTests
     }
 }
 
-public class LongRunningQueryTests
+public class LongRunningQueryTests : IDisposable
 {
     private record SlowQuery : ILongRunningQuery
     {
@@ -183,26 +183,30 @@ public class LongRunningQueryTests
         }
     }
 
+    private readonly GatedHandler _handler = new();
+    private readonly MemoryCache _cache = new(new MemoryCacheOptions());
+    private readonly SingleQueryHandlerCacheDecorator<SlowQuery, Answer> _decorator;
+    private readonly SlowQuery _query = new() { CorrelationId = Guid.NewGuid() };
+
+    public LongRunningQueryTests() =>
+        _decorator = new(_handler, NullLogger<SingleQueryHandlerCacheDecorator<SlowQuery, Answer>>.Instance, _cache);
+
+    public void Dispose() => _cache.Dispose();
+
     [Fact]
     public async Task A_long_running_query_answers_still_processing_until_its_cached_answer_is_ready()
     {
-        var handler = new GatedHandler();
-        using var cache = new MemoryCache(new MemoryCacheOptions());
-        var decorator = new SingleQueryHandlerCacheDecorator<SlowQuery, Answer>(handler,
-            NullLogger<SingleQueryHandlerCacheDecorator<SlowQuery, Answer>>.Instance, cache);
-        var query = new SlowQuery { CorrelationId = Guid.NewGuid() };
-
-        await Assert.ThrowsAsync<StillProcessingException>(() => decorator.HandleAsync(query, CancellationToken.None));
-        await Assert.ThrowsAsync<StillProcessingException>(() => decorator.HandleAsync(query, CancellationToken.None));
+        await Assert.ThrowsAsync<StillProcessingException>(() => _decorator.HandleAsync(_query, CancellationToken.None));
+        await Assert.ThrowsAsync<StillProcessingException>(() => _decorator.HandleAsync(_query, CancellationToken.None));
 
         var answer = new Answer();
-        handler.Gate.SetResult(answer);
+        _handler.Gate.SetResult(answer);
         Answer? result = null;
         for (var attempt = 0; attempt < 100 && result == null; attempt++)
         {
             try
             {
-                result = await decorator.HandleAsync(query, CancellationToken.None);
+                result = await _decorator.HandleAsync(_query, CancellationToken.None);
             }
             catch (StillProcessingException)
             {
@@ -211,27 +215,21 @@ public class LongRunningQueryTests
         }
 
         Assert.Same(answer, result);
-        Assert.Equal(1, handler.Calls);
+        Assert.Equal(1, _handler.Calls);
     }
 
     [Fact]
     public async Task A_long_running_query_whose_handler_threw_is_started_again()
     {
-        var handler = new GatedHandler();
-        using var cache = new MemoryCache(new MemoryCacheOptions());
-        var decorator = new SingleQueryHandlerCacheDecorator<SlowQuery, Answer>(handler,
-            NullLogger<SingleQueryHandlerCacheDecorator<SlowQuery, Answer>>.Instance, cache);
-        var query = new SlowQuery { CorrelationId = Guid.NewGuid() };
-
-        await Assert.ThrowsAsync<StillProcessingException>(() => decorator.HandleAsync(query, CancellationToken.None));
-        handler.Gate.SetException(new InvalidOperationException("read model not ready"));
-        for (var attempt = 0; attempt < 100 && handler.Calls < 2; attempt++)
+        await Assert.ThrowsAsync<StillProcessingException>(() => _decorator.HandleAsync(_query, CancellationToken.None));
+        _handler.Gate.SetException(new InvalidOperationException("read model not ready"));
+        for (var attempt = 0; attempt < 100 && _handler.Calls < 2; attempt++)
         {
             await Task.Delay(20);
-            await Assert.ThrowsAsync<StillProcessingException>(() => decorator.HandleAsync(query, CancellationToken.None));
+            await Assert.ThrowsAsync<StillProcessingException>(() => _decorator.HandleAsync(_query, CancellationToken.None));
         }
 
         // A retry that finds the second run failed too starts a third, so two is the least.
-        Assert.True(handler.Calls >= 2);
+        Assert.True(_handler.Calls >= 2);
     }
 }
