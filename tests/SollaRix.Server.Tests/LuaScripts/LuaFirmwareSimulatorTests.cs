@@ -50,6 +50,20 @@ public class LuaFirmwareSimulatorTests : IDisposable
         throw new TimeoutException();
     }
 
+    /// <summary>What the runner streams of data.csv from line 1 up to now.</summary>
+    private static List<StreamDataResultItem> StreamFromLineOne(LuaFirmwareScriptRunner runner)
+    {
+        var stream = System.Threading.Channels.Channel.CreateUnbounded<StreamDataResultItem>();
+        runner.StartSteamData(new StartStreamData(Guid.Empty, runner.Configuration.ScriptExecutionId, "data.csv", 1), stream.Writer, CancellationToken.None);
+        var items = new List<StreamDataResultItem>();
+        while (stream.Reader.TryRead(out var item))
+        {
+            items.Add(item);
+        }
+
+        return items;
+    }
+
     private static async Task<ScriptExecutionOverviewDto> EndedAsync(IEnumerable<object> events)
     {
         ScriptExecutionOverviewDto[] Ended() => events.OfType<ScriptExecutionOverviewDto>().Where(o => o.ScriptExecutionEndType != null).ToArray();
@@ -72,13 +86,7 @@ public class LuaFirmwareSimulatorTests : IDisposable
         Assert.Equal(("data.csv", 3), (export.Name, export.LastLineNumber));
         Assert.Equal(new[] { "t", "U", "t_unix" }, export.FieldTypes.Select(f => f.Name));
 
-        var stream = System.Threading.Channels.Channel.CreateUnbounded<StreamDataResultItem>();
-        runner.StartSteamData(new StartStreamData(Guid.Empty, runner.Configuration.ScriptExecutionId, "data.csv", 1), stream.Writer, CancellationToken.None);
-        var items = new List<StreamDataResultItem>();
-        while (stream.Reader.TryRead(out var item))
-        {
-            items.Add(item);
-        }
+        var items = StreamFromLineOne(runner);
 
         // Position 1 skips the first row; the replay is followed by "live" and, as the script ended, the end of the file.
         Assert.Equal(new[] { 1L, 2L }, items.Where(i => i.Data != null).Select(i => i.Data!.Value.LineNumber));
@@ -100,13 +108,7 @@ public class LuaFirmwareSimulatorTests : IDisposable
 
         // Row 0 was transferred and dropped; the subscriber resumes after it at line 1.
         runner.MarkAsTransferred(runner.Configuration.ScriptExecutionId.Id, "data.csv", 0);
-        var stream = System.Threading.Channels.Channel.CreateUnbounded<StreamDataResultItem>();
-        runner.StartSteamData(new StartStreamData(Guid.Empty, runner.Configuration.ScriptExecutionId, "data.csv", 1), stream.Writer, CancellationToken.None);
-        var items = new List<StreamDataResultItem>();
-        while (stream.Reader.TryRead(out var item))
-        {
-            items.Add(item);
-        }
+        var items = StreamFromLineOne(runner);
 
         Assert.Equal(new[] { 1L, 2L }, items.Where(i => i.Data != null).Select(i => i.Data!.Value.LineNumber));
     }
