@@ -162,7 +162,7 @@ public sealed class ServerHostFixture : IDisposable
         while (root != null && !File.Exists(Path.Combine(root.FullName, "BatteryTestSystem.sln")))
             root = root.Parent;
 
-        return Path.Combine(root!.FullName, "001_SollaRixServer", "bin", configuration, framework, "SollaRix.Server.dll");
+        return Path.Combine(root!.FullName, "SollaRix.Server", "bin", configuration, framework, "SollaRix.Server.dll");
     }
 
     private void Stop()
