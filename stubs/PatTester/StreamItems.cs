@@ -1,5 +1,5 @@
 // Stand-in for a tester of the older protocol: the items its RenneTra streams carry, in the shapes
-// the server's controller reads them (032 StringMessage -> ResolvedMessage -> EventMessage): the
+// the server's controller reads them (SollaRix.Server.PatTester StringMessage -> ResolvedMessage -> EventMessage): the
 // item type names a device message class (only its last dot-separated part is looked up), the item
 // is that message as JSON; a "HeaderPayloadMessage" carries its header name and its payload as a
 // JSON string.

@@ -2,7 +2,7 @@
 // as the main board) carries its device information and channel lists; each of its four channel
 // boards has a stream named by the channel id, which carries the cell in it, its resets and the
 // runs of started scripts. A started script is not run: the channel streams rows (as the daemon's
-// simulated board does, 058) until it is reset.
+// simulated board does, NorraVio.Worker) until it is reset.
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;

@@ -66,7 +66,7 @@ public sealed class DaemonCollection : ICollectionFixture<DaemonHost>
 }
 
 /// <summary>
-/// 043's QueryTypeFinder scans the loaded assemblies once, at its first use; in the daemon every
+/// NorraVio.Core's QueryTypeFinder scans the loaded assemblies once, at its first use; in the daemon every
 /// module's assembly is loaded by then, and the scan is not meant to run twice at once. Tests of
 /// other classes may use it first and side by side with the daemon, so the daemon's assemblies are
 /// loaded and scanned as the test assembly starts.

@@ -23,7 +23,7 @@ namespace SollaRix.Server.Tests.Contexts;
 
 /// <summary>
 /// The server's event-sourced pipeline for one test: an event store and a read model database of
-/// its own, and a container with the command registrations of 001 ContainerModules/CommonModule
+/// its own, and a container with the command registrations of SollaRix.Server ContainerModules/CommonModule
 /// (open generic CommandHandler, validators, the log/cache/time span/validation decorators,
 /// DynamicHandler) and the store registrations of EventstoreModule and MongoDbModule.
 /// </summary>
@@ -55,9 +55,9 @@ public sealed class ContextTestKit : IAsyncDisposable
         builder.RegisterInstance(StoreTestKit.Mediator()).As<IMediator>();
         builder.RegisterInstance(connection).As<IEventStoreConnection>();
         builder.RegisterInstance(typeResolver).As<IDictionary<string, Type>>();
-        // EventstoreModule's repository; looked up by name while 027 still lists it as left out.
+        // EventstoreModule's repository; looked up by name while SollaRix.Server.Eventstore still lists it as left out.
         var repository = Type.GetType("SollaRix.Server.Eventstore.Persistance.Commands.AggregateRepository, SollaRix.Server.Eventstore")
-                         ?? throw new InvalidOperationException("027 AggregateRepository is not in the build.");
+                         ?? throw new InvalidOperationException("SollaRix.Server.Eventstore AggregateRepository is not in the build.");
         builder.RegisterType(repository).As<IAggregateRepository>();
         builder.RegisterInstance(kit.Database).As<IMongoDatabase>();
         builder.RegisterGeneric(typeof(MongoReadModelRepository<>)).As(typeof(IReadModelReader<>));

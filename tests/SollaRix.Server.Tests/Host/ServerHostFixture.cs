@@ -9,7 +9,7 @@ using SollaRix.Server.Tests.Postgres;
 namespace SollaRix.Server.Tests.Host;
 
 /// <summary>
-/// The real SollaRix server (001's build output) started as its own process on a free loopback
+/// The real SollaRix server (SollaRix.Server's build output) started as its own process on a free loopback
 /// port, with a fresh PostgreSQL database (see PostgresFixture) and its event store and read model
 /// database in a temp folder; it counts as started once its database is migrated, and may be
 /// restarted on the same database and folders.
@@ -151,7 +151,7 @@ public sealed class ServerHostFixture : IDisposable
     }
 
     /// <summary>
-    /// 001's own output folder, in the configuration the tests were built in.
+    /// SollaRix.Server's own output folder, in the configuration the tests were built in.
     /// </summary>
     private static string FindServerDll()
     {

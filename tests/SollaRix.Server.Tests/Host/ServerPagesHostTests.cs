@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 namespace SollaRix.Server.Tests.Host;
 
 /// <summary>
-/// The server's own pages (001 src/Pages), asked as a browser asks them.
+/// The server's own pages (SollaRix.Server src/Pages), asked as a browser asks them.
 /// </summary>
 [Collection("server host")]
 public class ServerPagesHostTests(ServerHostFixture host)

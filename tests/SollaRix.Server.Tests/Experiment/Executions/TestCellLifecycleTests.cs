@@ -11,7 +11,7 @@ using SollaRix.Server.Tests.Contexts;
 namespace SollaRix.Server.Tests.Experiment.Executions;
 
 /// <summary>
-/// A test cell through the command pipeline as 001 registers it: each command reloads the cell from
+/// A test cell through the command pipeline as SollaRix.Server registers it: each command reloads the cell from
 /// the event store, so its state machine has to survive the stored JSON.
 /// </summary>
 public class TestCellLifecycleTests

@@ -22,7 +22,7 @@ namespace SollaRix.Server.Tests.Experiment.Queries;
 
 /// <summary>
 /// Commands through the server's pipeline, events through the read model builders, answers through
-/// the query handlers, as 001 registers them.
+/// the query handlers, as SollaRix.Server registers them.
 /// </summary>
 public class ExperimentQueryTests
 {
