@@ -13,7 +13,7 @@ using SollaRix.Server.Infrastructure.Postgresql.Migrations;
 using SollaRix.Server.Tests.Postgres;
 using SollaRix.Server.Utils.Server.Database;
 
-namespace SollaRix.Server.Tests.Domain1;
+namespace SollaRix.Server.Tests.Domain;
 
 [Collection("postgres")]
 public class TestCellValidationTests(PostgresFixture postgres)

@@ -6,7 +6,7 @@ using SollaRix.Server.Domain.Systems.Contract.BackgroundJobs;
 using SollaRix.Server.Domain.Systems.MaintenanceTasks;
 using SollaRix.Server.Utils.Common.CQRS;
 
-namespace SollaRix.Server.Tests.Domain1;
+namespace SollaRix.Server.Tests.Domain;
 
 public class BackgroundJobSchedulerTests
 {

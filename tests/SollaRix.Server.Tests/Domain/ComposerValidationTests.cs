@@ -4,7 +4,7 @@ using SollaRix.Server.Domain.Common.Contract.ComposerContents.Models;
 using SollaRix.Server.Domain.Common.Contract.Scripts;
 using SollaRix.Server.Utils.Common.Json;
 
-namespace SollaRix.Server.Tests.Domain1;
+namespace SollaRix.Server.Tests.Domain;
 
 public class ComposerValidationTests
 {

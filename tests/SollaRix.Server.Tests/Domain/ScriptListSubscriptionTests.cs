@@ -8,7 +8,7 @@ using SollaRix.Server.Domain.Scripts.Contract.Requests;
 using SollaRix.Server.Notifications;
 using SollaRix.Server.Utils.Common.CQRS;
 
-namespace SollaRix.Server.Tests.Domain2;
+namespace SollaRix.Server.Tests.Domain;
 
 /// <summary>
 /// The Test Scripts list's subscription: an edited script is re-queried through the list's single query

@@ -1,6 +1,6 @@
 using SollaRix.Server.Domain.Common.Contract.DynamicFields;
 
-namespace SollaRix.Server.Tests.Domain1;
+namespace SollaRix.Server.Tests.Domain;
 
 public class TestCellCompositionTests
 {

@@ -14,7 +14,7 @@ using SollaRix.Server.Domain.Controller.Settings;
 using SollaRix.Server.PatTester.Controller.Connections;
 using SollaRix.Server.Utils.Common.Results;
 
-namespace SollaRix.Server.Tests.Domain1;
+namespace SollaRix.Server.Tests.Domain;
 
 /// <summary>
 /// The SollaRix test project does not load the NorraVio daemon, so the daemon's hub `/controller`

@@ -1,6 +1,6 @@
 using SollaRix.Server.Domain.Scripts.LuaScripts.Checkers;
 
-namespace SollaRix.Server.Tests.Domain2;
+namespace SollaRix.Server.Tests.Domain;
 
 public class LuaScriptCheckerTests
 {

@@ -6,7 +6,7 @@ using SollaRix.Server.Domain.Chambers.Chambers.Runtime.Scripts;
 using SollaRix.Server.Domain.Chambers.Models;
 using SollaRix.Server.Utils.Common.CQRS;
 
-namespace SollaRix.Server.Tests.Domain1;
+namespace SollaRix.Server.Tests.Domain;
 
 public class RuntimeTemperatureControllerTests
 {

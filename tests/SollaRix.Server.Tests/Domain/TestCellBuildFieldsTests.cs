@@ -2,7 +2,7 @@ using SollaRix.Server.Domain.Common.Contract.TestCells;
 using SollaRix.Server.Domain.TestCells.TestCells;
 using SollaRix.Server.Domain.TestCells.TestCells.Models;
 
-namespace SollaRix.Server.Tests.Domain1;
+namespace SollaRix.Server.Tests.Domain;
 
 public class TestCellBuildFieldsTests
 {

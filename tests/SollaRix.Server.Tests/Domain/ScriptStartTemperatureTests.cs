@@ -8,7 +8,7 @@ using SollaRix.Server.Tests.Measurements;
 using SollaRix.Server.Tests.Postgres;
 using SollaRix.Server.Utils.Server.Database;
 
-namespace SollaRix.Server.Tests.Domain2;
+namespace SollaRix.Server.Tests.Domain;
 
 [Collection("postgres")]
 public class ScriptStartTemperatureTests(PostgresFixture postgres)

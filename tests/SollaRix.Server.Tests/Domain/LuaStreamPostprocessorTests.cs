@@ -1,7 +1,7 @@
 using Microsoft.Extensions.Logging.Abstractions;
 using SollaRix.Server.Domain.Scripts.LuaScripts.Postprocessors;
 
-namespace SollaRix.Server.Tests.Domain2;
+namespace SollaRix.Server.Tests.Domain;
 
 public class LuaStreamPostprocessorTests
 {

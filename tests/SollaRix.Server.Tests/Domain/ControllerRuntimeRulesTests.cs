@@ -16,7 +16,7 @@ using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Results;
 using SollaRix.Server.Utils.Server.StreamControl;
 
-namespace SollaRix.Server.Tests.Domain1;
+namespace SollaRix.Server.Tests.Domain;
 
 public class ControllerRuntimeRulesTests
 {

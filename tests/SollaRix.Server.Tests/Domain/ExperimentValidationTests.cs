@@ -6,7 +6,7 @@ using SollaRix.Server.Domain.Experiments.Definition.Validators;
 using SollaRix.Server.Domain.Experiments.Execution.ExecutionControl;
 using SollaRix.Server.Domain.Measurements.Contract.DataCollectors;
 
-namespace SollaRix.Server.Tests.Domain2;
+namespace SollaRix.Server.Tests.Domain;
 
 public class ExperimentValidationTests
 {

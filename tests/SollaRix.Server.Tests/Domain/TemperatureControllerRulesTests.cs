@@ -5,7 +5,7 @@ using SollaRix.Server.Domain.Chambers.Contract.TemperatureControllers.Requests;
 using SollaRix.Server.Domain.Chambers.Contract.TemperatureControllerScripts;
 using SollaRix.Server.Domain.Chambers.Models;
 
-namespace SollaRix.Server.Tests.Domain1;
+namespace SollaRix.Server.Tests.Domain;
 
 public class TemperatureControllerRulesTests
 {

@@ -1,7 +1,7 @@
 using SollaRix.Server.Domain.Measurements.Contract.ScriptLogs;
 using SollaRix.Server.Domain.Measurements.Requests;
 
-namespace SollaRix.Server.Tests.Domain2;
+namespace SollaRix.Server.Tests.Domain;
 
 public class LogSeverityTests
 {

@@ -3,7 +3,7 @@ using SollaRix.Server.Domain.Integrations.Contract.Import;
 using SollaRix.Server.Domain.Integrations.Integration.Export;
 using SollaRix.Server.Domain.Integrations.Integration.Import;
 
-namespace SollaRix.Server.Tests.Domain2;
+namespace SollaRix.Server.Tests.Domain;
 
 public class IntegrationCsvTests
 {
