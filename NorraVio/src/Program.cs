@@ -156,7 +156,7 @@ namespace NorraVio
             .UseConfiguration(Configuration)
             .ConfigureServices(services => { services.AddAutofac(); })
             .UseSetting(WebHostDefaults.DetailedErrorsKey, "true")
-            // Serves the 057 UI from the build output in every environment (a published build has it in wwwroot)
+            // Serves the UI (NorraVio.WebUi) from the build output in every environment (a published build has it in wwwroot)
             .UseStaticWebAssets()
             .UseKestrel(k => {
                 var section = Configuration.GetSection("Certificate");
