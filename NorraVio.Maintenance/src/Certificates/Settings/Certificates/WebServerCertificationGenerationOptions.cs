@@ -1,11 +1,19 @@
+using System.Diagnostics.CodeAnalysis;
+
 namespace NorraVio.Maintenance.Certificates.Settings.Certificates;
 
-public class WebServerCertificationGenerationOptions
+/// <summary>
+/// Options that describe how web server certificates should be generated.
+/// </summary>
+public record WebServerCertificationGenerationOptions
 {
-    /// <summary>
-    /// Trimmed and joined with host name and timestamp to form the server common name.
-    /// </summary>
-    public required string CommonNamePrefix { get; set; }
+   /// <summary>
+   /// The common name prefix that should be used for generated certificates.
+   /// </summary>
+   public required string CommonNamePrefix { get; set; }
 
-    public required CertificateCaSettings Ca { get; set; }
+   /// <summary>
+   /// The <see cref="CertificateCaSettings" /> that were used when the certificates associated with this instance were initially generated.
+   /// </summary>
+   public required CertificateCaSettings Ca { get; set; }
 }
