@@ -57,7 +57,7 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
             { "LogFileName", input.ChannelTag.GenerateChannelName().ToSimpleFileName() },
         });
         _fluentFtdi = fluentFtdi;
-        ((IDisposable)_fluentFtdi).DisposeWith(_hardwareCommunicationDisposable);
+        _fluentFtdi.DisposeWith(_hardwareCommunicationDisposable);
     }
 
     public int CommandSequenceLength => _commandSequences.Count;
@@ -319,7 +319,7 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
                 
                 if (!sleepTime)
                 {
-                    Thread.Sleep((int)_input.ProcessCycleWait);
+                    Thread.Sleep(_input.ProcessCycleWait);
                 }
             }
         }
