@@ -967,14 +967,13 @@ public class ControllerActor : Actor
   var isNew = this.State.TemperatureControllers.TryGetValueOrNull(message.ChannelTag.Id) == null;
   var chamber = this.State.TemperatureControllers.TryGetValueOrCreate(message.ChannelTag.Id, () =>
   {
-   var chamber = new AllChannelTemperatureControllerState()
+   return new AllChannelTemperatureControllerState()
    {
     Type = TemperatureControllerType.I16Chamber,
     AssignmentMode = TemperatureControllerAssignmentMode.Automatic,
     TemperatureControllerId = message.ChannelTag.Id,
     TemperatureControllerName = "Chamber",
    };
-   return chamber;
   });
 
   // A missing temperature is stored as 0. Changes smaller than 0.00001 are ignored.

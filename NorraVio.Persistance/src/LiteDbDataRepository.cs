@@ -410,10 +410,8 @@ public class LiteDbDataRepository : IDataRepository
         var to = ComputeUniqueId(header, toLineNumber);
 
         // The line with the highest line number in the window is the last.
-        var result = _data.Find(Query.Between(nameof(ScriptExecutionOutputLine.UniqueIndex), from, to))
+        return _data.Find(Query.Between(nameof(ScriptExecutionOutputLine.UniqueIndex), from, to))
             .MaxBy(i => i.LineNumber);
-
-        return result;
     }
 
     public ScriptExecution[] GetAllScripts()

@@ -88,9 +88,7 @@ public class CertificateStore
     private static string GetCurrentUserName()
     {
         var currentIdentity = WindowsIdentity.GetCurrent();
-        var currentUser = currentIdentity.Name;
-
-        return currentUser;
+        return currentIdentity.Name;
     }
 
     /// <summary>

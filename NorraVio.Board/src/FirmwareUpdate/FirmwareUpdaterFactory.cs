@@ -17,7 +17,6 @@ public class FirmwareUpdaterFactory(
 {
     public IFirmwareUpdater Create(FirmwareUpdaterInput input)
     {
-        var f = new FirmwareUpdater(logger, repository, fluentFtdiFactory.Invoke(), fluentUpdaterFactory.Invoke(), input);
-        return f;
+        return new FirmwareUpdater(logger, repository, fluentFtdiFactory.Invoke(), fluentUpdaterFactory.Invoke(), input);
     }
 }

@@ -29,26 +29,22 @@ public static class DtoExtensions
     public static TemperatureControllerInChannelStateDto? ToDto(this ChamberInChannelState chamber)
     {
         if (chamber is null) return null;
-        var dto = new TemperatureControllerInChannelStateDto()
+        return new TemperatureControllerInChannelStateDto()
         {
             TemperatureControllerId = chamber.TemperatureControllerId,
             TemperatureControllerName = chamber.TemperatureControllerName,
             Current = chamber.Current?.ToDto(),
             IsFixed = chamber.IsFixed
         };
-
-        return dto;
     }
 
     public static TemperatureControllerInChannelCurrentDto ToDto(this TemperatureControllerInChannelCurrentState current)
     {
-        var result = new TemperatureControllerInChannelCurrentDto()
+        return new TemperatureControllerInChannelCurrentDto()
         {
             CurrentTemperature = current.CurrentTemperature,
             SetPointTemperature = current.SetPointTemperature
         };
-
-        return result;
     }
 
     public static FirmwareDto? ToFirmwareDto(this FirmwareState firmware)
@@ -141,7 +137,7 @@ public static class DtoExtensions
     {
         if (chamber is null) return null;
 
-        var dto = new TemperatureControllerDto()
+        return new TemperatureControllerDto()
         {
             TemperatureControllerId = chamber.TemperatureControllerId,
             TemperatureControllerName = chamber.TemperatureControllerName,
@@ -150,8 +146,6 @@ public static class DtoExtensions
             AssignmentMode = chamber.AssignmentMode.ToDto(),
             Type = chamber.Type.ToDto()
         };
-
-        return dto;
     }
 
     /// <summary>

@@ -132,8 +132,7 @@ public class BoardCollection : IBoardCollection, IAsyncDisposable
 
     public ChannelTag[] GetChannelTags(string devPath)
     {
-        var tags = _boards.Keys.Where(i => i.Path == devPath).ToArray();
-        return tags;
+        return _boards.Keys.Where(i => i.Path == devPath).ToArray();
     }
 
     public async Task CreatedSimulatedBoardAndStartAsync(ChannelTag tag)

@@ -102,10 +102,8 @@ public class TemperatureControllerCollection : ITemperatureControllerCollection,
     public TemperatureControllerTag? GetTemperatureControllerTag(string devPath)
     {
         // SingleOrDefault throws if two tags share the same DevPath.
-        var temperatureController = _temperatureControllers.Keys
+        return _temperatureControllers.Keys
             .SingleOrDefault(item => item.DevPath == devPath);
-
-        return temperatureController;
     }
 
     private ITemperatureControllerConnection? GetTemperatureControllerConnection(Guid id)
@@ -113,9 +111,7 @@ public class TemperatureControllerCollection : ITemperatureControllerCollection,
         var temperatureControllerTag = _temperatureControllers.Keys
             .SingleOrDefault(item => item.Id == id);
         
-        var temperatureControllerConnection = _temperatureControllers.TryGetValueOrNull(temperatureControllerTag);
-
-        return temperatureControllerConnection;
+        return _temperatureControllers.TryGetValueOrNull(temperatureControllerTag);
     }
 
     public async ValueTask DisposeAsync()

@@ -14,10 +14,8 @@ public class StatusService(ILogger<StatusService> logger, ControllerActor contro
     /// </summary>
     public async Task<CompleteControllerDto> GetStatusAsync()
     {
-        CompleteControllerDto state = await _controllerState
+        return await _controllerState
             .AskAsync<GetDeviceState, CompleteControllerDto>(new GetDeviceState())
             .ConfigureAwait(false);
-
-        return state;
     }
 }

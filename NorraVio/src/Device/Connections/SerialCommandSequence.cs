@@ -72,8 +72,7 @@ namespace NorraVio.Device.Connections
 
         public static SerialCommandSequence Create()
         {
-            var sequence = new SerialCommandSequence();
-            return sequence;
+            return new SerialCommandSequence();
         }
 
         public static SerialCommandSequence Create(string command)

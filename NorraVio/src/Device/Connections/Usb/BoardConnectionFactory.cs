@@ -55,15 +55,13 @@ public class BoardConnectionFactory : IBoardConnectionFactory
     public IBoardConnection Create(ChannelTag id)
     {
         var input = new BoardConnectionInput(id, _heartbeatSettings.HeartbeatInterval);
-        var boardConnection = new BoardConnection(
+        return new BoardConnection(
             input,
             _logger,
             _hardwareCommunicationFactory.Invoke(),
             _firmwareDetectorFactory.Invoke(),
             _boardMessageDecoder,
             _firmwareUpdaterFactory.Invoke());
-
-        return boardConnection;
     }
 
     /// <summary>
@@ -74,14 +72,12 @@ public class BoardConnectionFactory : IBoardConnectionFactory
     {
         var input = new BoardConnectionInput(id, _heartbeatSettings.HeartbeatInterval);
 
-        var boardConnection = new SimulatedBoardConnection(
+        return new SimulatedBoardConnection(
             _simulatedBoardSettings,
             _simulatedBoardLogger.Invoke())
         {
             Input = input, State = new UsbConnectionState(input.ChannelTag, string.Empty, BoardTypeEnum.Simulated),
             ChannelTag = id
         };
-
-        return boardConnection;
     }
 }

@@ -23,9 +23,7 @@ namespace NorraVio.Device.Connections.Usb
         {
             // The delegate is invoked on every call, so creating two connections for the same tag
             // gives two separate FTDI objects.
-            var connection = new TemperatureControllerConnection(temperatureControllerTag, _fluentFtdiFunc.Invoke(), _connectionLogger);
-
-            return connection;
+            return new TemperatureControllerConnection(temperatureControllerTag, _fluentFtdiFunc.Invoke(), _connectionLogger);
         }
     }
 }
