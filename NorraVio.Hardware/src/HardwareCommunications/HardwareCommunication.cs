@@ -311,13 +311,13 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
         {
             while (!token.IsCancellationRequested)
             {
-                var sleepTime = ReadData(_fluentFtdi);
+                var moreBytesWaiting = ReadData(_fluentFtdi);
                 if (IsInitialized)
                 {
                     WriteAllCommands(_fluentFtdi);
                 }
                 
-                if (!sleepTime)
+                if (!moreBytesWaiting)
                 {
                     Thread.Sleep(_input.ProcessCycleWait);
                 }
