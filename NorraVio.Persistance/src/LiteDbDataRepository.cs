@@ -275,7 +275,7 @@ public class LiteDbDataRepository : IDataRepository
     /// </summary>
     public int DeleteFewOutputDataUntil(ScriptExecutionId scriptExecutionId, string fileName, long untilLineNumber)
     {
-        var sw1 = Stopwatch.StartNew();
+        var totalStopwatch = Stopwatch.StartNew();
         var output = _header.Find(i => i.ScriptExecutionId == scriptExecutionId).ToList()
             .FirstOrDefault(i => i.FileName == fileName);
         long[] ids;
@@ -299,7 +299,7 @@ public class LiteDbDataRepository : IDataRepository
         DeleteLinesFastInTransactionById(ids);
         sw.Stop();
 
-        sw1.Stop();
+        totalStopwatch.Stop();
 
         return ids.Length;
     }

@@ -191,9 +191,9 @@ public class WorkerBoard : IWorkerBoard
             }
         }
 
-        if (_currentWork is T work1 && filter(work1))
+        if (_currentWork is T currentWork && filter(currentWork))
         {
-            await func(work1, _boardConnection).ConfigureAwait(false);
+            await func(currentWork, _boardConnection).ConfigureAwait(false);
         }
     }
 
@@ -230,9 +230,9 @@ public class WorkerBoard : IWorkerBoard
         // The running task is not stopped here: a technical reset is sent whose reason is picked
         // up by the board message handling, which stops or cancels it and moves on to the next
         // task.
-        if (_currentWork is T work2)
+        if (_currentWork is T currentWork)
         {
-            if (filter(work2))
+            if (filter(currentWork))
             {
                 if (abort)
                 {

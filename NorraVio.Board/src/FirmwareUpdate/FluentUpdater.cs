@@ -322,9 +322,9 @@ public sealed class FluentUpdater : IFluentUpdater
     /// </summary>
     private static byte[] CreateCommand(StmCommand command, bool includeChecksum = true)
     {
-        var command1 = (byte)command;
+        var commandByte = (byte)command;
         var b = new byte[includeChecksum ? 2 : 1];
-        b[0] = command1;
+        b[0] = commandByte;
         if (includeChecksum) b[1] = ComputeChecksum(b, 0, 1);
 
         return b;

@@ -54,8 +54,8 @@ public class ChannelTag : IEquatable<ChannelTag>
         TesterSerialNumber = spSerial[2];
         // Same description and short serial always give the same Id, e.g. "PAM32_V23_A0009 A" with
         // "5" hashes "PAM32_V23_A0009 A-5".
-        var desc2 = $"{description}-{serialNumberShort}";
-        Id = DeterministicGuid.Create(DeterministicGuid.PatTesterNameSpace, desc2);
+        var descriptionAndSerial = $"{description}-{serialNumberShort}";
+        Id = DeterministicGuid.Create(DeterministicGuid.PatTesterNameSpace, descriptionAndSerial);
         StreamName = Id.ToString("N");
         _toString = $"{Description}-{SerialNumberShort}";
     }

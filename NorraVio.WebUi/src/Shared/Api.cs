@@ -70,10 +70,10 @@ public class Api
             .AppendQueryParam("type", request.GetType().Name)
             .AppendQueryParam("request", request.Serialize());
 
-        var x = await _client.GetAsync(url).ConfigureAwait(false);
-        x.EnsureSuccessStatusCode();
+        var responseMessage = await _client.GetAsync(url).ConfigureAwait(false);
+        responseMessage.EnsureSuccessStatusCode();
 
-        return (await x.Content.ReadAsStringAsync().ConfigureAwait(false))
+        return (await responseMessage.Content.ReadAsStringAsync().ConfigureAwait(false))
             .Deserialize<TResult>();
     }
 

@@ -53,8 +53,8 @@ public class LoggingController : ControllerBase
                     }
                 }
             }
-            FileStream fs2 = new FileStream(zipFile, FileMode.Open, FileAccess.Read, FileShare.None, 4096, FileOptions.DeleteOnClose);
-            return File(fs2, "application/octet-stream", $"pat-tester-logfiles-{DateTime.Now:yyyy-MM-dd}.zip");
+            FileStream zipFileStream = new FileStream(zipFile, FileMode.Open, FileAccess.Read, FileShare.None, 4096, FileOptions.DeleteOnClose);
+            return File(zipFileStream, "application/octet-stream", $"pat-tester-logfiles-{DateTime.Now:yyyy-MM-dd}.zip");
         }
         catch (Exception e)
         {

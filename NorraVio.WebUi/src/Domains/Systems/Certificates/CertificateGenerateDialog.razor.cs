@@ -98,15 +98,15 @@ public class CertificateGenerateDialog : HxDialogBase<bool>
 	{
 		// The last argument is the text describing this action. The call returns a bool rather
 		// than throwing for failures.
-		bool b = await Api.ErrorHandledPostToActorAsync(NorraVio.Core.Message.ServerMessageTarget.Maintenance, new GenerateHttpsCertificate
+		bool succeeded = await Api.ErrorHandledPostToActorAsync(NorraVio.Core.Message.ServerMessageTarget.Maintenance, new GenerateHttpsCertificate
 		{
 			CommonNamePrefix = _subject
 		}, "generate and apply certificate from certificate store").ConfigureAwait(continueOnCapturedContext: false);
 		// Only success closes the dialog with true. On failure it stays open with the typed prefix
 		// so the user can retry or cancel.
-		if (b)
+		if (succeeded)
 		{
-			await HideAsync(b).ConfigureAwait(continueOnCapturedContext: false);
+			await HideAsync(succeeded).ConfigureAwait(continueOnCapturedContext: false);
 		}
 	}
 
