@@ -49,7 +49,7 @@ public class CertificateUploadDialog : ComponentBase {
 			// The accept filter only narrows the browser picker; the chosen file's type and
 			// content are not checked here.
 			__builder2.AddComponentParameter(16, "accept", "*.crt");
-			__builder2.AddComponentParameter(17, "OnChange", (EventCallback<InputFileChangeEventArgs>)EventCallback.Factory.Create<InputFileChangeEventArgs>(this, LoadCertFile));
+			__builder2.AddComponentParameter(17, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, LoadCertFile));
 			__builder2.CloseComponent();
 			if (_certFile != null) {
 				__builder2.OpenElement(18, "div");
@@ -70,7 +70,7 @@ public class CertificateUploadDialog : ComponentBase {
 			__builder2.AddComponentParameter(28, "class", "form-control");
 			__builder2.AddComponentParameter(29, "id", "keyFile");
 			__builder2.AddComponentParameter(30, "accept", "*.key");
-			__builder2.AddComponentParameter(31, "OnChange", (EventCallback<InputFileChangeEventArgs>)EventCallback.Factory.Create<InputFileChangeEventArgs>(this, LoadKeyFile));
+			__builder2.AddComponentParameter(31, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, LoadKeyFile));
 			__builder2.CloseComponent();
 			if (_keyFile != null) {
 				__builder2.OpenElement(32, "div");

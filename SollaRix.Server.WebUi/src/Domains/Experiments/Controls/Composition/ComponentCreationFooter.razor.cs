@@ -29,14 +29,14 @@ public class ComponentCreationFooter : ComponentBase
 		// handler finishes, this footer is also re-rendered. The click's MouseEventArgs is not
 		// passed on to the parent.
 		builder.AddComponentParameter(5, "OnClick", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, OnCreateAndApply)));
-		builder.AddComponentParameter(6, "Color", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Havit.Blazor.Components.Web.Bootstrap.ThemeColor>((global::Havit.Blazor.Components.Web.Bootstrap.ThemeColor)ThemeColor.Primary));
+		builder.AddComponentParameter(6, "Color", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Havit.Blazor.Components.Web.Bootstrap.ThemeColor>(ThemeColor.Primary));
 		builder.CloseComponent();
 		// This whitespace text node sits between the two buttons in the flex row.
 		builder.AddMarkupContent(7, "\n\n\t");
 		builder.OpenComponent<ElButton>(8);
 		builder.AddComponentParameter(9, "Text", (object)"Cancel");
 		builder.AddComponentParameter(10, "OnClick", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, OnCancel)));
-		builder.AddComponentParameter(11, "Color", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Havit.Blazor.Components.Web.Bootstrap.ThemeColor>((global::Havit.Blazor.Components.Web.Bootstrap.ThemeColor)ThemeColor.Light));
+		builder.AddComponentParameter(11, "Color", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Havit.Blazor.Components.Web.Bootstrap.ThemeColor>(ThemeColor.Light));
 		builder.CloseComponent();
 		builder.CloseElement();
 	}
