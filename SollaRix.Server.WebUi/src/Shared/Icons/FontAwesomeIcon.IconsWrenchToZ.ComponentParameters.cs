@@ -10,7 +10,7 @@ namespace SollaRix.Server.WebUi.Shared.Icons
 		/// Style class written before Name in the rendered class list, so every preset glyph uses
 		/// the light style unless set.
 		/// </summary>
-		public string Type { get; set; } = "fa-light";
+		public string Type { get; set; } = FaLight;
 		/// <summary>
 		/// Set only inside this class; the renderer turns the Center default into
 		/// "el-overlay-center".
