@@ -161,7 +161,7 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
                     var type = _typeFinder.FindType(i.ValueType);
                     if (type == null)
                         throw new Exception("Type for ValueType not found " + i.ValueType);
-                    var result = new ParsedEntityListEvent
+                    return new ParsedEntityListEvent
                     {
                         ValueType = type,
                         Set = i.Set?.Select(item => Parse(item, type)).ToArray() ?? [],
@@ -172,7 +172,6 @@ public class ServerConnection : IServerConnection, IAsyncDisposable
                         TotalCount = i.TotalCount,
                         ServerProcessingMilliseconds = i.ServerDurationMilliseconds
                     };
-                    return result;
                 }, "Parse entity event from server")
                 .Subscribe(observer);
 

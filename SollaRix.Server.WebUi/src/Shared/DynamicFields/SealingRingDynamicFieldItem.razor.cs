@@ -189,12 +189,10 @@ public class SealingRingDynamicFieldItem : ComponentBase
         // A failed query shows an empty list instead of an error inside the dropdown.
         var foundMaterials = fetchMaterialsResult.Value?.Items ?? [];
 
-        SearchBoxDataProviderResult<SealingRingDto> searchResult = new()
+        return new SearchBoxDataProviderResult<SealingRingDto>
         {
             Data = foundMaterials
         };
-
-        return searchResult;
     }
 
     /// <summary>

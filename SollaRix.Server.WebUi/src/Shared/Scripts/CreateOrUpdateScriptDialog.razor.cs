@@ -300,14 +300,13 @@ public class CreateOrUpdateScriptDialog : ComponentBase
 	/// </summary>
 	private static IScriptTarget GetExperimentScriptTarget(CreateOrUpdateExperimentScriptInput input)
 	{
-		var target = new ExperimentScriptTarget
+		return new ExperimentScriptTarget
 		{
 			ExperimentId = input.ExperimentId,
 			ExperimentInitialName = input.ExperimentInitialName,
 			ExperimentCellGroupId = input.CellGroupId,
 			ExperimentCellGroupInitialName = input.CellGroupInitialName,
 		};
-		return target;
 	}
 
 	public record CreateOrUpdateScriptOutput(string Name, string Description);

@@ -588,7 +588,7 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 		// Slot priority: first a slot whose SlotId equals the focus id, then a slot whose script
 		// execution has that id, then the first slot. The final First() throws when the data view
 		// has no slots.
-		var primarySlot =
+		return
 			_dataView.Slots.FirstOrDefault(i =>
 			{
 				var s = i.SlotId;
@@ -600,7 +600,6 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 			}) ??
 			_dataView.Slots.FirstOrDefault(i => i.ScriptExecution?.ScriptExecutionId == FocusOnScriptExecutionOrSlotId) ??
 			_dataView.Slots.First();
-		return primarySlot;
 	}
 
 	private async Task OnAddSeriesAsync()

@@ -66,8 +66,7 @@ public class DataViewScriptExecutionStatusDialog : ComponentBase, IDialog<DataVi
         var result = await _dialog.ShowAsync(request).ConfigureAwait(false);
         // Any dialog result maps to true, since this dialog only reports status and has nothing to
         // confirm or cancel.
-        var boolResult = result.ToChangedTypeElDialogResult(_ => true);
-        return boolResult;
+        return result.ToChangedTypeElDialogResult(_ => true);
     }
 
     /// <summary>

@@ -35,12 +35,11 @@ public partial class EditChartFilterDialog : ComponentBase
 		// latest ShowAsync.
 		DataProvider.QueryFactory = (search, _) =>
 		{
-			var query = new ListChartsTemplatesQuery
+			return new ListChartsTemplatesQuery
 			{
 				Filter = search?.Term,
 				TypeFilter = _dataViewType
 			};
-			return query;
 		};
 	}
 

@@ -38,25 +38,21 @@ public static class ChartExtensions
 
     public static string CreateChartTitlePart1(this ChartSettingsDto settings, DataViewDto dataView)
     {
-        var autoName = dataView.Type == DataViewTypeDto.SingleCell
+        return dataView.Type == DataViewTypeDto.SingleCell
             ? settings.Series.Select(i => i.ResolvedYName.OrIfNullOrWhiteSpace(i.GetDefaultSeriesName(settings, dataView))
                                           ?? "").Distinct()
                 .JoinBy(" | ")
             : settings.Series.Select(i => i.Name.OrIfNullOrWhiteSpace(i.YField.LabelSuggestion) ?? "").Distinct()
                 .JoinBy(" | ");
-            
-        return autoName;
     }
 
     public static string CreateChartTitlePart2(this ChartSettingsDto settings, DataViewDto dataView)
     {
         // Only distinct X labels are kept, because grouping happens before the keys are joined.
-        var autoName = settings.Series
+        return settings.Series
                 .GroupBy(i => i.XField.LabelSuggestion)
                 .Select(i => i.Key ?? "")
                 .JoinBy(" | ");
-            
-        return autoName;
     }
 
     public static string CreateChartTitlePart3(this ChartSettingsDto settings)
