@@ -592,11 +592,11 @@ public class CreateOrEditChartDialog : ComponentBase, IDialog<CreateOrEditChartD
 			_dataView.Slots.FirstOrDefault(i =>
 			{
 				var s = i.SlotId;
-				var f2 = FocusOnScriptExecutionOrSlotId;
+				var focusId = FocusOnScriptExecutionOrSlotId;
 				// Without a focus id, the SlotId match never succeeds, and the search moves on to
 				// the script execution match.
-				if (!f2.HasValue) return false;
-				return s == f2.GetValueOrDefault();
+				if (!focusId.HasValue) return false;
+				return s == focusId.GetValueOrDefault();
 			}) ??
 			_dataView.Slots.FirstOrDefault(i => i.ScriptExecution?.ScriptExecutionId == FocusOnScriptExecutionOrSlotId) ??
 			_dataView.Slots.First();

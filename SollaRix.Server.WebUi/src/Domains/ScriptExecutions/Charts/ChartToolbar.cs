@@ -38,35 +38,35 @@ public class ChartToolbar : ComponentBase
 			OnEdit.InvokeAsync(ViewModel.Chart.Id).ConfigureAwait(continueOnCapturedContext: false);
 		}));
 		__builder.OpenElement(3, "div");
-		FontAwesomeIcon value;
-		ThemeColor value2 = ThemeColor.Secondary;
+		FontAwesomeIcon filterIcon;
+		ThemeColor filterColor = ThemeColor.Secondary;
 		// The global filter takes precedence over the local one for the icon: an enabled global
 		// filter with at least one entry shows the multi-filter icon even when a local filter is
 		// also active. An enabled filter with an empty list counts as no filter.
 		if ((ViewModel.AreaUiSettings.GlobalFilter?.IsEnabled ?? false) && ViewModel.AreaUiSettings.GlobalFilter.Filters.Any())
 		{
-			value = FontAwesomeIcon.Filters;
+			filterIcon = FontAwesomeIcon.Filters;
 		}
 		else if ((ViewModel.UiSettings.LocalFilter?.IsEnabled ?? false) && ViewModel.UiSettings.LocalFilter.Filters.Any())
 		{
-			value = FontAwesomeIcon.Filter;
+			filterIcon = FontAwesomeIcon.Filter;
 		}
 		else
 		{
 			// Neither filter applies, so the button is drawn with a crossed icon in a lighter
 			// color.
-			value = FontAwesomeIcon.FilterSlash;
-			value2 = ThemeColor.Light;
+			filterIcon = FontAwesomeIcon.FilterSlash;
+			filterColor = ThemeColor.Light;
 		}
 
 		__builder.OpenComponent<ElButton>(4);
-		__builder.AddComponentParameter(5, "Icon", value);
+		__builder.AddComponentParameter(5, "Icon", filterIcon);
 		// Filter controls and the format switchers are hidden in screenshot mode, leaving only the
 		// title.
 		__builder.AddComponentParameter(6, "CssClass", "hide-in-screenshot-mode");
 		__builder.AddComponentParameter(7, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnOpenFilterAsync));
 		__builder.AddComponentParameter(8, "Size", ButtonSize.Small);
-		__builder.AddComponentParameter(9, "Color", value2);
+		__builder.AddComponentParameter(9, "Color", filterColor);
 		__builder.AddAttribute(10, "TooltipTemplate", (RenderFragment)delegate (RenderTreeBuilder __builder2)
 		{
 			__builder2.OpenComponent<ElChartFilterTooltipContent>(11);

@@ -76,7 +76,7 @@ public class ElChart : ComponentBase, IDisposable
 		var series = ViewModel.Chart.Series.Where(s => SourceOf(s) == source).ToArray();
 		var formulas = series.SelectMany(s => new[] { s.XField, s.YField }).OfType<ChartSeriesFormulaFieldDto>()
 			.Select(f => new StreamTransformation(f.Identifier, f.Formula, f.Unit)).ToArray();
-		var filter = ViewModel.MergedFilter is { IsEnabled: true } f2 ? f2.Filters.ForServer() : null;
+		var filter = ViewModel.MergedFilter is { IsEnabled: true } mergedFilter ? mergedFilter.Filters.ForServer() : null;
 		var request = new StreamRequest
 		{
 			ScriptExecutionId = source.ExecutionId,
