@@ -35,15 +35,15 @@ public partial class ComposerAggregate : AggregateBase
         evnt.DeltaCurrentIMilliAmpere = command.DeltaCurrentIMilliAmpere;
         // A missing prefix defaults to Milli, so a bare value is read as milliamperes. The voltage
         // deltas below follow the same rule.
-        evnt.DeltaCurrentIMilliAmperePrefix = command.DeltaCurrentIMilliAmperePrefix ?? ((SiPrefixEnum)SiPrefixEnum.Milli);
+        evnt.DeltaCurrentIMilliAmperePrefix = command.DeltaCurrentIMilliAmperePrefix ?? SiPrefixEnum.Milli;
         evnt.ComposerStepId = command.ComposerStepId;
         evnt.DeltaTimeInSeconds = command.DeltaTimeInSeconds;
         evnt.DeltaVoltageV12 = command.DeltaVoltageV12;
-        evnt.DeltaVoltageV12Prefix = command.DeltaVoltageV12Prefix ?? ((SiPrefixEnum)SiPrefixEnum.Milli);
+        evnt.DeltaVoltageV12Prefix = command.DeltaVoltageV12Prefix ?? SiPrefixEnum.Milli;
         evnt.DeltaVoltageV1R = command.DeltaVoltageV1R;
-        evnt.DeltaVoltageV1RPrefix = command.DeltaVoltageV1RPrefix ?? ((SiPrefixEnum)SiPrefixEnum.Milli);
+        evnt.DeltaVoltageV1RPrefix = command.DeltaVoltageV1RPrefix ?? SiPrefixEnum.Milli;
         evnt.DeltaVoltageV2R = command.DeltaVoltageV2R;
-        evnt.DeltaVoltageV2RPrefix = command.DeltaVoltageV2RPrefix ?? ((SiPrefixEnum)SiPrefixEnum.Milli);
+        evnt.DeltaVoltageV2RPrefix = command.DeltaVoltageV2RPrefix ?? SiPrefixEnum.Milli;
         AddEvent(evnt);
 
         // When the step supports differential capacity, the V12 voltage delta is also recorded as
@@ -55,7 +55,7 @@ public partial class ComposerAggregate : AggregateBase
             var differntialCapacityChanged = ToEvent<ComposerStepDifferntialCapacityChanged>(evnt);
             differntialCapacityChanged.ComposerStepId = command.ComposerStepId;
             differntialCapacityChanged.DifferentialCapacity = command.DeltaVoltageV12;
-            differntialCapacityChanged.SiPrefix = command.DeltaVoltageV12Prefix ?? ((SiPrefixEnum)SiPrefixEnum.Milli);
+            differntialCapacityChanged.SiPrefix = command.DeltaVoltageV12Prefix ?? SiPrefixEnum.Milli;
 
             AddEvent(differntialCapacityChanged);
         }
@@ -334,7 +334,7 @@ public partial class ComposerAggregate : AggregateBase
         var evnt = ToEvent<ComposerStepDifferntialCapacityChanged>(command);
         evnt.ComposerStepId = command.ComposerStepId;
         evnt.DifferentialCapacity = command.DifferentialCapacity;
-        evnt.SiPrefix = command.SiPrefix ?? ((SiPrefixEnum)SiPrefixEnum.Milli);
+        evnt.SiPrefix = command.SiPrefix ?? SiPrefixEnum.Milli;
         AddEvent(evnt);
 
         CheckStepComplete(evnt, command.ComposerStepId);
