@@ -101,9 +101,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Cr
                 CorrelationId = command.CorrelationId
             };
 
-            var handlerResult = await _createTestCellInExperimentHandler.HandleAsync(createTestCellInExperimentCommand).ConfigureAwait(false);
-
-            return handlerResult;
+            return await _createTestCellInExperimentHandler.HandleAsync(createTestCellInExperimentCommand).ConfigureAwait(false);
 
         }
 

@@ -420,8 +420,7 @@ public class ExperimentCellInfoExportSaga : SagaBase
     /// </summary>
     private ExperimentCellInfo GetInfo(Guid experimentId)
     {
-        var target = _infoReader.Get().Single(item => item.ResponseId == experimentId);
-        return target;
+        return _infoReader.Get().Single(item => item.ResponseId == experimentId);
     }
     
     private (ExperimentCellInfo, ExperimentCellInfoGroup) GetGroup(Guid experimentId, Guid groupId)

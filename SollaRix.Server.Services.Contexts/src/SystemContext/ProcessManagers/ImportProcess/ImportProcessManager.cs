@@ -284,11 +284,10 @@ namespace SollaRix.Server.Services.Contexts.SystemContext.ProcessManagers.Import
             var directories = new DirectoryInfo(path);
             // The "Test" folder, compared case-insensitively, and names that are not versions are
             // left out. Versions are compared numerically, so 1.10 sorts after 1.9.
-            var folders = directories.GetDirectories()
+            return directories.GetDirectories()
                 .Where(item => string.Equals(item.Name, "Test", System.StringComparison.CurrentCultureIgnoreCase) == false)
                 .Where(item => System.Version.TryParse(item.Name, out _)).Select(item => System.Version.Parse(item.Name))
                 .Where(item => item > lastProcessedVersion).OrderBy(item => item).ToList();
-            return folders;
         }
     }
 }

@@ -362,8 +362,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
         private string GenerateNewComposerStepName()
         {
             // This always returns an empty string.
-            string stepName = string.Empty;
-            return stepName;
+            return string.Empty;
         }
 
         /// <summary>

@@ -205,8 +205,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                 return fieldName;
             }
             
-            var output = "math.abs(" + fieldName.Replace("|", string.Empty) + ")";
-            return output;
+            return "math.abs(" + fieldName.Replace("|", string.Empty) + ")";
 
         }
 
