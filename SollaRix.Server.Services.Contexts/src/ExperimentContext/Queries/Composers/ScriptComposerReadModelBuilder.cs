@@ -893,7 +893,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Composers
 							Name = list.Name,
 							VersionNumber = list.VersionNumber,
 							FieldListId = list.FieldListId,
-							FieldListType = (int)list.FieldListType == 0 ? ComposerFieldListType.Input : ComposerFieldListType.Output,
+							FieldListType = list.FieldListType == DefaultComposerFieldListType.Input ? ComposerFieldListType.Input : ComposerFieldListType.Output,
 							Fields = list.Fields.Select(field => new ComposerField
 							{
 								Name = field.Name,
