@@ -75,9 +75,9 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Cr
                 .Single(item => item.ResponseId == command.ExperimentId);
             var experimentName = response.Name;
 
-            var response1 = _cellGroupReader.Get()
+            var cellGroupResponse = _cellGroupReader.Get()
                 .Single(item => item.ResponseId == command.CellGroupId);
-            var cellGroup = response1.Name;
+            var cellGroup = cellGroupResponse.Name;
 
 
             var createTestCellInExperimentCommand = new CreateTestCellInExperimentInternal()

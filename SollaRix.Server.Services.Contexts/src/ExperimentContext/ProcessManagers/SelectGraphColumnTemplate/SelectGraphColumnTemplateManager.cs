@@ -336,10 +336,10 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.Se
                 addSeriesCommand.SeriesToCreate.Add(series);
             }
 
-            var result1 = await _applyGraphsSettings.HandleAsync(addSeriesCommand).ConfigureAwait(false);
-            if (!result1.IsSuccessful)
+            var result = await _applyGraphsSettings.HandleAsync(addSeriesCommand).ConfigureAwait(false);
+            if (!result.IsSuccessful)
             {
-                _logger.LogError("Could not complete SeriesDefinition, {@Results}", result1.ValidationResults);
+                _logger.LogError("Could not complete SeriesDefinition, {@Results}", result.ValidationResults);
                 return false;
             }
 

@@ -38,10 +38,10 @@ public class GetFilteredExperimentExports
         };
         // Wraps the text in wildcards so the filesystem search matches folder names containing it.
         // An empty pattern is passed through unchanged.
-        var query1 = query.Filter ?? string.Empty;
-        if (!string.IsNullOrEmpty(query1))
+        var searchPattern = query.Filter ?? string.Empty;
+        if (!string.IsNullOrEmpty(searchPattern))
         {
-            query1 = $"*{query1}*";
+            searchPattern = $"*{searchPattern}*";
         }
 
         var experimentsFolder = string.Empty;
@@ -55,7 +55,7 @@ public class GetFilteredExperimentExports
                 .GetDestination().LocalPath.TrimEnd(Path.DirectorySeparatorChar);
 
             var directories =
-                Directory.GetDirectories(experimentsFolder, query1, SearchOption.TopDirectoryOnly);
+                Directory.GetDirectories(experimentsFolder, searchPattern, SearchOption.TopDirectoryOnly);
             foreach (var directory in directories)
             {
                 var creationTime = new DirectoryInfo(directory).CreationTime;

@@ -38,10 +38,10 @@ public partial class ExperimentCellGridSaga : SagaBase
                       .SelectMany(item => item.column.GridGraphs, (gridColumn, graph) => new { gridColumn.grid, gridColumn.column, graph })
                       .Where(item => item.column.GridGraphColumnId == @event.GraphColumnId && item.graph.GridGraphId == @event.AggregateId);
 
-        foreach (var lss in cellGrids)
+        foreach (var item in cellGrids)
         {
-            lss.graph.GraphName = @event.Name;
-            lss.graph.VersionNumber = @event.VersionNumber;
+            item.graph.GraphName = @event.Name;
+            item.graph.VersionNumber = @event.VersionNumber;
         }
 
         await _writer.UpsertAsync(experiment).ConfigureAwait(false);
@@ -73,15 +73,15 @@ public partial class ExperimentCellGridSaga : SagaBase
                        .Where(item => item.column.GridGraphColumnId == @event.GraphColumnId && item.graph.GridGraphId == @event.AggregateId && item.series.GridSeriesId == @event.SeriesId)
                        .ToList();
 
-        foreach (var lsr in cellGrids)
+        foreach (var item in cellGrids)
         {
             // The filter guarantees the series is present; a duplicate series id in one graph
             // would make Single throw.
-            var gridSeries = lsr.graph.GridSeries.Single(x => x.GridSeriesId == @event.SeriesId);
-            lsr.graph.GridSeries.Remove(gridSeries);
+            var gridSeries = item.graph.GridSeries.Single(x => x.GridSeriesId == @event.SeriesId);
+            item.graph.GridSeries.Remove(gridSeries);
             // The graph's version follows the event so readers see the series removal as a new
             // version.
-            lsr.graph.VersionNumber = @event.VersionNumber;
+            item.graph.VersionNumber = @event.VersionNumber;
         }
 
         await _writer.UpsertAsync(experiment)

@@ -105,8 +105,8 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Compose
                     // Each accepted electrode change is stored as its own event. The event
                     // returned by AddEvent seeds the next one, so a later change in the same
                     // command builds on the stored one instead of the original command.
-                    var tmp = AddEvent(evt);
-                    evtOld  = ToEvent<Events.Step.ComposerStepElectrodeModeSet>(tmp);
+                    var addedEvent = AddEvent(evt);
+                    evtOld  = ToEvent<Events.Step.ComposerStepElectrodeModeSet>(addedEvent);
                     // Later events from this one command are allowed to skip the concurrency
                     // check. Without this, the second and later events would fail against the
                     // version already advanced by the first.
