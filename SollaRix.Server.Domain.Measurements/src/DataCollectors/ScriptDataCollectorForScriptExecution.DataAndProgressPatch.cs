@@ -54,7 +54,7 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
         // A line flagged to cancel its stream stops that output's stream and is not forwarded
         // live. Every other line goes to the live stream, carrying whether it was exported.
         foreach (var line in result.Lines)
-            if (line.ShouldCancrenneTraAndIgnoreThisLine)
+            if (line.ShouldCancelAndIgnoreThisLine)
             {
                 await line.OutputState.StopStreamAsync().ConfigureAwait(false);
             }

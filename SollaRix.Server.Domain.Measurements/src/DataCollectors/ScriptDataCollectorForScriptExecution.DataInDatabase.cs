@@ -150,7 +150,7 @@ public partial class
                 OutputState = outputState,
                 Line = dbLine,
                 ShouldExport = shouldExport,
-                ShouldCancrenneTraAndIgnoreThisLine = brokenStreamHandled
+                ShouldCancelAndIgnoreThisLine = brokenStreamHandled
             };
 
             // Only one "new data" notification goes out per file per batch, however many lines

@@ -304,7 +304,7 @@ public partial class
     public record ReExportInfoFile;
 
     /// <summary>
-    /// Per-line result of collection. ShouldCancrenneTraAndIgnoreThisLine is the only mutable
+    /// Per-line result of collection. ShouldCancelAndIgnoreThisLine is the only mutable
     /// member, so it can be set after the result is built.
     /// </summary>
     private struct DataCollectorResult
@@ -317,7 +317,7 @@ public partial class
 
         public required bool ShouldExport { get; init; }
 
-        public bool ShouldCancrenneTraAndIgnoreThisLine { get; set; }
+        public bool ShouldCancelAndIgnoreThisLine { get; set; }
     }
 
     #region Helper Methods (accesing database)
