@@ -88,18 +88,14 @@ public class ExperimentScriptExecutionCrossDomainService : IExperimentScriptExec
     {
         // Starting is routed through the data collector, and its reply carries the created
         // execution ids. The result can be null, as the return type allows.
-        var result = await _scriptDataCollectorFactory()
+        return await _scriptDataCollectorFactory()
             .AskAsync<Result<Guid[]>>(new StartExperimentMessage(experimentId, cellGroupsFilter, testCellFilter))
             .ConfigureAwait(false);
-        
-        return result;
     }
 
     public async Task<Result<bool>> ExecuteScriptActionAsync(BaseScriptExecutionAction action)
     {
-        var result =
-            await _scriptExecutionFactory().ExecuteScriptActionOnControllerAsync(action).ConfigureAwait(false);
-        return result;
+        return await _scriptExecutionFactory().ExecuteScriptActionOnControllerAsync(action).ConfigureAwait(false);
     }
 
     public Measurements.Contract.DataCollectors.DataCollectorPublicState[] GetActiveExecutions()
@@ -107,8 +103,7 @@ public class ExperimentScriptExecutionCrossDomainService : IExperimentScriptExec
         // Returns the collector's last known progress per execution, not live values read from the
         // controllers.
         var dataCollectorActor = _scriptDataCollectorFactory();
-        var patches = dataCollectorActor.GetLastProgressPatches();
-        return patches;
+        return dataCollectorActor.GetLastProgressPatches();
     }
 
     public async Task StartDeletingScriptExecutionsByExperimentIdsAsync(Guid[] experimentIds)
@@ -131,11 +126,9 @@ public class ExperimentScriptExecutionCrossDomainService : IExperimentScriptExec
     public async Task<bool> DoesExperimentFolderExistAsync(string experimentName)
     {
         var relativePath = _scriptExecutionFactory().GenerateRelativePathToExperimentDirectory(experimentName);
-        var result = await _outputManager
+        return await _outputManager
             .AskAsync<OutputManager.DoesExperimentFolderExist, bool>(
                 new OutputManager.DoesExperimentFolderExist(relativePath)).ConfigureAwait(false);
-
-        return result;
     }
 
     public string GenerateExperimentRelativeFolder(string experimentName)
@@ -231,9 +224,8 @@ public class ExperimentScriptExecutionCrossDomainService : IExperimentScriptExec
         // Each execution must have exactly one matching test cell row, because Single throws when
         // it finds none or more than one. The test cells are loaded by execution id, so each row's
         // Id equals the id of its script execution.
-        var result = executionsFromDatabase.Select(i =>
+        return executionsFromDatabase.Select(i =>
             ToExperimentScriptExecution(i, dataViews, testCells.Single(tc => tc.Id == i.Id))).ToArray();
-        return result;
     }
 
     public async Task<ExperimentScriptExecution[]> LoadExecutionsByIdAsync(Guid[] requestScriptExecutionIds,
@@ -249,9 +241,8 @@ public class ExperimentScriptExecutionCrossDomainService : IExperimentScriptExec
         // Loading by id never includes data views.
         var dataViews = Array.Empty<DataView>();
 
-        var result = executionsFromDatabase.Select(i =>
+        return executionsFromDatabase.Select(i =>
             ToExperimentScriptExecution(i, dataViews, testCells.Single(tc => tc.Id == i.Id))).ToArray();
-        return result;
     }
 
     /// <summary>

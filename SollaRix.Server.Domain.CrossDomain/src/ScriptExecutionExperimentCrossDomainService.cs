@@ -268,15 +268,13 @@ namespace SollaRix.Server.Domain.CrossDomain
                 Id = Guid.NewGuid(),
             };
 
-            var executableScript = new ExecutableScript(
+            return new ExecutableScript(
                     experimentReference,
                     reference,
                     testCell,
                     savedRealScript,
                     channel?.TemperatureController is null ? null : new ScriptExecutionTemperatureControllerReference(channel.TemperatureController.TemperatureControllerId, channel.TemperatureController.TemperatureControllerName)
                     );
-
-            return executableScript;
         }
 
         public async Task<Guid[]> GetExperimentIdsMarkedForDeletionAsync(SharedTransaction transaction)

@@ -33,7 +33,7 @@ public static class DashboardControllerExtensions
         List<ControllerOpenExperiment> openExperiments,
         List<DashboardComposition> compositions)
     {
-        var dto = new DashboardControllerStateDto
+        return new DashboardControllerStateDto
         {
             EmbeddedComputer = state.EmbeddedComputer?.ToDto(),
             TemperatureControllers = state.TemperatureControllers?.Select(tc => tc.ToDto()).ToArray(),
@@ -41,8 +41,6 @@ public static class DashboardControllerExtensions
             Server = state.Server?.ToDto(),
             TesterType = state.TesterType.ToDto()
         };
-        
-        return dto;
     }
     
     public static DashboardChannelDto ToDto(this ChannelDto channel,
@@ -50,7 +48,7 @@ public static class DashboardControllerExtensions
         List<ControllerOpenExperiment> openExperiments,
         List<DashboardComposition> compositions)
     {
-        var dto = new DashboardChannelDto
+        return new DashboardChannelDto
         {
             Name = channel.Name,
             Firmware = channel.Firmware?.ToDto(),
@@ -68,7 +66,6 @@ public static class DashboardControllerExtensions
             TxAvg = channel.TxAvg,
             ChannelErrorState = channel.ChannelErrorState.ToDto()
         };
-        return dto;
     }
     
     public static DashBoardChannelErrorStateDto? ToDto(this ChannelErrorStateDto? errorState)
@@ -105,7 +102,7 @@ public static class DashboardControllerExtensions
         // Only the first work item is used as the experiment's work id; an empty array gives null.
         var workDto = worksDtos.FirstOrDefault();
         
-        var dto = new DashboardCellDto
+        return new DashboardCellDto
         {
             HasPatButton = cell.HasPatButton,
             TestCellId =  testCell?.TestCellId,
@@ -115,7 +112,6 @@ public static class DashboardControllerExtensions
             Experiment = openExperiments.FirstOrDefault(i=>i.TestCellId == testCell?.TestCellId)?.ToDto(workDto?.Id.Id),
             Composition = compositions.SingleOrDefault(i=>i.TestCellId == testCell?.TestCellId)?.ToDto()
         };
-        return dto;
     }
 
     

@@ -137,10 +137,9 @@ public class DashboardService
         }
 
         var toDto = experimentComposition.ToDto();
-        var singleResult = toDto
+        return toDto
             .ToSingleResult()
             .WithConnected("Experiment", request.ExperimentId);
-        return singleResult;
     }
 
     /// <inheritdoc />

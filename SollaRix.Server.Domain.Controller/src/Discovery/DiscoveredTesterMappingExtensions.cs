@@ -12,7 +12,7 @@ public static class DiscoveredTesterMappingExtensions
     {
         // Returning null lets callers chain this after FirstOrDefault without a separate check.
         if (device == null) return null;
-        var tester = new DiscoveredTesterDto()
+        return new DiscoveredTesterDto()
         {
             Id = device.UdnId,
             NetworkAddresses = device.NetworkAddresses,
@@ -23,6 +23,5 @@ public static class DiscoveredTesterMappingExtensions
             SecureConnection = device.SecureConnection,
             ServerName = device.ServerName,
         };
-        return tester;
     }
 }

@@ -125,9 +125,7 @@ IQueryHandler<GetControllerIntegrationQuery, SingleResult<IntegrationControllerD
             return SingleResult<IntegrationControllerDto>.Empty;
         }
 
-        IntegrationControllerDto controllerDto = ToControllerDto(controller);
-
-        return controllerDto;
+        return ToControllerDto(controller);
     }
 
     private async Task<Guid?> ResolveControllerIdAsync(Ref controllerRef, IExecutionContext context)

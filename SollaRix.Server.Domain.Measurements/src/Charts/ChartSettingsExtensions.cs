@@ -132,7 +132,7 @@ public static class ChartSettingsExtensions
     /// </summary>
     public static UpdateChartSettingsDto ToUpdateDto(this ChartSettings settings, bool isMultiCell)
     {
-        var dto = new UpdateChartSettingsDto
+        return new UpdateChartSettingsDto
         {
             Position = settings.Position,
             Id = settings.Id,
@@ -145,8 +145,6 @@ public static class ChartSettingsExtensions
             Series = settings.Series.Select(i => i.ToUpdateDto()).ToArray(),
             InitialFilter = settings.InitialFilter?.ToDto()
         };
-
-        return dto;
     }
 
     /// <summary>
@@ -284,7 +282,7 @@ public static class ChartSettingsExtensions
             };
         }
 
-        var dto = new ChartSeriesDto
+        return new ChartSeriesDto
         {
             YAxisId = series.YAxisId,
             YField = series.YField.ToDto(),
@@ -298,7 +296,6 @@ public static class ChartSettingsExtensions
             SourceFileName = series.SourceFileName,
             SourceSlotId = series.SourceSlotId ?? defaultSlot.SlotId,
         };
-        return dto;
     }
 
     /// <summary>
@@ -340,7 +337,7 @@ public static class ChartSettingsExtensions
             series.LabelFields = [];
         }
 
-        var dto = new UpdateChartSeriesDto
+        return new UpdateChartSeriesDto
         {
             YField = series.YField.ToDto(),
             LabelFields = series.LabelFields.Select(l => l.ToDto()).ToArray(),
@@ -351,8 +348,6 @@ public static class ChartSettingsExtensions
             SourceFileName = series.SourceFileName,
             SourceSlotId = series.SourceSlotId
         };
-
-        return dto;
     }
 
     /// <summary>

@@ -59,12 +59,11 @@ namespace SollaRix.Server.Domain.Scripts.Scripts
             var scripts = await _scriptRepository.LoadAllPagedFromMasterDataAsync(request.SearchString, request.CurrentPage, request.PageSize, transaction).ConfigureAwait(false);
             var numberOfScripts = await _scriptRepository.CountAllFromMasterDataAsync(request.SearchString, transaction).ConfigureAwait(false);
 
-            var listResult = new ListResult<ScriptListItemDto>
+            return new ListResult<ScriptListItemDto>
             {
                 Items = scripts.Select(i => i.ToListItemDto()).ToArray(),
                 TotalCount = numberOfScripts
             };
-            return listResult;
         }
 
         public async Task<SingleResult<ScriptListItemDto>> HandleAsync(QueryContext<GetSingleScriptListItemQuery> context)
@@ -79,8 +78,7 @@ namespace SollaRix.Server.Domain.Scripts.Scripts
                 return SingleResult<ScriptListItemDto>.Empty;
             }
 
-            var result = scripts.ToListItemDto().ToSingleResult();
-            return result;
+            return scripts.ToListItemDto().ToSingleResult();
         }
 
         public async Task<SingleResult<ScriptDto>> HandleAsync(QueryContext<GetScriptQuery> context)
@@ -109,8 +107,7 @@ namespace SollaRix.Server.Domain.Scripts.Scripts
 
             // Connected ids let clients refresh related entities; without executions an empty Guid
             // array is sent rather than null.
-            var result = script.ToDto(executions, experiment).ToSingleResult().WithConnected("Experiment", experiment?.Id).WithConnected("ScriptExecution", executions?.Select(i => i.ScriptExecutionId) ?? Array.Empty<Guid>());
-            return result;
+            return script.ToDto(executions, experiment).ToSingleResult().WithConnected("Experiment", experiment?.Id).WithConnected("ScriptExecution", executions?.Select(i => i.ScriptExecutionId) ?? Array.Empty<Guid>());
         }
 
         private async Task<string> GetCopyNameAsync(string scriptName, IScriptTarget target, SharedTransaction transaction)

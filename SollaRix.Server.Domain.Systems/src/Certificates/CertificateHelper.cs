@@ -224,12 +224,11 @@ public static class CertificateHelper
 
         // The prefix must not be null, otherwise Trim throws. The CN gets a timestamp so repeated
         // runs give distinct subjects, e.g. "Web HOST1 20240101 031500"; "hh" is a 12-hour clock.
-        var webCertificate = certificateGenerator.GenerateServerCertificate(
+        return certificateGenerator.GenerateServerCertificate(
             ca,
             certificateSettingsCommonNamePrefix!.Trim() + " " + Dns.GetHostName() + " " +
             DateTime.Now.ToString("yyyyMMdd hhmmss"),
             dnsAndIpAddresses.Distinct().ToArray());
-        return webCertificate;
     }
 
     public static void GenerateForCertFile(CertificateOptions certificateSettings, CertificateCert cert,

@@ -19,7 +19,7 @@ public static class OperationResultExtensions
       // Each result subtype maps to its own DTO while the error reason is copied in all cases; a
       // result type with no arm here throws UnreachableException instead of being silently
       // dropped.
-      IOperationResultDto resultDto = result switch
+      return result switch
       {
          SuccessBackgroundOperationResult => new SuccessOperationResultDto
          {
@@ -43,7 +43,6 @@ public static class OperationResultExtensions
          },
          _ => throw new UnreachableException("Unhandled BackgroundOperationResult type: " + result.GetType().Name)
       };
-      return resultDto;
    }
 
    public static OperationLogEntryDto ToOperationLogEntryDto(this OperationLogEntry entry)

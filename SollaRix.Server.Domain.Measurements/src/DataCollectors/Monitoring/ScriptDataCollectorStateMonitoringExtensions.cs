@@ -28,7 +28,7 @@ public static class ScriptDataCollectorStateMonitoringExtensions
             new ScriptExecutionComposition([])
         );
 
-        var monState = new MonitoringState
+        return new MonitoringState
         {
             RunningExport = state.RunningExport.ToMonitoring(),
             DeletionRequested = state.DeletionRequested,
@@ -39,8 +39,6 @@ public static class ScriptDataCollectorStateMonitoringExtensions
 
             Outputs = MapOutputs(state)
         };
-
-        return monState;
     }
 
     private static IDictionary<string, OutputState> MapOutputs(ScriptDataCollectorForScriptExecutionState state)

@@ -21,7 +21,7 @@ public class ComposerLuaGenerator
 							""";
 
 				// Off steps get only their step_type, with no record or limits tables.
-				var stepConfiguration = step.TypeConfiguration as StepTypeOffConfiguration is not null
+				return step.TypeConfiguration as StepTypeOffConfiguration is not null
 					? $$"""
 					   [{{step.StepNumber}}] = {
 					   {{GenerateStepTypeConfigurationLua(step.TypeConfiguration, step).Indent("\t")}}
@@ -33,13 +33,11 @@ public class ComposerLuaGenerator
 					   {{config.Indent("\t")}}
 					   }
 					   """;
-
-				return stepConfiguration;
 			});
 
 		var numberOfSteps = EstimateTotalSteps(composer);
 
-		var generateLuaStepConfiguration = $$"""
+		return $$"""
 		m1 = m1 or ec.GetInputVariable("m1") or 1.0
 		m2 = m2 or ec.GetInputVariable("m2") or 1.0
 		mR = mR or ec.GetInputVariable("mR") or 1.0
@@ -51,8 +49,6 @@ public class ComposerLuaGenerator
 		{{stepConfigurations.JoinBy(",\n").Indent("\t")}}
 		}
 		""";
-
-		return generateLuaStepConfiguration;
 	}
 
 	private int EstimateTotalSteps(ComposerScriptContent composer)
@@ -166,7 +162,7 @@ public class ComposerLuaGenerator
 	{
 		var relativeCurrent = GenerateRelativeCurrentLuaAdditionPrefix(configuration);
 		var weightBasedPartLuaAddition = GenerateWeightBasedCurrentLuaAdditionPostfix(configuration.Current.SetUnit);
-		var generateCc = $"""
+		return $"""
 						  step_type = "{configuration.ToLuaStepType()}",
 						  i = {relativeCurrent}{configuration.Current.CurrentMilliAmpere.FromMilliToSi().ToLuaNumberString()}{weightBasedPartLuaAddition},
 						  con = "{configuration.Current.CurrentSelection.ToLuaConnectionMode()}",
@@ -174,8 +170,6 @@ public class ComposerLuaGenerator
 						  diffcap_dV = 0.001,
 						  bw = "{step.Bandwidth.ToLuaBandwidth()}",
 						  """;
-
-		return generateCc;
 	}
 
 	private static string GenerateCv(StepTypeConstantVoltageConfiguration configuration, ComposerStep step)
@@ -239,7 +233,7 @@ public class ComposerLuaGenerator
 	{
 		var relativeCurrent = GenerateRelativeCurrentLuaAdditionPrefix(configuration.Current.SetUnit, configuration.Current.CurrentSelection);
 		var weightBasedPartLuaAddition = GenerateWeightBasedCurrentLuaAdditionPostfix(configuration.Current.SetUnit);
-		var generateGeis = $"""
+		return $"""
 							step_type = "{configuration.ToLuaStepType()}",
 							i = {relativeCurrent}{configuration.Current.CurrentMilliAmpere.FromMilliToSi().ToLuaNumberString()}{weightBasedPartLuaAddition},
 							con = "{configuration.Current.CurrentSelection.ToLuaConnectionMode()}",
@@ -255,13 +249,12 @@ public class ComposerLuaGenerator
 							eis_record_waveform_below_frequency = 1,
 							eis_apply_drift_correction = 1,
 							""";
-		return generateGeis;
 	}
 
 	private static string GenerateVs(StepTypeVoltageScanConfiguration configuration, ComposerStep step)
 	{
 		var relativeVoltage = GenerateRelativeVoltageLuaAdditionPrefix(configuration.SetUnit, configuration.VoltageSelection);
-		var generateKs = $"""
+		return $"""
 						  step_type = "{configuration.ToLuaStepType()}",
 						  v = {relativeVoltage}{configuration.StartScanAtVoltage.ToLuaNumberString()},
 						  slope = {configuration.SlewRateMilliVoltPerSecond.FromMilliToSi().ToLuaNumberString()},
@@ -270,8 +263,6 @@ public class ComposerLuaGenerator
 						  diffcap_dV = 0.001,
 						  bw = "{step.Bandwidth.ToLuaBandwidth()}",
 						  """;
-
-		return generateKs;
 	}
 
 	private static string GenerateAmplitudeLimit(StepTypeGEISConfiguration geis)

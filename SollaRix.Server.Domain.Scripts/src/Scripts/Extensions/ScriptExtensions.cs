@@ -36,7 +36,7 @@ public static class ScriptExtensions {
             }
         }
 
-        var scriptDto = new ScriptDto {
+        return new ScriptDto {
             Id = script.Id,
             Version = script.Version,
             Name = script.Name,
@@ -51,7 +51,6 @@ public static class ScriptExtensions {
             },
             IsBuiltin = script.IsBuiltin
         };
-        return scriptDto;
     }
 
     public static ScriptListItemDto ToListItemDto(this Script script) {

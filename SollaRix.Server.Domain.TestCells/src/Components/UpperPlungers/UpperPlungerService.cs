@@ -51,9 +51,8 @@ namespace SollaRix.Server.Domain.TestCells.Components.UpperPlungers
             // material id has no match gets a null material.
             var materials = await _materialRepository.LoadAllAsync(transaction).ConfigureAwait(false);
             var count = await _upperPlungerRepository.CountAllAsync(request.SearchString, transaction).ConfigureAwait(false);
-            var result = new ListResult<UpperPlungerDto>() { ResultItems = items.Select(i =>
+            return new ListResult<UpperPlungerDto>() { ResultItems = items.Select(i =>
                 i.ToDto(materials.FirstOrDefault(material => material.Id == i.MaterialId)).ToListResultItem().WithConnected("Material", [i.MaterialId])).ToArray(), TotalCount = count };
-            return result;
         }
 
         public async Task<SingleResult<UpperPlungerDto>> HandleAsync(QueryContext<GetUpperPlungerQuery> context)
@@ -71,8 +70,7 @@ namespace SollaRix.Server.Domain.TestCells.Components.UpperPlungers
             {
                 material = await _materialRepository.LoadAsync(item.MaterialId, transaction).ConfigureAwait(false);
             }
-            var result = item.ToDto(material).ToSingleResult().WithConnected("Material", material?.Id);
-            return result;
+            return item.ToDto(material).ToSingleResult().WithConnected("Material", material?.Id);
         }
 
         public async Task<ICommandResult> HandleAsync(CommandContext<DeleteUpperPlungerCommand> context)

@@ -13,7 +13,7 @@ public static class InsulationSleeveExtensions
     /// </summary>
     public static InsulationSleeveDto ToDto(this InsulationSleeve insulationSleeve, Electrode electrode)
     {
-        var dto = new InsulationSleeveDto
+        return new InsulationSleeveDto
         {
             Id = insulationSleeve.Id,
             Name = insulationSleeve.Name,
@@ -27,6 +27,5 @@ public static class InsulationSleeveExtensions
                 Name = electrode.Name
             }
         };
-        return dto;
     }
 }

@@ -12,7 +12,7 @@ namespace SollaRix.Server.Domain.TestCells.Components.UpperPlungers.Extensions
         /// </summary>
         public static UpperPlungerDto ToDto(this UpperPlunger upperPlunger, Material? material)
         {
-            var result = new UpperPlungerDto
+            return new UpperPlungerDto
             {
                 Id = upperPlunger.Id,
                 Name = upperPlunger.Name,
@@ -22,7 +22,6 @@ namespace SollaRix.Server.Domain.TestCells.Components.UpperPlungers.Extensions
                 IsPreAssembled = upperPlunger.IsPreAssembled,
                 Material = material != null ? new MaterialReferenceDto { MaterialId = material.Id, Name = material.Name } : null
             };
-            return result;
         }
     }
 }
