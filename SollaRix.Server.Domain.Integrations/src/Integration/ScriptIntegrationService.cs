@@ -159,7 +159,7 @@ public class ScriptIntegrationService :
 		IScriptContent scriptContent = file.ScriptType switch
 		{
 			IntegrationScriptType.Composer =>
-				content.DeserializeWithApplicationOptions<Elc2FileData>()?.Script as ComposerScriptContent
+				content.DeserializeWithApplicationOptions<Elc2FileData>()?.Script
 				?? throw new ArgumentException("Composer file could not be read"),
 			IntegrationScriptType.Lua => new LuaScriptContent { Code = content },
 			_ => throw new NotSupportedException($"Unsupported script type: {file.ScriptType}")

@@ -146,7 +146,7 @@ namespace SollaRix.Server.Domain.Systems.Exports
                 ResolveAndCheckRelativePath(e.Path, m_exportSettings.Path);
             }
 
-            return Task.FromResult((ICommandResult) AcceptedCommandResult.Accept(new OperationCommand<ZipExperimentForDownload>
+            return Task.FromResult(AcceptedCommandResult.Accept(new OperationCommand<ZipExperimentForDownload>
             {
                 Parameter = context.Command,
                 Description = "Zipping experiment(s)",

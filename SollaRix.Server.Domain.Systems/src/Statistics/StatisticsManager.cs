@@ -80,7 +80,7 @@ public class StatisticsManager :
     // Throws InvalidOperationException if either path is missing from the snapshot, which holds
     // until the first RefreshAll replaces the empty one. The larger used fraction wins: 400 of 500
     // on exports (0.8) beats 100 of 1000 on the database drive (0.1), giving 0.8.
-    _lastDiskUsage = (double)Math.Max(exportDrive.DiskUsage / (double)exportDrive.DiskTotal, dbDrive.DiskTotal == 0 ? 0d : dbDrive.DiskUsage / (double)dbDrive.DiskTotal);
+    _lastDiskUsage = Math.Max(exportDrive.DiskUsage / (double)exportDrive.DiskTotal, dbDrive.DiskTotal == 0 ? 0d : dbDrive.DiskUsage / (double)dbDrive.DiskTotal);
 
     return Task.CompletedTask;
   }
