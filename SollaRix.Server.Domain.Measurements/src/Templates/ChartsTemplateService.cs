@@ -80,27 +80,27 @@ public class ChartsTemplateService : IChartsTemplateService
 		{
 			// Reusing the id of the template already under that name turns the child command into
 			// an update, not a second template of the same name.
-			ChartsTemplate? def = (await _chartsTemplateRepository.LoadAllByFieldValueAsync("Name", "Default", transaction).ConfigureAwait(continueOnCapturedContext: false)).FirstOrDefault(i => i.DataViewType == dataView.Type);
-			CreateOrUpdateChartsTemplateCommand request3 = new CreateOrUpdateChartsTemplateCommand
+			ChartsTemplate? existingDefault = (await _chartsTemplateRepository.LoadAllByFieldValueAsync("Name", "Default", transaction).ConfigureAwait(continueOnCapturedContext: false)).FirstOrDefault(i => i.DataViewType == dataView.Type);
+			CreateOrUpdateChartsTemplateCommand defaultCommand = new CreateOrUpdateChartsTemplateCommand
 			{
-				Id = def?.Id,
+				Id = existingDefault?.Id,
 				Name = "Default",
 				BasedOnDataViewId = request.BasedOnDataViewId,
 				UiSettings = request.UiSettings
 			};
 			// Runs as a child command under this context, so the save goes through the same
 			// validation and notifications.
-			return await _commandExecutor.ExecuteChildCommandAsync(request3, context).ConfigureAwait(continueOnCapturedContext: false);
+			return await _commandExecutor.ExecuteChildCommandAsync(defaultCommand, context).ConfigureAwait(continueOnCapturedContext: false);
 		}
-		ChartsTemplate? def2 = await _chartsTemplateRepository.LoadByNameAsync("Multi Cell Default", transaction).ConfigureAwait(continueOnCapturedContext: false);
-		CreateOrUpdateChartsTemplateCommand request2 = new CreateOrUpdateChartsTemplateCommand
+		ChartsTemplate? existingMultiCellDefault = await _chartsTemplateRepository.LoadByNameAsync("Multi Cell Default", transaction).ConfigureAwait(continueOnCapturedContext: false);
+		CreateOrUpdateChartsTemplateCommand multiCellDefaultCommand = new CreateOrUpdateChartsTemplateCommand
 		{
-			Id = def2?.Id,
+			Id = existingMultiCellDefault?.Id,
 			Name = "Multi Cell Default",
 			BasedOnDataViewId = request.BasedOnDataViewId,
 			UiSettings = request.UiSettings
 		};
-		return await _commandExecutor.ExecuteChildCommandAsync(request2, context).ConfigureAwait(continueOnCapturedContext: false);
+		return await _commandExecutor.ExecuteChildCommandAsync(multiCellDefaultCommand, context).ConfigureAwait(continueOnCapturedContext: false);
 	}
 
 	public async Task<ICommandResult> HandleAsync(CommandContext<DeleteChartsTemplatesCommand> context)
