@@ -115,7 +115,7 @@ public class RuntimeController : IAsyncDisposable
             // Only channels that have a cell with a tag and whose channel id appears in an
             // assignment or unassignment are collected. Channels without a cell cannot affect any
             // experiment.
-            var add = State.Channels?
+            var affectedCells = State.Channels?
                 .Where(i => i.Cell is { CellTag: not null })
                 .Where(c => result.AssignedTemperatureController.Any(a => a.ChannelId == c.Id) ||
                             result.UnassignedTemperatureController.Any(a => a.ChannelId == c.Id))
@@ -123,9 +123,8 @@ public class RuntimeController : IAsyncDisposable
                 .ToList();
             // If State.Channels is null, the query yields null, and an empty list is passed
             // instead.
-            add ??= [];
-            var m2 = add;
-            await _controllerExperimentCrossDomainService.NotifyExperimentsOnAutomaticTemperatureControllerAssignmentAsync(m2!).ConfigureAwait(false);
+            affectedCells ??= [];
+            await _controllerExperimentCrossDomainService.NotifyExperimentsOnAutomaticTemperatureControllerAssignmentAsync(affectedCells!).ConfigureAwait(false);
         }
 
         if (result.AssignedTemperatureController.Any())
