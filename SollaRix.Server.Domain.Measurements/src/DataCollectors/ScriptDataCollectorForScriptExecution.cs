@@ -232,8 +232,8 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
             State = new ScriptDataCollectorForScriptExecutionState {
                 ScriptExecution = scriptExecution
             };
-            var (timeout, estimatedSize, lineCount) = await GetMaxTAsync(State.ScriptExecution, transaction).ConfigureAwait(false);
-            State.ScriptExecution.StatisticsCache.Time = timeout;
+            var (maxTime, estimatedSize, lineCount) = await GetMaxTAsync(State.ScriptExecution, transaction).ConfigureAwait(false);
+            State.ScriptExecution.StatisticsCache.Time = maxTime;
             State.ScriptExecution.StatisticsCache.LineCount = lineCount;
             State.ScriptExecution.StatisticsCache.EstimatedFileSizeInMb = estimatedSize / 1024d / 1024d;
             foreach (var output in outputs) {
@@ -266,7 +266,7 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
         }
     }
 
-    private async Task<(double timeout, long estimatedSize, long lineCount)> GetMaxTAsync(ScriptExecution scriptExecution, SharedTransaction transaction) {
+    private async Task<(double maxTime, long estimatedSize, long lineCount)> GetMaxTAsync(ScriptExecution scriptExecution, SharedTransaction transaction) {
         var outputs = await _scriptExecutionOutputRepository.LoadAllByScriptExecutionAsync(scriptExecution.Id, transaction).ConfigureAwait(false);
         var lines = new List<ScriptExecutionOutputLine>();
         foreach (var o in outputs) {
@@ -277,14 +277,14 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
         }
         // Run time is the largest "t" value among the latest lines; a missing or unparsable "t"
         // counts as 0, and with no lines the result is 0.
-        var timeout = lines.Select(i => i.Values.TryGetValueOrDefault("t", string.Empty).ToDoubleWithDefault(0d)).DefaultIfEmpty(0d).Max();
+        var maxTime = lines.Select(i => i.Values.TryGetValueOrDefault("t", string.Empty).ToDoubleWithDefault(0d)).DefaultIfEmpty(0d).Max();
         // Each output's size is the size of its latest line times its line count. A 120-byte
         // latest line numbered 9 gives 120 * 10 = 1200 bytes; the per-output results are summed.
         var estimatedSize = lines.Select(i => EstimateSizeOfLineInBytes(i.Values) * (i.LineNumber + 1)).DefaultIfEmpty(0L).Sum();
         // Sums the latest line numbers, not numbers plus one, so an output whose last line is 9
         // adds 9 here.
         var lineCount = lines.Select(i => i.LineNumber).DefaultIfEmpty(0L).Sum();
-        return (timeout, estimatedSize, lineCount);
+        return (maxTime, estimatedSize, lineCount);
     }
 
     private async Task StopIfCompleteAsync() {
