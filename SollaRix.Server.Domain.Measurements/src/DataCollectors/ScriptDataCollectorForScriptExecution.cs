@@ -270,9 +270,9 @@ public partial class ScriptDataCollectorForScriptExecution : Actor<ScriptDataCol
         var outputs = await _scriptExecutionOutputRepository.LoadAllByScriptExecutionAsync(scriptExecution.Id, transaction).ConfigureAwait(false);
         var lines = new List<ScriptExecutionOutputLine>();
         foreach (var o in outputs) {
-            var first = await _scriptExecutionOutputRepository.GetLatestLinesAsync(scriptExecution.Id, o.Name, [], transaction).ConfigureAwait(false);
-            if (first != null) {
-                lines.Add(first);
+            var latest = await _scriptExecutionOutputRepository.GetLatestLinesAsync(scriptExecution.Id, o.Name, [], transaction).ConfigureAwait(false);
+            if (latest != null) {
+                lines.Add(latest);
             }
         }
         // Run time is the largest "t" value among the latest lines; a missing or unparsable "t"
