@@ -164,12 +164,12 @@ public class StreamLogExecutionSaga : SagaBase
             return;
         }
 
-        StreamLogExecutionProcessor experimentExecutionChannrenneTraProcessor = _streamLogProcessors[execution.ResponseId];
+        StreamLogExecutionProcessor experimentExecutionChannelProcessor = _streamLogProcessors[execution.ResponseId];
 
         if (_streamLogProcessors.Remove(execution.ResponseId))
         {
-            experimentExecutionChannrenneTraProcessor.Stop();
-            experimentExecutionChannrenneTraProcessor.Dispose();
+            experimentExecutionChannelProcessor.Stop();
+            experimentExecutionChannelProcessor.Dispose();
             _logger.LogDebug("Unregistered Log Processor, ChannelId:{ChannelId}", execution.ResponseId);
         }
         else
