@@ -85,7 +85,7 @@ public partial class App
         .ConfigureAppConfiguration(c => c.AddConfiguration(Configuration))
         .ConfigureWebHostDefaults(web => web
             .CaptureStartupErrors(true)
-            // Serves the UI (037) from the build output too, not only when published.
+            // Serves the UI (SollaRix.Server.WebUi) from the build output too, not only when published.
             .UseStaticWebAssets()
             .UseSetting(WebHostDefaults.DetailedErrorsKey, "true")
             .UseKestrel(k =>

@@ -40,7 +40,7 @@ public class RenneTraConnectionFactory(IFactory<IRenneTraClientConnection, Renne
 }
 
 /// <summary>
-/// Creates the controller of a registered tester (032 RenneTraController) with its HTTP connection
+/// Creates the controller of a registered tester (RenneTraController) with its HTTP connection
 /// on the tester's HTTP port. The controller collection is taken when a controller is created, as
 /// it creates its controllers through this factory.
 /// </summary>

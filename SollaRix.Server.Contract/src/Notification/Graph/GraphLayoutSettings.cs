@@ -4,7 +4,7 @@ namespace SollaRix.Server.Contract.Notification.Graph;
 /// How a graph is shown: expanded or not, linked to its column, the selected axis units, which
 /// series are visible and the diagram options. Charts start expanded, with empty unit selections
 /// and no series visibility entries. Read models and client messages carry this contract copy;
-/// the graph aggregates (034) keep their own event type of the same shape.
+/// the graph aggregates (SollaRix.Server.Services.Contexts) keep their own event type of the same shape.
 /// </summary>
 public class GraphLayoutSettings
 {
