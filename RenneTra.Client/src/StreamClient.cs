@@ -98,14 +98,13 @@ public class StreamClient : IStreamClient
             })
             .Select(item =>
             {
-                var state = new ClientStreamState
+                return new ClientStreamState
                 {
                     BufferState = item.State?.BufferState ?? _lastBufferState,
                     ItemsInQueue = (ulong)(item.State?.ItemsInQueue ?? 0),
                     RateOfItemsCreatedByControllerPerSecond = item.State?.Rate ?? 0,
                     RateOfItemsTransferredToServerPerSecond = item.Count
                 };
-                return state;
             })
             .DistinctUntilChanged();
         _disposable.Add(response.Connect());

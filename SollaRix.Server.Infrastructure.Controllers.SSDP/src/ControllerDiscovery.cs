@@ -97,7 +97,7 @@ public class ControllerDiscovery(
         var device = DeserializeSsdpXml(xml);
         // The serial number falls back to the friendly name when blank; a version of null aborts
         // the whole check.
-        var tester = new DiscoveredTester(device.UdnId,
+        return new DiscoveredTester(device.UdnId,
             device.StartGuidId,
             networkAddresses,
             device.SerialNumber.OrIfNullOrWhiteSpace(device.FriendlyName) ??
@@ -108,8 +108,6 @@ public class ControllerDiscovery(
             device.ControllerVersion ?? throw new InvalidOperationException("ControllerVersion not found"),
             portAndProtokoll.Protocol.ToLower() == "https",
             GetServerUrl(device.LegacyConnectedServer, device.ConnectedServers));
-
-        return tester;
     }
 
     private static SsdpDevice DeserializeSsdpXml(string xml)

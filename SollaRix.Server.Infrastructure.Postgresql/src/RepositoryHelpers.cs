@@ -27,9 +27,7 @@ public static class RepositoryHelpers
 		var rows = await transaction.Connection.QueryAsync<EntityRecord<T>>(sql, new { entityId }).ConfigureAwait(false);
 
 		// SingleOrDefault returns null when no row matches and throws if more than one does.
-		T? entity = DeserializeEntity(rows).SingleOrDefault();
-
-		return entity;
+		return DeserializeEntity(rows).SingleOrDefault();
 	}
 
 	public static async Task<T[]> LoadAllEntitiesAsync<T>(SharedTransaction transaction, string tableName)
@@ -39,9 +37,7 @@ public static class RepositoryHelpers
 
 		var rows = await transaction.Connection.QueryAsync<EntityRecord<T>>(sql).ConfigureAwait(false);
 
-		var entities = DeserializeEntity(rows);
-
-		return entities;
+		return DeserializeEntity(rows);
 	}
 
 	/// <summary>
@@ -52,9 +48,7 @@ public static class RepositoryHelpers
 	{
 		var rows = await transaction.Connection.QueryAsync<T>(sql, parameters).ConfigureAwait(false);
 
-		var result = rows.FirstOrDefault();
-
-		return result;
+		return rows.FirstOrDefault();
 	}
 
 	public static async Task<long> CountByFieldValueAsync(string fieldName,
@@ -115,9 +109,7 @@ public static class RepositoryHelpers
 
 		var rows = await transaction.Connection.QueryAsync<EntityRecord<T>>(sql, new { Ids = ids }).ConfigureAwait(false);
 
-		var entities = DeserializeEntity(rows);
-
-		return entities;
+		return DeserializeEntity(rows);
 	}
 
 	public static async Task DeleteAsync(Guid entityId, SharedTransaction transaction, string tableName)
@@ -257,9 +249,7 @@ public static class RepositoryHelpers
 	{
 		var rows = await transaction.Connection.QueryAsync<EntityRecord<T>>(sql, parameters).ConfigureAwait(false);
 
-		var entities = DeserializeEntity(rows);
-
-		return entities;
+		return DeserializeEntity(rows);
 	}
 
 	public static async Task<T[]> LoadRecordEntitiesWithCustomQueryAsync<T>(string sql,

@@ -61,7 +61,7 @@ WHERE value->>'state' = 'Assembling';";
 
 	public async Task<CellBuild[]> LoadLatestByTestCellIdsAsync(Guid[] testCellIds, SharedTransaction transaction)
 	{
-		var builds = await RepositoryHelpers
+		return await RepositoryHelpers
 			.LoadEntitiesWithCustomQueryAsync<CellBuild>($"""
 		                                              
 		                                                      SELECT distinct on (value->>'{nameof(CellBuild.TestCellId).ToLowerFirstLetter()}') id, version, value
@@ -74,7 +74,5 @@ WHERE value->>'state' = 'Assembling';";
 				transaction
 			)
 			.ConfigureAwait(false);
-
-		return builds;
 	}
 }

@@ -16,18 +16,15 @@ public class TestCellRepository : BaseRepository<TestCell>, ITestCellRepository,
 
 	public async Task<TestCell[]> LoadTestCellsAsync(SharedTransaction transaction)
 	{
-		var testCells = await RepositoryHelpers.LoadEntitiesWithCustomQueryAsync<TestCell>("select id, version, value from " + TableName, null, transaction)
+		return await RepositoryHelpers.LoadEntitiesWithCustomQueryAsync<TestCell>("select id, version, value from " + TableName, null, transaction)
 			.ConfigureAwait(false);
-
-		return testCells;
 	}
 
 	public async Task<TestCell[]> LoadTestCellsByTagsAsync(string[] tags, SharedTransaction transaction)
 	{
-		var testCells = await RepositoryHelpers.LoadEntitiesWithCustomQueryAsync<TestCell>(
+		return await RepositoryHelpers.LoadEntitiesWithCustomQueryAsync<TestCell>(
 			$"select id, version, value from {TableName} where value->>'{nameof(TestCell.CellTag).ToLowerFirstLetter()}' = ANY(@CellTags)",
 			new { CellTags = tags }, transaction).ConfigureAwait(false);
-		return testCells;
 	}
 
 	public async Task<TestCell[]> LoadAllPagedAsync(string searchFilter,

@@ -40,7 +40,7 @@ public static class ResultDtoExtensions
     {
         if (reason is not null)
         {
-            var reasonDto = new ReasonDto
+            return new ReasonDto
             {
                 Messages = reason.Messages.Select(item =>
                     new ReasonMessagesDto
@@ -52,8 +52,6 @@ public static class ResultDtoExtensions
                         Severity = item.Severity
                     }).ToArray()
             };
-
-            return reasonDto;
         }
 
         return null;
@@ -68,7 +66,7 @@ public static class ResultDtoExtensions
 
         // Every rebuilt message gets the Error validation type, whatever type the original message
         // had, because the transfer object does not carry it.
-        var clientReason = new Reason(
+        return new Reason(
             reason.Messages.Select(reasonMessagesDto => new ReasonMessage(
                     reasonMessagesDto.Type ?? string.Empty,
                     reasonMessagesDto.Message ?? string.Empty,
@@ -80,8 +78,6 @@ public static class ResultDtoExtensions
                 }
             ).ToArray()
         );
-
-        return clientReason;
     }
 
     /// <summary>

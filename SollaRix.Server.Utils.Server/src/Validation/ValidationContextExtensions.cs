@@ -43,14 +43,13 @@ public static class ValidationContextExtensions
     /// </summary>
     public static ValidationContext<T> CreateValidationContext<T>(this T entity, SharedTransaction transaction) where T : class
     {
-        var context = new ValidationContext<T>(entity)
+        return new ValidationContext<T>(entity)
         {
             RootContextData =
             {
                 ["SharedTransaction"] = transaction
             }
         };
-        return context;
     }
 
     /// <summary>
@@ -59,7 +58,7 @@ public static class ValidationContextExtensions
     /// </summary>
     public static ValidationContext<T> CreateValidationContext<T, T1>(this T entity, SharedTransaction transaction, T1 context1 ) where T : class
     {
-        var context = new ValidationContext<T>(entity)
+        return new ValidationContext<T>(entity)
         {
             RootContextData =
             {
@@ -67,12 +66,11 @@ public static class ValidationContextExtensions
                 [typeof(T1).Name] = context1
             }
         };
-        return context;
     }
 
     public static ValidationContext<T> CreateValidationContext<T, T1, T2>(this T entity, SharedTransaction transaction, T1 context1, T2 context2) where T : class
     {
-        var context = new ValidationContext<T>(entity)
+        return new ValidationContext<T>(entity)
         {
             RootContextData =
             {
@@ -81,12 +79,11 @@ public static class ValidationContextExtensions
                 [typeof(T2).Name] = context2
             }
         };
-        return context;
     }
 
     public static ValidationContext<T> CreateValidationContext<T, T1, T2, T3>(this T entity, SharedTransaction transaction, T1 context1, T2 context2, T3 context3) where T : class
     {
-        var context = new ValidationContext<T>(entity)
+        return new ValidationContext<T>(entity)
         {
             RootContextData =
             {
@@ -96,12 +93,11 @@ public static class ValidationContextExtensions
                 [typeof(T3).Name] = context3
             }
         };
-        return context;
     }
 
     public static ValidationContext<T> CreateValidationContext<T, T1, T2, T3, T4>(this T entity, SharedTransaction transaction, T1 context1, T2 context2, T3 context3, T4 context4) where T : class
     {
-        var context = new ValidationContext<T>(entity)
+        return new ValidationContext<T>(entity)
         {
             RootContextData =
             {
@@ -112,12 +108,11 @@ public static class ValidationContextExtensions
                 [typeof(T4).Name] = context4
             }
         };
-        return context;
     }
 
     public static ValidationContext<T> CreateValidationContext<T, T1, T2, T3, T4, T5>(this T entity, SharedTransaction transaction, T1 context1, T2 context2, T3 context3, T4 context4, T5 context5) where T : class
     {
-        var context = new ValidationContext<T>(entity)
+        return new ValidationContext<T>(entity)
         {
             RootContextData =
             {
@@ -129,12 +124,11 @@ public static class ValidationContextExtensions
                 [typeof(T5).Name] = context5
             }
         };
-        return context;
     }
 
     public static ValidationContext<T> CreateValidationContext<T, T1, T2, T3, T4, T5, T6>(this T entity, SharedTransaction transaction, T1 context1, T2 context2, T3 context3, T4 context4, T5 context5, T6 context6) where T : class
     {
-        var context = new ValidationContext<T>(entity)
+        return new ValidationContext<T>(entity)
         {
             RootContextData =
             {
@@ -147,13 +141,12 @@ public static class ValidationContextExtensions
                 [typeof(T6).Name] = context6
             }
         };
-        return context;
     }
 
     public static ValidationContext<T> CreateValidationContext<T, T1, T2, T3, T4, T5, T6, T7>(
         this T entity, SharedTransaction transaction, T1 context1, T2 context2, T3 context3, T4 context4, T5 context5, T6 context6, T7 context7) where T : class
     {
-        var context = new ValidationContext<T>(entity)
+        return new ValidationContext<T>(entity)
         {
             RootContextData =
             {
@@ -167,7 +160,6 @@ public static class ValidationContextExtensions
                 [typeof(T7).Name] = context7
             }
         };
-        return context;
     }
 
     /// <summary>

@@ -78,8 +78,7 @@ public static class ValidationResultExtensions
             Messages = fluentResult.Errors
                 .Select(validationFailure =>
                 {
-                    var reason = ReasonMessage.Validation(validationFailure.ErrorMessage, validationFailure.PropertyName, validationFailure.Severity.ToValidationErrorEnumeration());
-                    return reason;
+                    return ReasonMessage.Validation(validationFailure.ErrorMessage, validationFailure.PropertyName, validationFailure.Severity.ToValidationErrorEnumeration());
                 })
                 .ToArray()
         };

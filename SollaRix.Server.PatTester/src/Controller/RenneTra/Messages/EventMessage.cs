@@ -231,7 +231,7 @@ public record EventMessage : IRenneTraMessage
         {
             // ScriptStarted and any unlisted header give an UnknownPayload with the raw payload
             // text. Header matching is case-sensitive.
-            IDeviceEvent deviceEvent = header switch
+            return header switch
             {
                 "CellInfoGenerated" => Create<CellInfoGeneratedPayload>(item),
                 "HardwareInfoGenerated" => Create<HardwareInfoGeneratedPayload>(item),
@@ -252,7 +252,6 @@ public record EventMessage : IRenneTraMessage
                 "TemperatureUpdated" => Create<TemperatureUpdated>(item),
                 _ => CreateUnknown(item)
             };
-            return deviceEvent;
         }
         catch (Exception exception)
         {
@@ -268,20 +267,18 @@ public record EventMessage : IRenneTraMessage
     private static HeaderPayloadMessage<UnknownPayload> CreateUnknown(JObject item)
     {
         // A null EventId becomes an empty string, which Guid.Parse rejects with a FormatException.
-        HeaderPayloadMessage<UnknownPayload> message = new HeaderPayloadMessage<UnknownPayload>
+        return new HeaderPayloadMessage<UnknownPayload>
         {
             Created = (item["Created"] ?? throw new ArgumentException(NoCreatedFieldFound)).Value<DateTime>(),
             EventId = Guid.Parse((item["EventId"] ?? throw new ArgumentException(NoEventIdFieldFound)).Value<string>() ?? string.Empty),
             Header = (item["Header"] ?? throw new ArgumentException(NoHeaderFieldFound)).Value<string>(),
             Payload = new UnknownPayload { Content = (item["Payload"] ?? throw new ArgumentException(NoPayloadFieldFound)).Value<string>() }
         };
-
-        return message;
     }
 
     private static HeaderPayloadMessage<InvalidPayload> CreateInvalid(JObject item, Exception exception)
     {
-        HeaderPayloadMessage<InvalidPayload> message = new HeaderPayloadMessage<InvalidPayload>
+        return new HeaderPayloadMessage<InvalidPayload>
         {
             Created = (item["Created"] ?? throw new ArgumentException(NoCreatedFieldFound)).Value<DateTime>(),
             EventId = Guid.Parse((item["EventId"] ?? throw new ArgumentException(NoEventIdFieldFound)).Value<string>() ?? string.Empty),
@@ -292,8 +289,6 @@ public record EventMessage : IRenneTraMessage
                 Exception = exception
             }
         };
-
-        return message;
     }
 
     /// <summary>
@@ -318,14 +313,12 @@ public record EventMessage : IRenneTraMessage
             throw new InvalidOperationException("Payload is null");
         }
 
-        HeaderPayloadMessage<T> message = new HeaderPayloadMessage<T>()
+        return new HeaderPayloadMessage<T>()
         {
             Created = created,
             EventId = eventId,
             Header = header,
             Payload = instance != null ? instance : new T()
         };
-
-        return message;
     }
 }

@@ -61,9 +61,7 @@ public record StringMessage : IRenneTraMessage
         }
 
         // Stamps local time at creation, not the item's own time, in 100 ns ticks.
-        var m = new StringMessage(item.StreamItemId, item.ItemType, str, DateTime.Now.Ticks, isValid, ex, deviceId,
+        return new StringMessage(item.StreamItemId, item.ItemType, str, DateTime.Now.Ticks, isValid, ex, deviceId,
             channelId, channelType);
-
-        return m;
     }
 }
