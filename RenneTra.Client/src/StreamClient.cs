@@ -101,7 +101,7 @@ public class StreamClient : IStreamClient
                 return new ClientStreamState
                 {
                     BufferState = item.State?.BufferState ?? _lastBufferState,
-                    ItemsInQueue = (ulong)(item.State?.ItemsInQueue ?? 0),
+                    ItemsInQueue = item.State?.ItemsInQueue ?? 0,
                     RateOfItemsCreatedByControllerPerSecond = item.State?.Rate ?? 0,
                     RateOfItemsTransferredToServerPerSecond = item.Count
                 };

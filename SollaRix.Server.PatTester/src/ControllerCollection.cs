@@ -138,7 +138,7 @@ public class ControllerCollection : IControllerCollection, IChangeControllerChan
 			// before a start is started by StartAsync.
 			if (IsStarted)
 			{
-				await ((IStartStopAble)device).StartAsync(token).ConfigureAwait(false);
+				await device.StartAsync(token).ConfigureAwait(false);
 			}
 
 			return device;
@@ -189,7 +189,7 @@ public class ControllerCollection : IControllerCollection, IChangeControllerChan
 		if (!_controllers.ContainsKey(deviceId))
 			throw new ArgumentException("DeviceId not found", nameof(deviceId));
 
-		await ((IStartStopAble)_controllers[deviceId]).StopAsync(tokenSource.Token).ConfigureAwait(false);
+		await _controllers[deviceId].StopAsync(tokenSource.Token).ConfigureAwait(false);
 		_controllers.Remove(deviceId);
 		await UpdateSystemDeviceStateAsync(CalculateSystemDevicesState()).ConfigureAwait(false);
 	}
@@ -228,11 +228,11 @@ public class ControllerCollection : IControllerCollection, IChangeControllerChan
 
 			_runningProcess = await factory;
 
-			await ((IStartStopAble)_statisticsCollector).StartAsync(token).ConfigureAwait(false);
+			await _statisticsCollector.StartAsync(token).ConfigureAwait(false);
 
 			foreach (var controller in _controllers.Values)
 			{
-				await ((IStartStopAble)controller).StartAsync(token).ConfigureAwait(false);
+				await controller.StartAsync(token).ConfigureAwait(false);
 			}
 
 			// IsStarted is set only after every start succeeded. If one throws, it stays false and
@@ -259,10 +259,10 @@ public class ControllerCollection : IControllerCollection, IChangeControllerChan
 			// events they raise while stopping can still be queued.
 			foreach (var controller in _controllers.Values)
 			{
-				await ((IStartStopAble)controller).StopAsync(token).ConfigureAwait(false);
+				await controller.StopAsync(token).ConfigureAwait(false);
 			}
 
-			await ((IStartStopAble)_statisticsCollector).StopAsync(token).ConfigureAwait(false);
+			await _statisticsCollector.StopAsync(token).ConfigureAwait(false);
 
 			// Completing the writer lets the reader drain the events already queued and then end
 			// its loop. Awaiting _runningProcess makes the stop finish only after the queue is

@@ -363,7 +363,7 @@ namespace SollaRix.Server.Utils.Server.Actors
                     sw.Stop();
                     if (this.MetricsEnabled)
                     {
-                        this.Metrics[(message.Message?.GetType().Name ?? "n/a") + "/Batch"].Add((long)sw.ElapsedMilliseconds);
+                        this.Metrics[(message.Message?.GetType().Name ?? "n/a") + "/Batch"].Add(sw.ElapsedMilliseconds);
                         this.Metrics[(message.Message?.GetType().Name ?? "n/a") + "/BatchSize"].Add(list.Count);
                     }
                 }
@@ -395,7 +395,7 @@ namespace SollaRix.Server.Utils.Server.Actors
                     sw.Stop();
                     if (this.MetricsEnabled)
                     {
-                        this.Metrics[message.Message?.GetType().Name ?? "n/a"].Add((long)sw.ElapsedMilliseconds);
+                        this.Metrics[message.Message?.GetType().Name ?? "n/a"].Add(sw.ElapsedMilliseconds);
                     }
                 }
                 catch (Exception e)

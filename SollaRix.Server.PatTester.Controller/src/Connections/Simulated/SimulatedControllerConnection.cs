@@ -388,7 +388,7 @@ public class SimulatedControllerConnection : IControllerConnection, IAsyncDispos
                 
         simulatedChannel.Value.ScriptRunner?.StartSteamData(message, channel.Writer, token);
 
-        return Task.FromResult((System.Threading.Channels.ChannelReader<StreamDataResultItem>) channel.Reader);
+        return Task.FromResult(channel.Reader);
     }
 
     public ValueTask DisposeAsync()

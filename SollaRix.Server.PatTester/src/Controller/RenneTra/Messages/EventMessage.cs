@@ -183,7 +183,7 @@ public record EventMessage : IRenneTraMessage
         // cast assumes every channel event is also a device event.
         if (obj is IDeviceChannelEvent channelMessageEvent)
         {
-            ((IDeviceEvent)channelMessageEvent).DeviceId = message.DeviceId;
+            channelMessageEvent.DeviceId = message.DeviceId;
             channelMessageEvent.ChannelId = message.ChannelId;
             channelMessageEvent.ChannelType = message.ChannelType;
             return new EventMessage(
