@@ -220,7 +220,7 @@ namespace SollaRix.Server.Controllers
                     {
                         BackgroundJobId = operationId
                     };
-                    var backgroundJobResult = await ((Task<object>)_commandHandlerFinder.ExecuteTypelessQueryAsync(getStatusQuery, token)).ConfigureAwait(false);
+                    var backgroundJobResult = await _commandHandlerFinder.ExecuteTypelessQueryAsync(getStatusQuery, token).ConfigureAwait(false);
 
                     // The query result may come wrapped in a single-result envelope or as the bare
                     // DTO, so both shapes are accepted.

@@ -204,7 +204,7 @@ namespace SollaRix.Server.Readmodel.Subscriptions.StreamSubscriptions;
                 return Task.CompletedTask;
             }
             
-            _eventSubject.OnNext((IStreamEvent)resolvedEvent.ConvertToStreamBase(type));
+            _eventSubject.OnNext(resolvedEvent.ConvertToStreamBase(type));
 
             // Stores the last event number seen rather than a count; Available is raised to match
             // so it never falls below Processed.

@@ -39,7 +39,7 @@ public abstract class ProcessManagerCommand<T> : IProcessManagerCommand where T 
             switch (VersionNumberResolver)
             {
                 case ProcessManagerVersionNumberResolver.QuerVersionNumberFromEventStore:
-                    await SetLastVersionNumberAsync((ICommunicationObject)Command).ConfigureAwait(false);
+                    await SetLastVersionNumberAsync(Command).ConfigureAwait(false);
                     break;
                 case ProcessManagerVersionNumberResolver.ExecuteHandlerWithConcurrencyCheck:
                     break;
