@@ -19,7 +19,6 @@ public class OperationCommand<T> : IBackgroundOperation
     public async Task<BackgroundOperationResult> RunAsync(IBackgroundOperationContext context)
     {
         var bgContext = new BackgroundOperationContext<T>(context, Parameter);
-        var result = await Work.Invoke(bgContext).ConfigureAwait(false);
-        return result;
+        return await Work.Invoke(bgContext).ConfigureAwait(false);
     }
 }

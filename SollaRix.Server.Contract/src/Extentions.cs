@@ -323,8 +323,7 @@ public static class Extentions
         using var mst = new MemoryStream(Encoding.ASCII.GetBytes(script));
         using var sha256 = SHA256.Create();
         var hashBytes = sha256.ComputeHash(mst);
-        var hash = BitConverter.ToString(hashBytes).Replace("-", string.Empty);
-        return hash;
+        return BitConverter.ToString(hashBytes).Replace("-", string.Empty);
     }
 
     public static ushort[] CompressScript(this string script)

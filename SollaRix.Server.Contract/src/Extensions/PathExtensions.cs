@@ -26,8 +26,7 @@ namespace SollaRix.Server.Contract.Extensions
             // Resolved against the entry assembly's folder, not the current working directory, so
             // the result does not depend on where the process was started. An already absolute
             // relativePath is returned unchanged by Path.Combine.
-            var absolutePath = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location), relativePath);
-            return absolutePath;
+            return Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location), relativePath);
         }
 
         public static Uri GetDestination(this IExportDestination exportExportDestination)

@@ -134,8 +134,7 @@ public sealed class CommandExecutor : ICommandExecutor
 			Transaction = parentContext.Transaction,
 			CancellationToken = parentContext.CancellationToken
 		};
-		TResult result = await handler.HandleAsync(context).ConfigureAwait(continueOnCapturedContext: false);
-		return result;
+		return await handler.HandleAsync(context).ConfigureAwait(continueOnCapturedContext: false);
 	}
 
 	/// <summary>
@@ -198,8 +197,7 @@ public sealed class CommandExecutor : ICommandExecutor
 	{
 		// The cast cannot fail, because the cache is keyed by query.GetType() and TQuery is that
 		// same type.
-		var result = await ExecuteQueryAsync<TQuery, TResult>((TQuery)query, ct).ConfigureAwait(false);
-		return result;
+		return await ExecuteQueryAsync<TQuery, TResult>((TQuery)query, ct).ConfigureAwait(false);
 	}
 
 	/// <summary>
@@ -225,8 +223,7 @@ public sealed class CommandExecutor : ICommandExecutor
 			Transaction = transaction,
 			CancellationToken = cancellationToken
 		};
-		ICommandResult result = await ExecuteAsync(handler, context).ConfigureAwait(false);
-		return result;
+		return await ExecuteAsync(handler, context).ConfigureAwait(false);
 	}
 
 	/// <summary>

@@ -127,8 +127,7 @@ public class DeviceModule : Autofac.Module
 
         // ToDictionary throws if two classes share a name across the three namespaces or across
         // assemblies, and this stops the resolver from being built.
-        var interfaceTypesDictionary = interfaceTypes.ToDictionary(item => item.Name.Replace("`1", ""), item => item);
-        return interfaceTypesDictionary;
+        return interfaceTypes.ToDictionary(item => item.Name.Replace("`1", ""), item => item);
     }
 
     /// <summary>

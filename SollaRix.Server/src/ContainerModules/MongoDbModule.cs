@@ -279,8 +279,7 @@ public class MongoDbModule : Module
         // Raises the per-server pool limit above the driver default; every pooled connection
         // counts against the server's connection limit.
         clientSettings.MaxConnectionPoolSize = 500;
-        var mongoClient = new MongoClient(clientSettings);
-        return mongoClient;
+        return new MongoClient(clientSettings);
     }
 
     private void AddAdminUser(MongoDbSettings settings)

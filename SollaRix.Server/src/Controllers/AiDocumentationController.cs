@@ -262,8 +262,7 @@ namespace SollaRix.Server.Controllers
             }
 
             // The stack yields segments last-first, so it is reversed to restore path order.
-            var normalized = string.Join('/', stack.Reverse());
-            return normalized;
+            return string.Join('/', stack.Reverse());
         }
     }
 }

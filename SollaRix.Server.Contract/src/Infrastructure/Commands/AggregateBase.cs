@@ -158,8 +158,7 @@ public abstract class AggregateBase
     {
         // Side effect: the aggregate's Id is overwritten with the given id.
         Id = id;
-        var aggregateIdentification = new AggregateIdentification(Id, GetType().Name);
-        return aggregateIdentification;
+        return new AggregateIdentification(Id, GetType().Name);
     }
 
     private void CheckSuccess()

@@ -23,8 +23,7 @@ public class MongoTimeSeriesRepository<T> : ITimeSeriesReader<T>, ITimeSeriesWri
             return new List<T>().AsQueryable();
         }
 
-        var result = collection.AsQueryable();
-        return result;
+        return collection.AsQueryable();
     }
 
     public Task AppendAsync(T dto)

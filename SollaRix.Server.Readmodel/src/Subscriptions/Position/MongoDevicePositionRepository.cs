@@ -49,9 +49,7 @@ namespace SollaRix.Server.Readmodel.Subscriptions.Position
             if (!_positionCollection.AsQueryable().Any(item => item.Id == name))
                 return new DevicePositionSavePoint {Id = name, Position = null, LastProcessedId = Guid.Empty};
             
-            var savePoint = _positionCollection.AsQueryable().FirstOrDefault(item => item.Id == name);
-
-            return savePoint;
+            return _positionCollection.AsQueryable().FirstOrDefault(item => item.Id == name);
         }
 
         public Task SetLastPositionAsync(string name, ulong versionNumber, Guid processedId)

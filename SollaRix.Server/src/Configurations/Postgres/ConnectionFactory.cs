@@ -41,8 +41,7 @@ public class ConnectionFactory : IConnectionFactory
     /// </summary>
     public IDbConnection CreateConnection()
     {
-        var connection = new NpgsqlConnection(_connectionString);
-        return connection;
+        return new NpgsqlConnection(_connectionString);
     }
 
     /// <summary>
@@ -50,7 +49,6 @@ public class ConnectionFactory : IConnectionFactory
     /// </summary>
     public IDbConnection CreateMigrationConnection()
     {
-        var connection = new NpgsqlConnection(_migrationConnectionString);
-        return connection;
+        return new NpgsqlConnection(_migrationConnectionString);
     }
 }

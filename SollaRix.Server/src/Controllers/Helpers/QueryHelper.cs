@@ -48,9 +48,7 @@ public static class QueryHelper
 
         var jsonString = queryObject.ToJsonString(options);
 
-        var query = JsonSerializer.Deserialize(jsonString, queryType, options) ?? throw new Exception("Deserialization of query parameters failed");
-
-        return query;
+        return JsonSerializer.Deserialize(jsonString, queryType, options) ?? throw new Exception("Deserialization of query parameters failed");
     }
 
     private static JsonNode? BuildPropertyValue(PropertyInfo property, Dictionary<string, string[]> queryParams, StringComparer comparer)

@@ -67,8 +67,7 @@ public class TraceInterceptor : IInterceptor
     {
         try
         {
-            var result = await task.ConfigureAwait(false);
-            return result;
+            return await task.ConfigureAwait(false);
         }
         finally
         {
