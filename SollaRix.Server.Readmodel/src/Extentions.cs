@@ -69,7 +69,7 @@ public static class Extentions
     /// </summary>
     public static async Task<long> GetLastEventNumberAsync(this EventStoreClient.IEventStoreConnection connection, string projectionName)
     {
-        var slice = await connection.ReadStreamEventsBackwardAsync(projectionName, -1, 1, false).ConfigureAwait(false);
+        var slice = await connection.ReadStreamEventsBackwardAsync(projectionName, EventStoreClient.StreamPosition.End, 1, false).ConfigureAwait(false);
 
         if (slice.Status != EventStoreClient.SliceReadStatus.Success) return 0;
 

@@ -74,7 +74,7 @@ namespace SollaRix.Server.Eventstore.Persistance.Commands
             var snapShotStreamName = $"Snapshot-{type.GenerateTypeName()}-{id:N}";
             // Position -1 with a count of 1 reads only the newest snapshot event.
             var lastinSnapStreamResult = await _connection
-                .ReadStreamEventsBackwardAsync(snapShotStreamName, -1, 1, false).ConfigureAwait(false);
+                .ReadStreamEventsBackwardAsync(snapShotStreamName, StreamPosition.End, 1, false).ConfigureAwait(false);
 
             switch (lastinSnapStreamResult.Status)
             {
@@ -250,7 +250,7 @@ namespace SollaRix.Server.Eventstore.Persistance.Commands
 
             try
             {
-                var lastVersion = await _connection.ReadStreamEventsBackwardAsync(streamName, -1, 1, false)
+                var lastVersion = await _connection.ReadStreamEventsBackwardAsync(streamName, StreamPosition.End, 1, false)
                     .ConfigureAwait(false);
 
                 if (lastVersion != null)
@@ -283,7 +283,7 @@ namespace SollaRix.Server.Eventstore.Persistance.Commands
 
             try
             {
-                var lastVersion = await _connection.ReadStreamEventsBackwardAsync(streamName, -1, 1, false)
+                var lastVersion = await _connection.ReadStreamEventsBackwardAsync(streamName, StreamPosition.End, 1, false)
                     .ConfigureAwait(false);
 
                 if (lastVersion != null && lastVersion.Status == SliceReadStatus.Success)

@@ -157,7 +157,7 @@ public class StreamCatchupSubscription : IStreamCatchupSubscriptionHandler
     {
         // Link resolution is on here, so for the category stream the last link is resolved to its
         // real event.
-        var slice = await _connection.ReadStreamEventsBackwardAsync(StreamName, -1, 1, true).ConfigureAwait(false);
+        var slice = await _connection.ReadStreamEventsBackwardAsync(StreamName, EventStoreClient.StreamPosition.End, 1, true).ConfigureAwait(false);
 
         if (slice.Events.Any())
         {
