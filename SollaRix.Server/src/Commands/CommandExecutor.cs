@@ -261,13 +261,13 @@ public sealed class CommandExecutor : ICommandExecutor
 			_logger.LogError("Failed executing command {CommandName}: {Messages}", typeof(TCommand).ToSwaggerName(), context.Messages.Select((ReasonMessage m) => m.ToString()).JoinByComma());
 			return CommandResult.Fail(context.Messages.ToArray());
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
 			context.Transaction.Dispose();
-			_logger.LogError(ex2, "Failed executing command {CommandName}", typeof(TCommand).ToSwaggerName());
+			_logger.LogError(ex, "Failed executing command {CommandName}", typeof(TCommand).ToSwaggerName());
 			// Any other exception is turned into a failed result here and is never rethrown.
 			// Callers of ExecuteAsync see failures only through HasError.
-			return CommandResult.Fail(ex2, "Failed executing command in command executor");
+			return CommandResult.Fail(ex, "Failed executing command in command executor");
 		}
 		// This is reached only after a successful commit, so the notifications are sent once per
 		// committed top-level command. That includes notifications added by child commands that

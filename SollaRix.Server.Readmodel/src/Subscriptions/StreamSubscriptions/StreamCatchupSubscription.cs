@@ -165,21 +165,21 @@ public class StreamCatchupSubscription : IStreamCatchupSubscriptionHandler
 
             if (resolvedEvent.Event != null)
             {
-                Type typev2 = null;
+                Type lastEventType = null;
                 try
                 {
                     // An unknown event type throws KeyNotFoundException. It is logged, and the
                     // footer callback is skipped.
-                    typev2 = _typeResolver[resolvedEvent.Event.EventType];
+                    lastEventType = _typeResolver[resolvedEvent.Event.EventType];
                 }
                 catch (Exception exception)
                 {
                     _logger.LogError(exception, "Event-Type {@Event} could not be assigned to any known Type",
                         resolvedEvent.Event.EventType);
                 }
-                if (typev2 != null)
+                if (lastEventType != null)
                 {
-                    var evt = resolvedEvent.ConvertToStreamBase(typev2);
+                    var evt = resolvedEvent.ConvertToStreamBase(lastEventType);
 
                     var streamData = new PositionSavePoint
                     {
@@ -373,12 +373,12 @@ public class StreamCatchupSubscription : IStreamCatchupSubscriptionHandler
     private async Task EventAppearedAsync(EventStoreClient.EventStoreCatchUpSubscription subscription,
         EventStoreClient.ResolvedEvent resolvedEvent)
     {
-        Type typev1 = null;
+        Type eventType = null;
         try
         {
-            // A missing event or an unknown type leaves typev1 null, and such an event is ignored
+            // A missing event or an unknown type leaves eventType null, and such an event is ignored
             // without reaching the pipeline.
-            if (resolvedEvent.Event != null) typev1 = _typeResolver[resolvedEvent.Event.EventType];
+            if (resolvedEvent.Event != null) eventType = _typeResolver[resolvedEvent.Event.EventType];
         }
         catch (Exception exception)
         {
@@ -386,14 +386,14 @@ public class StreamCatchupSubscription : IStreamCatchupSubscriptionHandler
                 resolvedEvent.Event?.EventType);
         }
 
-        if (typev1 == null)
+        if (eventType == null)
         {
             _logger.LogWarning("Ignoring Event of Type {ResolvedEvent}. No Type to convert to",
                 resolvedEvent.Event?.EventType);
             return;
         }
 
-        _eventSubject.OnNext(new ResolvedEventWithType(typev1, resolvedEvent));
+        _eventSubject.OnNext(new ResolvedEventWithType(eventType, resolvedEvent));
         // Back-pressure: holds the catch-up callback, checking once a second, until the processor
         // has drained the queue to 500 or fewer. This slows reading from the store.
         while (_pausedEvents.Count > 500)

@@ -61,13 +61,13 @@ public class ExperimentExecutionController : ControllerBase
     public async Task<IActionResult> Get(GetFilteredExperimentExportQuery query, CancellationToken token)
     {
         var response = await _dynamicHandler.QueryAsync<GetFilteredExperimentExportQuery, ExperimentExport>(query, token).ConfigureAwait(false);
-        var response1 = response.Responses.FirstOrDefault();
+        var firstResponse = response.Responses.FirstOrDefault();
         // Only the first response decides the error path; later failed responses reach
         // ToActionResult unchanged. An empty list or a successful first entry falls through to the
         // normal result.
-        if (response1 is { IsSuccessful: false })
+        if (firstResponse is { IsSuccessful: false })
         {
-            return BadRequest($"Error occurred while getting experiment list: {response1.ErrorMessage}");
+            return BadRequest($"Error occurred while getting experiment list: {firstResponse.ErrorMessage}");
         }
         return this.ToActionResult(response);
     }

@@ -70,19 +70,19 @@ public class MongoStreamChunkReader : IStreamChunkReader
 
             // This read runs synchronously; the point query below runs only when the observable is
             // subscribed, so its errors are not caught here.
-            var points2 = collection
+            var lastChunkInfo = collection
                 .AsQueryable(new AggregateOptions { AllowDiskUse = true })
                 .OrderByDescending(item => item.Id)
                 .Select(item => new { item.LastTimeSpanInPoints, item.IsSeriesFinished})
                 .FirstOrDefault();
 
             _logger.LogDebug("Query with FromPointInTime {FromPointInTime} on Series: {SeriesId}, Measurement {MeasurementId} Last Infos {@LastInfos} ", fromPointInTime ,seriesId, 
-                measurementId, points2);
+                measurementId, lastChunkInfo);
             
-            if (points2 != null)
+            if (lastChunkInfo != null)
             {
-                timespan = points2.LastTimeSpanInPoints;
-                isFinished = points2.IsSeriesFinished;
+                timespan = lastChunkInfo.LastTimeSpanInPoints;
+                isFinished = lastChunkInfo.IsSeriesFinished;
                 var timespanToQuery = fromPointInTime;
                 _logger.LogTrace("Query with Timespan {TimespanToQuery} on Series: {SeriesId}, Measurement {MeasurementId} ", timespanToQuery ,seriesId, measurementId);
 
