@@ -23,16 +23,16 @@ public class ExportsController : ControllerBase
     private readonly IHandleCommand<CreateStreamExportDefinition> _createExportHandler;
     private readonly IHandleCommand<DeactivateAutoExportStream> _deactivateAutoExportHandler;
     /// <summary>
-    /// Named for deactivation but handles RequestStopExport, the command behind the stopExport
+    /// Handles RequestStopExport, the command behind the stopExport
     /// route.
     /// </summary>
-    private readonly IHandleCommand<RequestStopExport> _deactivateExportHandler;
+    private readonly IHandleCommand<RequestStopExport> _requestStopExportHandler;
     private readonly IHandleCommand<DeleteStreamExportDefinition> _deleteExportHandler;
     private readonly IHandlePagedQuery<GetFilteredQuery, ExportExecution> _getFilteredHandler;
     /// <summary>
-    /// Returns export definitions, not measurements, despite the field name.
+    /// Returns export definitions, not measurements.
     /// </summary>
-    private readonly IHandlePagedQuery<GetFilteredQuery, StreamExportDefinition> _getFilteredMeasurementsHandler;
+    private readonly IHandlePagedQuery<GetFilteredQuery, StreamExportDefinition> _getFilteredDefinitionsHandler;
     private readonly IHandleCommand<RenameStreamExportDefinition> _renameExportHandler;
     private readonly IHandleCommand<RequestStartExport> _requestStartExportHandler;
 
@@ -43,9 +43,9 @@ public class ExportsController : ControllerBase
         IHandleCommand<DeactivateAutoExportStream> deactivateAutoExportHandler,
         IHandleCommand<DeleteStreamExportDefinition> deleteExportHandler,
         IHandleCommand<RenameStreamExportDefinition> renameExportHandler,
-        IHandlePagedQuery<GetFilteredQuery, StreamExportDefinition> getFilteredMeasurementsHandler,
+        IHandlePagedQuery<GetFilteredQuery, StreamExportDefinition> getFilteredDefinitionsHandler,
         IHandleCommand<RequestStartExport> requestStartExportHandler,
-        IHandleCommand<RequestStopExport> deactivateExportHandler,
+        IHandleCommand<RequestStopExport> requestStopExportHandler,
         IHandlePagedQuery<GetFilteredQuery, ExportExecution> getFilteredHandler)
     {
         _createExportHandler = createExportHandler;
@@ -54,9 +54,9 @@ public class ExportsController : ControllerBase
         _deactivateAutoExportHandler = deactivateAutoExportHandler;
         _deleteExportHandler = deleteExportHandler;
         _renameExportHandler = renameExportHandler;
-        _getFilteredMeasurementsHandler = getFilteredMeasurementsHandler;
+        _getFilteredDefinitionsHandler = getFilteredDefinitionsHandler;
         _requestStartExportHandler = requestStartExportHandler;
-        _deactivateExportHandler = deactivateExportHandler;
+        _requestStopExportHandler = requestStopExportHandler;
         _getFilteredHandler = getFilteredHandler;
     }
 
@@ -141,7 +141,7 @@ public class ExportsController : ControllerBase
     [ProducesResponseType(200, Type = typeof(PagedQueryResponse<StreamExportDefinition>))]
     public async Task<IActionResult> GetExports(GetFilteredQuery query, CancellationToken token)
     {
-        var response = await _getFilteredMeasurementsHandler.HandleAsync(query, token).ConfigureAwait(false);
+        var response = await _getFilteredDefinitionsHandler.HandleAsync(query, token).ConfigureAwait(false);
 
         return this.ToActionResult(response);
     }
@@ -167,7 +167,7 @@ public class ExportsController : ControllerBase
     [ProducesResponseType(200, Type = typeof(CommandResult))]
     public async Task<IActionResult> Post([FromBody] RequestStopExport command)
     {
-        var commandResult = await _deactivateExportHandler.HandleAsync(command).ConfigureAwait(false);
+        var commandResult = await _requestStopExportHandler.HandleAsync(command).ConfigureAwait(false);
 
         return ToActionResult(commandResult);
     }
