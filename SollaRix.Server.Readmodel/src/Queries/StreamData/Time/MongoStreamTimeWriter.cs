@@ -33,7 +33,7 @@ public class MongoStreamTimeWriter<T> : IStreamTimeWriter<T>where T : IStreamTim
             if (existingDocument == null)
             {
                 var existingDocumentDataBase = await collection.AsQueryable().SingleOrDefaultAsync(item => item.Hour == reducedtoHour).ConfigureAwait(false);
-                existingDocument = existingDocumentDataBase ?? CreateHourDocumentAsync(aggregateFunctions, timeValue, TimeResolutionEnum.Sekunde);
+                existingDocument = existingDocumentDataBase ?? CreateHourDocument(aggregateFunctions, timeValue, TimeResolutionEnum.Sekunde);
                 if (existingDocumentDataBase != null)
                 {
                     existingDocument.Add(timeValue, aggregateFunctions);
@@ -48,7 +48,7 @@ public class MongoStreamTimeWriter<T> : IStreamTimeWriter<T>where T : IStreamTim
                 
                 // A new hour takes over the resolution of the hour before it, so a switch to
                 // Minute carries forward within one call.
-                existingDocument = CreateHourDocumentAsync(aggregateFunctions, timeValue, existingDocument.DefaultResolution);
+                existingDocument = CreateHourDocument(aggregateFunctions, timeValue, existingDocument.DefaultResolution);
             }
             else
             {
@@ -88,10 +88,10 @@ public class MongoStreamTimeWriter<T> : IStreamTimeWriter<T>where T : IStreamTim
     }
 
     /// <summary>
-    /// Despite its name this runs synchronously; the resolution is set after Add, so Add sees the
+    /// This runs synchronously; the resolution is set after Add, so Add sees the
     /// default value.
     /// </summary>
-    private static StreamTimeHour<T> CreateHourDocumentAsync(IList<IStreamTimeAggregate<T>> aggregateFunctions, T point, TimeResolutionEnum defaultResolution)
+    private static StreamTimeHour<T> CreateHourDocument(IList<IStreamTimeAggregate<T>> aggregateFunctions, T point, TimeResolutionEnum defaultResolution)
     {
         var documentHour = new StreamTimeHour<T>();
         documentHour.Add(point, aggregateFunctions);
