@@ -36,7 +36,7 @@ public class UploadFileController : ControllerBase
 
         _logger.LogDebug("uploading {File}", filename);
             
-        TestServerDebFileAsync(filename);
+        TestServerDebFile(filename);
 
         // Don't trust the file name sent by the client. To display
         // the file name, HTML-encode the value.
@@ -75,7 +75,7 @@ public class UploadFileController : ControllerBase
         }
     }
         
-    private void TestServerDebFileAsync(string file)
+    private void TestServerDebFile(string file)
     {
         if (!OperatingSystem.IsLinux())
         {
