@@ -18,6 +18,13 @@ namespace SollaRix.Server.Domain.Systems.Exports
         private IExportSettings m_exportSettings;
         private IBackgroundJobScheduler m_backgroundJobScheduler;
         private INotificationService m_notificationService;
+
+        /// <summary>
+        /// The zips built for download are written to a folder of their own in the temp directory,
+        /// so a download can name no other file there.
+        /// </summary>
+        private static readonly string DownloadZipPath = Path.Join(Path.GetTempPath(), "sollarix-export-zips");
+
         public ExportService(
             IExportSettings exportSettings,
             IBackgroundJobScheduler backgroundJobScheduler,
@@ -120,7 +127,7 @@ namespace SollaRix.Server.Domain.Systems.Exports
         {
             var query = context.Query;
 
-            var tempFilePath = ResolveAndCheckRelativePath(query.ZipFileName, Path.GetTempPath());
+            var tempFilePath = ResolveAndCheckRelativePath(query.ZipFileName, DownloadZipPath);
 
             if (tempFilePath.IsDirectory())
             {
@@ -169,7 +176,7 @@ namespace SollaRix.Server.Domain.Systems.Exports
                     : $"files_{DateTimeOffset.Now:yy-MM-dd_HH:mm:ss}.zip";
 
                 var tempFileName = Path.GetRandomFileName();
-                tempArchive = Path.Join(Path.GetTempPath(), tempFileName);
+                tempArchive = Path.Join(Directory.CreateDirectory(DownloadZipPath).FullName, tempFileName);
 
                 context.Logger.LogInfo("Creating zip archive...");
                 using (var archive = ZipFile.Open(tempArchive, ZipArchiveMode.Update))

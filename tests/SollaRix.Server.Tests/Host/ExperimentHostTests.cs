@@ -130,6 +130,20 @@ public class ExperimentHostTests(ServerHostFixture host)
             Assert.Contains(exports, item => item.GetProperty("name").GetString() == folder);
             Assert.Equal("time,voltage", await host.Client.GetStringAsync($"api/downloadFile/DownloadExperimentFile?Path={folder}/cell.csv"));
 
+            // The export list's zip: a background job builds it, and the download names the temp
+            // file the job answers; another temp file is neither handed out nor deleted.
+            var zipping = await SendAsync(HttpMethod.Post, "api/command/ZipExperimentForDownload",
+                $"{{\"exports\":[{exports.Single(item => item.GetProperty("name").GetString() == folder)}]}}");
+            var job = await host.WaitForAsync("api/query/GetBackgroundJob?BackgroundJobId=" + zipping.GetProperty("operation").GetProperty("id"),
+                item => item.TryGetProperty("result", out var result) && result.ValueKind == JsonValueKind.Object);
+            var zipped = await host.Client.GetByteArrayAsync($"api/downloadFile/DownloadExperimentZip?ZipFileName={job.GetProperty("result").GetProperty("filePath")}&DesiredZipName={folder}.zip");
+            Assert.Equal("PK"u8.ToArray(), zipped[..2]);
+            var other = Path.GetTempFileName();
+            using (var download = await host.Client.GetAsync($"api/downloadFile/DownloadExperimentZip?ZipFileName={Path.GetFileName(other)}&DesiredZipName=other.zip"))
+                Assert.False(download.IsSuccessStatusCode);
+            Assert.True(File.Exists(other));
+            File.Delete(other);
+
             // The folder's zip (the active definition's destination) is a long-running query: 202
             // while it is zipped, then the zip, to each download within the minute it stays cached.
             for (var download = 0; download < 2; download++)
