@@ -165,12 +165,11 @@ public class ExperimentScriptExecutionCrossDomainService : IExperimentScriptExec
         var testCells = await testCellRepository.LoadAllAsync(relevantExecutions.Select(i => i.Id).ToArray(),
             transaction).ConfigureAwait(false);
 
-        // The re-export is sent before the new compositions are written inside the transaction.
-        // Whatever the collector reads for those executions depends on when it handles the message
-        // relative to the commit.
-        await _scriptDataCollectorFactory()
+        // The collector reads the compositions for the re-export in a transaction of its own, so
+        // the re-export is sent once the new compositions written below are committed.
+        transaction.AfterCommit(() => _scriptDataCollectorFactory()
             .TellAsync(new IScriptDataCollector.ReexportScriptExecutionInfoFile(relevantExecutions.Select(e => e.Id)
-                .ToArray())).ConfigureAwait(false);
+                .ToArray())));
 
         foreach (var testCell in testCells)
         {

@@ -5,6 +5,7 @@ namespace SollaRix.Server.Utils.Server.Database;
 public class SharedTransaction : ISharedTransaction
 {
     private bool _committedOrRolledBack;
+    private readonly List<Func<Task>> _afterCommit = new();
 
     /// <summary>
     /// Read transactions use Serializable and writes use ReadCommitted. The instance owns the
@@ -29,12 +30,20 @@ public class SharedTransaction : ISharedTransaction
 
     public bool CommittedOrRolledBack => _committedOrRolledBack;
 
+    /// <summary>
+    /// Work that has to see this transaction's changes from a transaction of its own: it is started
+    /// once the commit has succeeded, and dropped when the transaction is rolled back.
+    /// </summary>
+    public void AfterCommit(Func<Task> work) => _afterCommit.Add(work);
+
     public void Commit()
     {
         // If Commit throws, the flag stays false, so Dispose still rolls back.
         Transaction.Commit();
         _committedOrRolledBack = true;
         Connection.Dispose();
+        foreach (var work in _afterCommit)
+            _ = work();
     }
 
     public void Dispose()

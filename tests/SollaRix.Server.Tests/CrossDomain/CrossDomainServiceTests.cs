@@ -7,10 +7,16 @@ using SollaRix.Server.Domain.Chambers.Models;
 using SollaRix.Server.Domain.Controller.Runtime;
 using SollaRix.Server.Domain.CrossDomain;
 using SollaRix.Server.Domain.Experiments.Definition.Models;
+using SollaRix.Server.Domain.Measurements.Contract.DataCollectors;
+using SollaRix.Server.Domain.Measurements.DataCollectors;
+using SollaRix.Server.Domain.Measurements.DataCollectors.Messages;
 using SollaRix.Server.Infrastructure.Postgresql;
 using SollaRix.Server.Infrastructure.Postgresql.Experiments;
 using SollaRix.Server.Infrastructure.Postgresql.Migrations;
+using SollaRix.Server.Infrastructure.Postgresql.ScriptExecutions;
+using SollaRix.Server.Tests.Measurements;
 using SollaRix.Server.Tests.Postgres;
+using SollaRix.Server.Utils.Common.Metrics;
 using SollaRix.Server.Utils.Server.Database;
 
 namespace SollaRix.Server.Tests.CrossDomain;
@@ -87,5 +93,42 @@ public class CrossDomainServiceTests(PostgresFixture postgres)
         using var read = database.Create();
 
         Assert.Equal([deleting.Id], await service.GetExperimentIdsMarkedForDeletionAsync(read));
+    }
+
+    /// <summary>The info file's re-export: reads the test cell of each execution in a transaction of its own.</summary>
+    private sealed class InfoFileReexport(ITransactionFactory database, ScriptExecutionTestCellRepository testCells) : IScriptDataCollector
+    {
+        public Task<int> CellBuildNumber { get; private set; } = Task.FromResult(0);
+        public Task TellAsync(IScriptExecutionDataCollectorMessage message) => CellBuildNumber = ReadAsync(((IScriptDataCollector.ReexportScriptExecutionInfoFile)message).ScriptExecutionIds.Single());
+        private async Task<int> ReadAsync(Guid id)
+        {
+            using var transaction = database.CreateRead();
+            return (await testCells.LoadAsync(id, transaction))!.CellBuildNumber;
+        }
+        public Task<T> AskAsync<T>(IScriptExecutionDataCollectorMessage<T> message) => throw new NotSupportedException();
+        public DataCollectorPublicState[] GetLastProgressPatches() => [];
+        public bool IsAnyInitializing() => false;
+        public MetricsCollector DataMetrics { get; } = new();
+    }
+
+    [Fact]
+    public async Task A_changed_composition_is_reexported_to_the_info_file_as_committed()
+    {
+        var database = postgres.CreateDatabase();
+        var provider = await DataCollectorTests.MigratedAsync(database);
+        var execution = await DataCollectorTests.StoreRunAsync(database, provider, []);
+        var testCells = provider.GetRequiredService<ScriptExecutionTestCellRepository>();
+        var reexport = new InfoFileReexport(database, testCells);
+        var service = new ExperimentScriptExecutionCrossDomainService(null!, () => provider.GetRequiredService<ScriptExecutionRepository>(),
+            null!, null!, null!, null!, null!, () => reexport, null!, null!, () => testCells);
+
+        using (var transaction = database.Create())
+        {
+            await service.UpdateCompositionAsync(execution.Experiment.ExperimentId, execution.Experiment.ExperimentCellGroupId,
+                execution.TestCell.TestCellId, 2, [], transaction);
+            transaction.Commit();
+        }
+
+        Assert.Equal(2, await reexport.CellBuildNumber);
     }
 }
