@@ -557,7 +557,7 @@ public class ScriptExecutionService(
             dataViews = await _dataViewRepository.LoadForScriptExecutionAsync(scriptExecution.Id, transaction).ConfigureAwait(false);
         }
 
-        if (testCell == null)
+        if (testCell == null && scriptExecution != null)
         {
             throw new Exception("Script execution test cell not found for id: " + request.ScriptExecutionId);
         }

@@ -161,7 +161,7 @@ public class ScriptAndSystemHostTests(ServerHostFixture host)
     private static readonly string[] QueriesNeedingInput =
     [
         "DownloadExperimentFile", "DownloadExperimentZip", "GetControllerChannelMultimeter", "GetExecutionDataCollectorMonitoringState",
-        "GetOutputLineQuery", "GetScriptExecutionQuery", "GetTemperatureControllerScriptForTemperatureController",
+        "GetOutputLineQuery", "GetTemperatureControllerScriptForTemperatureController",
         "ListRecentOutputLogItemsQuery", "SSHFileQuery",
         "DownloadBackupFile", "GetAvailableVersionQuery", "GetBackupFiles", "GetPossibleBackupDirectories", "GetLastLogsQuery"
     ];
