@@ -43,6 +43,10 @@ public class LuaScriptChecker
             lua.RegisterFunction("print", this, GetType().GetMethod("Print"));
             // Stubbed so a script cannot force collections or query memory while being checked.
             lua.DoString("collectgarbage = function() return 1 end", "chunk");
+            // A script still running after this many instructions (an endless main loop, or one
+            // waiting for device events the stand-ins never raise) fails the check at the line it
+            // was running instead of hanging the caller.
+            lua.DoString("debug.sethook(function() error('did not end within 100000000 instructions', 2) end, '', 100000000)", "chunk");
             // Scripts only get the device functions and plain Lua, no host, file or CLR access
             lua.DoString(
                 "luanet = nil; import = nil; io = nil; debug = nil; dofile = nil; loadfile = nil; " +

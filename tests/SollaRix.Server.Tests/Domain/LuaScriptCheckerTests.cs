@@ -26,4 +26,15 @@ public class LuaScriptCheckerTests
         Assert.Equal(string.Join('\n', "-- 6", "-- 7", "-- 8"), error.CodeBlock);
         Assert.Contains("end", error.Message);
     }
+
+    [Fact]
+    public void A_script_waiting_for_a_device_event_fails_the_runtime_check_instead_of_hanging()
+    {
+        var script = "local started = ec.GetInputVariable('start')\nwhile not started do\n  started = ec.GetInputVariable('start')\nend";
+
+        var check = Task.Run(() => new LuaScriptChecker().CheckRunTime(script));
+
+        Assert.True(check.Wait(TimeSpan.FromSeconds(60)));
+        Assert.Contains("did not end", check.Result?.Message);
+    }
 }
