@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Caching.Memory;
 using SollaRix.Server.Contract.Infrastructure;
 using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Notification.Internal.Readmodel;
@@ -55,6 +56,21 @@ public class EventStoreAggregateTests
         Assert.False(other.IsPersisted);
         Assert.IsType<ConcurrencyException>(Assert.Single(other.Exceptions));
         Assert.Equal("by one", (await LoadAsync(repository, id)).Name);
+    }
+
+    [Fact]
+    public async Task The_cache_decorator_reads_the_whole_history_after_saving_an_aggregate_it_had_not_cached()
+    {
+        using var kit = new StoreTestKit();
+        var id = Guid.NewGuid();
+        var repository = new AggregateRepository(StoreTestKit.Log<AggregateRepository>(), await kit.ConnectAsync(), kit.TypeResolver);
+        var cached = new AggregateRepositoryCacheDecorator(StoreTestKit.Log<AggregateRepositoryCacheDecorator>(), repository, new MemoryCache(new MemoryCacheOptions()));
+        var aggregate = await RenameAsync(repository, new StoreTestAggregate(new List<IAggregateEvent>(), StoreTestKit.Log<StoreTestAggregate>()), id, "first");
+
+        aggregate.Process(StoreTestAggregate.Rename(id, aggregate.VersionNumber, "second"));
+        await aggregate.SaveAsync(cached);
+
+        Assert.Equal(2, (await cached.GetEventsAsync<StoreTestAggregate>(id)).Count);
     }
 
     [Fact]

@@ -67,15 +67,12 @@ public class AggregateRepositoryCacheDecorator : IAggregateRepository {
         if (!result.IsSuccessful) return result;
         
         var key = new AggregateRepositoryCacheKey(type, aggregate.Id);
-        // If no entry exists, an empty list is created here, so the cache then holds only the
-        // newly persisted events until it expires, not the full history.
-        var cached = _cache.GetOrCreate(key, entry => {
-            entry.SlidingExpiration = TimeSpan.FromMinutes(5);
-            return new List<IAggregateEvent>();
-        });
+        // Only a list a read has cached is extended; with no entry nothing is cached here, so the
+        // next read loads the full history rather than only the newly persisted events.
+        if (!_cache.TryGetValue(key, out List<IAggregateEvent>? cached)) return result;
         // Appends in place to the cached list, which is the same object earlier readers received.
         cached.AddRange(result.PersistedEvents);
-        // Set replaces the entry without the sliding expiration given at creation.
+        // Set replaces the entry without the one-minute expiration the read gave it.
         _cache.Set(key, cached);
         return result;
     }
