@@ -4,6 +4,7 @@ using SollaRix.Server.Contract.Connections.Query.DeviceInterface.DriverMessages;
 using SollaRix.Server.Contract.Contexts.DeviceContext.Queries.ChannelsDeviceNames;
 using SollaRix.Server.Contract.Contexts.DeviceContext.Queries.RegisteredDevices;
 using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
 using SollaRix.Server.Services.Contexts.DeviceContext;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Aggregate;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Commands;
@@ -11,6 +12,7 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Aggrega
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands;
 using SollaRix.Server.Services.Contexts.DeviceContext.ProcessManagers.DeviceConnectionHandlers;
 using SollaRix.Server.Services.Contexts.DeviceContext.Queries.ChannelsDeviceNames;
+using SollaRix.Server.Services.Contexts.DeviceContext.Queries.FreeChannels;
 using SollaRix.Server.Services.Contexts.DeviceContext.Queries.RegisteredDevices;
 using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.AbortExperiments;
 using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.ResetChannels;
@@ -19,6 +21,7 @@ using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Commands;
 using SollaRix.Server.Tests.Experiment.Sagas;
 using SollaRix.Server.Tests.Store;
+using FreeChannelsModel = SollaRix.Server.Contract.Contexts.DeviceContext.Queries.FreeChannels.FreeChannels;
 using ChannelEvents = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Events;
 using DeviceInfoChanged = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.DeviceInfoChanged;
 using DeviceRenamed = SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Events.DeviceRenamed;
@@ -136,6 +139,26 @@ public class DeviceContextTests
             Assert.True(DateTime.UtcNow < until, "The channel was not renamed in time.");
             await Task.Delay(20);
         }
+    }
+
+    [Fact]
+    public async Task The_free_channels_of_one_device_are_read_while_other_devices_exist()
+    {
+        await using var kit = await ContextTestKit.StartAsync(builder =>
+        {
+            builder.RegisterType<FreeChannelsReadModelBuilder>();
+            builder.RegisterType<GetFreeChannels>();
+        });
+        await kit.StartBuilderAsync<FreeChannelsReadModelBuilder>();
+        var deviceId = await CreateDeviceAsync(kit, "Tester 7");
+        await CreateDeviceAsync(kit, "Tester 8");
+        Assert.True((await kit.SendAsync(Sync(deviceId, Guid.NewGuid(), Guid.NewGuid()))).IsSuccessful);
+        await kit.WaitForAsync<FreeChannelsModel>(item => item.ResponseId == deviceId && item.NumberOfChannels == 2);
+        await StoreTestKit.WaitUntilAsync(() => kit.ReadModels<FreeChannelsModel>().AsEnumerable().Count() == 2);
+
+        var channels = await kit.Container.Resolve<GetFreeChannels>().HandleAsync(new GetSingleQuery { ResponseId = deviceId }, CancellationToken.None);
+
+        Assert.Equal((deviceId, 2, 2), (channels.ResponseId, channels.NumberOfChannels, channels.NumberOfFreeChannels));
     }
 
     /// <summary>Creates "Channel 1" on a new device of the given name; the channel is known to be stored.</summary>

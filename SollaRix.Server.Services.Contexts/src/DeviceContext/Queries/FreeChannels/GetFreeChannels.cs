@@ -8,7 +8,7 @@ using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
 namespace SollaRix.Server.Services.Contexts.DeviceContext.Queries.FreeChannels
 {
     /// <summary>
-    /// Returns the one free-channels record in the read model.
+    /// Returns the free-channels record of the device the query names, or null for an unknown id.
     /// </summary>
     public class GetFreeChannels : IHandleSingleQuery<GetSingleQuery, Contract.Contexts.DeviceContext.Queries.FreeChannels.FreeChannels>
     {
@@ -22,9 +22,8 @@ namespace SollaRix.Server.Services.Contexts.DeviceContext.Queries.FreeChannels
         public Task<Contract.Contexts.DeviceContext.Queries.FreeChannels.FreeChannels> HandleAsync(GetSingleQuery query,
             CancellationToken token)
         {
-            // Single ignores the query and throws unless exactly one record exists. More than one
-            // DeviceCreated event therefore makes every call fail.
-            return Task.FromResult(_reader.Get().Single());
+            // The read model holds one record per device, keyed by the device id.
+            return Task.FromResult(_reader.Get().FirstOrDefault(item => item.ResponseId == query.ResponseId));
         }
     }
 }
