@@ -9,6 +9,7 @@ using SollaRix.Server.Services.Contexts.DeviceContext;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Aggregate;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Commands;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Aggregate;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.DeviceSettings.Commands;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands;
 using SollaRix.Server.Services.Contexts.DeviceContext.ProcessManagers.DeviceConnectionHandlers;
 using SollaRix.Server.Services.Contexts.DeviceContext.Queries.ChannelsDeviceNames;
@@ -16,6 +17,7 @@ using SollaRix.Server.Services.Contexts.DeviceContext.Queries.FreeChannels;
 using SollaRix.Server.Services.Contexts.DeviceContext.Queries.RegisteredDevices;
 using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.AbortExperiments;
 using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.ResetChannels;
+using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.StartDevices;
 using SollaRix.Server.Services.Contexts.DeviceContext.Sagas.SyncDeviceToChannel;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Commands;
@@ -159,6 +161,38 @@ public class DeviceContextTests
         var channels = await kit.Container.Resolve<GetFreeChannels>().HandleAsync(new GetSingleQuery { ResponseId = deviceId }, CancellationToken.None);
 
         Assert.Equal((deviceId, 2, 2), (channels.ResponseId, channels.NumberOfChannels, channels.NumberOfFreeChannels));
+    }
+
+    [Fact]
+    public async Task A_device_deleted_before_the_start_up_leaves_no_device_to_start()
+    {
+        await using var kit = await ContextTestKit.StartAsync(builder =>
+        {
+            builder.RegisterInstance(new SagaSettings());
+            builder.RegisterInstance(new ExperimentSagaTests.ResettableTester()).As<SollaRix.Server.Contract.Connections.IControllerCollection>();
+            builder.RegisterInstance(new SollaRix.Server.Devices.DiscoveredDevicesCollection(null!))
+                .As<SollaRix.Server.Contract.Connections.IDiscoveredDevicesCollection>();
+            builder.RegisterInstance(new SollaRix.Server.Settings.ServerSettings()).As<IServerSettings>();
+            builder.RegisterType<StartDeviceSaga>();
+        });
+        async Task<(Guid Id, long Version)> CreateSettingsAsync(string name, int port)
+        {
+            var create = ContextTestKit.Command<CreateDeviceSettings>(Guid.NewGuid());
+            create.DeviceName = name;
+            create.ConnectionSetting = $"tcp://192.0.2.10:{port}";
+            var created = await kit.SendAsync(create);
+            Assert.True(created.IsSuccessful, string.Join(",", created.ValidationResults));
+            return (create.AggregateId, created.VersionNumber);
+        }
+        var (deleted, version) = await CreateSettingsAsync("Tester 9", 4712);
+        Assert.True((await kit.SendAsync(ContextTestKit.Command<DeleteDeviceSettings>(deleted, version))).IsSuccessful);
+        var (kept, _) = await CreateSettingsAsync("Tester 10", 4713);
+
+        // The saga catches up on the stored events before it is live.
+        await kit.StartBuilderAsync<StartDeviceSaga>();
+        await kit.WaitForAsync<StartDevice>(item => item.ResponseId == kept);
+
+        Assert.DoesNotContain(kit.ReadModels<StartDevice>().AsEnumerable(), item => item.ResponseId == deleted);
     }
 
     /// <summary>Creates "Channel 1" on a new device of the given name; the channel is known to be stored.</summary>

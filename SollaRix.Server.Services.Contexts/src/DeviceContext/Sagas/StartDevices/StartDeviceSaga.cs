@@ -20,8 +20,8 @@ namespace SollaRix.Server.Services.Contexts.DeviceContext.Sagas.StartDevices;
 
 /// <summary>
 /// Keeps one StartDevice read model per device, built from device-settings and device events, and
-/// keeps the controller collection's connections in step with it. Handlers that check IsLive only
-/// update the read model while it is false.
+/// keeps the controller collection's connections in step with it. Handlers that check IsLive
+/// update the read model either way and touch the connections only while it is true.
 /// </summary>
 public class StartDeviceSaga : SagaBase
 {
@@ -267,9 +267,9 @@ public class StartDeviceSaga : SagaBase
             {
                 await _controllerCollection.UnregisterDeviceAsync(@event.AggregateId).ConfigureAwait(false);
             }
-
-            await _writer.DeleteAsync(startDevice).ConfigureAwait(false);
         }
+
+        await _writer.DeleteAsync(startDevice).ConfigureAwait(false);
     }
 
     /// <summary>
