@@ -1,7 +1,11 @@
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
 using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Step;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateComposerInExperiments;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateComposersSaga;
 
 namespace SollaRix.Server.Tests.Experiment.Composer;
 
@@ -57,5 +61,32 @@ public class ComposerValidatorTests
 
         Assert.Equal(successful, result.IsSuccessful);
         Assert.Contains(result.ValidationResults, item => item.ErrorCode == code);
+    }
+
+    [Theory]
+    [InlineData(5, SiPrefixEnum.Kilo, 100, SiPrefixEnum.Milli, false)]   // 5 kV
+    [InlineData(4200, SiPrefixEnum.Milli, 100, SiPrefixEnum.Milli, true)] // 4.2 V
+    [InlineData(4.2, SiPrefixEnum.None, 50, SiPrefixEnum.None, false)]    // 50 A
+    public void SafetyLimits_AreCheckedInVoltAndMilliampereWithTheirPrefix(double maxV12, SiPrefixEnum maxPrefix, double limitI, SiPrefixEnum limitPrefix, bool valid)
+    {
+        var command = new ChangeSafetyLimits
+        {
+            AggregateId = Guid.NewGuid(), MaxLimitV12 = (decimal)maxV12, SiPrefixMaxLimitV12 = maxPrefix, MinLimitV12 = 2.5m,
+            SiPrefixMinLimitV12 = SiPrefixEnum.None, LimitI = (decimal)limitI, SiPrefixLimitI = limitPrefix, DelayCount = 3
+        };
+
+        Assert.Equal(valid, new ChangeSafetyLimitsValidator().ValidateCommand(command));
+    }
+
+    [Fact]
+    public void SafetyLimits_OfANewComposerAreCheckedWithTheirPrefix()
+    {
+        var composer = new CreateComposer { MaxLimitV12 = 5, SiPrefixMaxLimitV12 = SiPrefixEnum.Kilo, DelayCount = 3 };
+        var experimentComposer = new CreateComposerInExperiment { MaxLimitV12 = 5, SiPrefixMaxLimitV12 = SiPrefixEnum.Kilo, DelayCount = 3 };
+
+        Assert.False(new SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateComposersSaga.Validators.Components
+            .SafetyLimits<CreateComposer>().Validate(composer).IsValid);
+        Assert.False(new SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateComposerInExperiments.Validators.Components
+            .SafetyLimits<CreateComposerInExperiment>().Validate(experimentComposer).IsValid);
     }
 }

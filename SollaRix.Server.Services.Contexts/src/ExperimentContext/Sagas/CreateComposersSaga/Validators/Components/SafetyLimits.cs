@@ -1,5 +1,7 @@
 using SollaRix.Server.Contract;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.Composer;
 using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer;
 using FluentValidation;
 
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateComposersSaga.Validators.Components;
@@ -10,20 +12,20 @@ public class SafetyLimits<T> : ValidatorBase<T>
     public SafetyLimits()
     {
         // Null limits fall outside this range check and pass; only given values must lie within
-        // plus or minus 10 V.
-        RuleFor(item => item.MaxLimitV12)
+        // plus or minus 10 V after their prefix. A value without a prefix is checked as given.
+        Transform(item => item.MaxLimitV12, (item, value) => value.HasValue ? (item.SiPrefixMaxLimitV12 ?? SiPrefixEnum.None).CalculateToBaseSiUnit(value.Value) : value)
             .InclusiveBetween(-10, 10)
             .WithMessage(_ => $"Value must be between -10 V and 10 V")
             .BuildWithError();
 
-        RuleFor(item => item.MinLimitV12)
+        Transform(item => item.MinLimitV12, (item, value) => value.HasValue ? (item.SiPrefixMinLimitV12 ?? SiPrefixEnum.None).CalculateToBaseSiUnit(value.Value) : value)
             .InclusiveBetween(-10, 10)
             .WithMessage(_ => $"Value must be between -10 V and 10 V")
             .BuildWithError();
 
-        // The range is checked on the raw number; the SI prefix stored beside it is not applied
-        // here.
-        RuleFor(item => item.LimitI)
+        // The range is checked in mA after the SI prefix stored beside it; a value without a
+        // prefix is checked as given.
+        Transform(item => item.LimitI, (item, value) => value.HasValue ? (item.SiPrefixLimitI ?? SiPrefixEnum.Milli).CalculateToOtherSiUnit(SiPrefixEnum.Milli, value.Value) : value)
             .InclusiveBetween(0, 9999)
             .WithMessage(_ => $"Value must be between 0 mA and 9999 mA")
             .BuildWithError();
