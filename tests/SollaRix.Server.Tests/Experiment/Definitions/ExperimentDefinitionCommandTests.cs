@@ -11,10 +11,12 @@ using SollaRix.Server.Contract.Notification.SignalR;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.CellGroups;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.CellsAssignment;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Components.CellGroups;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Aggregate.Validators.Experiment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellGroup;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.CellsAssignment;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Experiment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellGroup;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Events.CellsAssembly;
@@ -90,6 +92,34 @@ public class ExperimentDefinitionCommandTests
         Assert.Equal("Group A", stored.CellGroupName);
         Assert.Equal(3, stored.NumberOfCells);
         Assert.Equal(new[] { "C-1", "C-2", "C-3" }, snapshot.TestCells.Select(item => item.CellTag).OrderBy(item => item));
+    }
+
+    [Fact]
+    public async Task DeleteCellGroup_ListsTheComposersOfTheGroupToDelete()
+    {
+        await using var kit = await ExperimentTestKit.StartAsync();
+        var (id, version) = await CreateExperimentAsync(kit, new Reader<ExperimentModel>());
+        var (groupId, cellId, composerId) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
+        var group = await kit.SendAsync(new CreateCellGroupInternal
+        {
+            AggregateId = id, VersionNumber = version, CellGroupId = groupId, Name = "Group A", NumberOfCells = 1, NominalTemperature = 25,
+            Electrode1 = Part("NMC"), Electrode2 = Part("Li"), Electrolyte = Part("LP30"), ElectrolyteVolume = 0.1m, InsulationSleeve = Part("PP"),
+            SealingRing = Part("PE"), LowerPlunger = Part("Steel"), UpperPlunger = Part("Steel"),
+            NewTestCells = new[] { cellId }, ReusableTestCells = new List<IdHash>(), TestCellsPropertiesList = { Cell(cellId, "C-1", "2032") }
+        }, new CreateCellGroupInternalValidator());
+        var composer = await kit.SendAsync(new ExperimentAddComposer
+        {
+            AggregateId = id, VersionNumber = group.VersionNumber, CellGroupId = groupId, ComposerId = composerId, ComposerName = "Cycle",
+            ScriptId = Guid.NewGuid(), GraphColumnId = Guid.NewGuid()
+        }, new ExperimentAddComposerValidator());
+        Assert.True(composer.IsSuccessful, string.Join("; ", composer.ValidationResults));
+
+        var deleted = await kit.SendAsync(new DeleteCellGroup { AggregateId = id, VersionNumber = composer.VersionNumber, CellGroupId = groupId },
+            new DeleteCellGroupValidator());
+
+        Assert.True(deleted.IsSuccessful, string.Join("; ", deleted.ValidationResults));
+        var events = await kit.Repository.GetEventsAsync<ExperimentDefinitionAggregate>(id);
+        Assert.Equal(new[] { composerId }, events.OfType<CellGroupDeleted>().Single().ScriptComposerToDeleteGuidList);
     }
 
     [Fact]

@@ -398,6 +398,10 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
             commandCopy = RemoveAllCells(commandCopy, cellGroup.Id);
 
+            // This list is read before the composer-removal events empty AssignedComposers, so the
+            // group-deleted event lists every composer the group had.
+            var oldScriptComposerGuidList = cellGroup.AssignedComposers.Select(scriptEntity => scriptEntity.ComposerId).ToList();
+
             foreach (Guid composerId in cellGroup.AssignedComposers.Select(scriptEntity => scriptEntity.ComposerId).ToList())
             {
                 var removeComposerFromTestCell = ToEvent<ExperimentComposerRemoved>(commandCopy);
@@ -408,10 +412,6 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Experim
 
                 commandCopy = AddEvent(removeComposerFromTestCell);
             }
-
-            // This list is read after the composer-removal events are added, so it reflects
-            // AssignedComposers as the snapshot holds it at that point.
-            var oldScriptComposerGuidList = cellGroup.AssignedComposers.Select(scriptEntity => scriptEntity.ComposerId).ToList();
 
             var evt = ToEvent<CellGroupDeleted>(commandCopy);
 
