@@ -7,15 +7,20 @@ using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
 using SollaRix.Server.Contract.Notification.SignalR;
 using SollaRix.Server.Contract.Notification.SignalR.TestCells;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Experiment;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands.ApplySettings;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Commands.TestCell;
 using SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.CreateCellGroups;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.CellsGroups;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.CompositionTemplates;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Experiments;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Graphs;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.ReusableTestCells;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.TestCells;
 using SollaRix.Server.Tests.Contexts;
 using ExperimentModel = SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.Experiments.Experiment;
+using GraphModel = SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.Graphs.Graph;
 using INotification = SollaRix.Server.Contract.Notification.SignalR.INotification;
 
 namespace SollaRix.Server.Tests.Experiment.Queries;
@@ -47,7 +52,8 @@ public class ExperimentQueryTests
         foreach (var type in new[]
                  {
                      typeof(ExperimentReadModelBuilder), typeof(CellGroupReadModelBuilder), typeof(CompositionReadModelBuilder),
-                     typeof(TestCellReadModelBuilder), typeof(ReusableTestCellsReadModelBuilder)
+                     typeof(TestCellReadModelBuilder), typeof(ReusableTestCellsReadModelBuilder),
+                     typeof(GraphReadModelBuilder)
                  })
             builder.RegisterType(type);
         builder.RegisterType<GetSingleExperiment>().AsImplementedInterfaces();
@@ -135,6 +141,41 @@ public class ExperimentQueryTests
         remove.ChannelId = insert.ChannelId;
         Assert.True((await kit.SendAsync(remove)).IsSuccessful);
         await kit.WaitForAsync<TestCell>(item => item.ResponseId == cellId && item.InsertedStateEnum == InsertedStateEnum.Removed);
+    }
+
+    [Fact]
+    public async Task A_series_name_change_renames_the_series_and_its_graph()
+    {
+        await using var kit = await StartAsync();
+        await kit.StartBuilderAsync<GraphReadModelBuilder>();
+        var create = ContextTestKit.Command<CreateGraph>(Guid.NewGuid());
+        create.Name = "Graph";
+        create.GraphColumnId = Guid.NewGuid();
+        create.ScriptId = Guid.NewGuid();
+        Assert.True((await kit.SendAsync(create)).IsSuccessful);
+
+        var seriesId = Guid.NewGuid();
+        var addSeries = ContextTestKit.Command<ApplyGraphSettings>(create.AggregateId);
+        addSeries.IgnoreConcurrency = true;
+        addSeries.ExperimentId = Guid.NewGuid();
+        addSeries.ComposerId = Guid.NewGuid();
+        addSeries.SeriesToCreate.Add(new SeriesHeader
+        {
+            SeriesId = seriesId, Name = "V12", FieldListId = Guid.NewGuid(), FieldListName = "Output.txt",
+            XAxis = new AxisHeader { FieldId = Guid.NewGuid(), Name = "t", Unit = "s" },
+            YAxis = new AxisHeader { FieldId = Guid.NewGuid(), Name = "V12", Unit = "V" }
+        });
+        Assert.True((await kit.SendAsync(addSeries)).IsSuccessful);
+
+        var rename = ContextTestKit.Command<ApplyGraphSettings>(create.AggregateId);
+        rename.IgnoreConcurrency = true;
+        rename.ExperimentId = addSeries.ExperimentId;
+        rename.ComposerId = addSeries.ComposerId;
+        rename.SeriesNameChanges.Add(new SeriesNameChange(seriesId, "Cell voltage"));
+        Assert.True((await kit.SendAsync(rename)).IsSuccessful);
+
+        var graph = await kit.WaitForAsync<GraphModel>(item => item.ResponseId == create.AggregateId && item.Name == "Cell voltage vs. t");
+        Assert.Equal("Cell voltage", Assert.Single(graph.Series).Name);
     }
 
     [Fact]

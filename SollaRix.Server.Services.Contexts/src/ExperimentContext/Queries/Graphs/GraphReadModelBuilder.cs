@@ -36,6 +36,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Graphs
             subscription.NotProcessedCallback = cms;
             subscription.RegisterEventHandler<SeriesCreated>(HandleAsync);
             subscription.RegisterEventHandler<SeriesDeleted>(HandleAsync);
+            subscription.RegisterEventHandler<SeriesNameChanged>(HandleAsync);
             subscription.RegisterEventHandler<GraphRenamed>(HandleAsync);
             subscription.RegisterEventHandler<GraphCreated>(HandleAsync);
             subscription.RegisterEventHandler<GraphDeleted>(HandleAsync);
@@ -64,6 +65,14 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Graphs
             item.Series.Add(new Series{SeriesId = @event.SeriesId, Name = @event.Series.Name});
             item.VersionNumber = @event.VersionNumber;
 
+            return _writer.UpsertAsync(item);
+        }
+
+        private Task HandleAsync(SeriesNameChanged @event)
+        {
+            var item = _reader.Get().Single(item => item.ResponseId == @event.AggregateId);
+            item.Series.Single(series => series.SeriesId == @event.SeriesId).Name = @event.Name;
+            item.VersionNumber = @event.VersionNumber;
             return _writer.UpsertAsync(item);
         }
 

@@ -103,6 +103,27 @@ public partial class ExperimentCellGridSaga : SagaBase {
         await _writer.UpsertAsync(document).ConfigureAwait(false);
     }
 
+    private async Task HandleAsync(SeriesNameChanged @event) {
+        if (IsImporting) return;
+        if (IsExperimentUnrelated(@event.ExperimentId)) return;
+
+        var document = GetDocument(@event.ExperimentId);
+        var experimentCellIds = GetExperimentCellIds(document, @event.GraphColumnId, @event.AggregateId, @event.SeriesId);
+        var updated = from cellGrid in GetCellGrids(document, experimentCellIds)
+                      from column in cellGrid.GridGraphColumns
+                      from graph in column.GridGraphs
+                      from series in graph.GridSeries
+                      where graph.GridGraphId == @event.AggregateId
+                          && column.GridGraphColumnId == @event.GraphColumnId
+                          && series.GridSeriesId == @event.SeriesId
+                      select new { cellGrid, column, graph, series };
+        foreach (var item in updated) {
+            item.series.GridSeriesName = @event.Name;
+            item.graph.VersionNumber = @event.VersionNumber;
+        }
+        await _writer.UpsertAsync(document).ConfigureAwait(false);
+    }
+
     /// <summary>
     /// Every cell grid in the document is visited, with no importing or experiment filter; the
     /// ToList fixes the set of grids before any of them is updated.

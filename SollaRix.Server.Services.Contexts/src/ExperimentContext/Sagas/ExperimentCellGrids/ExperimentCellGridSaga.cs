@@ -140,6 +140,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentCe
             subscription.RegisterEventHandler<SeriesCreated>(HandleAsync); 
             subscription.RegisterEventHandler<SeriesColorChanged>(HandleAsync); 
             subscription.RegisterEventHandler<SeriesPlotTypeChanged>(HandleAsync); 
+            subscription.RegisterEventHandler<SeriesNameChanged>(HandleAsync);
             subscription.RegisterEventHandler<SeriesDeleted>(Handle);
             subscription.RegisterEventHandler<SeriesDefinitionCompleted>(HandleAsync); 
             

@@ -31,6 +31,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.
 
             RegisterHydrator<SeriesCreated>(Hydrate);
             RegisterHydrator<SeriesDeleted>(Hydrate);
+            RegisterHydrator<SeriesNameChanged>(Hydrate);
             RegisterHydrator<MeasurementToSeriesAssigned>(Hydrate);
             RegisterHydrator<SeriesDefinitionCompleted>(Hydrate);
             RegisterHydrator<GraphRenamed>(Hydrate);
@@ -208,6 +209,19 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.
             // consecutive versions in the order they are added. It counts every event raised, so v
             // > 0 below means at least one change was emitted.
             var v = 0;
+            // Renames come before removals, so a series renamed and removed by one command still
+            // exists when its rename is hydrated.
+            foreach (var series in command.SeriesNameChanges)
+            {
+                var seriesNameChanged = ToEvent<SeriesNameChanged>(command);
+                seriesNameChanged.GraphColumnId = _snapshot.GraphColumnId;
+                seriesNameChanged.ExperimentId = command.ExperimentId;
+                seriesNameChanged.SeriesId = series.SeriesId;
+                seriesNameChanged.Name = series.Name;
+                seriesNameChanged.VersionNumber += v++;
+                AddEvent(seriesNameChanged);
+            }
+
             foreach (var series in command.SeriesToRemove)
             {
                 // Single throws if the id is missing or duplicated. The check above makes every id
@@ -322,13 +336,13 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.
                 }
             }
 
-            // When nothing was removed, recoloured, retyped or created, v is still 0. No rename
-            // and no GraphSettingsApplied are raised, and the command is forced to succeed
-            // instead.
+            // When nothing was renamed, removed, recoloured, retyped or created, v is still 0. No
+            // graph rename and no GraphSettingsApplied are raised, and the command is forced to
+            // succeed instead.
             if (v > 0)
             {
-                // The name is built from _snapshot.Series, so it reflects the series that exist
-                // before this command's events are applied.
+                // The name is built from _snapshot.Series, which AddEvent has already hydrated
+                // with this command's events, so it reflects the renamed, removed and new series.
                 var newName = GenerateGraphName();
                 if (_snapshot.Name != newName)
                 {
@@ -447,6 +461,15 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.
             // Single throws if the series is not in the snapshot. Processing checks existence
             // before this event is raised.
             _snapshot.Series.Single(item => item.SeriesId == @event.SeriesId).MeasurementId = @event.MeasurementId;
+        }
+
+        private void Hydrate(SeriesNameChanged @event)
+        {
+            // Single throws if the series is not in the snapshot. Processing checks existence
+            // before this event is raised.
+            var item = _snapshot.Series.Single(item => item.SeriesId == @event.SeriesId);
+            item.Name = @event.Name;
+            item.NameIsEmpty = string.IsNullOrWhiteSpace(@event.Name);
         }
 
         private void Hydrate(SeriesDeleted @event)
