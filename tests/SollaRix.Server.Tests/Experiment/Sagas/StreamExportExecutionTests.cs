@@ -9,6 +9,8 @@ using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
 using SollaRix.Server.Contract.Infrastructure.Streams;
 using SollaRix.Server.Contract.Infrastructure.Streams.Events;
 using SollaRix.Server.Contract.Infrastructure.Subscriptions;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.StreamExportDefinitions.Aggregate.Validators;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.StreamExportDefinitions.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.StreamExportExecutions;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Logs;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Measurements.MeasurementHeader;
@@ -151,6 +153,16 @@ public class StreamExportExecutionTests
     }
 
     /// <summary>The export's stored stream positions: none yet.</summary>
+    [Theory]
+    [InlineData(0)]
+    [InlineData(51)]
+    public void An_export_definition_is_renamed_only_to_a_name_its_creation_would_take(int length)
+    {
+        var rename = new RenameStreamExportDefinition { AggregateId = Guid.NewGuid(), ExportName = new string('E', length) };
+
+        Assert.False(new RenameExportValidator().ValidateCommand(rename));
+    }
+
     private sealed class SavedPositions : IStreamPositionRepository
     {
         public List<long?> Saved { get; } = new();
