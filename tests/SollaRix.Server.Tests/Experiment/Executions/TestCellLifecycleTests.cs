@@ -101,6 +101,26 @@ public class TestCellLifecycleTests
         Assert.Equal(TestCellStateEnum.Assembled, await LastStateAsync(kit, cellId));
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public async Task A_cell_is_not_assigned_without_its_channel_or_device(bool channelGiven)
+    {
+        await using var kit = await ContextTestKit.StartAsync();
+        var cellId = await CreateCellAsync(kit, "CELL-5");
+        var group = IntoGroup(cellId, "CELL-5");
+        Assert.True((await kit.SendAsync(group)).IsSuccessful);
+
+        var assigned = await kit.SendAsync(new AssignTestCell
+        {
+            AggregateId = cellId, CorrelationId = Guid.NewGuid(), IgnoreConcurrency = true,
+            ExperimentId = group.ExperimentId, CellGroupId = group.CellGroupId, ExperimentCellId = group.ExperimentCellId,
+            DeviceId = channelGiven ? Guid.Empty : Guid.NewGuid(), ChannelId = channelGiven ? Guid.NewGuid() : Guid.Empty
+        });
+        Assert.False(assigned.IsSuccessful);
+        Assert.Equal(TestCellStateEnum.Assembled, await LastStateAsync(kit, cellId));
+    }
+
     [Fact]
     public async Task A_cell_without_tag_eeprom_or_materials_is_refused()
     {

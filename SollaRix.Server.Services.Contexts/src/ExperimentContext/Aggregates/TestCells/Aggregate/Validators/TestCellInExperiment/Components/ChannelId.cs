@@ -6,8 +6,8 @@ using SollaRix.Server.Contract.Infrastructure.Commands;
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.Validators.TestCellInExperiment.Components
 {
     /// <summary>
-    /// Requires a channel on any model exposing IChannelId; only null is rejected, any non-null
-    /// value passes.
+    /// Requires a channel on any model exposing IChannelId; the all-zero Guid, which an identifier
+    /// left at its default holds, is rejected as well as null.
     /// </summary>
     public class ChannelId<T> : ValidatorBase<T>
         where T : IChannelId
@@ -16,6 +16,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCel
         {
             RuleFor(item => item.ChannelId)
                 .NotNull()
+                .NotEqual(Guid.Empty)
                 .BuildWithError();
         }
     }

@@ -6,8 +6,8 @@ using SollaRix.Server.Contract.Infrastructure.Commands;
 namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Aggregate.Validators.TestCellInExperiment.Components
 {
     /// <summary>
-    /// Requires a device on any model exposing IDeviceId; only null is rejected, any non-null value
-    /// passes.
+    /// Requires a device on any model exposing IDeviceId; the all-zero Guid, which an identifier
+    /// left at its default holds, is rejected as well as null.
     /// </summary>
     public class DeviceId<T> : ValidatorBase<T>
         where T : IDeviceId
@@ -16,6 +16,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCel
         {
             RuleFor(item => item.DeviceId)
                 .NotNull()
+                .NotEqual(Guid.Empty)
                 .BuildWithError();
         }
     }
