@@ -1,17 +1,25 @@
 using Autofac;
 using System.Linq.Expressions;
+using Microsoft.Extensions.Logging.Abstractions;
+using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.AssignableCells;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.CellsGroups;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Queries.TestCells;
 using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Queries.Queries;
 using SollaRix.Server.Contract.Notification.SignalR;
+using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Contract.Notification.SignalR.TestCells;
+using SollaRix.Server.Services.Contexts.DeviceContext;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.DeviceSettings.Aggregate;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.DeviceSettings.Commands;
+using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentDefinitions.Commands.Experiment;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Graphs.Commands.ApplySettings;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.TestCells.Commands.TestCell;
 using SollaRix.Server.Services.Contexts.ExperimentContext.ProcessManagers.CreateCellGroups;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.AssignableCells;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.CellsGroups;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.CompositionTemplates;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Experiments;
@@ -53,7 +61,7 @@ public class ExperimentQueryTests
                  {
                      typeof(ExperimentReadModelBuilder), typeof(CellGroupReadModelBuilder), typeof(CompositionReadModelBuilder),
                      typeof(TestCellReadModelBuilder), typeof(ReusableTestCellsReadModelBuilder),
-                     typeof(GraphReadModelBuilder)
+                     typeof(GraphReadModelBuilder), typeof(AssignableCellsReadModelBuilder)
                  })
             builder.RegisterType(type);
         builder.RegisterType<GetSingleExperiment>().AsImplementedInterfaces();
@@ -176,6 +184,34 @@ public class ExperimentQueryTests
 
         var graph = await kit.WaitForAsync<GraphModel>(item => item.ResponseId == create.AggregateId && item.Name == "Cell voltage vs. t");
         Assert.Equal("Cell voltage", Assert.Single(graph.Series).Name);
+    }
+
+    [Fact]
+    public async Task A_device_nominal_temperature_change_reaches_the_assignable_cells_temperatures()
+    {
+        await using var kit = await StartAsync();
+        await kit.StartBuilderAsync<AssignableCellsReadModelBuilder>();
+        var deviceId = Guid.NewGuid();
+        var settings = new DeviceSettingsAggregate(new CreateDeviceSettings
+        {
+            AggregateId = deviceId, CorrelationId = Guid.NewGuid(), IsValidated = true,
+            DeviceName = "Tester 1", ConnectionSetting = "tcp://127.0.0.1:4712", Type = TesterType.I16
+        }, NullLogger.Instance);
+        await settings.SaveAsync(kit.Container.Resolve<IAggregateRepository>());
+        await kit.WaitForAsync<DeviceTemperature>(item => item.ResponseId == deviceId);
+
+        var device = ContextTestKit.Command<CreateDevice>(deviceId);
+        device.DeviceName = "Tester 1";
+        device.Type = TesterType.I16;
+        device.ControllerTargetVersion = new Version(2, 1);
+        Assert.True((await kit.SendAsync(device)).IsSuccessful);
+        var change = ContextTestKit.Command<ChangeNominalTemperature>(deviceId);
+        change.IgnoreConcurrency = true;
+        change.ControlTemperature = true;
+        change.NominalTemperature = 25;
+        Assert.True((await kit.SendAsync(change)).IsSuccessful);
+
+        await kit.WaitForAsync<DeviceTemperature>(item => item.ResponseId == deviceId && item.NominalTemperature == 25 && item.ControlTemperature);
     }
 
     [Fact]

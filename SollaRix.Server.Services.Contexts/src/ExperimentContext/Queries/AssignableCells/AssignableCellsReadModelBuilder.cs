@@ -60,6 +60,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Queries.Assignable
                 typeof(Aggregates.ExperimentExecutions.Aggregate.ExperimentExecutionAggregate),
                 typeof(Aggregates.ExperimentExecutionChannels.Aggregate.ExperimentExecutionChannelAggregate),
                 typeof(DeviceContext.Aggregates.Channels.Aggregate.ChannelAggregate),
+                typeof(DeviceContext.Aggregates.Devices.Aggregate.DeviceAggregate),
                 typeof(DeviceContext.Aggregates.DeviceSettings.Aggregate.DeviceSettingsAggregate),
             }, this.GetType()));
 
