@@ -1,3 +1,4 @@
+using System.Reflection;
 using Autofac;
 using Microsoft.Extensions.Logging.Abstractions;
 using SollaRix.Server.Contract.Connections;
@@ -6,19 +7,26 @@ using SollaRix.Server.Contract.Connections.Query.DeviceInterface.ControllerMessa
 using SollaRix.Server.Contract.Connections.Query.DeviceInterface.ControllerMessages.Payloads;
 using SollaRix.Server.Contract.Connections.State;
 using SollaRix.Server.Contract.Contexts.ExperimentContext.Aggregate.ExperimentExecutionChannels;
+using SollaRix.Server.Contract.Infrastructure;
 using SollaRix.Server.Contract.Infrastructure.Commands;
+using SollaRix.Server.Contract.Infrastructure.Queries;
 using SollaRix.Server.Contract.Infrastructure.Settings;
 using SollaRix.Server.Services.Contexts.DeviceContext;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Channels.Commands;
 using SollaRix.Server.Services.Contexts.DeviceContext.Aggregates.Devices.Commands;
 using SollaRix.Server.Contract.Infrastructure.Streams;
 using SollaRix.Server.Contract.Infrastructure.Streams.Events;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Composer;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutionChannels.Events;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.ExperimentExecutions.Commands;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts.Aggregate;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Scripts.Events;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Streams.Logs;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.CreateComposersSaga;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.DuplicateComposers;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.ExperimentExecutions;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.SyncSagas;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.TestCells;
@@ -205,6 +213,64 @@ public class ExperimentSagaTests
 
         Assert.False(result.IsSuccessful);
         Assert.Contains(result.ValidationResults, item => item.ErrorCode == "CreateComposerSaga_2");
+    }
+
+    [Fact]
+    public async Task A_composer_copy_that_fails_once_is_made_when_the_finished_script_duplication_is_handled_again()
+    {
+        await using var kit = await ContextTestKit.StartAsync(builder =>
+        {
+            builder.RegisterInstance(new SagaSettings());
+            builder.RegisterType<DuplicateComposerSaga>();
+            builder.RegisterDecorator<IAggregateRepository>((_, _, inner) =>
+            {
+                var repository = DispatchProxy.Create<IAggregateRepository, FirstComposerCopyFails>();
+                ((FirstComposerCopyFails)(object)repository).Inner = inner;
+                return repository;
+            });
+        });
+        await kit.StartBuilderAsync<DuplicateComposerSaga>();
+        var repository = kit.Container.Resolve<IAggregateRepository>();
+        Guid correlationId = Guid.NewGuid(), duplicateComposerId = Guid.NewGuid(), scriptId = Guid.NewGuid();
+        var create = new CreateStandardComposer
+        {
+            AggregateId = Guid.NewGuid(), CorrelationId = Guid.NewGuid(), Name = "Cycling",
+            Script = new AttachDefaultComposerScript { ScriptId = scriptId, Name = "Default", Body = new ushort[] { 1 }, FieldLists = new List<AttachDefaultComposerFieldList>() }
+        };
+        await new ComposerAggregate(create, NullLogger.Instance).SaveAsync(repository);
+        // The pending duplication as the command stores it before the script is duplicated.
+        await kit.Container.Resolve<IReadModelWriter<DuplicateComposerEntity>>().UpsertAsync(
+            new DuplicateComposerEntity(correlationId, 0, create.AggregateId, duplicateComposerId, Guid.NewGuid(), Guid.NewGuid()));
+
+        await repository.ImportEventsAsync(scriptId, new List<IAggregateEvent>
+        {
+            new DuplicateScriptFinished { Identification = new AggregateIdentification(scriptId, nameof(ScriptAggregate)), CorrelationId = correlationId }
+        }, typeof(ScriptAggregate));
+
+        // The first copy fails; the event's retry finds the pending duplication and copies the composer.
+        var copy = await kit.WaitForAsync<DuplicateComposerSagaScriptComposer>(item => item.ResponseId == duplicateComposerId);
+        Assert.Equal("Cycling - Copy", copy.Name);
+    }
+
+    /// <summary>The store refuses the first copy of a composer, as a failed write does.</summary>
+    public class FirstComposerCopyFails : DispatchProxy
+    {
+        private int _composerCopies;
+
+        public IAggregateRepository Inner { get; set; } = null!;
+
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args)
+        {
+            if (targetMethod!.Name == nameof(IAggregateRepository.CopyAsync) && targetMethod.GetGenericArguments()[0] == typeof(ComposerAggregate)
+                && Interlocked.Increment(ref _composerCopies) == 1)
+            {
+                var failed = new PersistanceResult();
+                failed.AddException(new InvalidOperationException("The store refused the write."));
+                return Task.FromResult(failed);
+            }
+
+            return targetMethod.Invoke(Inner, args);
+        }
     }
 
     /// <summary>The channel log streams, as the saga hands them on.</summary>

@@ -314,13 +314,8 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.DuplicateCom
           eventConfig)
         .ConfigureAwait(false);
             
-      //Delete remembered entity for duplicate composer saga
-      await _entityWriter
-        .DeleteAsync(entity)
-        .ConfigureAwait(false);
-      
-      // The entity has already been deleted at this point. A failed copy throws, and is not
-      // retried by a later DuplicateScriptFinished.
+      // A failed copy throws before the entity is deleted, so a retried DuplicateScriptFinished
+      // still finds it.
       if (!copyComposerResult.IsSuccessful)
       {
         throw copyComposerResult.ToCopyAsyncException(
@@ -328,6 +323,11 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.DuplicateCom
           entity.SourceComposerId,
           entity.DuplicateComposerId);
       }
+
+      //Delete remembered entity for duplicate composer saga
+      await _entityWriter
+        .DeleteAsync(entity)
+        .ConfigureAwait(false);
 
       // This marks the copied composer as finished. The source's own finish events were mapped to
       // NullEvent by the copy.
