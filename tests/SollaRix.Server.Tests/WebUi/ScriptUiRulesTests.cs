@@ -8,12 +8,19 @@ using SollaRix.Server.Domain.Scripts.ComposerContents.ComposerLuaGenerators;
 using SollaRix.Server.Utils.Common.Results;
 using SollaRix.Server.WebUi;
 using SollaRix.Server.WebUi.Backend;
+using SollaRix.Server.WebUi.Domains.Scripts.Composer;
 using SollaRix.Server.WebUi.Domains.Scripts.Composer.Steps.Limits.LimitGroup.Limit;
 using SollaRix.Server.WebUi.ErrorHandling;
+using SollaRix.Server.WebUi.Shared;
+using SollaRix.Server.WebUi.Shared.Navigations;
 using SollaRix.Server.WebUi.Shared.Scripts;
+using SollaRix.Server.WebUi.Shared.Services;
+using SollaRix.Server.WebUi.Shared.StateStorages;
 using SollaRix.Server.WebUi.Shared.Toasts;
+using SollaRix.Server.WebUi.Utils;
 using Havit.Blazor.Components.Web.Bootstrap;
 using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Components.RenderTree;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
 
@@ -89,6 +96,52 @@ public class ScriptUiRulesTests
 
         Assert.Equal(true, renderer.Find<HxInputText>(id)!.Enabled);
         Assert.Equal(true, renderer.Find<HxInputTextArea>(id)!.Enabled);
+    }
+
+    [Fact]
+    public async Task The_composer_page_offers_Delete_outside_an_experiment_only_once_its_script_is_loaded()
+    {
+        var services = new ServiceCollection()
+            .AddLogging()
+            .AddSingleton<IToastService, ToastService>()
+            .AddSingleton<IErrorService, ErrorService>()
+            .AddSingleton(DispatchProxy.Create<IErrorHandledServerConnection, MissingScriptServer>())
+            .AddSingleton(DispatchProxy.Create<IServerConnection, NoServer>())
+            .AddSingleton(DispatchProxy.Create<IMappedServerConnection, NoServer>())
+            .AddSingleton(DispatchProxy.Create<IElNavigationService, NoNavigation>())
+            .AddSingleton<IJSRuntime, NoScript>()
+            .AddSingleton<ScriptLocalStorageService>()
+            .AddSingleton<WebStateStorageFactory>()
+            .AddSingleton<DownloadFileService>()
+            .BuildServiceProvider();
+        using var renderer = new ButtonRenderer(services);
+
+        var (id, _) = await renderer.RenderAsync(typeof(ComposerScriptPage));
+
+        Assert.Equal(false, renderer.Buttons(id).Single(button => button.Text == "Delete").Enabled);
+    }
+
+    /// <summary>Answers the script query as for a script that does not exist.</summary>
+    public class MissingScriptServer : DispatchProxy
+    {
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => Task.FromResult(Result.CustomFail<ScriptDto>("Script not found"));
+    }
+
+    /// <summary>The page registers for navigation; nothing navigates here.</summary>
+    public class NoNavigation : DispatchProxy
+    {
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => null;
+    }
+
+    /// <summary>Lists the page's buttons with the state they are shown in.</summary>
+    private class ButtonRenderer(IServiceProvider services) : PageRenderer(services)
+    {
+        public List<ElButton> Buttons(int id)
+        {
+            var frames = GetCurrentRenderTreeFrames(id);
+            return frames.Array.Take(frames.Count).Where(frame => frame.FrameType == RenderTreeFrameType.Component)
+                .SelectMany(frame => Buttons(frame.ComponentId).Prepend(frame.Component as ElButton)).OfType<ElButton>().ToList();
+        }
     }
 
     /// <summary>Answers the script query with a built-in script that has run in an experiment.</summary>

@@ -257,7 +257,7 @@ public class ComposerScriptPage : ComponentBase, IDisposable, INavigationEventLi
 		// Delete stays disabled.
 		builder.AddComponentParameter(58, "Enabled", IsExperimentContext || IsBuiltin
 			? _script?.ExperimentScriptInfo?.HasExecutions == false
-			: true);
+			: _script != null);
 		builder.AddComponentParameter(59, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, async () => await OnDeleteAsync(_script!).ConfigureAwait(false)));
 		builder.CloseComponent();
 	}
