@@ -50,8 +50,8 @@ public partial class ExperimentTestCellsViewer
     }
 
     /// <summary>
-    /// Every toolbar command needs a declared experiment and at least one selected cell; an empty
-    /// selection disables them all.
+    /// Delete and release need an open experiment and at least one selected cell; an empty
+    /// selection disables them both.
     /// </summary>
     private bool CanDoCommand() => IsExperimentOpen && _selectedCells.Count > 0;
 
