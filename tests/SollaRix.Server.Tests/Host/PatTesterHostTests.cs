@@ -1,6 +1,10 @@
 using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
+using Microsoft.Extensions.Logging.Abstractions;
+using SollaRix.Server.PatTester.Controller.SSH;
 
 using static SollaRix.Server.Tests.Host.ServerHostFixture;
 
@@ -165,5 +169,19 @@ public class PatTesterHostTests
         host.Restart();
         await WaitForAsync(host, tester, $"api/masterdata/devices/{device}/connectionState",
             item => item.GetProperty("stateResponseResponse") is { ValueKind: JsonValueKind.Object } state && state.GetProperty("isConnected").GetBoolean());
+    }
+
+    [Fact]
+    public async Task A_root_password_check_with_no_password_given_or_configured_goes_as_far_as_the_tester()
+    {
+        // ControllerSshAdmin:Password is empty as shipped; a port nothing listens on stands for a tester without SSH.
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        var updater = new SshControllerUpdater(NullLogger<SshControllerUpdater>.Instance, null!, null!,
+            new SshConnectionConfig(Guid.NewGuid(), "127.0.0.1", "admin", "", port));
+
+        await Assert.ThrowsAsync<SocketException>(() => updater.IsPasswordValidAsync());
     }
 }

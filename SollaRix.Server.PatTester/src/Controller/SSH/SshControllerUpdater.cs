@@ -139,9 +139,11 @@ public class SshControllerUpdater : IControllerUpdater
         {
             throw new ArgumentNullException(nameof(text));
         }
-        // The quoted form is replaced first, so the whole quoted password is masked before the
-        // bare one is.
-        return text.Replace(QuoteForShell(_config.Password), "***").Replace(_config.Password, "***");
+        // Without a password (none given, none configured) there is nothing to hide. The quoted
+        // form is replaced first, so the whole quoted password is masked before the bare one is.
+        return string.IsNullOrEmpty(_config.Password)
+            ? text
+            : text.Replace(QuoteForShell(_config.Password), "***").Replace(_config.Password, "***");
     }
 
     private static string QuoteForShell(string value)
