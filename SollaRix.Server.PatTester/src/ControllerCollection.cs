@@ -33,6 +33,7 @@ public class ControllerCollection : IControllerCollection, IChangeControllerChan
 	private readonly IDictionary<Guid, IController> _controllers = new Dictionary<Guid, IController>();
 	private readonly IFactory<IController, ControllerConfiguration> _controllerFactory;
 	private readonly MinimumRequiredControllerVersionSetting _setting;
+	private readonly ControllerMqttSettings _mqttSettings;
 	private readonly INotification _notification;
 	private readonly ILogger _logger;
 	private readonly IStatisticsCollector _statisticsCollector;
@@ -53,7 +54,8 @@ public class ControllerCollection : IControllerCollection, IChangeControllerChan
 		ILogger<ControllerCollection> logger,
 		IStatisticsCollector statisticsCollector,
 		IStatusHttp statusHttp,
-		IFactory<IController, ControllerConfiguration> controllerFactory, MinimumRequiredControllerVersionSetting setting)
+		IFactory<IController, ControllerConfiguration> controllerFactory, MinimumRequiredControllerVersionSetting setting,
+		ControllerMqttSettings mqttSettings)
 	{
 		_notification = notification;
 		_logger = logger;
@@ -61,6 +63,7 @@ public class ControllerCollection : IControllerCollection, IChangeControllerChan
 		_statusHttp = statusHttp;
 		_controllerFactory = controllerFactory;
 		_setting = setting;
+		_mqttSettings = mqttSettings;
 		_registerOnControllerAs = new UriBuilder
 		{
 			Host = Dns.GetHostName(),
@@ -121,8 +124,8 @@ public class ControllerCollection : IControllerCollection, IChangeControllerChan
 			}
 
 			var device = _controllerFactory.Create(new ControllerConfiguration(connectionUri, deviceId, type,
-				1883, 4712, _registerOnControllerAs, controllerName, "admin",
-				"changeit", _setting.Version, resetOnStart));
+				1883, 4712, _registerOnControllerAs, controllerName, _mqttSettings.UserName,
+				_mqttSettings.Password, _setting.Version, resetOnStart));
 
 			_controllers.Add(deviceId, device);
 

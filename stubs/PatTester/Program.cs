@@ -1,7 +1,7 @@
 // Stand-in for a tester of the older protocol (the testers the event-sourced generation's
 // controller, SollaRix.Server.PatTester RenneTraController, connects to; none can be had here): the HTTP routes that
 // SollaRix.Server.PatTester StatusHttp and ConnectionHttp call, on port 4712, and its MQTT broker on port 1883 (user
-// admin, password changeit, as SollaRix.Server.PatTester ControllerCollection connects) serving the tester's RenneTra
+// admin, password changeit, as the server's ControllerMqtt setting holds) serving the tester's RenneTra
 // streams (RenneTra.Server StreamServer). Both listen on the address of the setting "Address" (every address
 // when unset), e.g. `dotnet PatTester.dll --Address 127.0.0.2`.
 using System.Net;

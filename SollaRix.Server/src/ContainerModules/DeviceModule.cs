@@ -43,6 +43,9 @@ public class DeviceModule : Autofac.Module
         var mc = new MinimumRequiredControllerVersionSetting();
         App.Configuration.GetSection("MinimumRequiredControllerVersion").Bind(mc);
         builder.Register(_ => mc).AsSelf().SingleInstance();
+        var mqtt = new ControllerMqttSettings();
+        App.Configuration.GetSection("ControllerMqtt").Bind(mqtt);
+        builder.Register(_ => mqtt).AsSelf().SingleInstance();
             
         // StatisticsCollector is registered again further down as all its interfaces; for
         // IStatisticsCollector the later registration wins by default, and it is a separate
