@@ -376,6 +376,7 @@ public sealed class FirmwareDetector : IFirmwareDetector, IAsyncDisposable
             if (_hardwareCommunication != null)
             {
                 await _hardwareCommunication.StopProcessingAsync().ConfigureAwait(false);
+                await _hardwareCommunication.DisposeAsync().ConfigureAwait(false);
                 _hardwareCommunication = null;
             }
         }
