@@ -248,7 +248,16 @@ public sealed class FirmwareDetector : IFirmwareDetector, IAsyncDisposable
             return;
         }
 
-        // A fresh token source and subscription set are created for each connect.
+        // A fresh token source and subscription set are created for each connect. Those of an
+        // earlier connect (after Reset or Abort) are cancelled and disposed first, with its
+        // communication.
+        _tokenSource?.Cancel();
+        _hardwareDisposable?.Dispose();
+        if (_hardwareCommunication != null)
+        {
+            await _hardwareCommunication.DisposeAsync().ConfigureAwait(false);
+        }
+
         _tokenSource = new CancellationTokenSource();
         _hardwareDisposable = new CompositeDisposable();
 
