@@ -260,6 +260,9 @@ public sealed class FirmwareDetector : IFirmwareDetector, IAsyncDisposable
 
         _tokenSource = new CancellationTokenSource();
         _hardwareDisposable = new CompositeDisposable();
+        // Like the first detection, a later one starts with no version detected.
+        _state.FirmwareDetected = false;
+        _state.FirmwareVersion = string.Empty;
 
         var h = await _hardwareCommunicationFactory.CreateAsync(
             new HardwareCommunicationInput(_input.ConnectionId, _input.Handler)).ConfigureAwait(false);
