@@ -74,11 +74,15 @@ public sealed class FirmwareDetector : IFirmwareDetector, IAsyncDisposable
 
         var builder =
             new StateMachineDefinitionBuilder<FirmwareDetectStates, FirmwareDetectCommands>();
+        // Idle accepts Detect and stays, so a version reported with no Start queued (after Reset
+        // or Abort) is dropped, not declined into Error. One reported right after StartAsync is
+        // queued behind Start and handled in Started.
         builder
             .In(FirmwareDetectStates.Idle)
             .On(FirmwareDetectCommands.Error).Goto(FirmwareDetectStates.Error)
             .On(FirmwareDetectCommands.Start).Goto(FirmwareDetectStates.Started)
-            .On(FirmwareDetectCommands.Finish).Goto(FirmwareDetectStates.Finished);
+            .On(FirmwareDetectCommands.Finish).Goto(FirmwareDetectStates.Finished)
+            .On(FirmwareDetectCommands.Detect).Goto(FirmwareDetectStates.Idle);
 
         builder
             .In(FirmwareDetectStates.Started)
