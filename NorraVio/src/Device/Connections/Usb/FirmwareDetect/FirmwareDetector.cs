@@ -186,6 +186,8 @@ public sealed class FirmwareDetector : IFirmwareDetector, IAsyncDisposable
 
     /// <summary>
     /// Abort is only accepted in Started and Finished; elsewhere it is declined and leads to Error.
+    /// Cancelling after Abort is queued ends the detect loop, which stops processing, and its empty
+    /// Detect then reaches Idle.
     /// </summary>
     public async Task StopAsync()
     {
@@ -196,6 +198,7 @@ public sealed class FirmwareDetector : IFirmwareDetector, IAsyncDisposable
         }
 
         await _stateMachine.Fire(FirmwareDetectCommands.Abort).ConfigureAwait(false);
+        _tokenSource?.Cancel();
     }
 
     /// <summary>
@@ -462,7 +465,7 @@ public sealed class FirmwareDetector : IFirmwareDetector, IAsyncDisposable
         finally
         {
             // If no version arrived (retries exhausted, failure or cancellation), an empty Detect
-            // still moves the machine on to Detected.
+            // still moves the machine on to Detected; after a stop, Idle takes it and stays.
             if (!_state.FirmwareDetected)
             {
                 await _stateMachine.Fire(FirmwareDetectCommands.Detect, string.Empty).ConfigureAwait(false);
