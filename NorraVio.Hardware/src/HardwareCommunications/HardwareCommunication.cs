@@ -119,12 +119,18 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
                 // dequeue or the caller can still enqueue while it winds down.
                 lock (_commandSequences)
                 {
-                    _commandSequences.Clear();
+                    while (_commandSequences.TryDequeue(out var dropped))
+                    {
+                        dropped.TaskCompletionSource.TrySetException(new Exception("Command sequence dropped on reset"));
+                    }
                 }
                 await WaitForListenerTaskToStopAsync().ConfigureAwait(false);
                 lock (_commandSequences)
                 {
-                    _commandSequences.Clear();
+                    while (_commandSequences.TryDequeue(out var dropped))
+                    {
+                        dropped.TaskCompletionSource.TrySetException(new Exception("Command sequence dropped on reset"));
+                    }
                 }
                 _logger.LogInformation("Resetting channel");
 
@@ -182,8 +188,8 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
     }
 
     /// <summary>
-    /// Errors are reported as messages, not thrown. The queue is dropped without completing the
-    /// pending sequences' tasks.
+    /// Errors are reported as messages, not thrown. The queue is dropped and the pending
+    /// sequences' tasks fail.
     /// </summary>
     public async Task StopAsync()
     {
@@ -199,7 +205,10 @@ public class HardwareCommunication : IHardwareCommunication, IAsyncDisposable
             await WaitForListenerTaskToStopAsync().ConfigureAwait(false);
             lock (_commandSequences)
             {
-                _commandSequences.Clear();
+                while (_commandSequences.TryDequeue(out var dropped))
+                {
+                    dropped.TaskCompletionSource.TrySetException(new Exception("Command sequence dropped on stop"));
+                }
             }
             _fluentFtdi.PurgeAndClose();
             _logger.LogInformation("Connection closed");

@@ -6,6 +6,8 @@ using NorraVio.Board.Decoders;
 using NorraVio.Board.FirmwareDetect;
 using NorraVio.Board.FirmwareUpdate;
 using NorraVio.Board.Messages;
+using NorraVio.Ftdi.FluentInterface;
+using NorraVio.Ftdi.Ftdi;
 using NorraVio.Hardware.Commands;
 using NorraVio.Hardware.HardwareCommunications;
 using NorraVio.Hardware.Messages;
@@ -57,6 +59,19 @@ public class BoardConnectionTests
 
         Assert.True(connection.Messages.TryRead(out var message));
         Assert.Equal(ResettedCustomBoardMessage.ReasonStopCurrentScript, Assert.IsType<ResettedCustomBoardMessage>(message).Reason);
+    }
+
+    [Fact]
+    public async Task Stopping_the_hardware_link_fails_the_command_sequences_still_queued()
+    {
+        await using var hardware = new HardwareCommunication(NullLogger<HardwareCommunication>.Instance,
+            new FluentFtdi(new FtdiDevice(), NullLogger<FluentFtdi>.Instance), new HardwareCommunicationInput(Channel));
+        var sequence = SerialCommandSequence.CreatePrintHardwareInfo();
+        hardware.WriteCommand(sequence);
+
+        await hardware.StopAsync();
+
+        Assert.True(sequence.TaskCompletionSource.Task.IsFaulted);
     }
 
     private static BoardConnection Create(FakeDetector detector, FakeHardware hardware, FakeUpdaterFactory updaters) =>
