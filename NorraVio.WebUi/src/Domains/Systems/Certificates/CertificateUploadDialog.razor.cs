@@ -2,6 +2,7 @@
 using NorraVio.Core.Extensions;
 using NorraVio.Core.Message;
 using NorraVio.Maintenance.Messages.Commands;
+using Havit.Blazor.Components.Web;
 using Havit.Blazor.Components.Web.Bootstrap;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -19,6 +20,8 @@ public partial class CertificateUploadDialog: HxDialogBase<bool>
 
     [Inject]
     private Shared.Api Api { get; set; } = null!;
+    [Inject]
+    private IHxMessengerService Messenger { get; set; } = null!;
     
     
     private IBrowserFile? _certFile;
@@ -50,8 +53,9 @@ public partial class CertificateUploadDialog: HxDialogBase<bool>
     {
         if (obj.File.Size > MaxFileSize)
         {
-            // Throwing here leaves any earlier selection unchanged.
-            throw new Exception("Certificate file is too big");
+            // Shown as an error; any earlier selection stays unchanged.
+            Messenger.AddError("Certificate file is too big");
+            return;
         }
         _certFile = obj.File;
     }
@@ -60,7 +64,8 @@ public partial class CertificateUploadDialog: HxDialogBase<bool>
     {
         if (obj.File.Size > MaxFileSize)
         {
-            throw new Exception("Key file is too big");
+            Messenger.AddError("Key file is too big");
+            return;
         }
         _keyFile = obj.File;
     }
