@@ -4,6 +4,7 @@ using SollaRix.Server.Contract.Infrastructure.Commands;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Bases;
+using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Steps.Electrodes;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Limit;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Aggregate.Validators.Step;
 using SollaRix.Server.Services.Contexts.ExperimentContext.Aggregates.Composer.Commands.Composer;
@@ -128,6 +129,27 @@ public class ComposerCommandTests
         Assert.IsType(stepClass, step);
         if (step is IComposerStepWithElectrodes withElectrodes)
             Assert.Equal("1vs2", withElectrodes.Connection.ScriptConnectionType);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void LoadState_OfASavedCompleteConnection_RestoresItsRolesLabelCompletenessAndNextRoles(bool potentiostatic)
+    {
+        IStateMachineElectrodeConnection connection = potentiostatic
+            ? new PotentioStaticStateMachine(NullLogger.Instance) : new GalvanoStaticStateMachine(NullLogger.Instance);
+        var counter = potentiostatic ? ElectrodeModeEnum.ReferenceElectrodeOn | ElectrodeModeEnum.CounterElectrodeOn : ElectrodeModeEnum.CounterElectrodeOn;
+
+        connection.LoadState(new AsyncStateMachineLoader<ElectrodeState, ElectrodeTransition>
+        {
+            InitializableState = new ElectrodeState(ElectrodeModeEnum.WorkingElectrodeOn, counter, ElectrodeModeEnum.Off),
+            HistoryStates = new List<KeyValuePair<ElectrodeState, ElectrodeState>>()
+        });
+
+        Assert.True(connection.IsComplete);
+        Assert.Equal((ElectrodeModeEnum.WorkingElectrodeOn, counter, "1vs2"), (connection.Electrode1, connection.Electrode2, connection.ScriptConnectionType));
+        Assert.Equal((ElectrodeModeEnum.WorkingElectrodeOff, ElectrodeModeEnum.Off),
+            (connection.AcceptableTransitionsElectrode1, connection.AcceptableTransitionsElectrodeR));
     }
 
     [Fact]

@@ -59,8 +59,8 @@ public class GalvanoStaticStateMachine : IStateMachineElectrodeConnection
         _stateMachine.Save(saver).GetAwaiter().GetResult();
 
     /// <summary>
-    /// Builds a fresh machine from the loader in place of the current one, with handlers attached
-    /// anew.
+    /// Builds a fresh machine at the loader's state in place of the current one, with handlers
+    /// attached anew.
     /// </summary>
     public void LoadState(
         IAsyncStateMachineLoader<ElectrodeState, ElectrodeTransition> loader) =>
@@ -307,10 +307,17 @@ public class GalvanoStaticStateMachine : IStateMachineElectrodeConnection
 
         _stateMachine = lStateConfiguration.Build().CreatePassiveStateMachine();
 
-        // LoadState rebuilds the whole machine and only then loads the saved state into it. The
-        // acceptable roles set above stay at their initial values whatever state is loaded.
+        // LoadState rebuilds the whole machine and fires the roles of the saved state into it from
+        // the empty state, those of Electrode1, Electrode2 and ElectrodeR in turn (the table reaches
+        // every state in this order). The events wait for Start, so the transitions set IsComplete,
+        // the electrodes, the script label and the acceptable roles of the loaded state.
         if(loader!=null)
-            _stateMachine.Load(loader).GetAwaiter().GetResult();
+        {
+            var state = loader.LoadCurrentState().GetAwaiter().GetResult().ExtractOrThrow();
+            FireChange(state.Electrode1, ElectrodeTypeEnum.Electrode1);
+            FireChange(state.Electrode2, ElectrodeTypeEnum.Electrode2);
+            FireChange(state.ElectrodeR, ElectrodeTypeEnum.ElectrodeR);
+        }
 
         // Handlers are attached before Start so that no transition goes unobserved.
         _stateMachine.TransitionCompleted += StateMachineOnTransitionCompleted;

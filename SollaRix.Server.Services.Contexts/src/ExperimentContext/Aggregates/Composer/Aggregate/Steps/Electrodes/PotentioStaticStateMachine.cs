@@ -1205,15 +1205,20 @@ public class PotentioStaticStateMachine : IStateMachineElectrodeConnection
         // previous machine along with its current state.
         _stateMachine = builder.Build().CreatePassiveStateMachine();
 
-        // Load runs before Start so that the saved state becomes the current one, instead of the
-        // initial state being entered.
+        // The roles of the saved state are fired from the empty state, those of electrode 1,
+        // electrode 2 and electrode R in turn (the table reaches every state in this order). The
+        // events wait for Start, so the transitions set IsComplete, the properties, the script
+        // string and the acceptable sets of the loaded state.
         if (loader is not null)
         {
-            _stateMachine.Load(loader).GetAwaiter().GetResult();
+            var state = loader.LoadCurrentState().GetAwaiter().GetResult().ExtractOrThrow();
+            FireChange(state.Electrode1, ElectrodeTypeEnum.Electrode1);
+            FireChange(state.Electrode2, ElectrodeTypeEnum.Electrode2);
+            FireChange(state.ElectrodeR, ElectrodeTypeEnum.ElectrodeR);
             // The arguments are evaluated only when a logger is set. In that case the cast
             // requires loader to be an AsyncStateMachineLoader, and any other
-            // IAsyncStateMachineLoader implementation throws InvalidCastException after the state
-            // has already been loaded.
+            // IAsyncStateMachineLoader implementation throws InvalidCastException after the saved
+            // roles have already been fired.
             _logger?.LogTrace(
                 "{This}: loaded state: {@State}",
                 nameof(PotentioStaticStateMachine),
