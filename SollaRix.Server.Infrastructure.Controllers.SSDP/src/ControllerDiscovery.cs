@@ -264,12 +264,12 @@ public class ControllerDiscovery(
             var convertedServers = connectedServers.DeserializeWithApplicationOptions<ConnectedServersDto>();
             if (convertedServers.Servers.Any())
             {
-                serverUrl = $"https://{convertedServers.Servers.First().Hostname}:5711";
+                serverUrl = $"https://{convertedServers.Servers.First().Hostname}:5711/";
             }
         }
 
         // A tester pointing at localhost on either port counts as not connected. The match is
-        // exact, so these URLs with no trailing slash are kept.
+        // exact, so the URL built above ends in a slash like these.
         if (serverUrl is "https://localhost:5811/" or "https://localhost:5711/")
         {
             serverUrl = null;

@@ -1,3 +1,4 @@
+using System.Net;
 using System.Threading.Channels;
 using Microsoft.Extensions.Logging.Abstractions;
 using NorraVio.Device.Messages.Controllers;
@@ -7,11 +8,14 @@ using NorraVio.Device.Messages.Scripts.Commands;
 using SollaRix.Server.Commands;
 using SollaRix.Server.Contract.Notifications;
 using SollaRix.Server.Domain.Common.Contract.ScriptExecutions;
+using SollaRix.Server.Domain.Controller.Discovery;
 using SollaRix.Server.Domain.Controller.Runtime;
 using SollaRix.Server.Domain.Controller.Runtime.Connection;
 using SollaRix.Server.Domain.Controller.Runtime.States.Controller;
 using SollaRix.Server.Domain.Controller.Runtime.States.ScriptExecutions;
+using SollaRix.Server.Domain.Controller.Settings;
 using SollaRix.Server.Domain.Controllers.Contract.Connections.Commands;
+using SollaRix.Server.Infrastructure.Controllers.SSDP;
 using SollaRix.Server.Utils.Common.CQRS;
 using SollaRix.Server.Utils.Common.Results;
 using SollaRix.Server.Utils.Server.StreamControl;
@@ -200,5 +204,26 @@ public class ControllerRuntimeRulesTests
             Assert.True(result.HasError);
             Assert.Equal(field, Assert.Single(result.Reason.Messages).Context);
         }
+    }
+
+    /// <summary>A tester answering api/ssdp with its description, which names the servers it is coupled to.</summary>
+    private sealed class SsdpDescription(string connectedServers) : HttpMessageHandler, IHttpClientFactory
+    {
+        public HttpClient CreateClient(string name) => new(this, false);
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+            Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(
+                $"<root xmlns=\"urn:schemas-upnp-org:device-1-0\"><device><serialNumber>T1</serialNumber><UDN>uuid:{Guid.NewGuid()}</UDN>" +
+                $"<ControllerVersion>1.0.0</ControllerVersion><ConnectedServers>{connectedServers}</ConnectedServers></device></root>") });
+    }
+
+    [Fact]
+    public async Task A_checked_tester_coupled_to_localhost_counts_as_not_coupled()
+    {
+        Task<DiscoveredTester?> CheckAsync(string hostname) => new ControllerDiscovery(NullLogger<ControllerDiscovery>.Instance, new ControllerConnectionSettings(),
+            new SsdpDescription($"{{\"Servers\":[{{\"Hostname\":\"{hostname}\"}}]}}")).CheckByNetworkAddressAsync(["127.0.0.1"]);
+
+        Assert.Null((await CheckAsync("localhost"))!.ServerName);
+        Assert.Equal("https://lab-server:5711/", (await CheckAsync("lab-server"))!.ServerName);
     }
 }
