@@ -279,7 +279,8 @@ namespace SollaRix.Server.Domain.Systems.Exports
 
             var ressolvedPath = System.IO.Path.Combine(basePath, relativePathTrimed);
 
-            if (File.Exists(ressolvedPath) || Directory.Exists(ressolvedPath))
+            // An empty or "." path names the base folder itself, which is no entry inside it.
+            if (relativePathTrimed.Length != 0 && (File.Exists(ressolvedPath) || Directory.Exists(ressolvedPath)))
             {
                 return ressolvedPath;
             }

@@ -1,6 +1,10 @@
 using System.Net;
 using System.Text.Json;
 using Microsoft.AspNetCore.SignalR.Client;
+using SollaRix.Server.Commands;
+using SollaRix.Server.Configurations.Settings;
+using SollaRix.Server.Domain.Systems.Contract.Exports;
+using SollaRix.Server.Domain.Systems.Exports;
 
 using static SollaRix.Server.Tests.Host.ServerHostFixture;
 
@@ -162,6 +166,29 @@ public class ExperimentHostTests(ServerHostFixture host)
         finally
         {
             Directory.Delete(path, true);
+        }
+    }
+
+    [Theory]
+    [InlineData("")]
+    [InlineData(".")]
+    public async Task Deleting_an_export_whose_path_names_no_entry_keeps_the_export_folder(string exportPath)
+    {
+        var folder = Directory.CreateTempSubdirectory("sollarix-exports-").FullName;
+        try
+        {
+            await File.WriteAllTextAsync(Path.Combine(folder, "cell.csv"), "time,voltage");
+            var service = new ExportService(new ExportSettings { Path = folder }, null!, null!);
+            var delete = new DeleteExperimentExport([new ExperimentExportDto(Guid.Empty, "all", exportPath, DateTimeOffset.MinValue, 0, ExportTypeEnum.Folder)]);
+
+            await Assert.ThrowsAsync<FileNotFoundException>(() =>
+                service.HandleAsync(new CommandContext<DeleteExperimentExport> { Command = delete, Transaction = null!, CancellationToken = default }));
+            Assert.True(File.Exists(Path.Combine(folder, "cell.csv")));
+        }
+        finally
+        {
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
         }
     }
 
