@@ -63,6 +63,7 @@ public sealed class ScriptOnWindowsHostBackgroundOperation : IBackgroundOperatio
                 else
                 {
                     context.Logger.LogError($"Finished with {commandResult.ExitCode}: {commandResult.Output}");
+                    return BackgroundOperationResult.Fail($"Finished with {commandResult.ExitCode}: {commandResult.Output}");
                 }
             }
             else
@@ -80,6 +81,7 @@ public sealed class ScriptOnWindowsHostBackgroundOperation : IBackgroundOperatio
                 else
                 {
                     context.Logger.LogError($"Finished with {commandResult.ExitCode}: {commandResult.Output}");
+                    return BackgroundOperationResult.Fail($"Finished with {commandResult.ExitCode}: {commandResult.Output}");
                 }
             }
 

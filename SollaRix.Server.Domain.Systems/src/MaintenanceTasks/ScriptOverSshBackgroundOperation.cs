@@ -43,6 +43,7 @@ public sealed class ScriptOverSshBackgroundOperation: IBackgroundOperation
             else
             {
                 context.Logger.LogError($"Finished with {sshRunnerResult.ExitStatus}: {sshRunnerResult.Output}");
+                return BackgroundOperationResult.Fail($"Finished with {sshRunnerResult.ExitStatus}: {sshRunnerResult.Output}");
             }
 
             return BackgroundOperationResult.Success();

@@ -4,7 +4,9 @@ using SollaRix.Server.Commands;
 using SollaRix.Server.Contract.Notifications;
 using SollaRix.Server.Domain.Systems.Contract.BackgroundJobs;
 using SollaRix.Server.Domain.Systems.MaintenanceTasks;
+using SollaRix.Server.Domain.Systems.ScriptRunner;
 using SollaRix.Server.Utils.Common.CQRS;
+using SollaRix.Server.Utils.Server.SSHScriptRunner;
 
 namespace SollaRix.Server.Tests.Domain;
 
@@ -80,5 +82,34 @@ public class BackgroundJobSchedulerTests
 
         var list = await scheduler.HandleAsync(new QueryContext<ListBackgroundJobs> { Query = new ListBackgroundJobs(), Transaction = null!, CancellationToken = default });
         Assert.Equal([working.Id, failing.Id], list.Items.Select(j => j.Id));
+    }
+
+    /// <summary>A maintenance script that exits with 1, over SSH and on a Windows host.</summary>
+    private sealed class ExitingWithOne : ISSHRunner, IHostScriptRunner
+    {
+        public Task<SSHRunnerResult> RunScriptOnHostAsync(string scriptPath, string applicationName = null!, string logFileName = null!, bool nohup = true, params string[] arguments) =>
+            Task.FromResult(new SSHRunnerResult(1, "no space left", ""));
+        public Task<RunCommandResult> RunFileOnWindowsSystemWithHangupAsync(string scriptPath, string[]? arguments = null, string? logFile = null, Action<string>? log = null) =>
+            Task.FromResult(new RunCommandResult(1, "no space left", ""));
+        public Task<SSHRunnerResult> RunCommandOnHostAsync(string command, bool noHup = false, string application = null!) => throw new NotSupportedException();
+        public Task UploadFileAsync(string sourceFilePath, string targetFilePath) => throw new NotSupportedException();
+        public Task<SSHFileResponse> DownloadFileAsync(string remotePath, bool fileHasReadPermissions) => throw new NotSupportedException();
+        public Task<RunCommandResult> SetPowerShellExecutionPolicyAsync(string policy) => throw new NotSupportedException();
+        public Task<RunCommandResult> RunFileOnWindowsSystemWithoutHangupAsync(string scriptPath, string[] arguments, LogFile logFile, Action<string> log) => throw new NotSupportedException();
+        public Task<RunCommandResult> RunCommandOnTargetSystemAsync(string file, string[]? arguments = null, string? winLogFile = null) => throw new NotSupportedException();
+    }
+
+    [Fact]
+    public async Task A_maintenance_script_that_exits_non_zero_fails_its_job()
+    {
+        var runner = new ExitingWithOne();
+        BackgroundOperationContext Context() => new() { OnChange = () => ValueTask.CompletedTask, Logger = new OperationLogger() };
+        var overSsh = new ScriptOverSshBackgroundOperation(new ScriptOverSshBackgroundJobInput("Database Backup", "scripts/backup.sh", [], false,
+            new SSHRunnerConfig("localhost", "admin", ""), "backup"), _ => runner, NullLogger<ScriptOverSshBackgroundOperation>.Instance);
+        var onWindows = new ScriptOnWindowsHostBackgroundOperation(new ScriptOnWindowsHostBackgroundJobInput("Database Backup", @"scripts\backup.ps1", [], false, "backup"),
+            runner, null!, NullLogger<ScriptOnWindowsHostBackgroundOperation>.Instance);
+
+        Assert.IsType<FailBackgroundOperationResult>(await overSsh.RunAsync(Context()));
+        Assert.IsType<FailBackgroundOperationResult>(await onWindows.RunAsync(Context()));
     }
 }
