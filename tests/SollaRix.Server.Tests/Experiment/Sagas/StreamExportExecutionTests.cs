@@ -143,6 +143,32 @@ public class StreamExportExecutionTests
         Assert.Equal(new[] { "/api/header" }, posted);
     }
 
+    [Fact]
+    public async Task A_json_export_posts_its_header_as_json()
+    {
+        var port = FreePort();
+        using var listener = new HttpListener();
+        listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+        listener.Start();
+        var serving = Task.Run(async () =>
+        {
+            var context = await listener.GetContextAsync();
+            context.Response.Close();
+            return context.Request.ContentType;
+        });
+        var execution = new ExportExecution(Guid.NewGuid(), 0, Guid.NewGuid(), "Auto", Guid.NewGuid(), "Run", false, Guid.NewGuid(), Guid.NewGuid(), "C1",
+            Guid.NewGuid(), "G1", Guid.NewGuid(), "Charge", Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.Empty, "",
+            new Uri($"http://127.0.0.1:{port}/api"), new Uri($"http://127.0.0.1:{port}/api"), ExportSerialisationEnum.Json, true, -1, false);
+        var policies = StoreTestKit.Policies();
+        policies[CommandPolicyEnum.Resiliency] = Policy.NoOpAsync<HttpResponseMessage>();
+        var processor = new ExportExecutionHttpJsonProcessor(policies, NullLogger.Instance, execution,
+            () => new OneBatch(new IStreamEvent[] { new MeasurementHeader { EventId = Guid.NewGuid() } }), new SavedPositions(), (_, _, _) => Task.CompletedTask);
+
+        await processor.StartAsync();
+
+        Assert.Equal("application/json; charset=utf-8", await serving.WaitAsync(TimeSpan.FromSeconds(10)));
+    }
+
     private static int FreePort()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);

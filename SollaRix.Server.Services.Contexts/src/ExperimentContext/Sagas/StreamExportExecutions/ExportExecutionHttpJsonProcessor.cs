@@ -205,7 +205,7 @@ namespace SollaRix.Server.Services.Contexts.ExperimentContext.Sagas.StreamExport
                 _logger.LogDebug("Sending Header to {Relative} using {Absolute}", url, _httpClient.BaseAddress);
                 var message = new HttpRequestMessage(HttpMethod.Post, url)
                 {
-                    Content = new StringContent(JsonConvert.SerializeObject(objectToSend))
+                    Content = new StringContent(JsonConvert.SerializeObject(objectToSend), System.Text.Encoding.UTF8, "application/json")
                 };
                 // The resilience policy is looked up from the registry on each send, so it must be
                 // registered under CommandPolicyEnum.Resiliency as an IAsyncPolicy of
