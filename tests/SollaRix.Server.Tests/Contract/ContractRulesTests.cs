@@ -185,6 +185,15 @@ public class ContractRulesTests
         Assert.Equal("a = 'x'\nb = [[it's -- kept]] \nc = 1", stripped);
     }
 
+    [Theory]
+    [InlineData(42, "42    ")]
+    [InlineData(1234567, "1234567")]
+    [InlineData(-1234567, "-1234567")]
+    public void An_integer_measurement_value_is_padded_to_six_characters_and_never_cut(int value, string text)
+    {
+        Assert.Equal(text, new IntegerMeasurementValue(value).ToString());
+    }
+
     [Fact]
     public void Measurement_values_with_null_text_or_null_entries_survive_a_json_round_trip()
     {

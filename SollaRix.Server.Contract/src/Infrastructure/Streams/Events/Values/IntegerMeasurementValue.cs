@@ -35,8 +35,9 @@ namespace SollaRix.Server.Contract.Infrastructure.Streams.Events.Values
         public override string ToString()
         {
             var value = Value.ToString(CultureInfo);
-            // Fixed six-character width. -1234567 is cut to "-12345" and 42 is padded to "42    ".
-            value = value.Length > MaxWidth ? value.Substring(0, MaxWidth) : value;
+            // Padded to six characters, so 42 becomes "42    "; a wider number such as -1234567 is
+            // returned whole, as DecimalMeasurementValue keeps a wide integer part.
+            if (value.Length > MaxWidth) return value;
             return value.PadRight(MaxWidth);
         }
     }
