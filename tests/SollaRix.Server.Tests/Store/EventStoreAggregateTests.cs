@@ -12,7 +12,7 @@ public class EventStoreAggregateTests
     private static async Task<StoreTestAggregate> LoadAsync(AggregateRepository repository, Guid id) =>
         new(await repository.GetEventsAsync<StoreTestAggregate>(id), StoreTestKit.Log<StoreTestAggregate>());
 
-    private static async Task<StoreTestAggregate> RenameAsync(AggregateRepository repository, StoreTestAggregate aggregate, Guid id, string name)
+    private static async Task<StoreTestAggregate> RenameAsync(IAggregateRepository repository, StoreTestAggregate aggregate, Guid id, string name)
     {
         aggregate.Process(StoreTestAggregate.Rename(id, aggregate.VersionNumber, name));
         await aggregate.SaveAsync(repository);
@@ -71,6 +71,45 @@ public class EventStoreAggregateTests
         await aggregate.SaveAsync(cached);
 
         Assert.Equal(2, (await cached.GetEventsAsync<StoreTestAggregate>(id)).Count);
+    }
+
+    private sealed class TestClock : Microsoft.Extensions.Internal.ISystemClock
+    {
+        public DateTimeOffset UtcNow { get; set; } = DateTimeOffset.UtcNow;
+    }
+
+    [Fact]
+    public async Task The_cache_decorator_reloads_a_saved_aggregate_after_a_minute_and_leaves_lists_it_handed_out()
+    {
+        using var kit = new StoreTestKit();
+        var id = Guid.NewGuid();
+        var clock = new TestClock();
+        var repository = new AggregateRepository(StoreTestKit.Log<AggregateRepository>(), await kit.ConnectAsync(), kit.TypeResolver);
+        var cached = new AggregateRepositoryCacheDecorator(StoreTestKit.Log<AggregateRepositoryCacheDecorator>(), repository, new MemoryCache(new MemoryCacheOptions { Clock = clock }));
+        await RenameAsync(repository, new StoreTestAggregate(new List<IAggregateEvent>(), StoreTestKit.Log<StoreTestAggregate>()), id, "first");
+
+        // A reader still enumerates the list while the aggregate is saved through the cache.
+        var events = await cached.GetEventsAsync<StoreTestAggregate>(id);
+        var aggregate = new StoreTestAggregate(events, StoreTestKit.Log<StoreTestAggregate>());
+        foreach (var _ in events) await RenameAsync(cached, aggregate, id, "second");
+        Assert.Single(events);
+
+        // Saved past the cache by another writer; the cached entry drops after its minute.
+        await RenameAsync(repository, aggregate, id, "third");
+        clock.UtcNow += TimeSpan.FromMinutes(2);
+        Assert.Equal(3, (await cached.GetEventsAsync<StoreTestAggregate>(id)).Count);
+    }
+
+    [Fact]
+    public async Task The_cache_decorator_does_not_report_an_unknown_aggregate_it_has_read_as_existing()
+    {
+        using var kit = new StoreTestKit();
+        var id = Guid.NewGuid();
+        var repository = new AggregateRepository(StoreTestKit.Log<AggregateRepository>(), await kit.ConnectAsync(), kit.TypeResolver);
+        var cached = new AggregateRepositoryCacheDecorator(StoreTestKit.Log<AggregateRepositoryCacheDecorator>(), repository, new MemoryCache(new MemoryCacheOptions()));
+
+        Assert.Empty(await cached.GetEventsAsync<StoreTestAggregate>(id));
+        Assert.False(await cached.ExistsAsync<StoreTestAggregate>(id));
     }
 
     [Fact]

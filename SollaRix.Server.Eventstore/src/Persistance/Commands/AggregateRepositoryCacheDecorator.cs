@@ -36,8 +36,8 @@ public class AggregateRepositoryCacheDecorator : IAggregateRepository {
 
     public async Task<IList<IAggregateEvent>> GetEventsAsync(Type type, Guid id) {
         var key = new AggregateRepositoryCacheKey(type, id);
-        // A hit returns the cached list instance itself, so later appends in PersistAsync show up
-        // in lists already handed out.
+        // A hit returns the cached list instance itself; PersistAsync never changes a cached list,
+        // it caches a longer copy, so lists already handed out stay as they were.
         if (_cache.TryGetValue(key, out IList<IAggregateEvent> events)) {
             _logger.LogTrace("Returning {Count} Events for Aggregate {Type}", events.Count, type.Name);
             return events;
@@ -70,10 +70,11 @@ public class AggregateRepositoryCacheDecorator : IAggregateRepository {
         // Only a list a read has cached is extended; with no entry nothing is cached here, so the
         // next read loads the full history rather than only the newly persisted events.
         if (!_cache.TryGetValue(key, out List<IAggregateEvent>? cached)) return result;
-        // Appends in place to the cached list, which is the same object earlier readers received.
+        // Appends to a copy, since the cached list is the same object earlier readers received.
+        cached = new List<IAggregateEvent>(cached);
         cached.AddRange(result.PersistedEvents);
-        // Set replaces the entry without the one-minute expiration the read gave it.
-        _cache.Set(key, cached);
+        // Set replaces the entry, again for one minute, after which the next read reloads it.
+        _cache.Set(key, cached, TimeSpan.FromMinutes(1));
         return result;
     }
 
@@ -96,8 +97,9 @@ public class AggregateRepositoryCacheDecorator : IAggregateRepository {
 
     public Task<bool> ExistsAsync<T>(Guid id) where T : AggregateBase {
         var key = new AggregateRepositoryCacheKey(typeof(T), id);
-        // Any cached entry counts as existing, even an empty list.
-        if (_cache.TryGetValue(key, out IList<IAggregateEvent> _)) {
+        // A cached entry counts as existing only when it holds events; a read of an unknown id
+        // caches an empty list.
+        if (_cache.TryGetValue(key, out IList<IAggregateEvent> events) && events.Count > 0) {
             return Task.FromResult(true);
         }
         return _inner.ExistsAsync<T>(id);
