@@ -109,4 +109,46 @@ public class StreamRepositoryTests
         Assert.Equal(new[] { 2, 3, 4 }, received);
         await StoreTestKit.WaitUntilAsync(() => saved == 3);
     }
+
+    [Fact]
+    public async Task A_batch_whose_processor_threw_is_handed_over_again_with_the_next_one()
+    {
+        using var kit = new StoreTestKit();
+        var connection = await kit.ConnectAsync();
+        var repository = new StreamRepository(connection, StoreTestKit.Log<StreamRepository>());
+        var id = Guid.NewGuid();
+        foreach (var value in new[] { 1, 2 }) await repository.PersistAsync(Value(id, value));
+        var received = new ConcurrentQueue<int>();
+        var calls = 0;
+        long? saved = null;
+        var live = false;
+        var subscription = new StreamCatchupSubscription(StoreTestKit.Log<StreamCatchupSubscription>(), connection, kit.TypeResolver, new StreamChannel());
+        await subscription.RegisterAsync(items =>
+            {
+                // The first batch meets a read model that is briefly away.
+                if (++calls == 1) throw new IOException("read model away");
+                foreach (var item in items) received.Enqueue(((StoreTestStreamValue)item.StreamEvent).Value);
+                return Task.CompletedTask;
+            },
+            position =>
+            {
+                saved = position.Position;
+                return Task.CompletedTask;
+            },
+            isLiveCallback: () =>
+            {
+                live = true;
+                return Task.CompletedTask;
+            });
+
+        await subscription.StartAsync(new PositionSavePoint { Id = "log", Position = -1 }, id, "log", TimeSpan.FromMilliseconds(50));
+        await StoreTestKit.WaitUntilAsync(() => calls > 0);
+        await repository.PersistAsync(Value(id, 3));
+        await StoreTestKit.WaitUntilAsync(() => received.Contains(3));
+        subscription.Stop();
+
+        Assert.Equal(new[] { 1, 2, 3 }, received);
+        Assert.Equal(2, saved);
+        Assert.True(live);
+    }
 }

@@ -37,6 +37,9 @@ public class StreamCatchupSubscription : IStreamCatchupSubscriptionHandler
     private EventStoreClient.EventStoreStreamCatchUpSubscription _subscription;
     private TimeSpan _timeSpanToBuffer;
     private Func<PositionWithStreamData, Task> _hasFooterCallback;
+    // The items and live marker of a batch whose processor threw; they go first into the next batch.
+    private List<PositionWithStreamData> _unprocessedItems = new();
+    private bool _unsentIsLive;
 
     public StreamCatchupSubscription(ILogger<StreamCatchupSubscription> logger, EventStoreClient.IEventStoreConnection connection, IDictionary<string, Type> typeResolver, IExperimentStreamChannelProvider streamChannel)
     {
@@ -206,6 +209,8 @@ public class StreamCatchupSubscription : IStreamCatchupSubscriptionHandler
         if (_eventSubject is { IsDisposed: false }) _eventSubject?.OnCompleted();
 
         _pausedEvents.Clear();
+        _unprocessedItems = new List<PositionWithStreamData>();
+        _unsentIsLive = false;
 
         IsLive = false;
     }
@@ -419,8 +424,8 @@ public class StreamCatchupSubscription : IStreamCatchupSubscriptionHandler
             _dequeueRunning = true;
 
             var counter = 0;
-            var items = new List<PositionWithStreamData>();
-            var sendIsLive = false;
+            var items = _unprocessedItems;
+            var sendIsLive = _unsentIsLive;
             while (!_pausedEvents.IsEmpty)
             {
                 if (_pausedEvents.TryDequeue(out var item))
@@ -456,13 +461,17 @@ public class StreamCatchupSubscription : IStreamCatchupSubscriptionHandler
             }
 
             // The processor runs once per drained batch, even when every item was a duplicate or
-            // the live marker, in which case the list is empty.
+            // the live marker, in which case the list holds only what a batch that threw left.
+            _unsentIsLive = sendIsLive;
             await _eventProcessor(items).ConfigureAwait(false);
+            _unprocessedItems = new List<PositionWithStreamData>();
+            _unsentIsLive = false;
 
             _logger.LogTrace("Processed {Count} Events. Position : {@LastSavePoint}", counter, _lastSavePoint);
 
             // The position is saved only after the processor returns. If it throws, the catch
-            // below skips saving, and the stored position still points at the last saved batch.
+            // below skips saving, the stored position still points at the last saved batch, and
+            // the batch is handed to the processor again with the next one.
             if (_positionUpdater != null)
                 await _positionUpdater(_lastSavePoint).ConfigureAwait(false);
             else
