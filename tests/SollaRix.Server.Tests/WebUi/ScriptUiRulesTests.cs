@@ -8,6 +8,7 @@ using SollaRix.Server.Domain.Scripts.ComposerContents.ComposerLuaGenerators;
 using SollaRix.Server.Utils.Common.Results;
 using SollaRix.Server.WebUi;
 using SollaRix.Server.WebUi.Backend;
+using SollaRix.Server.WebUi.Domains.Certificates;
 using SollaRix.Server.WebUi.Domains.Scripts.Composer;
 using SollaRix.Server.WebUi.Domains.Scripts.Composer.Steps.Limits.LimitGroup.Limit;
 using SollaRix.Server.WebUi.ErrorHandling;
@@ -26,7 +27,7 @@ using Microsoft.JSInterop;
 
 namespace SollaRix.Server.Tests.WebUi;
 
-/// <summary>Rules of the script UI: the composer's limits the server's Lua generation relies on, the import dialog's list.</summary>
+/// <summary>Rules of the script UI: the composer's limits the server's Lua generation relies on, the import dialog's list; and the certificate upload's file check.</summary>
 public class ScriptUiRulesTests
 {
     /// <summary>
@@ -77,6 +78,22 @@ public class ScriptUiRulesTests
         var texts = renderer.Texts(id);
         Assert.Contains(texts, t => t.Contains("not a valid script file"));
         Assert.Single(texts, t => t == ScriptTypeDto.Lua.ToDescriptionString());
+    }
+
+    [Fact]
+    public async Task Certificate_upload_dialog_tells_of_a_certificate_file_over_one_megabyte()
+    {
+        var services = new ServiceCollection()
+            .AddSingleton(DispatchProxy.Create<IErrorHandledServerConnection, NoServer>())
+            .AddSingleton<IJSRuntime, NoScript>()
+            .BuildServiceProvider();
+        using var renderer = new PageRenderer(services);
+        var (id, dialog) = await renderer.RenderAsync(typeof(CertificateUploadDialog));
+        await renderer.Dispatcher.InvokeAsync(() => { _ = ((CertificateUploadDialog)dialog).ShowAsync(); });
+
+        await renderer.Dispatcher.InvokeAsync(() => renderer.Find<InputFile>(id)!.OnChange.InvokeAsync(new InputFileChangeEventArgs([new DroppedFile("server.crt", 2 << 20)])));
+
+        Assert.Contains("Certificate file is too big", renderer.Texts(id));
     }
 
     [Fact]
@@ -157,11 +174,11 @@ public class ScriptUiRulesTests
         }));
     }
 
-    private class DroppedFile(string name) : IBrowserFile
+    private class DroppedFile(string name, long size = 3) : IBrowserFile
     {
         public string Name => name;
         public DateTimeOffset LastModified => DateTimeOffset.UnixEpoch;
-        public long Size => 3;
+        public long Size => size;
         public string ContentType => "";
         public Stream OpenReadStream(long maxAllowedSize = 512000, CancellationToken cancellationToken = default) => new MemoryStream("x=1"u8.ToArray());
     }

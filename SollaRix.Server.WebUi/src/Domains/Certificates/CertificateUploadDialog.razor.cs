@@ -6,6 +6,7 @@ using SollaRix.Server.WebUi.Backend;
 using SollaRix.Server.WebUi.Shared;
 using SollaRix.Server.WebUi.Shared.Icons;
 using SollaRix.Server.WebUi.Shared.Modals;
+using SollaRix.Server.WebUi.Shared.TooltipsAndOthers;
 using Havit.Blazor.Components.Web;
 using Havit.Blazor.Components.Web.Bootstrap;
 using Microsoft.AspNetCore.Components;
@@ -23,6 +24,7 @@ public class CertificateUploadDialog : ComponentBase {
 
 	private IBrowserFile? _certFile;
 	private IBrowserFile? _keyFile;
+	private string? _fileError;
 
 	private ElDialog<bool, bool> _dialog = null!;
 
@@ -92,6 +94,11 @@ public class CertificateUploadDialog : ComponentBase {
 			__builder2.CloseComponent();
 			__builder2.AddMarkupContent(43, "\n\t\t\tChanging the certificate will restart this server application. Please restart the client application or browser afterwards.\n\t\t");
 			__builder2.CloseElement();
+			if (_fileError != null) {
+				__builder2.OpenComponent<ElError>(45);
+				__builder2.AddAttribute(46, "ChildContent", (RenderFragment)(content => content.AddContent(47, _fileError)));
+				__builder2.CloseComponent();
+			}
 		}));
 		// _dialog is only assigned once this renders, so ShowAsync must not be called before the
 		// first render.
@@ -133,6 +140,7 @@ public class CertificateUploadDialog : ComponentBase {
 		// Confirm starts disabled.
 		_certFile = null;
 		_keyFile = null;
+		_fileError = null;
 
 		return await _dialog.ShowAsync().ConfigureAwait(false);
 	}
@@ -141,12 +149,14 @@ public class CertificateUploadDialog : ComponentBase {
 		// Cleared first, so a rejected oversize file leaves no file selected and Confirm disabled
 		// instead of keeping the previous one.
 		_certFile = null;
+		_fileError = null;
 
 		// MemoryStream maximum: 1 MB = 1.048.576 Bytes
 		const long maxCertFileSize = 1024L * 1024L;
 
 		if (obj.File.Size > maxCertFileSize) {
-			throw new Exception("Certificate file is too big");
+			_fileError = "Certificate file is too big";
+			return;
 		}
 
 		_certFile = obj.File;
@@ -155,12 +165,14 @@ public class CertificateUploadDialog : ComponentBase {
 	private void LoadKeyFile(InputFileChangeEventArgs obj) {
 		// Cleared first, so a rejected oversize key leaves no file selected and Confirm disabled.
 		_keyFile = null;
+		_fileError = null;
 
 		// MemoryStream maximum: 1 MB = 1.048.576 Bytes
 		const long maxKeyFileSize = 1024L * 1024L;
 
 		if (obj.File.Size > maxKeyFileSize) {
-			throw new Exception("Key file is too big");
+			_fileError = "Key file is too big";
+			return;
 		}
 
 		_keyFile = obj.File;
