@@ -85,6 +85,7 @@ public class LuaScriptPage : ComponentBase, IDisposable, INavigationEventListene
 	private bool _firstEditorChange = true;
 	private SollaRix.Server.Utils.Common.Reasons.Dtos.ReasonDto? _reason;
 	private IDisposable? _subscription;
+	private Task<bool> _loading = Task.FromResult(false);
 
 	private ElDeleteDialog<headerDomains.Dtos.ScriptDto> _deleteDialog = null!;
 	private CreateOrUpdateScriptDialog _createOrUpdateDialog = null!;
@@ -368,7 +369,7 @@ public class LuaScriptPage : ComponentBase, IDisposable, INavigationEventListene
 		// When the script is missing, or the query reported an error, the editor options and the
 		// experiment subscription are left untouched. _script and _command may still be set from a
 		// partial result.
-		if (!await LoadScriptAsync(ScriptId).ConfigureAwait(false))
+		if (!await (_loading = LoadScriptAsync(ScriptId)).ConfigureAwait(false))
 		{
 			return;
 		}
@@ -401,13 +402,22 @@ public class LuaScriptPage : ComponentBase, IDisposable, INavigationEventListene
 					"experiment subscription in lua editor"
 				);
 		}
+		else
+		{
+			// The same page instance may move on to the plain script route; the experiment it
+			// showed before is dropped with its subscription.
+			_subscription?.Dispose();
+			_subscription = null;
+			_experiment = null;
+		}
 	}
 
 	/// <summary>
 	/// Autosave recovery runs only once, after the first render, because the AutosaveRecovery
-	/// reference is captured during rendering and is not set before then. A recovered value
-	/// replaces the loaded content in the command and is pushed into the editor. It does not mark
-	/// the page dirty.
+	/// reference is captured during rendering and is not set before then. The script query may
+	/// still be pending then; a recovered value waits for that load, which clears dirty and deletes
+	/// the stored autosave, then replaces the loaded content in the command, is pushed into the
+	/// editor and marks the page dirty, so it is autosaved again and leaving asks to save it.
 	/// </summary>
 	protected override async Task OnAfterRenderAsync(bool firstRender)
 	{
@@ -421,8 +431,15 @@ public class LuaScriptPage : ComponentBase, IDisposable, INavigationEventListene
 			return;
 		}
 
-		_command!.Content = obj;
+		await _loading.ConfigureAwait(false);
+		if (_command == null)
+		{
+			return;
+		}
+
+		_command.Content = obj;
 		await SetEditorValueAsync().ConfigureAwait(false);
+		await SetDirtyAsync(true).ConfigureAwait(false);
 	}
 
 	private void UpdateEditorOptions()
@@ -621,6 +638,13 @@ public class LuaScriptPage : ComponentBase, IDisposable, INavigationEventListene
 
 		var result = await _createOrUpdateDialog.ShowAsync(dto.Id, experimentOptions).ConfigureAwait(false);
 		_script = _script! with { Name = result?.Name ?? _script.Name };
+		// The page's Save sends its own command, so it takes the name and description the dialog
+		// saved; else it would set the old ones again.
+		if (result != null)
+		{
+			_command!.Name = result.Name;
+			_command.Description = result.Description;
+		}
 	}
 
 	private async Task OnSaveAsync()
