@@ -147,12 +147,16 @@ public class ScriptUiRulesTests
         Assert.Equal(false, renderer.Buttons(id).Single(button => button.Text == "Delete").Enabled);
     }
 
-    [Fact]
-    public async Task The_Lua_page_drops_its_experiment_when_the_same_page_moves_on_to_the_plain_script_route()
+    [Theory]
+    [InlineData(typeof(LuaScriptPage))]
+    [InlineData(typeof(ComposerScriptPage))]
+    public async Task A_script_page_drops_its_experiment_when_the_same_page_moves_on_to_the_plain_script_route(Type pageType)
     {
         var experiment = new Subject<Result<SubscriptionResult<ExperimentDto>>>();
-        using var renderer = new ButtonRenderer(LuaPageServices(async () => { await Task.Yield(); return Result.Ok(LuaScript); }, new NoScript(), experiment));
-        var (id, page) = await renderer.RenderAsync(typeof(LuaScriptPage));
+        var services = LuaPageServices(() => Task.FromResult(Result.CustomFail<ScriptDto>("Script not found")), new NoScript(), experiment);
+        using var renderer = new ButtonRenderer(services);
+        var (id, page) = await renderer.RenderAsync(pageType);
+        ((ScriptServer)(object)services.GetRequiredService<IErrorHandledServerConnection>()).Answer = () => Task.FromResult(Result.Ok(LuaScript));
         var scriptId = Guid.NewGuid();
         await renderer.Dispatcher.InvokeAsync(() => page.SetParametersAsync(ParameterView.FromDictionary(new Dictionary<string, object?> { ["ScriptId"] = scriptId, ["ExperimentId"] = Guid.NewGuid() })));
         await renderer.Dispatcher.InvokeAsync(() => experiment.OnNext(Result.Ok(new SubscriptionResult<ExperimentDto>(new ExperimentDto()))));

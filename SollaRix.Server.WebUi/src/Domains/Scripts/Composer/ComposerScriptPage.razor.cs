@@ -472,6 +472,14 @@ public class ComposerScriptPage : ComponentBase, IDisposable, INavigationEventLi
 					Rerender();
 				}, "experiment subscription in composer editor");
 		}
+		else
+		{
+			// The same page instance may move on to the plain script route; the experiment it
+			// showed before is dropped with its subscription.
+			_subscription?.Dispose();
+			_subscription = null;
+			_experiment = null;
+		}
 
 		Rerender();
 	}
