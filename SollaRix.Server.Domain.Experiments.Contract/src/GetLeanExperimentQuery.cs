@@ -13,5 +13,5 @@ public record GetLeanExperimentQuery : ISubscribableSingleQuery<LeanExperimentDt
   /// <summary>
   /// Unlike the full experiment query, nothing can be muted here; every update is accepted.
   /// </summary>
-  public bool IsInterestedIn(IQueryContext context) => true;
+  public bool IsInterestedIn(IPatch patch) => true;
 }

@@ -64,8 +64,8 @@ public static class ResultDtoExtensions
             return null;
         }
 
-        // Every rebuilt message gets the Error validation type, whatever type the original message
-        // had, because the transfer object does not carry it.
+        // The initializer replaces the constructor's Error severity with the one the transfer
+        // object carries.
         return new Reason(
             reason.Messages.Select(reasonMessagesDto => new ReasonMessage(
                     reasonMessagesDto.Type ?? string.Empty,

@@ -481,7 +481,8 @@ public sealed class FirmwareDetector : IFirmwareDetector, IAsyncDisposable
 
     /// <summary>
     /// Idempotent. The flag is set first so that event handlers and public methods stop firing into
-    /// the machine. Hardware communication is disposed before the detector's own subjects.
+    /// the machine, and the detect loop is cancelled. Hardware communication is disposed and the
+    /// machine stopped before the detector's own subjects.
     /// </summary>
     public async ValueTask DisposeAsync()
     {
@@ -491,10 +492,16 @@ public sealed class FirmwareDetector : IFirmwareDetector, IAsyncDisposable
         }
 
         _isDisposed = true;
+        _tokenSource?.Cancel();
 
         if (_hardwareCommunication != null)
         {
             await _hardwareCommunication.DisposeAsync().ConfigureAwait(false);
+        }
+
+        if (_stateMachine.IsRunning)
+        {
+            await _stateMachine.Stop().ConfigureAwait(false);
         }
 
         _firmwareDetectorDisposable.Dispose();
